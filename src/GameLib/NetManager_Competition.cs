@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using NetMsg.Request;
+using NetMsg.Response;
+using NetMsg.TcpResult;
+using NetMsg.NetMsgReq;
+using NetMsg.NetMsgRes;
+using NetData;
+using NetMsg.Request.NoParam;
+using System.Runtime.CompilerServices;
+
+namespace GameLib {
+    public partial class NetManager {
+        /* -------------------------------------------------------------------------------
+         97. set crown up
+         ------------------------------------------------------------------------------- */
+        [MethodImpl (MethodImplOptions.NoInlining)]
+        public static void ReqSetCrownUP (CrownHelper.CrownType pCrown_type, int pNextStep, Action pSuccessCallback, Action pFailCallback) {
+            // Shows the network loading overlay before the batch goes out; no other request in
+            // these files raises it explicitly.
+            UISceneController.Instance.TCPLoader (true);
+            var z_Msg = GetMsgHolder (true);
+            z_Msg.cmd_list.Add (new ReqStructTrainer.InquerySetCrownUP (pCrown_type, pNextStep));
+            z_Msg.cmd_list.Add (new ReqStructUser.Monetary (true, true, true, true, true));
+            // The crown command is queued before the Monetary refresh, so the server applies the
+            // upgrade first and the currency totals that come back already reflect its cost.
+            BeginNCustomApply (z_Msg, config => OnResultSetCrownUP (config, pCrown_type, pSuccessCallback, pFailCallback));
+        }
+        /// <summary>
+        /// Stores every SetCrownUP result in Datas; when several come back, the last one wins
+        /// because each assignment overwrites the previous.
+        /// </summary>
+        private static void OnResultSetCrownUP (TcpResult config, CrownHelper.CrownType pCrown_type,  Action pSuccessCallback, Action pFailCallback) {
+            var z_List = config.GetResultList<ResultTrainer.SetCrownUP> ();
+            foreach (var z_Data in z_List) {
+                Datas.Instance().SetCrownUP = z_Data.get_info.GetResultList();
+                Datas.Instance().SetCrownInfo = z_Data.next_info;
+                Datas.Instance().RewardTreasure = z_Data.get_info.reward;
+                // Clears the trainer upgrade flag only when at least one result arrived; with an
+                // empty list the flag keeps its old value.
+                DynamicEnvironment.TrainerUP = false;
+            }
+
+            // SetCrownInfo is checked for null because the loop may not have run, leaving an
+            // earlier value or none at all.
+            if (Datas.Instance().SetCrownInfo != null) {
+                switch (Datas.Instance().SetCrownInfo.step) {
+                    case 1:
+                        // At step 1 the crown stone list is replaced with an empty one, so no
+                        // stones carry over into the new crown.
+                        Datas.Instance().CrownStone = new List<ResultTrainer.SetCrownStone> ();
+                        break;
+                }
+            }
+
+            // The success callback runs even when the result list was empty; pFailCallback is
+            // never invoked here.
+            pSuccessCallback ();
+        }
+
+        /* -------------------------------------------------------------------------------
+        112. set deco score mark
+        ------------------------------------------------------------------------------- */
+        [MethodImpl (MethodImplOptions.NoInlining)]                 // 콜스텍을 조작할수 있으니 강제 인라이닝은 막아주자.
+        public static void ReqSetDecoScoreMark (string pScoreMode, OnResultSetScoreMarkItem pCallback) {
+            var z_Msg = GetMsgHolder(true);
+            z_Msg.cmd_list.Add (new ReqStructDeco.InquerySetDecoScore(pScoreMode));
+
+            BeginNCustomApply (z_Msg, config => OnResultSetDecoScoreMark (config, pCallback));
+        }
+        /// <summary>
+        /// Calls pCallback once per SetScoreMark result, so it may run several times or not at all.
+        /// </summary>
+        private static void OnResultSetDecoScoreMark (TcpResult config, OnResultSetScoreMarkItem pCallback) {
+
+            var z_List = config.GetResultList<ResultDeco.SetScoreMark> ();
+            foreach (var z_Data in z_List) {
+                pCallback (z_Data.deco);
+            }
+        }
+    }
+}

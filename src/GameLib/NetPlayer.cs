@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+using DanceSelection;
+namespace GameLib
+{
+	[Serializable]
+	public class NetPlayer : NetUser
+	{
+		public int slot;
+		/// <summary>
+		/// -1 is the initial value.
+		/// </summary>
+		public long gameCouple = -1;
+		public AvatarController avatarController;
+		public string GetNick {
+			get {
+				// Uses the avatar's nickname when an avatar controller exists, an empty string
+				// when it has no avatarBase, and the stored Nick only when there is no controller.
+				return avatarController != null ? avatarController.avatarBase != null ? avatarController.avatarBase.GetNickname() : string.Empty : Nick;
+			}
+		}
+		public ShieldInt score;
+		public int xPerfect;
+		public int Perfect;
+		public int Great;
+		public int Cool;
+		public int Bad;
+		public int Miss;
+		public int currentChabo;
+		public int petState = 0;
+
+		public bool isMaster; // 게임으로 들어가기 전에 선정됨. 
+		public bool isObserver; // Observer
+
+		public NET_PLAYER_GROUP group;
+		public NET_PLAYER_STATE state;
+		public int latestJudge;
+		public int combo;
+		public int chancelevel;
+		public int[] judgeResults;
+		public int missCombo;
+		
+		string Nick;
+	}
+}

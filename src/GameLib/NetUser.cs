@@ -1,0 +1,18 @@
+using System;
+using System.Net;
+using UnityEngine;
+
+namespace GameLib
+{
+	[Serializable]
+	public class NetUser
+	{
+		/// <summary>
+		/// Only flagged users are included in SendKeepAlive.
+		/// </summary>
+		public bool isKeepAlive = false; // UDP 소켓이 살아 있는지 체크 하기위함.
+		public long user_seq;
+		public long ID;
+		public IPEndPoint ep;
+	}
+}

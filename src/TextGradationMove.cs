@@ -1,0 +1,83 @@
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+[Serializable]
+public struct TextGradationMove
+{
+    public float m_MoveSpeed;
+
+    public float m_PBasePos;
+
+    public float m_Add_pos;
+
+    public float m_waitTIme;
+
+    private float m_BreakTime;
+
+    private bool isUP;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool Update()
+    {
+        // Zero speed means no movement and a false result.
+        if (this.m_MoveSpeed == 0f)
+        {
+            return false;
+        }
+        this.m_Add_pos += this.m_MoveSpeed * Time.deltaTime;
+        return true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool BreakUpdate()
+    {
+        if (this.m_MoveSpeed == 0f)
+        {
+            return false;
+        }
+        // Holds still for m_waitTIme seconds before every step of movement.
+        if (this.m_BreakTime < this.m_waitTIme)
+        {
+            this.m_BreakTime += Time.deltaTime;
+            return false;
+        }
+        this.m_Add_pos += this.m_MoveSpeed * Time.deltaTime;
+        // Once the position passes one unit beyond the base, base and position snap to the floor
+        // and the wait starts again. For example, base 0 and position 1.03 both become 1.
+        if (Mathf.Abs(this.m_Add_pos) >= this.m_PBasePos + 1f)
+        {
+            this.m_BreakTime = 0f;
+            float num2 = Mathf.Floor(this.m_Add_pos);
+            this.m_PBasePos = num2;
+            this.m_Add_pos = num2;
+        }
+        return true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool UpDownUpdate()
+    {
+        if (this.m_MoveSpeed == 0f)
+        {
+            return false;
+        }
+        float num = this.m_MoveSpeed * Time.deltaTime;
+        float arg_D9_0 = this.m_Add_pos;
+        this.m_Add_pos = arg_D9_0 + ((!this.isUP) ? (-num) : num);
+        // Reverses direction at either end, so the position bounces between base and base plus
+        // one.
+        if (this.m_Add_pos <= this.m_PBasePos || this.m_Add_pos >= this.m_PBasePos + 1f)
+        {
+            this.isUP = !this.isUP;
+        }
+        return true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool GetUpdateFunc(Gradation.GradationPatternType pPatternType)
+    {
+        // Only pattern p bounces; every other pattern scrolls without limit.
+        return (pPatternType != Gradation.GradationPatternType.p) ? this.Update() : this.UpDownUpdate();
+    }
+}

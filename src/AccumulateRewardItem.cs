@@ -1,10 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Mathf = UnityEngine.Mathf;
-using PlayerPrefs = GameLib.EncryptedPlayerPrefs;
 using Time = UnityEngine.Time;
 
-using GameLib.NetData;
+using static GameLib.NetData;
 using System;
 using GameLib;
 

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 
 public partial class AlertBox : UIBehaviour
 {
@@ -44,6 +44,11 @@ public partial class AlertBox : UIBehaviour
     {
         OK,
         CANCLE,
+        // Other names callers give the two buttons: the first group is the confirm button, the
+        // second the cancel button.
+        YES = OK, Yes = OK, YesOrOk = OK, YesorOk = OK, Ok = OK, CONFIRM = OK, Confirm = OK, confirm = OK,
+        SELECT = OK, select = OK, SELECT_CONFIRM = OK, SELECTED_CONFIRM = OK, BUTTON_A = OK,
+        CANCEL = CANCLE, CLOSE = CANCLE,
     }
 
     public enum AlertType
@@ -58,7 +63,8 @@ public partial class AlertBox : UIBehaviour
         OPENNING,
         OPENED,
         CLOSING,
-        IDLE
+        IDLE,
+        CLOSE = CLOSING,
     }
 
     public delegate void OnCallbackUserSelected(UserSelect userSelect);

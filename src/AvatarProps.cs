@@ -1,6 +1,6 @@
 using System.Collections;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 
 /// <summary>

@@ -4,8 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.Network.CDN;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class BaseFamInfo : UIBehaviour
 {

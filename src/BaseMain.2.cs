@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataEnum;
-using GameDefine;
 using GameLib;
 
 /// <summary>

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using PVPLobby_NetHandler;
-using CMS;
+using static PVPLobby_NetHandler;
 using GameLib;
-using CustomScriptable;
 
 // PVPRoom PVPLobby 공통 부분을 Base에 넣는다.
 

@@ -8,8 +8,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
-using BaseRoom;
+using static GameLib.NetData;
+using static BaseRoom;
 
 #region Handling of avatar
 /// <summary> 部屋に居るキャラクターを出したりもどしたりする『だけ』 </summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GameLib.ScriptableData;
 using GameLib;
-using DefaultTable;
 using System.Collections.Concurrent;
 
 public class BattleBotMgr : MonoBehaviour

@@ -1,7 +1,5 @@
 using GameLib;
-using TO.Shimmer;
 using UnityEngine;
-using TO;
 using System.Collections.Generic;
 
 public class BattlePartyScoreCalcuater : MonoBehaviour

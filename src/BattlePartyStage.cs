@@ -4,14 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
-using AlbumClip;
-using Anima2D;
-using DG.Tweening;
 using GameLib;
-using GameLib.AuthorKit;
-using ICSharpCode.SharpZipLib;
-using OldMoatGames;
-using Retro.Scene;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using UnityEngine;
 using GameLib;
-using PartyDef;
 
 public partial class BattlePary_NetHandler : MultiStage_NetHandler
 {

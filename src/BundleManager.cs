@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine.Assertions.Must;
 using System.Security.AccessControl;
-using ICSharpCode.SharpZipLib.Zip;
 
 public class BundleManager : SingletonWithMono<BundleManager>
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.Common;
 
 /// <summary>
 /// Billboard pop-up: a paid coloured message, optionally with a photo, or, in date mode, a date

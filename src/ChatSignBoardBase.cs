@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ChatSignBoardBase : UIBehaviour
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public partial class ChatSignBoardReview : ChatPopBase
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ChatViewDatePicture : ChatViewPicture
 {

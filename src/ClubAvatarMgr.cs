@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System.Linq;
 using UnityEngine.UI;
 

@@ -1,11 +1,10 @@
 #define ENABLE_LOG //로그를 사용할 경우(배포시에는 주석처리 할 것)
 
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
 using System;
 
 //년 CLUB단계를 조작하는 스크립트. 

@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
-using MainUICouple;
+using static MainUICouple;
 
 public class CoupleSubPageInfo : UIBaseState
 {

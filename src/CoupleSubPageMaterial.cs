@@ -3,7 +3,8 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 public class CoupleSubPageMaterial : UIBaseState
 {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
 

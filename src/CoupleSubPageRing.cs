@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 
 public class CoupleSubPageRing : UIBaseState

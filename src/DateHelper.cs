@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System.Runtime.CompilerServices;
 
 public static class DateHelper

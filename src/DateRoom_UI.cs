@@ -5,8 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GameLib;
-using GameLib.NetData;
-using SimpleWeb;
+using static GameLib.NetData;
 
 public class DateRoom_UI : UIBehaviour {
 

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 using GameLib;
 
-using GameLib.NetData;
+using static GameLib.NetData;
 
 
 

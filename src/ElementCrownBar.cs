@@ -1,5 +1,4 @@
 using GameLib;
-using GameData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Club benefits panel: shows coins, mission points and buffs, plus one daily and one weekly

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Club search list: category filter popup and refresh both rerun the recommendation request with

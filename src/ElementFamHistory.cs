@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Club history list, filled straight from the given entries.

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
-using BanData;
 using ErrorCode = GameLib.NetManager.ErrorCode;
 
 /// <summary>

@@ -5,8 +5,8 @@ using UnityEngine.Events;
 using System;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.FamHelper;
-using GameLib.NetData;
+using static GameLib.FamHelper;
+using static GameLib.NetData;
 
 public class ElementFamStore : UIBehaviour {
 	public ExtendScrollFamStore grid;

@@ -1,7 +1,3 @@
-using Blocked.Contents.Common;
-using Blocked.Contents.Common.global;
-using Blocked.Contents.Scripts.CustomUIGridElements;
-using Blocked.Contents.Elements.AutoCloseObj;
 using GameLib;
 using System.Collections.Generic;
 using UnityEngine;

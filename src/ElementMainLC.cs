@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using System;
 using UnityEngine.EventSystems;
 using GameLib;
-using GameLib.NetData;
-using AlertBox;
+using static GameLib.NetData;
+using static AlertBox;
 
 /// <summary>
 /// Main-lobby shortcut panel. Each button is shown only while its server-set window covers the

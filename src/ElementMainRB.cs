@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
-using GameLib.NetManager;
+using static GameLib.NetData;
+using static GameLib.NetManager;
 using System.Collections.Generic;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.Collections;
 using GameLib;
-using GameData;
 
 /// <summary>
 /// Shows one hint bubble at a time beside a randomly chosen main-screen button, and hides it while

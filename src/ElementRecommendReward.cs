@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
-using ExFunctionLib;
+using static GameLib.NetData;
 
 public class ElementRecommendReward : BaseElementFriends
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using GameLib;
-using KingGameDBType;
-using DBController;
 using Dic = System.Collections.Generic.Dictionary<string, string[]>;
 
 /// <summary>

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using System.Collections;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Places the shared team avatars in the event story view, one slot per UIHelper.Avatar value; the

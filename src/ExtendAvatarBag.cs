@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendAvatarBag : BaseAvatarWindow {
 

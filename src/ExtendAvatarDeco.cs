@@ -2,11 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using GameLib;
-using ObscuredTypes;
-using GameLib.NetData;
-using GameLib.UIHelper;
-using GameLib.List;
-using GameLib.LL2;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Preview panel that shows the player's avatar with decoration items, an optional VIP discount

@@ -1,11 +1,8 @@
 using UnityEngine;
 using System;
 using GameLib;
-using GameLib.NetData;
-using GameLib.UIHelper;
-using GameLib.List;
-using GameLib.LL2;
-using ObscuredTypes;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Bonus-screen preview of a teacher NPC wearing a random part from each magic-card reward list.

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.UIHelper;
-using GameLib.NetData;
+using static GameLib.UIHelper;
+using static GameLib.NetData;
 
 public class ExtendAvatarMagicObtain : BaseAvatarWindow
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.Animator.Action;
 
 public class ExtendAvatarStory : BaseAvatarWindow
 {

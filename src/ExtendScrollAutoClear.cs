@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using GameLib.NetData;
-using cloudcore;
+using static GameLib.NetData;
 using GameLib;
 
 /// <summary>

@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
-using GameLib.UIHelper;
-using GameLib.Network;
-using GameLib.NetResponse;
-using GameLib.ExtUI;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 public class ExtendScrollBag : ScrollLimitedController
 {

@@ -1,4 +1,3 @@
-using GameLib.ExtUI;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendScrollBonusQuest : ScrollLimitedController
 {

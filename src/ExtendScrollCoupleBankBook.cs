@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Couple bankbook history list; each row is classed as use, get or deposit and given a gender icon

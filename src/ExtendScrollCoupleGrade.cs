@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GameLib;
-using DanceLib;
 
 public class ExtendScrollCoupleGrade : ScrollLimitedController
 {

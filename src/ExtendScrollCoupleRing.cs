@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Ring collection for one tab, marking owned, equipped and grade-unlocked rings.

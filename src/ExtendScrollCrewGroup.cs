@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Scrolling list of crew groups; each visible item is told which group and member are selected so

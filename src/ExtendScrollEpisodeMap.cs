@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendScrollEpisodeMap : MultiItemScrollController
 {

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GameLib;
-using NetLoadingData;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Scroll list of clubs to find or join; each item's detail, join and cancel taps are forwarded to

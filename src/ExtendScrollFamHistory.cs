@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GameLib;
-using NetLoadingData;
-using GameLib.NetData;
-using GameLib.FamHelper;
+using static GameLib.NetData;
+using static GameLib.FamHelper;
 
 /// <summary>
 /// History log list; each entry is shown with an icon picked from its type code.

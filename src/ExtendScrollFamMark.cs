@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GameLib;
-using NetLoadingData;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Flag level list; levels above the club's current level are tinted with the not-owned colour.

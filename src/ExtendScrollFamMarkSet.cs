@@ -3,8 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using NetLoadingData;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Flag choice grid. Row 0 is the basic entry, and the rest are the given marks, all in one toggle

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using GameLib;
-using NetLoadingData;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Message board list. Each post shows its owner's sprite, and can be removed by its author or by a

@@ -1,4 +1,4 @@
-using GameLib.NetData;
+using static GameLib.NetData;
 using System.Collections.Generic;
 using UnityEngine;
 

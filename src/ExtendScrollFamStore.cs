@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using GameLib;
-using GameLib.FamHelper;
-using GameLib.NetData;
-using NetLoadingData;
+using static GameLib.FamHelper;
+using static GameLib.NetData;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Scrolling list of friends who can receive a gift; picking a row passes that friend's sequence

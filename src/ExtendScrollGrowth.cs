@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendScrollGrowth : ScrollLimitedController
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Firebase.Messaging;
-using Facebook.Unity;
-using Firebase.Analytics;
 
 using GameLib;
 

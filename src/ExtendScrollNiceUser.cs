@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Scroll list that shows either rankers or fans depending on which condition was set last.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendScrollPlusProductInfo : ScrollLimitedController
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class ExtendScrollPvpConnectPeer : ScrollLimitedController
 {

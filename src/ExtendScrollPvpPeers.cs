@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
 

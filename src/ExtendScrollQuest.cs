@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
-using GameLib.HelperDataTable;
-using GameLib.UIHelper;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Scroll panel that lists either period or permanent quests; showPage picks which filtered list

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 /// <summary>
 /// Scroll list of recommend rewards for one category. Claiming a reward asks the server, then shows
 /// what was received in a popup.

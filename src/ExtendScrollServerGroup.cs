@@ -1,5 +1,5 @@
 using GameLib;
-using GameLib.Connecter.WorldServerResult;
+using static GameLib.Connecter.WorldServerResult;
 using System.Collections.Generic;
 
 public class ExtendScrollServerGroup : ScrollLimitedController {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using static GameLib.TournamentHelper;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameLib.ShopHelper;
+using static GameLib.ShopHelper;
 using UnityEngine;
 
 public class ExtendScrollVehicle : ScrollLimitedController

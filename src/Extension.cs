@@ -298,6 +298,16 @@ public static class Extension
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static bool ContainEqualss<T>(this T pThis, params T[] check_params)
+	{
+		// Equality with any parameter, where Contains matches substrings of the names.
+		for (int i = 0; i < check_params.Length; i++)
+			if (EqualityComparer<T>.Default.Equals(pThis, check_params[i]))
+				return true;
+		return false;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static bool ContainsStr<T>(this string pStr, params T[] check_params)
 	{
 		// Unlike Contains, this needs an exact, case-sensitive match with each parameter's

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class FamResult_SuccessUI : MonoBehaviour
 {

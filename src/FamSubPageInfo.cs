@@ -5,8 +5,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.FamHelper;
-using GameLib.NetData;
+using static GameLib.FamHelper;
+using static GameLib.NetData;
 using ErrorCode = GameLib.NetManager.ErrorCode;
 
 

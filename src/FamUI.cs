@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using GameLib;
 using System;
-using GameLib.Data;
 using System.Linq;
 
 public class FamUI : MonoBehaviour

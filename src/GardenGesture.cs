@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class GardenGesture : EventTrigger, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
 {

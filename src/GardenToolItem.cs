@@ -1,7 +1,6 @@
 using GameLib;
 using UnityEngine;
 using UnityEngine.UI;
-using CompleteProject;
 
 public class GardenToolItem : MonoBehaviour
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 [AddComponentMenu("UI/Effects/Gradient")]
 public class Gradation : BaseMeshEffect

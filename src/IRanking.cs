@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using TheGuide;
+using static TheGuide;
 
 public interface IRanking
 {

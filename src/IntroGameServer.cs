@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using MyMethodExtension;
 
 public class IntroGameServer : UIBaseState {
   public static Color[] COLORS = new Color[] {

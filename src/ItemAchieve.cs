@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
-using GameLib.UIHelper;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 public abstract class ItemAchieve : ScrollItem
 {

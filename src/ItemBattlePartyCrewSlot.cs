@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Text.RegularExpressions;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// One selectable crew row in the battle party purchase popup; reports selection changes with the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DanceLib;
 using GameLib;
 using UnityEngine.UI;
 

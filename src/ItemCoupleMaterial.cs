@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DanceLib;
 using GameLib;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Scroll row for one clan in search results or pending requests; the grid type picks its width and

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// History row that maps a history type to localized title and text keys, plus a bracketed date.

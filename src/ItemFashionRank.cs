@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 
 public class ItemFashionRank : ScrollItem

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
 /// <summary>

@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GameLib;
-using GameLib.NetData;
-using NoFingers;
+using static GameLib.NetData;
 
 /// <summary>
 /// One scroll-list row for an existing friend. Rows are reused, so every OnUpdate call must fully

@@ -1,6 +1,5 @@
 using GameLib;
-using GameLib.NetData;
-using NoFingers;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
 

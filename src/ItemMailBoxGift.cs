@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Facebook.Unity;
 using GameLib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static GameLib.UIHelper;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// One mailbox row for a single gift. OnUpdate fills the row from a MailObtainObj, and the Get

@@ -1,6 +1,5 @@
 using System;
-using DG.Tweening;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
-using GameLib.NetData;
-using GameLib.Net.Session.Message;
+using static GameLib.NetData;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Scroll row for one friend; tapping hands the nickname to the current pick callback.

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetwrokBase.MONO;
-using GameLib.MFormula;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Toggle button for one mission event: shows a reward badge, a clear mark and a looping

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 
 public class ItemMyCoordi : ScrollItem, IPointerClickHandler

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GameLib;
-using GameLib.Res;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.Res;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// One reward row; select is offered only when a callback exists and the reward is obtainable.

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 
 public class ItemPvpCody : ScrollItem
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Shows one couple ranking row; every array field holds two entries, index 0 for the first partner

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Shows one player ranking row and stores the detail callback passed with each update.

@@ -1,5 +1,5 @@
 using GameLib;
-using GameLib.Connecter.WorldServerResult;
+using static GameLib.Connecter.WorldServerResult;
 using UnityEngine;
 using UnityEngine.UI;
 

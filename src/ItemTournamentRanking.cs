@@ -1,12 +1,10 @@
 using GameLib;
-using GameLib.FamHelper;
-using GameLib.NetData;
-using GameLib.NetProtocol;
-using GameLib.TournamentHelper;
+using static GameLib.FamHelper;
+using static GameLib.NetData;
+using static GameLib.TournamentHelper;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.UserInfoHelper;
 using Rank = GameLib.NetData.TournamentRank.Rank;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using static GameLib.ShopHelper;
 using static GameLib.UIHelper;
 

@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class MainUICouple : UIBaseState
 {

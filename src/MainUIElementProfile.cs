@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 
 public class MainUIElementProfile : UIBehaviour

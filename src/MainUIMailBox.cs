@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
-using GameLib.UIHelper;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Screen for the mailbox tabs. Each tab's list is fetched from the server page by page, using the

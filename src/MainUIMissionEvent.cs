@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class MainUIMissionEvent : UIBaseState
 {

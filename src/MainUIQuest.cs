@@ -1,6 +1,6 @@
 using GameLib;
-using GameLib.NetData;
-using GameLib.UIHelper;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static GameLib.UIHelper;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 using UnityEngine.Events;
 

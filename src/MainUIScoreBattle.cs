@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class MainUIScoreBattle : UIBaseState
 {

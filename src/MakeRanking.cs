@@ -1,7 +1,6 @@
 using System;
 using GameLib;
-using GameLib.UIHelper;
-using MiniJSON;
+using static GameLib.UIHelper;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

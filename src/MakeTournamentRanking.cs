@@ -1,5 +1,5 @@
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using static GameLib.UIHelper;
 using System;
 using System.Collections.Generic;

@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using GameLib;
 using UnityEngine.UI;
-using GameLib.Sound;
-using AvatarData;
-using Facebook.Unity;
 
 public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
 	public static readonly float TIME_OUT = 30.0f;                                   // 타임반응 TIMEOUT

@@ -1,8 +1,5 @@
 using GameLib;
-using GameLib.CounterString;
-using GameLib.Interface;
 using GameLib.ScriptableData;
-using GameLib.Utility;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

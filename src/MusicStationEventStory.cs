@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.SoundLib;
 
 
 public class MusicStationEventStory : MusicStation {

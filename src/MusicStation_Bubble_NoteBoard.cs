@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.ScriptableData.MusicStation_BubbleSkin;
-using GameLib.LitJson;
+using static GameLib.ScriptableData.MusicStation_BubbleSkin;
 using Random = UnityEngine.Random;
 
 public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoard

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.Serialize.Binary;
 
 /// <summary>
 /// A socket shows one note slot; isEnable is true only while a note is attached through SetNote.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.UContents.DeviceCheck;
 
 /// <summary>
 /// isDenfenceOn marks play on a virtual device; GetDefendMsg tags output with "(E)" while it is

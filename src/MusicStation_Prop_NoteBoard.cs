@@ -6,21 +6,6 @@ using UnityEngine.SceneManagement;
 using GameLib;
 using GameLib.ScriptableData;
 
-//호출 마스터
-public interface IMusiStationNoteBoard
-{
-    void Init();                                       //너트보드 초기화
-    void SetDecoSkin(NoteSkinAsset[] pNoteSkinAssets, DecoSkinAsset pNoteBgAsset, MUSICSTATION_NOTE_SKIN pSkinType);    //너트보드 데코(스킨)를 설정한다.
-    void Show(string pNoteData, bool pIsFinal, MusicStation pMusicStation);              //너트보드 쇼타임 보여주기 (등장펜진)
-    void Hide(bool pIsShowHideEffect);                     //너트보드 임시로 치우기 (퇴장펜진)
-
-    bool GetIsCorrect();
-    float GetTotalCorrectCount();
-    int GetBunusScore(MUSICSTATION_TOUCH_TEMPO_JUDGE pJudge);
-
-    void SetNoteTouch(string pKey);             //음표 놓을때 이벤트
-}
-
 //노트보드
 public class MusicStation_Prop_NoteBoard : MonoBehaviour, IMusiStationNoteBoard
 {

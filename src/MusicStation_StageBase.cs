@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 using System;
 using System.Linq;

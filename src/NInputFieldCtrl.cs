@@ -30,8 +30,8 @@ public class NInputFieldCtrl : Selectable, IPointerClickHandler
 
     private NKeyboard.OnCallbackTextResult changedCallback;
     private NKeyboard.OnCallbackTextResult completeCallback;
-    private NKeyboard.OnCallbackHide hideCallback;
-    private NKeyboard.OnCallbackChangedLayer changedLayerCallback;
+    private OnCallbackHide hideCallback;
+    private OnCallbackChangedLayer changedLayerCallback;
 
 	public bool IsRestrict { get { return this._IsRestrict; } }
 
@@ -61,11 +61,11 @@ public class NInputFieldCtrl : Selectable, IPointerClickHandler
     {
         this.completeCallback = pComplteCallback;
     }
-    public void SetHideListenner(NKeyboard.OnCallbackHide pOnHideListenner)
+    public void SetHideListenner(OnCallbackHide pOnHideListenner)
 	{
         this.hideCallback = pOnHideListenner;
     }
-    public void SetChangedLayerHeight(NKeyboard.OnCallbackChangedLayer pOnChagendLayerListenner)
+    public void SetChangedLayerHeight(OnCallbackChangedLayer pOnChagendLayerListenner)
     {
         changedLayerCallback = pOnChagendLayerListenner;
     }

@@ -106,8 +106,8 @@ public class NPluginController : SingletonWithMono<NPluginController>
                                     , string pText
                                     , NKeyboard.OnCallbackTextResult pCallbackComplete
                                     , NKeyboard.OnCallbackTextResult pCallbackChanged
-                                    , NKeyboard.OnCallbackHide pCallbackHide
-                                    , NKeyboard.OnCallbackChangedLayer pCallbackLayer)
+                                    , NInputFieldCtrl.OnCallbackHide pCallbackHide
+                                    , NInputFieldCtrl.OnCallbackChangedLayer pCallbackLayer)
     {
         // Listeners are set after Show, so a callback fired synchronously during Show reaches the
         // previously set listeners.

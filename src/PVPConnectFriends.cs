@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameLib;
-using GeneralTable;
 using static PVPLobby_NetHandler;
 
 /// <summary>

@@ -4,14 +4,9 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System;
-using MissionData;
-using PVPLobby_NetHandler;
-using Sticker_NetHandler;
-using Wing_NetHandler;
-using Account_NetHandler;
-using GameData;
+using static PVPLobby_NetHandler;
 
 public partial class PVPRoom : BaseRoom {
     /// <summary> Common Mehtod </summary>

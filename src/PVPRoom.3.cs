@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.Message;
-using GameLib.Json.LitJson;
+using LitJson;
 
 // 対人ルーム.
 

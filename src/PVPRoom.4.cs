@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using GameLib;
-using GameLib.GameData;
-using GameLib.NetData;
-using GameLib.Sound;
+using static GameLib.NetData;
 using UnityEngine;
 
 public partial class PVPRoom : BaseRoom

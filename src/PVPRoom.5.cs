@@ -4,10 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 using GameLib;
-using GameLib.DanceData;
-using GameLib.NetData;
-using GameLib.UIHelper;
-using GameLib.UI;
+using static GameLib.NetData;
+using static GameLib.UIHelper;
 
 public partial class PVPRoom : BaseRoom {
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using LifeStone;
 
 public partial class PVPRoom : BaseRoom
 {
@@ -196,11 +195,11 @@ public partial class PVPRoom : BaseRoom
     {
         // Each id is written onto the other player's avatar. Each call waits, one after the other,
         // until that player's avatar exists; a player not in the list is skipped.
-        yield return StartCoroutine(OnWaitUpdateOnceCoupleSeq(NetManager.user.user_seq, NetManager.user.couple_seq));
-        yield return StartCoroutine(OnWaitUpdateOnceCoupleSeq(NetManager.user.couple_seq, NetManager.user.user_seq));
+        yield return StartCoroutine(OnWaitUpdateOnceCoupleID(NetManager.user.user_seq, NetManager.user.couple_seq));
+        yield return StartCoroutine(OnWaitUpdateOnceCoupleID(NetManager.user.couple_seq, NetManager.user.user_seq));
     }
 
-    protected virtual IEnumerator OnWaitUpdateOnceCoupleSeq(long pFind_seq, long pCouple_seq)
+    protected virtual IEnumerator OnWaitUpdateOnceCoupleID(long pFind_seq, long pCouple_seq)
     {
         PlayerInfo pInfo = PVPRoomHelper.GetPlayerInfo<PVP_PlayerInfo>(playerList, pFind_seq);
         if (pInfo == null)

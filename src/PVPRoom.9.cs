@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 
 #if CombineChatSystemDef
 using ChatSystem;

@@ -1,7 +1,5 @@
-using MuffinFramework.UI;
-using PVPRoom;
+using static PVPRoom;
 using UnityEngine;
-using XMLDefine;
 
 /// <summary>
 /// PVP房间的头像显示

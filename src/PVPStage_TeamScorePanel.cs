@@ -1,5 +1,4 @@
 using GameLib;
-using GameLib.EPacketType;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using GameLib.Serialize.Binary;
 using GameLib;
 
 public class PingTest : MonoBehaviour

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using System;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class PopBonusQuest : UIBasePopup
 {

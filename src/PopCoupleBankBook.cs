@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System.Collections;
 using UnityEngine.Events;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GameLib;
-using GameLib.FamHelper;
-using GameLib.Utility;
+using static GameLib.FamHelper;
 using UnityEngine;
 using UnityEngine.UI;
 

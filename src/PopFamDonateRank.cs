@@ -1,5 +1,5 @@
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

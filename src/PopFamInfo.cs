@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using static GameLib.NetTable;
 
 

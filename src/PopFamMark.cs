@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class PopFamMark : UIBasePopup {
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using ErrorCode = GameLib.NetManager.ErrorCode;
 
 public class PopFamMessageBoard : UIBasePopup

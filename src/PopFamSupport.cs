@@ -46,7 +46,7 @@ public class PopFamSupport : UIBasePopup
         {
             case FamHelper.SupportType.b:
                 {
-                    NetData.FamBuffParam buffParam = NetTable.GetFamBuffParam(pSupportInfo.lvl);
+                    FamBuffParam buffParam = NetTable.GetFamBuffParam(pSupportInfo.lvl);
                     if (buffParam != null)
                         maxExp = buffParam.buff_exp;
                 }
@@ -54,14 +54,14 @@ public class PopFamSupport : UIBasePopup
 
             case FamHelper.SupportType.s:
                 {
-                    NetData.FamStoreParam storeParam = NetTable.GetFamStoreParam(pSupportInfo.lvl);
+                    FamStoreParam storeParam = NetTable.GetFamStoreParam(pSupportInfo.lvl);
                     if (storeParam != null)
                         maxExp = storeParam.store_exp;
                 }
                 break;
             case FamHelper.SupportType.m:
                 {
-                    NetData.FamMarkParam markParam = NetTable.GetFamMarkParamMarkLevel(pSupportInfo.lvl);
+                    FamMarkParam markParam = NetTable.GetFamMarkParamMarkLevel(pSupportInfo.lvl);
                     if (markParam != null)
                         maxExp = markParam.mark_exp;
                 }

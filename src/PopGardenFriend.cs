@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
 using UnityEngine.UI;
-using MainUIGarden;
+using static MainUIGarden;
 
 
 public class PopGardenFriend : UIBasePopup

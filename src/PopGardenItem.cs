@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using MainUIGarden;
+using static MainUIGarden;
 
 
 public class PopGardenItem : UIBasePopup

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using GameLib;
-using GameLib.NetMsg.Request;
-using GameLib.NetData;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetData;
 using System.Linq;
 
 public class PopGemManage : UIBasePopup 

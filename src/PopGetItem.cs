@@ -1,6 +1,5 @@
 using GameLib;
-using GameLib.NetData;
-using Popup;
+using static GameLib.NetData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

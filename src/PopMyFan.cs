@@ -4,9 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using static GameLib.NetManager;
-using static UIDefine;
 using static PopupManager;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using GameLib.ExMethod;
 using UnityEngine;
 using UnityEngine.UI;
 using UIHelper = GameLib.UIHelper;

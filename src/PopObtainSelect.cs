@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameData;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine;
-using Utopia;
 
 public class PopObtainSelect : UIBasePopup
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class PopPeerDetail : UIBasePopup
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Popup for quick-joining a match: the player picks a mode, a BPM category and a room entry

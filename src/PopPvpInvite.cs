@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.NetData;
-using PVPLobby_NetHandler;
+using GameLib;
+using static GameLib.NetData;
+using static PVPLobby_NetHandler;
 
 /// <summary>
 /// Popup for inviting friends or family to a room, with tabs and a visibility rule that depends on

@@ -1,11 +1,10 @@
-using GameLib.NetData;
+using static GameLib.NetData;
 
 using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
 
-using ScrollRectController;
 
 /** 팝업 탈 것 강화 정보 */
 public class PopRidingReinforceInfo : PopupBase {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using UnityEngine.UI;
 
 public class PopTicketDetail : UIBasePopup

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Pairing popup: shows the local avatar with a search animation until OnMatchingSuccess supplies

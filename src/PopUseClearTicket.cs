@@ -1,6 +1,6 @@
 using GameLib;
-using GameLib.NetData;
-using GameLib.NetMsg.Request;
+using static GameLib.NetData;
+using static GameLib.NetMsg.Request;
 using System;
 using System.Collections;
 using System.Collections.Generic;

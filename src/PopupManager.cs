@@ -5,11 +5,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
-using DataEndConvert;
 using GameLib;
-using MyNGUI;
 using UnityEngine;
-using PathologicalGames;
 using Random = UnityEngine.Random;
 
 public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManager> {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameLib;
-using DrareDex;
 using UnityEngine;
 using UnityEngine.UI;
 

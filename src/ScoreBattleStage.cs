@@ -5,8 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GameLib;
-using GameLib.NetData;
-using GameLib.CrownHelper;
+using static GameLib.NetData;
+using static GameLib.CrownHelper;
 
 public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 {

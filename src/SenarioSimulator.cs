@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GameLib.ScriptableData;
 using GameLib;
-using DefaultTable;
 
 /// <summary>
 /// Editor test scene that loads the episode and stage set in EpisodeStr and Stage.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GameLib;
-using PathologicalGames;
 
 
 [Serializable]

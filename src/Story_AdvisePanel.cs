@@ -1,11 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.DynamicData;
 using GameLib.ScriptableData;
-using GameLib.Scene;
-using LaneParticle;
-using Deresute.Localize;
  
 public class Story_AdvisePanel : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using GameLib;
 
 public abstract class SwipeController : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using DG.Tweening;
 
 [RequireComponent(typeof(ScrollRectBase))]
 public class SwipeDetector : MonoBehaviour, IDragHandler, IBeginDragHandler, IPointerExitHandler

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.UIHelper;
+using static GameLib.UIHelper;
 
 /// <summary>
 /// Room status panel for tournament matching rooms; extends the shared room status with a start

@@ -5,7 +5,7 @@ using PacketDataRoom = PVPLobby_NetHandler.PVPDataRoom;
 using OBSERVER_MODE = PVPLobby_NetHandler.PVPDataRoom.ObserverMode;
 using ErrorCode = GameLib.NetManager.ErrorCode;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

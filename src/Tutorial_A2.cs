@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TouchScreenKeyboardType = UnityEngine.TouchScreenKeyboardType;
 using GameLib;
-using GameLibCS.Util;
 
 
 public class Tutorial_A2 : ControllerBase<A2>

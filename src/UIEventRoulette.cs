@@ -6,8 +6,8 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using GameLib;
-using GameLib.NetData;
-using GameLib.NetManager;
+using static GameLib.NetData;
+using static GameLib.NetManager;
 
 public class UIEventRoulette : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using GameLib;
-using GameLib.NetManager;
+using static GameLib.NetManager;
 
 public class UIPacakgeProduct : MonoBehaviour
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 public class UIPackage : MonoBehaviour {
     public delegate void OnShowObtainInfoCallback(UIHelper.ObtainType pType, string pProductId);

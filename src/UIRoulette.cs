@@ -2,7 +2,7 @@ using UnityEngine;
 using GameLib;
 using System;
 using System.Collections.Generic;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 /// <summary>
 /// Base for roulette screens; the virtual members do nothing here and a concrete layout overrides

@@ -997,7 +997,7 @@ public class UISceneController : UIBaseState
         }
         catch (Exception e)
         {
-            GameLib.Debug.LogError("씬 이동 오류" + e.Message);
+            Debug.LogError("씬 이동 오류" + e.Message);
         }
 
         while (true)
@@ -1179,7 +1179,7 @@ public class UISceneController : UIBaseState
         }
         catch (Exception e)
         {
-            GameLib.Debug.LogError("씬 이동 오류" + e.Message);
+            Debug.LogError("씬 이동 오류" + e.Message);
         }
 
         // If LoadSceneAsync threw, lWaitLoad is still null and this loop throws, leaving

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RgResource;
 using System.Runtime.CompilerServices;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RgResource;
 using System.Runtime.CompilerServices;
 
 public class UnscaledTimeAnimation : MonoBehaviour

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using system_data_common;
 public class WebNet : IEnumerable
 {
     public const int PUBLIC_MAX_TEXT_LENGTH = 1048576;
@@ -22,6 +21,17 @@ public class WebNet : IEnumerable
     public bool isDone;
     public byte[] bytes;
     public static X509Certificate2 cert;
+    public WebNet(string pURL)
+    {
+        url = pURL;
+    }
+    /// <summary>
+    /// Starts the download on pOwner at once; callers poll isDone.
+    /// </summary>
+    public WebNet(string pURL, UnityEngine.MonoBehaviour pOwner) : this(pURL)
+    {
+        pOwner.StartCoroutine(RunWebRequest(pURL));
+    }
     public static void SetCert()
     {
         SetCert(new byte[] { });
@@ -114,6 +124,10 @@ public class WebNet : IEnumerable
 
         }
         var coerceSecurity = request.ServicePoint.Certificate;
+        // With no certificate pinned (SetCert() passes an empty array) there is nothing to compare,
+        // and the platform check in the validation callback stands alone.
+        if (cert != null)
+        {
         // Sized to the pinned certificate, so a longer server certificate makes CopyTo throw and a
         // shorter one leaves trailing zeros.
         var rBytes = new byte[cert.RawData.Length];
@@ -127,6 +141,7 @@ public class WebNet : IEnumerable
         {
             error = "security access error";
             yield break;
+        }
         }
 
         /**

@@ -1,13 +1,11 @@
 using System.Net.Sockets;
 using GameLib;
-using GameLib.WeddingSynchronize;
-using GameLib.NetData;
+using static GameLib.NetData;
 
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using UnityEngine;
-using GameLib.LovePartySynchronize;
 using System;
 
 public class WeddingStage : MultiStageBase

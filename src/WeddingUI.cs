@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 
 using GameLib;
-using NetDefine;
 
 public class WeddingUI : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using GameLib.NetData;
+using static GameLib.NetData;
 using GameLib;
 using System.Linq;
 

@@ -1,14 +1,11 @@
-using NetMsg.NetMsgReq;
-using NetMsg.Request;
-using NetMsg.Request.NoParam;
-using NetMsg.Request.ReqStructFAM;
+using static GameLib.NetMsg.NetMsgReq;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request.ReqStructFAM;
 using GameLib;
-using GameLib.Log;
-using GameLib.BackgroundWorker;
+using System.Collections.Generic;
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using NetConstants;
-using NetParser;
 
 namespace GameLib 
 {
@@ -56,8 +53,8 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Asks for the clan buff and the clan mission in one round trip; the callback gets null on
-        /// a parameter error, and on a server error gets only the buff part with nsmm left unset.
+        /// Asks for the clan buff and the clan mission in one round trip; on an error the callback
+        /// gets an empty info and an empty mission list, never null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReqFamEffectInfo(NetManager.OnResultFamEffectInfo pCallback)
@@ -66,30 +63,15 @@ namespace GameLib
             reqMsg.cmd_list.Add(new Command(CMD.get_fam_monetary_buff.ToString()));   // 문파버프
             reqMsg.cmd_list.Add(new Command(CMD.get_fam_mission.ToString()));   // 문파미션
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError() ) {
-                    pCallback( null );
-                    result.AutoResponseOff();
-                    return ;
-                }
-                // The buff is parsed before the result-error check, so a partial reply still shows
-                // the buff even when the mission part failed.
-                var nsmmb = new NetStructFAM.MonetaryBuff(result.serverRaw);
-                
-                if( result.serverRaw.IsResultError() ){
-                    var info = new cFAMEffectInfo();
-                    info.nsmb = nsmmb;
-                    pCallback( info );
-                    // Unlike the other failure paths here, this one writes to the error log before
-                    // the automatic response is switched off.
-                    result.error.Write("서버처리 실패");
-                    result.AutoResponseOff();
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                if( pErCode != ErrorCode.CLEAR ){
+                    pCallback( pErCode, new NetData.FamEffectInfo(), new List<NetData.FamMission>() );
                     return ;
                 }
 
-                // Mission metadata is read only on full success, so a caller must expect nsmm to
-                // be null after a server error.
-                pCallback( new cFAMEffectInfo{ nsmb=nsmmb, nsmm=new NetStructFAM.MissionMeta(result.serverRaw) });
+                // The buff info is the whole first block; the missions are the second block's
+                // "mission" list.
+                pCallback( pErCode, pCmdList[0].Convert<NetData.FamEffectInfo>(), new List<NetData.FamMission>(pCmdList[1].ConvertToInData<NetData.FamMission[]>("mission") ?? new NetData.FamMission[0]));
             });
         }
 
@@ -113,23 +95,15 @@ namespace GameLib
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReqInQueryFamDonateRank(int pPage, NetManager.OnResultFamDonateRank pCallback)
         {
-            // Parameter and server errors both give the callback null; only a clean reply builds
-            // the rank and the member list from the same raw data.
+            // Any error gives the callback null; only a clean reply builds the rank list.
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add( new ReqInQueryDonateRanker(pPage));
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                if( pErCode != ErrorCode.CLEAR) {
+                    pCallback(pErCode, null);
                     return;
                 }
-
-                if( result.serverRaw.IsResultError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                    return;
-                }
-                pCallback( new cFAMDonateRank{ nsdr= new NetStructFAM.DonateRank(result.serverRaw), nsml=new NetStructFAM.MemberList(result.serverRaw) }) ;
+                pCallback( pErCode, pCmdList[0].Convert<NetData.FamDonateRanker>()) ;
             });
         }
 
@@ -158,22 +132,14 @@ namespace GameLib
         {
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add( new Command(CMD.get_fam_event_store.ToString()) );
-            // On any failure the callback gets an empty cFAMEventStore, never null, so callers can
-            // read it without a null check.
-            NetManager.BeginNCustomApply( reqMsg, (result)=> {
-                if( result.serverRaw.IsParamError() ) {
-                    pCallback( new NetParser.cFAMEventStore());
-                    result.AutoResponseOff();
-                    return ;
-                }
-
-                if( result.serverRaw.IsResultError() ) {
-                    pCallback( new NetParser.cFAMEventStore());
-                    result.error.Write("게임서버 처리 실패");
-                    result.AutoResponseOff();
+            // On any failure the callback gets an empty list, never null, so callers can read it
+            // without a null check.
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=> {
+                if( pErCode != ErrorCode.CLEAR ) {
+                    pCallback( pErCode, new List<NetData.FamEventStoreProduct>());
                     return;
                 }
-                pCallback( new NetParser.cFAMEventStore(result.serverRaw));
+                pCallback( pErCode, new List<NetData.FamEventStoreProduct>(pCmdList[0].ConvertToInData<NetData.FamEventStoreProduct[]>("fam_event_store") ?? new NetData.FamEventStoreProduct[0]));
             });
         }
     }//end of class NetManager

@@ -1,22 +1,16 @@
-using NetMsg.NetMsgReq;
-using NetMsg.Response;
-using NetMsg.Request;
-using NetMsg.Request.NoParam;
-using NetMsg.Request.ReqUser;
-using NetMsg.Request.ReqStructUser;
-using NetMsg.Request.ReqStructCostume;
-using NetMsg.Request.ReqStructDancingHall;
-using NetMsg.Request.ReqStructItem;
-using NetMsg.Response.RspRedundancy;
-using NetMsg.Request.ReqStructScoreBattle;
+using static GameLib.NetMsg.NetMsgReq;
+using System.Collections.Generic;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request.ReqStructUser;
+using static GameLib.NetMsg.Request.ReqStructCostume;
+using static GameLib.NetMsg.Request.ReqStructDancingHall;
+using static GameLib.NetMsg.Request.ReqStructItem;
+using static GameLib.NetMsg.Request.ReqStructScoreBattle;
 using GameLib;
-using GameLib.Log;
-using GameLib.BackgroundWorker;
 using System;
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using NetConstants;
-using NetParser;
 
 
 namespace GameLib
@@ -30,26 +24,21 @@ namespace GameLib
         // Score Battle
         // ============================================================
         /// <summary>
-        /// Score Battle DanceRank Info.
-        /// </summary>
-        public delegate void OnResultScoreBattleRankers(cSBRanking pRankList);
-        /// <summary>
-        /// On a server error the callback gets null after logging; parameter errors are not checked
-        /// separately, and the automatic response is left on.
+        /// On any error the callback gets the error code and null, after logging.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ReqScoreBattleTopRankers(string pMode, int pPage, string pFlag, OnResultScoreBattleRankers pCallback){
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new ReqTopRankers(pMode, pPage, pFlag));
-            NetManager.BeginNCustomApply(reqMsg, (result) => {
+            NetManager.BeginNCustomApply(reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) => {
                 // Response NetMsg.Response.RspQueryScoreBrankers
-                if(result.serverRaw.IsResultError()) {
-                    result.error.Write("scorebattle-top-ranker-info");
-                    pCallback(null);
+                if(pErCode != ErrorCode.CLEAR) {
+                    Debug.LogError("scorebattle-top-ranker-info: " + pErCode);
+                    pCallback(pErCode, null);
                     return;
                 }
 
-                pCallback(new cSBRanking(result.serverRaw));
+                pCallback(pErCode, pCmdList[0].Convert<NetData.ScoreBattleRankers>());
             });
         }
 
@@ -57,8 +46,8 @@ namespace GameLib
         public static void ReqInQueryTodayScoreBattle(string pMode, MainUIScoreBattle pPage, System.Action pCallback)
         {
             var reqMsg = NetManager.GetMsgHolder(true);
-            // Four commands share one request, and each reply struct below reads its own part from
-            // the same serverRaw.
+            // Four commands share one request, and the reply holds one block per command, in the
+            // same order.
             reqMsg.cmd_list.Add(new Command(CMD.get_score_valid_check.ToString()));    // 사용 가능 횟수
             reqMsg.cmd_list.Add(new ReqScoreInfo(pMode));   // 랭커 대사
             reqMsg.cmd_list.Add(new Command(CMD.get_badges.ToString()));   // 스코어 배틀뱃지
@@ -67,28 +56,24 @@ namespace GameLib
             // The loader is shown before sending and hidden in the reply only if the scene
             // controller still exists, since the scene may have changed while waiting.
             UISceneController.Instance.TCPLoader(true);
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
                 if( UISceneController.IsInstanceOn ) UISceneController.Instance.TCPLoader(false);
-                if( result.serverRaw.IsParamError()) {
-                    // Parameter error passes nulls plus a count of 999 to the page.
-                    pPage._OnTodayScoreBattle(null, null, null, 999);
-                    result.AutoResponseOff();
+                if( pErCode != ErrorCode.CLEAR) {
+                    // An error passes nulls to the page, which shows the error.
+                    pPage.ProgressTodayBattleData(pErCode, null, null);
                     return;
                 }
-                // A server error still builds the check, info, dialogue and badge structs; only
-                // the user count falls back to 1 instead of being parsed.
-                pPage._OnTodayScoreBattle(new cSBDayPlayInfo{check = new NetStructScoreBattle.Check(result.serverRaw),info= new NetStructScoreBattle.BattleInfo(result.serverRaw)},
-                    new NetStructScoreBattle.BaseBangInfo(result.serverRaw), new NetStructScoreBattle.DancenRankBadgeInfo(result.serverRaw),  
-                    result.serverRaw.IsResultError()==true?1:new NetStructScoreBattle.ScoreCnt(result.serverRaw).cnt);
+                // Blocks follow the command order: valid check, score info, badges, user count.
+                pPage.ProgressTodayBattleData(pErCode, pCmdList[0].Convert<NetData.ScoreBattleAble>(), pCmdList[1].Convert<NetData.TodayScoreBattle>());
+                pPage.ProgressScoreCntData(pErCode, pCmdList[3].Convert<NetData.ScoreBattleCount>());
+                if( pCallback != null ) pCallback();
             });
         }
 
         // ScoreBattle Enter Check
         // Check Scorebattle-readyinfo AND Scorebattle-cnt
-        public delegate void OnResultScoreBattleEnter(cSBDayPlayInfo pCheckInfo);
         /// <summary>
-        /// Unlike the other handlers, a server error here passes null without switching off the
-        /// automatic response.
+        /// Any error passes nulls with the error code.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ScoreBattleEnterRequest(string pMode, OnResultScoreBattleEnter pCallback)
@@ -97,18 +82,12 @@ namespace GameLib
             reqMsg.cmd_list.Add(new Command(CMD.get_score_valid_check.ToString()));
             reqMsg.cmd_list.Add(new ReqScoreInfo(pMode));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>
             {
-                if( result.serverRaw.IsParamError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                } else {
-
-                    if( result.serverRaw.IsResultError() ){
-                        pCallback( null );
-                    }else{
-                        pCallback(new cSBDayPlayInfo{ check = new NetStructScoreBattle.Check(result.serverRaw), info = new NetStructScoreBattle.BattleInfo(result.serverRaw)});
-                    }
+                if( pErCode != ErrorCode.CLEAR ){
+                    pCallback( pErCode, null, null );
+                }else{
+                    pCallback( pErCode, pCmdList[0].Convert<NetData.ScoreBattleAble>(), pCmdList[1].Convert<NetData.TodayScoreBattle>());
                 }
             });
             
@@ -121,18 +100,15 @@ namespace GameLib
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new Command(CMD.get_score_cnt.ToString()));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                // Both branches return an object; on error ScoreCnt is built from null, so the
-                // callback never receives null.
-                if( !result.serverRaw.IsResultError()) {
-                    pCallback(new cScoreBattleCnt{ nsscnt=new NetStructScoreBattle.ScoreCnt(result.serverRaw) });
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // On error the count is null; the page treats that as no data.
+                if( pErCode == ErrorCode.CLEAR) {
+                    pCallback(pErCode, pCmdList[0].Convert<NetData.ScoreBattleCount>());
                 } else {
-                    pCallback(new cScoreBattleCnt{ nsscnt=new NetStructScoreBattle.ScoreCnt(null) });
+                    pCallback(pErCode, null);
                 }
             });
         }
-
-        public delegate void OnResultScoreBattleReady(cDicScore pDic);
 
         // 점수 배틀 시작 , 준비 ( Mode 보낸 후 덱 정보 보낸 후 )
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -143,23 +119,15 @@ namespace GameLib
             // The grade flag goes to the server as the string "y" or "n", not as a bool.
             reqMsg.cmd_list.Add(new ReqScoreBattleReady(pPlayed, pGem, (pGradeOn== true) ? "y" : "n"));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>
             {
-                if( result.serverRaw.IsParamError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
+                if( pErCode != ErrorCode.CLEAR) {
+                    pCallback(pErCode, null);
                     return;
                 }
 
-                if( result.serverRaw.IsResultError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                    return;
-                }
-
-                // Only a reply with neither a parameter nor a result error is parsed into the
-                // score dictionary.
-                pCallback(new cDicScore(result.serverRaw));
+                // Only a reply without error is parsed into the ready info.
+                pCallback(pErCode, pCmdList[0].Convert<NetData.ScoreBattleReady>());
             });   
         }
     }//end of class NetManager

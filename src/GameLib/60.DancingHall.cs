@@ -1,20 +1,14 @@
-using NetMsg.NetMsgReq;
-using NetMsg.Response;
-using NetMsg.Request;
-using NetMsg.Request.NoParam;
-using NetMsg.Request.ReqUser;
-using NetMsg.Request.ReqStructUser;
-using NetMsg.Request.ReqStructCostume;
-using NetMsg.Request.ReqStructDancingHall;
-using NetMsg.Request.ReqStructItem;
-using NetMsg.Response.RspRedundancy;
+using static GameLib.NetMsg.NetMsgReq;
+using System.Collections.Generic;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request.ReqStructUser;
+using static GameLib.NetMsg.Request.ReqStructCostume;
+using static GameLib.NetMsg.Request.ReqStructDancingHall;
+using static GameLib.NetMsg.Request.ReqStructItem;
 using GameLib;
-using GameLib.Log;
-using GameLib.BackgroundWorker;
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using NetConstants;
-using NetParser;
 
 namespace GameLib
 {
@@ -26,22 +20,19 @@ namespace GameLib
         // ============================================================
         // 내 댄싱 홀 보드 목록 갱신
         // ============================================================
-        public delegate void OnResultBoardHistory(cBoardHist pBoardHist);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BoardHistoryRefresh(OnResultBoardHistory pCallback)
         {
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add( new Command(CMD.get_signboard_hist.ToString()));
 
-            // Only parameter errors are handled; a result error still builds cBoardHist from the
-            // raw reply.
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
+            // On any error the callback gets an empty list, never null.
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                if( pErCode != ErrorCode.CLEAR) {
+                    pCallback(pErCode, new List<NetData.GlobalBoardObj>());
                     return;
                 }
-                pCallback( new cBoardHist(result.serverRaw));
+                pCallback(pErCode, new List<NetData.GlobalBoardObj>(pCmdList[0].ConvertToInData<NetData.GlobalBoardObj[]>("history") ?? new NetData.GlobalBoardObj[0]));
             });
         }
 
@@ -49,7 +40,6 @@ namespace GameLib
         // 내 댄싱 홀에 사연 등록
         // 색상선택  pColor, 이미지 등록
         // ============================================================
-        public delegate void OnResultBoardRegister(cBoardLastSeq pBoardInfo);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BoardRegister(string pMsg, int pColor, UnityEngine.Texture2D pPictureData, OnResultBoardRegister pCallback)
         {
@@ -59,20 +49,15 @@ namespace GameLib
             reqMsg.cmd_list.Add(new ReqStructDancingHall.RegisterBoard(pMsg, pColor, pPictureData));
             reqMsg.cmd_list.Add(new ReqStructUser.Monetary (true,true,true,true,true));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                    return;
-                }
-                if( result.serverRaw.IsResultError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                    return;
-                }
-                // The callback gets the last post sequence only on full success, and null for
-                // either kind of error.
-                pCallback( new cBoardLastSeq(result.serverRaw));
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // The queue order is -1 when unknown. On success it comes from the first block;
+                // with the billboard-notice error the server puts the wait in its first message.
+                int order = -1;
+                if( pErCode == ErrorCode.CLEAR)
+                    order = pCmdList[0].ConvertToInData<int>("queue_order");
+                else if( pErCode == ErrorCode.ERROR_CHATTING_BILLBOARD_NOTICE_01)
+                    order = int.Parse(pCmdList[0].messages[0]);
+                pCallback(pErCode, order);
             });
         }
 
@@ -85,11 +70,9 @@ namespace GameLib
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new ReportBoard(pSeq, pReason));
 
-            // The reply is never inspected: the automatic response is always switched off and the
-            // callback always gets null, whatever the outcome.
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                result.AutoResponseOff();
-                pCallback(null);
+            // The reply body is never inspected; the callback gets only the error code.
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                pCallback(pErCode);
             });        
         }
     }//end of class NetManager

@@ -1,20 +1,13 @@
 using System.Collections.Generic;
-using NetMsg.NetMsgReq;
-using NetMsg.Response;
-using NetMsg.Request;
-using NetMsg.Request.NoParam;
-using NetMsg.Request.ReqUser;
-using NetMsg.Request.ReqStructUser;
-using NetMsg.Request.ReqStructCostume;
-using NetMsg.Request.ReqStructDancingHall;
-using NetMsg.Request.ReqStructItem;
-using NetMsg.Response.RspRedundancy;
+using static GameLib.NetMsg.NetMsgReq;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request.ReqStructUser;
+using static GameLib.NetMsg.Request.ReqStructCostume;
+using static GameLib.NetMsg.Request.ReqStructDancingHall;
+using static GameLib.NetMsg.Request.ReqStructItem;
 using GameLib;
-using GameLib.Log;
-using GameLib.BackgroundWorker;
 using UnityEngine;
-using NetConstants;
-using NetParser;
 using System.Runtime.CompilerServices;
 
 namespace GameLib
@@ -27,7 +20,6 @@ namespace GameLib
         // ============================================================
         // 아이템 목록 요청 ( Pack, Costume, uplimit , Limit item check)
         // ============================================================
-        public delegate void OnResultCostumeItem(cItemForSale pItem);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CostumeItemRequest(int pType, List<string> pReqItemList, OnResultCostumeItem pCallback)
         {
@@ -35,19 +27,17 @@ namespace GameLib
             // pType and the id list pick which sale items come back.
             reqMsg.cmd_list.Add(new ReqStructItem.LIST(pType, pReqItemList));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError() ) {
-                    // On a parameter error a default DonateRank is passed instead of null, with
-                    // the same ITEM_LIST tag, so the caller sees an empty list.
-                    pCallback( new cItemForSale{ nsdr=new NetStructItem.DonateRank(), reqName = RequestClass.ItemMake.ITEM_LIST});
-                    result.AutoResponseOff();
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                if( pErCode != ErrorCode.CLEAR ) {
+                    // On an error an empty list is passed instead of null, so the caller sees an
+                    // empty list.
+                    pCallback( pErCode, new List<NetData.CostumeItemProduct>());
                     return;
                 }
-                pCallback( new cItemForSale{ nsdr=new NetStructItem.DonateRank(result.serverRaw), reqName = RequestClass.ItemMake.ITEM_LIST});
+                pCallback( pErCode, new List<NetData.CostumeItemProduct>(pCmdList[0].ConvertToInData<NetData.CostumeItemProduct[]>("product_list") ?? new NetData.CostumeItemProduct[0]));
             });
         }
 
-        public delegate void OnResultCostumePurchase(string pReqName, bool pbTry);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CostumeItemPurchase(string pPeriod, string pItemId, int pType, int pPriceR, int pPriceD, long pSeq, OnResultCostumePurchase pCallback)
         {
@@ -59,15 +49,13 @@ namespace GameLib
             reqMsg.cmd_list.Add( new Command (CMD.get_item_list.ToString()));
             reqMsg.cmd_list.Add( new ReqStructUser.Monetary (true,true, true, true, true));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    // The bool only reports whether the parameters were accepted; a server-side
-                    // result error still reports true.
-                    pCallback( RequestClass.ItemMake.BUY_COSTUME, false);
-                    result.AutoResponseOff();
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                if( pErCode != ErrorCode.CLEAR) {
+                    pCallback( pErCode, new List<NetData.CostumeItem>());
                     return ;
                 }
-                pCallback( RequestClass.ItemMake.BUY_COSTUME, true);
+                // The refreshed inventory is the get_item_list block, second in the request.
+                pCallback( pErCode, new List<NetData.CostumeItem>(pCmdList[1].ConvertToInData<NetData.CostumeItem[]>("item_list") ?? new NetData.CostumeItem[0]));
             });
         }
 
@@ -81,15 +69,9 @@ namespace GameLib
 
             reqMsg.cmd_list.Add(new Command(CMD.get_item_list.ToString()));
 
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    // Both paths give the state of the get_item_list command; the error path only
-                    // adds switching off the automatic response.
-                    pCallback(result.serverRaw.CmdState(CMD.get_item_list));
-                    result.AutoResponseOff();
-                    return;
-                }
-                pCallback(result.serverRaw.CmdState(CMD.get_item_list));
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // The caller gets only the reply's error code.
+                pCallback(pErCode);
             });
         }
 
@@ -100,21 +82,18 @@ namespace GameLib
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new Command(CMD.get_item_battleparty_info.ToString()));
             reqMsg.cmd_list.Add(new ReqStructUser.Monetary(true, true, true, true, true));
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    // A parameter error yields an empty ticket info object, but a server error
-                    // yields null, so callers must handle both.
-                    pCallback(new cBattlePartyResetInfo{ nspr=new NetStructItem.PurchaseTicket(), reqName = RequestClass.ItemMake.BATTLE_PARTY_RESET});
-                    result.AutoResponseOff();
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // An error yields three empty lists, never null.
+                if( pErCode != ErrorCode.CLEAR) {
+                    pCallback(pErCode, new List<string>(), new List<string>(), new List<string>());
                     return;
                 }
 
-                if( result.serverRaw.IsResultError()) {
-                    pCallback(null);
-                    result.AutoResponseOff();
-                    return;
-                }
-                pCallback(new cBattlePartyResetInfo{ nspr=new NetStructItem.PurchaseTicket(result.serverRaw), reqName = RequestClass.ItemMake.BATTLE_PARTY_RESET});
+                // All three tag lists come from the first block, under "list", "fbt_list" and
+                // "cbt_list".
+                pCallback(pErCode, new List<string>(pCmdList[0].ConvertToInData<string[]>("list") ?? new string[0]),
+                    new List<string>(pCmdList[0].ConvertToInData<string[]>("fbt_list") ?? new string[0]),
+                    new List<string>(pCmdList[0].ConvertToInData<string[]>("cbt_list") ?? new string[0]));
             });
         }
 
@@ -124,11 +103,9 @@ namespace GameLib
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new ReqStructItem.ReqBattlePartyReset(pResetList, pResetPrice));
             reqMsg.cmd_list.Add(new ReqStructUser.Monetary(true, true, true, true, true));
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                // Every outcome goes through CmdState, which is given the BATTLE_PARTY_RESET tag
-                // marked with mark_error and a reset-failure code; the automatic response is left
-                // on.
-                pCallback(result.serverRaw.CmdState(CMD.cmd_null, RequestClass.ItemMake.BATTLE_PARTY_RESET|OnCompleteResult.mark_error, RspBattlePartyReset.ERRCODE_RESET_FAIL));
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // Every outcome goes to the caller as the reply's error code.
+                pCallback(pErCode);
             });
         }
 
@@ -140,24 +117,9 @@ namespace GameLib
             var reqMsg = NetManager.GetMsgHolder(true);
             reqMsg.cmd_list.Add(new ReqStructItem.PurchaseTicket(pTicketId, pQty));
             reqMsg.cmd_list.Add(new ReqStructUser.Monetary(true, true, true, true, true));
-            NetManager.BeginNCustomApply( reqMsg, (result)=>{
-                if( result.serverRaw.IsParamError()) {
-                    // A parameter error is reported with the no-sale-item code under the
-                    // PURCHASE_TICKET tag marked with mark_error.
-                    pCallback(result.serverRaw.CmdState(CMD.cmd_null, RequestClass.ItemMake.PURCHASE_TICKET|OnCompleteResult.mark_error, RspPurchaseTicket.ERRCODE_NO_SALE_ITEM));
-                    result.AutoResponseOff();
-                    return;
-                }
-
-                if( result.serverRaw.IsResultError()) {
-                    // A server error is reported with SEVER_ERROR, and success with REQ_NONE, both
-                    // under the PURCHASE_TICKET tag.
-                    pCallback(new OnCompleteResult(OnCompleteResult.SEVER_ERROR,RequestClass.ItemMake.PURCHASE_TICKET));
-                    result.AutoResponseOff();
-                    return;
-                }
-
-                pCallback(new OnCompleteResult(RequestClass.Empty.REQ_NONE, RequestClass.ItemMake.PURCHASE_TICKET));
+            NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
+                // Success and every error are reported with the reply's error code.
+                pCallback(pErCode);
             });
         }
     }//end of class NetManger

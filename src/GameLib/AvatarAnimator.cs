@@ -1,7 +1,5 @@
 using GameLib;
-using GameMessage;
-using NetData;
-using NetLoadTable;
+using static GameLib.NetData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

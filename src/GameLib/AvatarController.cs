@@ -1,4 +1,4 @@
-using NetData;
+using static GameLib.NetData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

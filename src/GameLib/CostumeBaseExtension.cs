@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
-using BasePart = AvatarAnimator.BaseSubPartsAvatarObject;
+using BasePart = GameLib.AvatarAnimator.BaseSubPartsAvatarObject;
 using UnityEngine;
 
 namespace GameLib

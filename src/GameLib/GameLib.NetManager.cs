@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using NetData;
+using static GameLib.NetData;
 
-using GameLib.CommonKernel;
 
-using NetMsg.Request;
-using NetMsg.Response;
+using static GameLib.NetMsg.Request;
 
 
 namespace GameLib
@@ -15,15 +13,9 @@ namespace GameLib
 	{
         #region (PC) Costume : Requests
 
-        /// <summary>
-        /// Checked by CostumeEnterRequest and CodyRefresh to decide whether get_costume_list joins
-        /// the batch. Of the methods shown, only UpdateUserNickName_NickTicket changes it, and only
-        /// to false.
-        /// </summary>
-        public static bool IsNeedCostumeRefresh
-        {
-            get; set;
-        }
+        // The scene controller that shows the TCP loader; kept inside NetManager so the engine's
+        // SceneManager stays visible everywhere else.
+        static UISceneController SceneManager { get { return UISceneController.Instance; } }
         
 
         #region 닉네임 변경

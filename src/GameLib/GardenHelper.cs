@@ -1,7 +1,4 @@
 using System;
-using StorytellerCore;
-using PelneRio.GardenDefine;
-using SimpleJSON;
 using Object = UnityEngine.Object;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;

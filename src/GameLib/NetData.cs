@@ -461,6 +461,16 @@ namespace GameLib {
 			[System.Serializable]
 			public class CoupleMonetary {
 				public int hc;
+
+				public CoupleMonetary() { }
+
+				/// <summary>
+				/// Sets each balance named in get_couple_monetary_list's "list" through the indexer.
+				/// </summary>
+				public CoupleMonetary(Monetary[] pList) {
+					for (int i = 0; i < pList.Length; i++)
+						this[pList[i].monetary] = pList[i].amount;
+				}
 				private bool mIsChanged;
 				/// <summary>
 				/// Reading clears the flag, as in Monetary.isChanged; only the first reader sees

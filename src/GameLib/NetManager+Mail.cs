@@ -1,10 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using NetData;
-using NetRes;
-using NetMsg;
-using Msg = NetMsg.Request.Msg;
+using static GameLib.NetData;
+using static GameLib.NetMsg;
+using Msg = GameLib.NetMsg.Request.Msg;
 
 
 namespace GameLib {

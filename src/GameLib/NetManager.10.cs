@@ -1,11 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using BestHTTP;
-using BestHTTP.JSON;
-using BestHTTP.Cookies;
-using NetMsg.Request;
-using NetMsg.Respond;
+using static GameLib.NetMsg.Request;
 
 namespace GameLib
 {
@@ -19,11 +15,11 @@ namespace GameLib
       // balances after the ring price is taken.
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUser.Monetary( true, true, true, true, true ) );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback();
+          pCallback(pErrorCode);
         }
       });        
     }
@@ -34,12 +30,12 @@ namespace GameLib
       msg = GetMsgHolder();
       msg.cmd_list.Add( new NetMsg.Request.NoParam.Command(CMD.get_couple_break_notice));
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pRMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
         {
-          // True when the connected user in the reply is not the local player, i.e. the notice
-          // concerns the partner; the local number is parsed with Convert.ToInt64, so a
-          // non-numeric value throws here.
-          pCallback( pRMsg.msg.user_list.connect_user.seq != System.Convert.ToInt64(global::Local.GetLocalUserNumber()) , pRMsg.msg.user_list.connect_user);
+          // True when the connected user in the reply ("connect_user") is not the local player,
+          // i.e. the notice concerns the partner.
+          NetData.Friend tConnectUser = pErrorCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Friend>("connect_user") : null;
+          pCallback( pErrorCode , tConnectUser != null && tConnectUser.user_seq != user.user_seq );
         });
     }
     
@@ -49,10 +45,10 @@ namespace GameLib
       msg = GetMsgHolder();
       msg.cmd_list.Add( new NetMsg.Request.ReqStructCoupleMission.ReqGetCoupleBankBookHistory( pOrderGender , pOrderDate , pPage ));
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pRMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
         {
           // The callback is invoked without a null check, unlike the tournament requests.
-          pCallback( pRMsg.msg.list_gift_backbook );
+          pCallback( pErrorCode , pErrorCode == ErrorCode.CLEAR ? pCmdList[0].Convert<NetData.CoupleBankBookData>() : null );
         });
     }
 
@@ -66,11 +62,11 @@ namespace GameLib
       NetMsg.Request.Msg msg = GetMsgHolder();
       msg.cmd_list.Add( new NetMsg.Request.NoParam.Command(CMD.get_utourn_list.ToString()) );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback( pResultMsg.msg.user_tournament );
+          pCallback( pErrorCode , pErrorCode == ErrorCode.CLEAR ? pCmdList[0].Convert<NetData.UserTournamentInfo>() : null );
         }
       });
     }
@@ -82,13 +78,13 @@ namespace GameLib
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUserTournament.Create( pUtournName , pMode , pTeam , pApplyGrade , pPassword , pRewardNo , pMonetary , pPrice ) );
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUser.Monetary( true, true, true, true, true) );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          // The reply carries the tournament, the updated connected user and any refund list from
-          // the monetary refresh queued with the create command.
-          pCallback( pResultMsg.msg.user_tournament , pResultMsg.msg.user_list.connect_user , pResultMsg.msg.user_list.refund_list );
+          // The create command's block carries the messages and the new tournament's utourn_id;
+          // the monetary refresh queued with it is stored before this runs.
+          pCallback( pErrorCode , pCmdList.Count > 0 ? pCmdList[0].messages : null , pErrorCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<int>("utourn_id") : 0 );
         }
       });
     }
@@ -102,11 +98,13 @@ namespace GameLib
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUserTournament.ReqUserTournamentEnter(pUtournId,String.Empty) );
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUserTournament.ReqUserTournamentRankList(pUtournId,1) );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback( pResultMsg.msg.ut_seat_list , pResultMsg.msg.user_tournament , pResultMsg.msg.ut_rank_list );
+          // Block 1 answers the enter, block 2 the rank page.
+          bool tOK = pErrorCode == ErrorCode.CLEAR;
+          pCallback( pErrorCode , tOK ? pCmdList[1].Convert<NetData.TournamentInfo>() : null , tOK ? pCmdList[2].Convert<NetData.TournamentRank>() : null );
         }
       });
     }
@@ -116,12 +114,12 @@ namespace GameLib
       NetMsg.Request.Msg msg = GetMsgHolder();
       msg.cmd_list.Add( new NetMsg.Request.ReqStructUserTournament.ReqUserTournamentRecommendList(pUtournId,pTab) );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
           // Recommended invitees come back in the active user list for the given tab.
-          pCallback( pResultMsg.msg.user_list.active_list );
+          pCallback( pErrorCode , pErrorCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<System.Collections.Generic.List<NetData.Friend>>("active_list") : null );
         }
       });
     }
@@ -151,11 +149,11 @@ namespace GameLib
       NetMsg.Request.Msg msg = GetMsgHolder(false);
       msg.cmd_list.Add( new NetMsg.Request.ReqStructWorldGame.ReqWorldGameEnter() );
 
-      BeginNCustomApply( msg , delegate(NetMsg.Respond.RespondMsg pResultMsg, bool pIsInvalidCheck)
+      BeginNCustomApply( msg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback();
+          pCallback(pErrorCode);
         }
       });
     }
@@ -196,40 +194,43 @@ namespace GameLib
     // 결과를 받는것이 100% 확신할 때
     private static  void BeginNResultApply( NetMsg.NetMsgReq msgSet , OnCompleteResult pCallback )
     {
-      DoRequestBegin( msgSet , delegate(NetMsg.Respond.RespondMsg pRMsg, bool pIsInvalidCheck)
+      DoRequestBegin( msgSet , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback();
+          pCallback(pErrorCode);
         }
       } );
     }
 
     private static void BeginNResultApplyOnBackground( NetMsg.NetMsgReq msgSet , OnCompleteResult pCallback )
     {
-      DoRequestNoMsgBegin( msgSet , delegate(NetMsg.Respond.RespondMsg pRMsg, bool pIsInvalidCheck)
+      DoRequestNoMsgBegin( msgSet , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
         if( pCallback != null )
         {
-          pCallback();
+          pCallback(pErrorCode);
         }
       } );
     }
 
     private static IEnumerator BeginNResultApplyEnumerator( NetMsg.NetMsgReq msgSet , OnCompleteResult pCallback )
     {
-      NetMsg.Respond.RespondMsg resultMsg = null;
+      NetResult resultMsg = null;
       // Runs inside the caller's coroutine rather than starting a new one, so the caller resumes
-      // only after the reply; the reply is captured but the callback takes no arguments.
-      yield return NetManager.Instance.SendAndRecieve( msgSet , false , delegate(NetMsg.Respond.RespondMsg respond)
+      // only after the reply; the reply's state is stored and the callback gets its code.
+      yield return NetManager.Instance.SendAndRecieve( msgSet , false , delegate(NetResult respond)
       {
         resultMsg = respond;
       } );
 
-      if( pCallback != null )
+      ApplyReciveState( resultMsg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
       {
-        pCallback();
-      }
+        if( pCallback != null )
+        {
+          pCallback(pErrorCode);
+        }
+      } );
     }
 
     /// <summary>
@@ -244,23 +245,53 @@ namespace GameLib
     // callback은 항상 호출됨. 
     private static void DoRequestBegin( NetMsg.NetMsgReq msgSet , OnInvalidCheckCompleteList pCallback, bool isSlefRetry=false )
     {
-      // Processing order is fixed: the caller's callback runs through ApplyReciveState first, then
-      // result handling without dialogs, then notices.
-      NetManager.Instance.StartCoroutine( NetManager.Instance.SendAndRecieve( msgSet , isSlefRetry , delegate(NetMsg.Respond.RespondMsg pRMsg)
+      // Processing order is fixed: a transport failure is resent NET_ERROR_MAXRETRY times and then
+      // put to the player (ShowMsgReciveError); an answer goes through ApplyReciveState, which
+      // stores its state, and then to the caller's callback. CHEAT_GUARD ends the game and
+      // RELOGIN_REQ resends, as in NetStoreManager.
+      NetManager.Instance.StartCoroutine( NetManager.Instance.SendAndRecieve( msgSet , isSlefRetry , delegate(NetResult pRMsg)
       {
-        ApplyReciveState(pRMsg , pCallback );
-        ApplyResultNonDialog( pRMsg );
-        ApplyNotice( pRMsg );
+        if( pRMsg.resultCode < -99990 )
+        {
+          if( autoRetryCount < BuildConfiguration.NET_ERROR_MAXRETRY )
+          {
+            autoRetryCount++;
+            DoRequestBegin( msgSet , pCallback , true );
+          }
+          else
+            ShowMsgReciveError( msgSet , pRMsg , pCallback );
+          return;
+        }
+        autoRetryCount = 0;
+        ApplyReciveState(pRMsg , delegate(ErrorCode pErrorCode, System.Collections.Generic.List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
+        {
+          if( pErrorCode == ErrorCode.CHEAT_GUARD )
+            ShowExitError( pErrorCode );
+          else if( pErrorCode == ErrorCode.RELOGIN_REQ )
+          {
+            UISceneController.Instance.compLoader.isServerProgress = true;
+            DoRequestBegin( msgSet , pCallback , true );
+          }
+          else if( pCallback != null )
+            pCallback( pErrorCode , pCmdList );
+        } );
       } ) );
     }
 
     private static void DoRequestNoMsgBegin( NetMsg.NetMsgReq msgSet , OnInvalidCheckCompleteList pCallback , bool isSlefRetry = false )
     {
-      // Same as DoRequestBegin but uses the no-message state handler and skips notice handling.
-      NetManager.Instance.StartCoroutine( NetManager.Instance.SendAndRecieve( msgSet , isSlefRetry , delegate(NetMsg.Respond.RespondMsg pRMsg)
+      // Same as DoRequestBegin but shows nothing: once the resends are used up, the caller gets the
+      // transport failure's code with an empty list.
+      NetManager.Instance.StartCoroutine( NetManager.Instance.SendAndRecieve( msgSet , isSlefRetry , delegate(NetResult pRMsg)
       {
-        ApplyReciveStateNoMsg(pRMsg , pCallback );
-        ApplyResultNonDialog( pRMsg );
+        if( pRMsg.resultCode < -99990 && autoRetryCount < BuildConfiguration.NET_ERROR_MAXRETRY )
+        {
+          autoRetryCount++;
+          DoRequestNoMsgBegin( msgSet , pCallback , true );
+          return;
+        }
+        autoRetryCount = 0;
+        ApplyReciveState(pRMsg , pCallback );
       } ) );
     }
 

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Text;
 using UnityEngine.Networking;
-using NativeExtentionClass;
 using System;
 using UnityEngine.UI;
-using Protocol;
 using System.Linq;
 
 namespace GameLib
@@ -261,7 +259,7 @@ namespace GameLib
                     // changes, so the indicators never show stale marks.
                     markInfos = block.ConvertToInData<NetData.MarkInfo[]>("mark_list").ToList();
                     var marks = UnityEngine.Object.FindObjectsOfType<ElementContentsMark>();
-                    marks.ArrayEvent(v => v.DoCommand(ElementContentsMark.Act.SetIndicator));
+                    marks.ArrayEvent(v => v.UpdateMarks());
                     break;
 
                 case CMD.get_user_energy:
@@ -513,10 +511,10 @@ namespace GameLib
             UISceneController.Instance.compLoader.SetShow(PreventLoader.Type.TCP, false);
             // The alert text is looked up by the ErrorCode enum name, so a code with no enum
             // member resolves to its number as text.
-            UISceneController.Instance.compAlert.DoCommand(AlertBox.Act.ShowOpen, new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 500), NetTable.GetSystemTxt(((ErrorCode)pResult.resultCode).ToString()), 32, "message_btn_confirm", "message_btn_cancel"), (t =>
+            UISceneController.Instance.compAlert.DoCommand(AlertBox.Act.OPEN, new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 500), NetTable.GetSystemTxt(((ErrorCode)pResult.resultCode).ToString()), 32, "message_btn_confirm", "message_btn_cancel"), (t =>
                   {
-                      if (pCallback != null && t)
-                          pCallback();
+                      if (pCallback != null && t == AlertBox.UserSelect.OK)
+                          pCallback((ErrorCode)pResult.resultCode, new List<NetMsg.NetMsgRes.NetMsgResBlock>());
                   }));
         }
 
@@ -526,7 +524,7 @@ namespace GameLib
         [System.Reflection.Obfuscation(Feature = "renaming", Exclude = false)]
         static void ShowExitError(ErrorCode pErrorCode)
         {
-            UISceneController.Instance.compAlert.DoCommand(AlertBox.Act.ShowOpen, 
+            UISceneController.Instance.compAlert.DoCommand(AlertBox.Act.OPEN, 
                 new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetSystemTxt(pErrorCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel"), 
                 (t => UnityEngine.Application.Quit()));
         }
@@ -628,7 +626,7 @@ namespace GameLib
                         // Only a code that NetException treats as "no error" (zero or
                         // ERROR_PROGRESS) counts as success. Any other server code leaves result
                         // false and ends in the exit alert.
-                        if (NetException(x.resultCode)==false)
+                        if (NetException(x.resultCode))
                         {
                             result = true;
                             resultCode = x;
@@ -667,7 +665,7 @@ namespace GameLib
                 // alert on failure.
                 yield return StartCoroutine(Send(pNetReqMsg, x =>
                 {
-                    if (NetException(x.resultCode) == false)
+                    if (NetException(x.resultCode))
                     {
                         result = true;
                         resultCode = x;

@@ -4,8 +4,8 @@ namespace GameLib
     using System.Collections;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
-    using GameLib.NetData;
-    using GameLib.NetMsg;
+    using static GameLib.NetData;
+    using static GameLib.NetMsg;
     using UnityEngine;
 
     public partial class NetManager : SingletonWithMono<NetManager>
@@ -82,7 +82,7 @@ namespace GameLib
                     (
                         (int)pCmdList[1]["ruby"],
                         (int)pCmdList[2]["free_cnt"],
-                        pCmdList[2].Convert<DateStoreProduct>("item_list")
+                        pCmdList[2].ConvertToInData<List<DateStoreProduct>>("item_list")
                     );
                 });
         }

@@ -1,9 +1,9 @@
 namespace GameLib
 {
-    using NetMsg;
-    using NetMsg.NetMsgReq;
-    using NetMsg.NetMsgRes;
-    using NetMsg.Request;
+    using static GameLib.NetMsg;
+    using static GameLib.NetMsg.NetMsgReq;
+    using static GameLib.NetMsg.NetMsgRes;
+    using static GameLib.NetMsg.Request;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

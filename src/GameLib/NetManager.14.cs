@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using LitJson;
 using System.Text;
-using NetMsg;
-using NetData;
+using static GameLib.NetMsg;
+using static GameLib.NetData;
 
 namespace GameLib
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using NetData;
+using static GameLib.NetData;
 using System.Text;
 using UnityEngine;
 namespace GameLib

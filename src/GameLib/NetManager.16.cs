@@ -5,17 +5,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Security.Cryptography;
 using UnityEngine.Networking;
-using SimpleJSON;
-using I2.Loc;
 using UnityEngine.UI;
-using Cache;
-using NetData;
-using CommonUtil;
+using static GameLib.NetData;
 using UnityEngine.SceneManagement;
-using RhythmAction;
-using NetMsg;
-using LobbyUtility;
-using RhythmGameAction;
+using static GameLib.NetMsg;
 
 namespace GameLib {
     /// <summary>

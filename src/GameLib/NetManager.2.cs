@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using Effect;
 
 // 네트워크 매니저
 namespace GameLib {
@@ -61,13 +60,19 @@ namespace GameLib {
 		{
 			NetMsg.Request.Msg tMsg = GetMsgHolder(false);
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.AccountExists((int)pAccountType, pAccountID));
-			// pCallback runs only on success, so callers get no notice when the lookup fails.
+			// pCallback gets the code too; the reply's "exists" is read only on success.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(tMsg, (NetData.lResult result) =>{
 				if(result.nErrorCode == NetMsg.RESULT_SUCCESS_CODE)
 				{
 					pCallback(result.pData as NetResult.AccountExists);
 				}
 			});
+#else
+			BeginNCustomApply(tMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR && pCmdList[0].ConvertToInData<bool>("exists"));
+			});
+#endif
 		}
 
 		/// <summary>
@@ -79,7 +84,7 @@ namespace GameLib {
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.AccountBlockInfo((int)AccountConfiguration.Instance.AccountType, AccountConfiguration.Instance.AccountID));
 			// The result handler is cached in cne on first use, so later calls reuse the same
 			// delegate instance.
-			BeginNCustomApply(tMsg, cne ?? (cne = OnAccountBlockInfoResult));
+			BeginNCustomApply(tMsg, cne ?? (cne = InitAccount));
 		}
 
 		/// <summary>
@@ -131,12 +136,28 @@ namespace GameLib {
 		{
 			// This runs on the singleton's MonoBehaviour, so the coroutine stops if that object is
 			// disabled or destroyed.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			SingletonWithMono<NetManager>.Instance.StartCoroutine(RequestInqueryUserInformation(
 				(int nErrorCode, NetMsg.lResultRecv recv) => {
 					pCallback(nErrorCode, recv);
 				}
 			));
+#else
+			// The account and money first (as RequestInqueryUserInformation below asks them), then the
+			// secondary user data of RefreshEnumerator (NetManager.12.cs); pCallback gets the first failure.
+			NetMsg.Request.Msg tMsg = GetMsgHolder(true);
+			tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_account.ToString()));
+			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+			BeginNResultApply(tMsg, (ErrorCode pErCode) => {
+				if (pErCode != ErrorCode.CLEAR)
+					pCallback(pErCode);
+				else
+					SingletonWithMono<NetManager>.Instance.StartCoroutine(RefreshEnumerator(pCallback));
+			});
+#endif
 		}
+
+#if FOREIGN_REQUEST_LAYER
 
 		/// <summary>
 		/// Startup sequence, and the order matters: the patch check finishes first, then the block
@@ -240,6 +261,7 @@ namespace GameLib {
 
 			if(null != pCallback) pCallback(result.nErrorCode, result);
 		}
+#endif
 
 		/// <summary>
 		/// 머니 정보만 갱신.
@@ -269,6 +291,7 @@ namespace GameLib {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_ruby.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(tMsg, (NetData.lResult temp) => {
                 if(lFunc.IsNULL(pCallback)) return;
 
@@ -303,6 +326,14 @@ namespace GameLib {
                 // 결과 반환
                 pCallback(pSuccess, tRubyInfo.ruby, tRubyInfo.ruby_free);
             });
+#else
+            BeginNCustomApply(tMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) => {
+                if(pCallback == null) return;
+                // 결과에서 루비정보 저장 (get_user_ruby answers "real" and "free", as NetStoreManager reads them)
+                bool pSuccess = pErCode == ErrorCode.CLEAR;
+                pCallback(pErCode, pSuccess ? pCmdList[0].ConvertToInData<int>("real") : 0, pSuccess ? pCmdList[0].ConvertToInData<int>("free") : 0);
+            });
+#endif
         }
 
 		// 에너지 정보 갱신.
@@ -326,10 +357,14 @@ namespace GameLib {
 		{
 			NetMsg.Request.Msg tMsg = GetMsgHolder(true);
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Comment(pMent));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) => {
 
 				pCallback(recv.nErrorCode, recv);
 			});
+#else
+			BeginNResultApply(tMsg, pCallback);
+#endif
 		}
 		
         // 메모 한방패킷
@@ -344,6 +379,7 @@ namespace GameLib {
 				tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Comment(pMent));
             }
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(tMsg, (NetData.lResult result) => {
                 ResultCheck tInvalidCheck = result.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
@@ -351,6 +387,11 @@ namespace GameLib {
                 // has already been shown at this point.
                 pCallback(tInvalidCheck.OccurredFatalError(), result);
             } );
+#else
+            BeginNCustomApply(tMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) => {
+                pCallback(pErCode, pCmdList.Count > 0 ? pCmdList[0].messages : null);
+            } );
+#endif
         }
 
 
@@ -405,11 +446,15 @@ namespace GameLib {
         {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.MarkVIP(pShow));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) => {
                 ResultCheck tInvalidCheck = recv.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
                 pCallback(nErrorCode, recv);
             });
+#else
+            BeginNResultApply(tMsg, pCallback);
+#endif
         }
 
         /// <summary>
@@ -419,12 +464,16 @@ namespace GameLib {
         {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.NickColor(pColorIdx));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) =>
             {
                 ResultCheck tInvalidCheck = recv.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
                 pCallback(nErrorCode, recv);
             });
+#else
+            BeginNResultApply(tMsg, pCallback);
+#endif
         }
 
         /// <summary>
@@ -436,6 +485,7 @@ namespace GameLib {
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Nickname(pNick));
             // 닉네님 변경후 돈업데이트
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(tMsg, (NetData.lResult result) => {
                 ResultCheck tInvalidCheck = result.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
@@ -443,6 +493,9 @@ namespace GameLib {
                 // always delivers that type.
                 pCallback(result.nErrorCode, (NetMsg.lResultRecv)result);
 			} );
+#else
+			BeginNResultApply(tMsg, pCallback);
+#endif
         }
 
 	}

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using NetMsg;
-using NetData;
-using GameLibPopup;
+using static GameLib.NetMsg;
+using static GameLib.NetData;
 using UnityEngine.SceneManagement;
-using Crosstales;
-using Crosstales.BWF.Manager;
-using GameLibReward;
 
 namespace GameLib
 {

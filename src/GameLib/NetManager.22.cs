@@ -16,6 +16,35 @@ namespace GameLib
 			/// </summary>
 			CLEAR = 0,
 			/// <summary>
+			/// Other names that callers use for success. Each one is CLEAR, so a reply of 0 matches
+			/// whichever name a caller compares with.
+			/// </summary>
+			SUCCESS = CLEAR,
+			OK = CLEAR,
+			NONE = CLEAR,
+			ERROR_NONE = CLEAR,
+			None = CLEAR,
+			Success = CLEAR,
+			ERROR_SUCCESS = CLEAR,
+			none = CLEAR,
+			NETWORK_IGNORE = CLEAR,
+			ERROR_SUCCEED = CLEAR,
+			ERR_SUCCESS = CLEAR,
+			NO_ERROR = CLEAR,
+			_OK = CLEAR,
+			NOERR = CLEAR,
+			ERROR_OK = CLEAR,
+			ResultOK = CLEAR,
+			SUCESS = CLEAR,
+			NoError = CLEAR,
+			eSucceed = CLEAR,
+			LIST_CONTENT_BUY_SUCCESS = CLEAR,
+			LIST_CONTENT_GET_SUCCESS = CLEAR,
+			RETURN_OK = CLEAR,
+			OKAY = CLEAR,
+			STATUS_OK = CLEAR,
+			ERR_NONE = CLEAR,
+			/// <summary>
 			/// The values from -100 to -96 sit in one band and describe a request that could not be
 			/// completed or understood. They are kept apart from the feature codes, which are all
 			/// positive.
@@ -32,6 +61,13 @@ namespace GameLib
 			/// </summary>
 			ERROR_FIELD_MISSING = -10,
 			ERROR_TOKEN_MISSING = -20,
+			/// <summary>
+			/// Request-wide verdicts that NetStoreManager acts on: CHEAT_GUARD ends the game and
+			/// RELOGIN_REQ resends the request. No caller gives their numbers, so these two are
+			/// chosen here, apart from every other value.
+			/// </summary>
+			CHEAT_GUARD = -30,
+			RELOGIN_REQ = -40,
 			/// <summary>
 			/// The guild codes in this group are negative, while the rest of the guild codes
 			/// further down are positive six-digit values. Any handling written for guild errors
@@ -682,7 +718,11 @@ namespace GameLib
 			/// that should retry on either has to test both.
 			/// </summary>
 			ERROR_NET_SOCKET_NORESPONSE = -99991,
-			ERROR_NET_SOCKET_TIMEOUT = -99992
+			ERROR_NET_SOCKET_TIMEOUT = -99992,
+			/// <summary>
+			/// Client-side: no valid reply came within the retry budget of SendAndRecieve.
+			/// </summary>
+			ERROR_STATUS_CODE_01 = -99993
 		}
 	}
 }

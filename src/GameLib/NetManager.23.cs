@@ -1,7 +1,5 @@
 using GameLib;
-using GameLib.Util;
-using LitJson;
-using NetMsg.NetMsgRes;
+using static GameLib.NetMsg.NetMsgRes;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;

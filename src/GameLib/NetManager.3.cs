@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using GameLib;
 using System;
 using System.Collections.Generic;

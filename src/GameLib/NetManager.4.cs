@@ -1,19 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
-using NetMsg;
-using GameStruct;
+using static GameLib.NetMsg;
+using Msg = GameLib.NetMsg.Request.Msg;
 using System;
-using NetRsp;
-using PROTOCOL;
-using PROTOCOL.GAME;
-using PROTOCOL.GAME.BINGO;
 
 using System.Runtime.CompilerServices;
-using NetMsgTypeHelper;
-using PROTOCOL.GAME.TIP;
-using PROTOCOL.GAME.DUNGEON;
-using GooglePlayGames.OurUtils;
 
 
 namespace GameLib
@@ -112,7 +104,7 @@ namespace GameLib
 				// This assumes the root always holds the cmd_result key. The raw code is parsed as
 				// an int. If the parse fails or the code is fail, every result stays at its empty
 				// default.
-				NetData.NetResult netResult = rspIfno.objMsgRead.Root[ProtoString.cmd_result_key_name].ToObject<NetData.NetResult>();
+				NetResult netResult = rspIfno.objMsgRead.Root[ProtoString.cmd_result_key_name].ToObject<NetResult>();
 				int resultCode = 0;
 				// When cmd_result is not numeric, the callback still runs, with empty lists, a
 				// default ItemInfo, an empty monetary map and sbox confirmation false.
@@ -194,7 +186,7 @@ namespace GameLib
                 List<NetData.OnetimeShopResult> listOnetimeShopResult = new List<NetData.OnetimeShopResult>();
                 // This uses the same parse-then-fail check as the permanent reward. A non-numeric
                 // or failing cmd_result gives empty defaults and still calls back.
-                NetData.NetResult netResult = rspIfno.objMsgRead.Root[ProtoString.cmd_result_key_name].ToObject<NetData.NetResult>();
+                NetResult netResult = rspIfno.objMsgRead.Root[ProtoString.cmd_result_key_name].ToObject<NetResult>();
                 int resultCode = 0;
                 if (int.TryParse(netResult.cmd_result, out resultCode))
                 {

@@ -1,10 +1,5 @@
 namespace GameLib
 {
-    using Define;
-    using DownloadServerVO;
-    using i2Extensions.Modules.Core;
-    using i2Extensions.Modules.Net.TCP.Msg;
-    using i2Extensions.Modules.Platform;
     using System.Collections.Generic;
     using System.Net.Security;
     using UnityEngine;

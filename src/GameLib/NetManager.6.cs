@@ -1,7 +1,6 @@
 using GameLib;
-using NetData;
-using NetDefine;
-using NetMsg.Request;
+using static GameLib.NetData;
+using static GameLib.NetMsg.Request;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using NetData;
-using NetMsg.Request;
+using static GameLib.NetData;
+using static GameLib.NetMsg.Request;
 using System.Runtime.CompilerServices;
-using UserData;
-using static FamHelper;
+using static GameLib.FamHelper;
 
 namespace GameLib
 {

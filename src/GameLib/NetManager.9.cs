@@ -1,12 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NetMsg;
-using NetMsg.Request;
-using NetMsg.Response;
-using LitJson;
+using static GameLib.NetMsg;
+using static GameLib.NetMsg.Request;
 
-using CMD = NetMsg.CMD;
-using Field = NetMsg.Field;
 
 namespace GameLib
 {

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using AESDecryptor = GameLib.CryptoHelper.AESDecryptor;
-using AESEncryptor = GameLib.CryptoHelper.AESEncryptor;
-using static NetData;
-using static NetMsg.NetMsgReq;
+using static GameLib.NetData;
+using static GameLib.NetMsg.NetMsgReq;
 using static UISceneController;
 
 namespace GameLib

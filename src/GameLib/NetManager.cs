@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
 using System;
-using AutomationGameObj;
-using ShopHelper;
-using AdManager;
+using static GameLib.ShopHelper;
 
 namespace GameLib
 {

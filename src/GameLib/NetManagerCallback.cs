@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using LitJson;
-using NetMsg;
+using static GameLib.NetMsg;
 
 namespace GameLib
 {

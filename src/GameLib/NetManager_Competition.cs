@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using NetMsg.Request;
-using NetMsg.Response;
-using NetMsg.TcpResult;
-using NetMsg.NetMsgReq;
-using NetMsg.NetMsgRes;
-using NetData;
-using NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.NetMsgReq;
+using static GameLib.NetMsg.NetMsgRes;
+using static GameLib.NetData;
+using static GameLib.NetMsg.Request.NoParam;
 using System.Runtime.CompilerServices;
 
 namespace GameLib {

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using NetData;
-using NetMsg.NetMsgReq;
-using NetMsg.NetMsgRes;
-using NetMsg.Request;
-using NetMsg.TcpResult;
-using NetMsg.Request.NoParam;
+using static GameLib.NetData;
+using static GameLib.NetMsg.NetMsgReq;
+using static GameLib.NetMsg.NetMsgRes;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
 using System.Runtime.CompilerServices;
 
 namespace GameLib

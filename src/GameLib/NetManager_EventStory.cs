@@ -1,10 +1,8 @@
-using NetMsg.Request;
-using NetMsg.Response;
-using NetMsg.TcpResult;
-using NetMsg.NetMsgReq;
-using NetMsg.NetMsgRes;
-using NetData;
-using NetMsg.Request.NoParam;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.NetMsgReq;
+using static GameLib.NetMsg.NetMsgRes;
+using static GameLib.NetData;
+using static GameLib.NetMsg.Request.NoParam;
 using System.Runtime.CompilerServices;
 
 namespace GameLib {
@@ -23,7 +21,7 @@ namespace GameLib {
         /// and an empty list means the callback never runs.
         /// </summary>
         private static void OnResultEventStoryRecordInfo (TcpResult config, OnResultEventStoryRecord pCallback) {
-            var z_List = config.GetResultList<ResultEventStory.EventStoryRecord> ();
+            var z_List = config.GetResultList<NetData.EventStoryRecord> ();
             foreach (var z_Data in z_List) {
                 pCallback (z_Data);
                 return;
@@ -67,7 +65,7 @@ namespace GameLib {
         /// none.
         /// </summary>
         private static void OnResultEventStoryReadyStatus (TcpResult config, OnResultEventStoryReady pCallback) {
-            var z_List = config.GetResultList<ResultEventStory.EventStoryReady> ();
+            var z_List = config.GetResultList<NetData.EventStoryReady> ();
             foreach (var z_Data in z_List) {
                 pCallback (z_Data);
                 return;
@@ -95,7 +93,7 @@ namespace GameLib {
         /// Only the first EventStoryDone result reaches pCallback; later ones are dropped.
         /// </summary>
         private static void OnResultEventStoryFinish (TcpResult config, OnResultEventStoryDone pCallback) {
-            var z_List = config.GetResultList<ResultEventStory.EventStoryDone> ();
+            var z_List = config.GetResultList<NetData.EventStoryDone> ();
             foreach (var z_Data in z_List) {
                 pCallback (z_Data);
                 return;

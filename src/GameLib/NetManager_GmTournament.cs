@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using NetData;
-using NetMsg.NetMsgRes;
-using NetMsg.Request;
-using NetMsg.TcpResult;
-using NetMsg.Request.NoParam;
+using static GameLib.NetData;
+using static GameLib.NetMsg.NetMsgRes;
+using static GameLib.NetMsg.Request;
+using static GameLib.NetMsg.Request.NoParam;
 using UnityEngine;
 
 namespace GameLib

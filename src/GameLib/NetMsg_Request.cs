@@ -75,6 +75,12 @@ namespace GameLib
 
                     /// <summary>  계정 아이디(유니ity 계정) </summary>
                     public string account_id;
+
+                    public Account(int pAccountType, string pAccountID)
+                    {
+                        account_type = pAccountType;
+                        account_id = pAccountID;
+                    }
                 }
 
                 public class AccountBlockInfo : Account
@@ -96,6 +102,13 @@ namespace GameLib
                     public string nickname;
                     /// <summary>  m : 남자, w : 여자 </summary>
                     public string sex;
+
+                    public AccountCreate(string pClientID, int pAccountType, string pAccountID, string pAuth, string pNickname, string pSex) : base(pClientID, pAccountType, pAccountID, pAuth)
+                    {
+                        cmd = CMD.signup.ToString();
+                        nickname = pNickname;
+                        sex = pSex;
+                    }
                 }
 
                 /// <summary>
@@ -105,6 +118,12 @@ namespace GameLib
                 {
                     /// <summary> 추천인 닉네임 </summary>
                     public string rcmd_nick;
+
+                    public AccountRcmd(string pRcmdNick)
+                    {
+                        cmd = CMD.set_rcmd.ToString();
+                        rcmd_nick = pRcmdNick;
+                    }
                 }
 
                 public class AccountJoin : Account
@@ -129,6 +148,18 @@ namespace GameLib
 
                     public string client_id;
                     public string signature;
+
+                    public AccountJoin(string pClientID, int pAccountType, string pAccountID, string pAuth) : base(pAccountType, pAccountID)
+                    {
+                        cmd = CMD.signin.ToString();
+                        device = UnityEngine.SystemInfo.deviceModel;
+                        os_ver = UnityEngine.SystemInfo.operatingSystem;
+                        os = (int)BuildConfiguration.BUILD_TARGET_OS;
+                        iap_store = (int)BuildConfiguration.BUILD_TARGET_STORE;
+                        uuid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+                        auth = pAuth;
+                        client_id = pClientID;
+                    }
                 }
 
                 /// <summary>
@@ -142,11 +173,27 @@ namespace GameLib
                     public string gem;      //보석
                     public string medal;    //메달
                     public string reform;   // life 회복권
+
+                    public Monetary(bool pMoney = true, bool pTicket = true, bool pGem = true, bool pMedal = true, bool pReform = true)
+                    {
+                        cmd = CMD.get_user_monetary.ToString();
+                        money = pMoney ? "y" : "n";
+                        ticket = pTicket ? "y" : "n";
+                        gem = pGem ? "y" : "n";
+                        medal = pMedal ? "y" : "n";
+                        reform = pReform ? "y" : "n";
+                    }
                 }
 
                 public class Comment : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string ment;
+
+                    public Comment(string pMent)
+                    {
+                        cmd = CMD.set_ment.ToString();
+                        ment = pMent;
+                    }
                 }
 
                 public class MarkVIP : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -168,18 +215,36 @@ namespace GameLib
                 {
                     /// <summary> 닉네임 색상, 1,2,3,4 -> 블루,그린,레드,골드 </summary>
                     public int nick_color;
+
+                    public NickColor(int pNickColor)
+                    {
+                        cmd = CMD.set_vip_nick_color.ToString();
+                        nick_color = pNickColor;
+                    }
                 }
 
                 public class Nickname : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 닉네임 </summary>
                     public string nickname;
+
+                    public Nickname(string pNickname)
+                    {
+                        cmd = CMD.set_nick_modify.ToString();
+                        nickname = pNickname;
+                    }
                 }
 
                 public class NickTicket : Nickname
                 {
                     /// <summary> 사용할 닉네임권 식별번호 </summary>
                     public int gift_seq;
+
+                    public NickTicket(int pGiftSeq, string pNickname) : base(pNickname)
+                    {
+                        cmd = CMD.set_gift_nick_modify_ticket.ToString();
+                        gift_seq = pGiftSeq;
+                    }
                 }
 
                 /// <summary>
@@ -189,6 +254,13 @@ namespace GameLib
                 {
                     public string ticket;
                     public int ea;
+
+                    public SellTicket(string pTicket, int pEa)
+                    {
+                        cmd = CMD.set_ticket_sell.ToString();
+                        ticket = pTicket;
+                        ea = pEa;
+                    }
                 }
 
 
@@ -225,6 +297,13 @@ namespace GameLib
                 {
                     public string gem;
                     public int qty;
+
+                    public ExchangeGem(string pGem, int pQty)
+                    {
+                        cmd = CMD.set_gem_exchange.ToString();
+                        gem = pGem;
+                        qty = pQty;
+                    }
                 }
 
                 /// <summary>
@@ -234,6 +313,13 @@ namespace GameLib
                 {
                     public string quality;
                     public int cnt;
+
+                    public ExcuteGhacha(ShopHelper.GachaType pQuality, int pCnt)
+                    {
+                        cmd = CMD.set_gacha_exec.ToString();
+                        quality = pQuality.ToString();
+                        cnt = pCnt;
+                    }
                 }
 
                 /// <summary>
@@ -247,6 +333,14 @@ namespace GameLib
                     public int cnt;
                     /// <summary> 누구에게 선물하는 코스튬 인가, 0: 본인이 코스튬 획득 </summary>
                     public long friend_seq;
+
+                    public ExcuteCostumeGacha(int pType, int pCnt, long pFriendSeq)
+                    {
+                        cmd = CMD.set_magic_gacha_exec.ToString();
+                        type = pType;
+                        cnt = pCnt;
+                        friend_seq = pFriendSeq;
+                    }
                 }
 
                 /// <summary>
@@ -280,6 +374,14 @@ namespace GameLib
 
                     /// <summary> 파일 base64 문자열 </summary>
                     public string photo;
+
+                    public SetUserPhoto(bool pUse, string pPhoto)
+                    {
+                        cmd = CMD.set_photo.ToString();
+                        use = pUse ? "Y" : "N";
+                        content_type = "image/jpeg";
+                        photo = pPhoto;
+                    }
                 }
 
                 /// <summary>
@@ -292,6 +394,12 @@ namespace GameLib
                     /// N: 우편/선물 거절
                     /// </summary>
                     public string profile_public;
+
+                    public SetProfilePublic(NetData.Photo.PublicPhotoType pType)
+                    {
+                        cmd = CMD.set_profile_public.ToString();
+                        profile_public = pType.ToString();
+                    }
                 }
 
                 /// <summary>
@@ -316,6 +424,14 @@ namespace GameLib
                     // 페이스북 - 2
                     // 카카오 - 6
                     public int account_type_2nd;
+
+                    public SetSigninPlus(string pAuth, string pAccountID2nd, BuildConfiguration.AccountType pAccountType2nd)
+                    {
+                        cmd = CMD.set_signin_plus.ToString();
+                        auth = pAuth;
+                        account_id_2nd = pAccountID2nd;
+                        account_type_2nd = (int)pAccountType2nd;
+                    }
                 }
 
                 /// <summary>
@@ -325,6 +441,12 @@ namespace GameLib
                 {
                     //하단 접속순위 상단 유저정보. sb_seq가 있을 때는 해당 유저 정보.
                     public long sb_seq;
+
+                    public GetUserInfo(long pSbSeq)
+                    {
+                        cmd = CMD.get_user_info.ToString();
+                        sb_seq = pSbSeq;
+                    }
                 }
             }
             #endregion
@@ -486,6 +608,20 @@ namespace GameLib
                     public string f;
                     public string a;
                     public string b;
+
+                    public SaveCody(int pSlot, string pName, string pW, string pX, string pY, string pZ, string pF, string pA, string pB)
+                    {
+                        cmd = CMD.set_cody_save.ToString();
+                        slot = pSlot;
+                        cody_nm = pName;
+                        w = pW;
+                        x = pX;
+                        y = pY;
+                        z = pZ;
+                        f = pF;
+                        a = pA;
+                        b = pB;
+                    }
                 }
 
                 /// <summary>
@@ -494,6 +630,12 @@ namespace GameLib
                 public class DelCody : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int slot;
+
+                    public DelCody(int pSlot)
+                    {
+                        cmd = CMD.set_cody_del.ToString();
+                        slot = pSlot;
+                    }
                 }
 
                 /// <summary>
@@ -502,6 +644,12 @@ namespace GameLib
                 public class PutonCody : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int slot;
+
+                    public PutonCody(int pSlot)
+                    {
+                        cmd = CMD.set_cody_puton.ToString();
+                        slot = pSlot;
+                    }
                 }
 
                 /// <summary>
@@ -511,6 +659,12 @@ namespace GameLib
                 {
                     /// <summary> e_ship00001 </summary>
                     public string vehicle_id;
+
+                    public VehicleReinforce(string pVehicleID)
+                    {
+                        cmd = CMD.set_vehicle_grade.ToString();
+                        vehicle_id = pVehicleID;
+                    }
                 }
 
 
@@ -521,6 +675,12 @@ namespace GameLib
                 {
                     /// <summary> e_ship00001 </summary>
                     public string[] vehicle_ids;
+
+                    public VehicleTakeApart(string[] pVehicleIDs)
+                    {
+                        cmd = CMD.set_vehicle_disassemble.ToString();
+                        vehicle_ids = pVehicleIDs;
+                    }
                 }
             }
             #endregion
@@ -535,6 +695,12 @@ namespace GameLib
                 {
                     /// <summary> 친구종류, all: 전체, friend:친구만, pending:친구승인대기, rejected:거절한친구 </summary>
                     public string friendship;
+
+                    public ListByType(UIHelper.FriendType pType)
+                    {
+                        cmd = CMD.get_friend_list.ToString();
+                        friendship = pType.ToString();
+                    }
                 }
 
 
@@ -549,6 +715,14 @@ namespace GameLib
                     public string sex;
                     /// <summary> Y: 이성 커플 없는 사람만 보기 </summary>
                     public string single_only;
+
+                    public ListByRecommand(bool pGradeAll, string pSex, bool pSingleOnly)
+                    {
+                        cmd = CMD.get_friend_recommand_list.ToString();
+                        grade_all = pGradeAll ? "Y" : "N";
+                        sex = pSex;
+                        single_only = pSingleOnly ? "Y" : "N";
+                    }
                 }
 
 
@@ -558,6 +732,12 @@ namespace GameLib
                 public class ListByNickName : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string f_nickname;
+
+                    public ListByNickName(string pNickname)
+                    {
+                        cmd = CMD.get_friend_find_list.ToString();
+                        f_nickname = pNickname;
+                    }
                 }
 
                 /// <summary> 다른 사람 정보 조회 : 한번에 묶어서 10개의 리턴을 한다  </summary>
@@ -584,6 +764,12 @@ namespace GameLib
                 public class Follow : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public long friend_seq;
+
+                    public Follow(long pFriendSeq)
+                    {
+                        cmd = CMD.set_friend_follow.ToString();
+                        friend_seq = pFriendSeq;
+                    }
                 }
 
                 /// <summary>
@@ -592,6 +778,12 @@ namespace GameLib
                 public class UnFollow : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public long[] friend_seqs;
+
+                    public UnFollow(long[] pFriendSeqs)
+                    {
+                        cmd = CMD.set_friend_unfollow.ToString();
+                        friend_seqs = pFriendSeqs;
+                    }
                 }
 
                 /// <summary>
@@ -601,6 +793,12 @@ namespace GameLib
                 {
                     /// <summary> 사회성 승인할 고유번호 </summary>
                     public long friend_seq;
+
+                    public SendSocial(long pFriendSeq)
+                    {
+                        cmd = CMD.set_friend_gift.ToString();
+                        friend_seq = pFriendSeq;
+                    }
                 }
 
                 /// <summary>
@@ -610,6 +808,12 @@ namespace GameLib
                 public class Comment : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string ment;
+
+                    public Comment(string pMent)
+                    {
+                        cmd = CMD.set_couple_ment.ToString();
+                        ment = pMent;
+                    }
                 }
 
                 /// <summary>
@@ -618,6 +822,12 @@ namespace GameLib
                 public class CoupleInQuery : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public long other_seq;
+
+                    public CoupleInQuery(long pOtherSeq)
+                    {
+                        cmd = CMD.get_couple_info.ToString();
+                        other_seq = pOtherSeq;
+                    }
                 }
 
                 /// <summary>
@@ -629,6 +839,13 @@ namespace GameLib
                     public int account_type;
                     /// <summary> 접속중인 즁력 계정키 자신의 경우 계정 유형이 이메일이었다면 이메일만, 그외 구글초대시 google:계정키, 페베초대시 facebook:계정키 식으로 넘어옴 </summary>
                     public string[] account_ids;
+
+                    public PlatformFriends(int pAccountType, string[] pAccountIDs)
+                    {
+                        cmd = CMD.get_platform_friend.ToString();
+                        account_type = pAccountType;
+                        account_ids = pAccountIDs;
+                    }
                 }
                 /// <summary>
                 /// to_user is the user being liked.
@@ -637,6 +854,12 @@ namespace GameLib
                 {
                     /// <summary> 좋아요 대상 유저키 </summary>
                     public long to_user;
+
+                    public LikeUser(long pToUser)
+                    {
+                        cmd = CMD.set_user_nice.ToString();
+                        to_user = pToUser;
+                    }
                 }
 
                 /// <summary>
@@ -646,6 +869,12 @@ namespace GameLib
                 {
                     /// <summary> 커플 추천 받은 리스트 페이지 번호 1부터 </summary>
                     public int page;
+
+                    public InQueryRecCoupleMe(int pPage)
+                    {
+                        cmd = CMD.get_couple_req.ToString();
+                        page = pPage;
+                    }
                 }
 
                 /// <summary> 커플 초대 수락 처리,    중복 가능성 있으니 count 체크하고 처리 </summary>
@@ -653,6 +882,12 @@ namespace GameLib
                 {
                     /// <summary> 초대 내역의 고유키 </summary>
                     public long couple_seq;
+
+                    public AcceptCouple(long pCoupleSeq)
+                    {
+                        cmd = CMD.set_couple_res.ToString();
+                        couple_seq = pCoupleSeq;
+                    }
                 }
 
                 /// <summary> 커플 연결확인 </summary>
@@ -660,6 +895,12 @@ namespace GameLib
                 {
                     /// <summary> 커플 초대, 커플 추천시 사용 수락 s, 거절 r, 초대취소 c, 취소 n, 수락 후 취소시 임시 보류  </summary>
                     public string flag;
+
+                    public ReqConnectPeer(string pFlag)
+                    {
+                        cmd = CMD.get_player_connected.ToString();
+                        flag = pFlag;
+                    }
                 }
 
                 /// <summary> 커플 취소, 커플추천 정보 </summary>
@@ -667,6 +908,12 @@ namespace GameLib
                 {
                     /// <summary> 상대유저 고유번호 </summary>
                     public long other_seq;
+
+                    public DivorceInQuery(long pOtherSeq)
+                    {
+                        cmd = CMD.set_couple_break.ToString();
+                        other_seq = pOtherSeq;
+                    }
                 }
 
                 /// <summary> 커플반지 착용 </summary>
@@ -676,6 +923,13 @@ namespace GameLib
                     public string ring_id;
                     /// <summary> 일반반지 R, 특별반지 S </summary>
                     public string ring_type;
+
+                    public ReqEquipCoupleRing(string pRingID, string pRingType)
+                    {
+                        cmd = CMD.set_ring_puton.ToString();
+                        ring_id = pRingID;
+                        ring_type = pRingType;
+                    }
                 }
 
                 /// <summary> 커플반지 구매 </summary>
@@ -685,6 +939,13 @@ namespace GameLib
                     public string ring_id;
                     /// <summary> 일반반지 R, 특별반지 S </summary>
                     public string ring_type;
+
+                    public ReqPurchaseCoupleRing(string pRingID, string pRingType)
+                    {
+                        cmd = CMD.set_ring_purchase.ToString();
+                        ring_id = pRingID;
+                        ring_type = pRingType;
+                    }
                 }
 
                 /// <summary>
@@ -700,6 +961,15 @@ namespace GameLib
                     public string use_ticket;
                     /// <summary> 강화 레벨 </summary>
                     public int enchant;
+
+                    public ReqEnchantCoupleRing(string pRingID, string pRingType, int pEnchant, bool pUseTicket)
+                    {
+                        cmd = CMD.set_ring_up.ToString();
+                        ring_id = pRingID;
+                        ring_type = pRingType;
+                        enchant = pEnchant;
+                        use_ticket = pUseTicket ? "Y" : "N";
+                    }
                 }
 
                 /// <summary> 나를 추천한 리스트 </summary>
@@ -707,6 +977,12 @@ namespace GameLib
                 {
                     /// <summary> 리스트의 현재 페이지 1부터 </summary>
                     public int page;
+
+                    public RecommendMeList(int pPage)
+                    {
+                        cmd = CMD.get_rcmd_by_me.ToString();
+                        page = pPage;
+                    }
                 }
 
                 /// <summary> 커플 추천하기 현재 상태 조회 </summary>
@@ -803,6 +1079,18 @@ namespace GameLib
                     public string mode;
                     public string mission_id;
                     public string auto_yn;
+
+                    public BeginGame(string pMissionID, string pMode, int pEpisode, int pStage, long pFriendSeq1, long pFriendSeq2, bool pAuto)
+                    {
+                        cmd = CMD.set_story_ready.ToString();
+                        mission_id = pMissionID;
+                        mode = pMode;
+                        episode = pEpisode;
+                        stage = pStage;
+                        friend_seq1 = pFriendSeq1;
+                        friend_seq2 = pFriendSeq2;
+                        auto_yn = pAuto ? "y" : "n";
+                    }
                 }
 
                 /// <summary>
@@ -825,6 +1113,16 @@ namespace GameLib
                     /// </summary>
                     public string mission_success;
                     public string score_key;
+
+                    public FinishGame(int pPlaySeq, bool pMissionSuccess, int pScore, int pFever, int pFeverNote)
+                    {
+                        cmd = CMD.set_story_done.ToString();
+                        play_seq = pPlaySeq;
+                        mission_success = pMissionSuccess ? "y" : "n";
+                        score = pScore;
+                        fever = pFever;
+                        fever_note = pFeverNote;
+                    }
                 }
                 /// <summary>
                 /// play_seq identifies the play to retry.
@@ -832,12 +1130,23 @@ namespace GameLib
                 public class RetryGame : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int play_seq;
+
+                    public RetryGame(int pPlaySeq)
+                    {
+                        cmd = CMD.set_story_retry.ToString();
+                        play_seq = pPlaySeq;
+                    }
                 }
 
                 //별점 현재 상태 조회
                 public class RateStatus : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string mode;
+
+                    public RateStatus()
+                    {
+                        cmd = CMD.get_story_rating_status.ToString();
+                    }
                 }
 
                 //별점 전환 보상 수령 및 별점 차감
@@ -849,6 +1158,13 @@ namespace GameLib
                     public string mode;
                     /// <summary> 몇별 받을지 하단도 참고 ROOKIE = 0, PRO = 3500, STAR = 6500, SUPER_STAR = 9500, 그외는 N/A </summary>
                     public long to_rating;
+
+                    public RateExchangeReward(string pMode, long pToRating)
+                    {
+                        cmd = CMD.set_story_rating_complete.ToString();
+                        mode = pMode;
+                        to_rating = pToRating;
+                    }
                 }
 
                 /// <summary>
@@ -863,6 +1179,15 @@ namespace GameLib
                     public int cnt;
                     /// <summary> 솔로, 듀엣 </summary>
                     public string mode;
+
+                    public ImmediatlyFinishGame(string pMode, int pEpisode, int pStage, int pCnt)
+                    {
+                        cmd = CMD.set_story_immediately.ToString();
+                        mode = pMode;
+                        episode = pEpisode;
+                        stage = pStage;
+                        cnt = pCnt;
+                    }
                 }
 
                 /// <summary> 스테이지 1~3 완료 멀티처리 </summary>
@@ -916,6 +1241,13 @@ namespace GameLib
                     public string achiev_id;
                     /// <summary> 퀘스트의 타입 </summary>
                     public string cond1;
+
+                    public PermanentList(string pAchievID, string pCond1)
+                    {
+                        cmd = CMD.get_achiev_status.ToString();
+                        achiev_id = pAchievID;
+                        cond1 = pCond1;
+                    }
                 }
 
                 /// <summary>
@@ -925,6 +1257,12 @@ namespace GameLib
                 {
                     /// <summary> 기간 별 퀘스트 d:일일 w:주간 m:월간 a:업적</summary>
                     public string dur;
+
+                    public PeriodList(string pAchievID, string pDur, string pCond1) : base(pAchievID, pCond1)
+                    {
+                        cmd = CMD.get_achiev_dur_status.ToString();
+                        dur = pDur;
+                    }
                 }
 
                 /// <summary>
@@ -1003,6 +1341,12 @@ namespace GameLib
                 public class NewbieQuestComplete : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string quest_id;
+
+                    public NewbieQuestComplete(string pQuestID)
+                    {
+                        cmd = CMD.set_quest_complete.ToString();
+                        quest_id = pQuestID;
+                    }
                 }
 
                 /// <summary>
@@ -1011,6 +1355,12 @@ namespace GameLib
                 public class MissionEvtStatus : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string mission_id;
+
+                    public MissionEvtStatus(string pMissionID)
+                    {
+                        cmd = CMD.get_mission_event_status.ToString();
+                        mission_id = pMissionID;
+                    }
                 }
 
                 /// <summary>
@@ -1019,6 +1369,12 @@ namespace GameLib
                 public class MissionEvtClearStatus : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string mission_id;
+
+                    public MissionEvtClearStatus(string pMissionID)
+                    {
+                        cmd = CMD.get_mission_event_clear_status.ToString();
+                        mission_id = pMissionID;
+                    }
                 }
 
                 /// <summary>
@@ -1131,6 +1487,13 @@ namespace GameLib
                     {
                         cmd = CMD.get_tourn_utourn_rank_list.ToString();
                     }
+
+                    public InqueryTournamentRank(string pRankType, bool pIsAll, int pCurPage)
+                    {
+                        rank_type = pRankType;
+                        filter = pIsAll ? "y" : "n";
+                        page = pCurPage;
+                    }
                 }
 
                 /// <summary>
@@ -1181,6 +1544,12 @@ namespace GameLib
                     /// A separate rank_type alongside the inherited term.
                     /// </summary>
                     public string rank_type;
+
+                    public ObtainReward(UIHelper.RankSeason pSeason, UIHelper.RankType pType) : base(pSeason)
+                    {
+                        cmd = CMD.set_rank_reward.ToString();
+                        rank_type = pType.ToString();
+                    }
                 }
 
 
@@ -1190,6 +1559,12 @@ namespace GameLib
                 public class InQueryNiceRankTop5 : NetMsgReq.NetMsgCmdBlock
                 {
                     public string season;
+
+                    public InQueryNiceRankTop5(string pSeason)
+                    {
+                        cmd = CMD.get_nice_rank_top5.ToString();
+                        season = pSeason;
+                    }
                 }
 
                 /// <summary>
@@ -1199,6 +1574,13 @@ namespace GameLib
                 {
                     public int page;
                     public string season;
+
+                    public InQueryNiceRank(int pPage, string pSeason)
+                    {
+                        cmd = CMD.get_nice_rank_list.ToString();
+                        page = pPage;
+                        season = pSeason;
+                    }
                 }
 
                 /// <summary>
@@ -1208,6 +1590,12 @@ namespace GameLib
                 {
                     /// <summary> 리스트의 현재 페이지 1부터 </summary>
                     public int page;
+
+                    public InQueryNiceFan(int pPage)
+                    {
+                        cmd = CMD.get_my_fan.ToString();
+                        page = pPage;
+                    }
                 }
 
 
@@ -1218,6 +1606,12 @@ namespace GameLib
                 {
                     /// <summary> 팬클럽 추천할 대상 유저 </summary>
                     public long to_user;
+
+                    public SetFanService(long pToUser)
+                    {
+                        cmd = CMD.set_my_fan_service.ToString();
+                        to_user = pToUser;
+                    }
                 }
             }
             #endregion
@@ -1243,6 +1637,14 @@ namespace GameLib
                     /// Optional costume attachment id.
                     /// </summary>
                     public string costume_id;
+
+                    public Send(string pToNickname, string pContents, string pCostumeID)
+                    {
+                        cmd = CMD.set_send_note.ToString();
+                        to_nickname = pToNickname;
+                        contents = pContents;
+                        costume_id = pCostumeID;
+                    }
                 }
 
                 /// <summary>
@@ -1252,6 +1654,12 @@ namespace GameLib
                 {
                     /// <summary> 쪽지관리 고유번호 </summary>
                     public int note_seq;
+
+                    public Read(CMD pCmd, int pNoteSeq)
+                    {
+                        cmd = pCmd.ToString();
+                        note_seq = pNoteSeq;
+                    }
                 }
 
                 /// <summary>
@@ -1281,6 +1689,13 @@ namespace GameLib
                     public int last_seq;
                     /// <summary> 기본 DESC , ASC = 오래된 선물	 </summary>
                     public string order;
+
+                    public GiftList(CMD pCmd, int pLastSeq, string pOrder)
+                    {
+                        cmd = pCmd.ToString();
+                        last_seq = pLastSeq;
+                        order = pOrder;
+                    }
                 }
 
                 /// <summary>
@@ -1290,6 +1705,12 @@ namespace GameLib
                 {
                     /// <summary> 마지막 우편 : 0 : 최신 </summary>
                     public int last_seq;
+
+                    public MailList(CMD pCmd, int pLastSeq)
+                    {
+                        cmd = pCmd.ToString();
+                        last_seq = pLastSeq;
+                    }
                 }
 
                 /// <summary>
@@ -1345,6 +1766,13 @@ namespace GameLib
 
                     /// <summary>  IAP 스토어 0: 없, 1:애플, 2:구글, 3:원스토어, 4:삼성, 5:네이버, 6:카카오, 7:MITO </summary>
                     public int store;
+
+                    public ProductList(int pStore, string pProdType)
+                    {
+                        cmd = CMD.get_iap_list.ToString();
+                        store = pStore;
+                        prod_type = pProdType;
+                    }
                 }
 
                 /// <summary>
@@ -1367,6 +1795,18 @@ namespace GameLib
                     public string acptNo;
                     /// <summary> 주문 번호, 서버에서 check=N 인 경우 요청 </summary>
                     public string orderNum;
+
+                    public ResultSendGameServer(int pStore, string pStoreProductID, long pGiftTo, string pActEncryt, string pOrderNum, string pAcptNo, int pServerID)
+                    {
+                        cmd = CMD.set_iap_done.ToString();
+                        store = pStore;
+                        store_prod_id = pStoreProductID;
+                        gift_to = pGiftTo;
+                        actEncryt = pActEncryt;
+                        orderNum = pOrderNum;
+                        acptNo = pAcptNo;
+                        server_id = pServerID;
+                    }
                 }
 
                 /// <summary>
@@ -1375,6 +1815,12 @@ namespace GameLib
                 public class ResultSendGameServer_Plus : ResultSendGameServer
                 {
                     public string plus_id;
+
+                    public ResultSendGameServer_Plus(int pStore, string pStoreProductID, long pGiftTo, string pActEncryt, string pOrderNum, string pAcptNo, int pServerID, string pPlusID) : base(pStore, pStoreProductID, pGiftTo, pActEncryt, pOrderNum, pAcptNo, pServerID)
+                    {
+                        cmd = CMD.set_plus_store_iap_done.ToString();
+                        plus_id = pPlusID;
+                    }
                 }
 
 
@@ -1385,6 +1831,12 @@ namespace GameLib
                 {
                     /// <summary> 구매한 아이템 ID credit_detail 테이블 참조, 원더보이 구매 등	 </summary>
                     public string prod_id;
+
+                    public ExchangeMonetary(string pProductID)
+                    {
+                        cmd = CMD.set_exchange.ToString();
+                        prod_id = pProductID;
+                    }
                 }
 
                 /// <summary> 결제프로세스 시작 invokeIAP에서 오는 파라미터 </summary>
@@ -1397,6 +1849,14 @@ namespace GameLib
                     public int store;
 
                     public float price;
+
+                    public IAP_OrderNumber(string pStoreProductID, int pStore, float pPrice)
+                    {
+                        cmd = CMD.set_iap_ready.ToString();
+                        store_prod_id = pStoreProductID;
+                        store = pStore;
+                        price = pPrice;
+                    }
                 }
 
                 /// <summary>
@@ -1405,6 +1865,12 @@ namespace GameLib
                 public class IAP_Plus_OrderNumber : IAP_OrderNumber
                 {
                     public string plus_id;
+
+                    public IAP_Plus_OrderNumber(string pStoreProductID, int pStore, float pPrice, string pPlusID) : base(pStoreProductID, pStore, pPrice)
+                    {
+                        cmd = CMD.set_plus_store_iap_ready.ToString();
+                        plus_id = pPlusID;
+                    }
                 }
 
                 /// <summary> 시크릿박스의 상품 구매 </summary>
@@ -1430,6 +1896,12 @@ namespace GameLib
                 {
                     /// <summary> 서프라이즈 뉴비상점 상품 </summary>
                     public string surprise_id;
+
+                    public SurpriseProductPurchase(string pSurpriseID)
+                    {
+                        cmd = CMD.set_surprise_purchase.ToString();
+                        surprise_id = pSurpriseID;
+                    }
                 }
 
 
@@ -1438,6 +1910,12 @@ namespace GameLib
                 {
                     /// <summary> CS 인앱 : credit_shop, FS 인앱 : factory_shop  </summary>
                     public int store;
+
+                    public InqueryPlusProduct(int pStore)
+                    {
+                        cmd = CMD.get_plus_store_info.ToString();
+                        store = pStore;
+                    }
                 }
 
                 /// <summary> 플러스 상점 - 상품 목록 조회 </summary>
@@ -1447,6 +1925,13 @@ namespace GameLib
                     public int store;
                     /// <summary>   1부터 증가(pagesize=9), </summary>
                     public int page;
+
+                    public InqueryPlusProductList(int pStore, int pPage)
+                    {
+                        cmd = CMD.get_plus_store_rewards.ToString();
+                        store = pStore;
+                        page = pPage;
+                    }
                 }
 
                 /// <summary> 플러스 상점 - 상품 구매 </summary>
@@ -1459,6 +1944,18 @@ namespace GameLib
                     public string buy_id;
                     public int prod_qty;
                     public int buy_qty;
+
+                    public PlusProductPurchase(string pPlusID, string pProdType, string pProdID, int pProdQty, string pBuyType, string pBuyID, int pBuyQty)
+                    {
+                        cmd = CMD.set_plus_store_purchase.ToString();
+                        plus_id = pPlusID;
+                        prod_type = pProdType;
+                        prod_id = pProdID;
+                        prod_qty = pProdQty;
+                        buy_type = pBuyType;
+                        buy_id = pBuyID;
+                        buy_qty = pBuyQty;
+                    }
                 }
 
                 // 수정 : 일반 결제 상품(할인율이 적용된 상품은 사용하지 않음) 구매
@@ -1474,6 +1971,16 @@ namespace GameLib
                     public float price;
                     public string actEncryt;
                     public string acptNo;
+
+                    public PromotionProductPurchase(int pStore, string pStoreProductID, float pPrice, string pActEncryt, string pAcptNo)
+                    {
+                        cmd = CMD.set_iap_done.ToString();
+                        store = pStore;
+                        store_prod_id = pStoreProductID;
+                        price = pPrice;
+                        actEncryt = pActEncryt;
+                        acptNo = pAcptNo;
+                    }
                 }
 
                 /// <summary> 성장패키지 조회 : 스토어에서 받은 prod_id를 요청  </summary>
@@ -1483,6 +1990,12 @@ namespace GameLib
                     /// prod_id is the one returned by the store.
                     /// </summary>
                     public string prod_id;
+
+                    public GrowthPackageStatus(string pProductID)
+                    {
+                        cmd = CMD.get_upgrowth_package_status.ToString();
+                        prod_id = pProductID;
+                    }
                 }
 
 
@@ -1515,6 +2028,12 @@ namespace GameLib
                 {
                     /// <summary>  IAP 스토어 0: 없, 1:애플, 2:구글, 3:원스토어, 4:삼성, 5:네이버, 6:카카오, 7:페이스북, 8:미투솔루션 </summary>
                     public int store;
+
+                    public GetPayEventDatas(int pStore)
+                    {
+                        cmd = CMD.get_iap_acc_event.ToString();
+                        store = pStore;
+                    }
                 }
 
                 ///<summary> VIP 상점 상품 구매 </summary>
@@ -1582,6 +2101,19 @@ namespace GameLib
                     public string energy;
                     /// <summary> 프로필 수신 Y: 정상, N: 거부 </summary>
                     public string profile;
+
+                    public Apply(string pWhisp, string pNote, string pInvite, bool pNotice, bool pNight, bool pGift, bool pEnergy, bool pProfile)
+                    {
+                        cmd = CMD.set_config.ToString();
+                        whisp = pWhisp;
+                        note = pNote;
+                        invite = pInvite;
+                        notice = pNotice ? "Y" : "N";
+                        night = pNight ? "Y" : "N";
+                        gift = pGift ? "Y" : "N";
+                        energy = pEnergy ? "Y" : "N";
+                        profile = pProfile ? "Y" : "N";
+                    }
                 }
 
                 /// <summary>
@@ -1593,6 +2125,13 @@ namespace GameLib
                     public string account_type;
                     /// <summary> 계정 아이디(유니password 계정) </summary>
                     public string account_id;
+
+                    public RevokeAccount(string pAccountType, string pAccountID)
+                    {
+                        cmd = CMD.revoke_secede.ToString();
+                        account_type = pAccountType;
+                        account_id = pAccountID;
+                    }
                 }
 
                 /// <summary>
@@ -1602,6 +2141,12 @@ namespace GameLib
                 {
                     /// <summary> Y: 튜토리얼 종료, N: 새로 시작 </summary>
                     public string status;
+
+                    public ApplyTuto(string pStatus)
+                    {
+                        cmd = CMD.set_tutorial_status.ToString();
+                        status = pStatus;
+                    }
                 }
 
                 /// <summary>
@@ -1610,6 +2155,12 @@ namespace GameLib
                 public class Cupon : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string couponNum;
+
+                    public Cupon(string pCouponNum)
+                    {
+                        cmd = CMD.set_use_coupon.ToString();
+                        couponNum = pCouponNum;
+                    }
                 }
             }
             #endregion
@@ -1628,6 +2179,14 @@ namespace GameLib
                     public string photo;
                     /// <summary> 예쁜글 색상, 1,2,3,4 -&gt; 블루,그린,레드,골드 </summary>
                     public int color;
+
+                    public RegisterBoard(string pMessage, int pColor, UnityEngine.Texture2D pPhoto)
+                    {
+                        cmd = CMD.set_signboard.ToString();
+                        message = pMessage;
+                        color = pColor;
+                        photo = pPhoto != null ? System.Convert.ToBase64String(pPhoto.EncodeToJPG()) : null;
+                    }
                 }
                 /// <summary>
                 /// reason is a numeric code.
@@ -1655,6 +2214,14 @@ namespace GameLib
                     public string confirm;
                     /// <summary> 마스터가 선택한 카테고리 설정 값 </summary>
                     public int[] ctg;
+
+                    public Create(string pFamName, string pConfirm, int[] pCtg)
+                    {
+                        cmd = CMD.set_fam_establish.ToString();
+                        fam_nm = pFamName;
+                        confirm = pConfirm;
+                        ctg = pCtg;
+                    }
                 }
 
                 /// <summary>
@@ -1666,6 +2233,13 @@ namespace GameLib
                     public string fam_nm;
                     /// <summary> 패밀리 카테고리 10,20,30,40,50 </summary>
                     public int[] ctg;
+
+                    public Recommand(string pFamName, int[] pCtg)
+                    {
+                        cmd = CMD.get_fam_recommand.ToString();
+                        fam_nm = pFamName;
+                        ctg = pCtg;
+                    }
                 }
 
                 /// <summary>
@@ -1675,6 +2249,12 @@ namespace GameLib
                 {
                     /// <summary> 가입/탈퇴는 자기seq는 body에 넣지 않습니다. 재가입 대기 기간 동안은 fam이 정상 있음 </summary>
                     public int fam_seq;
+
+                    public ReqFamCommand(CMD pCmd, int pFamSeq)
+                    {
+                        cmd = pCmd.ToString();
+                        fam_seq = pFamSeq;
+                    }
                 }
 
                 /// <summary>
@@ -1688,6 +2268,14 @@ namespace GameLib
                     public string revoke;
                     /// <summary> 0:마스터, 1:운영보조, 2:운영자, 3:공격대, 4:방어대 </summary>
                     public int type;
+
+                    public ReqSetManager(long pManager, bool pRevoke, int pType)
+                    {
+                        cmd = CMD.set_fam_manager.ToString();
+                        manager = pManager;
+                        revoke = pRevoke ? "y" : "n";
+                        type = pType;
+                    }
                 }
 
                 /// <summary>
@@ -1697,6 +2285,12 @@ namespace GameLib
                 {
                     /// <summary> 마스터 위임할 user_seq, 로그인 유저가 마스터여야 함. </summary>
                     public long new_master;
+
+                    public ReqSetMaster(long pNewMaster)
+                    {
+                        cmd = CMD.set_fam_master.ToString();
+                        new_master = pNewMaster;
+                    }
                 }
 
                 /// <summary>
@@ -1706,6 +2300,12 @@ namespace GameLib
                 {
                     /// <summary> 가입/탈퇴는 자기seq는 body에 넣지 않습니다. </summary>
                     public long[] user_seqs;
+
+                    public ReqManage(CMD pCmd, long[] pUserSeqs)
+                    {
+                        cmd = pCmd.ToString();
+                        user_seqs = pUserSeqs;
+                    }
                 }
 
                 /// <summary>
@@ -1715,6 +2315,12 @@ namespace GameLib
                 {
                     /// <summary> 마스터가 선택한 카테고리 설정 값 </summary>
                     public int[] ctg;
+
+                    public ReqSetCtg(int[] pCtg)
+                    {
+                        cmd = CMD.set_fam_ctg.ToString();
+                        ctg = pCtg;
+                    }
                 }
 
                 public class ReqSetPassType : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -1738,6 +2344,12 @@ namespace GameLib
                 public class ReqSetNotice : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string notice;
+
+                    public ReqSetNotice(string pNotice)
+                    {
+                        cmd = CMD.set_fam_notice.ToString();
+                        notice = pNotice;
+                    }
                 }
 
                 /// <summary>
@@ -1746,6 +2358,12 @@ namespace GameLib
                 public class ReqInqueryStatus : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int day;
+
+                    public ReqInqueryStatus(CMD pCmd, int pDay)
+                    {
+                        cmd = pCmd.ToString();
+                        day = pDay;
+                    }
                 }
 
                 /// <summary>
@@ -1777,11 +2395,23 @@ namespace GameLib
                 public class ReqSupply : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string type;
+
+                    public ReqSupply(string pType)
+                    {
+                        cmd = CMD.set_fam_supply.ToString();
+                        type = pType;
+                    }
                 }
 
                 public class ReqInQuerySupply : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string type;
+
+                    public ReqInQuerySupply(string pType)
+                    {
+                        cmd = CMD.get_fam_supply.ToString();
+                        type = pType;
+                    }
                 }
 
                 /// <summary>
@@ -1792,6 +2422,13 @@ namespace GameLib
                     public int camp;
                     /// <summary> fam2fam 에서는 y 에서는 editor, ios, aos 등은 n로 </summary>
                     public string played;
+
+                    public ReqInQueryReady(int pCamp, string pPlayed)
+                    {
+                        cmd = CMD.set_fam_battle_ready.ToString();
+                        camp = pCamp;
+                        played = pPlayed;
+                    }
                 }
 
                 /// <summary>
@@ -1806,6 +2443,15 @@ namespace GameLib
                     public int xnpc;
                     /// <summary> 득점수 단위는 셀수 있는 최소 단위</summary>
                     public int score;
+
+                    public ReqBattleFinish(int pFBattleSeq, int pCamp, int pXNpc, int pScore)
+                    {
+                        cmd = CMD.set_fam_battle_done.ToString();
+                        fbattle_seq = pFBattleSeq;
+                        camp = pCamp;
+                        xnpc = pXNpc;
+                        score = pScore;
+                    }
                 }
 
                 /// <summary>
@@ -1815,6 +2461,12 @@ namespace GameLib
                 {
                     /// <summary> 변경할 마크 m1~m3 </summary>
                     public string mark;
+
+                    public ReqUpdateMark(string pMark)
+                    {
+                        cmd = CMD.set_fam_mark.ToString();
+                        mark = pMark;
+                    }
                 }
 
                 /// <summary>
@@ -1823,6 +2475,12 @@ namespace GameLib
                 public class ReqUpdateName : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string newFamName;
+
+                    public ReqUpdateName(string pNewFamName)
+                    {
+                        cmd = CMD.set_fam_name_modify.ToString();
+                        newFamName = pNewFamName;
+                    }
                 }
 
                 /// <summary>
@@ -1831,6 +2489,12 @@ namespace GameLib
                 public class ReqFamPost : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int last_seq;
+
+                    public ReqFamPost(int pLastSeq)
+                    {
+                        cmd = CMD.get_fam_board.ToString();
+                        last_seq = pLastSeq;
+                    }
                 }
 
 
@@ -1936,6 +2600,17 @@ namespace GameLib
                     public string period;
                     /// <summary> 아이템 메타 테이블 생성 방식으로 아이디 정함, 배틀파티 리셋: x2</summary>
                     public string item_id;
+
+                    public BUY(string pItemID, string pPeriod, int pItemType, int pPriceR, int pPriceD, long pFriendSeq)
+                    {
+                        cmd = CMD.set_item_purchase.ToString();
+                        item_id = pItemID;
+                        period = pPeriod;
+                        item_type = pItemType;
+                        price_r = pPriceR;
+                        price_d = pPriceD;
+                        friend_seq = pFriendSeq;
+                    }
                 }
 
 
@@ -1963,6 +2638,13 @@ namespace GameLib
                     public string prod_id;
                     /// <summary> 구매한 수량을 서버로 돌려줌  </summary>
                     public int qty;
+
+                    public PurchaseTicket(string pProductID, int pQty)
+                    {
+                        cmd = CMD.set_ticket_purchase.ToString();
+                        prod_id = pProductID;
+                        qty = pQty;
+                    }
                 }
             }
             #endregion
@@ -2001,16 +2683,37 @@ namespace GameLib
                     public string played;
                     public string hero_yn;
                     public long play_seq;
+
+                    public ReqScoreBattleDone(long pPlaySeq, string pPlayed, int pScore, string pHeroYN)
+                    {
+                        cmd = CMD.set_score_done.ToString();
+                        play_seq = pPlaySeq;
+                        played = pPlayed;
+                        score = pScore;
+                        hero_yn = pHeroYN;
+                    }
                 }
 
                 public class ReqScoreBattleCharge : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int charge_cnt;
+
+                    public ReqScoreBattleCharge(int pChargeCnt)
+                    {
+                        cmd = CMD.set_score_charge.ToString();
+                        charge_cnt = pChargeCnt;
+                    }
                 }
 
                 public class ReqScoreBattleRewardInfo : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string mode;
+
+                    public ReqScoreBattleRewardInfo(string pMode)
+                    {
+                        cmd = CMD.get_score_week_reward.ToString();
+                        mode = pMode;
+                    }
                 }
 
                 /// <summary>
@@ -2045,6 +2748,12 @@ namespace GameLib
                 {
                     /// <summary> 현재 진행중인 빙고게임 후보의 seq </summary>
                     public int member_seq;
+
+                    public VOTE(int pMemberSeq)
+                    {
+                        cmd = CMD.set_plans_vote.ToString();
+                        member_seq = pMemberSeq;
+                    }
                 }
             }
             #endregion
@@ -2062,6 +2771,13 @@ namespace GameLib
                     public int page;
                     /// <summary> fashionmob, fashionknight 조회 종류  </summary>
                     public string flag;
+
+                    public InqueryFashionRanker(int pPage, string pFlag)
+                    {
+                        cmd = CMD.get_fashion_list.ToString();
+                        page = pPage;
+                        flag = pFlag;
+                    }
                 }
 
                 /// <summary> 플래시몹 참여 </summary>
@@ -2069,6 +2785,12 @@ namespace GameLib
                 {
                     ///<summary> 현재 착용중인 모두의 코스튬 </summary>
                     public string[] costume_ids;
+
+                    public ReqFashionEnter(string[] pCostumeIDs)
+                    {
+                        cmd = CMD.set_fashion_enter.ToString();
+                        costume_ids = pCostumeIDs;
+                    }
                 }
 
                 /// <summary> 유저 투표 </summary>
@@ -2077,6 +2799,13 @@ namespace GameLib
                     //해당 유저 고유번호
                     public long to_user;
                     public long no_user;
+
+                    public ReqVoteUser(long pToUser, long pNoUser)
+                    {
+                        cmd = CMD.set_fashion_vote.ToString();
+                        to_user = pToUser;
+                        no_user = pNoUser;
+                    }
                 }
 
 
@@ -2087,6 +2816,12 @@ namespace GameLib
                 {
                     /// <summary> 연속으로 몇번연속 달성했는지 before 1주일전, 2주일전 </summary>
                     public int week;
+
+                    public InqueryFashionistas(int pWeek)
+                    {
+                        cmd = CMD.get_fashion_best_costume.ToString();
+                        week = pWeek;
+                    }
                 }
 
                 /// <summary> 플래시몹 참여자정보 조회 </summary>
@@ -2094,6 +2829,12 @@ namespace GameLib
                 {
                     /// <summary> 참여한 정보를 확인할 user seq </summary>
                     public long to_user_seq;
+
+                    public InqueryJoinedFashion(long pToUserSeq)
+                    {
+                        cmd = CMD.get_fashion_dress.ToString();
+                        to_user_seq = pToUserSeq;
+                    }
                 }
 
                 /// <summary>
@@ -2103,6 +2844,12 @@ namespace GameLib
                 {
                     /// <summary>보상번호  1, 2, 3 중에 하나</summary>
                     public int reward_num;
+
+                    public ReqGetFashionReward(int pRewardNum)
+                    {
+                        cmd = CMD.set_fashion_reward.ToString();
+                        reward_num = pRewardNum;
+                    }
                 }
             }
             #endregion
@@ -2122,12 +2869,26 @@ namespace GameLib
                     public long to_user_seq;
                     public int loc_x;
                     public int loc_y;
+
+                    public InqueryGardenStatus(long pToUserSeq, int pX = -1, int pY = -1)
+                    {
+                        cmd = CMD.get_garden_product_list.ToString();
+                        to_user_seq = pToUserSeq;
+                        loc_x = pX;
+                        loc_y = pY;
+                    }
                 }
 
                 public class InqueryGardenFriends : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     //mentor
                     public string flag;
+
+                    public InqueryGardenFriends(string pFlag)
+                    {
+                        cmd = CMD.get_garden_friend_list.ToString();
+                        flag = pFlag;
+                    }
                 }
 
                 /// <summary> 악세사리 구매 </summary>
@@ -2147,6 +2908,18 @@ namespace GameLib
                     public int height;
                     /// <summary> 현재 요청한 악세사리 아이템 ID </summary>
                     public string acc_id;
+
+                    public ReqBuyAccessory(string pAccID, int pPriceR, int pPriceD, int pX, int pY, int pWidth, int pHeight)
+                    {
+                        cmd = CMD.set_garden_put_acc.ToString();
+                        acc_id = pAccID;
+                        price_r = pPriceR;
+                        price_d = pPriceD;
+                        loc_x = pX;
+                        loc_y = pY;
+                        width = pWidth;
+                        height = pHeight;
+                    }
                 }
 
                 /// <summary> 수확하기 -> 단품 수확 </summary>
@@ -2154,6 +2927,12 @@ namespace GameLib
                 {
                     /// <summary> 수확할 품목 seq </summary>
                     public int product_seq;
+
+                    public ReqGardenHarvest(int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_harvest.ToString();
+                        product_seq = pProductSeq;
+                    }
                 }
 
                 /// <summary> 수확하기 -> 3단 수확 </summary>
@@ -2161,6 +2940,12 @@ namespace GameLib
                 {
                     /// <summary> 수확할 품목 seq </summary>
                     public int product_seq;
+
+                    public ReqGardenHarvestFunc(int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_acc_ex_reward.ToString();
+                        product_seq = pProductSeq;
+                    }
                 }
 
                 /// <summary> 일손돕기! </summary>
@@ -2171,6 +2956,13 @@ namespace GameLib
                     /// <summary> 수확할 품목 seq </summary>
                     public int product_seq;
 
+
+                    public ReqGardenHelp(long pFriendSeq, int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_help.ToString();
+                        friend_seq = pFriendSeq;
+                        product_seq = pProductSeq;
+                    }
                 }
 
                 /// <summary> 꽃 판매하기 </summary>
@@ -2180,6 +2972,13 @@ namespace GameLib
                     public string acc_id;
                     /// <summary> 판매할 수량 </summary>
                     public int amount;
+
+                    public ReqSellFlower(string pAccID, int pAmount)
+                    {
+                        cmd = CMD.set_garden_acc_sell.ToString();
+                        acc_id = pAccID;
+                        amount = pAmount;
+                    }
                 }
 
                 /// <summary> 품목에 비료주기( 단품 일반 비료주기) </summary>
@@ -2190,6 +2989,13 @@ namespace GameLib
 
                     /// <summary> 보상의 정원 아이템 seq, array </summary>
                     public int[] product_seqs;
+
+                    public ReqSetFertilizer(int[] pProductSeqs, int pFertilizer)
+                    {
+                        cmd = CMD.set_garden_put_fertilizer.ToString();
+                        product_seqs = pProductSeqs;
+                        fertilizer = pFertilizer;
+                    }
                 }
 
                 /// <summary> 식재 이동 보석함으로 이동 또는 판매하기</summary>
@@ -2197,6 +3003,12 @@ namespace GameLib
                 {
                     /// <summary> 보상의 정원 아이템 seq, </summary>
                     public int product_seq;
+
+                    public ReqRemoveItem(int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_product_remove.ToString();
+                        product_seq = pProductSeq;
+                    }
                 }
 
                 /// <summary> 정원 개간 </summary>
@@ -2206,6 +3018,13 @@ namespace GameLib
                     public int loc_x;
                     /// <summary> 개간할 지점 y</summary>
                     public int loc_y;
+
+                    public ReqGardenOpen(int pX, int pY)
+                    {
+                        cmd = CMD.set_garden_open_garden.ToString();
+                        loc_x = pX;
+                        loc_y = pY;
+                    }
                 }
 
                 /// <summary> 품목에 양분주기 ( 다중 일반 비료주기) </summary>
@@ -2219,6 +3038,15 @@ namespace GameLib
                     public int price_d;
                     /// <summary> 보상의 정원 아이템 seq, </summary>
                     public int[] product_seqs;
+
+                    public ReqSetNutrient(int[] pProductSeqs, int pTonic, int pPriceR, int pPriceD)
+                    {
+                        cmd = CMD.set_garden_put_tonic.ToString();
+                        product_seqs = pProductSeqs;
+                        tonic = pTonic;
+                        price_r = pPriceR;
+                        price_d = pPriceD;
+                    }
                 }
 
                 /// <summary> 식재 위치 변경 or 악세서리 위치 변경 </summary>
@@ -2232,6 +3060,15 @@ namespace GameLib
                     public int loc_y;
                     //pin id(딸기, 사과... ) or accssory id(꽃, 꽃장식 ...)
                     public string acc_id;
+
+                    public ReqItemChangePosition(int pProductSeq, string pAccID, int pX, int pY)
+                    {
+                        cmd = CMD.set_garden_change_location.ToString();
+                        product_seq = pProductSeq;
+                        acc_id = pAccID;
+                        loc_x = pX;
+                        loc_y = pY;
+                    }
                 }
 
                 /// <summary> 악세사리보관함으로  </summary>
@@ -2239,6 +3076,12 @@ namespace GameLib
                 {
                     /// <summary> 보상의 정원 아이템 seq </summary>
                     public int product_seq;
+
+                    public ReqAccToBox(int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_acc_to_box.ToString();
+                        product_seq = pProductSeq;
+                    }
                 }
 
                 /// <summary> 악세사리 식재([꽃] 배치해주세요) </summary>
@@ -2250,6 +3093,14 @@ namespace GameLib
                     public int loc_x;
                     /// <summary> y 식재할 좌표, 1부터 </summary>
                     public int loc_y;
+
+                    public ReqAccToTile(string pAccID, int pX, int pY)
+                    {
+                        cmd = CMD.set_garden_acc_to_tile.ToString();
+                        acc_id = pAccID;
+                        loc_x = pX;
+                        loc_y = pY;
+                    }
                 }
 
                 /// <summary> 커플정원 조회하기 </summary>
@@ -2257,6 +3108,13 @@ namespace GameLib
                 {
                     public int loc_x;
                     public int loc_y;
+
+                    public InqueryCoupleGardenStatus(int pX, int pY)
+                    {
+                        cmd = CMD.get_garden_couple_product_list.ToString();
+                        loc_x = pX;
+                        loc_y = pY;
+                    }
                 }
 
                 /// <summary> 품목에 비료주기( 단품 일반 비료주기) </summary>
@@ -2267,12 +3125,25 @@ namespace GameLib
 
                     /// <summary> 보상의 정원 아이템 seq, array </summary>
                     public int[] product_seqs;
+
+                    public ReqCoupleSetFertilizer(int pFertilizer, int[] pProductSeqs)
+                    {
+                        cmd = CMD.set_garden_couple_put_fertilizer.ToString();
+                        fertilizer = pFertilizer;
+                        product_seqs = pProductSeqs;
+                    }
                 }
 
                 /// <summary> 쿠폰 단품 일손돕기! (커플)</summary>
                 public class ReqGardenHelped : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int product_seq;
+
+                    public ReqGardenHelped(int pProductSeq)
+                    {
+                        cmd = CMD.set_garden_use_help.ToString();
+                        product_seq = pProductSeq;
+                    }
                 }
             }
             #endregion
@@ -2299,6 +3170,17 @@ namespace GameLib
                     /// <summary> e포인트 금액 </summary>
                     public int price_d;
 
+
+                    public InquerySetDecoChange(DecoShopParam pParam, string pOwnsDecoId, int pCouponSeq, int pPriceR, int pPriceD)
+                    {
+                        cmd = CMD.set_deco_change.ToString();
+                        parts = pParam.parts;
+                        deco_id = pParam.deco_id;
+                        owns_deco_id = pOwnsDecoId;
+                        coupon_seq = pCouponSeq;
+                        price_r = pPriceR;
+                        price_d = pPriceD;
+                    }
                 }
 
 
@@ -2334,11 +3216,23 @@ namespace GameLib
                 public class InquerySetDecoSpecial : NetMsgReq.NetMsgCmdBlock
                 {
                     public string nice_s;
+
+                    public InquerySetDecoSpecial(string pNiceS)
+                    {
+                        cmd = CMD.set_deco_special.ToString();
+                        nice_s = pNiceS;
+                    }
                 }
 
                 public class InquerySetDecoScore : NetMsgReq.NetMsgCmdBlock
                 {
                     public string score_m;
+
+                    public InquerySetDecoScore(string pScoreMode)
+                    {
+                        cmd = CMD.set_deco_score_mark.ToString();
+                        score_m = pScoreMode;
+                    }
                 }
             }
             #endregion
@@ -2353,6 +3247,13 @@ namespace GameLib
                 {
                     public string type;
                     public int to;
+
+                    public InquerySetCrownUP(CrownHelper.CrownType pType, int pTo)
+                    {
+                        cmd = CMD.set_cr_up.ToString();
+                        type = pType.ToString();
+                        to = pTo;
+                    }
                 }
             }
             #endregion
@@ -2366,6 +3267,12 @@ namespace GameLib
                 public class ReqEventStoryInfo : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int episode;
+
+                    public ReqEventStoryInfo(int pEpisode)
+                    {
+                        cmd = CMD.get_estory_records.ToString();
+                        episode = pEpisode;
+                    }
                 }
 
                 public class ReqEventStoryFriends : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2392,6 +3299,18 @@ namespace GameLib
                     public int stage;
                     public long friend_seq1;
                     public long friend_seq2;
+
+                    public ReqEventStoryReady(int pEpisode, int pStage, string pMode, string pPlayed, long pFriendSeq1, long pFriendSeq2, string pAutoYN)
+                    {
+                        cmd = CMD.set_estory_ready.ToString();
+                        episode = pEpisode;
+                        stage = pStage;
+                        mode = pMode;
+                        played = pPlayed;
+                        friend_seq1 = pFriendSeq1;
+                        friend_seq2 = pFriendSeq2;
+                        auto_yn = pAutoYN;
+                    }
                 }
 
                 /// <summary>
@@ -2409,27 +3328,66 @@ namespace GameLib
                     public int npc1_s;
                     public int npc2_s;
                     public int npc3_s;
+
+                    public ReqEventStoryClear(int pPlaySeq, string pPlayed, string pIsDone, int pUser1, int pUser2, int pUser3, int pNpc1, int pNpc2, int pNpc3)
+                    {
+                        cmd = CMD.set_estory_done.ToString();
+                        play_seq = pPlaySeq;
+                        played = pPlayed;
+                        is_done = pIsDone;
+                        user1_s = pUser1;
+                        user2_s = pUser2;
+                        user3_s = pUser3;
+                        npc1_s = pNpc1;
+                        npc2_s = pNpc2;
+                        npc3_s = pNpc3;
+                    }
                 }
 
                 public class ReqEventStoryRetry : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int play_seq;
+
+                    public ReqEventStoryRetry(int pPlaySeq)
+                    {
+                        cmd = CMD.set_estory_retry.ToString();
+                        play_seq = pPlaySeq;
+                    }
                 }
 
                 public class ReqEventStoryFriendsReset : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int price_r;
+
+                    public ReqEventStoryFriendsReset(int pPriceR)
+                    {
+                        cmd = CMD.set_estory_friends_reset.ToString();
+                        price_r = pPriceR;
+                    }
                 }
 
                 public class ReqEventStoryStorePurchase : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string prod_id;
                     public int episode;
+
+                    public ReqEventStoryStorePurchase(int pEpisode, string pProductID)
+                    {
+                        cmd = CMD.set_estory_store_purchase.ToString();
+                        episode = pEpisode;
+                        prod_id = pProductID;
+                    }
                 }
 
                 public class ReqEventStoryStoreList : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int episode;
+
+                    public ReqEventStoryStoreList(int pEpisode)
+                    {
+                        cmd = CMD.get_estory_store_list.ToString();
+                        episode = pEpisode;
+                    }
                 }
             }
             #endregion
@@ -2443,6 +3401,12 @@ namespace GameLib
                 public class ReqGmTournamentRankList : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public int page;
+
+                    public ReqGmTournamentRankList(int pPage)
+                    {
+                        cmd = CMD.get_tourn_rank_list.ToString();
+                        page = pPage;
+                    }
                 }
             }
             #endregion
@@ -2473,6 +3437,19 @@ namespace GameLib
                     public int price;
                     /// <summary> 모드</summary>
                     public int mode;
+
+                    public Create(string pUtournName, int pMode, string pTeam, string pApplyGrade, string pPassword, string pRewardNo, string pMonetary, int pPrice)
+                    {
+                        cmd = CMD.set_utourn_create.ToString();
+                        utourn_name = pUtournName;
+                        mode = pMode;
+                        team = pTeam;
+                        apply_grade = pApplyGrade;
+                        password = pPassword;
+                        reward_no = pRewardNo;
+                        monetary = pMonetary;
+                        price = pPrice;
+                    }
                 }
 
                 public class ReqUserTournamentEnter : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2481,6 +3458,13 @@ namespace GameLib
                     public int utourn_id;
                     /// <summary> CreateUserTournament에서 적용했던 비밀 번호 </summary>
                     public string password;
+
+                    public ReqUserTournamentEnter(int pUtournID, string pPassword)
+                    {
+                        cmd = CMD.get_utourn_status.ToString();
+                        utourn_id = pUtournID;
+                        password = pPassword;
+                    }
                 }
 
                 /// <summary>
@@ -2492,12 +3476,25 @@ namespace GameLib
                     public int utourn_id;
                     /// <summary> page : 1 ( 1 : 1~10, 2 : 11~20) </summary>
                     public int page;
+
+                    public ReqUserTournamentRankList(int pUtournID, int pPage)
+                    {
+                        cmd = CMD.get_utourn_rank_list.ToString();
+                        utourn_id = pUtournID;
+                        page = pPage;
+                    }
                 }
 
                 public class ReqUserTournamentForceStart : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 유저 토너먼트 Seq </summary>
                     public int utourn_id;
+
+                    public ReqUserTournamentForceStart(int pUtournID)
+                    {
+                        cmd = CMD.set_utourn_force_start.ToString();
+                        utourn_id = pUtournID;
+                    }
                 }
 
                 public class ReqUserTournamentRecommendList : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2506,6 +3503,13 @@ namespace GameLib
                     public int utourn_id;
                     /// <summary> 추천 탭 구분 (1: 내가 추천, 2: 나를 추천) </summary>
                     public int tab;
+
+                    public ReqUserTournamentRecommendList(int pUtournID, int pTab)
+                    {
+                        cmd = CMD.get_utourn_recommend_list.ToString();
+                        utourn_id = pUtournID;
+                        tab = pTab;
+                    }
                 }
 
                 public class ReqUserTournamentInvite : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2514,6 +3518,13 @@ namespace GameLib
                     public int utourn_id;
                     /// <summary> 초대할 유저 Seq </summary>
                     public long user_seq;
+
+                    public ReqUserTournamentInvite(long pUserSeq, int pUtournID)
+                    {
+                        cmd = CMD.set_utourn_invite.ToString();
+                        user_seq = pUserSeq;
+                        utourn_id = pUtournID;
+                    }
                 }
 
                 public class ReqUserTournamentJoin : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2522,18 +3533,37 @@ namespace GameLib
                     public int utourn_id;
                     /// <summary> 비밀 번호 </summary>
                     public string password;
+
+                    public ReqUserTournamentJoin(int pUtournID, string pPassword)
+                    {
+                        cmd = CMD.set_utourn_join.ToString();
+                        utourn_id = pUtournID;
+                        password = pPassword;
+                    }
                 }
 
                 public class ReqGetUserTournamentReward : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 유저 토너먼트 Seq </summary>
                     public int utourn_id;
+
+                    public ReqGetUserTournamentReward(int pUtournID)
+                    {
+                        cmd = CMD.set_utourn_reward.ToString();
+                        utourn_id = pUtournID;
+                    }
                 }
 
                 public class ReqUserTournamentLeave : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 유저 토너먼트 Seq </summary>
                     public int utourn_id;
+
+                    public ReqUserTournamentLeave(int pUtournID)
+                    {
+                        cmd = CMD.set_utourn_leave.ToString();
+                        utourn_id = pUtournID;
+                    }
                 }
             }
             #endregion
@@ -2549,6 +3579,12 @@ namespace GameLib
                 {
                     /// <summary> 룰렛 구분은 이벤트에서  json에 넘어옴 </summary>
                     public string roulette_id;
+
+                    public RouletteResult(string pRouletteId)
+                    {
+                        cmd = CMD.set_roulette_play.ToString();
+                        roulette_id = pRouletteId;
+                    }
                 }
 
                 public class GetRouletteAccuReward : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2556,6 +3592,13 @@ namespace GameLib
                     /// <summary> 룰렛 종류 </summary>
                     public string roulette_id;
                     public int reward_no;
+
+                    public GetRouletteAccuReward(string pRouletteId, int pRewardNo)
+                    {
+                        cmd = CMD.set_roulette_accu_reward.ToString();
+                        roulette_id = pRouletteId;
+                        reward_no = pRewardNo;
+                    }
                 }
             }
             #endregion
@@ -2572,6 +3615,13 @@ namespace GameLib
                     public string cur_nick;
                     /// <summary> 업데이트 요청하는 닉네임 </summary>
                     public string nick;
+
+                    public CoupleNickName(string pCurNick, string pNick)
+                    {
+                        cmd = CMD.set_couple_nickname.ToString();
+                        cur_nick = pCurNick;
+                        nick = pNick;
+                    }
                 }
 
                 /// <summary>
@@ -2632,6 +3682,13 @@ namespace GameLib
                     public string category;
                     /// <summary> 2 (한번에 표시하는 페이지 mobile 9 desktop 12) </summary>
                     public int page;
+
+                    public CoupleStorage(string pCategory, int pPage)
+                    {
+                        cmd = CMD.get_couple_inven_list.ToString();
+                        category = pCategory;
+                        page = pPage;
+                    }
                 }
 
                 public class CoupleItemSell : NetMsgReq.NetMsgCmdBlock
@@ -2640,6 +3697,13 @@ namespace GameLib
                     public string item_id;
                     /// <summary>   1 </summary>
                     public int cnt;
+
+                    public CoupleItemSell(string pItemID, int pCnt)
+                    {
+                        cmd = CMD.set_couple_item_sell.ToString();
+                        item_id = pItemID;
+                        cnt = pCnt;
+                    }
                 }
 
                 /// <summary>
@@ -2655,6 +3719,15 @@ namespace GameLib
                     public int price;
                     /// <summary> 착용 총수, 단품 강화시 -1로 나감 </summary>
                     public int cnt;
+
+                    public CoupleItemUpgrade(string pItemID, string pMonetary, int pPrice, int pCnt)
+                    {
+                        cmd = CMD.set_couple_item_upgrade.ToString();
+                        item_id = pItemID;
+                        monetary = pMonetary;
+                        price = pPrice;
+                        cnt = pCnt;
+                    }
                 }
 
                 /// <summary> 제철 반지 </summary>
@@ -2662,6 +3735,12 @@ namespace GameLib
                 {
                     /// <summary> 남자반지 m_season001, 여자반지 w_season001 </summary>
                     public string ring_id;
+
+                    public ReqPurchaseCoupleSpecialRing(string pRingID)
+                    {
+                        cmd = CMD.set_make_special_couple_ring.ToString();
+                        ring_id = pRingID;
+                    }
                 }
 
 
@@ -2677,6 +3756,14 @@ namespace GameLib
                     public string order;
                     /// <summary> 0(최초)~ 999 순환 </summary>
                     public int page;
+
+                    public ReqGetCoupleBankBookHistory(string pSex, string pOrder, int pPage)
+                    {
+                        cmd = CMD.get_couple_monetary_history.ToString();
+                        sex = pSex;
+                        order = pOrder;
+                        page = pPage;
+                    }
                 }
             }
             #endregion
@@ -2709,6 +3796,31 @@ namespace GameLib
 
                     /// <summary> 월드게임 공통 </summary>
                     public long user_seq;
+
+                    public ReqWorldGameEnter()
+                    {
+                        cmd = CMD.wg_enter.ToString();
+                        device = UnityEngine.SystemInfo.deviceModel;
+                        os_ver = UnityEngine.SystemInfo.operatingSystem;
+                        os = (int)BuildConfiguration.BUILD_TARGET_OS;
+                        iap_store = (int)BuildConfiguration.BUILD_TARGET_STORE;
+                        uuid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+                        user_seq = NetManager.user.user_seq;
+                    }
+                }
+            }
+            #endregion
+
+            #region ReqStructCheck
+            // Written for NetManager.12.cs's Id_exist, whose reply is read for "exists".
+            public class ReqStructCheck : NetMsg.NetMsgReq
+            {
+                public class DateUserExsist : NetMsg.NetMsgReq.NetMsgCmdBlock
+                {
+                    public DateUserExsist()
+                    {
+                        cmd = CMD.get_date_user_info.ToString();
+                    }
                 }
             }
             #endregion

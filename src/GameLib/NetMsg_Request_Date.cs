@@ -12,6 +12,12 @@ namespace GameLib
             {
                 /// <summary> 데이트 정보를 읽어들일 리스트의 시퀀스 </summary>
                 public long date_user_seq;
+
+                public GetDateUserInfo(long pDateUserSeq)
+                {
+                    cmd = CMD.get_date_user_info.ToString();
+                    date_user_seq = pDateUserSeq;
+                }
             }
 
             /// <summary> 데이트 상점 아이템 구입 </summary>
@@ -48,6 +54,13 @@ namespace GameLib
 
                 /// <summary> 파일 base64 문자열 </summary>
                 public string photo;
+
+                public SetDatePhoto(UnityEngine.Texture2D pTex)
+                {
+                    cmd = CMD.set_date_photo.ToString();
+                    content_type = "image/jpeg";
+                    photo = System.Convert.ToBase64String(pTex.EncodeToJPG());
+                }
             }
 
             /// <summary> 유효하지 않은 데이트 명단 신고하기 </summary>
@@ -61,6 +74,14 @@ namespace GameLib
                 public string msg;
                 /// <summary> 신고 사유  </summary>
                 public int reason;
+
+                public SetDateReport(long pUserSeq, string pUrl, int pReason)
+                {
+                    cmd = CMD.set_date_photo_report.ToString();
+                    own_user_seq = pUserSeq;
+                    url = pUrl;
+                    reason = pReason;
+                }
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DanceSelection;
 namespace GameLib
 {
 	[Serializable]

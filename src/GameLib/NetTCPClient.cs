@@ -162,6 +162,9 @@ namespace GameLib
 				
 				NetState netState = new NetState();
 				netState.callback = pCallback;				
+				netState.CreateSocket();
+				netState.recieveBuffer = new byte[NetState.MAX_RECIEVE_BUFFER_LENGTH];
+				netState.recievePacketData = new byte[NetState.MAX_RECIEVE_PACKET_LENGTH];
 				
 				//通信先の情報を取得
 				netState.asyncResult = netState.socket.BeginConnect(DynamicEnvironment.NowGameServer.host , DynamicEnvironment.NowGameServer.PortCharacterServer(),
@@ -182,7 +185,8 @@ namespace GameLib
 							socketAsyncEventArgs.SetBuffer(sendBuffer, 0, sendBuffer.Length);
 							
 							//送信開始
-							if(netState.socket.SendAsync(socketAsyncEventArgs) == false)
+							// false means the send finished at once; only a failed one ends the exchange.
+							if(netState.socket.SendAsync(socketAsyncEventArgs) == false && socketAsyncEventArgs.SocketError != SocketError.Success)
 							{
 								netState.Dispose();
 								netState = null;
@@ -251,12 +255,12 @@ namespace GameLib
 				)
 				{
 					/* ヘッダー */
-					if(HEADER[0].Equals(netstate.recieveBuffer[0]) && HEADER[1].Equals(netstate.recieveBuffer[1]))
+					if(HEADER[0].Equals(netstate.recievePacketData[0]) && HEADER[1].Equals(netstate.recievePacketData[1]))
 					{
 						// ネットの"NA"
 						byte[] datalenBytes = new byte[NetState.DATALEN_LENGTH]; // 送信情報のLength保持用バッファー						
 						Buffer.BlockCopy( // コピー
-							netstate.recieveBuffer, NetState.HEADER_LENGTH,
+							netstate.recievePacketData, NetState.HEADER_LENGTH,
 							datalenBytes, 0,
 							NetState.DATALEN_LENGTH );
 						if( BitConverter.IsLittleEndian )	Array.Reverse( datalenBytes );				

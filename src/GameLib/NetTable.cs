@@ -326,7 +326,7 @@ namespace GameLib
         {
             systemTextList = new Dictionary<string, string>();
 
-			GameDataTable lvTable = ResourceManager.LoadResourceGameTable("language_kr_system");
+			TextAsset lvTable = ResourceManager.LoadResourceGameTable("language_kr_system");
             List<SystemTextParam> lvDatas = new List<SystemTextParam>(NJson.Decode<SystemTextParam[]>(lvTable.text));
 
             for (int i = 0; i < lvDatas.Count; i++)

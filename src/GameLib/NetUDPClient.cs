@@ -25,8 +25,8 @@ namespace GameLib
         public class NetUDPAsyncObject
         {
             public const int MAX_BUFFER_SIZE = 1024;
-            public byte[] recvBuffer;
-            public byte[] storeBuffer;
+            public byte[] recvBuffer = new byte[MAX_BUFFER_SIZE];
+            public byte[] storeBuffer = new byte[MAX_BUFFER_SIZE];
             public int storedBufferLength = 0;
             public void MoveToStore(int pSize)
             {

@@ -14,5 +14,12 @@ namespace GameLib
 		public long user_seq;
 		public long ID;
 		public IPEndPoint ep;
+
+		public NetUser(long pUserSeq, IPEndPoint pEndPoint, bool pIsKeepAlive)
+		{
+			user_seq = pUserSeq;
+			ep = pEndPoint;
+			isKeepAlive = pIsKeepAlive;
+		}
 	}
 }

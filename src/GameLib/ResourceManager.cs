@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using PopUpFirebase;
 using UnityEngine;
 
 namespace GameLib

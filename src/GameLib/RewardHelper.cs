@@ -1,4 +1,3 @@
-using co.wasabi.studio;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using NetData;
-using Util;
+using static GameLib.NetData;
 
 namespace GameLib
 {

@@ -44,7 +44,7 @@ namespace GameLib
         public List<Dialogue> dialouge = new List<Dialogue>();
     }
 
-    public class ScriptableData
+    namespace ScriptableData
     {
         [Serializable]
         public class GuideInfo

@@ -37,7 +37,7 @@ namespace GameLib
 
         public abstract void OnEnter();
         public abstract void OnLeave();
-        public abstract IEnumerator OnUpdate();
+        public virtual IEnumerator OnUpdate() { yield break; }
 
         public virtual void OnPrevLeave(System.Action onCallBack = null)
         {

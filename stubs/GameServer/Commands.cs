@@ -1,0 +1,272 @@
+// Stand-in for the game's servers: TCP command handlers of the login path and of the state the lobby
+// reads. One handler per command, named as the command; each reads or changes the account store.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public sealed partial class Server
+    {
+        // ---- sign-in ---------------------------------------------------------------------------
+
+        /// <summary>The platform account named by the block (made earlier by account.php).</summary>
+        Account Named(Call c) { return FindAccount(c.Int("account_type"), c.Str("account_id")); }
+
+        /// <summary>The named account, checked against the auth that account.php handed out.</summary>
+        Account Authorized(Call c)
+        {
+            Account a = Named(c);
+            if (a == null) throw new Fail(Err.ACCOUNT_MISSING);
+            if (a.auth != (c.Str("auth") ?? "")) throw new Fail(Err.TOKEN_MISSING);
+            return a;
+        }
+
+        bool Blocked(Account a) { return a.block_reason != null && Now >= a.block_fr && Now < a.block_to; }
+
+        /// <summary>The user record the client keeps (NetData.User fields).</summary>
+        Obj UserObj(Account a)
+        {
+            return new Obj
+            {
+                ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
+                ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
+                ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = new Obj(),
+            };
+        }
+
+        Obj SignIn(Call c, Account a)
+        {
+            a.token = NewKey(16);
+            a.ka = NewKey(8);
+            a.login_at = Now;
+            c.Acc = a;
+            return UserObj(a);
+        }
+
+        [Tcp(NoToken = true)]
+        Obj account_exists(Call c)
+        {
+            Account a = Named(c);
+            return new Obj { ["exists"] = a != null && a.HasCharacter };
+        }
+
+        [Tcp(NoToken = true)]
+        Obj get_block_info(Call c)
+        {
+            Account a = Named(c) ?? throw new Fail(Err.ACCOUNT_MISSING);
+            return new Obj { ["block_yn"] = Blocked(a) ? "y" : "n", ["reason"] = a.block_reason ?? "", ["fr_dt"] = a.block_fr, ["to_dt"] = a.block_to };
+        }
+
+        [Tcp(NoToken = true)]
+        Obj signin(Call c)
+        {
+            Account a = Authorized(c);
+            if (!a.HasCharacter) throw new Fail(Err.ACCOUNT_MISSING);
+            if (Blocked(a)) throw new Fail(Err.ACCOUNT_BANNED);
+            return SignIn(c, a);
+        }
+
+        [Tcp(NoToken = true)]
+        Obj signup(Call c)
+        {
+            Account a = Authorized(c);
+            if (a.HasCharacter) throw new Fail(Err.ACCOUNT_DUPLICATE);
+            string nick = c.Need("nickname").Trim();
+            if (nick.Any(char.IsWhiteSpace)) throw new Fail(Err.NICKNAME_SPACE);
+            if (FindByNick(nick) != null) throw new Fail(Err.NICKNAME_DUPLICATE);
+            MakeCharacter(a, nick, c.Need("sex"));
+            Log("new character {0} '{1}' ({2})", a.seq, a.nick, a.sex);
+            return SignIn(c, a);
+        }
+
+        [Tcp]
+        Obj set_signout(Call c)
+        {
+            c.Acc.token = null;
+            return null;
+        }
+
+        [Tcp]
+        Obj set_rcmd(Call c)
+        {
+            Account r = FindByNick(c.Need("rcmd_nick")) ?? throw new Fail(Err.RECOMMENDER_NOT_FOUND);
+            if (r == c.Acc || c.Acc.rcmd_seq != 0) throw new Fail(Err.RECOMMENDER_NOT_FOUND1);
+            c.Acc.rcmd_seq = r.seq;
+            return null;
+        }
+
+        // ---- user state ------------------------------------------------------------------------
+
+        [Tcp] Obj get_user_account(Call c) { return UserObj(c.Acc); }
+
+        [Tcp]
+        Obj get_user_monetary(Call c)
+        {
+            var o = new Obj();
+            foreach (var kv in c.Acc.money) o[kv.Key] = kv.Value;
+            return o;
+        }
+
+        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["ruby"] = Money(c.Acc, "rb"), ["ruby_free"] = 0 }; }
+
+        [Tcp]
+        Obj get_user_energy(Call c)
+        {
+            int next = RefillEnergy(c.Acc);
+            return new Obj { ["energy"] = c.Acc.energy, ["max_energy"] = Options.MaxEnergy, ["next_energy_remain_sec"] = next };
+        }
+
+        /// <summary>VIP state; the perks come from the data's vipCondition row of the account's VIP level.</summary>
+        [Tcp]
+        Obj get_vip(Call c)
+        {
+            var row = TableRows("vipCondition").FirstOrDefault(r => r.ContainsKey("vip") && r["vip"].ToString() == c.Acc.vip.ToString());
+            Func<string, int> perk = k => row != null && row.ContainsKey(k) ? int.Parse(row[k].ToString()) : 0;
+            return new Obj
+            {
+                ["vip_title"] = "n", ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
+                ["cody"] = perk("cody_slot"), ["friend"] = 0, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
+                ["nick_color"] = perk("nick_color"),
+            };
+        }
+
+        [Tcp] Obj get_tutorial_status(Call c) { return new Obj { ["status"] = c.Acc.tutorial }; }
+
+        [Tcp]
+        Obj set_tutorial_status(Call c)
+        {
+            string status = c.Need("status");
+            if (status.Length != 12 || status.Any(ch => ch != 'y' && ch != 'n')) throw new Fail(Err.FIELD_MISSING);
+            c.Acc.tutorial = status;
+            return new Obj { ["status"] = status };
+        }
+
+        [Tcp] Obj get_costume_wearing(Call c) { return Fields(c.Acc.wearing); }
+
+        static Obj Fields<T>(Dictionary<string, T> d)
+        {
+            var o = new Obj();
+            foreach (var kv in d) o[kv.Key] = kv.Value;
+            return o;
+        }
+
+        // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
+        [Tcp] Obj get_costume_list(Call c) { return new Obj { ["costume_list"] = new object[0] }; }
+        [Tcp] Obj get_item_list(Call c) { return new Obj { ["item_list"] = new object[0] }; }
+        [Tcp] Obj get_cody_list(Call c) { return new Obj { ["cody_list"] = new object[0] }; }
+        [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
+        [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
+        [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
+        [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
+        [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
+        [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
+        [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
+
+        [Tcp]
+        Obj get_garden_product_list(Call c)
+        {
+            long owner = c.Long("to_user_seq");
+            return new Obj
+            {
+                ["product_list"] = new object[0], ["couple_visit"] = "n",
+                ["my_garden"] = owner <= 0 || owner == c.Acc.seq ? "y" : "n", ["remain_help_cnt"] = 0,
+            };
+        }
+
+        [Tcp]
+        Obj get_garden_time(Call c)
+        {
+            return new Obj { ["time_status"] = 0, ["time_water"] = 0, ["time_fertilizer"] = 0, ["time_dn_tree"] = 0, ["time_rb_tree"] = 0 };
+        }
+
+        // ---- lobby -----------------------------------------------------------------------------
+
+        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        [Tcp]
+        Obj get_badges(Call c)
+        {
+            var o = new Obj();
+            foreach (string k in new[] { "gift", "note", "friend", "fam_note", "achiev", "achiev_dur", "rank_week", "rank_season",
+                "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
+                "score_battle_n", "score_battle_e" })
+                o[k] = 0;
+            o["last_nice_time"] = c.Acc.created;
+            return o;
+        }
+
+        /// <summary>Running boosts and timed sales: none are scheduled on this server.</summary>
+        [Tcp]
+        Obj get_hottime(Call c)
+        {
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = 0 };
+        }
+
+        [Tcp]
+        Obj get_fam_buff(Call c)
+        {
+            return new Obj { ["exp_lvl"] = 0, ["den_lvl"] = 0, ["npc_lvl"] = 0, ["exp_per"] = 0, ["den_per"] = 0, ["npc_per"] = 0 };
+        }
+
+        /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>
+        [Tcp] Obj get_winners(Call c) { return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = new object[0] }; }
+
+        [Tcp] Obj get_fashion_sale(Call c) { return new Obj { ["remain_sec"] = 0, ["fashion_sale"] = 0 }; }
+
+        /// <summary>Attendance: the first call of a day counts the day in the periodic row (type 1) and in
+        /// the every-day row (type 4) of the data's attendParamList and grants that day's rewards.</summary>
+        [Tcp]
+        Obj set_attend(Call c)
+        {
+            Account a = c.Acc;
+            bool first = a.attend_at.Date != Now.Date;
+            if (first)
+            {
+                a.attend = AttendDay(a, 1, a.attend);
+                a.attend_every = AttendDay(a, 4, a.attend_every);
+                a.attend_at = Now;
+            }
+            return new Obj
+            {
+                ["this_time"] = first ? "y" : "n", ["cont_att_this_time"] = first ? "y" : "n", ["new_attend"] = "n",
+                ["attend"] = a.attend, ["attend_type"] = 1, ["cont_att_days"] = a.attend_every,
+            };
+        }
+
+        /// <summary>Next day of one attendance row (wrapping at its length), granting that day's rewards.</summary>
+        int AttendDay(Account a, int type, int reached)
+        {
+            var rows = TableRows("attendParamList").Where(r => r["attend_type"].ToString() == type.ToString()).ToList();
+            int day = rows.Count == 0 ? reached + 1 : reached % rows.Count + 1;
+            foreach (var r in rows.Where(r => r["days"].ToString() == day.ToString()))
+                Grant(a, r["reward_type"].ToString(), r["reward_id"].ToString(), int.Parse(r["reward_qty"].ToString()));
+            return day;
+        }
+
+        /// <summary>The second attendance model: no such attendance event runs here.</summary>
+        [Tcp] Obj set_new_attend(Call c) { return new Obj { ["this_time"] = "n", ["new_attend_type"] = 0, ["attend"] = 0 }; }
+
+        /// <summary>Beginner quests (none kept) and the characters that named this one as recommender.</summary>
+        [Tcp]
+        Obj get_quest_status(Call c)
+        {
+            return new Obj
+            {
+                ["quest_list"] = new object[0],
+                ["rcmd_list"] = Accounts.Where(x => x.HasCharacter && x.rcmd_seq == c.Acc.seq)
+                    .Select(x => new Obj { ["user_seq"] = x.seq, ["lvl"] = x.lvl, ["nickname"] = x.nick, ["deco_n"] = "" }).ToList(),
+            };
+        }
+
+        /// <summary>A pending couple break: never, as no couples are kept.</summary>
+        [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
+
+        // Shop events (accumulated-payment event, surprise sale, plus store): none are running here, so the
+        // answers carry no event.
+        [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
+        [Tcp] Obj get_surprise_list(Call c) { return new Obj(); }
+        [Tcp] Obj get_plus_store_info(Call c) { return new Obj(); }
+        [Tcp] Obj get_plus_store_rewards(Call c) { return new Obj { ["list"] = new object[0] }; }
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for the game engine: the host's side of the engine stand-in (the core's part of EngineHost).
+// The host sets the folders, registers scenes, loads the first one with SceneManager.LoadScene and
+// calls Step once per frame until QuitRequested.
+using System;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        public static string DataPath;       // data folder: PlayerPrefs file, persistentDataPath, device ids
+        public static string ResourcesPath;  // the repo's Resources/ folder, for Resources.Load of text assets
+
+        static bool s_InStep, s_QuitSent;
+
+        public static bool QuitRequested { get; private set; }
+
+        // Application.Quit lands here. OnApplicationQuit goes out at the end of the current frame
+        // (at once when no frame is running); the host then ends its loop.
+        public static void RequestQuit()
+        {
+            QuitRequested = true;
+            if (!s_InStep) SendQuit();
+        }
+
+        static void SendQuit()
+        {
+            if (s_QuitSent) return;
+            s_QuitSent = true;
+            Lifecycle.SendApplicationMessage(true, false);
+        }
+
+        // OnApplicationPause(paused) to the scripts of every active object.
+        public static void SetPaused(bool paused) { Lifecycle.SendApplicationMessage(false, paused); }
+
+        // build makes the scene's root objects (new GameObject, AddComponent, ...). Awake and OnEnable run
+        // after it returns, when the scene counts as loaded. The registration order gives buildIndex.
+        public static void RegisterScene(string name, Action build) { SceneRegistry.Register(name, build); }
+
+        // Hooks: BeforeFrame runs after Time has advanced, before any script; AfterFrame after the frame.
+        public static event Action BeforeFrame, AfterFrame;
+
+        // One frame: Time; queued scene loads/unloads; Start; FixedUpdate; Update; Invoke timers;
+        // coroutines; LateUpdate; Destroy; end-of-frame coroutines.
+        public static void Step(float deltaSeconds)
+        {
+            if (s_InStep) throw new InvalidOperationException("EngineHost.Step called from inside a frame");
+            s_InStep = true;
+            try
+            {
+                Time.Advance(deltaSeconds);
+                Raise(BeforeFrame);
+                SceneRegistry.ProcessOps();
+                Lifecycle.RunFrame();
+                Raise(AfterFrame);
+                if (QuitRequested) SendQuit();
+            }
+            finally { s_InStep = false; }
+        }
+
+        static void Raise(Action hook)
+        {
+            if (hook == null) return;
+            foreach (Action a in hook.GetInvocationList())
+            {
+                try { a(); } catch (Exception e) { Lifecycle.LogException(e); }
+            }
+        }
+    }
+}

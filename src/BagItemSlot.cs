@@ -38,7 +38,7 @@ public class BagItemSlot : ScrollItem
             }
             else
             {
-                RewardData data = RewardHelper.GetRewardData(pParam.obtainType, pParam.item_id, texType: RewardHelper.TEXT_TYPE.NONE);
+                RewardData data = RewardHelper.GetRewardData(pParam.obtainType, pParam.item_id, null, false, RewardHelper.TEXT_TYPE.NONE);
                 imgItem.sprite = data.sprRewardItem;
                 txtTitle.text = data.strRewardName;
             }

@@ -93,7 +93,7 @@ public class BaseFamInfo : UIBehaviour
 
     protected void UpdateGrid(List<Friend> pUserList)
     {
-        grid.SetCondition(nowGridType, pUserList, famWeekInfoList);
+        grid.SetCondition(nowGridType, pUserList, famWeekInfoList, 3.5f, -3.8f);
     }
 
     protected void OnDetail(Friend pFriends)

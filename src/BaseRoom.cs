@@ -132,6 +132,16 @@ public abstract class BaseRoom : UIBaseState
 
         public PVPSYNC syncResult;
 
+        public PlayerInfo(long pSeq, uint pSlot, UserState pState, Team pTeam, Chance pChanceLevel = Chance.NONE, string pVehicleID = "")
+        {
+            Seq = pSeq;
+            Slot = pSlot;
+            state = pState;
+            team = pTeam;
+            chanceLevel = pChanceLevel;
+            vehicleId = pVehicleID;
+        }
+
         #region Avatar Method
         public void RegAvatar(AvatarController pAvatar)
         {

@@ -328,8 +328,8 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
             Update3D_SetUnderCircle(((int)players[i].Slot) - 1, players[i].state);         // 底辺の円
 
             bool pShowSpot = true;
-            // UNSEAT and LOCK seats keep their circle but get no spotlight.
-            if (players[i].state == UserState.UNSEAT || players[i].state == UserState.LOCK) { pShowSpot = false; }
+            // EMPTY and LOCK seats keep their circle but get no spotlight.
+            if (players[i].state == UserState.EMPTY || players[i].state == UserState.LOCK) { pShowSpot = false; }
             Update3D_LightSpot(((int)players[i].Slot) - 1, players[i].team, players[i], pShowSpot);       // スポットライト
 
             // Seats without a created avatar still get their circle and spotlight. The master mark
@@ -353,10 +353,10 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
         bool pResetPrefab = false;
         bool pCompleteDiffName = false;
         string pResetPrefabName = pState.ToString();
-        // Every seated state shares the "BASE" prefab. Only UNSEAT and LOCK have their own. The
+        // Every seated state shares the "BASE" prefab. Only EMPTY and LOCK have their own. The
         // object's name records which prefab it came from, so the circle is rebuilt only when that
         // changes.
-        if (pState != UserState.UNSEAT && pState != UserState.LOCK) { pResetPrefabName = "BASE"; }
+        if (pState != UserState.EMPTY && pState != UserState.LOCK) { pResetPrefabName = "BASE"; }
         if (pObj == null) { pResetPrefab = true; }
         else if (!pObj.name.Equals(pResetPrefabName)) { pCompleteDiffName = true; }
 
@@ -369,10 +369,10 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
         if (pResetPrefab)
         {
             int pUnderCirclePrefab = 0;
-            if (pState == UserState.UNSEAT) { pUnderCirclePrefab = 1; }
+            if (pState == UserState.EMPTY) { pUnderCirclePrefab = 1; }
             else if (pState == UserState.LOCK) { pUnderCirclePrefab = 2; }
 
-            // prb_circle indices are 0 = seated, 1 = UNSEAT, 2 = LOCK, and 3 = master mark. So
+            // prb_circle indices are 0 = seated, 1 = EMPTY, 2 = LOCK, and 3 = master mark. So
             // prb_circle needs at least four entries.
             _underCirlces[pSlot] = GameObject.Instantiate(prb_circle[pUnderCirclePrefab]);
             _underCirlces[pSlot].name = pResetPrefabName;

@@ -53,7 +53,7 @@ public class BaseRoomAvatar_UI<T> : UIBehaviour where T : BaseRoom.PlayerInfo
 
 					// Slot is 1-based while the marker array is 0-based, so slot 1 maps to index
 					// 0. A slot of 0 or past the array length throws.
-					UpdateUI_UserReady( list[i].Slot - 1, list[i].state );
+					UpdateUI_UserReady( (int)list[i].Slot - 1, list[i].state );
 				}
 			}
 		}

@@ -139,7 +139,7 @@ public class BaseRoomStatus : UIBehaviour
 	protected bool bMasterUser = false;
 	protected bool bInitBg = false;
 
-	protected UIHelper.PvpMode cur_mode = UIHelper.PvpMode._NOT_SETTING;
+	protected UIHelper.PvpMode cur_mode = UIHelper.PvpMode.NONE;
 
 
 	/// <summary>

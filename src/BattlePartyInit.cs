@@ -96,7 +96,7 @@ public class BattlePartyInit : MultiStageInit
         // as null.
         if (null == puiCtrl.stageBackground)
         {
-            StageParam stageParam = NetTable.GetStageParam(BattlePartyStageForm.EnterTo.stageKey);
+            StageParam stageParam = NetTable.GetStageParam(BaseStageForm<NetStageForm>.EnterTo.stageKey);
             puiCtrl.stageBackground = GameObject.Instantiate(ResourceManager.LoadStage(stageParam.stage_model));
         }
 

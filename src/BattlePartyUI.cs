@@ -290,7 +290,7 @@ public class BattlePartyUI : MonoBehaviour
 	public IEnumerator SHOW_DANCEMODE_FX(BattlePartyStage.DanceState pState, float pDuration)
 	{
 		GameObject pObj = null;
-		if(pState != BattlePartyStage.DanceState.NORMAL)
+		if(pState != BattlePartyStage.DanceState.NONE)
 		{
 			pObj = pState == BattlePartyStage.DanceState.ACE_BATTLE ? logoAceBattleFx : logoPerfectBattleFx;
 			pObj.SetActive(true);

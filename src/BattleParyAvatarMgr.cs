@@ -476,7 +476,7 @@ public class BattleParyAvatarMgr : MonoBehaviour
                 continue;
             }
 
-            if (stage.inPlayers[i].judgeResults[pCurrentChabo] == (int)MUSICSTATION_TOUCH_TEMPO_JUDGE.SYNC) {
+            if (stage.inPlayers[i].judgeResults[pCurrentChabo] == (int)MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT) {
 				pMarkingPlayer.Add(stage.inPlayers[i]);
 			}
 		}
@@ -576,7 +576,7 @@ public class BattleParyAvatarMgr : MonoBehaviour
                     continue;
                 }
 
-                if (stage.inPlayers[i].latestJudge == (int)MUSICSTATION_TOUCH_TEMPO_JUDGE.SYNC)
+                if (stage.inPlayers[i].latestJudge == (int)MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT)
                 {
                     Transform targetPlayer = stage.inPlayers[i].avatarController.transform;
                     LeanTween.scale(targetPlayer.gameObject, new Vector3(1f, 1f, 1f), 0.35f).setEase(LeanTweenType.easeInBounce);

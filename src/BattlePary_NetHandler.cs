@@ -15,6 +15,23 @@ public partial class BattlePary_NetHandler : MultiStage_NetHandler
         public int GrandCnt;
         public int SyncCnt;
         public int BonusScore;
+
+		/// <summary>
+		/// Reads the common result, then the party block: win state (byte), boss score, sum of
+		/// user scores and bonus score (Int32 each), then fantastic, grand and sync counts (Int16 each).
+		/// </summary>
+		public BattleResult(NetMessage pNetMsg) : base(pNetMsg)
+		{
+			try {
+				isWinState = pNetMsg.UInt8;
+				BossScore = pNetMsg.Int32;
+				SumOfUserScore = pNetMsg.Int32;
+				BonusScore = pNetMsg.Int32;
+				FantaCnt = pNetMsg.Int16;
+				GrandCnt = pNetMsg.Int16;
+				SyncCnt = pNetMsg.Int16;
+			} catch (Exception) {}
+		}
 	}
 
 	public BattlePartyStage stage;

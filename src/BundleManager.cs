@@ -7,7 +7,6 @@ using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using UnityEngine.Assertions.Must;
 using System.Security.AccessControl;
 
 public class BundleManager : SingletonWithMono<BundleManager>

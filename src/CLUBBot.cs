@@ -88,8 +88,8 @@ public class CLUBBot : GameLib.ControllerBase<CLUBBOT_STATE>
 
         for (int i = 0; i < avatars.Length; i++)
         {
-            // Avatars at or below EXIT are skipped, since they have already left.
-            if (avatars[i].currentState <= CLUBBOTAVATAR_STATE.EXIT)
+            // Avatars at or below SPWAN are skipped, since they have not joined the room.
+            if (avatars[i].currentState <= AVATAR_BOT_STATE.SPWAN)
                 continue;
 
             avatars[i].SetReady(pIsReady);
@@ -111,7 +111,7 @@ public class CLUBBot : GameLib.ControllerBase<CLUBBOT_STATE>
 
         for (int i = 0; i < avatars.Length; i++)
         {
-            if (avatars[i].currentState <= CLUBBOTAVATAR_STATE.EXIT)
+            if (avatars[i].currentState <= AVATAR_BOT_STATE.SPWAN)
                 continue;
 
             avatars[i].SetExit();
@@ -130,7 +130,7 @@ public class CLUBBot : GameLib.ControllerBase<CLUBBOT_STATE>
             {
                 // Exit runs only for avatars still past EXIT, then every matching component is
                 // removed.
-                if (avatars[i].currentState > CLUBBOTAVATAR_STATE.EXIT)
+                if (avatars[i].currentState > AVATAR_BOT_STATE.SPWAN)
                     avatars[i].SetExit();
 
                 DestroyImmediate(avatars[i]);

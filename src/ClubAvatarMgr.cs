@@ -1268,5 +1268,11 @@ public partial class ClubAvatarMgr : MonoBehaviour
   {
     public NetPlayer player;
     public UnityEngine.GameObject touch;
+
+    public DashTouch(NetPlayer pPlayer, UnityEngine.GameObject pTouch)
+    {
+      player = pPlayer;
+      touch = pTouch;
+    }
   }
 }

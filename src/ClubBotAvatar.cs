@@ -164,8 +164,8 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 				club = GameObject.FindObjectOfType<ClubStage>();
 				yield return WaitSecond.Get(0.5f);
 			} 
-			// Entering is only tried once the stage has reached SLIDE.
-			while( club.currentState < CLUB_STATE.SLIDE )
+			// Entering is only tried once the stage has reached WAIT.
+			while( club.currentState < CLUB_STATE.WAIT )
 			{
 				yield return  WaitSecond.EndOfFrame;
 			}

@@ -468,6 +468,12 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
     {
         public long fromSeq;
         public long toSeq;
+
+        public ChoiceResult(long pFromSeq, long pToSeq)
+        {
+            fromSeq = pFromSeq;
+            toSeq = pToSeq;
+        }
     }
     public class ChoiceResultExtend : ChoiceResult
     {
@@ -1133,7 +1139,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             if (!UISceneController.Instance.IsShowAlert())
                 UISceneController.Instance.AlertBox(
                     new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-                                            new Vector2(800f, 500f), "Call DEV!!!", FontSizeType.FONT_32,
+                                            new Vector2(800f, 500f), "Call DEV!!!", 32,
                                             "message_btn_confirm", "message_btn_cancel"), null);
         }
 
@@ -1536,7 +1542,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
     {
         if (UISceneController.Instance != null)
         {
-            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), pMsg, FontSizeType.FONT_32, "message_btn_confirm", "message_btn_cancel"), delegate(AlertBox.UserSelect pExit)
+            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), pMsg, 32, "message_btn_confirm", "message_btn_cancel"), delegate(AlertBox.UserSelect pExit)
                                     {
                                         // Pause() appears to toggle, so a paused station is
                                         // resumed before the page change.
@@ -1546,7 +1552,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
                                         }
 
                                         GameLib.DynamicEnvironment.SetFinishMode(!pMoveROOM ? GameMode.PVP : GameMode.CREW_PVP);
-                                        UISceneController.Instance.ChangePage((!pMoveROOM ? UISceneController.Page.PVP_LOBBY : UISceneController.Page.PVP_ROOM), false, true, false);
+                                        UISceneController.Instance.ChangePage((!pMoveROOM ? UISceneController.Page.MAIN_PAGE_LOBBY : UISceneController.Page.MAIN_PAGE_GAMEROOM), false, true, false);
                                     });
         }
     }

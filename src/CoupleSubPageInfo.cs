@@ -375,7 +375,7 @@ public class CoupleSubPageInfo : UIBaseState
                         {
                             ShowErrorCode(errorCode, AlertBox.AlertType.CONFIRM, delegate (AlertBox.UserSelect pSelect)
                             {
-                                if (pSelect == AlertBox.UserSelect.BTN_LEFT)
+                                if (pSelect == AlertBox.UserSelect.CONFIRM)
                                 {
                                     // Only this error refreshes the couple info, and only after
                                     // the left button is chosen.

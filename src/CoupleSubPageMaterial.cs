@@ -19,7 +19,7 @@ public class CoupleSubPageMaterial : UIBaseState
 	/// Indexed by (int)nowTab, so the order must match the Tab enum: ALL, RING_DECO,
 	/// MATERIAL_STICK.
 	/// </summary>
-	public readonly string[] strStorageType = { CouponType.ALL.ToString(), CouponType.DECO.ToString(), CouponType.STICKY.ToString() };
+	public readonly string[] strStorageType = { "a", CouponType.DECO.ToString(), "STICKY" };
 
 	public Button[] btnTabs;
 	public Image[] imgTabs;
@@ -192,7 +192,7 @@ public class CoupleSubPageMaterial : UIBaseState
         {
 			Image thisBut = btnTabs[i].GetComponent<Image>();
 			bool isSame = idx == i;
-			thisBut.sprite = SprRefer.Instance.GetButtonBg(isSame ? 0 : SprRefer.BUTTON_BG.NORMAL);
+			thisBut.sprite = SprRefer.Instance.GetButtonBg(isSame ? 0 : SprRefer.BUTTON_BG.GRAY);
 			objHighLight[i].SetActive(isSame);
 		}
 	}

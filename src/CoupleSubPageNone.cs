@@ -300,7 +300,7 @@ public class CoupleSubPageNone : UIBaseState
         bool onReset = breakInfo.ex_seq > 0L;
 
         btnCoupleBreakReset.interactable = onReset;
-        btnCoupleBreakReset.image.sprite = SprRefer.Instance.GetButtonBg(onReset ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.DARK);
+        btnCoupleBreakReset.image.sprite = SprRefer.Instance.GetButtonBg(onReset ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
     }
 
     void UpdateTabStatus()

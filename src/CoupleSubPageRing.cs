@@ -290,7 +290,7 @@ public class CoupleSubPageRing : UIBaseState
         for (int i = 0; i < imgTabs.Length; i++)
         {
             bool bSelect = nSelect == i;
-            btnTabs[i].GetComponent<Image> ().sprite = SprRefer.Instance.GetButtonBg (bSelect ? SprRefer.BUTTON_BG.SELECT : SprRefer.BUTTON_BG.NOT_SELECT);
+            btnTabs[i].GetComponent<Image> ().sprite = SprRefer.Instance.GetButtonBg (bSelect ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
             objHighLight[i].SetActive(bSelect);
         }
     }

@@ -126,11 +126,11 @@ public class DateRoom : UIBaseState
         ChatUINetController FindChat = NetUDPController.Instance.mainHandler.chat;
 
         // The where-am-I request is held back until the chat controller has cleared FirstHold and
-        // reached at least RoomEnter.
+        // reached at least CONNECT_P2P, the room chat.
         while (FindChat.FirstHold)
             yield return null;
 
-        while (FindChat.currentState < ChatUINetController.State.RoomEnter)
+        while (FindChat.currentState < ChatState.CONNECT_P2P)
             yield return null;
 
         pvpNet.RequestHideWhereAmI();

@@ -91,7 +91,7 @@ public class ElementFamEffect : UIBehaviour
                 }
 
                 var popCnt = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopItemCountManage>();
-                popCnt.InitData(PopItemCountManage.ItemType.fc, PopItemCountManage.Mode.Product, GameLib.UIHelper.Money.fc.ToString(),
+                popCnt.InitData(PopItemCountManage.ItemType.FamCoin, PopItemCountManage.Mode.Give, GameLib.UIHelper.Money.fc.ToString(),
                     string.Empty, GameLib.UIHelper.Money.fc, 0);
                 popCnt.SetRefreshListener(() =>
                 {

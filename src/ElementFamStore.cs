@@ -63,9 +63,9 @@ public class ElementFamStore : UIBehaviour {
 						// user's sex. A costume without an entry is kept with an empty gender for
 						// either sex.
 						if( param != null ) {
-							if( param.gender.Equals(sex) ) obtainList.Add(new FamStoreItem(obtain.obtainType, obtain.obtainID, param.gender, list[i].store_lv, obtain.revalue));
+							if( param.gender.Equals(sex) ) obtainList.Add(new FamStoreItem { type = obtain.obtainType, id = obtain.obtainID, gender = param.gender, storeLv = list[i].store_lv, revalue = obtain.revalue });
 						} else {
-							obtainList.Add(new FamStoreItem(obtain.obtainType, obtain.obtainID, string.Empty, list[i].store_lv, obtain.revalue));
+							obtainList.Add(new FamStoreItem { type = obtain.obtainType, id = obtain.obtainID, gender = string.Empty, storeLv = list[i].store_lv, revalue = obtain.revalue });
 						}
 						break;
 
@@ -76,13 +76,13 @@ public class ElementFamStore : UIBehaviour {
 						if( int.TryParse(obtain.obtainID, out setID) ) {
 							AvatarCostumeParam setAvatarCostumeParam = NetTable.GetAvatarCostumeParamSetID(setID);
 							if( setAvatarCostumeParam != null && setAvatarCostumeParam.gender.Equals(sex) ) {
-								obtainList.Add(new FamStoreItem(obtain.obtainType, obtain.obtainID, setAvatarCostumeParam.gender, list[i].store_lv, obtain.revalue));
+								obtainList.Add(new FamStoreItem { type = obtain.obtainType, id = obtain.obtainID, gender = setAvatarCostumeParam.gender, storeLv = list[i].store_lv, revalue = obtain.revalue });
 							}
 						}
 						break;
 
 					default:
-						obtainList.Add(new FamStoreItem(obtain.obtainType, obtain.obtainID, string.Empty, list[i].store_lv, obtain.revalue));
+						obtainList.Add(new FamStoreItem { type = obtain.obtainType, id = obtain.obtainID, gender = string.Empty, storeLv = list[i].store_lv, revalue = obtain.revalue });
 						break;
 				}
 			}
@@ -103,7 +103,7 @@ public class ElementFamStore : UIBehaviour {
 		for(int i=0; i<btnTabs.Length; i++ ) {
 			bool isOn = i == nowTabInt;
 
-			btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg( isOn ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.WHITE );
+			btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg( isOn ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.BLUE );
 		}
 	}
 

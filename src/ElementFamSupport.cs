@@ -139,7 +139,7 @@ public class ElementFamSupport : UIBehaviour
 		if (num >= 0 && num < this.btnSupports.Length)
 		{
 			this.btnSupports[num].enabled = pEnable;
-			this.btnSupports[num].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((!pEnable) ? SprRefer.BUTTON_BG.GRAY_BtnGreen : SprRefer.BUTTON_BG.GREEN);
+			this.btnSupports[num].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((!pEnable) ? SprRefer.BUTTON_BG.GRAY : SprRefer.BUTTON_BG.GREEN);
 			this.btnSupports[num].transform.GetComponentInChildren<Text>().color = ((!pEnable) ? Color.gray : Color.white);
 		}
 	}

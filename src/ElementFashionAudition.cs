@@ -395,7 +395,7 @@ public class ElementFashionAudition : BaseElementFashion
 			avatar.UnsetScoreStarEffect();
 		}
 		// With no user the background is set with an empty key.
-		avatarBg.SetData((pUser != null) ? pUser.deco.r : string.Empty, pIsRank: true, pIsSpEffect: true);
+		avatarBg.SetData((pUser != null) ? pUser.deco.r : string.Empty, true, true);
 	}
 
 	private void AvatarExit()

@@ -109,7 +109,7 @@ public class EventStoryResult_FailUI : MonoBehaviour
 				// retry off.
 				if (pAutoPanel != null)
 				{
-					pAutoPanel.OnExitInGame(false);
+					pAutoPanel.OnExitInGame(false, false);
 					btnRetry.interactable = false;
 				}
 				// Setting this ends the wait loop below. If the callback never runs, the coroutine

@@ -206,7 +206,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         this.musicStation.ChangeCurrentMode(this.curPlayMode);
         this.musicStation.InitData();
 
-        this.musicStation.SetTouchKey((KEYTYPE)PVEHelper.Get_Keytype((int)this.curPlayMode));
+        this.musicStation.SetTouchKey((int)PVEHelper.Get_Keytype((int)this.curPlayMode));
         this.propManager.Clear();
 
         this.SetState(EVENT_STORY_STATE.WAIT_INITCOMPLTE);
@@ -277,7 +277,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         musicStation.isAutoKeyNote = EventStoryForm.EnterTo.isCrownAuto || EventStoryForm.EnterTo.isAutoKeyNote;
         musicStation.SetControlMode(MUSICSTATION_CONTROLL_MODE.STANDARD, MUSICSTATION_NOTE_SKIN.NORMAL);
         musicStation.isClassicRule = false;
-        musicStation.InsertDisc(new MusicStation.MusicStationDisc((KEYTYPE)PVEHelper.Get_Keytype((int)this.curPlayMode), EventStoryForm.EnterTo.musicID, EventStoryForm.EnterTo.GetParam().mode_level, 1), randomIndexer, playModeSettingList);
+        musicStation.InsertDisc(new MusicStation.MusicStationDisc((int)PVEHelper.Get_Keytype((int)this.curPlayMode), EventStoryForm.EnterTo.musicID, EventStoryForm.EnterTo.GetParam().mode_level, 1), randomIndexer, playModeSettingList);
 
         musicStation.ChangeCurrentMode(this.curPlayMode);
         musicStation.stateCallback += MusicStation_State;
@@ -685,7 +685,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
                     Remove_ChoicePlayMode();
 
                     musicStation.ChangeCurrentMode(this.curPlayMode);
-                    musicStation.SetTouchKey((KEYTYPE)PVEHelper.Get_Keytype((int)this.curPlayMode));
+                    musicStation.SetTouchKey((int)PVEHelper.Get_Keytype((int)this.curPlayMode));
 
                     StopCoroutine("PlayerChangeTimer");
 

@@ -500,7 +500,7 @@ public class EventStorySubPageFriend : UIBaseState
         detailFriendSeq = pDetailInfo.user_seq;
 
         Dictionary<string, float> dicSkills =
-            UIHelper.GetFullIncDic(pDetailInfo.GetGradeParam, pDetailInfo.lss);
+            UIHelper.GetFullIncDic(pDetailInfo.GetGradeParam, pDetailInfo.lss, CrownHelper.CrownType.s);
 
         for (int i = 0; i < objDetailSkills.Length; i++)
         {

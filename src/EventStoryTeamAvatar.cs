@@ -112,8 +112,8 @@ public class EventStoryTeamAvatar : UIBehaviour
 		AvatarBase avatarBase = new AvatarBase(mainAvatar);
 
 		EventStoryForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(avatarBase, true), (int)UIHelper.Avatar.Leader);
-		EventStoryForm.EnterTo.myTeam.ReleaseMember((int)UIHelper.Avatar.TeamMember);
-		EventStoryForm.EnterTo.myTeam.ReleaseMember((int)UIHelper.Avatar.SupporterByGuildFriend);
+		EventStoryForm.EnterTo.myTeam.ReleaseMember((int)UIHelper.Avatar.Left);
+		EventStoryForm.EnterTo.myTeam.ReleaseMember((int)UIHelper.Avatar.Right);
 	}
 
 	public void DestroyAvatars()

@@ -297,11 +297,11 @@ public class ExtendAvatarMagicObtain : BaseAvatarWindow
 			{
 				case PartsCostume.e:
 				{
-					this.avatarController.EquipMotion(5);
+					this.avatarController.EquipMotion(5, string.Empty);
 					break;
 				}
 				case PartsCostume.o:
-				this.avatarController.EquipMotion(4);
+				this.avatarController.EquipMotion(4, string.Empty);
 				break;
 				case PartsCostume.m:
 				{

@@ -238,10 +238,10 @@ public class ExtendAvatarStore : BaseAvatarWindow
             avatarController = null;
         }
 
-        avatarController = AvatarFactory.CreateAvatar(baseAvatar, isRenderTexture: true);
+        avatarController = AvatarFactory.CreateAvatar(baseAvatar, true);
         avatarController.Hide(); // 조금 사용자스럽게 하기 위해 3d icon이 생성되고 보여줌
         avatarController.transform.parent = transform;
-        // The offset and the render-texture flag place the avatar in the UI preview. The same
+        // The offset places the avatar in the UI preview. The same
         // values are used in SetAvatarObject and the two must stay in step.
         avatarController.transform.localPosition = new Vector3(-225.0f, -225.0f, 1f);
         avatarController.SetUIDefaultAvatarTransform();
@@ -279,7 +279,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
             avatarController = null;
         }
 
-        avatarController = AvatarFactory.CreateAvatar(baseAvatar, isRenderTexture: true);
+        avatarController = AvatarFactory.CreateAvatar(baseAvatar, true);
         avatarController.Hide(); // 조금 사용자스럽게 하기 위해 3d icon이 생성되고 보여줌
         avatarController.transform.parent = transform;
         avatarController.transform.localPosition = new Vector3(-225.0f, -225.0f, 1f);
@@ -476,7 +476,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
             switch (pParts)
             {
                 case UIHelper.PartsCostume.o:
-                    avatarController.EquipMotion(4);
+                    avatarController.EquipMotion(4, string.Empty);
                     break;
                 case UIHelper.PartsCostume.m:
                     avatarController.MyMotion();
@@ -492,7 +492,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
                     }
                     break;
                 case UIHelper.PartsCostume.e:
-                    avatarController.EquipMotion(5);
+                    avatarController.EquipMotion(5, string.Empty);
                     break;
                 default:
                     {
@@ -826,7 +826,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
     }
 
     /// <summary>
-    /// Slot index i maps to a part: below s it is part i, and from s on it is part i + 1, so s
+    /// Slot index i maps to a part: below t it is part i, and from t on it is part i + 1, so t
     /// never gets a slot. Emoticon and motion slots are never clickable.
     /// </summary>
     protected override void RefreshAllItemSlot(bool pAllowClick, bool pEmptySlot = false)
@@ -835,7 +835,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
         {
             UIHelper.PartsCostume tempParts = (UIHelper.PartsCostume)i;
 
-            if (tempParts >= UIHelper.PartsCostume.s) tempParts = (UIHelper.PartsCostume)i + 1;
+            if (tempParts >= UIHelper.PartsCostume.t) tempParts = (UIHelper.PartsCostume)i + 1;
 
             pAllowClick = tempParts != UIHelper.PartsCostume.m && tempParts != UIHelper.PartsCostume.e;
 
@@ -935,9 +935,9 @@ public class ExtendAvatarStore : BaseAvatarWindow
                             isEquipItem = _idx == top_cos_ID;
 
                             // For a set, the brand check and the icon use a set param picked
-                            // through GetAvatarCostumeParamSetIDAndNotEqualsView with view v, not
+                            // through GetAvatarCostumeParamSetIDAndNotEqualsView with a view other than NotViewSet, not
                             // the clicked piece.
-                            costumeParam = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(costume.param.set_id, ShopHelper.StoreSubTab.v);
+                            costumeParam = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(costume.param.set_id, (int)ShopHelper.ViewType.NotViewSet);
                         }
                         else
                         {
@@ -1316,15 +1316,15 @@ public class ExtendAvatarStore : BaseAvatarWindow
     {
         List<string> temp = new List<string>();
 
-        // The loop covers part values 0 to 12 except t. Parts below q always take a place, empty
-        // when unequipped. Parts from q on are added only when pIncludeAll is set.
+        // The loop covers part values 0 to 12 except t. Parts below c always take a place, empty
+        // when unequipped. Parts from c on are added only when pIncludeAll is set.
         for (int i = 0; i <= 12; i++)
         {
             UIHelper.PartsCostume _parts = (UIHelper.PartsCostume)i;
 
             if (_parts == UIHelper.PartsCostume.t) continue;
 
-            if (_parts <UIHelper.PartsCostume.q)
+            if (_parts <UIHelper.PartsCostume.c)
             {
                 temp.Add(!ownBaseAvatar.costumeInv.ContainsKey(_parts) ? string.Empty : ownBaseAvatar.costumeInv[_parts].ID);
             }

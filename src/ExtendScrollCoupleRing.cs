@@ -15,7 +15,7 @@ public class ExtendScrollCoupleRing : ScrollLimitedController
 	public Sprite sprSpecialBg;
 
 	private List<CoupleRingParam> nowShowList;
-	private List<CoupleRing> ownRingList;
+	private List<NetData.CoupleRing> ownRingList;
 	private string nowEquipRing;
 	private int nowGradeLvl;
 
@@ -24,7 +24,7 @@ public class ExtendScrollCoupleRing : ScrollLimitedController
 		onTouchCallback = pCallback;
 	}
 
-	public void SetCondition(List<CoupleRing> pOwnList, CoupleSubPageRing.Tab pTab, string pEquipRing, int pCoupleLvl)
+	public void SetCondition(List<NetData.CoupleRing> pOwnList, CoupleSubPageRing.Tab pTab, string pEquipRing, int pCoupleLvl)
 	{
 		nowEquipRing = pEquipRing;
 		// The tab's enum name in lower case is the ring type key for the table lookup.
@@ -54,7 +54,7 @@ public class ExtendScrollCoupleRing : ScrollLimitedController
 
 		CoupleRingParam ringParam = nowShowList[itemIdx];
 
-		CoupleRing ring = null;
+		NetData.CoupleRing ring = null;
 		// Linear search by ring_id; ring stays null when the ring is not owned.
 		for(int i=0; i<ownRingList.Count; i++)
 		{
@@ -74,7 +74,7 @@ public class ExtendScrollCoupleRing : ScrollLimitedController
 		item.SetTouchListener(OnTouchItemCallback);
 	}
 
-	private void OnTouchItemCallback(MainUICouple.RingStatus pStatus, CoupleRingParam pParam, CoupleRing pInfo)
+	private void OnTouchItemCallback(MainUICouple.RingStatus pStatus, CoupleRingParam pParam, NetData.CoupleRing pInfo)
     {
         if (onTouchCallback != null)
 			onTouchCallback(pStatus, pParam, pInfo);

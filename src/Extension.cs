@@ -403,6 +403,13 @@ public static class Extension
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
+	public static T ConvertEnum<T>(this string pThis, T pDefault = default(T))
+	{
+		// A member name; anything else gives pDefault (GameUtil.ConvertEnum).
+		return GameUtil.ConvertEnum<T>(pThis, pDefault);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
 	public static bool CheckEvent<T, TT>(this T pThis, Action<TT> pCallback) where T : class where TT : class, T
 	{
 		// Returns false when pThis is null, is not a TT, or the callback is null; the callback

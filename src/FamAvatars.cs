@@ -70,7 +70,7 @@ public class FamAvatars : MonoBehaviour
     private IEnumerator OWN_WALKTOCENTER()
     {
         var avatar = fam.ownAvatar;
-        avatar.avatarAnimator.CrossFade(AvatarAnimationType.Fam, FamInit.VS_WALK);
+        avatar.avatarAnimator.CrossFade(AvatarAnimationType.Fam, FamInit.VS_WALK, 1f, WrapMode.Once);
         var animation = avatar.avatarAnimator.ani;
         // Waits for the whole walk clip, then snaps to the anchor so the end pose does not depend
         // on how far the clip moved the root.
@@ -79,21 +79,21 @@ public class FamAvatars : MonoBehaviour
         var pos = GameObject.Find(POSITION_DANCE[0]); // move effect
         avatar.transform.position = pos.transform.position;
         avatar.transform.rotation = pos.transform.rotation;
-        avatar.avatarAnimator.PlayAfterQueued(AvatarAnimationType.Emotion, FamInit.EMOTION_USER(), 1f, loop: true);
+        avatar.avatarAnimator.PlayAfterQueued(AvatarAnimationType.Emotion, FamInit.EMOTION_USER(), 1f, false);
     }
 
     private IEnumerator ENM_WALKTOCENTER()
     {
         // The walk-in always uses the first rival; later rivals come in through INSERT_NEW_NPC.
         var avatar = fam.enemyAvatars[0];
-        avatar.avatarAnimator.CrossFade(AvatarAnimationType.Dance, FamInit.VS_WALK);
+        avatar.avatarAnimator.CrossFade(AvatarAnimationType.Dance, FamInit.VS_WALK, 1f, WrapMode.Once);
         var animation = avatar.avatarAnimator.ani;
         while (animation.isPlaying)
             yield return null;
         var pos = GameObject.Find(POSITION_DANCE[1]); // move effect
         avatar.transform.position = pos.transform.position;
         avatar.transform.rotation = pos.transform.rotation;
-        avatar.avatarAnimator.PlayAfterQueued(AvatarAnimationType.Emotion, FamInit.EMOTION_NPC(), 1f, loop: true);
+        avatar.avatarAnimator.PlayAfterQueued(AvatarAnimationType.Emotion, FamInit.EMOTION_NPC(), 1f, false);
     }
 
     public IEnumerator MOVE_TO_DANCE_POS()
@@ -178,7 +178,7 @@ public class FamAvatars : MonoBehaviour
         // The ready clip plays first and the ping-pong loop crossfades in over one second, leaving
         // the rival swaying while the player's kick runs.
         prevAvatar.avatarAnimator.CrossFade(
-            AvatarAnimationType.Fam, string.Format(FamInit.READY_ANIS, FamInit.NPC));
+            AvatarAnimationType.Fam, string.Format(FamInit.READY_ANIS, FamInit.NPC), 1f, WrapMode.Once);
         prevAvatar.avatarAnimator.CrossFade(
             AvatarAnimationType.Fam,
             string.Format(FamInit.READY_NPC_LOOPANIS, FamInit.NPC),
@@ -194,7 +194,7 @@ public class FamAvatars : MonoBehaviour
         yield return StartCoroutine(USER_KICKDANCE());
 
         prevAvatar.avatarAnimator.CrossFade(
-            AvatarAnimationType.Fam, FamInit.NPCDEFAT_ANIS[pattern]);
+            AvatarAnimationType.Fam, FamInit.NPCDEFAT_ANIS[pattern], 1f, WrapMode.Once);
         yield return StartCoroutine(NPC_DAMAGE_FX(prevIndex));
 
         StopKickMent();
@@ -479,7 +479,7 @@ public class FamAvatars : MonoBehaviour
         var pattern = Mathf.Max(0, fam.uiMgr.nowEnIdx - 1);
         fam.ownAvatar.avatarAnimator.CrossFade(
             AvatarAnimationType.Fam,
-            string.Format(FamInit.READY_ANIS, FamInit.USER));
+            string.Format(FamInit.READY_ANIS, FamInit.USER), 1f, WrapMode.Once);
 
         while (fam.ownAvatar.avatarAnimator.ani.isPlaying)
             yield return null;

@@ -82,6 +82,6 @@ public class FamResult_FailUI : MonoBehaviour
 			}
 		}
 		// Runs after the avatars are destroyed, whether or not a FamStage was found.
-		UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM_BATTLE, resetMode: true, savePrev: true, applyBlur: false);
+		UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM_BATTLE, true, true, false);
 	}
 }

@@ -313,7 +313,7 @@ public class FamSubPageInfo : UIBaseState {
     void UpdateTabBtnSprite() {
         for(int i = 0; i < btnTabs.Length; i++) {
             bool isSelTab = (i == (int)nowTab);
-            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((isSelTab) ? SprRefer.BUTTON_BG.SELECTED : SprRefer.BUTTON_BG.UNSELECTED);
+            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((isSelTab) ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.BLUE);
         }
     }
 

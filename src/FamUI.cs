@@ -479,7 +479,7 @@ public class FamUI : MonoBehaviour
 	{
 		for (int i = 0; i < fam.musicStation.prop_TouchNoteKeys.Length; i++)
 		{
-			StudActor_TouchButton comp = fam.musicStation.prop_TouchNoteKeys[i];
+			MusicStation_Prop_TouchNote comp = fam.musicStation.prop_TouchNoteKeys[i];
 			comp.transform.parent.gameObject.SetActive(pIsActivate);
 		}
 	}

@@ -241,7 +241,7 @@ public class GardenGesture : EventTrigger, IPointerClickHandler, IPointerDownHan
 		// Confirm is enabled, and the able or disable image is shown, only when the new tile is
 		// valid.
 		btnConfirm.interactable = bMovable;
-		targetItem.Location = new GameLib.GardenHelper.Location (posX, posY);
+		targetItem.Location = new GameLib.GardenHelper.Location { x = posX, y = posY };
 		objAble.SetActive (bMovable);
 		objDisable.SetActive (!bMovable);
 	}

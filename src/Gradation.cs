@@ -258,9 +258,9 @@ public class Gradation : BaseMeshEffect
                 child.gameObject.layer = layer;
         });
 
-        // A Normal pattern outside a scroll check never moves, so the coroutine ends once the
+        // A None pattern outside a scroll check never moves, so the coroutine ends once the
         // layers are set.
-        if( !isScrollCheck && pPattern == DecoParam.EffectPatternType.Normal )
+        if( !isScrollCheck && pPattern == DecoParam.EffectPatternType.None )
             yield break;
 
         Transform trans = effect_object.transform;
@@ -313,7 +313,7 @@ public class Gradation : BaseMeshEffect
             forward_pos = start_pos + add_left_pos;
             reverse_pos = start_pos + add_right_pos;
 
-            if( pPattern == DecoParam.EffectPatternType.Normal )
+            if( pPattern == DecoParam.EffectPatternType.None )
             {
                 // 動きなし
 

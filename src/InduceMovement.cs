@@ -173,7 +173,7 @@ public class InduceMovement : UIBehaviour
                     // before the club page opens, so it shows the cleared state.
                     NetManager.user.fam_seq = 0;
                     NetManager.user.fam_nm = string.Empty;
-                    NetManager.user.auth = (int)Fam.FAM_AUTH.LEAVE;
+                    NetManager.user.auth = (int)MainUIFam.FamAuth.Normal;
                     NetManager.user.contribute = 0;
                     NetManager.user.fam_mark = string.Empty;
                     NetManager.user.fam_color = string.Empty;

@@ -30,7 +30,7 @@ public class ItemCoupleBankBook : ScrollItem
 		// Any type other than withdraw or deposit falls back to the generic label.
 		switch(pItemType)
 		{
-		case ExtendScrollCoupleBankBook.ITEM_TYPE.WITHDRAW:
+		case ExtendScrollCoupleBankBook.ITEM_TYPE.USE:
 			txtItem.text	= NetTable.GetUITxt("coupe_heartcoin_des20");
 			break;
 		case ExtendScrollCoupleBankBook.ITEM_TYPE.DEPOSIT:

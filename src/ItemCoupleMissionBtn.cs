@@ -262,7 +262,7 @@ public class ItemCoupleMissionBtn : MonoBehaviour
         // tab can still be claimed.
         bool bPossible = cnt != goal ? false : missionData.IsPossibleTargetReward(tabIdx);
         btnGet.enabled = bPossible;
-        imgGet.sprite = SprRefer.Instance.GetButtonBg(bPossible == false ? SprRefer.BUTTON_BG.MainRedBig : SprRefer.BUTTON_BG.MainActiveBig);
+        imgGet.sprite = SprRefer.Instance.GetButtonBg(bPossible == false ? SprRefer.BUTTON_BG.RED : SprRefer.BUTTON_BG.YELLOW);
     }
 
     private void OnGet(MainUIMissionEvent.OnRecvRewardCallBack pCallback, int pNum, List<NetData.SelectSbox> pSboxList)

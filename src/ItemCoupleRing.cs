@@ -71,10 +71,10 @@ public class ItemCoupleRing : ScrollItem
 		btnTouch.enabled = pIsAble;
 		btnTouch.onClick.RemoveAllListeners();
 
-		// Not owned gives CRAFT for special rings and DEFAULT for others; owned always gives
-		// CRAFTED.
+		// Not owned gives MAKE for special rings and BUY for others; owned always gives
+		// INFO.
 		btnTouch.onClick.AddListener(() => { if(onTouchCallback != null)
-			onTouchCallback((!isOwn ? ( bSpecialRing ? MainUICouple.RingStatus.CRAFT : MainUICouple.RingStatus.DEFAULT) : MainUICouple.RingStatus.CRAFTED), pParam, pOwnInfo);});
+			onTouchCallback((!isOwn ? ( bSpecialRing ? MainUICouple.RingStatus.MAKE : MainUICouple.RingStatus.BUY) : MainUICouple.RingStatus.INFO), pParam, pOwnInfo);});
 		
 		// Any earlier effect loop is stopped before rebinding, so a reused row never runs two
 		// loops or keeps an effect for a ring it no longer shows.

@@ -69,7 +69,7 @@ public class ItemFamAttendReward : ScrollItem
 				title = NetTable.GetObjTxtTitle(UIHelper.GetObjectKeyWithUnderLine(reward_type[i], reward_id[i]));
 				imgRewards[i].sprite = ResourceManager.LoadSpriteICO(UIHelper.GetIconPath(reward_type[i], reward_id[i]));
 				break;
-			case UIHelper.ObtainType.rate:
+			case UIHelper.ObtainType.energy:
 				title = NetTable.GetObjTxtTitle(reward_type[i]);
 				imgRewards[i].sprite = SprRefer.Instance.GetEnergySprite(true);
 				break;

@@ -44,7 +44,7 @@ public class ItemFamHistory : ScrollItem
 		case FamHelper.HistoryType.SupportLv:
 			txtTitle.text = NetTable.GetUITxt ("fam_history_v_title");
 			FamHelper.SupportType supportType = FamHelper.GetSupportTypeFromString (pHistory.id);
-			if(supportType == FamHelper.SupportType.n) {
+			if(supportType == FamHelper.SupportType.m) {
 				txtDesc.text = NetTable.GetUITxt ("fam_history_v_text_01");
 			}
 			else if(supportType == FamHelper.SupportType.b) {

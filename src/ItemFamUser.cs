@@ -91,7 +91,7 @@ public class ItemFamUser : ScrollItem
 	//직위 버튼 색상 설정
 	private void UpdateActionSprite(int pAuth)
 	{
-		btnConfirm.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(pAuth == 1 ? SprRefer.BUTTON_BG.POPUP_DEFAULT_REFUSE : SprRefer.BUTTON_BG.POPUP_DEFAULT);
+		btnConfirm.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(pAuth == 1 ? SprRefer.BUTTON_BG.RED : SprRefer.BUTTON_BG.BLUE);
 	}
 	#endregion
 
@@ -134,7 +134,7 @@ public class ItemFamUser : ScrollItem
 
 		// Ranks are ordered so that values below Normal are the officer ranks. Only those get a
 		// ribbon, and the text is reset first so a reused row never keeps an old label.
-		bool isShowRibbon = pUserInfo.auth < ExtendScrollFamUser.AuthType.Normal;
+		bool isShowRibbon = pUserInfo.auth < Authority.NONE;
 		imgRibbon.gameObject.SetActive(isShowRibbon);
 		txtRibbon.text = string.Empty;
 		if(isShowRibbon == true)
@@ -142,13 +142,13 @@ public class ItemFamUser : ScrollItem
 			imgRibbon.sprite = SprRefer.Instance.GetFamAuthSprite(pUserInfo.auth);
 			switch(pUserInfo.auth)
 			{
-				case ExtendScrollFamUser.AuthType.CrewChief:
+				case Authority.LEADER:
 					txtRibbon.text = GameLib.NetTable.GetUITxt("fam_info_master_rb");
 					break;
-				case ExtendScrollFamUser.AuthType.SubChief:
+				case Authority.SUB_MASTER:
 					txtRibbon.text = GameLib.NetTable.GetUITxt("fam_info_second_master_rb");
 					break;
-				case ExtendScrollFamUser.AuthType.Manager:
+				case Authority.MANAGER:
 					txtRibbon.text = GameLib.NetTable.GetUITxt("fam_info_three_master_rb");
 					break;
 				default:
@@ -200,9 +200,9 @@ public class ItemFamUser : ScrollItem
 					btnConfirm.gameObject.SetActive(false);
 					// Officers can be demoted and normal members promoted. The chief shows neither
 					// button.
-					btnCancel.gameObject.SetActive(pFriend.auth == ExtendScrollFamUser.AuthType.Manager || pFriend.auth == ExtendScrollFamUser.AuthType.SubChief);
-					btnManager.gameObject.SetActive(pFriend.auth == ExtendScrollFamUser.AuthType.Normal);
-					btnCoMaster.gameObject.SetActive(pFriend.auth == ExtendScrollFamUser.AuthType.Normal);
+					btnCancel.gameObject.SetActive(pFriend.auth == Authority.MANAGER || pFriend.auth == Authority.SUB_MASTER);
+					btnManager.gameObject.SetActive(pFriend.auth == Authority.NONE);
+					btnCoMaster.gameObject.SetActive(pFriend.auth == Authority.NONE);
 					objContribute.SetActive(false);
 					objTodayInfo.SetActive(false);
 					txtConfirm.text = GameLib.NetTable.GetUITxt("fam_info_set_smaster_entrust");
@@ -211,7 +211,7 @@ public class ItemFamUser : ScrollItem
 				break;
 			case ExtendScrollFamUser.GridType.ChangeMaster:
 				{
-					btnConfirm.gameObject.SetActive(pFriend.auth != ExtendScrollFamUser.AuthType.CrewChief);
+					btnConfirm.gameObject.SetActive(pFriend.auth != Authority.LEADER);
 					btnCancel.gameObject.SetActive(false);
 					btnManager.gameObject.SetActive(false);
 					btnCoMaster.gameObject.SetActive(false);

@@ -126,7 +126,7 @@ public class ItemNiceUser : ScrollItem
 
     private void UpdateFanInfo(int pVoteCnt, long pUserSeq, string pUserNick, bool pEnableFs, int pTodayVote)
     {
-        btnGift.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((pEnableFs)? 0 : SprRefer.BUTTON_BG.DISABLE);
+        btnGift.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((pEnableFs)? 0 : SprRefer.BUTTON_BG.GRAY);
         icoGift.color = (!pEnableFs) ? Color.gray : Color.white;
 
         btnGift.onClick.RemoveAllListeners();

@@ -125,8 +125,8 @@ public class ItemTournamentRanking : ScrollItem
 
 	private void SetInteraction(bool pIsBanishOn)
 	{
-		// Watching is offered only while the entry is in a room and the round has not passed PLAY.
-		bool isShowObserver = rank.room_id > 0 && tmParam.roundState <= RoundState.PLAY;
+		// Watching is offered only while the entry is in a room and the round has not passed ROUND_START.
+		bool isShowObserver = rank.room_id > 0 && tmParam.roundState <= RoundState.ROUND_START;
 		if (pIsBanishOn)
 		{
 			// Expelling is never offered on the player's own entry: for guilds the guild sequence
@@ -181,16 +181,16 @@ public class ItemTournamentRanking : ScrollItem
 		}
 		// Point-type tournaments show the numeric place; other types show "-" next to the rank
 		// sprite.
-		txtRank.text = isEmptyRank ? string.Empty : (tmParam.IsPointType ? string.Format(NetTable.GetUITxt(NetTable.UITxt.ranking_placing1), rank.rank) : "-");
+		txtRank.text = isEmptyRank ? string.Empty : (tmParam.IsPointType ? string.Format(NetTable.GetUITxt("ranking_placing1"), rank.rank) : "-");
 
 		imgScore.sprite = sprScore;
-		txtScore.text = string.Format(NetTable.GetUITxt(NetTable.UITxt.common_number3), rank.score);
+		txtScore.text = string.Format(NetTable.GetUITxt("common_number3"), rank.score);
 	}
 
 	private void UpdateRankChangeValue()
 	{
-		// During blind play and rest time rank movement is hidden by forcing the change to 0.
-		int pRankCalValue = (tmParam.roundState == RoundState.BLIND_PLAY || tmParam.roundState == RoundState.REST_TIME) ? 0 : (rank.prev_rank - rank.rank);
+		// During calculation and rest time rank movement is hidden by forcing the change to 0.
+		int pRankCalValue = (tmParam.roundState == RoundState.CALCULATE || tmParam.roundState == RoundState.REST_TIME) ? 0 : (rank.prev_rank - rank.rank);
 		// prev_rank - rank is positive when the entry climbed, e.g. 7 - 4 = 3 shows as up 3.
 		ExtendScrollTournamentRanking.RankChangeState pRankChageState = pRankCalValue > 0 ? ExtendScrollTournamentRanking.RankChangeState.UP : (pRankCalValue < 0 ? ExtendScrollTournamentRanking.RankChangeState.DOWN : ExtendScrollTournamentRanking.RankChangeState.EQUAL);
 		for (int i = 0; i < objChangeRank.Length; i++)
@@ -200,7 +200,7 @@ public class ItemTournamentRanking : ScrollItem
 			objChangeRank[i].SetActive((int)pRankChageState == i);
 		}
 
-		txtChangeRank.text = pRankChageState == ExtendScrollTournamentRanking.RankChangeState.EQUAL ? string.Empty : string.Format(NetTable.GetUITxt(NetTable.UITxt.common_number3), Mathf.Abs(pRankCalValue));
+		txtChangeRank.text = pRankChageState == ExtendScrollTournamentRanking.RankChangeState.EQUAL ? string.Empty : string.Format(NetTable.GetUITxt("common_number3"), Mathf.Abs(pRankCalValue));
 		if (pRankChageState == ExtendScrollTournamentRanking.RankChangeState.EQUAL)
 		{
 			return;

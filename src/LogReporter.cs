@@ -13,6 +13,10 @@ public partial class LogReporter : MonoBehaviour
 	/// Read only in Awake, so changing it later neither hooks nor unhooks the log handler.
 	/// </summary>
 	public bool tracking;
+	/// <summary>
+	/// Address the error logs are posted to; no address is known, so it stays empty unless set.
+	/// </summary>
+	public static string reportURL = string.Empty;
 	private readonly Queue<string> recivedLogs = new Queue<string> ();
 
     private partial class LogSender
@@ -23,6 +27,19 @@ public partial class LogReporter : MonoBehaviour
         /// </summary>
         public bool IsDone { get; private set; }
         public string param;
+
+        // Posts one form-encoded log to reportURL. With no address set the log is dropped and the
+        // sender is done at once.
+        public LogSender(string pParam)
+        {
+            param = pParam;
+            if (string.IsNullOrEmpty(reportURL)) { IsDone = true; return; }
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = MyRemoteCertificateValidationCallback;
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(reportURL);
+            request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded";
+            request.BeginGetRequestStream(new AsyncCallback(OnCallbackRequstStream), request);
+        }
 
         private void OnCallbackRequstStream(IAsyncResult pSyncResult)
         {

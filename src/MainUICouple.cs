@@ -10,7 +10,7 @@ public class MainUICouple : UIBaseState
 {
     public delegate void OnCoupleReqAcceptCallback(Friend pFriend);
     public delegate void OnOpenPopupUserDetailCallback(Friend pFriend);
-    public delegate void OnTouchRingCallback(RingStatus pStatus, CoupleRingParam pParam, CoupleRing pRingInfo);
+    public delegate void OnTouchRingCallback(RingStatus pStatus, CoupleRingParam pParam, NetData.CoupleRing pRingInfo);
 
     public enum RingStatus
     {
@@ -367,7 +367,7 @@ public class MainUICouple : UIBaseState
                 this.UpdateCoupleInfo(pCoupleInfo);
                 this.UpdateAvartarAndRinginfo(true, pCoupleInfo.ring_id, pCoupleInfo.enchant, pCoupleInfo.ring_type);
             }
-            , delegate (CoupleRingParam pCoupleParam, CoupleRing pCoupleData)
+            , delegate (CoupleRingParam pCoupleParam, NetData.CoupleRing pCoupleData)
             {
                 this.OnOpenRingInfo(pCoupleParam, pCoupleData);
             }
@@ -505,7 +505,7 @@ public class MainUICouple : UIBaseState
 
     #endregion
 
-    private void OnTouchRing(RingStatus pStatus, CoupleRingParam pParam, CoupleRing pRingInfo)
+    private void OnTouchRing(RingStatus pStatus, CoupleRingParam pParam, NetData.CoupleRing pRingInfo)
     {
         switch (pStatus)
         {
@@ -526,7 +526,7 @@ public class MainUICouple : UIBaseState
         });
     }
 
-    private void OnOpenMakeRing(CoupleRingParam pParam, CoupleRing pRingInfo)
+    private void OnOpenMakeRing(CoupleRingParam pParam, NetData.CoupleRing pRingInfo)
     {
         UISceneController.Instance.TCPLoader(true);
         // The storage list is loaded first because the make popup needs it.
@@ -560,13 +560,13 @@ public class MainUICouple : UIBaseState
         });
     }
 
-    private void OnOpenRingInfo(CoupleRingParam pParam, CoupleRing pRingInfo)
+    private void OnOpenRingInfo(CoupleRingParam pParam, NetData.CoupleRing pRingInfo)
     {
         PopCoupleRingInfo popup = PopupManager.Instance.OpenPopup<PopCoupleRingInfo>();
         // The popup is told whether this ring is the equipped one; an empty equipped id always
         // counts as not equipped.
         popup.InitData((string.IsNullOrEmpty(this.coupleInfo.ring_id) == false) ? this.coupleInfo.ring_id.Equals(pParam.id) : false, pParam, pRingInfo);
-        popup.SetEquipListener(delegate (bool pEquip, CoupleRing pInfo)
+        popup.SetEquipListener(delegate (bool pEquip, NetData.CoupleRing pInfo)
         {
             this.UpdateAvartarAndRinginfo(pEquip, pInfo.ring_id, pInfo.enchant, pInfo.ring_type);
             // 현재 화면이 커플 - 반지 탭이므로 해당 화면만 갱신

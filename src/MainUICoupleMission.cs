@@ -52,6 +52,26 @@ public partial class MainUICoupleMission : UIBaseState
         public List<CoupleMissionStatus.HeartStamp> cpStampList;
 
         /// <summary>
+        /// Gathers one mission's rows: its reward rows and the group's "clear" rows from the table,
+        /// and both partners' progress and heart stamps from the status, each ordered by number.
+        /// </summary>
+        public MissionData(string pGroupID, string pMissionID, CoupleMissionStatus pStatus)
+        {
+            mission_id = pMissionID;
+            mission_txtParam = NetTable.GetMissionTxtParam(pMissionID);
+            List<CoupleMissionParam> table = NetTable.GetCoupleMissionList() ?? new List<CoupleMissionParam>();
+            cmTableList = table.FindAll(x => x.group_id == pGroupID && x.mission_id == pMissionID);
+            cmClearTableList = table.FindAll(x => x.group_id == pGroupID && x.mission_id == "clear");
+            missionNumList = (pStatus.my_cm ?? new List<CoupleMissionStatus.CoupleMission>()).FindAll(x => x.mission_id == pMissionID);
+            cpMissionNumList = (pStatus.couple_cm ?? new List<CoupleMissionStatus.CoupleMission>()).FindAll(x => x.mission_id == pMissionID);
+            myStampList = pStatus.my_heartstamps ?? new List<CoupleMissionStatus.HeartStamp>();
+            cpStampList = pStatus.couple_heartstamps ?? new List<CoupleMissionStatus.HeartStamp>();
+            cmTableList.Sort((a, b) => a.mission_no.CompareTo(b.mission_no));
+            missionNumList.Sort((a, b) => a.mission_no.CompareTo(b.mission_no));
+            cpMissionNumList.Sort((a, b) => a.mission_no.CompareTo(b.mission_no));
+        }
+
+        /// <summary>
         /// Returns null when no clear-reward row matches the number.
         /// </summary>
         public CoupleMissionParam GetClearCoupleMissionParam(int pMissionNo)
@@ -106,13 +126,13 @@ public partial class MainUICoupleMission : UIBaseState
          /// </summary>
          public GameLib.RewardHelper.RewardStatus GetMissionSuccess(int pIdx, bool pMyData = true)
         {
-            int success = pMyData ? missionNumList[pIdx].success : cpMissionNumList[pIdx].success;
+            string success = pMyData ? missionNumList[pIdx].success : cpMissionNumList[pIdx].success;
             return GameLib.RewardHelper.GetStatus(success);
         }
 
         public GameLib.RewardHelper.RewardStatus GetMissionComplete(int pIdx, bool pMyData = true)
         {
-            int complete = pMyData ? missionNumList[pIdx].complete : cpMissionNumList[pIdx].complete;
+            string complete = pMyData ? missionNumList[pIdx].complete : cpMissionNumList[pIdx].complete;
             return GameLib.RewardHelper.GetStatus(complete);
         }
 

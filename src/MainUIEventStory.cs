@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Networking;
 using UnityEngine.EventSystems;
 using GameLib;

@@ -444,7 +444,7 @@ public class MainUIFamBattleReady : UIBaseState
                     FamStageForm.EnterTo.isBlueCamp = bBlueFam;
 
                     DynamicEnvironment.CurQualityMode = UIHelper.QualityMode.FAM;
-                    UISceneController.Instance.ChangeScene(Scene.FamStage);
+                    UISceneController.Instance.ChangeScene(Scene.FamStage, true);
                     break;
                     default:
                     UISceneController.Instance.AlertBox(new AlertBox.AlertParam(

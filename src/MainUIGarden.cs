@@ -838,7 +838,7 @@ public class MainUIGarden : GameLib.UIBaseState
 
     private void UpdateGesturePosition(int pX, int pY)
     {
-        this.gardenGesture.UpdateGestureLocation(new GameLib.GardenHelper.Location(pX, pY));
+        this.gardenGesture.UpdateGestureLocation(new GameLib.GardenHelper.Location { x = pX, y = pY });
         this.gardenGesture.UpdateTargetLocation(false, pX, pY);
     }
 
@@ -1195,7 +1195,7 @@ public class MainUIGarden : GameLib.UIBaseState
         {
             for (int j = 0; j < obj.sizeX; ++j)
             {
-                list.Add(new GameLib.GardenHelper.Location(pProduct.x + j, pProduct.y + i));
+                list.Add(new GameLib.GardenHelper.Location { x = pProduct.x + j, y = pProduct.y + i });
             }
         }
 
@@ -1203,7 +1203,7 @@ public class MainUIGarden : GameLib.UIBaseState
         {
             int posX = list[i].x;
             int posY = list[i].y;
-            this.UpdateMapData(posX, posY, (pOccupy == false) ? GameLib.GardenHelper.TileType.EMPTY : GameLib.GardenHelper.TileType.OCCUPIED);
+            this.UpdateMapData(posX, posY, (pOccupy == false) ? GameLib.GardenHelper.TileType.AVAILABLE : GameLib.GardenHelper.TileType.OCCUPIED);
         }
     }
 
@@ -1277,7 +1277,7 @@ public class MainUIGarden : GameLib.UIBaseState
 
         item.UpdateTile(bMyGarden, bCoupleGarden, false, GameLib.NetTable.GetGardenItemParam(pItemID), OnExpireTile);
         item.SetListener(OnTouchTile, OnTouchBubble, this.defaultinfoSubPage.Show);
-        item.Location = new GameLib.GardenHelper.Location(pX, pY);
+        item.Location = new GameLib.GardenHelper.Location { x = pX, y = pY };
         this.UpdateAllObjectSibling();
     }
 
@@ -1292,7 +1292,7 @@ public class MainUIGarden : GameLib.UIBaseState
         item.UpdateTile(bMyGarden, bCoupleGarden, false, GameLib.NetTable.GetGardenItemParam(pProduct.acc_id), OnExpireTile);
 
         item.SetListener(OnTouchTile, OnTouchBubble, this.defaultinfoSubPage.Show);
-        item.Location = new GameLib.GardenHelper.Location(pProduct.x, pProduct.y);
+        item.Location = new GameLib.GardenHelper.Location { x = pProduct.x, y = pProduct.y };
         item.UpdateProduct(pProduct, false);
 
         this.UpdateAllObjectSibling();
@@ -1778,7 +1778,7 @@ public class MainUIGarden : GameLib.UIBaseState
         // slot is sent as 0.
         NetManager.ReqGardenNutrient(pRequestSeq, itemType,
             (mType == GameLib.UIHelper.Money.rb) ? mCount : 0,
-            (mType == GameLib.UIHelper.Money.frd) ? mCount : 0,
+            (mType == GameLib.UIHelper.Money.dn) ? mCount : 0,
             (pErrCode, pResultList) =>
         {
             UISceneController.Instance.TCPLoader(false);
@@ -1918,7 +1918,7 @@ public class MainUIGarden : GameLib.UIBaseState
         NetManager.ReqGardenBuyAcc(
             pParam.item_id,
             (requestMoney == GameLib.UIHelper.Money.rb) ? pParam.revalue : 0,
-            (requestMoney == GameLib.UIHelper.Money.frd) ? pParam.revalue : 0,
+            (requestMoney == GameLib.UIHelper.Money.dn) ? pParam.revalue : 0,
             posX, posY, pParam.sizeX, pParam.sizeY,
             (pErrCode) => 
             {
@@ -1957,7 +1957,7 @@ public class MainUIGarden : GameLib.UIBaseState
         NetManager.ReqGardenBuyAcc(
             pParam.item_id,
             (requestMoney == GameLib.UIHelper.Money.rb) ? pParam.revalue : 0,
-            (requestMoney == GameLib.UIHelper.Money.frd) ? pParam.revalue : 0,
+            (requestMoney == GameLib.UIHelper.Money.dn) ? pParam.revalue : 0,
             0, 0,
             pParam.sizeX, pParam.sizeY,
             (pErrCode) =>

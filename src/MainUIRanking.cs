@@ -655,7 +655,7 @@ public class MainUIRanking : UIBaseState
             // returns before the first button.
             if (iRanking.GetTabIdx() == -1)
                 return;
-            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(isOn ? SprRefer.BUTTON_BG.ON : SprRefer.BUTTON_BG.OFF);
+            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(isOn ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
             objHighLight[i].SetActive(isOn);
         }
 

@@ -342,7 +342,7 @@ public class MainUIRankingList : UIBaseState
         for (int i = 0; i < btnCategory.Length; ++i)
         {
             bool isSelectedButton = currentCategory == i;
-            btnCategory[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(isSelectedButton ? SprRefer.BUTTON_BG.HIGHLIGHT : SprRefer.BUTTON_BG.DEFAULT);
+            btnCategory[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(isSelectedButton ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
 
             objHighLight[i].SetActive(isSelectedButton);
         }

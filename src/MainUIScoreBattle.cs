@@ -1242,7 +1242,7 @@ public class MainUIScoreBattle : UIBaseState
         BaseStageForm<ScoreBattleStageForm>.EnterTo.isAutoKeyNote = NetManager.UseableAutoTime > 0;
 
         DynamicEnvironment.CurQualityMode = UIHelper.QualityMode.SCORE_BATTLE;
-        UISceneController.Instance.ChangeScene(UISceneController.Scene.ScoreBattleStage);
+        UISceneController.Instance.ChangeScene(UISceneController.Scene.ScoreBattleStage, true);
     }
 
     private void RequestDetailInfo(long user_seq)

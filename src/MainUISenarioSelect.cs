@@ -379,7 +379,7 @@ public class MainUISenarioSelect : UIBaseState
 				{
 					string errMessage = NetTable.GetSystemTxt(errCode.ToString());
 					UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-						new Vector2(700, 400), errMessage, fontSize : 32), null);
+						new Vector2(700, 400), errMessage, 32), null);
 				}
 
 				// Set on failure as well as success, so the compute loader never waits forever on
@@ -411,7 +411,7 @@ public class MainUISenarioSelect : UIBaseState
 							{
 								string errMessage = NetTable.GetSystemTxt(err.ToString());
 								UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, 
-									new Vector2(700, 400), errMessage, fontSize: 32), null);
+									new Vector2(700, 400), errMessage, 32), null);
 								UISceneController.Instance.TCPLoader(false);
 								return;
 							}
@@ -429,7 +429,7 @@ public class MainUISenarioSelect : UIBaseState
 				{
 					string errMessage = NetTable.GetSystemTxt(errCode.ToString());
 					UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-						new Vector2(700, 400), errMessage, fontSize: 32), null);
+						new Vector2(700, 400), errMessage, 32), null);
 					UISceneController.Instance.TCPLoader(false);
 				}
 			}
@@ -549,7 +549,7 @@ public class MainUISenarioSelect : UIBaseState
 		overlapSenario.btnTutorial.onClick.AddListener( () =>
 		{
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE,
-				new Vector2(700, 400), NetTable.GetUITxt("tuto_restart"), fontSize: 32), 
+				new Vector2(700, 400), NetTable.GetUITxt("tuto_restart"), 32), 
 					( pUserSelect ) =>
 					{
 						if ( pUserSelect == AlertBox.UserSelect.OK )
@@ -737,7 +737,7 @@ public class MainUISenarioSelect : UIBaseState
 	{
 		Image img = pBtn.GetComponent<Image>();
 
-		img.sprite = SprRefer.Instance.GetButtonBg(isOn ? SprRefer.BUTTON_BG.BTN_ON : SprRefer.BUTTON_BG.BTN_OFF);
+		img.sprite = SprRefer.Instance.GetButtonBg(isOn ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
 		pImg.gameObject.SetActive(isOn);
 	}
 
@@ -914,7 +914,7 @@ public class MainUISenarioSelect : UIBaseState
 				{
 					string errMessage = NetTable.GetSystemTxt(errCode.ToString());
 					UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-						new Vector2(700, 400), errMessage, fontSize: 32), null);
+						new Vector2(700, 400), errMessage, 32), null);
 				}
 			});
 	}
@@ -926,34 +926,34 @@ public class MainUISenarioSelect : UIBaseState
 		{
 		case Playable.BEFORE_STAGE:
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-				new Vector2(700, 400), NetTable.GetUITxt("dancinghall_stageselect_previous"), fontSize: 32), null);
+				new Vector2(700, 400), NetTable.GetUITxt("dancinghall_stageselect_previous"), 32), null);
 			return;
 
 		case Playable.NORMAL_EPISODE:
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-				new Vector2(700, 400), NetTable.GetUITxt("dancinghall_stageselect_normal"), fontSize: 32), null);
+				new Vector2(700, 400), NetTable.GetUITxt("dancinghall_stageselect_normal"), 32), null);
 			return;
 
 		case Playable.ELITE_EPISODE:
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-				new Vector2(700, 400), NetTable.GetUITxt("eventstory_stage_error"), fontSize: 32), null);
+				new Vector2(700, 400), NetTable.GetUITxt("eventstory_stage_error"), 32), null);
 			return;
 
 		case Playable.NOT_ENOUGH_LV:
 			StoryParam storyParam = NetTable.GetStoryParam(episode, stage, strMode);
 			string msg = string.Format(NetTable.GetUITxt("story_next_level"), storyParam.level);
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-				new Vector2(700, 400), msg, fontSize: 32), null);
+				new Vector2(700, 400), msg, 32), null);
 			return;
 
 		case Playable.TODAY_LIMIT:
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
-				new Vector2(700, 400), NetTable.GetUITxt("storymode_elite_not_number"), fontSize: 32), null);
+				new Vector2(700, 400), NetTable.GetUITxt("storymode_elite_not_number"), 32), null);
 			return;
 
 		case Playable.CLEAR:
 			DynamicEnvironment.SetSelectSenarioIndex(mode, episode, stage);
-			UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_STORYMODE_READY, false, keepCameraRot: true);
+			UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_STORYMODE_READY, false);
 			break;
 		}
 	}

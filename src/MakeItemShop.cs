@@ -80,6 +80,12 @@ public class MakeItemShop : MonoBehaviour, IItemShop
         return (int)nowTab;
     }
 
+    public bool IsNowTab(int pIdx)
+    {
+        return GetTabIdx() == pIdx;
+    }
+
+
     public int GetTabIdx(int pIdx)
     {
         return pIdx;

@@ -79,6 +79,12 @@ public class MakeVIPTicketShop : MonoBehaviour, IItemShop
 		return (int)nowTab;
 	}
 
+	public bool IsNowTab(int pIdx)
+	{
+		return GetTabIdx() == pIdx;
+	}
+
+
 	// ----------------------------------------------------------------------------------------------------------------
 
 	public int GetTabIdx( int pIdx )

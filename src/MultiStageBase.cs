@@ -606,7 +606,7 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
                     });
                 }
                 else
-                    UISceneController.Instance.ChangePage(!pMoveROOM ? UISceneController.Page.STAGE_PVP_LOBBY : UISceneController.Page.NET_ROOM, false, true, false);
+                    UISceneController.Instance.ChangePage(!pMoveROOM ? UISceneController.Page.MAIN_PAGE_LOBBY : UISceneController.Page.MAIN_PAGE_GAMEROOM, false, true, false);
             });
         }
     }

@@ -286,7 +286,7 @@ public class MusicStation_Beatup_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
 
 		this.beatupBg.sprite = decoSkinAsset.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_BG).targetSpr;
 		// Detail types 4-6 fill the bar backgrounds 0-2, and indices past the array length are
-		// skipped. For types 5 and 6, a missing sprite falls back to the BEATUP_LINE sprite.
+		// skipped. For types 5 and 6, a missing sprite falls back to the BEATUP_KEYBOX (type 4) sprite.
 		for (int i = 4; i <= 6; i++)
 		{
 			MusicStation_DecoSkin.SkinSprite skinSprite = decoSkinAsset.decoSkin.GetSkinSprite((UIHelper.SkinDetailType)i);
@@ -294,7 +294,7 @@ public class MusicStation_Beatup_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
 			{
 				if (i > 4 && skinSprite == null)
 				{
-					this.beatupBarBgs[i - 4].sprite = decoSkinAsset.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_LINE).targetSpr;
+					this.beatupBarBgs[i - 4].sprite = decoSkinAsset.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_KEYBOX).targetSpr;
 				}
 				else
 				{
@@ -353,8 +353,8 @@ public class MusicStation_Beatup_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
 		float num = 0f;
 		if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
 		{
-			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (float)DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
-			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, (float)DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
+			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (int)DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
+			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, (int)DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
 			num = 1f + num;
 		}
 		else

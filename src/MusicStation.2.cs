@@ -38,3 +38,11 @@ public enum MUSICSTATION_TOUCH_TEMPO_JUDGE
     BAD,                //별로
     MISS,               //놓침
 }
+
+/// <summary>
+/// Madi kind passed as the animation index of updateMadiCallback by the standard tempo bar.
+/// </summary>
+public enum MUSICSTATION_MADI_TYPE
+{
+    NORMAL = 0,
+}

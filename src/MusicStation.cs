@@ -28,6 +28,16 @@ public partial class MusicStation : MonoBehaviour
         {
 
         }
+
+        public MusicStationDisc(int pKeyType, string pMusic, int pModeLevel, int pDifficulty, int pChanceLevel = 0)
+        {
+            this.keyType = pKeyType;
+            this.music = pMusic;
+            // Only the ones digit is the level (1 to 3): 23 → 3.
+            this.modeLevel = pModeLevel % 10;
+            this.difficulty = pDifficulty;
+            this.chanceLevel = pChanceLevel;
+        }
     }
 
     [Serializable]
@@ -633,7 +643,7 @@ public partial class MusicStation : MonoBehaviour
 
         display_musicInfo.Turn = true;
         var strControlLevel = string.Empty;
-        if (musicstationControlMode == MUSICSTATION_CONTROLL_MODE.TOUCH)
+        if (musicstationControlMode == MUSICSTATION_CONTROLL_MODE.STANDARD)
         {
             // The text key ends in keyType * 10 + modeLevel, padded to two digits: keyType 4,
             // modeLevel 2 → 42; keyType 0, modeLevel 3 → 03.
@@ -1675,7 +1685,7 @@ public partial class MusicStation : MonoBehaviour
     {
         bool isAppearButton = isObserverMode == false && pIsShow;
         var controlType = musicstationControlMode;
-        if (controlType == MUSICSTATION_CONTROLL_MODE.TOUCH)
+        if (controlType == MUSICSTATION_CONTROLL_MODE.STANDARD)
         {
             SetTouchInputAutoMode();
             BaseVisibleUI(isAppearButton);
@@ -1781,7 +1791,7 @@ public partial class MusicStation : MonoBehaviour
     public void SetControlMode(MUSICSTATION_CONTROLL_MODE pControlMode, MUSICSTATION_NOTE_SKIN pSkinType = MUSICSTATION_NOTE_SKIN.NORMAL)
     {
         musicstationControlMode = pControlMode;
-        if (musicstationControlMode == MUSICSTATION_CONTROLL_MODE.TOUCH)
+        if (musicstationControlMode == MUSICSTATION_CONTROLL_MODE.STANDARD)
         {
 			if (isPvp) {
 				prop_BeatupTempo.transform.parent.gameObject.SetActive(false);

@@ -125,9 +125,9 @@ public class MusicStationScoreBattle : MusicStation
                 new GameTimer().Interval(musicInfo.timeMADI / 7f, 
                 delegate ()
                 {
-                    // A pending Miss is resolved by a forced touch, and the board is hidden before
-                    // the next pattern is shown.
-                    if (prop_TouchTempo.latestJudge == SingNoteJudge.Miss)
+                    // A pattern not yet judged is resolved by a forced touch, and the board is
+                    // hidden before the next pattern is shown.
+                    if (prop_TouchTempo.latestJudge == MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE)
                     {
                         prop_TouchTempo.Touch(true);
                         prop_NoteBoard.Hide(!isObserverMode);

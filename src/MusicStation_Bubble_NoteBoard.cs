@@ -123,17 +123,17 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
     public void SetDecoSkin(NoteSkinAsset[] pNoteSkinAssets, DecoSkinAsset pNoteBgAsset, MUSICSTATION_NOTE_SKIN pSkinType)
     {
         //버블 노트
-        if (NetManager.user == null || NetManager.user.IsDecoSkinId(UIHelper.PartsCostume.KEY, "kn0001"))
+        if (NetManager.user == null || NetManager.user.IsDecoSkinId(UIHelper.PartsCostume.k, "kn0001"))
         {//default  Skin
             bubbleSkinInfo = pNoteSkinAssets[1];
         }
-        else if (NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.KEY))
+        else if (NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.k))
         {//default  Skin
             bubbleSkinInfo = pNoteSkinAssets[0];
         }
         else
         {//Custom  Skin
-            bubbleSkinInfo = ResourceManager.LoadDecoSkin<NoteSkinAsset>(string.Format("{0}.asset", NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.KEY)));
+            bubbleSkinInfo = ResourceManager.LoadDecoSkin<NoteSkinAsset>(string.Format("{0}.asset", NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.k)));
         }
 
         // A custom skin that fails to load falls back to the first supplied asset.
@@ -172,8 +172,8 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
         bubbleNotes[0].touchEffect.transform.localScale = new Vector3(0.24f, 0.24f, 0.24f);     // 이펙트 스케일 살짝 조절
 
         //배경...
-        DecoSkinAsset _asset = (NetManager.user == null || NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.BACKGROUND)) ?
-            pNoteBgAsset : ResourceManager.LoadDecoSkin<DecoSkinAsset>(string.Format("{0}.asset", NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.BACKGROUND)));
+        DecoSkinAsset _asset = (NetManager.user == null || NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.h)) ?
+            pNoteBgAsset : ResourceManager.LoadDecoSkin<DecoSkinAsset>(string.Format("{0}.asset", NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.h)));
         if (_asset == null) { _asset = pNoteBgAsset; }
 
         Panttagi.sprite = _asset.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BUBBLE_BG).targetSpr;
@@ -457,7 +457,7 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
     public void SetNoteTouch(MusicStation_Bubble_Note pNote, int pSeq)
     {
         // The success sound steps up with the note's position in the row; pSeq counts from 0.
-        musicStation.PlaySFX(MusicStation.STAGE_SFX.BUBBLE_SUCCESS + pSeq);
+        musicStation.PlaySFX(MusicStation.STAGE_SFX.ingame_BKeynote_01 + pSeq);
 
         bubbleNoteSockets[pSeq].SetNote(pNote);
 

@@ -78,13 +78,13 @@ public class MusicStation_Prop_TouchTempo : MonoBehaviour
         // Falls back to the passed asset when there is no user, the user has the default skin, or
         // the note skin is HEART; a custom skin that fails to load also falls back below.
         if (NetManager.user == null ||
-            NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.JUDGEBAR) ||
+            NetManager.user.IsDefaultDecoSkinId(UIHelper.PartsCostume.j) ||
             pSkinType == MUSICSTATION_NOTE_SKIN.HEART)
             targetAsset = pJudgeBarAsset;
         else
             targetAsset =
                 ResourceManager.LoadDecoSkin<DecoSkinAsset>(
-                    $"{NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.JUDGEBAR)}.asset");
+                    $"{NetManager.user.GetDecoSkinId(UIHelper.PartsCostume.j)}.asset");
 
         if (targetAsset == null) targetAsset = pJudgeBarAsset;
 
@@ -278,12 +278,12 @@ public class MusicStation_Prop_TouchTempo : MonoBehaviour
 
             if (currentMADI < beat)
             {
-                musicStation.updateMadiCallback(beat, MUSICSTATION_MADI_TYPE.NORMAL);
+                musicStation.updateMadiCallback(beat, (int)MUSICSTATION_MADI_TYPE.NORMAL);
                 currentMADI = beat;
             }
             else if (!musicStation.musicPlayer.isPlaying && !musicStation.isPaused)
             {
-                musicStation.updateMadiCallback(musicStation.musicInfo.finishMADI + 1, MUSICSTATION_MADI_TYPE.NORMAL);
+                musicStation.updateMadiCallback(musicStation.musicInfo.finishMADI + 1, (int)MUSICSTATION_MADI_TYPE.NORMAL);
                 currentMADI = beat;
                 speed = 0f;
             }

@@ -35,12 +35,12 @@ public class MusicStation_StageBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The Stat phase is never playable; BEATUP excludes phases whose value ends in 1, other modes
+	/// The NONE phase is never playable; BEATUP excludes phases whose value ends in 1, other modes
 	/// allow phase values up to 43.
 	/// </summary>
 	public bool IsPlayable()
 	{
-		if (phase == UIHelper.Phase.Stat)
+		if (phase == UIHelper.Phase.NONE)
 			return false;
 
 		switch (mode)

@@ -375,7 +375,7 @@ public class ObserverMode : MonoBehaviour
                 if (_isSyncComplete == false && UISceneController.Instance != null)
                 {
                     // 호스트의 Sync 삽입 실패 
-                    UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), GameLib.NetTable.GetSystemTxt("ERROR_PVP_INGAME_NET_DISCONNECT"), pTitlePos: 32, pTxtConfirm: "message_btn_confirm", pTxtCancel: "message_btn_cancel"), (pExit) => 
+                    UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), GameLib.NetTable.GetSystemTxt("ERROR_PVP_INGAME_NET_DISCONNECT"), 32, "message_btn_confirm", "message_btn_cancel"), (pExit) => 
                     {
                         stage.ForceExitObserver();
                     });

@@ -619,12 +619,23 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         public int grade;
         public Photo photo;
         public string deco_nick;
+
+        public ConnectUserInfo(long pSeq) : this(pSeq, null, 0, 0, null, null, null, 0, null) { }
+        public ConnectUserInfo(long pSeq, string pNick, int pLvl, int pGrade, string pGender, string pHair, string pFace, uint pUsePhoto, string pDecoNick)
+        {
+            userSeq = pSeq; nickName = pNick; lvl = pLvl; grade = pGrade;
+            gender = pGender; hair = pHair; face = pFace;
+            photo = new Photo(string.Empty, pUsePhoto != 0u ? "y" : "n");
+            deco_nick = pDecoNick;
+        }
     }
 
     public partial class Photo
     {
 		public string use;
         public string url;
+
+        public Photo(string pUrl, string pUse) { url = pUrl; use = pUse; }
     }
 
 	private void sPhoto(GameLib.NetMessage pNetMsg)
@@ -696,6 +707,16 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
 
         public uint quiteMode;
         public uint gradeOffMode;
+
+        public RListObj(int pRoomNum, uint pMode, uint pCate, uint pMCnt, uint pFCnt, uint pMaxCnt, uint pState, string pTitle, bool pOpened, bool pVip,
+                        uint pBgColor, uint pTxtColor, uint pObserverMode, uint pQuiteMode, uint pGradeOffMode)
+        {
+            roomNum = pRoomNum; mode = pMode; cate = pCate;
+            mCnt = pMCnt; fCnt = pFCnt; maxCnt = pMaxCnt; state = pState;
+            title = pTitle; opened = pOpened; vip = pVip;
+            bgColor = pBgColor; txtColor = pTxtColor; observerMode = pObserverMode;
+            quiteMode = pQuiteMode; gradeOffMode = pGradeOffMode;
+        }
     }
 
     private void sRoomStatus(GameLib.NetMessage pNetMsg)
@@ -743,6 +764,12 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
             public string deco_nick;
 
             public Photo photo;
+
+            public PlayerInfo(long pSeq, string pGender, string pHead, string pFace, string pNick, uint pLvl, short pGrade, Photo pPhoto, string pDecoNick)
+            {
+                userseq = pSeq; gender = pGender; head = pHead; face = pFace; nick = pNick;
+                lvl = pLvl; grade = pGrade; photo = pPhoto; deco_nick = pDecoNick;
+            }
         }
 
         public int roomSeq;
@@ -785,8 +812,8 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
             uint useToggle = pNetMsg.UInt8;
             string decoNick = pNetMsg.String;
 
-            // The photo url field carries only a y/n flag built from the toggle byte. The use
-            // field is left empty.
+            // The photo use field carries only a y/n flag built from the toggle byte. The url
+            // field is left empty until the photo is requested.
             playerList.Add(new PVPRoomDetail.PlayerInfo(seq, gender, hair, face, nick, lvl, grade, new Photo(string.Empty, useToggle != 0u ? "y" : "n"), decoNick));
         }
 
@@ -1143,7 +1170,7 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         paging = pNetMsg.UInt8;
         sortMode = pNetMsg.UInt8;
         totalCnt = pNetMsg.UInt8;
-        observerInfo = new PVPRoomHelper.ObserverInfo(sortMode);
+        observerInfo = new PVPRoomHelper.ObserverInfo(sortMode, new List<PVPRoomHelper.ObserverInfo.Observer>());
         for (uint i = 0; i < totalCnt; ++i)
         {
             userSeq = pNetMsg.Int64;
@@ -1414,6 +1441,15 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
 
         public int ClearCnt;
 
+        public BattlePartyInfo(uint pStatus, uint pCrewGroup, uint pCrew, int pClearCnt, GameLib.UIHelper.PvpMode pMode)
+        {
+            Status = pStatus;
+            pvpMode = pMode;
+            CrewGroup = pCrewGroup;
+            Crew = pCrew;
+            ClearCnt = pClearCnt;
+        }
+
         /// <summary>
         /// Compares only the values under the current pvpMode, so the result depends on which mode
         /// is selected.
@@ -1532,6 +1568,21 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         public string[] SlotVehicleID;
 
         public ObserverMode observerMode;
+
+        public PVPDataRoom(int pSeq, PVPResult pStatus, byte pMode, byte pCate, string pTopic, byte pPhase, string pStage, string pMusic, byte pMasterSlot,
+                           Int64[] pUserSeq, byte pMaxSlot, byte[] pSlotStatus, byte pTeamMode, byte[] pSlotTeamStatus, bool pLockDown,
+                           byte pIsVip, byte pObserverMode, byte pBgColor, byte pTxtColor, byte pQuiteMode, byte pToggleGrade,
+                           byte pIsAlreadyPlay, byte pIsMovable, string pTournId, byte pRoundId, byte pTournType, byte pHasFreepass, bool pIsPassLock, string[] pSlotVehicleID)
+        {
+            Seq = pSeq; Status = pStatus; Mode = pMode; Cate = pCate; topic = pTopic; Phase = pPhase;
+            stage = pStage; music = pMusic; MasterSlot = pMasterSlot;
+            UserSeq = pUserSeq; maxSlot = pMaxSlot; SlotStatus = pSlotStatus; teamMode = (TeamMode)pTeamMode; SlotTeamStatus = pSlotTeamStatus;
+            LockDown = pLockDown; isVip = pIsVip == 1; observerMode = (ObserverMode)pObserverMode;
+            bgColor = pBgColor; txtColor = pTxtColor; quiteMode = pQuiteMode; toggleGrade = pToggleGrade;
+            isAlreadyPlay = pIsAlreadyPlay == 1; isMovable = pIsMovable == 1;
+            tournId = pTournId; roundId = pRoundId; tournType = pTournType; hasFreepass = pHasFreepass;
+            isPassLock = pIsPassLock; SlotVehicleID = pSlotVehicleID;
+        }
     }
 
     // 방리스트에서 방을 선택했을 때 요청.   qJoinRoom

@@ -196,7 +196,7 @@ public partial class PVPRoom : BaseRoom {
 
         // Toggle: an empty or missing slot is locked with 1, a LOCK slot is unlocked with 0, and
         // an occupied slot sends nothing.
-        if (info == null || info.state == BaseRoom.UserState.NONE) {
+        if (info == null || info.state == BaseRoom.UserState.EMPTY) {
             pvpNet.RequestLockSlot(pSlot, 1);
         }
         else if (info.state == BaseRoom.UserState.LOCK) {

@@ -111,7 +111,7 @@ public class PVPSubPageRoomList : PvpSubPageBase
         // With ALL, the saved filter mode, category and quiet mode are sent. Otherwise the forced
         // mode is sent with no category and every quiet mode.
         GameLib.UIHelper.PvpMode pMode = pFindMode == GameLib.UIHelper.PvpMode.ALL ? GameLib.DynamicEnvironment.FindPvpMode : pFindMode;
-        cachingLobby.SetUDPCommand(PVPUILobby.DO_COMMAND.LIST, pMode, pFindMode == GameLib.UIHelper.PvpMode.ALL ? GameLib.DynamicEnvironment.FindPvpCate : GameLib.UIHelper.PvpCategory.NONE, pFindMode == GameLib.UIHelper.PvpMode.ALL ? GameLib.DynamicEnvironment.FindPvpQuiteMode : GameLib.UIHelper.PvpRoomQuiteMode.ALL);
+        cachingLobby.SetUDPCommand(PVPUILobby.DO_COMMAND.LIST, pMode, pFindMode == GameLib.UIHelper.PvpMode.ALL ? GameLib.DynamicEnvironment.FindPvpCate : GameLib.UIHelper.PvpCategory.ALL, pFindMode == GameLib.UIHelper.PvpMode.ALL ? GameLib.DynamicEnvironment.FindPvpQuiteMode : GameLib.UIHelper.PvpRoomQuiteMode.IGNORE);
         rectScroll.onValueChanged.RemoveAllListeners();
         rectScroll.onValueChanged.AddListener(delegate (Vector2 pResult)
         {
@@ -538,12 +538,12 @@ public class PVPSubPageRoomList : PvpSubPageBase
             {
                 // Only the first queued photo is requested here. Dictionary order is not
                 // guaranteed, so with several entries the one sent is not fixed.
-                cachingLobby.SetUDPCommand(PVPUILobby.DO_COMMAND.REQ_PHOTO, photoReqList.First().Key, photoReqList.First().Value);
+                cachingLobby.SetUDPCommand(PVPUILobby.DO_COMMAND.USER_PHOTO, photoReqList.First().Key, photoReqList.First().Value);
             }
         }
         else
         {
-            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), GameLib.NetTable.GetUITxt("wach_delete"), 32, confirm: "message_btn_confirm", cancel: "message_btn_cancel"));
+            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), GameLib.NetTable.GetUITxt("wach_delete"), 32, "message_btn_confirm", "message_btn_cancel"));
             DeactiveDetailInfo();
         }
     }

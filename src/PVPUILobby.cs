@@ -246,7 +246,7 @@ public class PVPUILobby : UIBaseState
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public void SetUDPCommand(DO_COMMAND pStatus, object[] args)
+    public void SetUDPCommand(DO_COMMAND pStatus, params object[] args)
     {
         // The command and the play-with/watch-with flags are recorded before the arguments are
         // checked. When a case returns early on missing arguments, no loader and no request is

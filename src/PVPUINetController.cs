@@ -1099,7 +1099,7 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
             BaseRoom.UserState mState = BaseRoom.UserState.IDLE;
 
             if (pStateSlot == PVPLobby_NetHandler.PVPLockResult.SLOT_LOCKED)
-                mState = BaseRoom.UserState.LOCKED;
+                mState = BaseRoom.UserState.LOCK;
             UIRoom.OnUpdateSlotStatus(pSlotIdx, (uint)mState);
         }
     }

@@ -11,7 +11,7 @@ using static GameLib.NetData;
 /// </summary>
 public class PopCoupleRingInfo : UIBasePopup
 {
-	public delegate void OnEquipCallback( bool equip, CoupleRing ringInfo );
+	public delegate void OnEquipCallback( bool equip, NetData.CoupleRing ringInfo );
 
 	OnEquipCallback		onEquipCallback;
 	public CoupleRing	ringScript;

@@ -33,6 +33,19 @@ public class PopExchangeStore : UIBasePopup
         public int stockMax;
         public int stockCnt;
 
+        public ExchangeParam(string pProdId, string pStockId, string pStockType, string pMonetary, int pPrice, int pStockAmount, int pStockCond, int pStockMax, int pStockCnt)
+        {
+            prodId = pProdId;
+            stockId = pStockId;
+            stockType = pStockType;
+            monetary = pMonetary;
+            price = pPrice;
+            stockAmount = pStockAmount;
+            stockCond = pStockCond;
+            stockMax = pStockMax;
+            stockCnt = pStockCnt;
+        }
+
         public ExchangeParam(NetData.CubeStoreProduct pProduct)
             : this(pProduct.prod_id, pProduct.stock_id, pProduct.stock_type, pProduct.monetary, pProduct.price, pProduct.stock_amount, pProduct.stock_cond, pProduct.stock_max, pProduct.cnt)
         {

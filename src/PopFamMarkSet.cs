@@ -271,7 +271,7 @@ public class PopFamMarkSet : UIBasePopup {
 
             bool bOn = typeIdx == i;
 
-            btnTabs[ i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg( bOn ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.BROWN);
+            btnTabs[ i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg( bOn ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.BLUE);
 
 
             i ++;

@@ -84,7 +84,7 @@ public class PopFamSupport : UIBasePopup
         // Disabling the Button component blocks clicks without hiding it; the sprite change is
         // what shows the locked state.
         btnConfirm.enabled = !pLimit;
-        btnConfirm.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(!pLimit ? SprRefer.BUTTON_BG.FCOIN_BIG : SprRefer.BUTTON_BG.DEACTIVE);
+        btnConfirm.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(!pLimit ? SprRefer.BUTTON_BG.GREEN : SprRefer.BUTTON_BG.GRAY);
     }
 
     public void SetSupportListener(OnSupportCallback pCallback)

@@ -190,7 +190,7 @@ public class PopFashionVote : GameLib.UIBasePopup
         {
             // Slots without a user get an empty background key. This is the case for both slots
             // after AvatarExit clears userList.
-            this.avatarBackgrounds[i].SetData((this.userList.Count <= i) ? string.Empty : this.userList[i].deco.r);
+            this.avatarBackgrounds[i].SetData((this.userList.Count <= i) ? string.Empty : this.userList[i].deco.r, true);
         }
     }
     private void                UpdateUserVoteText(bool pIsView, int[] pVoteCntList = null)

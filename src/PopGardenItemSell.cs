@@ -74,7 +74,7 @@ public class PopGardenItemSell : UIBasePopup
 
         onSellCompleteCallback = pSellCompleteCallback;
 
-        item.OnUpdate(pBox);
+        item.OnUpdate(pBox, null);
 
         GardenItemParam param = NetTable.GetGardenItemParam(pBox.acc_id);
         {

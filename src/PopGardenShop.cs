@@ -201,17 +201,17 @@ public class PopGardenShop : UIBasePopup
         switch (nowTab)
         {
             case Tab.ACC:
-                itemType = (int)FlowerType.ACC;
-                // The shop tabs list only items of this object type that are marked SALE. A null
+                itemType = (int)GardenHelper.ObjectType.LANDSCAPE;
+                // The shop tabs list only items of this object type that are for sale (buyable 1). A null
                 // result falls back to an empty list.
-                List<GardenItemParam> accItemParams = NetTable.GetGardenItemParamListObjectTypeAndBuyable(itemType, (int)GardenItemParam.Buyable.SALE);
+                List<GardenItemParam> accItemParams = NetTable.GetGardenItemParamListObjectTypeAndBuyable(itemType, 1);
                 {
                     gridShop.SetCondition(accItemParams != null ? accItemParams : new List<GardenItemParam>());
                 }
                 break;
             case Tab.FUNC:
-                itemType = (int)FlowerType.FUNCTION;
-                List<GardenItemParam> funcItemParams = NetTable.GetGardenItemParamListObjectTypeAndBuyable(itemType, (int)GardenItemParam.Buyable.SALE);
+                itemType = (int)GardenHelper.ObjectType.FUNCTIONAL;
+                List<GardenItemParam> funcItemParams = NetTable.GetGardenItemParamListObjectTypeAndBuyable(itemType, 1);
                 {
                     gridShop.SetCondition(funcItemParams != null ? funcItemParams : new List<GardenItemParam>());
                 }
@@ -278,7 +278,7 @@ public class PopGardenShop : UIBasePopup
     void ShowChargePopup(bool pIsRb)
     {
         // Anything that is not ruby goes to the den store.
-        UIStore.IAP iapType = pIsRb ? UIStore.IAP.IAP_Ruby : UIStore.IAP.IAP_Den;
+        UIStore.IAP iapType = pIsRb ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
         string noti = NetTable.GetUITxt(!pIsRb ? "den_lack" : "ruby_lack");
 

@@ -331,7 +331,7 @@ public class PopTournamentSpwanOption : UIBasePopup {
         var consumName = NetTable.GetObjTxtTitle(UIHelper.GetObjectKeyWithUnderLine(iconType, strMoneyType));
         UISceneController.Instance.AlertBox(AlertBox.AlertParam.alertParam_selectable_700_400.SetContents(string.Format(NetTable.GetUITxt("user_tournament_information_51"), spwanPrice, consumName)), pSelect => {
             switch(pSelect) {
-                case AlertBox.UserSelect.OPTB:
+                case AlertBox.UserSelect.OK:
                     // An empty room name is replaced by the hint text before it is sent.
                     if(string.IsNullOrEmpty(inputRoomName.text)) {
                         inputRoomName.text = inputRoomName.hintText.text;
@@ -355,10 +355,10 @@ public class PopTournamentSpwanOption : UIBasePopup {
     /// </summary>
     private void ShowChargePopup(bool pIsRuby) {
         var strCharge = !pIsRuby ? NetTable.GetUITxt("den_lack") : NetTable.GetUITxt("ruby_lack");
-        var iapType = !pIsRuby ? UIStore.IAP.den : UIStore.IAP.ruby;
+        var iapType = !pIsRuby ? UIStore.IAP.DEN : UIStore.IAP.RUBY;
         UISceneController.Instance.AlertBox(AlertBox.AlertParam.alertParam_selectable_700_400.SetContents(strCharge), pSelect => {
             switch(pSelect) {
-                case AlertBox.UserSelect.OPTB:
+                case AlertBox.UserSelect.OK:
                     UISceneController.Instance.SpwanStoreIAP(iapType);
 
                     break;

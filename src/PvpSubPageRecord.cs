@@ -207,7 +207,7 @@ public class PvpSubPageRecord : PvpSubPageBase
 
 	private void OnReqJoinRoom(bool pObserver, int pRoomNum, string pPW)
 	{
-		PVPUILobby.DO_COMMAND command = pObserver ? PVPUILobby.DO_COMMAND.JOIN_OB : PVPUILobby.DO_COMMAND.JOIN_RANDOM;
+		PVPUILobby.DO_COMMAND command = pObserver ? PVPUILobby.DO_COMMAND.JOIN_OBSERVER : PVPUILobby.DO_COMMAND.JOIN_NUM;
 		cachingLobby.SetUDPCommand(
 			command,
 			pRoomNum,

@@ -8,6 +8,13 @@ public class RandomIndexGenerator
     public int lotation;
     public int latestOffset;
 
+    public RandomIndexGenerator() { }
+
+    public RandomIndexGenerator(int[] pGenKey)
+    {
+        this.genKey = pGenKey;
+    }
+
     public bool isEnabled
     {
         [MethodImpl(MethodImplOptions.NoInlining)] get

@@ -212,7 +212,7 @@ public class ScoreBattleAvatarMgr : MonoBehaviour
         // npc 뎀지 먹은 모션 전에 스트랍 마무리지을 수 있도록..
         yield return StartCoroutine(StopKickMent());
 
-        stage.enemyAvatar.avatarAnimator.CrossFade(AvatarAnimationType.Fam, string.Format(FamInit.NPCDEMAGE_ANIS, FamInit.NPC), 1f, WrapMode.Once, false, false);
+        stage.enemyAvatar.avatarAnimator.CrossFade(AvatarAnimationType.Fam, FamInit.NPCDEFAT_ANIS[npcDamageIdx], 1f, WrapMode.Once, false, false);
         yield return StartCoroutine(NPC_DAMAGE_FX());
 
         yield return StartCoroutine(StopKickMent());

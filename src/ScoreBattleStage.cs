@@ -502,7 +502,7 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 		// the owner bonus is 0 and the finish bonus is 10%.
 		float score = LevelCoef * ChaboCoef * NoteCount * (1 + AvatarOwnerCoef * 0.01f) * (isFinish ? 1 + AvatarFinishCoef * 0.01f : 1);
 
-		ShieldInt pointScore = new ShieldInt(0);
+		ShieldInt pointScore = new ShieldInt { RawValue = 0 };
 
 		if(isCrazyTime == true)
 		{
@@ -698,7 +698,7 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 				isForceExit = true;
 				UISceneController.Instance.AlertBox(
 					new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetSystemTxt("ERROR_PVP_INGAME_NET_DISCONNECT"),
-						font_size: 32, param_confirm: "message_btn_confirm", param_cancel: "message_btn_cancel"
+						32, "message_btn_confirm", "message_btn_cancel"
 					)
 					, (AlertBox.UserSelect pExit) =>
 					{

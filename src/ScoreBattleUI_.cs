@@ -166,6 +166,13 @@ public partial class ScoreBattleUI : MonoBehaviour
         public string gender;
         public string w;
         public string f;
+
+        public ThumbInfo(string pGender, string pW, string pF)
+        {
+            gender = pGender;
+            w = pW;
+            f = pF;
+        }
     }
 
     #region Main

@@ -9,7 +9,7 @@ public class SenarioPlayer : UISenario
     public bool setDataComplete;
 
 	/// <summary>
-	/// Event-story scenes fall back to the base leave behavior. Every other scene stops all tweens
+	/// Story scenes fall back to the base leave behavior. Every other scene stops all tweens
 	/// and coroutines before changing scene, so no pending screen-out callback runs against objects
 	/// from the scene being left.
 	/// </summary>
@@ -17,7 +17,7 @@ public class SenarioPlayer : UISenario
 	{
         switch (curCalledScene)
         {
-            case CalledScene.LOAD_EVENT_STORY: 
+            case CalledScene.STORY: 
                 {
                     base.OnLeave();
                 }
@@ -33,7 +33,7 @@ public class SenarioPlayer : UISenario
 
                     DynamicEnvironment.CurQualityMode = UIHelper.QualityMode.EVENT_STORY;
 
-                    UISceneController.Instance.ChangeScene(UISceneController.Scene.EventStoryStage);
+                    UISceneController.Instance.ChangeScene(UISceneController.Scene.EventStoryStage, true);
                 }
                 break;
         }
@@ -64,7 +64,7 @@ public class SenarioPlayer : UISenario
     {
         switch (curCalledScene)
         {
-            case CalledScene.LOAD_EVENT_STORY:
+            case CalledScene.STORY:
                 {
                     base.LoadSenarioData();
                 }

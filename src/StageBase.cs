@@ -38,8 +38,8 @@ public class StageBase : MonoBehaviour
         InitUI();
         ShowIntro();
 
-        StoryParam curParam = NetTable.GetStoryParam(NetTable.instance.tableData.scenario_idx, NetTable.instance.tableData.play_seq);
-        // The disc is built from the story param chosen by the current scenario_idx and play_seq,
+        StoryParam curParam = DynamicEnvironment.GetStoryParam();
+        // The disc is built from the story param of the selected scenario, episode and stage,
         // so those must be set before the scene loads.
         musicStation.InsertDisc(new MusicStation.MusicStationDisc(curParam.music, curParam.mode, curParam.difficulty, 0), randomIndexer);
         // One second passes between loading the disc and starting playback.

@@ -82,7 +82,7 @@ public static class StageHelper
 
                 // Left is the confirm button; any other choice, including cancel, turns auto off
                 // and resets the toggle.
-                if (pSelect != AlertBox.UserSelect.Left)
+                if (pSelect != AlertBox.UserSelect.OK)
                 {
                     DoCancelAuto(pToggleAuto);
                 }
@@ -127,7 +127,7 @@ public static class StageHelper
             {
                 UISceneController.Instance.IsAllowMoveBack = true;
 
-                if (pSelect != AlertBox.UserSelect.Left)
+                if (pSelect != AlertBox.UserSelect.OK)
                 {
                     DoCancelAuto(pToggleAuto);
                 }
@@ -178,12 +178,12 @@ public static class StageHelper
 
         // Normal mode starts through reqStoryGameBegin, any other mode through
         // reqEventStoryGameBegin; the cast gives the conditional a common delegate type.
-        pAutoPanel.reqStoryStart = DynamicEnvironment.storyMode == UIHelper.PlayMode.NORMAL ? reqStoryGameBegin : (ReqStoryStart)reqEventStoryGameBegin;
+        pAutoPanel.reqStoryStart = DynamicEnvironment.storyMode == DynamicEnvironment.StoryMode.Normal ? reqStoryGameBegin : (ReqStoryStart)reqEventStoryGameBegin;
         pAutoPanel.isCrown = pisCrown;
         // Normal mode caps runs by the scenario's daily clear limit, other modes by
         // MAX_AUTO_PLAY_CNT. A negative limit, for example -1, falls back to MAX_AUTO_PLAY_CNT
         // below.
-        pAutoPanel.MaxPlayCount = DynamicEnvironment.storyMode != UIHelper.PlayMode.NORMAL ? UIHelper.MAX_AUTO_PLAY_CNT : UIHelper.ScenarioMaxClearCount(pStoryType);
+        pAutoPanel.MaxPlayCount = DynamicEnvironment.storyMode != DynamicEnvironment.StoryMode.Normal ? UIHelper.MAX_AUTO_PLAY_CNT : UIHelper.ScenarioMaxClearCount(pStoryType);
 
         if (pAutoPanel.MaxPlayCount < 0)
         {
@@ -376,7 +376,7 @@ public static class StageHelper
 
             // Only the n difficulty looks up a scenario map; with a map the scenario scene plays,
             // otherwise the story stage opens.
-            SenarioMap senarioMap = DynamicEnvironment.SenarioMode == UIHelper.SenarioModeConvert(UIHelper.ScenarioShort.n) ? NetTable.GetSenarioMap(DynamicEnvironment.EpisodeIndex.ToString(), DynamicEnvironment.StageIndex) : null;
+            SenarioMap senarioMap = DynamicEnvironment.SenarioMode == UIHelper.ConvertScenario(UIHelper.ScenarioShort.n.ToString()) ? NetTable.GetSenarioMap(DynamicEnvironment.EpisodeIndex.ToString(), DynamicEnvironment.StageIndex) : null;
             if (senarioMap != null)
             {
                 // Set EnterTo

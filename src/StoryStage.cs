@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
+using static BaseStageForm<StageForm>;
+using DifficultyMode = GameLib.UIHelper.Scenario;
 
 public class StoryStage : StageBase
 {
@@ -1572,7 +1574,7 @@ public class StoryStage : StageBase
     {
         this._isShowPauseable = false;
         MusicStation.isCoupleMode = false;
-        this.totalScore = new ShieldInt(0);
+        this.totalScore = new ShieldInt { RawValue = 0 };
 
         this.displayPauseUI.SetExitListenner(() =>
         {
@@ -1877,7 +1879,7 @@ public class StoryStage : StageBase
                                                                                                 EnterTo.stageIndex);
         }
 
-        UISceneController.Instance.ChangePage(!bTutoScene ? UISceneController.Page.STORY : UISceneController.Page.TITLE,
+        UISceneController.Instance.ChangePage(!bTutoScene ? UISceneController.Page.MAIN_PAGE_STORYMODE : UISceneController.Page.MAIN_DEFAULT,
                                             true,
                                             true);
     }

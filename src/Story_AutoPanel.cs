@@ -195,7 +195,7 @@ public class Story_AutoPanel : GameLib.ControllerBase<AUTO_STATE>
 		btnExit.onClick.RemoveAllListeners();
 		btnExit.onClick.AddListener(AutoExitNotContinue);
 
-		if (DynamicEnvironment.storyMode == STORY_MODE_TYPE.NORMAL)
+		if (DynamicEnvironment.storyMode == DynamicEnvironment.StoryMode.Normal)
 		{
 			StoryStage storyStage = FindObjectOfType<StoryStage>();
 
@@ -317,7 +317,7 @@ public class Story_AutoPanel : GameLib.ControllerBase<AUTO_STATE>
 			musicStation.musicPlayer.Stop();
 		}
 
-		if (DynamicEnvironment.storyMode == STORY_MODE_TYPE.NORMAL)
+		if (DynamicEnvironment.storyMode == DynamicEnvironment.StoryMode.Normal)
 		{
 			var storyStage = FindObjectOfType<StoryStage>();
 			if (storyStage != null)

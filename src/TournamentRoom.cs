@@ -100,7 +100,7 @@ public class TournamentRoom : BaseRoom {
         // and may press back again afterwards.
         if (PVPRoomHelper.GetMyPlayerInfo<PlayerInfo>(playerList) == null) {
             DoBack();
-            UISceneController.Instance.ChangeScene(UISceneController.Scene.Main);
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.Main, true);
         }
         else {
             string msg = NetTable.GetUITxt("pvproom_start_not_use");
@@ -164,7 +164,7 @@ public class TournamentRoom : BaseRoom {
 
         BaseStageForm<NetStageForm>.EnterTo = null;
         DynamicEnvironment.SetFinishMode(UIHelper.GameMode.NONE);
-        UISceneController.Instance.ChangeScene(UISceneController.Scene.Main);
+        UISceneController.Instance.ChangeScene(UISceneController.Scene.Main, true);
         UISceneController.Instance.HideAlert();
 
         UISceneController.Instance.UDPLoader(false);
@@ -400,10 +400,10 @@ public class TournamentRoom : BaseRoom {
         BaseStageForm<NetStageForm>.EnterTo.modeLevel = info.Phase == 0 ? 22 : (int)info.Phase;
         BaseStageForm<NetStageForm>.EnterTo.difficultyLevel = 2;
         BaseStageForm<NetStageForm>.EnterTo.rankPT = 0;
-        // Room modes 3 and 33 map to CP control, 10 and 40 map to club control, and every other
-        // mode gets NONE.
-        BaseStageForm<NetStageForm>.EnterTo.musicStationControlMode = info.Mode == 3 || info.Mode == 33 ? MUSICSTATION_CONTROLL_MODE.CP_MODE
-            : (info.Mode == 10 || info.Mode == 40 ? MUSICSTATION_CONTROLL_MODE.CLUB_MODE : MUSICSTATION_CONTROLL_MODE.NONE);
+        // Room modes 3 and 33 map to bubble control, 10 and 40 map to beat-up control, and every
+        // other mode gets STANDARD.
+        BaseStageForm<NetStageForm>.EnterTo.musicStationControlMode = info.Mode == 3 || info.Mode == 33 ? MUSICSTATION_CONTROLL_MODE.BUBBLE
+            : (info.Mode == 10 || info.Mode == 40 ? MUSICSTATION_CONTROLL_MODE.BEATUP : MUSICSTATION_CONTROLL_MODE.STANDARD);
 
         BaseStageForm<NetStageForm>.EnterTo.isAutoKeyNote = _userAuto;
 
@@ -420,10 +420,10 @@ public class TournamentRoom : BaseRoom {
             case UIHelper.PvpMode.CLUB: BaseStageForm<NetStageForm>.EnterTo.stageMode = NetStageForm.STAGE_MODE.CLUB; break;
             case UIHelper.PvpMode.BEATUP:
             case UIHelper.PvpMode.TM_BEATUP:
-                BaseStageForm<NetStageForm>.EnterTo.stageMode = (info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.TEAM : NetStageForm.STAGE_MODE.INDIVIDUAL; break;
+                BaseStageForm<NetStageForm>.EnterTo.stageMode = (info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.VERSUS_TEAM : NetStageForm.STAGE_MODE.VERSUS_SINGLE; break;
             default:
                 BaseStageForm<NetStageForm>.EnterTo.isClassicRule = (style == UIHelper.PvpMode.CLASSIC || style == UIHelper.PvpMode.TM_CLASSIC);
-                BaseStageForm<NetStageForm>.EnterTo.stageMode = (info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.TEAM : NetStageForm.STAGE_MODE.INDIVIDUAL; break;
+                BaseStageForm<NetStageForm>.EnterTo.stageMode = (info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.VERSUS_TEAM : NetStageForm.STAGE_MODE.VERSUS_SINGLE; break;
         }
 
         List<NetPlayer> listPlayer = new List<NetPlayer>();
@@ -470,7 +470,7 @@ public class TournamentRoom : BaseRoom {
 
         DynamicEnvironment.CurQualityMode = UIHelper.QualityMode.PVP;
         UISceneController.Instance.chatRefer.AllClosePopup();
-        UISceneController.Instance.ChangeScene(UISceneController.Scene.PVPCombineStage);
+        UISceneController.Instance.ChangeScene(UISceneController.Scene.PVPCombineStage, true);
         UISceneController.Instance.HideAlert();
     }
     public override void OnBeginPVPGame(string pMusic, string pStageKey) {

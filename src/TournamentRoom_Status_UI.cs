@@ -427,7 +427,7 @@ public class TournamentRoom_Status_UI : BaseRoomStatus
             for (int i = 0; i < objs.Count; ++i)
             {
                 var team = objs[i].team;
-                if (team == BaseRoom.Team.None)
+                if (team == BaseRoom.Team.NONE)
                     continue;
 
                 var hasItem = false;

@@ -48,7 +48,7 @@ public class TournamentUILobby : UIBaseState
         pvpNet.SetTransition = PVPUINetController.PVPUIState.NONE;
         SetInteraction();
 
-        if (false == GameConfiguration.Instance.IsTutoComplete((int)UISceneController.Tutorial.kind.basic2))
+        if (false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A12))
         {
             UISceneController.Instance.Tutorial.Show(UISceneController.Page.MAIN_PAGE_USER_TOURNAMENT, true);
         }
@@ -364,9 +364,9 @@ public class TournamentUILobby : UIBaseState
 
     private IEnumerator CheckTournamentLobbyKeep()
     {
-        // Both the keep-alive and invite display wait until the basic2 tutorial is complete and no
+        // Both the keep-alive and invite display wait until the A12 tutorial is complete and no
         // tutorial manager is active, then until a network handler exists.
-        while (false == GameConfiguration.Instance.IsTutoComplete((int)UISceneController.Tutorial.kind.basic2)
+        while (false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A12)
             || UISceneController.Instance.isTutorialMgr())
         {
             yield return WaitSecond.EndOfFrame;
@@ -416,7 +416,7 @@ public class TournamentUILobby : UIBaseState
 
     private IEnumerator OnShowInviteMsg()
     {
-        while (false == GameConfiguration.Instance.IsTutoComplete((int)UISceneController.Tutorial.kind.basic2)
+        while (false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A12)
             || UISceneController.Instance.isTutorialMgr())
         {
             yield return WaitSecond.EndOfFrame;

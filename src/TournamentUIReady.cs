@@ -1112,11 +1112,11 @@ public class TournamentUIReady : UIBaseState
         enterTo.rankPT = 0;
 
         if (pData.Mode == 3 || pData.Mode == 33)
-            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.MASTER;
+            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.BUBBLE;
         else if (pData.Mode == 10 || pData.Mode == 40)
-            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.TEAM;
+            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.BEATUP;
         else
-            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.NONE;
+            enterTo.musicStationControlMode = MUSICSTATION_CONTROLL_MODE.STANDARD;
 
         enterTo.isAutoKeyNote = false;
         enterTo.beatupKey = new byte[6];
@@ -1137,11 +1137,11 @@ public class TournamentUIReady : UIBaseState
                 break;
             case UIHelper.PvpMode.BEATUP:
             case UIHelper.PvpMode.TM_BEATUP:
-                enterTo.stageMode = (pData.teamMode != PacketDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.INDIVIDUAL : NetStageForm.STAGE_MODE.TEAM;
+                enterTo.stageMode = (pData.teamMode != PacketDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.VERSUS_SINGLE : NetStageForm.STAGE_MODE.VERSUS_TEAM;
                 break;
             default:
                 enterTo.isClassicRule = (modeType == UIHelper.PvpMode.CLASSIC || modeType == UIHelper.PvpMode.TM_CLASSIC);
-                enterTo.stageMode = (pData.teamMode != PacketDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.INDIVIDUAL : NetStageForm.STAGE_MODE.TEAM;
+                enterTo.stageMode = (pData.teamMode != PacketDataRoom.TeamMode.TEAM) ? NetStageForm.STAGE_MODE.VERSUS_SINGLE : NetStageForm.STAGE_MODE.VERSUS_TEAM;
                 break;
         }
 
@@ -1205,7 +1205,7 @@ public class TournamentUIReady : UIBaseState
         // Observer mode follows the packet status. It sets the chat window type on the next line.
         BaseStageForm<NetStageForm>.EnterTo.isObserverMode = (pData.Status == PVPLobby_NetHandler.PVPResult.OBSERVER);
         UISceneController.Instance.chatRefer.ExpandWindowType = (BaseStageForm<NetStageForm>.EnterTo.isObserverMode) ?
-                ChatRefer.WINDOW_TYPE.OBSERVER : ChatRefer.WINDOW_TYPE.GAME_NET_MODE_PVP_STAGE;
+                ChatRefer.WINDOW_TYPE.OBSERVER_EXPAND : ChatRefer.WINDOW_TYPE.MAIN_EXPEND;
 
         BaseStageForm<NetStageForm>.EnterTo.isAllowObserver = (pData.observerMode != PacketDataRoom.ObserverMode.NOT_ALLOW);
 

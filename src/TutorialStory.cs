@@ -213,7 +213,7 @@ public class TutorialStory : ControllerBase<TUTORIAL_STORYMODE>
         }
 
         // 어둡게
-        UISceneController.Instance.SetFader(ScreenFader.Type.FadeIn, Color.black, 0.3f, 0.0f);
+        UISceneController.Instance.SetFader(ScreenFader.Type.FadeIn, Color.black, 0.3f, 0.0f, true);
         // A short wait lets the fade cover the screen before sounds and objects are cleared.
         yield return WaitSecond.Get(0.1f);
 
@@ -884,7 +884,7 @@ public class TutorialStory : ControllerBase<TUTORIAL_STORYMODE>
 
         // The fade out happens only after the scenario scene has loaded, so the screen never shows
         // an empty scene.
-        UISceneController.Instance.SetFader(ScreenFader.Type.FadeOut, Color.black, 1f, 0.0f);
+        UISceneController.Instance.SetFader(ScreenFader.Type.FadeOut, Color.black, 1f, 0.0f, false);
 
         Senario senario = NJson.Decode<Senario>(ResourceManager.LoadSenario(string.Format("senario_{0}_{1}", TUTORIAL_EPI, 2)).text);
         SenarioPlayer senarioPlayer = GameObject.FindObjectOfType<SenarioPlayer>();

@@ -49,7 +49,7 @@ public class TutorialSupport : MonoBehaviour
     /// Coroutine. If idx is past the end of the phase's steps, GetParam returns null and the first
     /// read of param throws.
     /// </summary>
-    public IEnumerator TutoPlay(int idx, Vector2 holderSize, OnClickListener onClick, Vector4 arrowValue = default(Vector4), Vector2 holderAnchor = default(Vector2), Vector2 holderAnchorPos = default(Vector2), Vector3 holderScale = default(Vector3))
+    public IEnumerator TutoPlay(int idx, Vector2 holderSize, OnClickListener onClick = null, Vector4 arrowValue = default(Vector4), Vector2 holderAnchor = default(Vector2), Vector2 holderAnchorPos = default(Vector2), Vector3 holderScale = default(Vector3))
     {
         var param = GetParam(idx);
         // Waits one frame before searching so that UI built this frame can be found.

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using TouchScreenKeyboardType = UnityEngine.TouchScreenKeyboardType;
 using GameLib;
 
 

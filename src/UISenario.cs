@@ -135,7 +135,7 @@ public class UISenario : MonoBehaviour
 
         DynamicEnvironment.CurQualityMode = UIHelper.QualityMode.STORY;
 
-        UISceneController.Instance.ChangeScene(UISceneController.Scene.StoryStage);
+        UISceneController.Instance.ChangeScene(UISceneController.Scene.StoryStage, true);
     }
 
     protected virtual void LoadSenarioData()

@@ -11,6 +11,18 @@ public partial class Wedding_NetHandler : MultiStage_NetHandler
         public uint result;       // 알려진 결과값 (전체 비트 시퀀스)
         public uint randSeed;     // 난수 seed값 (cake 선택 용)
         public List<long> observerSeqs;
+
+        /// <summary>
+        /// Reads the result (byte, 1 = clear), the seed (Int32), then a byte count of observer seqs.
+        /// </summary>
+        public WeddingResult(NetMessage pNetMsg)
+        {
+            result = pNetMsg.UInt8;
+            randSeed = (uint)pNetMsg.Int32;
+            observerSeqs = new List<long>();
+            for (int i = pNetMsg.UInt8; i > 0; i--)
+                observerSeqs.Add(pNetMsg.Int64);
+        }
     }
 
     public WeddingStage weddingStage;

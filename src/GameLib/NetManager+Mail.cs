@@ -20,11 +20,17 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // Each query takes a fresh holder from GetMsgHolder before commands are added to it.
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceRankTop5(pNowSeason));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             // Each CustomApply pairs an assign type with the command whose result it reads; the
             // two must match the command put in the batch.
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.NICE_TOP5, CMD.get_nice_rank_top5);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<InQueryNiceTop5>() : new InQueryNiceTop5());
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -35,9 +41,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceRank(pReqPage, pNowSeason));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.NICE_RANKING, CMD.get_nice_rank);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<InQueryNiceRanking>() : new InQueryNiceRanking());
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,9 +60,16 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_my_nice.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.OWN_NICE, CMD.get_my_nice);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<int>("rank") : 0, tOK ? pCmdList[0].ConvertToInData<long>("accumulate") : 0, tOK ? pCmdList[0].ConvertToInData<int>("today") : 0, tOK ? pCmdList[0].ConvertToInData<int>("fs_enable") : 0);
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,9 +80,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceFan(pReqPage));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.NICE_FANS , CMD.get_my_fan);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<InQueryNiceFans>() : new InQueryNiceFans());
+        });
+#endif
     }
 
 
@@ -94,9 +119,16 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		//재화 갱신
 		lMsg.cmd_list.Add(new Request.ReqStructUser.Monetary(true, true, true, true, true));		//코인, 아이템 갱신
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.FAN_SERVICE_ALL, CMD.set_my_fan_service_bulk);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    bool tOK = pErCode == ErrorCode.CLEAR;
+		    pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<int>("spent_dn") : 0, tOK ? pCmdList[0].ConvertToInData<List<long>>("to_users") : new List<long>());
+		});
+#endif
 	}
 
 	#endregion
@@ -114,9 +146,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // The costume id goes with the note, so a mail can carry an attached costume.
         lMsg.cmd_list.Add(new Request.ReqStructMail.Send(pToNick, pContents, pCostumeID));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.SEND_MAIL, CMD.set_note_send);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<MailSendResult>() : null);
+        });
+#endif
     }
     #endregion
 
@@ -133,9 +171,16 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // and assign type tell them apart.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_note_send_list, pLastSeq));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MAIL_SEND_BOX, CMD.get_note_send_list);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<MailMsg>>("send_list") : new List<MailMsg>(), tOK ? pCmdList[0].ConvertToInData<int>("cnt") : -1);
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -149,6 +194,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg.cmd_list.Add(new Request.ReqStructItem.LIST(pType, pReqItemList));
         lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_fashion_sale.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             Response.Custom.CMResultMailProducts lRes = (Response.Custom.CMResultMailProducts)pResult.res_cmd;
 
@@ -159,6 +205,13 @@ public partial class NetManager : SingletonWithMono<NetManager>
 
             pCallback((int)pResult.pID);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            // Block 0 answers the costume product list (the sale badges), block 1 the item list.
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            pCallback(pErCode, tOK ? pCmdList[0].Convert<BadgeSaleInfo>() : new BadgeSaleInfo(), tOK ? pCmdList[1].ConvertToInData<List<CostumeItemProduct>>("product_list") : new List<CostumeItemProduct>());
+        });
+#endif
     }
     #endregion
 
@@ -175,9 +228,16 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // pLastSeq is passed so the server returns mail following the last one the client holds.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_note_recv_list, pLastSeq));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MAIL_RECV_BOX, CMD.get_note_recv_list);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<MailMsg>>("recv_list") : new List<MailMsg>(), tOK ? pCmdList[0].ConvertToInData<int>("cnt") : -1);
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -190,9 +250,16 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // normal mail.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_fam_note_recv_list, pLastSeq));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.FAM_RECV_BOX, CMD.get_fam_note_recv_list);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<MailMsg>>("recv_list") : new List<MailMsg>(), tOK ? pCmdList[0].ConvertToInData<int>("cnt") : -1);
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -209,9 +276,18 @@ public partial class NetManager : SingletonWithMono<NetManager>
             lMsg.cmd_list.Add(new Request.ReqStructConfig.ApplyTuto(GameConfiguration.Instance.TutoProgress));
         }
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.GIFT_BOX, CMD.get_gift_list);
         });
+#else
+        BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+            bool tOK = pErCode == ErrorCode.CLEAR;
+            // The tutorial step that rode along is saved now.
+            if (tOK) GameConfiguration.Instance.IsTutoUpdate = false;
+            pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<MailObtainObj>>("gift_list") : new List<MailObtainObj>(), tOK ? pCmdList[0].ConvertToInData<int>("cnt") : -1);
+        });
+#endif
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -262,6 +338,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		// 쿠폰 갱신 처리.
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_coupons));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			Response.Custom.CMResultObtain lRes = (Response.Custom.CMResultObtain)pResult.res_cmd;
 			
@@ -286,6 +363,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
 
 			pCallback((int)pResult.pID);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    // A grade change applies only the grade; other gifts are applied here, as no money refresh rides along.
+		    List<ObtainObj> tObtains = pErCode == ErrorCode.CLEAR && pChangeGrade <= 0 ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>();
+		    if (pErCode == ErrorCode.CLEAR && pChangeGrade > 0) CustomApplyReciveUserGrade(pChangeGrade);
+		    CustomApplyObtain(tObtains);
+		    pCallback(pErCode, tObtains);
+		});
+#endif
 	}
 
 
@@ -303,10 +389,14 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		// Energy is fetched as well, since an exchange can change it along with the currencies.
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_energy.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			// The result is matched on set_exchange_monetary, the command ExchangeMonetary sends.
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MONETARY_EXCHANGE, CMD.set_exchange_monetary);
 		});
+#else
+		BeginNResultApply(lMsg, pCallback);
+#endif
 	}
 
 
@@ -320,9 +410,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
 
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_ts_price.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.PRODUCT_TSPRICE, CMD.get_ts_price);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<TS_Product>>("prod_list") : new List<TS_Product>());
+		});
+#endif
 	}
 
 
@@ -341,9 +437,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_energy.ToString()));
 
 		// The parsed result is not assigned here; the callback only receives the request id.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			pCallback((int)pResult.pID);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>());
+		});
+#endif
 	}
 
 
@@ -359,9 +461,13 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		//재화 갱신
 		lMsg.cmd_list.Add(new Request.ReqStructUser.Monetary(true,true,true,true,true));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.INAPP_SURPRICE_PRODUCT_PURCHASE, CMD.set_surprise_purchase);
 		});
+#else
+		BeginNResultApply(lMsg, pCallback);
+#endif
 	}
 
 
@@ -370,9 +476,15 @@ public partial class NetManager : SingletonWithMono<NetManager>
 	{
 		Msg lMsg = GetMsgHolder();
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_surprise_list.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.INAPP_SURPRISE_PRODUCT_LIST, CMD.get_surprise_list);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<SurpriseProduct>() : new SurpriseProduct());
+		});
+#endif
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -395,9 +507,21 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		
 		// Like the secret box purchase, only the request id is passed on and nothing is stored
 		// here.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			pCallback((int)pResult.pID);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    // Block 0 holds the store list and the basic product (bp_*); block 1 the store info when asked.
+		    bool tOK = pErCode == ErrorCode.CLEAR;
+		    ObtainObj tBasic = new ObtainObj();
+		    tBasic.type = tOK ? pCmdList[0].ConvertToInData<string>("bp_type") ?? string.Empty : string.Empty;
+		    tBasic.id = tOK ? pCmdList[0].ConvertToInData<string>("bp_id") ?? string.Empty : string.Empty;
+		    tBasic.qty_days = tOK ? pCmdList[0].ConvertToInData<int>("bp_qty") : 0;
+		    pCallback(pErCode, tOK && pIsReqInfo ? pCmdList[1].Convert<PlusStoreInfo>() : null, tBasic, tOK ? pCmdList[0].ConvertToInData<List<PlusProduct>>("store_list") : null);
+		});
+#endif
 	}
 
 
@@ -424,6 +548,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructInApp.GrowthPackageStatus(pProductID));
 		
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			Response.Custom.CMResultPackageStatus lRes = (Response.Custom.CMResultPackageStatus)pResult.res_cmd;
 
@@ -436,6 +561,11 @@ public partial class NetManager : SingletonWithMono<NetManager>
 
 			pCallback((int)pResult.pID);
 		});
+#else
+		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
+		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<GrowthStatus>() : new GrowthStatus());
+		});
+#endif
 	}
 }
 }

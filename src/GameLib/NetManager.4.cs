@@ -27,12 +27,20 @@ namespace GameLib
 				                            );
             // If the reply's type is not get_daily_list, the handler returns without calling
             // pCallback, so the caller never hears back.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_daily_list)) return;
                 if (null != pCallback)
                     pCallback(new RspStructAchievement.Permanent(rspIfno.objMsgRead.Root, rspIfno.Status));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.AchievePermanent>>("achiev_status") : null);
+            });
+#endif
         }
 
 
@@ -49,6 +57,7 @@ namespace GameLib
                                                 string.IsNullOrEmpty(pID) ? string.Empty : pID,
                                                 string.Empty,
                                                 pCondition != UIHelper.PeriodQuestCondition.all ? pCondition.ToString() : string.Empty));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_regular_list, the handler returns without calling
@@ -57,6 +66,13 @@ namespace GameLib
                 if (null != pCallback)
                     pCallback(new RspStructAchievement.Period(rspIfno.objMsgRead.Root, rspIfno.Status));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.AchievePeriod>>("achiev_dur_status") : null);
+            });
+#endif
 
         }
 
@@ -67,7 +83,8 @@ namespace GameLib
 		{
 			// Sends get_achiev_success with no parameters.
 			Msg msg = GetMsgHolder();
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_achiev_success));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_achiev_success));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(msg, (rspIfno) =>
 			{
 				// The type check is against get_my_tourn_utourn_rank. A reply that does not match
@@ -76,6 +93,14 @@ namespace GameLib
 				if (null != pCallback)
 					pCallback(new RspStructAchievement.AchievementComplete(rspIfno.objMsgRead.Root, rspIfno.Status));
 			});
+#else
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+			    bool tOK = pErCode == ErrorCode.CLEAR;
+			    if (null != pCallback)
+			        pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPeriodAlert>>("achiev_dur_success") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPermanentAlert>>("achiev_success") : null);
+			});
+#endif
 
 		}
 
@@ -91,8 +116,9 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PermanentReward(pID, pQLev, pSboxList));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PermanentList(String.Empty, String.Empty));
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_user_coupons));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 List<RspStructAchievement.PermanentQuest> resultQuestList = new List<RspStructAchievement.PermanentQuest>();
@@ -162,6 +188,15 @@ namespace GameLib
                     pCallback(resultQuestList, resultItemInfo, resultCouponList, resultMonetary, bResultSboxConfirm, rspIfno.Status, listOnetimeShopResult);
 
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                // Block 0 answers the claim, block 1 the refreshed list; coupons and money (2, 3) are stored already.
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain") : null, tOK ? pCmdList[1].ConvertToInData<List<NetData.AchievePermanent>>("achiev_status") : null);
+            });
+#endif
         }
 
 
@@ -174,8 +209,9 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PeriodReward(pID, pDur, pSboxList));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PeriodList(String.Empty, String.Empty, String.Empty));
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_user_coupons));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 List<RspStructAchievement.PeriodQuest> resultQuestList = new List<RspStructAchievement.PeriodQuest>();
@@ -236,6 +272,14 @@ namespace GameLib
                 if (null != pCallback)
                     pCallback(resultQuestList, resultItemInfo, resultCouponList, resultMonetary, bResultSboxConfirm, rspIfno.Status, listOnetimeShopResult);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain") : null, tOK ? pCmdList[1].ConvertToInData<List<NetData.AchievePeriod>>("achiev_dur_status") : null);
+            });
+#endif
         }
 
 
@@ -245,7 +289,8 @@ namespace GameLib
         {
             // Sends get_bm_mission_status with no parameters.
             Msg msg = GetMsgHolder();
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_bm_mission_status));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_bm_mission_status));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_bm_mission_status, the handler returns without
@@ -255,6 +300,13 @@ namespace GameLib
                     pCallback(new RspStructAchievement.Special(rspIfno.objMsgRead.Root, rspIfno.Status));
                 
 		    });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.SpecialInQuery>>("bm_mission_status") : null);
+            });
+#endif
 
         }
 
@@ -265,8 +317,9 @@ namespace GameLib
 			// Claims a mission reward and re-reads the coupons in the same message.
 			Msg msg = GetMsgHolder();
 		    msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.SpecialReward(pMissionID, pMissionNo, pSboxList));
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_user_coupons));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //bm_id, reward, get_user_coupons
@@ -320,6 +373,16 @@ namespace GameLib
                     pCallback(resultMissionList, resultItemInfo, resultCouponList, bResultSboxConfirm, rspIfno.Status, listOnetimeShopResult);
 
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                // No money refresh rides in this batch, so the grants are applied here.
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+                CustomApplyObtain(tObtains);
+                if (null != pCallback)
+                    pCallback(pErCode, tObtains);
+            });
+#endif
         }
 
 
@@ -332,7 +395,8 @@ namespace GameLib
 		{
 			// Queries beginner quest status. The command name is passed as a string.
 			Msg msg = GetMsgHolder();
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_quest_status.ToString()));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_quest_status.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(msg, (rspInfo) =>
 			{
 				//safe code
@@ -352,6 +416,14 @@ namespace GameLib
 					pCallback(rspInfo.objMsgRead.Root);
 
 			});
+#else
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+			    bool tOK = pErCode == ErrorCode.CLEAR;
+			    if (null != pCallback)
+			        pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
+			});
+#endif
 		}
 
         //// 초보 퀘스트 완료처리 후 최신화
@@ -362,7 +434,8 @@ namespace GameLib
 			// can reflect the completion.
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.NewbieQuestComplete(pQuestID));
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_quest_status.ToString()));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_quest_status.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(msg, (rspInfo) =>
 			{
 				//safe code
@@ -379,6 +452,14 @@ namespace GameLib
 					pCallback(rspInfo.objMsgRead.Root);
 
 			});
+#else
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+			    bool tOK = pErCode == ErrorCode.CLEAR;
+			    if (null != pCallback)
+			        pCallback(pErCode, tOK ? pCmdList[1].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[1].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
+			});
+#endif
 		}
 
 
@@ -391,6 +472,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtStatus(pMissionID));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtClearStatus(pMissionID));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {                
                 // There is no type or result check. The callback always gets the raw root, even on
@@ -400,6 +482,16 @@ namespace GameLib
                 else
                     Debug.LogError("callback is null");
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.MissionEvtStatus>>("mission_status") : null, tOK ? pCmdList[1].Convert<NetData.MissionEvtClearStatus>() : null);
+                else
+                    Debug.LogError("callback is null");
+            });
+#endif
         }
 
         // 미션 이벤트 보상
@@ -410,7 +502,8 @@ namespace GameLib
 			// Claims a mission event reward and re-reads the coupons in the same message.
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtReward(pMissionID, pMissionNo, pSboxList));
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_user_coupons));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {                
                 //done_BMREWARD
@@ -449,6 +542,17 @@ namespace GameLib
                 else
                     Debug.LogError("callback is null");
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+                CustomApplyObtain(tObtains);
+                if (null != pCallback)
+                    pCallback(pErCode, tObtains);
+                else
+                    Debug.LogError("callback is null");
+            });
+#endif
         }
 
         // 미션 이벤트 클리어 시 보상
@@ -460,7 +564,8 @@ namespace GameLib
 			// number.
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtClearReward(pMissionID, pClearCnt, pSboxList));
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_user_coupons));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //done_BMREWARD
@@ -497,6 +602,17 @@ namespace GameLib
                 else
                     Debug.LogError("callback is null");
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+                CustomApplyObtain(tObtains);
+                if (null != pCallback)
+                    pCallback(pErCode, tObtains);
+                else
+                    Debug.LogError("callback is null");
+            });
+#endif
 		}
         #endregion
 
@@ -512,6 +628,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.gm_fam));
             if (!bWorld) msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.user_open));
             if (!bWorld) msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.user_person));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // The type check is against get_my_tourn_utourn_rank. A reply that does not match
@@ -520,6 +637,15 @@ namespace GameLib
                 if (null != pCallback)
                     pCallback(new RspStructTopRank.Tournament(rspIfno.objMsgRead.Root));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                // Blocks follow the queue: gm_person, gm_couple, gm_fam, then user_open, user_person when not world.
+                Func<int, NetData.TournamentRankingInfo> tGet = i => pErCode == ErrorCode.CLEAR && i < pCmdList.Count ? pCmdList[i].Convert<NetData.TournamentRankingInfo>() : new NetData.TournamentRankingInfo();
+                if (null != pCallback)
+                    pCallback(pErCode, tGet(3), tGet(4), tGet(0), tGet(1), tGet(2));
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -527,13 +653,21 @@ namespace GameLib
         {
             // Sends get_my_tourn_utourn_rank with no parameters.
             Msg msg = GetMsgHolder();
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_my_tourn_utourn_rank));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_my_tourn_utourn_rank)) return;
                 if (null != pCallback)
                     pCallback(rspIfno.objMsgRead.Root, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.OwnTournamentRank>>("my_rank") : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -543,7 +677,8 @@ namespace GameLib
             // reply feeds both callbacks.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryTournamentRank(pType, pIsAll, pCurPage));
-            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_my_tourn_utourn_rank));
+            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks, including the own-rank
@@ -555,6 +690,16 @@ namespace GameLib
                 // pIncludeOwn is true.
                 if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(rspIfno.objMsgRead.Root, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK && pType != UIHelper.RankTournament.gm_couple && pType != UIHelper.RankTournament.gm_fam ? pCmdList[0].Convert<NetData.InQueryRank>() : null,
+                        tOK && pType == UIHelper.RankTournament.gm_couple ? pCmdList[0].Convert<NetData.InQueryRankCP>() : null, tOK && pType == UIHelper.RankTournament.gm_fam ? pCmdList[0].Convert<NetData.InQueryRankFam>() : null);
+                if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(pErCode, tOK ? pCmdList[1].ConvertToInData<List<NetData.OwnTournamentRank>>("my_rank") : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -563,7 +708,8 @@ namespace GameLib
             // This is the world-tournament overload. Its flow is the same as the one above.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryTournamentRank(pType, pIsAll, pCurPage));
-            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_my_tourn_utourn_rank));
+            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks.
@@ -573,6 +719,16 @@ namespace GameLib
 
                 if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(rspIfno.objMsgRead.Root, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK && pType == UIHelper.RankWorldTournament.gm_person ? pCmdList[0].Convert<NetData.InQueryRank>() : null,
+                        tOK && pType == UIHelper.RankWorldTournament.gm_couple ? pCmdList[0].Convert<NetData.InQueryRankCP>() : null, tOK && pType == UIHelper.RankWorldTournament.gm_fam ? pCmdList[0].Convert<NetData.InQueryRankFam>() : null);
+                if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(pErCode, tOK ? pCmdList[1].ConvertToInData<List<NetData.OwnTournamentRank>>("my_rank") : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -583,6 +739,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.season));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.week));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.honor));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_href_rank, the handler returns without calling
@@ -591,6 +748,15 @@ namespace GameLib
                 if (null != pCallback)
                     pCallback(new RspStructTopRank.Normal(rspIfno.objMsgRead.Root));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                // Queued season, week, honor; the callback takes week, season, honor.
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK ? pCmdList[1].Convert<NetData.InQueryRankingInfo>() : null, tOK ? pCmdList[0].Convert<NetData.InQueryRankingInfo>() : null, tOK ? pCmdList[2].Convert<NetData.InQueryRankingInfo>() : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -598,13 +764,21 @@ namespace GameLib
         {
             // Sends get_my_rank with no parameters.
             Msg msg = GetMsgHolder();
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_my_rank));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_rank));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_my_rank)) return;
                 if (null != pCallback)
                     pCallback(rspIfno.objMsgRead.Root, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<NetData.InQueryOwnRank>() : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -613,7 +787,8 @@ namespace GameLib
             // With pIncludeOwn, get_my_rank is added to the same message as the rank page.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryRank(pSeason, pType, pIsAll, pCurPage));
-            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_my_rank));
+            if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_rank));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks.
@@ -622,6 +797,16 @@ namespace GameLib
                     pCallback(new RspStructRank.Common(rspIfno.objMsgRead.Root));
                 if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(rspIfno.objMsgRead.Root, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                if (null != pCallback)
+                    pCallback(pErCode, tOK && pType != UIHelper.RankType.cp && pType != UIHelper.RankType.fp ? pCmdList[0].Convert<NetData.InQueryRank>() : null,
+                        tOK && pType == UIHelper.RankType.cp ? pCmdList[0].Convert<NetData.InQueryRankCP>() : null, tOK && pType == UIHelper.RankType.fp ? pCmdList[0].Convert<NetData.InQueryRankFam>() : null);
+                if (pIncludeOwn && null != pCallbackOwn) pCallbackOwn(pErCode, tOK ? pCmdList[1].Convert<NetData.InQueryOwnRank>() : null);
+            });
+#endif
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -630,6 +815,7 @@ namespace GameLib
             // Claims the ranking reward for the given season and type.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.ObtainReward(pSeason, pType));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_rank_reward)) return;
@@ -646,6 +832,13 @@ namespace GameLib
                 if (null != pCallback)
                     pCallback(resultData, resultItemInfo, null, rspIfno.Status);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<NetData.InQueryOwnRewardRank>() : null);
+            });
+#endif
         }
 
         //너스업 랭킹 시즌에 대한 정보를 조회합니다.
@@ -654,7 +847,8 @@ namespace GameLib
         {
             // Sends get_nice_season with no parameters.
             Msg msg = GetMsgHolder();
-            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(ProtoString.CMD.get_nice_season));
+            msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_nice_season));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //safe code
@@ -671,6 +865,13 @@ namespace GameLib
                     pCallback(rspIfno.objMsgRead.Root);
                   
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
+            {
+                if (null != pCallback)
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<string>>("seasons") : null);
+            });
+#endif
         }
         #endregion
     }

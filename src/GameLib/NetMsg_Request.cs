@@ -19,6 +19,12 @@ namespace GameLib
                 /// </summary>
                 public string gem;  //원자재 이름
                 public int qty;     //개수
+
+                public ParamGem(string pGem, int pQty)
+                {
+                    gem = pGem;
+                    qty = pQty;
+                }
             }
 
             //수정: 스테이지 1~3 완료 멀티처리 관련 입력변수 클래스  ==> cnt는 1부터 시작!!
@@ -29,6 +35,12 @@ namespace GameLib
                 /// Per the note above, this counts from 1.
                 /// </summary>
                 public int cnt;     //몇번 실행
+
+                public ParamStageCnt(int pStage, int pCnt)
+                {
+                    stage = pStage;
+                    cnt = pCnt;
+                }
             }
 
             /// <summary>
@@ -2195,6 +2207,13 @@ namespace GameLib
                 {
                     public long sb_seq;
                     public int reason;
+
+                    public ReportBoard(long pSbSeq, int pReason)
+                    {
+                        cmd = CMD.set_signboard_report.ToString();
+                        sb_seq = pSbSeq;
+                        reason = pReason;
+                    }
                 }
             }
             #endregion
@@ -2505,18 +2524,37 @@ namespace GameLib
                     public int slot;
                     /// <summary> 하고자 하는 말 1000바이트 5 </summary>
                     public string notice;
+
+                    public ReqUpdateBoardNotice(int pSlot, string pNotice)
+                    {
+                        cmd = CMD.set_fam_notice_board.ToString();
+                        slot = pSlot;
+                        notice = pNotice;
+                    }
                 }
                 /// <summary> 게시판 글 더하기 </summary>
                 public class ReqUpdateBoardPost : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 글 내용, 1000바이트 </summary>
                     public string content;
+
+                    public ReqUpdateBoardPost(string pContent)
+                    {
+                        cmd = CMD.set_fam_post_reg.ToString();
+                        content = pContent;
+                    }
                 }
                 /// <summary> 게시판 글 지우기 </summary>
                 public class ReqDeleteBoardPost : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     /// <summary> 지우고자 하는 글 seq </summary>
                     public int post_seq;
+
+                    public ReqDeleteBoardPost(int pPostSeq)
+                    {
+                        cmd = CMD.set_fam_post_del.ToString();
+                        post_seq = pPostSeq;
+                    }
                 }
 
                 //기부스타수
@@ -2526,6 +2564,12 @@ namespace GameLib
                     /// The number of stars donated.
                     /// </summary>
                     public int donation_fc;
+
+                    public ReqSetDonate(int pDonationFC)
+                    {
+                        cmd = CMD.set_fam_donate.ToString();
+                        donation_fc = pDonationFC;
+                    }
                 }
 
                 /// <summary>
@@ -2535,6 +2579,12 @@ namespace GameLib
                 {
                     //해당페이지
                     public int page;
+
+                    public ReqInQueryDonateRanker(int pPage)
+                    {
+                        cmd = CMD.get_fam_donate.ToString();
+                        page = pPage;
+                    }
                 }
 
 
@@ -2547,6 +2597,14 @@ namespace GameLib
                     public string stock_id;
                     public string monetary;
                     public int price;
+
+                    public ReqPurchaseFamEventStore(string pStockID, string pMonetary, int pPrice)
+                    {
+                        cmd = CMD.set_fam_event_store_purchase.ToString();
+                        stock_id = pStockID;
+                        monetary = pMonetary;
+                        price = pPrice;
+                    }
                 }
 
                 /// <summary> 패밀리 버프 업그레이드 </summary>
@@ -2554,6 +2612,12 @@ namespace GameLib
                 {
                     /// <summary> 군비(e_fam_buff_weapon), 대응 훈련(e_fam_buff_manner), 지도층 관리(e_fam_buff_management), 엔진 개발(e_fam_buff_engine), 우주전함 도입(e_fam_buff_ship) </summary>
                     public string buff;
+
+                    public ReqUpgradeFamBuff(string pBuff)
+                    {
+                        cmd = CMD.set_fam_buff_up.ToString();
+                        buff = pBuff;
+                    }
                 }
             }
             #endregion
@@ -2658,6 +2722,12 @@ namespace GameLib
                 public class ReqScoreInfo : NetMsg.NetMsgReq.NetMsgCmdBlock
                 {
                     public string mode;
+
+                    public ReqScoreInfo(string pMode)
+                    {
+                        cmd = CMD.get_score_info.ToString();
+                        mode = pMode;
+                    }
                 }
 
                 public class ReqTopRankers : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2665,6 +2735,14 @@ namespace GameLib
                     public string mode;
                     public string flag;
                     public int page;
+
+                    public ReqTopRankers(string pMode, int pPage, string pFlag)
+                    {
+                        cmd = CMD.get_score_list.ToString();
+                        mode = pMode;
+                        page = pPage;
+                        flag = pFlag;
+                    }
                 }
 
                 public class ReqScoreBattleReady : NetMsg.NetMsgReq.NetMsgCmdBlock
@@ -2672,6 +2750,14 @@ namespace GameLib
                     public string played;
                     public string gem;
                     public string grade_yn;
+
+                    public ReqScoreBattleReady(string pPlayed, string pGem, string pGradeYN)
+                    {
+                        cmd = CMD.set_score_ready.ToString();
+                        played = pPlayed;
+                        gem = pGem;
+                        grade_yn = pGradeYN;
+                    }
                 }
 
                 /// <summary>

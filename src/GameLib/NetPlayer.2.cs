@@ -18,6 +18,21 @@ namespace GameLib
         SUCCESS,
         FAIL,
         END,
+        READY,
+        SYNC,
+        VIEW_SYNC,
+        SCORE,
+        DONE,
+        CLEAR_FAIL,
+        CLAER_SUCCESS,
+        LOAD_COMPLETE,
+        LOAD_FAIL,
+        /// <summary>
+        /// NONE and WAIT name the default state (0); DISCONNECT is the server's state 4.
+        /// </summary>
+        NONE = LOADING,
+        WAIT = LOADING,
+        DISCONNECT = TIMEOUT,
     }
 
     /// <summary>
@@ -36,6 +51,10 @@ namespace GameLib
         /// NONE is 99, apart from the team values.
         /// </summary>
         NONE = 99,      //타클라이언트
+        /// <summary>
+        /// DRAW is 100: no team leads.
+        /// </summary>
+        DRAW = 100,
     }
 
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using UnityEngine;
 namespace GameLib
 {
@@ -40,5 +41,28 @@ namespace GameLib
 		public int missCombo;
 		
 		string Nick;
+
+		public NetPlayer() { }
+
+		public NetPlayer(long pUserSeq, AvatarController pAvatar, IPEndPoint pEndPoint, int pSlot, bool pIsMaster, int pChanceLevel, NET_PLAYER_GROUP pGroup)
+			: base(pUserSeq, pEndPoint, false)
+		{
+			avatarController = pAvatar;
+			slot = pSlot;
+			isMaster = pIsMaster;
+			chancelevel = pChanceLevel;
+			group = pGroup;
+		}
+
+		public NetPlayer(long pUserSeq, AvatarController pAvatar, IPEndPoint pEndPoint, int pSlot, bool pIsMaster, string pNick, bool pIsObserver)
+			: base(pUserSeq, pEndPoint, false)
+		{
+			avatarController = pAvatar;
+			slot = pSlot;
+			isMaster = pIsMaster;
+			Nick = pNick;
+			isObserver = pIsObserver;
+			group = NET_PLAYER_GROUP.NONE;
+		}
 	}
 }

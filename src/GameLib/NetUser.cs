@@ -15,6 +15,14 @@ namespace GameLib
 		public long ID;
 		public IPEndPoint ep;
 
+		public NetUser() { }
+
+		/// <summary>
+		/// The handlers pass one user (mostly server) where NetUDPHandler.Call takes NetUser[]:
+		/// that is an array of one.
+		/// </summary>
+		public static implicit operator NetUser[](NetUser pUser) { return new NetUser[] { pUser }; }
+
 		public NetUser(long pUserSeq, IPEndPoint pEndPoint, bool pIsKeepAlive)
 		{
 			user_seq = pUserSeq;

@@ -25,7 +25,7 @@ namespace GameLib{
             Destroy(gameObject);
         }
 
-        protected override IEnumerator STATE_DEFAULT(){
+        protected IEnumerator STATE_DEFAULT(){
             DontDestroyOnLoad(this.gameObject);
             while (this.currentState != PVPBOT_STATE.ENTER){
                 yield return WaitSecond.EndOfFrame;
@@ -34,7 +34,7 @@ namespace GameLib{
 
 
 
-        protected override IEnumerator STATE_ENTER(){
+        protected IEnumerator STATE_ENTER(){
             // Starts at most botPlayerCount bots and never reads past botIDs; an empty array
             // starts none.
             for (int i = 0; i < botPlayerCount ; i ++)
@@ -50,7 +50,7 @@ namespace GameLib{
             }
         }
 
-        protected override IEnumerator STATE_READY(){
+        protected IEnumerator STATE_READY(){
             while (this.currentState == PVPBOT_STATE.READY){
                 
                 yield return WaitSecond.EndOfFrame;
@@ -58,19 +58,19 @@ namespace GameLib{
             }
         }
 
-        protected override IEnumerator STATE_ENTERTO_ROOM(){
+        protected IEnumerator STATE_ENTERTO_ROOM(){
             while (this.currentState == PVPBOT_STATE.ENTERTO_ROOM){
                 yield return WaitSecond.EndOfFrame;
             }
         }
 
-        protected override IEnumerator STATE_PLAYING(){
+        protected IEnumerator STATE_PLAYING(){
             while(this.currentState == PVPBOT_STATE.PLAYING){
                 yield return WaitSecond.EndOfFrame;
             }
         }
         
-        protected override IEnumerator STATE_ENDING(){
+        protected IEnumerator STATE_ENDING(){
             while(this.currentState == PVPBOT_STATE.ENDING){
                 yield return WaitSecond.EndOfFrame;
             }

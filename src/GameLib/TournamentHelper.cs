@@ -117,6 +117,17 @@ namespace GameLib
             public TeamType teamType;
             public RoundType roundType;
             public RoundState roundState;
+
+            // Read from the tournament record: type and team are the TmType and TeamType names,
+            // round is a RoundType value and round_state a RoundState value.
+            public TournamentParam(NetData.TournamentInfo pInfo)
+            {
+                tmType = GameUtil.ConvertEnum<TmType>(pInfo.type, TmType.p);
+                teamType = GameUtil.ConvertEnum<TeamType>(pInfo.team, TeamType.s);
+                roundType = (RoundType)pInfo.round;
+                roundState = (RoundState)pInfo.round_state;
+            }
+
             public bool IsPointType
             {
                 [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+// The lines a person or a script types to the host:
+//   tap PATH         presses the Button or Toggle at that object path
+//   type PATH TEXT   fills an InputField
+//   screen           prints the active objects with their Text
+//   quit             ends the program
+public static class Commands
+{
+    public static void Run(string line)
+    {
+        string[] part = line.Trim().Split(new[] { ' ' }, 3);
+        switch (part[0])
+        {
+            case "tap": Tap(part[1]); break;
+            case "type": Type(part[1], part.Length > 2 ? part[2] : string.Empty); break;
+            case "screen": Console.Out.Write(Screen()); Console.Out.Flush(); break;
+            case "quit": EngineHost.RequestQuit(); break;
+            case "": break;
+            default: Console.Error.WriteLine("unknown command: " + line); break;
+        }
+    }
+
+    public static void Tap(string path)
+    {
+        GameObject go = Find(path);
+        if (go == null || (go.GetComponent<Button>() == null && go.GetComponent<Toggle>() == null))
+        {
+            Console.Error.WriteLine("no button or toggle at " + path);
+            return;
+        }
+        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    public static void Type(string path, string text)
+    {
+        GameObject go = Find(path);
+        InputField field = go == null ? null : go.GetComponent<InputField>();
+        if (field == null) { Console.Error.WriteLine("no input field at " + path); return; }
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+    }
+
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        foreach (Transform t in Active().OrderBy(PathOf, StringComparer.Ordinal))
+        {
+            Text text = t.GetComponent<Text>();
+            if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(PathOf(t)).Append(": ").AppendLine(text.text.Replace('\n', ' '));
+            else if (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null) sb.Append(PathOf(t)).AppendLine(" [button]");
+        }
+        return sb.ToString();
+    }
+
+    public static GameObject Find(string path)
+    {
+        string[] split = path.Split(new[] { '/' }, 2);
+        foreach (Transform t in Active().Where(x => x.parent == null && x.name == split[0]))
+        {
+            Transform found = split.Length > 1 ? t.Find(split[1]) : t;
+            if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+        }
+        return null;
+    }
+
+    private static Transform[] Active()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>();
+    }
+
+    public static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Reflection;
+using GameLib;
+using UnityEngine;
+using UnityEngine.UI;
+using Page = UISceneController.Page;
+
+// The scenes, registered by name. Each creates its root objects with the game's own classes, as the
+// scene files would hold them; the engine stand-in fills every reference left null with a blank
+// object. Pages start inactive and show themselves when entered.
+public static class Scenes
+{
+    public static void RegisterAll()
+    {
+        Register(UISceneController.Scene.Splash, Splash);
+        Register(UISceneController.Scene.Intro, Intro);
+        Register(UISceneController.Scene.Main, Main);
+        Register(UISceneController.Scene.PowerOFF, PowerOff);
+        EngineHost.RegisterScene("98.Sync", Sync);
+        foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
+        {
+            string name = UISceneController.GetSceneName(scene);
+            if (!registered.Contains(name) && name != "98.Sync") EngineHost.RegisterScene(name, () => { });
+        }
+    }
+
+    private static readonly System.Collections.Generic.HashSet<string> registered = new System.Collections.Generic.HashSet<string>();
+
+    private static void Register(UISceneController.Scene scene, Action build)
+    {
+        string name = UISceneController.GetSceneName(scene);
+        registered.Add(name);
+        EngineHost.RegisterScene(name, build);
+    }
+
+    // 00.Splash: the splash image and the persistent root that every later scene uses.
+    private static void Splash()
+    {
+        Root<Splash>("Splash", s => s.splashImages = new[] { Child<Image>(s.transform, "splash") });
+
+        Root<UISceneController>("UISceneController", ui =>
+        {
+            ui.gameObject.AddComponent<ChatRefer>();
+            ui.gameObject.AddComponent<ChatUINetController>();
+            ui.compSynScene = null;
+        });
+        Root<NetUDPController>("NetUDPController", null);
+        Root<NPluginController>("NPluginController", NativeDevice.Attach);
+        Root<FontManager>("FontManager", f => f.fontsDummy = new[] { new Font(), new Font(), new Font() });
+    }
+
+    // 01.Intro: IntroMain with its pages.
+    private static void Intro()
+    {
+        Root<IntroMain>("IntroMain", main => main.stateGroup = new UIBaseState[]
+        {
+            Page<IntroConnecter>(main, Page.APP_CHECK),
+            Page<IntroExternCheck>(main, Page.EXTERN_CHECK),
+            Page<IntroGameServer>(main, Page.SERVER_SELECT),
+            Page<IntroReciveUserData>(main, Page.RECIVE_USERDATA),
+            Page<IntroLogin>(main, Page.LOGIN),
+            Page<IntroMakeCharacter>(main, Page.MAKE_CHARACTER),
+            Page<IntroDownBundle>(main, Page.DOWN_BUNDLE),
+            Page<IntroBundleSelect>(main, Page.QUESTION_BUNDLE),
+            Page<IntroStage>(main, Page.MINI_GAME),
+        });
+    }
+
+    // 02.Main: the lobby and its pages.
+    private static void Main()
+    {
+        Root<global::Main>("Main", main => main.stateGroup = new UIBaseState[]
+        {
+            Page<MainUIDefault>(main, Page.MAIN_DEFAULT),
+        });
+    }
+
+    private static void Sync()
+    {
+        Root<SyncScene>("SyncScene", null);
+    }
+
+    private static void PowerOff()
+    {
+        Root<PowerOffMain>("PowerOffMain", null);
+    }
+
+    // A root object carrying T; setup runs before the object becomes active, as a scene's fields
+    // are set before Awake.
+    public static T Root<T>(string name, Action<T> setup) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T comp = go.AddComponent<T>();
+        if (setup != null) setup(comp);
+        go.SetActive(true);
+        return comp;
+    }
+
+    public static T Child<T>(Transform parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    private static readonly FieldInfo pageField = typeof(UIBaseState).GetField("page", BindingFlags.Instance | BindingFlags.NonPublic);
+
+    // A page object under the scene's main object, inactive until entered.
+    public static T Page<T>(Component owner, Page page) where T : UIBaseState
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        go.transform.SetParent(owner.transform, false);
+        T comp = go.AddComponent<T>();
+        pageField.SetValue(comp, page);
+        return comp;
+    }
+}

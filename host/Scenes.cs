@@ -14,7 +14,7 @@ public static class Scenes
     {
         Register(UISceneController.Scene.Splash, Splash);
         Register(UISceneController.Scene.Intro, Intro);
-        Register(UISceneController.Scene.Main, Main);
+        Register(UISceneController.Scene.Main, MainScene);
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
@@ -54,24 +54,24 @@ public static class Scenes
     {
         Root<IntroMain>("IntroMain", main => main.stateGroup = new UIBaseState[]
         {
-            Page<IntroConnecter>(main, Page.APP_CHECK),
-            Page<IntroExternCheck>(main, Page.EXTERN_CHECK),
-            Page<IntroGameServer>(main, Page.SERVER_SELECT),
-            Page<IntroReciveUserData>(main, Page.RECIVE_USERDATA),
-            Page<IntroLogin>(main, Page.LOGIN),
-            Page<IntroMakeCharacter>(main, Page.MAKE_CHARACTER),
-            Page<IntroDownBundle>(main, Page.DOWN_BUNDLE),
-            Page<IntroBundleSelect>(main, Page.QUESTION_BUNDLE),
-            Page<IntroStage>(main, Page.MINI_GAME),
+            AddPage<IntroConnecter>(main, Page.APP_CHECK),
+            AddPage<IntroExternCheck>(main, Page.EXTERN_CHECK),
+            AddPage<IntroGameServer>(main, Page.SERVER_SELECT),
+            AddPage<IntroReciveUserData>(main, Page.RECIVE_USERDATA),
+            AddPage<IntroLogin>(main, Page.LOGIN),
+            AddPage<IntroMakeCharacter>(main, Page.MAKE_CHARACTER),
+            AddPage<IntroDownBundle>(main, Page.DOWN_BUNDLE),
+            AddPage<IntroBundleSelect>(main, Page.QUESTION_BUNDLE),
+            AddPage<IntroStage>(main, Page.MINI_GAME),
         });
     }
 
     // 02.Main: the lobby and its pages.
-    private static void Main()
+    private static void MainScene()
     {
         Root<global::Main>("Main", main => main.stateGroup = new UIBaseState[]
         {
-            Page<MainUIDefault>(main, Page.MAIN_DEFAULT),
+            AddPage<MainUIDefault>(main, Page.MAIN_DEFAULT),
         });
     }
 
@@ -107,7 +107,7 @@ public static class Scenes
     private static readonly FieldInfo pageField = typeof(UIBaseState).GetField("page", BindingFlags.Instance | BindingFlags.NonPublic);
 
     // A page object under the scene's main object, inactive until entered.
-    public static T Page<T>(Component owner, Page page) where T : UIBaseState
+    public static T AddPage<T>(Component owner, Page page) where T : UIBaseState
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);

@@ -202,6 +202,15 @@ public abstract class BaseRoom : UIBaseState
         public string music;
         public LockDownState lockDownDisplay;
 
+        public RoomInfo() { }
+
+        /// <summary> A copy of another room's settings (field by field). </summary>
+        public RoomInfo(RoomInfo pOther)
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(RoomInfo).GetFields())
+                field.SetValue(this, field.GetValue(pOther));
+        }
+
         public UIHelper.PvpMode GetMode
         {
             // Mode and Cate are cast straight to the enums; an unknown server value yields an

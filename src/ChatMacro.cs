@@ -102,9 +102,9 @@ public class ChatMacro : ChatPopBase
         // 글귀, 모션 발송
         if (!string.IsNullOrEmpty (msg))
         {
-            // Motions go out only on the ALL or NULL channel; whisper, family and couple sends
+            // Motions go out only on the ALL or COMMON channel; whisper, family and couple sends
             // drop pMotionID.
-            if (chatRefer.GetChatType () == ChatRefer.CHAT_TYPE.ALL || chatRefer.GetChatType () == ChatRefer.CHAT_TYPE.NULL)
+            if (chatRefer.GetChatType () == ChatRefer.CHAT_TYPE.ALL || chatRefer.GetChatType () == ChatRefer.CHAT_TYPE.COMMON)
             {
                 if (!string.IsNullOrEmpty(pMotionID))
                 {

@@ -80,6 +80,7 @@ public class ChatNetHandler : NetUDPHandler
 
     public enum EnterResult
     {
+        READY = -1,     // not entered yet (ChatRefer's state before the first channel result)
         CLEAR = 0,
         NO_EXIST_EMPTYCHANEL,
         FULL_CHANNEL,

@@ -1211,6 +1211,30 @@ public partial class ChatRefer : UIBehaviour {
 		public string userNickname;
 
 		public string nick_color;
+
+		// Whisper line: the sender's nick colour index picks from NICK_COLOR_TAG.
+		public LogComponent(WHISPER_TYPE pWhisperType, string pNick, string pMsg, uint pNickColor)
+			: this(CHAT_TYPE.WHISPER, pNick, pMsg, pNickColor)
+		{
+			whisperType = pWhisperType;
+		}
+
+		// Couple line: the name is coloured by the sender's gender (COUPLE_COLOR_TAG: male, female).
+		public LogComponent(bool pCouple, bool pSenderMale, WHISPER_TYPE pWhisperType, string pNick, string pMsg, uint pNickColor)
+			: this(CHAT_TYPE.COUPLE, pNick, pMsg, pNickColor)
+		{
+			bCouple = pCouple;
+			whisperType = pWhisperType;
+			nick_color = COUPLE_COLOR_TAG[pSenderMale ? 0 : 1];
+		}
+
+		public LogComponent(CHAT_TYPE pChatType, string pNick, string pMsg, uint pNickColor)
+		{
+			chatType = pChatType;
+			userNickname = pNick;
+			message = pMsg;
+			nick_color = NICK_COLOR_TAG[pNickColor < NICK_COLOR_TAG.Length ? pNickColor : 0];
+		}
 	}
 
     public enum WHISPER_TYPE : int
@@ -1302,7 +1326,7 @@ public partial class ChatRefer : UIBehaviour {
             , 30
             , NetTable.GetUITxt("common_taxt_null")
             , string.Empty
-            , OnHotChatTextResult
+            , OnHotChatTextResult, null, null, null
         );
     }
     #endregion

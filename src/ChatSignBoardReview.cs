@@ -18,6 +18,12 @@ public partial class ChatSignBoardReview : ChatPopBase
 		public bool bCutoff;
 		private GlobalBoardObj boardObj;
 
+		public FilterGlobalBoard(GlobalBoardObj pBoardObj, bool pCutoff)
+		{
+			boardObj = pBoardObj;
+			bCutoff = pCutoff;
+		}
+
 		public GlobalBoardObj GetGlobalBoard()
 		{
 			return boardObj;
@@ -86,7 +92,7 @@ public partial class ChatSignBoardReview : ChatPopBase
 		ChatViewPicture viewPop = UISceneController.Instance.chatRefer.OpenChatPopup<ChatViewPicture>(PopAlign.Center);
 		if (viewPop != null)
 		{
-			viewPop.OnInit(filterGlobalList);
+			viewPop.OnInit(filterGlobalList, -1);
 		}
 	}
 	

@@ -28,7 +28,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	public bool IsConnected
 	{
 		// Connected means any state ordered after CONNECT_FIRE in the enum. Reordering ChatState
-		// changes this result and the WHERE_NOW and BEGIN_CONNECT gates below.
+		// changes this result and the BEGIN_CONNECT gates below.
 		get{ return (int)currentState > (int)ChatState.CONNECT_FIRE; }
 	}
 
@@ -49,6 +49,23 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 		public bool IsEmot { get{ return !string.IsNullOrEmpty(emot); } }
 		public string showTxt { get{ return IsEmot ? emot : msg; } }
+
+		public ChatParam(ChatType pChatType, string pNick, uint pNickColor, uint pChatCategory, string pEmot, string pMsg, object[] pParam)
+		{
+			chatType = pChatType;
+			nick = pNick;
+			nickColor = pNickColor;
+			chatCategory = pChatCategory;
+			emot = pEmot;
+			msg = pMsg;
+			param = pParam;
+		}
+
+		public ChatParam(ChatType pChatType, string pNick, uint pNickColor, string pEmot, string pMsg, object[] pParam)
+			: this(pChatType, pNick, pNickColor, 0, pEmot, pMsg, pParam) { }
+
+		public ChatParam(ChatType pChatType, string pNick, string pEmot, string pMsg, object[] pParam)
+			: this(pChatType, pNick, 0, 0, pEmot, pMsg, pParam) { }
 	}
 
     public delegate void OnCallbackPeerRequestResult(long pToSeq, ChatNetHandler.PeerResult pResult);
@@ -656,9 +673,9 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatRequestChanelList()
 	{
-		// Before WHERE_NOW has been passed, requests are ignored rather than queued, so nothing
+		// Before BEGIN_CONNECT has been passed, requests are ignored rather than queued, so nothing
 		// reaches the server before a channel is known.
-		if((int)currentState <= (int)ChatState.WHERE_NOW)
+		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -678,7 +695,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatRequestSendBroadMsg(bool pIsTxtOnly, string pMsg)
 	{
-		if((int)currentState <= (int)ChatState.WHERE_NOW)
+		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -687,7 +704,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatReciveMsg(string pNick, string pEmot, string pMsg, uint pNickColor, uint pChatCate)
 	{
-		if((int)currentState <= (int)ChatState.WHERE_NOW)
+		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -699,7 +716,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatRequestMacro(string pMotionID, string pMsg)
 	{	
-		if((int)currentState <= (int)ChatState.WHERE_NOW)
+		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -709,8 +726,8 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	public void OnChatReciveMacro(string pNick, string pMotionID, string pMsg, uint pNickColor, uint pChatCate)
 	{
 		// A macro always shows a speech bubble, but it is added to the chat list only after
-		// WHERE_NOW.
-		if ((int)currentState > (int)ChatState.WHERE_NOW)
+		// BEGIN_CONNECT.
+		if ((int)currentState > (int)ChatState.BEGIN_CONNECT)
 		{
 			messageQeue.Enqueue(new ChatParam(ChatType.Macro, pNick, pNickColor, pChatCate, string.Empty, pMsg, new object[] { pMotionID }));
 		}
@@ -720,7 +737,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	
 	public void OnFamChatRequest(bool pIsTxtOnly, string pMsg)
 	{
-		if ((int)currentState <= (int)ChatState.WHERE_NOW)
+		if ((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -730,7 +747,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnFamChatRecive(string pNick, string emot, string pMsg, uint pNickColor)
 	{
-		if((int)currentState <= (int)ChatState.WHERE_NOW)
+		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -909,7 +926,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		string messageRuselt = 
 			string.Format(NetTable.GetUITxt("friend_alarm_friendrequest"), GameLib.NetManager.user.nickname.Equals(pFrNick) ? pToNick : pFrNick);
 		
-		UISceneController.Instance.AddNotice(messageRuselt, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(messageRuselt);
 	}
 
 	public void OnPeerComplete(long pToSeq, string pFrNick, string pToNick)
@@ -917,7 +934,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		string messageRuselt = 
 			string.Format(NetTable.GetUITxt("friend_alarm_friendcomplete"), GameLib.NetManager.user.nickname.Equals(pFrNick) ? pToNick : pFrNick);
 		
-		UISceneController.Instance.AddNotice(messageRuselt, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(messageRuselt);
 	}
 
 	public void RequestCouple(long pSeq) { netHandler.Request_Couple(pSeq); }
@@ -927,7 +944,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		string messageRuselt = 
 			string.Format(NetTable.GetUITxt("pvp_ingame_couple_request"), GameLib.NetManager.user.nickname.Equals(pFrNick) ? pToNick : pFrNick);
 		
-		UISceneController.Instance.AddNotice(messageRuselt, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(messageRuselt);
 	}
 
 	public void OnCoupleComplete(long pSeq1, long pSeq2, string pFrNick, string pToNick)
@@ -937,7 +954,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		string messageRuselt = 
 			string.Format(NetTable.GetUITxt("pvp_ingame_couple_achieve"), GameLib.NetManager.user.nickname.Equals(pFrNick) ? pToNick : pFrNick);
 		
-		UISceneController.Instance.AddNotice(messageRuselt, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(messageRuselt);
 
 		// The partner seq is whichever of the two seqs is not this user's. It is written to both
 		// the user and coupleUser records.
@@ -998,13 +1015,13 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 			String.Format(NetTable.GetUITxt("gm_tournament_notice_score"), pNum, type, team, GameLib.TournamentHelper.GetRoundToString((int)pRound)) :
 			String.Format(NetTable.GetUITxt("gm_tournament_notice"), pNum, type, team, pMinutes);
 
-		UISceneController.Instance.AddNotice(message, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(message);
 	}
 
 	public void OnReceiveUserTournamentStartNotice(string pTournamentName, bool bForceStart)
 	{
 		string message = string.Format(NetTable.GetUITxt("user_tournament_information_53"), pTournamentName);
-		UISceneController.Instance.AddNotice(message, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(message);
 
 		if(bForceStart)
 		{
@@ -1024,7 +1041,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 				+ (12 + (int)GameUtil.ConvertEnum<GameLib.TournamentHelper.TeamType>(pTeam, GameLib.TournamentHelper.TeamType.s))
 				+ "_00");
 
-			UISceneController.Instance.AddNotice(message, isAddAlarm: true);
+			UISceneController.Instance.AddNotice(message);
 		}
 	}
 
@@ -1043,7 +1060,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 			String.Format(NetTable.GetUITxt("word_tournament_notice_score"), pNum, type, team, GameLib.TournamentHelper.GetRoundToString((int)pRound)) :
 			String.Format(NetTable.GetUITxt("word_tournament_notice"), pNum, type, team, pMinutes);
 
-		UISceneController.Instance.AddNotice(message, isAddAlarm: true);
+		UISceneController.Instance.AddNotice(message);
 	}
 
 	/// <summary>
@@ -1152,7 +1169,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 					case ChatType.Notice:
 					{
-						UISceneController.Instance.AddNotice(msg.showTxt, isAddAlarm: true);
+						UISceneController.Instance.AddNotice(msg.showTxt);
 						break;
 					}
 
@@ -1238,7 +1255,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnRecivePlanSPermission(long pSeq)
 	{
-		UISceneController.Instance.AddNotice(NetTable.GetUITxt("vote_pop_get_b"), isAddAlarm: true);
+		UISceneController.Instance.AddNotice(NetTable.GetUITxt("vote_pop_get_b"));
 	}
 
 	private void SetAddWishperLog(string pNick)

@@ -1551,7 +1551,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
                                             this.musicStation.Pause();
                                         }
 
-                                        GameLib.DynamicEnvironment.SetFinishMode(!pMoveROOM ? GameMode.PVP : GameMode.CREW_PVP);
+                                        GameLib.DynamicEnvironment.SetFinishMode(!pMoveROOM ? GameMode.PVP_EXIT : GameMode.PVP_CLEAR);
                                         UISceneController.Instance.ChangePage((!pMoveROOM ? UISceneController.Page.MAIN_PAGE_LOBBY : UISceneController.Page.MAIN_PAGE_GAMEROOM), false, true, false);
                                     });
         }

@@ -447,7 +447,7 @@ public class ElementMainCenter : UIBehaviour {
 					// used.
 					bool couple = pResult != null && pResult.Count > 0;
 					UISceneController.Instance.current.GetComponent<MainUICouple>().InitData(couple ? pResult[0] : null);
-					UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce(couple ? MainUICouple.Category.SELECT : MainUICouple.Category.MAX, true);
+					UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce(couple ? MainUICouple.Category.INFO : MainUICouple.Category.NOT, true);
 				}
 				else
 				{
@@ -491,7 +491,7 @@ public class ElementMainCenter : UIBehaviour {
 
 						NetManager.user.fam_seq = 0;
 						NetManager.user.fam_nm = string.Empty;
-						NetManager.user.auth = (int)GameLib.Constants.FAM_AUTH.WATING;
+						NetManager.user.auth = (int)MainUIFam.FamAuth.Normal;
 						NetManager.user.contribute = 0;
 						NetManager.user.fam_mark = string.Empty;
 						NetManager.user.fam_color = string.Empty;

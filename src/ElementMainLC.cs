@@ -204,7 +204,7 @@ public class ElementMainLC : UIBehaviour
 
             case Pop.SpecialPackage:
                 FirebaseLogEvnet.Instance.FirebaseLogEvent("SPECIAL_PACKAGE_BUTTON_TOUCH");
-                UISceneController.Instance.SpwanPackageStore();
+                UISceneController.Instance.SpwanPackageStore(true);
                 base.StartCoroutine(CheckPackageStore());
                 break;
 
@@ -250,7 +250,7 @@ public class ElementMainLC : UIBehaviour
 
             case Pop.EventRoulette:
                 FirebaseLogEvnet.Instance.FirebaseLogEvent("EVENT_ROULETTE_BUTTON_TOUCH");
-                UISceneController.Instance.SpwanEventRoulette();
+                UISceneController.Instance.SpwanEventRoulette(true);
                 // The roulette reuses the package-store poll to release the flag, so it relies on
                 // IsSpawnPackage covering the roulette view.
                 base.StartCoroutine(CheckPackageStore());

@@ -122,7 +122,7 @@ public class ExtendAvatarDeco : BaseAvatarWindow {
         coupleAvatarController.transform.localRotation = avatarController.transform.localRotation;
 
 
-        this.avatarController.ReadyCoupleMode(coupleAvatarController, NetManager.user.isMarriage);
+        this.avatarController.ReadyCoupleMode(coupleAvatarController, NetManager.user.isMarriage, true);
     }
 
     public void Change(PartsCostume pParts, string pParts_id) {

@@ -12,13 +12,17 @@ public class ExtendScrollBagItem : ScrollLimitedController
     {
         public GameLib.UIHelper.ObtainType obtainType;
 
-        public CouponItem(CostumeItem pCostumeItem) : base(pCostumeItem.item_id, pCostumeItem.expire_dt)
+        public CouponItem(CostumeItem pCostumeItem)
         {
+            item_id = pCostumeItem.item_id;
+            expire_dt = pCostumeItem.expire_dt;
             obtainType = GameLib.UIHelper.ObtainType.item;
         }
 
-        public CouponItem(Coupon pCoupon) : base(pCoupon.coupon_id, pCoupon.possession_dt)
+        public CouponItem(Coupon pCoupon)
         {
+            item_id = pCoupon.coupon_id;
+            expire_dt = pCoupon.possession_dt;
             obtainType = GameLib.UIHelper.ObtainType.coupon;
         }
     }

@@ -31,7 +31,7 @@ public class ExtendScrollChatCutoff : ScrollLimitedController
     {
         // An empty list shows a tab-specific hint instead of rows.
         txtEmptyGridMent.gameObject.SetActive(gridMaxAmount == 0);
-        txtEmptyGridMent.text = GameLib.NetTable.GetUITxt(gridTab == ChatCutoff.GridTab.ID ? "chatting_reject_pop_id_04" : "chatting_reject_pop_msg_04");
+        txtEmptyGridMent.text = GameLib.NetTable.GetUITxt(gridTab == ChatCutoff.GridTab.NICKNAME ? "chatting_reject_pop_id_04" : "chatting_reject_pop_msg_04");
         // The first call builds the grid. Later calls only refresh the rows and set the scroll
         // position.
         if (isCompleteGridLoad == false)

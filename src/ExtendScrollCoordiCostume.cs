@@ -107,9 +107,9 @@ public class ExtendScrollCoordiCostume : ScrollLimitedController
 
         string type = pParam.revalue_type;
         UIHelper.Money currency = UIHelper.ConvertToMoney(type);
-        // An equipped piece is still listed when it is not owned but has a revalue in no currency
+        // An equipped piece is still listed when it is not owned but has a revalue in dn
         // or in rb.
-        bool bSaleEquip = (pParam.revalue > 0) && ((currency == UIHelper.Money.NONE) || (currency == UIHelper.Money.rb));
+        bool bSaleEquip = (pParam.revalue > 0) && ((currency == UIHelper.Money.dn) || (currency == UIHelper.Money.rb));
         bool bInvenEquip = (NetManager.invenCostume.GetCostumesID(pParam.costume_id) != null);
 
         bool bSetItem = (pParam.set_id > 0);
@@ -131,7 +131,7 @@ public class ExtendScrollCoordiCostume : ScrollLimitedController
             {
                 return;
             }
-            bSaleEquip = (pParam.revalue > 0) && ((currency == UIHelper.Money.NONE) || (currency == UIHelper.Money.rb));
+            bSaleEquip = (pParam.revalue > 0) && ((currency == UIHelper.Money.dn) || (currency == UIHelper.Money.rb));
         }
         if (bInvenEquip || bSaleEquip)
         {

@@ -19,8 +19,8 @@ public class ExtendScrollCrownStatInfo : ScrollLimitedController
         else
         {
             UpdateItems();
-            // Reapplied after updating items, since the item count can change between groups.
-            UpdateScrollValue();
+            // Back to the top after updating items, since the item count can change between groups.
+            UpdateScrollValue(1f);
         }
     }
 

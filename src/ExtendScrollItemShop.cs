@@ -104,22 +104,22 @@ public class ExtendScrollItemShop : ScrollLimitedController {
 
         Sprite sprRibbon = null;
 
-        // Ribbon index by currency: gem 2, medal and unknown types 3. For rb, gacha uses 0 for
-        // normal, 4 for rb2 and 1 otherwise, and non-gacha uses 2 for crew and 1 for the rest.
+        // Ribbon index by currency: dn 2, da (medal) and unknown types 3. For rb, gacha uses 0 for
+        // rb, 4 for rb2 and 1 otherwise, and non-gacha uses 2 for crew and 1 for the rest.
         // sprRibbons therefore needs at least five entries.
         switch (param.revalueType) {
-            case UIHelper.Money.gem:
+            case UIHelper.Money.dn:
                 sprRibbon = sprRibbons[2];
                 break;
 
-            case UIHelper.Money.medal:
+            case UIHelper.Money.da:
             default:
                 sprRibbon = sprRibbons[3];
                 break;
 
             case UIHelper.Money.rb:
                 if (param.itemType == ShopHelper.ItemType.Gacha) {
-                    if (param.gachaType == ShopHelper.GachaType.normal) {
+                    if (param.gachaType == ShopHelper.GachaType.rb) {
                         sprRibbon = sprRibbons[0];
                     }
                     else {

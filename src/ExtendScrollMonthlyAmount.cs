@@ -40,7 +40,7 @@ public class ExtendScrollMonthlyAmount : ScrollLimitedController
         // Clearing and filling the same list keeps the list object that the rows already drawn
         // refer to.
         _iapProducts.Clear();
-        _iapProducts.AddRange(GetIntergrationProducts(_reciveProducts, UIHelper.Money.m.ToString()));
+        _iapProducts.AddRange(GetIntergrationProducts(_reciveProducts, "m"));
         gridMaxAmount = _iapProducts.Count;
 
         Init(true, null);

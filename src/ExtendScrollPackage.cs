@@ -29,8 +29,8 @@ public class ExtendScrollPackage : ScrollLimitedController
         _ctrl = pCtrl;
 
         _iapProducts.Clear();
-        // Money type k picks the package rows from the price table for the current build store.
-        _iapProducts.AddRange(GetIntergrationProducts(_reciveProducts, UIHelper.Money.k.ToString()));
+        // Goods type k picks the package rows from the price table for the current build store.
+        _iapProducts.AddRange(GetIntergrationProducts(_reciveProducts, "k"));
         gridMaxAmount = _iapProducts.Count;
 
         Init(true, null);

@@ -19,8 +19,8 @@ public class ExtendScrollShopItem : ScrollLimitedController
 
     private List<string> selectList = new List<string>();
 
-    private Tab nowTab = Tab.Costume;
-    private SortType sortType = SortType.Recommend;
+    private Tab nowTab = Tab.MY;
+    private SortType sortType = SortType.Normal;
     private string strSelectID = string.Empty;
 
     private bool canUnselect = false; //더는 선택이 안됨! (랭킹)
@@ -406,7 +406,7 @@ public class ExtendScrollShopItem : ScrollLimitedController
     {
         //4,5 번째의 상점 튜토리얼 이후에 다음 튜토리얼이 있으면
 
-        if (!GameConfiguration.Instance.IsTutoComplete((int)UIHelper.TutorialStep.shop_exit)
+        if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A4)
             && UISceneController.Instance.tutorialMgr != null)
         {
             //튜토리얼 무료 옷 가져옴

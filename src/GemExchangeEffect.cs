@@ -38,7 +38,7 @@ public class GemExchangeEffect : MonoBehaviour
 				OnSkip();
 			});
 
-		string path = UIHelper.GetIconPath(((type == UIHelper.ObtainType.ringmt) ? UIHelper.ICO.ring : UIHelper.ICO.gem), key);
+		string path = UIHelper.GetIconPath(((type == UIHelper.ObtainType.ringmt) ? UIHelper.ICO.ringMaterial : UIHelper.ICO.gem), key);
 		mat = objGems[0].GetComponent<MeshRenderer>().material;
 		mat.mainTexture = ResourceManager.LoadTextureICO(path);
 		mat.SetColor("_TintColor", Color.gray);

@@ -68,7 +68,7 @@ public class IntroExternCheck : UIBaseState
             {
                 if (!string.IsNullOrEmpty(AccountConfiguration.Instance.AccountAuth))
                 {
-                    UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT, isAnimation: false, isAutoOff: true);
+                    UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT);
                 }
                 else
                 {
@@ -93,7 +93,7 @@ public class IntroExternCheck : UIBaseState
                 {
                     // If an alert is open, Escape only closes it. The exit popup opens only when
                     // no alert is shown.
-                    if (UISceneController.Instance.compAlert.STATEPOP != AlertBox.AlertState.OFF)
+                    if (UISceneController.Instance.compAlert.STATEPOP != AlertBox.State.IDLE)
                     {
                         UISceneController.Instance.HideAlert();
                     }
@@ -134,7 +134,7 @@ public class IntroExternCheck : UIBaseState
         // leaves the wait loop without quitting.
         while (_isWait)
         {
-            if (Input.GetKeyUp(KeyCode.Escape) && UISceneController.Instance.compAlert.STATEPOP != AlertBox.AlertState.OFF)
+            if (Input.GetKeyUp(KeyCode.Escape) && UISceneController.Instance.compAlert.STATEPOP != AlertBox.State.IDLE)
             {
                 UISceneController.Instance.HideAlert();
                 break;
@@ -251,7 +251,7 @@ public class IntroExternCheck : UIBaseState
             AccountConfiguration.Instance.AccountType = pAccountType;
             AccountConfiguration.Instance.Update();
 
-            UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT, isAnimation: false, isAutoOff: true);
+            UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT);
         }
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,7 +307,7 @@ public class IntroExternCheck : UIBaseState
                     // The account id is cleared for a guest. This leaves the guest credentials for
                     // the following steps to set.
                     AccountConfiguration.Instance.AccountID = string.Empty;
-                    UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT, isAnimation: false, isAutoOff: true);
+                    UISceneController.Instance.ChangePage(UISceneController.Page.SERVER_SELECT);
                 }
             };
             UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), GameLib.NetTable.GetSystemTxt("ERROR_GUESTLOGIN_WARNING"), 32, "message_btn_confirm", "message_btn_cancel"), OnCallbackUserSelected);

@@ -102,7 +102,7 @@ public class IntroLogin : UIBaseState
 		{
 			// Escape while the alert is up hides it and ends the wait, because the callback never
 			// runs in that case.
-			if (Input.GetKeyUp(KeyCode.Escape) && UISceneController.Instance.compAlert.STATEPOP != AlertBox.ALERT_STATE.NONE)
+			if (Input.GetKeyUp(KeyCode.Escape) && UISceneController.Instance.compAlert.STATEPOP != AlertBox.State.IDLE)
 			{
 				UISceneController.Instance.HideAlert();
 				yield break;
@@ -205,7 +205,7 @@ public class IntroLogin : UIBaseState
 			if ((false == GameConfiguration.Instance.IsTutoComplete(1)) &&
 				(GameConfiguration.Instance.LastEpi == 1 && GameConfiguration.Instance.LastStage == 0))
 			{
-				UISceneController.Instance.ChangeScene(UISceneController.Scene.Tutorial_1th);
+				UISceneController.Instance.ChangeScene(UISceneController.Scene.Tutorial_1th, false);
 			}
 			else
 			{

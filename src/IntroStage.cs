@@ -110,7 +110,7 @@ public class IntroStage : IntroBundleBase
 			rect.anchoredPosition = touchPos.SetX(504);
 		} );
 
-		musicStation.PlayMusic(CrownHelper.CrownType.s, autoPlay: false);
+		musicStation.PlayMusic(CrownHelper.CrownType.s);
 		
 		isInit = true;  
 	}
@@ -122,7 +122,7 @@ public class IntroStage : IntroBundleBase
 		StopAllCoroutines();
         
 		musicStation.StopAllCoroutines();
-		musicStation.StartCoroutine(musicStation.VisibleUI(visibleUI: false));
+		musicStation.StartCoroutine(musicStation.VisibleUI(false));
 		mainCtrl.audioSource.UnPause();
 		judgeCount.gameObject.SetActive(false);
 		
@@ -171,9 +171,6 @@ public class IntroStage : IntroBundleBase
 	{
 		switch (pState)
 		{
-			case MusicStation.MUSICSTATION_STATE.PERFORMING_MUSIC_READY:
-			case MusicStation.MUSICSTATION_STATE.DISPLAYING_MUSIC_KILL:
-				break;
 			case MusicStation.MUSICSTATION_STATE.DISPLAYING_MUSIC_READY:
 				// Remaining time is shown only once the music-ready display starts, because the
 				// loop reads the player time from then on.

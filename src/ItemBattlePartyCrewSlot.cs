@@ -41,8 +41,8 @@ public class ItemBattlePartyCrewSlot : ScrollItem {
         int groupIdx = GetGroupIdx(pCrew.item_id);
         // The mode comes from substrings of the item ID; "fbt" is checked before "cbt".
         UIHelper.PvpMode mode =
-            (crew.item_id.Contains("fbt")) ? UIHelper.PvpMode.FireBattle :
-            ((crew.item_id.Contains("cbt")) ? UIHelper.PvpMode.CrystalBattle : UIHelper.PvpMode.None);
+            (crew.item_id.Contains("fbt")) ? UIHelper.PvpMode.FAM_BATTLE_PARTY :
+            ((crew.item_id.Contains("cbt")) ? UIHelper.PvpMode.COUPLE_BATTLE_PARTY : UIHelper.PvpMode.BATTLE_PARTY);
 
         // An ID with no digits gives group 0, which leaves the name blank.
         txtCrew.text = (groupIdx <= 0) ? string.Empty : NetTable.GetObjTxtTitle(UIHelper.GetCrewGroupKey(groupIdx, mode));

@@ -48,9 +48,9 @@ public class ItemCubeCos : ScrollItem {
 		btnSelect.onClick.RemoveAllListeners();
 
 		if (isEnable) {
-			// Magic gacha is checked before brand, so an item that matches both gets the MGCUBE
+			// Magic gacha is checked before brand, so an item that matches both gets the MAGIC
 			// background.
-			imgBg.sprite = SprRefer.Instance.GetCostumeBg(ShopHelper.IsMagicGachaItem(pItem.viewType) ? SprRefer.Slot_BG.MGCUBE : ShopHelper.IsBrandProduct(pItem.viewType) ? SprRefer.Slot_BG.LUXURY : SprRefer.Slot_BG.BASIC);
+			imgBg.sprite = SprRefer.Instance.GetCostumeBg(ShopHelper.IsMagicGachaItem(pItem.viewType) ? SprRefer.Slot_BG.MAGIC : ShopHelper.IsBrandProduct(pItem.viewType) ? SprRefer.Slot_BG.BRAND : SprRefer.Slot_BG.BASIC);
 
 			btnSelect.onClick.AddListener(() => {
 				if (onSelectCallback != null) {

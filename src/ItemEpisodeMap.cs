@@ -131,8 +131,7 @@ public class ItemEpisodeMap : UIBehaviour
 	/// <returns></returns>
 	bool IsOpenPath(int beginStageIdx)
 	{
-		// A path counts as open unless the stage after its start is already cleared (OffNomarl),
-		// so it is never shown as open on earlier episodes.
+		// A path counts as open unless the stage after its start is still closed (OffNomarl).
 		return GetStageState(beginStageIdx + 1, false) != UIHelper.StageState.OffNomarl;
 	}
 
@@ -142,17 +141,17 @@ public class ItemEpisodeMap : UIBehaviour
 			// Earlier episodes are all cleared, later ones all closed; within the highest episode,
 			// stages before highestStage are cleared, that stage is open and later ones are
 			// closed.
-			if (nowEpi < highestEpi) { return !isBoss ? UIHelper.StageState.OffNomarl : UIHelper.StageState.OffBoss; }
+			if (nowEpi < highestEpi) { return !isBoss ? UIHelper.StageState.ClearNomarl : UIHelper.StageState.ClearBoss; }
 
 			// 閉　プレイ不可
-			if (nowEpi > highestEpi) { return !isBoss ? UIHelper.StageState.CloseNomarl : UIHelper.StageState.CloseBoss; }
+			if (nowEpi > highestEpi) { return !isBoss ? UIHelper.StageState.OffNomarl : UIHelper.StageState.OffBoss; }
 
 			//プレイ可能
 
-			if (stageIdx < highestStage) { return !isBoss ? UIHelper.StageState.OffNomarl : UIHelper.StageState.OffBoss; }
-			if (stageIdx == highestStage) { return !isBoss ? UIHelper.StageState.OpenNomarl : UIHelper.StageState.OpenBoss; }
+			if (stageIdx < highestStage) { return !isBoss ? UIHelper.StageState.ClearNomarl : UIHelper.StageState.ClearBoss; }
+			if (stageIdx == highestStage) { return !isBoss ? UIHelper.StageState.OnNomarl : UIHelper.StageState.OnBoss; }
 
-			return !isBoss ? UIHelper.StageState.CloseNomarl : UIHelper.StageState.CloseBoss;
+			return !isBoss ? UIHelper.StageState.OffNomarl : UIHelper.StageState.OffBoss;
 		}
 	}
 

@@ -30,17 +30,17 @@ public class ItemExchangePayment : ScrollItem
         desc = recive = string.Empty;
         string price = string.Format(NetTable.GetUITxt("common_number3"), pData.price);
 
-        // Any goods value that is not JEWEL falls into the energy branch, so unknown types show
+        // Any goods value that is not dn falls into the energy branch, so unknown types show
         // energy text and buy as ENERGY.
         var goodType = UIHelper.ConvertToMoney(pData.goods);
         switch (goodType)
         {
-            case UIHelper.Money.ENERGY:
+            case UIHelper.Money.en:
             default:
                 recive = string.Format(NetTable.GetUITxt("store_energy_title"), pData.amount);
                 desc = pData.amount_bonus <= 0 ? string.Empty : string.Format(NetTable.GetUITxt("store_energy_notice"), pData.amount_bonus);
                 break;
-            case UIHelper.Money.JEWEL:
+            case UIHelper.Money.dn:
                 recive = string.Format(NetTable.GetUITxt("store_den_title"), pData.amount);
                 desc = pData.amount_bonus <= 0 ? string.Empty : string.Format(NetTable.GetUITxt("store_den_notice"), pData.amount_bonus);
                 break;
@@ -62,7 +62,7 @@ public class ItemExchangePayment : ScrollItem
         {
             if (onCallback != null)
             {
-                onCallback(goodType != UIHelper.Money.JEWEL ? UIStore.IAP.ENERGY : UIStore.IAP.JEWEL, pData.prod_id, pData.buy_information);
+                onCallback(goodType != UIHelper.Money.dn ? UIStore.IAP.ENERGY : UIStore.IAP.DEN, pData.prod_id, pData.buy_information);
             }
         });
 

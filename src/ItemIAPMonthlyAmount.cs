@@ -154,7 +154,7 @@ public class ItemIAPMonthlyAmount : ScrollItem
         btnPurchase.onClick.AddListener(() =>
         {
             if (onCallback != null)
-                onCallback(pData.store, pData.store_prod_id, pData.price, pData.buy_information);
+                onCallback((BuildConfiguration.StoreType)pData.store, pData.store_prod_id, pData.price, pData.buy_information);
         });
 
         // 보상 정보

@@ -108,7 +108,7 @@ public class ItemIAPPack : ScrollItem
             }
 
             if (onCallback != null)
-                onCallback(pData.store, pData.store_prod_id, pData.price, pData.buy_information);
+                onCallback((GameLib.BuildConfiguration.StoreType)pData.store, pData.store_prod_id, pData.price, pData.buy_information);
         });
     }
 }

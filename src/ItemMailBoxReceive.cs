@@ -28,7 +28,7 @@ public class ItemMailBoxReceive : UIBehaviour
     {
         baseItem.ActivateObject(false);
 
-        baseItem.avatarThumb.SetData(mail.sex, mail.w, (int)mail.f, mail.photo);
+        baseItem.avatarThumb.SetData(mail.sex, mail.w, mail.f, mail.photo);
         mailSeq = mail.note_seq;
         onReadCallback = callback;
 

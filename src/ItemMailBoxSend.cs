@@ -16,7 +16,7 @@ public class ItemMailBoxSend : UIBehaviour
     {
         baseItem.ActivateObject(false);
 
-        baseItem.avatarThumb.SetData(mail.sex, mail.w, (int)mail.f, mail.photo);
+        baseItem.avatarThumb.SetData(mail.sex, mail.w, mail.f, mail.photo);
         baseItem.item_seq = mail.note_seq;
         baseItem.bSelected = bSelect;
 

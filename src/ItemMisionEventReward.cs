@@ -79,7 +79,7 @@ public class ItemMisionEventReward : MonoBehaviour
                     ,
                     (pSelect) =>
                     {
-                        if (pSelect == AlertBox.UserSelect.ONE)
+                        if (pSelect == AlertBox.UserSelect.OK)
                         {
                             OnClearReward(pTableData, pCallback);
                         }

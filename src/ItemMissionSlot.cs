@@ -125,7 +125,7 @@ public class ItemMissionSlot : MonoBehaviour
 		// "보상 버튼" 비/활성화.
 		btnGet.enabled = isOver;
 		// "버튼 배경" 이미지를 갱신
-		imgGet.sprite = SprRefer.Instance.GetButtonBg( isOver ? SprRefer.BUTTON_BG.blue : SprRefer.BUTTON_BG.disable );
+		imgGet.sprite = SprRefer.Instance.GetButtonBg( isOver ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY );
 	}
 
 	void OnGet( MainUIMissionEvent.OnRecvRewardCallBack pCallback, int pNum, List< GameLib.NetData.SelectSbox > pSboxList )

@@ -46,7 +46,7 @@ public class ItemObtainInfo : ScrollItem
     {
         bool bIsEnable = (pSelectCallback != null) && !bObtainImpossible;
         btnSelect.interactable = bIsEnable;
-        btnSelect.image.sprite = SprRefer.Instance.GetButtonBg((bObtainImpossible) ? SprRefer.BUTTON_BG.DEACTIVE : SprRefer.BUTTON_BG.IDLE);
+        btnSelect.image.sprite = SprRefer.Instance.GetButtonBg((bObtainImpossible) ? SprRefer.BUTTON_BG.GRAY : SprRefer.BUTTON_BG.BLUE);
         btnSelect.image.color = (!bIsEnable) ? Color.gray : Color.white;
         txtSelect.color = (!bIsEnable) ? Color.gray : Color.white;
 
@@ -83,7 +83,7 @@ public class ItemObtainInfo : ScrollItem
                 SetCostumeSlot();
                 // Costume and set names and icons come from the costume parameters, so only the
                 // count is written here instead of through UpdateReward.
-                rewardBase.txtRewardCount.text = RewardHelper.GetRewardCount(type, obtainInfo.id, qty_days: obtainInfo.qty_days);
+                rewardBase.txtRewardCount.text = RewardHelper.GetRewardCount(type, obtainInfo.id, obtainInfo.qty_days, null);
                 break;
 
             default:

@@ -253,12 +253,12 @@ public class ItemPvpCody : ScrollItem
             url = param.iconPath;
 
             // Set items count as brand only when this part is the set's top part, judged by
-            // another piece of the set that is not a face tattoo.
+            // another piece of the set whose view is not NotViewSet.
             if (param.set_id > 0)
             {
-                if (ShopHelper.GetSetItemTopParts(param.set_id) == param.parts)
+                if (ShopHelper.GetSetItemTopParts(param.set_id) == (int)param.parts)
                 {
-                    AvatarCostumeParam aCostume = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(param.set_id, PartsType.FACE_TATTOO); // only top parts - isBrand
+                    AvatarCostumeParam aCostume = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(param.set_id, (int)ShopHelper.ViewType.NotViewSet); // only top parts - isBrand
                     pBrand = (aCostume != null && ShopHelper.IsBrandProduct(aCostume.view));
                 }
             }

@@ -65,9 +65,9 @@ public class ItemPvpInvite : ScrollItem
 
 		switch ( pTab )
 		{
-			case PopPvpInvite.Tab.Lover :
+			case PopPvpInvite.Tab.Recommand :
 				{
-					// On the Lover tab, friends of type f get the game-friend label and everyone
+					// On the Recommand tab, friends of type f get the game-friend label and everyone
 					// else the wanderer label.
 					pKeyPeer = data.friendship == UIHelper.FriendType.f ?
 												"dancinghall_team_gamefriends" : "dancinghall_team_vagabond";

@@ -131,7 +131,7 @@ public class ItemShop : ScrollItem, IPointerClickHandler
 
         UpdateSelected(pSelect);
         bMyTab = (pTab == MainUICostumeStore.Tab.MY);
-        MainUICostumeStore.Tab shopTab = NetManager.user.sex.Equals("m") ? MainUICostumeStore.Tab.SHOP_MALE : MainUICostumeStore.Tab.SHOP_FEMALE;
+        MainUICostumeStore.Tab shopTab = NetManager.user.sex.Equals("m") ? MainUICostumeStore.Tab.MALE : MainUICostumeStore.Tab.FEMALE;
         {
             // A surprise list for the tab that is not the user's own gender is treated as the
             // couple surprise tab, which changes the sale rate used in UpdateBadges and

@@ -102,9 +102,9 @@ public class ItemShopSlot : ScrollItem
             {
                 // When a ticket count covers the draw, the price shows the owned ticket count with
                 // the ticket icon. Otherwise it falls back to the revalue price.
-                if ((pParam.gachaType == ShopHelper.GachaType.rb || pParam.gachaType == ShopHelper.GachaType.item) && pParam.count <= NetManager.monetary.tg)
+                if ((pParam.gachaType == ShopHelper.GachaType.rb || pParam.gachaType == ShopHelper.GachaType.dn) && pParam.count <= NetManager.monetary.tg)
                     UpdateUIData(pParam.revalueType, "common_number3", pParam.revalue);
-                else if (pParam.count <= NetManager.monetary.td)
+                else if (pParam.count <= NetManager.monetary.tj)
                     UpdateUIData(pParam.GetTicketType(), "common_number1", NetManager.monetary[pParam.GetTicketType().ToString()]);
                 else
                     UpdateUIData(pParam.revalueType, "common_number3", pParam.revalue);

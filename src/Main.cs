@@ -30,6 +30,13 @@ public class Main : BaseMain<Main>
         }
     }
     bool bNewbieQuestMove;
+
+    // Tells the open family views that the player's family info was refreshed (MainUIDefault.RequestBadges).
+    public void FamPublicInfo()
+    {
+        CustomEventManager.DispatchEvent(CustomEvt.REFRESH_FAM_INFO);
+    }
+
     /// <summary>
     /// Returns true only when the setup callback has completed (or the timeout forced it),
     /// GameConfiguration is initialised and at least one stored receipt exists. In that case pList
@@ -102,12 +109,12 @@ public class Main : BaseMain<Main>
 
         // Startup holds here with no time limit until the chat channel reports Complete. If the
         // channel never enters, the lobby never sets bInit.
-        while(UI_ChatRefer.EnterState.Complete != UISceneController.Instance.chatRefer.GetChannelEnterState())
+        while(ChatNetHandler.EnterResult.CLEAR != UISceneController.Instance.chatRefer.GetChannelEnterState())
         {
             yield return null;
         }
 
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
         // Attendance is fetched only when no attendance result has been recorded yet, or when the
         // environment flags a day change. CheckAttend writes this_time on every path (the error
         // code text, "n", or the server value), so later lobby entries on the same day skip this
@@ -119,7 +126,7 @@ public class Main : BaseMain<Main>
         UISceneController.Instance.CompueteLoader(true);
         yield return WaitSecond.EndOfFrame;
 
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
         yield return StartCoroutine(CheckMainDefaultPage());
         bInit = true;
     }
@@ -140,7 +147,7 @@ public class Main : BaseMain<Main>
             // this entry. Any other player gets tutorial progress 2 marked as done instead.
             if (UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && GameConfiguration.Instance.LastEpi == 1 && GameConfiguration.Instance.LastStage == 0)
             {
-                UISceneController.Instance.CompueteLoader();
+                UISceneController.Instance.CompueteLoader(false);
                 UISceneController.Instance.Tutorial.ShowA2();
                 yield break;
             }
@@ -151,7 +158,7 @@ public class Main : BaseMain<Main>
         if(false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A9) &&
             UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT)
         {
-            UISceneController.Instance.CompueteLoader();
+            UISceneController.Instance.CompueteLoader(false);
             UISceneController.Instance.Tutorial.ShowA9();
             // Keeps waiting while A9 is still incomplete, and also while the mail box page is
             // open, even after A9 has completed.
@@ -166,7 +173,7 @@ public class Main : BaseMain<Main>
 
         if(false == DynamicEnvironment.ShowedPackaged)
         {
-            UISceneController.Instance.CompueteLoader();
+            UISceneController.Instance.CompueteLoader(false);
             UISceneController.Instance.SpwanPackageStore(false);
             while(UISceneController.Instance.IsSpawnPackage())
             {
@@ -202,7 +209,7 @@ public class Main : BaseMain<Main>
             yield return StartCoroutine(CheckBonusStore());
         }
 
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
         yield return StartCoroutine(CheckAOSPromotion());
         yield return StartCoroutine(CheckCoupleBreakNotice());
     }
@@ -242,7 +249,7 @@ public class Main : BaseMain<Main>
     private IEnumerator CheckCoupleBreakNotice()
     {
         bool bComplete = false;
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         // bComplete is set on every callback path, whatever the result. If the request never calls
         // back, this coroutine waits forever.
         NetManager.ReqCoupleBreakNotice(delegate(NetManager.ErrorCode pError, bool pBreak)
@@ -357,13 +364,13 @@ public class Main : BaseMain<Main>
         yield return WaitSecond.EndOfFrame;
 
         CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE, new object[0]);
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
     }
     
     private IEnumerator CheckPayEvent()
     {
         bool bComplete = false;
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
         bComplete = false;
         // A NotView timestamp that parses and lies after the server time suppresses the pay event
         // popup. A value that is empty or does not parse means the server is asked.
@@ -379,7 +386,7 @@ public class Main : BaseMain<Main>
 
         if(false == bComplete)
         {
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
             NetManager.ReqInqueryPayEvent(BuildConfiguration.BUILD_TARGET_STORE,
                                             (NetManager.ErrorCode pErrCode, GameLib.NetData.PayEventStatus pResult) =>
                                             {
@@ -431,7 +438,7 @@ public class Main : BaseMain<Main>
     private IEnumerator CheckSurpriseStore()
     {
         bool bComplete = false;
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
 
         bComplete = false;
         string sTarget = GameConfiguration.Instance.SurpriseStoreNotView;
@@ -445,7 +452,7 @@ public class Main : BaseMain<Main>
         }
         if(false == bComplete)
         {
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
             NetManager.ReqInquerySurpriseProduct(
                 delegate(NetManager.ErrorCode pErrCode, GameLib.NetData.SurpriseProduct pResult)
                 {
@@ -487,7 +494,7 @@ public class Main : BaseMain<Main>
     private IEnumerator CheckPlusStore()
     {
         bool bComplete;
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
 
         bComplete = false;
         string sTarget = GameConfiguration.Instance.PlusStoreNotView;
@@ -502,7 +509,7 @@ public class Main : BaseMain<Main>
 
         if(false == bComplete)
         {
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
             NetManager.ReqInqueryPlusProduct(true,
                                                         1,
                                                         delegate(GameLib.NetManager.ErrorCode pErrCode,
@@ -540,10 +547,10 @@ public class Main : BaseMain<Main>
     
     private IEnumerator CheckBonusStore()
     {
-        UISceneController.Instance.CompueteLoader();
+        UISceneController.Instance.CompueteLoader(false);
         bool bComplete = false;
 
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.ReqInqueryNewbieQuestStaus(
             delegate(NetManager.ErrorCode pErrorCode,
                     List<NetData.NewbieQuestInfo> pQuestList,
@@ -595,7 +602,7 @@ public class Main : BaseMain<Main>
         {
             bool bComplete = false;
             bool bNewAttend = false;
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
             NetManager.AttendRefresh(delegate(NetManager.ErrorCode errCode, NetData.AttendObj attend){
                 UISceneController.Instance.TCPLoader(false);
 
@@ -675,7 +682,7 @@ public class Main : BaseMain<Main>
         bool bComplete;
         {
             bComplete = false;
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
             NetManager.NewAttendRefresh(delegate(NetManager.ErrorCode pError, NetData.NewAttendObj pNewAttend)
             {
                 UISceneController.Instance.TCPLoader(false);

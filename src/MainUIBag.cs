@@ -103,12 +103,12 @@ public class MainUIBag : UIBaseState
     }
 
     /// <summary>
-    /// The BagRoom tutorial step is shown only while the user grade equals T_AVATAR_VIEW. At any
+    /// The bag-room (A3) tutorial step is shown only while the user grade equals T_AVATAR_VIEW. At any
     /// other grade the step counts as done and is marked complete without being shown.
     /// </summary>
     private void WaitForInit()
     {
-        if (!GameConfiguration.Instance.IsTutoComplete((int)TUTORIAL.BagRoom))
+        if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A3))
         {
             if (NetManager.user.grade == (int)TutoTask.T_AVATAR_VIEW)
             {
@@ -117,7 +117,7 @@ public class MainUIBag : UIBaseState
             else
             {
                 // 아바타 보기 튜토리얼을 달성한 경우 해당 튜토리얼 달성
-                GameConfiguration.Instance.SetTutoProgress((int)TUTORIAL.BagRoom, true);
+                GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A3, true);
             }
         }
 
@@ -574,10 +574,10 @@ public class MainUIBag : UIBaseState
 
         CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
 
-        // Finishing a promotion also completes the BagRoom tutorial step.
-        if (!GameConfiguration.Instance.IsTutoComplete((int)TUTORIAL.BagRoom))
+        // Finishing a promotion also completes the bag-room (A3) tutorial step.
+        if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A3))
         {
-            GameConfiguration.Instance.SetTutoProgress((int)TUTORIAL.BagRoom, true);
+            GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A3, true);
         }
 
         var advancePopup = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopAdvanceGrade>();

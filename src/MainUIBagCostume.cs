@@ -440,7 +440,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
     /// <summary>팝업 마이코디 열기</summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     void OpenPopupMyCoordi() {
-        List<string> itemID = avatarViewer.GetEquipItemList();
+        List<string> itemID = avatarViewer.GetEquipItemList(false);
         PopMyCoordi popup = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopMyCoordi>();
         popup.InitData(itemID);
     }
@@ -523,7 +523,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
         // and reform riding layout and puts the selected vehicle back on.
         popup.SetCloseCallback(()=>{
             ActiveCommonPage(true);
-            avatarBg.SetData(GameLib.NetManager.user.deco.r);
+            avatarBg.SetData(GameLib.NetManager.user.deco.r, true);
             avatarViewer.UpdateAvatar();
             avatarViewer.OnEnter();
             avatarViewer.SetAvatar(true, true, false,true);
@@ -685,7 +685,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
 
             // Forced so the grid rebuilds even when the tab did not change.
             UpdateTab(nowTab, true);
-            grid.MoveGridItems(0);
+            grid.MoveGridItems(0, true);
             scrollRectFlip.content.anchoredPosition = scrollRectFlip.content.anchoredPosition.SetY(0);
         }
 
@@ -713,7 +713,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
             }
             OnSelectRideItem(avatarParams);
         }));
-        avatarBg.SetData(GameLib.NetManager.user.deco.r);
+        avatarBg.SetData(GameLib.NetManager.user.deco.r, true);
         if (isReform){
             avatarViewer.BuildElementReformRiding(pIsInit);
         }else{
@@ -767,7 +767,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
         UpdateGrid();
         // Reapplies an active search so switching tabs keeps the filter.
         if (!string.IsNullOrEmpty(strFind)) {
-            grid.FindList(strFind);
+            grid.FindList(strFind, false);
             UpdateFindBtn();
         }
         bEnterInit = true;

@@ -43,7 +43,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
     private Tab nowTab = Tab.FEMALE;
     private Tab myGenderTab = Tab.FEMALE;
     private ShopHelper.StoreSubTab nowSubTab = ShopHelper.StoreSubTab.w;
-    private ShopHelper.SortType nowSortType = ShopHelper.SortType.New;
+    private ShopHelper.SortType nowSortType = ShopHelper.SortType.Normal;
 
     private Dictionary<string, ShopHelper.CostumeShopParam> itemList = new Dictionary<string, ShopHelper.CostumeShopParam>();
     private List<ShopHelper.CostumeShopParam> myItemList = new List<ShopHelper.CostumeShopParam>();
@@ -729,7 +729,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
         if (pisEnfore == true)
             return;
 
-        var forMode = (nowSubTab == ShopHelper.StoreSubTab.v) ? UIHelper.PartsCostume.v : UIHelper.PartsCostume.StartCostume;
+        var forMode = (nowSubTab == ShopHelper.StoreSubTab.v) ? UIHelper.PartsCostume.v : UIHelper.PartsCostume.w;
 
         // On sub-tabs up to r, the mode follows the parts last equipped, ranked against d. Later
         // sub-tabs choose the mode from their own position against d.

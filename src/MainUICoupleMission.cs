@@ -510,13 +510,13 @@ public partial class MainUICoupleMission : UIBaseState
                                 false, true);
 
                         // This is true when the reply holds at least one entry. The first entry is
-                        // then passed on, and the timeout category is chosen.
+                        // then passed on, and the info category is chosen.
                         bool isNull = pResult != null && pResult.Count > 0;
 
                         UISceneController.Instance.current.GetComponent<MainUICouple>()
                             .InitData(isNull ? pResult[0] : null);
                         UISceneController.Instance.current.GetComponent<MainUICouple>()
-                            .UpdateCategoryEnforce(isNull ? MainUICouple.Category.COUPLE_ON_TIMEOUT : MainUICouple.Category.COUPLE_ON, false);
+                            .UpdateCategoryEnforce(isNull ? MainUICouple.Category.INFO : MainUICouple.Category.NOT, false);
 
 
                     }

@@ -748,7 +748,7 @@ public partial class MainUIDecoShop : UIBaseState
             // The price goes into the ruby or the den slot depending on the currency; the other
             // slot stays 0.
             int rubyPrice = selectShopPram.GetMoney == UIHelper.Money.rb ? buyPrice : 0;
-            int denPrice = selectShopPram.GetMoney == UIHelper.Money.don ? buyPrice : 0;
+            int denPrice = selectShopPram.GetMoney == UIHelper.Money.dn ? buyPrice : 0;
             int couponSeq = 0;
             if (couponDicList.ContainsKey(selectShopPram.deco_id))
                 couponSeq = couponDicList[selectShopPram.deco_id];
@@ -1124,7 +1124,7 @@ public partial class MainUIDecoShop : UIBaseState
             // Owned parts add 0. Any currency other than ruby or den is left out of both totals.
             if (data.GetMoney == UIHelper.Money.rb)
                 decoSkinRubyPrice += data.GetPriceAlreadyCheck(couponDicList);
-            else if (data.GetMoney == UIHelper.Money.don)
+            else if (data.GetMoney == UIHelper.Money.dn)
                 decoSkinDenPrice += data.GetPriceAlreadyCheck(couponDicList);
         }
         UpdateDecoSetPrice();

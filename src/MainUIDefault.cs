@@ -307,7 +307,7 @@ public class MainUIDefault : UIBaseState
     {
         while(true)
         {
-            if (UISceneController.Instance.chatRefer.GetChannelEnterState() == ChatManager.CHANNEL_ENTER_STATE.END)
+            if (UISceneController.Instance.chatRefer.GetChannelEnterState() == ChatNetHandler.EnterResult.CLEAR)
             {
                 if (GameLib.NetManager.user.fam_seq > 0)
                 {
@@ -376,7 +376,7 @@ public class MainUIDefault : UIBaseState
     {
         while(true)
         {
-            if(UISceneController.Instance.chatRefer.GetChannelEnterState() == ChatManager.CHANNEL_ENTER_STATE.END)
+            if(UISceneController.Instance.chatRefer.GetChannelEnterState() == ChatNetHandler.EnterResult.CLEAR)
             {
                 bool bRequest = true;
                 // Waits until the achievement query calls back before going on, so badges are

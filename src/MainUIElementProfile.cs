@@ -63,7 +63,7 @@ public class MainUIElementProfile : UIBehaviour
 
     private IEnumerator WaitServerInitData()
     {
-        while (!NetManager.IsDataPool)
+        while (NetManager.user == null || NetManager.vipStatus == null)
         {
             yield return null;
         }

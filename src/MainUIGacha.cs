@@ -236,7 +236,7 @@ public class MainUIGacha : UIBaseState
 		// A ticket pays only when its balance covers gachaCount; otherwise the draw is charged in
 		// the revalue currency at gachaPrice.
 		bool bPaymentRuby = (gachaType == ShopHelper.GachaType.rb) && !(NetManager.monetary.tg < gachaCount);
-		bool bPaymentDen = (gachaType == ShopHelper.GachaType.ds) && !(NetManager.monetary.tj < gachaCount);
+		bool bPaymentDen = (gachaType == ShopHelper.GachaType.rb1) && !(NetManager.monetary.tj < gachaCount);
 		bool bPaymentRbTicket = (gachaType == ShopHelper.GachaType.rb2) && !(NetManager.monetary.tl < gachaCount);
 
 		var shopKey = string.Format(ShopHelper.GACHA_PREFIX_KEY, gachaType.ToString(), gachaCount);
@@ -271,7 +271,7 @@ public class MainUIGacha : UIBaseState
 	private void SendGachaExcute()
 	{
 		// 메시지 창 표시)뽑기 종류값에 따라서, 포인트 사용을 변경한다.
-		UISceneController.Instance.TCPLoader();
+		UISceneController.Instance.TCPLoader(true);
 		NetManager.ExcuteGacha(gachaType, gachaCount, delegate (NetManager.ErrorCode errCode, List<NetData.ObtainGacha> itemList)
 		{
 			if (errCode == NetManager.ErrorCode.NONE)
@@ -306,7 +306,7 @@ public class MainUIGacha : UIBaseState
 	private void ShowChargePopup(bool isRuby)
 	{
 		string cfmMsg = isRuby ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-		UIStore.IAP iapType = isRuby ? UIStore.IAP.cash : UIStore.IAP.diamond;
+		UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
 		UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), cfmMsg), delegate (AlertBox.UserSelect userSelect)
 		{
@@ -332,7 +332,7 @@ public class MainUIGacha : UIBaseState
 		// 해당 상점이 1회 뽑기라면, 뽑기 제한 정보를 다시 가져온다.
 		if (gachaType == ShopHelper.GachaType.rb && gachaCount == 1)
 		{
-			UISceneController.Instance.TCPLoader();
+			UISceneController.Instance.TCPLoader(true);
 
 			NetManager.GachaCoolTimeRefresh(delegate (NetManager.ErrorCode errCode, NetData.CoolTimeGacha list)
 			{
@@ -456,7 +456,7 @@ public class MainUIGacha : UIBaseState
 
 	private void SkipAnimation()
 	{
-		SingletonWithMono<SoundManager>.Instance.StopSfxSoundEnForce(gachaCount != 1 ? SfxName.gacha_skip_11 : SfxName.gacha_skip_1);
+		SingletonWithMono<SoundManager>.Instance.StopSfxSoundEnForce(gachaCount != 1 ? SfxName.gacha_11 : SfxName.gacha_1);
 		SingletonWithMono<SoundManager>.Instance.PlaySfx(SfxName.gacha_skip);
 
 		for (int i = 0; i < gachaAnimations.Length; i++)

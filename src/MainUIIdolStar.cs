@@ -169,8 +169,6 @@ public class MainUIIdolStar : UIBaseState
 				btns[2].ClearAndAddListener(OnOpenWorldTournament);
 			}
 			break;
-		case UIHelper.CheckPage.REWARD:
-			break;
 		}
 	}
 
@@ -226,16 +224,16 @@ public class MainUIIdolStar : UIBaseState
 		}
 		else
 		{
-			UISceneController.Instance.TCPLoader(show: true);
+			UISceneController.Instance.TCPLoader(true);
 			NetManager.InQueryRankNiceSeason(delegate(NetManager.ErrorCode pErrCode, List<string> pSeasonList)
 			{
-				UISceneController.Instance.TCPLoader(show: false);
+				UISceneController.Instance.TCPLoader(false);
 				// In these callbacks NETWORK_IGNORE is the success code; every other code goes to
 				// the error dialog.
 				if (pErrCode == NetManager.ErrorCode.NETWORK_IGNORE)
 				{
 					FirebaseLogEvnet.Instance.FirebaseLogEvent("NICE_IDOL_BUTTON_TOUCH");
-					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_NICE_RANK, doPrevOnLeave: false, isPush: true);
+					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_NICE_RANK, false, true);
 					MainUINiceRank obj = UISceneController.Instance.current as MainUINiceRank;
 					obj.InitData(pSeasonList);
 				}
@@ -255,8 +253,8 @@ public class MainUIIdolStar : UIBaseState
 		}
 		else
 		{
-			UISceneController.Instance.TCPLoader(show: true);
-			NetManager.CostumeProductsRefresh(onMember: false, delegate(NetManager.ErrorCode error, NetData.BadgeSaleInfo pBadgeSaleInfo)
+			UISceneController.Instance.TCPLoader(true);
+			NetManager.CostumeProductsRefresh(false, delegate(NetManager.ErrorCode error, NetData.BadgeSaleInfo pBadgeSaleInfo)
 			{
 				// The loader stays up through the second request and is hidden in its callback, or
 				// here if the first request fails.
@@ -268,7 +266,7 @@ public class MainUIIdolStar : UIBaseState
 					bool pIsNeedFashionEnterRefresh = NetManager.checkNew != null && NetManager.checkNew.fashion_enter == 0;
 					NetManager.FashionEnterRequest("m", 0, pIsNeedFashionEnterRefresh, delegate(NetManager.ErrorCode pErrCode, NetData.FashionInfo pAuditionInfo, NetData.FashionRanker pRankerInfo, List<NetData.User> pUserInfo)
 					{
-						UISceneController.Instance.TCPLoader(show: false);
+						UISceneController.Instance.TCPLoader(false);
 						if (pErrCode == NetManager.ErrorCode.NETWORK_IGNORE)
 						{
 							// If either part is null on success, the loader closes and nothing
@@ -276,7 +274,7 @@ public class MainUIIdolStar : UIBaseState
 							if (pAuditionInfo != null && pRankerInfo != null)
 							{
 								FirebaseLogEvnet.Instance.FirebaseLogEvent("FASHION_BUTTON_TOUCH");
-								UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FASHIONISTA, doPrevOnLeave: false, isPush: true);
+								UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FASHIONISTA, false, true);
 								MainUIFashionRank obj = UISceneController.Instance.current as MainUIFashionRank;
 								obj.SetFashionAuditionInfo(pAuditionInfo, pRankerInfo, pUserInfo);
 							}
@@ -289,7 +287,7 @@ public class MainUIIdolStar : UIBaseState
 				}
 				else
 				{
-					UISceneController.Instance.TCPLoader(show: false);
+					UISceneController.Instance.TCPLoader(false);
 					ShowErrorCode(error);
 				}
 			});
@@ -298,16 +296,16 @@ public class MainUIIdolStar : UIBaseState
 
 	private void OnOpenRanking()
 	{
-		UISceneController.Instance.TCPLoader(show: true);
+		UISceneController.Instance.TCPLoader(true);
 		NetManager.InQueryTopRanker(delegate(NetManager.ErrorCode errCode, NetData.InQueryRankingInfo season, NetData.InQueryRankingInfo week, NetData.InQueryRankingInfo honor)
 		{
-			UISceneController.Instance.TCPLoader(show: false);
+			UISceneController.Instance.TCPLoader(false);
 			if (errCode == NetManager.ErrorCode.NETWORK_IGNORE)
 			{
 				if (season.top_rankers != null && week.top_rankers != null && honor.top_rankers != null)
 				{
 					FirebaseLogEvnet.Instance.FirebaseLogEvent("RANKING_BUTTON_TOUCH");
-					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, doPrevOnLeave: false, isPush: true);
+					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, false, true);
 					// The page is pushed with doPrevOnLeave off and the flag is turned on
 					// afterward.
 					UISceneController.Instance.current.doPrevOnLeave = true;
@@ -323,14 +321,14 @@ public class MainUIIdolStar : UIBaseState
 
 	private void OnOpenTournament()
 	{
-		UISceneController.Instance.TCPLoader(show: true);
-		NetManager.InQueryTournamentTopRanker(onWorld: false, delegate(NetManager.ErrorCode errCode, NetData.TournamentRankingInfo pUserOpens, NetData.TournamentRankingInfo pUserPersons, NetData.TournamentRankingInfo pGmPersons, NetData.TournamentRankingInfo pGmCouples, NetData.TournamentRankingInfo pGmFams)
+		UISceneController.Instance.TCPLoader(true);
+		NetManager.InQueryTournamentTopRanker(false, delegate(NetManager.ErrorCode errCode, NetData.TournamentRankingInfo pUserOpens, NetData.TournamentRankingInfo pUserPersons, NetData.TournamentRankingInfo pGmPersons, NetData.TournamentRankingInfo pGmCouples, NetData.TournamentRankingInfo pGmFams)
 		{
-			UISceneController.Instance.TCPLoader(show: false);
+			UISceneController.Instance.TCPLoader(false);
 			if (errCode == NetManager.ErrorCode.NETWORK_IGNORE)
 			{
 				FirebaseLogEvnet.Instance.FirebaseLogEvent("TOURNAMET_RANKING_BUTTON_TOUCH");
-				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, doPrevOnLeave: false, isPush: true);
+				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, false, true);
 				UISceneController.Instance.current.doPrevOnLeave = true;
 				(UISceneController.Instance.current as MainUIRanking).InitData(UIHelper.CheckPage.TOURNAMENT, new NetData.TournamentRankingInfo[5] { pUserOpens, pUserPersons, pGmPersons, pGmCouples, pGmFams });
 			}
@@ -351,7 +349,7 @@ public class MainUIIdolStar : UIBaseState
 		// Set before the enter request is sent; every failure path below sets it back to false so
 		// the client returns to the normal server.
 		DynamicEnvironment.IsWorldServer = true;
-		UISceneController.Instance.TCPLoader(show: true);
+		UISceneController.Instance.TCPLoader(true);
 		NetManager.ReqWorldGameEnter(delegate(NetManager.ErrorCode err)
 		{
 			if (err == NetManager.ErrorCode.NETWORK_IGNORE)
@@ -365,13 +363,13 @@ public class MainUIIdolStar : UIBaseState
 				}
 				else
 				{
-					UISceneController.Instance.TCPLoader(show: false);
+					UISceneController.Instance.TCPLoader(false);
 					DynamicEnvironment.IsWorldServer = false;
 				}
 			}
 			else
 			{
-				UISceneController.Instance.TCPLoader(show: false);
+				UISceneController.Instance.TCPLoader(false);
 				DynamicEnvironment.IsWorldServer = false;
 				ShowErrorCode(err);
 			}
@@ -380,12 +378,12 @@ public class MainUIIdolStar : UIBaseState
 
 	private void OnOpenWorldTournamentEnter()
 	{
-		NetManager.InQueryTournamentTopRanker(onWorld: true, delegate(NetManager.ErrorCode errCode, NetData.TournamentRankingInfo pUserOpens, NetData.TournamentRankingInfo pUserPersons, NetData.TournamentRankingInfo pGmPersons, NetData.TournamentRankingInfo pGmCouples, NetData.TournamentRankingInfo pGmFams)
+		NetManager.InQueryTournamentTopRanker(true, delegate(NetManager.ErrorCode errCode, NetData.TournamentRankingInfo pUserOpens, NetData.TournamentRankingInfo pUserPersons, NetData.TournamentRankingInfo pGmPersons, NetData.TournamentRankingInfo pGmCouples, NetData.TournamentRankingInfo pGmFams)
 		{
-			UISceneController.Instance.TCPLoader(show: false);
+			UISceneController.Instance.TCPLoader(false);
 			if (errCode == NetManager.ErrorCode.NETWORK_IGNORE)
 			{
-				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, doPrevOnLeave: false, isPush: true);
+				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING, false, true);
 				UISceneController.Instance.current.doPrevOnLeave = true;
 				(UISceneController.Instance.current as MainUIRanking).InitDataWorld(UIHelper.CheckPage.WORLD_TOURNAMENT, new NetData.TournamentRankingInfo[3] { pGmPersons, pGmCouples, pGmFams });
 			}

@@ -58,11 +58,11 @@ public class MainUIItemShop : UIBaseState
                         UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_COUPLE);
 
                         // An empty or null result means no couple yet: InitData gets null and the
-                        // page opens on HOME; otherwise the first entry is used and the page opens
-                        // on COUPLE.
+                        // page opens on NOT; otherwise the first entry is used and the page opens
+                        // on INFO.
                         bool haveCouple = (pResult != null && pResult.Count > 0);
                         UISceneController.Instance.current.GetComponent<MainUICouple>().InitData(haveCouple == false ? null : pResult[0]);
-                        UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce(haveCouple == false ? MainUICouple.Category.HOME : MainUICouple.Category.COUPLE);
+                        UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce(haveCouple == false ? MainUICouple.Category.NOT : MainUICouple.Category.INFO);
                     }
                     else
                     {
@@ -213,9 +213,9 @@ public class MainUIItemShop : UIBaseState
                 return;
 
             // The selected tab gets the yellow background and its highlight; every other tab gets
-            // brown with no highlight.
+            // gray with no highlight.
             bool check = (idx == i) ? true : false;
-            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((check) ? SprRefer.BUTTON_BG.YELLOW : SprRefer.BUTTON_BG.BROWN);
+            btnTabs[i].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((check) ? SprRefer.BUTTON_BG.YELLOW : SprRefer.BUTTON_BG.GRAY);
             objHighLight[i].SetActive(check);
 
             i++;
@@ -589,12 +589,12 @@ public class MainUIItemShop : UIBaseState
 
     /// <summary>
     /// Offers a top-up in the store: isRuby picks the ruby text and IAP, and false picks the den
-    /// text and the Cookie IAP.
+    /// text and the DEN IAP.
     /// </summary>
     public void ShowChargePopup(bool isRuby)
     {
         string ment = isRuby == true ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-        UIStore.IAP iapType = isRuby == true ? UIStore.IAP.Ruby : UIStore.IAP.Cookie;
+        UIStore.IAP iapType = isRuby == true ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), ment), (UserSelect) =>
         {
             if (UserSelect == AlertBox.UserSelect.YES)

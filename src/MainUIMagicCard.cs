@@ -114,7 +114,7 @@ public class MainUIMagicCard : UIBaseState
             nowType = PRIZE_TYPE.before;
 
         for (int i = 0; i < imgTabs.Length; ++i)
-            imgTabs[i].sprite = ResourceManager.LoadSpriteICO(UIHelper.GetIconPath(UIHelper.ICO.MAGIC_CARD, "Gacha_product" + (i + 1).ToString("D2")));
+            imgTabs[i].sprite = ResourceManager.LoadSpriteICO(UIHelper.GetIconPath(UIHelper.ICO.magicgacha, "Gacha_product" + (i + 1).ToString("D2")));
 
         // Converts the prize type back to a tab index; "none" clamps to tab 0.
         SetSelectTab((int)Mathf.Max(0, (int)nowType - 1));
@@ -259,7 +259,7 @@ public class MainUIMagicCard : UIBaseState
             if (errCode != NetManager.ErrorCode.NONE)
             {
                 UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetSystemTxt(errCode.ToString()),
-                        AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), null);
+                        32, "message_btn_confirm", "message_btn_cancel"), null);
                 return;
             }
 
@@ -412,7 +412,7 @@ public class MainUIMagicCard : UIBaseState
         }
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), strContents,
-                AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), (AlertBox.UserSelect pUserSelect) =>
+                32, "message_btn_confirm", "message_btn_cancel"), (AlertBox.UserSelect pUserSelect) =>
                 {
                     if (AlertBox.UserSelect.OK != pUserSelect)
                         return;
@@ -459,7 +459,7 @@ public class MainUIMagicCard : UIBaseState
             else
             {
                 UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetSystemTxt(pErrCode.ToString()),
-                        AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), null);
+                        32, "message_btn_confirm", "message_btn_cancel"), null);
             }
         });
     }
@@ -517,7 +517,7 @@ public class MainUIMagicCard : UIBaseState
     private void ShowChargePopup()
     {
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), NetTable.GetUITxt("ruby_lack"),
-                AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), (AlertBox.UserSelect userSelect) =>
+                32, "message_btn_confirm", "message_btn_cancel"), (AlertBox.UserSelect userSelect) =>
                 {
                     if (AlertBox.UserSelect.OK == userSelect)
                     {
@@ -532,7 +532,7 @@ public class MainUIMagicCard : UIBaseState
         // before returning to the main page.
         UISceneController.Instance.IsAllowMoveBack = false;
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetUITxt("magic_close"),
-                AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), select =>
+                32, "message_btn_confirm", "message_btn_cancel"), select =>
                 {
                     UISceneController.Instance.IsAllowMoveBack = true;
                     SingletonWithMono<PopupManager>.Instance.ClosePopup();
@@ -543,7 +543,7 @@ public class MainUIMagicCard : UIBaseState
     private void ShowErrorCode(NetManager.ErrorCode errCode)
     {
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetSystemTxt(errCode.ToString()),
-                AlertBox.FontSize.FONT_32, "message_btn_confirm", "message_btn_cancel"), null);
+                32, "message_btn_confirm", "message_btn_cancel"), null);
     }
 
     private void UpdateGetRewardButton()

@@ -57,7 +57,7 @@ public partial class MainUIMagicGacha : UIBaseState
                 int nSetID;
                 if (int.TryParse(strID, out nSetID))
                 {
-                    AvatarCostumeParam costumeParam = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(nSetID);
+                    AvatarCostumeParam costumeParam = NetTable.GetAvatarCostumeParamSetIDAndNotEqualsView(nSetID, (int)ShopHelper.ViewType.NotViewSet);
                     strID = costumeParam.costume_id;
                 }
             }
@@ -158,7 +158,7 @@ public partial class MainUIMagicGacha : UIBaseState
                 while (IsInThumbList(thumb) == true)
                 {
                     int nTempRandom = rand.Next(NetTable.GetGetMagicCardObtainListCount());
-                    NetData.ObtainObj obtain = NetTable.GetMagicCardObtainIndex(nTempRandom);
+                    MagicCardObtain obtain = NetTable.GetMagicCardObtainIndex(nTempRandom);
 
                     SetThumb(obtain.id, out parts, out gender, out thumb);
                 }
@@ -509,7 +509,7 @@ public partial class MainUIMagicGacha : UIBaseState
     {
         // 마법 가챠 결과는 별도의 UI를 통해 여러개를 보여준다.
         PopGetItem pPopgetitem = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGetItem>();
-        pPopgetitem.SetItem(obtainList, isFakeShot: false);
+        pPopgetitem.SetItem(obtainList, false);
         // The result buttons appear only after the summary popup completes.
         pPopgetitem.SetCompleteListener(() => { ActivateUI(true); });
         UISceneController.Instance.IsAllowMoveBack = true;
@@ -860,7 +860,7 @@ public partial class MainUIMagicGacha : UIBaseState
     }
     private void ShowChargePopup()
     {
-        int planID = UIStore.IAP.RUBY;
+        UIStore.IAP planID = UIStore.IAP.RUBY;
         string text = NetTable.GetUITxt("ruby_lack");
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), text, 32, "message_btn_confirm", "message_btn_cancel"), (userSelect) =>

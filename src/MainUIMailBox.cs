@@ -78,11 +78,11 @@ public class MainUIMailBox : GameLib.UIBaseState
         // The first visit with the present-box tutorial incomplete marks the tutorial as done. It
         // also sets bTutorial, which forces ascending order in RequestGiftList for this visit.
         if (GameConfiguration.Instance.IsTutoComplete(
-                (int)GameConfiguration.Tutorial.PRESENT_BOX) == false)
+                (int)TutorialMgr.Phase.A9) == false)
         {
             bTutorial = true;
             GameConfiguration.Instance.SetTutoProgress(
-                GameConfiguration.Tutorial.PRESENT_BOX, true);
+                (int)TutorialMgr.Phase.A9, true);
         }
         else
         {
@@ -186,7 +186,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     {
         // The loader is shown before the request and hidden first thing in the callback, whether
         // the request succeeded or failed.
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.NewBadgeRefresh(errCode =>
         {
             UISceneController.Instance.TCPLoader(false);
@@ -276,7 +276,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// </summary>
     private void RequestGetGift(int gift_seq, int giftAmount, bool pIsCoupleRewardTip, List<SelectSbox> pSboxList)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         //진화재료/과일/티켓은 1개만 얻어지도록
         bool isOne = giftAmount == 1;
@@ -315,7 +315,7 @@ public class MainUIMailBox : GameLib.UIBaseState
         // The grade is read before the request, so the popup can show the grade before the change
         // next to the new one.
         int tPreGrade = NetManager.user.GetGrade();
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         // A grade-jump claim always uses amount 1 and an empty box selection. It passes
         // pChangeGrade where normal claims pass -1.
         NetManager.ObtainGiftMail(pGiftSeq, 1, true, bAscending == true ? "a" : "d", new List<SelectSbox>(), pChangeGrade,
@@ -353,7 +353,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     {
         UpdateBtnActivate();
 
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         // Which list to show comes from nowTab, while the grid condition comes from tab.
         // CompleteRequest sets nowTab = tab first, so both agree.
@@ -596,7 +596,7 @@ public class MainUIMailBox : GameLib.UIBaseState
 
     private void SendRemove(List<int> pRemoveList)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.DelMail(pRemoveList,
             pResult =>
             {
@@ -628,7 +628,7 @@ public class MainUIMailBox : GameLib.UIBaseState
 
     private void SendFamRemove(List<int> pRemoveList)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.DelFamMail(pRemoveList,
             pResult =>
             {
@@ -659,7 +659,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// <param name="noteSeq"></param>
     private void SetOnRead(int noteSeq)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.ReadMail(noteSeq,
             pResult =>
             {
@@ -699,7 +699,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// <param name="noteSeq"></param>
     private void SetOnFamRead(int noteSeq)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
         NetManager.ReadFamMail(noteSeq,
             pResult =>
             {
@@ -772,7 +772,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// </summary>
     private void RequestGiftList(bool bInit)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         // The cursor is 0 for a fresh load and lastSeq for the next page. During the tutorial
         // visit the order is always ascending, whatever bAscending says.
@@ -831,7 +831,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// </summary>
     private void RequestFamMailList(bool bInit)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         // Unlike the gift list, mail lists take no sort order. Paging follows note_seq.
         NetManager.RecvFamBoxRefresh(bInit == true ? 0 : lastSeq,
@@ -881,7 +881,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// </summary>
     private void RequestRcvMailList(bool bInit)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         NetManager.RecvMailBoxRefresh(bInit == true ? 0 : lastSeq,
             (errCode, list, totalCount) =>
@@ -930,7 +930,7 @@ public class MainUIMailBox : GameLib.UIBaseState
     /// </summary>
     private void RequestSendMailList(bool bInit)
     {
-        UISceneController.Instance.TCPLoader();
+        UISceneController.Instance.TCPLoader(true);
 
         NetManager.SendMailBoxRefresh(bInit == true ? 0 : lastSeq,
             (errCode, list, totalCount) =>

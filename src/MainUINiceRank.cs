@@ -33,10 +33,10 @@ public class MainUINiceRank : GameLib.UIBaseState
 
         SetInteraction();
 
-        if (!GameConfiguration.Instance.IsTutoComplete((int)EachStep.User.NICE))
+        if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A6))
             UISceneController.Instance.Tutorial.Show(UISceneController.Page.MAIN_PAGE_NICE_RANK, false);
         // The tutorial is marked done on every entry, so it shows at most once.
-        GameConfiguration.Instance.SetTutoProgress((int)EachStep.User.NICE, true);
+        GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A6, true);
 
         this.gameObject.SetActive(true);
         objOverlap.SetActive(true);

@@ -270,7 +270,7 @@ public class MainUIRankingList : UIBaseState
         // the format key.
         if (nowSeason == RankSeason.honor && pPt >= 1000000000)
         {
-            txtPoint.text = UIHelper.GetType_CntStr(pPt, false, false, isMoreAll:true);
+            txtPoint.text = UIHelper.GetType_CntStr(pPt, false, false, 0, true);
         }
         else
         {

@@ -718,7 +718,7 @@ public partial class MainUISecretCube : UIBaseState
                 tmpString, 32, "message_btn_confirm", "message_btn_cancel"),
             pSelect =>
             {
-                if (pSelect == AlertBox.UserSelect.LEFT)
+                if (pSelect == AlertBox.UserSelect.OK)
                 {
                     SendExtract(exchangeList);
                 }

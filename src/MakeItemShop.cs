@@ -223,8 +223,8 @@ public class MakeItemShop : MonoBehaviour, IItemShop
                     continue;
                 }
 
-                // RPGame items are hidden while the iOS option is enabled.
-                if (ist.item_type == (int)ShopHelper.ItemType.RPGame && NetManager.EnableIOSOption == true)
+                // Gift items are hidden while the iOS option is enabled.
+                if (ist.item_type == (int)ShopHelper.ItemType.ItemGift && NetManager.EnableIOSOption == true)
                 {
                     continue;
                 }

@@ -10,7 +10,7 @@ public class MakeRanking : MonoBehaviour, IRanking {
 	// 날짜 탭
 	RankSeason				nowTab;
 	string					currentSeason;
-	System.Collections.Generic.List<RankSeason>		rankingType = new System.Collections.Generic.List<RankSeason> { RankSeason.DAY, RankSeason.WEEK, RankSeason.SEASON };
+	System.Collections.Generic.List<RankSeason>		rankingType = new System.Collections.Generic.List<RankSeason> { RankSeason.daily, RankSeason.week, RankSeason.season };
 
 	
 	#region 틀 작업

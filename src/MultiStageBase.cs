@@ -594,7 +594,7 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
 
                 // A tournament match always finishes as PVP_EXIT, even when a move to the room was
                 // asked for.
-                DynamicEnvironment.SetFinishMode(pMoveROOM && !BaseStageForm<NetStageForm>.EnterTo.isTournamentMode ? UIHelper.GameMode.PVP_MOVE_ROOM : UIHelper.GameMode.PVP_EXIT);
+                DynamicEnvironment.SetFinishMode(pMoveROOM && !BaseStageForm<NetStageForm>.EnterTo.isTournamentMode ? UIHelper.GameMode.PVP_CLEAR : UIHelper.GameMode.PVP_EXIT);
 
                 if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
                 {

@@ -55,11 +55,11 @@ public partial class NetInAppModule : MonoBehaviour
                         AlertBox.Act.OPEN,
                         new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(800, 300)
                                                 , GameLib.NetTable.GetSystemTxt(pErorCode.ToString())
-                                                , size: 32
-                                                , okMsgKey: "message_btn_confirm"
-                                                , cancelMsgKey: "message_btn_cancel"
-                                                , okMsg: string.Empty
-                                                , cancelMsg: string.Empty
+                                                , 32
+                                                , "message_btn_confirm"
+                                                , "message_btn_cancel"
+                                                , string.Empty
+                                                , string.Empty
                         ),
                         (AlertBox.UserSelect pInputResult) =>
                         {
@@ -76,11 +76,11 @@ public partial class NetInAppModule : MonoBehaviour
                         AlertBox.Act.OPEN,
                         new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(800, 300)
                                                 , GameLib.NetTable.GetSystemTxt(pErorCode.ToString())
-                                                , size: 32
-                                                , okMsgKey: "message_btn_confirm"
-                                                , cancelMsgKey: "message_btn_cancel"
-                                                , okMsg: string.Empty
-                                                , cancelMsg: string.Empty
+                                                , 32
+                                                , "message_btn_confirm"
+                                                , "message_btn_cancel"
+                                                , string.Empty
+                                                , string.Empty
                         ),
                         (AlertBox.UserSelect pInputResult) =>
                         {
@@ -264,6 +264,17 @@ public partial class NetInAppModule : MonoBehaviour
 
         public ReqPayment()
         {
+        }
+
+        public ReqPayment(GameLib.BuildConfiguration.StoreType pStore, long pOwnUserSeq, string pProductID, string pOrderNum, string pAcceptMarketNum, string pRecipet, int pServerID)
+        {
+            store = pStore;
+            ownUserSeq = pOwnUserSeq;
+            productID = pProductID;
+            orderNum = pOrderNum;
+            acceptMarketNum = pAcceptMarketNum;
+            recipet = pRecipet;
+            server_id = pServerID;
         }
     }
 

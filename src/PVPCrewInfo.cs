@@ -137,7 +137,7 @@ public class PVPCrewInfo : UIBehaviour
         for (int i = 0; i < maxCrewGroup; i++)
         {
             PVPLobby_NetHandler.BattlePartyGroupInfo clearInfo =
-                new PVPLobby_NetHandler.BattlePartyGroupInfo((uint)(i + 1));
+                new PVPLobby_NetHandler.BattlePartyGroupInfo((uint)(i + 1), null);
 
             viewList.Add(clearInfo);
         }
@@ -237,7 +237,7 @@ public class PVPCrewInfo : UIBehaviour
         nowViewGroup = (!pMoveNext) ? nowViewGroup - 1
             : nowViewGroup + 1;
 
-        grid.MoveGridItems(nowViewGroup - 1);
+        grid.MoveGridItems(nowViewGroup - 1, false);
         UpdateMoveArrow();
         UpdateCrewTxt();
     }

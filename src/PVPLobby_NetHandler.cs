@@ -1451,6 +1451,18 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         }
 
         /// <summary>
+        /// A copy of another crew setting, read under pMode; the per-mode values are copied too.
+        /// </summary>
+        public BattlePartyInfo(BattlePartyInfo pOther, GameLib.UIHelper.PvpMode pMode)
+        {
+            Status = pOther.Status;
+            ClearCnt = pOther.ClearCnt;
+            CrewGroupDic = new Dictionary<GameLib.UIHelper.PvpMode, uint>(pOther.CrewGroupDic);
+            CrewDic = new Dictionary<GameLib.UIHelper.PvpMode, uint>(pOther.CrewDic);
+            pvpMode = pMode;
+        }
+
+        /// <summary>
         /// Compares only the values under the current pvpMode, so the result depends on which mode
         /// is selected.
         /// </summary>

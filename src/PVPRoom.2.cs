@@ -128,7 +128,7 @@ public partial class PVPRoom : BaseRoom {
         // type throws on the cast.
         long pUserSeq = (long)args[0];
         ChatNetHandler.NiceResult pNice = (ChatNetHandler.NiceResult)args[1];
-        if (pNice == ChatNetHandler.NiceResult.SUCCESS) {
+        if (pNice == ChatNetHandler.NiceResult.CLEAR) {
             NetManager.InCreaseLikeUser(pUserSeq);
             foreach (BaseRoom.PlayerInfo info in playerList) {
                 if (info.Seq == pUserSeq) {
@@ -166,11 +166,9 @@ public partial class PVPRoom : BaseRoom {
                     long userSeq = playerList[i].GetAvatar().avatarBase.user_seq;
                     long coupleSeq = playerList[i].GetAvatar().avatarBase.couple_seq;
 
-                    StartCoroutine(OnWaitUpdateOnceCoupleSeq(userSeq, coupleSeq));
-
-                    // Players are handled one at a time; the loop holds while waitDoRefreshFrame
-                    // is true so each colour update does not race a refresh.
-                    yield return new WaitWhile(() => waitDoRefreshFrame);
+                    // Players are handled one at a time; the loop holds until each update is done
+                    // so it does not race a refresh.
+                    yield return StartCoroutine(OnWaitUpdateOnceCoupleSeq(userSeq, coupleSeq));
                 }
             }
         }
@@ -183,7 +181,7 @@ public partial class PVPRoom : BaseRoom {
             // a player who left is skipped.
             int findIndex = playerList.FindIndex(fl => fl.Seq == pFind_seq && fl.GetAvatar() != null);
             if (findIndex != -1) {
-                playerList[findIndex].GetAvatar().SetPlayerNameColor(pCouple_seq);
+                playerList[findIndex].GetAvatar().avatarBase.couple_seq = pCouple_seq;
             }
         }
     }
@@ -225,12 +223,8 @@ public partial class PVPRoom : BaseRoom {
         // Kicking needs a confirm step, and the request goes out only on SELECTED.
         UISceneController.Instance.AlertBox(
             new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(800, 300), NetTable.GetUITxt("pvproom_gameroom_kick"))
-            , (int res) => {
-                if (res != AlertBox.Result.SELECTED) {
-                    return;
-                }
-
-                pvpNet.RequestSlotKick(pSlot);
+            , (AlertBox.UserSelect res) => {
+                OnCallbackSelectedBan(res, pSlot);
             }
         );
     }
@@ -318,14 +312,8 @@ public partial class PVPRoom : BaseRoom {
         PopPvpRoomChance ChanceInfo = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopPvpRoomChance>();
         ChanceInfo.SetListenner(
             (int res) => {
-                if (res != AlertBox.Result.SELECTED) {
-                    return;
-                }
-
-                // The chance is taken from the player's slot number cast to Chance, so slot 1
-                // selects Chance value 1. The local room is updated before the request is sent.
-                info.ChangeChanceArena((BaseRoom.Chance)ownInfo.Slot);
-                pvpNet.RequestChangeChance((BaseRoom.Chance)ownInfo.Slot);
+                // The popup hands back the chosen chance level, which is sent for the own slot.
+                OnCallbackChanceLevel(ownInfo, res);
             }
         );
     }
@@ -344,19 +332,7 @@ public partial class PVPRoom : BaseRoom {
 
         PopPvpRoomVehicle vPop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopPvpRoomVehicle>();
         vehiclePopup = vPop;
-        vPop.SetListenner((int res, costume_base pSelectCus) => {
-            if (res == PopPvpRoomVehicle.SelectReslut.SELECTED) {
-                // When SELECTED comes with no costume, the current vehicle is sent again without
-                // changes.
-                if (pSelectCus != null) {
-                    NetManager.user.costume.v = pSelectCus.costume_seq;
-                    NetManager.user.costume_option.v = pSelectCus.option_seq;
-                    costume.v = pSelectCus;
-                }
-
-                ReqVehicle();
-            }
-        });
+        vPop.SetListenner(OnSelectVehicle);
     }
 
     /// <summary> 초대 리스트 전송 요청 </summary>
@@ -367,14 +343,7 @@ public partial class PVPRoom : BaseRoom {
     /// <summary> 코디 선택 </summary>
     private void ReqCody() {
         PopPvpCody popCodyPopup = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopPvpCody>();
-        popCodyPopup.SetListenner(pCostCody => {
-            NetManager.user.costume.c = pCostCody.costume_seq;
-            NetManager.user.costume_option.c = pCostCody.option_seq;
-            costume.c = pCostCody;
-            // Changing the outfit also resends the wear-vehicle request with the current vehicle
-            // sequence.
-            ReqVehicle();
-        });
+        popCodyPopup.SetListenner(OnSelectCody);
     }
 
     /// <summary> 탈 것 선택 요청 </summary>
@@ -421,45 +390,16 @@ public partial class PVPRoom : BaseRoom {
     IEnumerator OnPreventEnterRoom() {
         yield return null;
 
-        SceneLoadingManager.PopLoadingUI(LoadingType.LOBBY_GAME_TO_PVP);
-
-        // The Alert status is listed twice; the call closes alert popups before the scene change.
-        SingletonWithMono<PopupManager>.Instance.ClosePopups(new PopupManager.Status[] { PopupManager.Status.Alert, PopupManager.Status.Alert });
-
-        // The state is set before leaving so the next scene knows the battle came from the lobby.
-        precaState = PreCaState.LOBBY_EXCUTE_BATTLE;
-
-        if (info.Mode == UIHelper.PvpMode.PRACTICE) {     
-            GoPractice();
-        }
-        else {
-            GoGameScene();
-        }
+        // The room is closed to new entries and the start waits for the server's ALREADY_PLAY.
+        yield return StartCoroutine(BeginGameDelay());
     }
 
     /// <summary> 입장 방 풀기 : 배틀 파티 체크 들어옴 </summary>
     IEnumerator OnAllowEnterRoom() {
         yield return null;
 
-        PopPvpRoomObserver popObserver = SingletonWithMono<PopupManager>.Instance.GetCurrentPopup<PopPvpRoomObserver>();
-        if (popObserver != null) {
-            SingletonWithMono<PopupManager>.Instance.ClosePopPvpRoomObserver();
-        }
-
-        // Set before the curtain so popups opened during the transition are closed.
-        forceCloseAllPopup = true;
-
-        BattleObject.Instance.view.Spot.OnlyCameraActive(true); // 카메라만 투명 처리
-        ShowCurtain visualBack = GameObject.Instantiate(pref_Curtain, BattleObject.Instance.gameObject.transform).GetComponent<ShowCurtain>(); // 가림막 투명 처리
-        visualBack.StartCoroutine("OnCurtain");
-
-        SingletonWithMono<PopupManager>.Instance.ClosePopups(new PopupManager.Status[] { PopupManager.Status.Alert, PopupManager.Status.Alert });
-
-        // Waits three fade lengths, so a 0.5 s fade gives 1.5 s before the battle-party items are
-        // prepared.
-        yield return new WaitForSeconds(visualBack.FadeTime() * 3f);
-
-        ReadyForBattlePartyItem();
+        // The start failed: the room is opened again and the start flags are reset.
+        yield return StartCoroutine(WaitBeginFailur());
     }
 
     #region ============================= 배틀 파티 처리 요청 =============================
@@ -499,13 +439,13 @@ public partial class PVPRoom : BaseRoom {
                     strErrMessage = PVPRoomHelper.GetBeginErrorMsg(info, playerList, out waitForceStart);
                     if (string.IsNullOrEmpty(strErrMessage)) {
                         // waitForceStart asks the master to confirm a lone start; cancelling
-                        // (FAILURE) ends it quietly.
+                        // ends it quietly.
                         if (waitForceStart) {
                             UISceneController.Instance.AlertBox(
                                     AlertBox.AlertParam.alertParam_selectable_700_400.SetContents(NetTable.GetUITxt("pvp_single_play")),
-                                    (int res) => {
+                                    (AlertBox.UserSelect res) => {
                                         // 취소시 즉시 실패
-                                        if (res == AlertBox.Result.FAILURE) {
+                                        if (res != AlertBox.UserSelect.OK) {
                                             return;
                                         }
                                         else {

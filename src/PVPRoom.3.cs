@@ -18,9 +18,9 @@ public partial class PVPRoom : BaseRoom
 
         if (pisRejoin)                                                          // 강제 해체시 user_seq 데이터가 초기화되므로, 갱신 해줘야 한다.
         {
-            // On a rejoin the stored user_seq is reset, so the local player's unique_id is
-            // captured from the old list before the list is cleared and rebuilt.
-            playerList.ListEvent(_ => { if (_.Seq == GameLib.NetManager.user.user_seq) _UserSeq = _.unique_id; });
+            // On a rejoin the stored user_seq is reset, so every avatar of the old list is
+            // deleted before the list is cleared and rebuilt.
+            playerList.ListEvent(DelObject);
             playerList.Clear();
             observerInfoList.Clear();
             UpdateObserverUserList();
@@ -89,7 +89,7 @@ public partial class PVPRoom : BaseRoom
             }
         }
 
-        if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.OFF)
+        if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.NOT_ALLOW)
         {
             // When observer mode is on but no observer data has arrived yet, the observer list is
             // requested.
@@ -135,12 +135,12 @@ public partial class PVPRoom : BaseRoom
             bool activeReady = _systemLock || (myPlayer.state == UserState.READY);
             Status_UI.SetPreventTopPanel(activeReady);
 
-            if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.OFF)
+            if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.NOT_ALLOW)
             {
                 Status_UI.UpdateUI_Observer(false, ObserverActionMode.JOIN_OBSERVER);
             }
         }
-        else if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.OFF)
+        else if (info.observerMode != PVPLobby_NetHandler.PVPDataRoom.ObserverMode.NOT_ALLOW)
         {
             // Observers get a button matching the room: mid-entry during play, cancel while
             // holding a reserve order above zero, otherwise reserve.
@@ -304,20 +304,12 @@ public partial class PVPRoom : BaseRoom
         UISceneController.Instance.ShowAlertBox(param, () =>
         {
             isCancelOut = true;
-            C2S_MSG_ROOM_MOVE_REQ move_req = new C2S_MSG_ROOM_MOVE_REQ();
-            move_req.user_seq = NetManager.user.user_seq;
-            // unique_id is filled from user_seq here, not from _UserSeq.
-            move_req.unique_id = (ulong)NetManager.user.user_seq;
-            move_req.password = pPassword;
-            move_req.tourney_seq = 0;
-            move_req.to_room_seq = pRoomSeq;
-
-            JsonData str = JsonMapper.ToObject(JsonMapper.ToJson(move_req));
-            PVPLobby_NetHandler.RoomMove((stPvPRoomMove)str);
+            // Players move as players and observers as observers.
+            OnReqChangeRoom(!PVPRoomHelper.isMyObserverInfo(observerUserList), pRoomSeq, pPassword);
         }, null);
         
         //일정 시간 동안 alert 응답이 없을 시 방 나가기 수행
-        UISceneController.Instance.CheckAlertAutoHide(5.0f, () => { UISceneController.Instance.CheckAlertClose(); if (isCancelOut) UISceneController.Instance.btnRefer.ExitRoom(); });
+        UISceneController.Instance.CheckAlertAutoHide(5.0f, () => { OnCancelChangeRoom(false); });
     }
 
     // 강제 해체, 학생교사 모드 전환 데이터 수신
@@ -421,10 +413,10 @@ public partial class PVPRoom : BaseRoom
         {
             for (int i = 0; i < observerInfoList.Count; i++)
             {
-                observerInfoList[i].observerList.RemoveAll(_ => _.user_seq == pUserSeq);
+                observerInfoList[i].observerList.RemoveAll(_ => _.userSeq == pUserSeq);
             }
 
-            observerUserList.RemoveAll(_ => _.user_seq == pUserSeq);
+            observerUserList.RemoveAll(_ => _.userSeq == pUserSeq);
             PVP_PlayerInfo master = PVPRoomHelper.GetMasterPlayer<PVP_PlayerInfo>(playerList);
             bool ObserverOn = (master != null && master.Seq.Equals(GameLib.NetManager.user.user_seq));
             Status_UI.UpdateUI_ObserverList(ObserverOn, observerUserList.Count);

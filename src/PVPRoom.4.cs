@@ -160,7 +160,7 @@ public partial class PVPRoom : BaseRoom
 		int viObsIdx = GetObserverSlotIdx(pSlot);
 		if (viObsIdx == -1)
 		{
-			observerInfoList.Add(new PVPRoomHelper.ObserverInfo(pSlot));
+			observerInfoList.Add(new PVPRoomHelper.ObserverInfo(pSlot, new List<PVPRoomHelper.ObserverInfo.Observer>()));
 			int viSlotIdx = observerInfoList.Count - 1;
 			observerInfoList[viSlotIdx].observerList.Add(new PVPRoomHelper.ObserverInfo.Observer(pSeq, pNick, pDeco));
 		}
@@ -216,12 +216,12 @@ public partial class PVPRoom : BaseRoom
 		BaseRoom.PlayerInfo pMaster = PVPRoomHelper.GetMasterPlayer<PVPRoom.PVP_PlayerInfo>(this.playerList);
 		if (pMaster == null || pMaster.Seq != pSenderSeq)
 			return;
-		// A banned local user gets the alert and is sent to the cp view; the list is not rebuilt
+		// A banned local user gets the alert and leaves the game room; the list is not rebuilt
 		// because the screen is being left.
 		if (pUserSeq == GameLib.NetManager.user.user_seq)
 		{
 			this.OnReceiveObserverAction();
-			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new UnityEngine.Vector2(700f, 500f), NetTable.GetSystemTxt("UDP_PVP_WASBANNED"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), result => this.goto_cp_view());
+			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new UnityEngine.Vector2(700f, 500f), NetTable.GetSystemTxt("UDP_PVP_WASBANNED"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), this.OnBackCallBackFunc);
 			return;
 		}
 		else
@@ -258,7 +258,7 @@ public partial class PVPRoom : BaseRoom
 			// isMyObserver is always true inside this block, so this always passes false and turns
 			// silence off for an observer.
 			Status_UI.UpdateUI_Silence(info.isQuiet && !isMyObserver);
-			Status_UI.UpdateUI_Observer(isMyObserver, isAlreadyPlay == true ? BaseRoom.ObserverActionMode.NULL : BaseRoom.ObserverActionMode.PLAYABLE_OBSERVER);
+			Status_UI.UpdateUI_Observer(isMyObserver, isAlreadyPlay == true ? BaseRoom.ObserverActionMode.MIDDLE_ENTRY : BaseRoom.ObserverActionMode.RESERVE_PLAYER);
 		}
 
 		bool isMaster = (vpMyInfo != null && vpMyInfo.state == BaseRoom.UserState.MASTER);
@@ -290,7 +290,7 @@ public partial class PVPRoom : BaseRoom
 			if (pIsBanned == true){
 				OnReceiveObserverAction();
 
-				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new UnityEngine.Vector2(700f, 500f), NetTable.GetSystemTxt("UDP_PVP_WASBANNED"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), result => goto_cp_view());
+				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new UnityEngine.Vector2(700f, 500f), NetTable.GetSystemTxt("UDP_PVP_WASBANNED"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), OnConfirmBackToGameRoom);
 				return;
 			}
 		}
@@ -316,7 +316,7 @@ public partial class PVPRoom : BaseRoom
 			vlInviteList.AddRange(pInviteList);
 		}
 		
-		GameLib.NetManager.FriendsInqueryInformation(vlInviteList, OnResultInviteFriendsInfo);
+		GameLib.NetManager.FriendsInqueryInformation(vlInviteList, OnReqInviteList);
 	}
 
 	/// <summary>배틀파티에 필요한 친목회 정보</summary>

@@ -150,7 +150,7 @@ public partial class PVPRoom : BaseRoom {
 				if (!modeType.ContainEqualss(UIHelper.PvpMode.CLUB,
 					UIHelper.PvpMode.BATTLE_PARTY, UIHelper.PvpMode.FAM_BATTLE_PARTY, UIHelper.PvpMode.COUPLE_BATTLE_PARTY))
 				{
-					group = (NET_PLAYER_GROUP)(info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM ? userInfo.team - 1 : userInfo.Slot - 1);
+					group = (NET_PLAYER_GROUP)(info.teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM ? (int)userInfo.team - 1 : (int)userInfo.Slot - 1);
 				}
 
 				players.Add(new NetPlayer(userInfo.Seq, userCharacter, IPEndPoint, (int)userInfo.Slot, userInfo.state == BaseRoom.UserState.MASTER, (int)userInfo.chanceLevel, group));
@@ -204,7 +204,7 @@ public partial class PVPRoom : BaseRoom {
 			BaseStageForm<NetStageForm>.EnterTo.modeLevel		= info.Phase == 0 ? 22 : (int)info.Phase;
 			BaseStageForm<NetStageForm>.EnterTo.difficultyLevel	= 2;
 			BaseStageForm<NetStageForm>.EnterTo.rankPT			= _useStemina ? 1 : 0;
-			BaseStageForm<NetStageForm>.EnterTo.musicStationControlMode = info.Mode == 3 ? MUSICSTATION_CONTROLL_MODE.ONLY_BEST : info.Mode == 10 ? MUSICSTATION_CONTROLL_MODE.COUPLE : MUSICSTATION_CONTROLL_MODE.NONE;
+			BaseStageForm<NetStageForm>.EnterTo.musicStationControlMode = info.Mode == 3 ? MUSICSTATION_CONTROLL_MODE.BUBBLE : info.Mode == 10 ? MUSICSTATION_CONTROLL_MODE.BEATUP : MUSICSTATION_CONTROLL_MODE.STANDARD;
 			BaseStageForm<NetStageForm>.EnterTo.players			= players;
 			BaseStageForm<NetStageForm>.EnterTo.isObserverMode = info.Status == PVPLobby_NetHandler.PVPResult.OBSERVER;
 			// Only players set the observer permission. For observers the stage form keeps its
@@ -310,7 +310,7 @@ public partial class PVPRoom : BaseRoom {
 		}
 
 		if (!SingletonWithMono<SoundManager>.Instance.IsPlayingSfx(SoundManager.SfxName.gameroom_start)) {
-			SingletonWithMono<SoundManager>.Instance.PlaySfx(SoundManager.SfxName.gameroom_start, volumn: 0);
+			SingletonWithMono<SoundManager>.Instance.PlaySfx(SoundManager.SfxName.gameroom_start, 0);
 		}
 		_remainSyncTime	= pRemainTime;
 		
@@ -357,7 +357,7 @@ public partial class PVPRoom : BaseRoom {
 				pvpNet.RequestSlotReady(true);
 			}
 
-			PVPLobby_NetHandler.PVPSYNC pSyncResult = IsSyncComplete() ? PVPLobby_NetHandler.PVPSYNC.DONE : PVPLobby_NetHandler.PVPSYNC.CANCLE;
+			PVPLobby_NetHandler.PVPSYNC pSyncResult = IsSyncComplete() ? PVPLobby_NetHandler.PVPSYNC.COMPLETE : PVPLobby_NetHandler.PVPSYNC.CANCLE;
 
 			// 기본 정보는 가지고 있는경우 점검용 정보 발송
 			pvpNet.ResponseSync(pUserInfo.Slot, pUserInfo.Seq, pSyncResult);
@@ -435,7 +435,6 @@ public partial class PVPRoom : BaseRoom {
 		// coroutine finishes. Players added during a swap are therefore picked up by this same
 		// loop.
 		while (changeCpstumePool.Count > 0) {
-			Avatar_Ctrl.SetDelayPlayer();
 			PVP_PlayerInfo	pUserInfo			= changeCpstumePool[0];
 
 			// 1/30초의 1번 만큼 Yield
@@ -447,7 +446,7 @@ public partial class PVPRoom : BaseRoom {
 				yield return null;
 			}
 
-			yield return StartCoroutine("OnChangePlayerCostume", pUserInfo);
+			yield return StartCoroutine(OnChangePlayerCostume(GameLib.NetManager.user.user_seq == pUserInfo.Seq, pUserInfo));
 			// Removal happens after the swap. While a swap is running, Contains in
 			// AddPool_ChangePlayerCostume still finds this player, so a newer updateCostume is
 			// stored but no second entry is queued.
@@ -466,25 +465,9 @@ public partial class PVPRoom : BaseRoom {
 	/// </summary>
 	private IEnumerator OnChangePlayerCostume(bool pIsSelf, PVP_PlayerInfo pUserInfo) {
 		// ---- 코스튬 처리 시작
-		var avatarCtrl = pUserInfo.GetAvatar();
-
-		var start_time = System.DateTime.Now;
-		avatarCtrl.Equip(pUserInfo.updateCostume);
-		avatarCtrl.SyncToAvatar();
-		var difftime = System.DateTime.Now - start_time;
-		Net3rdNetworkSender.netStatistics.WriteLog($"PVP_Room::OnChangePlayerCostume avatarCtrl.Equip:{difftime}");
-
-		yield return YieldInstructionCache.None;
-		difftime = System.DateTime.Now - start_time;
-		Net3rdNetworkSender.netStatistics.WriteLog($"PVP_Room::OnChangePlayerCostume Done_{difftime}");
-		if (pUserInfo.completeAction != null) {
-			pUserInfo.completeAction();
-			pUserInfo.completeAction		= null;
-		}
-		// The list is cleared and the reference dropped after the callback runs. The callback must
-		// not keep this list expecting it to stay filled.
-		pUserInfo.updateCostume.Clear();
-		pUserInfo.updateCostume			= null;
+		// The curtain covers the avatar while its costumes are swapped; the entry leaves the
+		// pool and its costume list is dropped once the swap is done.
+		yield return StartCoroutine(ChangeCostumeProcess(pIsSelf, pUserInfo));
 		// ---- 코스튬 처리 끝
 	}
 

@@ -17,7 +17,7 @@ public partial class PVPRoom : BaseRoom
 
         yield return WaitSecond.EndOfFrame;
 
-        StartCoroutine(OnCheckAvatarTouchFun());
+        StartCoroutine(CoroutineOtherUsersAvatarShowing());
 
         // When this check returns false, the avatar touch coroutine is already running but the
         // periodic room refresh never starts.

@@ -42,9 +42,9 @@ public partial class PVPRoom : BaseRoom
 		float num = 0f;
 		this.pvpNet.RequestHidePreventEnterRoom(true);
 		UISceneController.Instance.UDPLoader(true);
-		while (this.info.Status != PVPLobby_NetHandler.PVPResult.SUCCESS)
+		while (this.info.Status != PVPLobby_NetHandler.PVPResult.CLEAR)
 		{
-			// After about 9 seconds without SUCCESS, an alert is shown; either button leads to the
+			// After about 9 seconds without CLEAR, an alert is shown; either button leads to the
 			// exit process.
 			if (num > 9f)
 			{

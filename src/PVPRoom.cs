@@ -18,6 +18,7 @@ public partial class PVPRoom : BaseRoom
     private bool isObWait;
     private bool isCancelOut;
     private bool isChangeCostume;
+    private bool isComplt;      // a cleared wedding / love party alert is still unanswered
     private static bool isCreatePool = false;
     private List<PVPRoom.PVP_PlayerInfo> changeCpstumePool;
 
@@ -170,10 +171,11 @@ public partial class PVPRoom : BaseRoom
         this.Status_UI.SetAbleReadyNBegin(!isCleared);
         if (isCleared)
         {
-            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt(DynamicEnvironment.IsClearWp ? "pvp_gameroom_weddingparty_success" : "pvp_gameroom_loveparty_success"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), delegate (AlertBox.AlertResponse response)
+            this.isComplt = true;
+            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt(DynamicEnvironment.IsClearWp ? "pvp_gameroom_weddingparty_success" : "pvp_gameroom_loveparty_success"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), delegate (AlertBox.UserSelect response)
             {
                 this.isComplt = false;
-                if (response == AlertBox.AlertResponse.OK)
+                if (response == AlertBox.UserSelect.OK)
                 {
                     this.Req_ChangePvpMission();
                 }
@@ -193,35 +195,25 @@ public partial class PVPRoom : BaseRoom
         UISceneController.Instance.chatRefer.SetMotionCallBack(new ChatRefer.OnReceiveMotionMacro(this.Avatar_Ctrl.OnBeginAvtarMotionByChatMacro));
         // Listeners are keyed by event. OnLeave and OnDisable remove these same five keys, so any
         // new listener added here must be removed there as well.
-        CustomEventManager.AddEventListener(CustomEvt.REQ_ROOM_INVITE, delegate (CustomEventManager.eConreolEventArg arg)
-        {
-            this.pvpUILobby.SetPrevStack();
-            this.UpdateHospitality(arg.eventarr[0] as PVPLobby_NetHandler.PVPDataRoom);
-            // In observer-capable modes the invite opens the observer invite instead of the room
-            // invite popup.
-            if (this.info.GetMode.Obs())
-            {
-                this.ShowObserverInvite();
-                return;
-            }
-
-            this.ShowInside(UIHelper.PopType.ROOM_INVITE);
-        });
-        CustomEventManager.AddEventListener(CustomEvt.REQ_ROOM_INVITE_OB, delegate (CustomEventManager.eConreolEventArg arg)
-        {
-            this.pvpUILobby.SetPrevStack();
-            this.ShowObserverInvite();
-        });
-        CustomEventManager.AddEventListener(CustomEvt.REQ_OBSERVER_BAN, delegate (CustomEventManager.eConreolEventArg arg)
-        {
-            this.Send_RES_TEAM_LEAVE(null);
-        });
-        CustomEventManager.AddEventListener(CustomEvt.BE_COUPLE, delegate (CustomEventManager.eConreolEventArg arg)
-        {
-            this.Avatar_Ctrl.LikeStateChange();
-        });
+        CustomEventManager.AddEventListener(CustomEvt.REQ_ROOM_INVITE, new CustomEventManager.EventListener(this.SendHideInvitePeer));
+        CustomEventManager.AddEventListener(CustomEvt.REQ_ROOM_INVITE_OB, new CustomEventManager.EventListener(this.HideObserver));
+        CustomEventManager.AddEventListener(CustomEvt.REQ_OBSERVER_BAN, new CustomEventManager.EventListener(this.KickObserver));
+        CustomEventManager.AddEventListener(CustomEvt.BE_COUPLE, new CustomEventManager.EventListener(this.OnCouple));
         CustomEventManager.AddEventListener(CustomEvt.BE_NICE, new CustomEventManager.EventListener(this.OnResultLikeUser));
         base.preve = this.pvpUILobby;
+    }
+
+    /// <summary>
+    /// The couple mission of a cleared wedding or love party is done: the clear flags are reset,
+    /// ready and begin are enabled again and the next mission is shown.
+    /// </summary>
+    private void Req_ChangePvpMission()
+    {
+        DynamicEnvironment.IsClearWp = false;
+        DynamicEnvironment.IsClearLp = false;
+        this.Status_UI.SetAbleReadyNBegin(true);
+        base.StopCoroutine("UpdateCoupleMission");
+        base.StartCoroutine("UpdateCoupleMission");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -52,6 +52,13 @@ public class PVPRoomHelper
             public string nick;
 
             public string nick_deco_id;
+
+            public Observer(long pUserSeq, string pNick, string pNickDecoId)
+            {
+                userSeq = pUserSeq;
+                nick = pNick;
+                nick_deco_id = pNickDecoId;
+            }
         }
     }
     #endregion
@@ -172,7 +179,7 @@ public class PVPRoomHelper
         return null;
     }
 
-    public static BaseRoom.PlayerInfo GetMasterPlayer<T>(List<T> pPlayerList) where T : BaseRoom.PlayerInfo
+    public static T GetMasterPlayer<T>(List<T> pPlayerList) where T : BaseRoom.PlayerInfo
     {
         for (int i = 0; i < pPlayerList.Count; i++)
         {

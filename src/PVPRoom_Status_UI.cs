@@ -1151,7 +1151,7 @@ public class PVPRoom_Status_UI : BaseRoomStatus
 
 	/// <summary>
 	/// Rank types compare as integers, with smaller meaning higher. While a banner is showing, only
-	/// an equal or higher rank replaces it. RANK mode, NONE, and anything below TOP are ignored.
+	/// an equal or higher rank replaces it. An unknown mode, NONE, and anything below TOP are ignored.
 	/// </summary>
 	public override void ShowEnterScoreBattleRanker( string pMode, int pRank, string pNick )
 	{
@@ -1159,7 +1159,7 @@ public class PVPRoom_Status_UI : BaseRoomStatus
 		ScoreBattleRankType rankType = GetScoreRankType(pRank);
 		
 		// 처음 실행이거나 전에 실행했던것보다 높은 등급일때만
-		if( rankMode == ScoreBattleRankMode.RANK || rankType == ScoreBattleRankType.NONE || rankType > ScoreBattleRankType.TOP
+		if( rankMode == ScoreBattleRankMode.NONE || rankType == ScoreBattleRankType.NONE || rankType > ScoreBattleRankType.TOP
 		   || (nowShowRankType != ScoreBattleRankType.NONE && nowShowRankType < rankType) )
 			return;
 

@@ -8,6 +8,10 @@ public class PVPStage_Result : MonoBehaviour
 {
     static readonly int MAX_RESULT_6 = 6;
     static readonly int MAX_RESULT_4 = 4;
+
+    // Index of each bonus in the order PVPStage_Result_Buff.Show lays them out.
+    public enum BUFF_KIND { EXP, DEN, CP, JEWEL, BP }
+
     public Sprite[] sprRewardBgs;
     public Image imgRewardBg;
     public Image titleMark;
@@ -577,8 +581,8 @@ public class PVPStage_Result : MonoBehaviour
 			// Time scale is restored before leaving, so the next page runs at normal speed.
 			Time.timeScale = 1f;
 
-			GameLib.DynamicEnvironment.SetFinishMode((!BaseStageForm<NetStageForm>.EnterTo.isTournamentMode) ?
-											 GameLib.UIHelper.GameMode.CLASSIC : GameLib.UIHelper.GameMode.QUALIFYING);
+			// A finished match, in a room or in a tournament, ends as a clear.
+			GameLib.DynamicEnvironment.SetFinishMode(GameLib.UIHelper.GameMode.PVP_CLEAR);
 			
 			if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
 			{

@@ -285,8 +285,8 @@ public class PVPStages : MultiStageBase
         // Added once per BEGIN_MUSIC; entering it again would double every score broadcast.
         scoreCal.onResultCalUserScore += OnResultCompleteCalUserScore;
 
-        // Tournament rounds play with the GOLD crown type and all others with NORMAL.
-        musicStation.PlayMusic(BaseStageForm<NetStageForm>.EnterTo.isTournamentMode ? GameLib.CrownHelper.CrownType.GOLD : GameLib.CrownHelper.CrownType.NORMAL, false);
+        // Tournament rounds play with the f crown type (HEALS) and all others with d (DOUBLE).
+        musicStation.PlayMusic(BaseStageForm<NetStageForm>.EnterTo.isTournamentMode ? GameLib.CrownHelper.CrownType.f : GameLib.CrownHelper.CrownType.d, false);
 
         // Waits for the station to finish, then for the audio itself, so ENDING does not cut off
         // the song's tail. The guard below stops a later state, set meanwhile by
@@ -331,7 +331,7 @@ public class PVPStages : MultiStageBase
 			}
 
 			Time.timeScale = 1f;
-			DynamicEnvironment.SetFinishMode(BaseStageForm<NetStageForm>.EnterTo.isTournamentMode ? UIHelper.GameMode.TOURNAMENT : UIHelper.GameMode.PVP);
+			DynamicEnvironment.SetFinishMode(UIHelper.GameMode.PVP_EXIT);
 
 			if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
 			{
@@ -397,7 +397,7 @@ public class PVPStages : MultiStageBase
 						: (myPlayer.group == NET_PLAYER_GROUP.TEAM_B) ? syncPerfectB : syncPerfectC;
 
 					netHandler.SetGameResult(
-						(controlMode != MUSICSTATION_CONTROLL_MODE.NORMAL && controlMode != MUSICSTATION_CONTROLL_MODE.BEATUP) ? musicStation.bubble_NoteBoard.totalLastPangCount : musicStation.maxComboPerfect,
+						(controlMode != MUSICSTATION_CONTROLL_MODE.STANDARD && controlMode != MUSICSTATION_CONTROLL_MODE.BEATUP) ? musicStation.bubble_NoteBoard.totalLastPangCount : musicStation.maxComboPerfect,
 						musicStation.countPerfect,
 						musicStation.countGreat,
 						musicStation.countCool,
@@ -697,8 +697,8 @@ public class PVPStages : MultiStageBase
 	
 	void OnUpdateUserScore(long pUserSeq, int pScore, bool pIsSuccess, int pLatestJudge, int pCombo, int pPetState, int pCurrentChabo, bool pisBomb, float pBeatupDanceGauge, System.Net.IPEndPoint pIPEndPoint)
 	{
-		// Updates that come before IN_PLAY are dropped; this relies on MULTI_STATE being ordered.
-		if((int)currentState < (int)MULTI_STATE.IN_PLAY)
+		// Updates that come before BEGIN_MUSIC are dropped; this relies on MULTI_STATE being ordered.
+		if((int)currentState < (int)MULTI_STATE.BEGIN_MUSIC)
 		{
 			return;
 		}
@@ -841,7 +841,7 @@ public class PVPStages : MultiStageBase
 
 				// Non-normal stage modes start once loading is done. Normal mode needs at least
 				// one state equal to 1, or everyone is sent back to the room.
-				if(BaseStageForm<NetStageForm>.EnterTo.stageMode != NetStageForm.STAGE_MODE.NORMAL)
+				if(BaseStageForm<NetStageForm>.EnterTo.stageMode != NetStageForm.STAGE_MODE.VERSUS_SINGLE)
 				{
 					SetState(MULTI_STATE.ALLOC);
 					return;

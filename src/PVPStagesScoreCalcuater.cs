@@ -27,7 +27,7 @@ public class PVPStagesScoreCalcuater : MultiStageScoreCalculator
 
         float judgeInc = GetJudgeInc(pResultJudge, stage.myPlayer.avatarController.avatarBase);
         float ratioUserScore = GetJudgeUserRatio(pResultJudge, stage.musicStation.comboPerfect);
-        int totalTouchCount = stage.musicStation.prop_NoteBoard.GetTotalCorrectCount();
+        int totalTouchCount = (int)stage.musicStation.prop_NoteBoard.GetTotalCorrectCount();
 
         float calculatedScore = 0;
 

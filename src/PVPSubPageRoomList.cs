@@ -351,7 +351,7 @@ public class PVPSubPageRoomList : PvpSubPageBase
             // negative are never updated or removed by a regular notice.
             if((rooms[i].SeqRoom == pResult.roomNum) && (pResult.roomNum > 0))
             {
-                if (pResult.state == (uint)PVPLobby_NetHandler.DancingRoomState.LEAVED)
+                if (pResult.state == (uint)GameLib.UIHelper.PvpRoomStatus.NOEXIST)
                 {
                     rooms[i].gameObject.SetActive(false);
                     // Clamped so that repeated LEAVED notices for the same room cannot push the

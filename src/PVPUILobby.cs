@@ -97,7 +97,7 @@ public class PVPUILobby : UIBaseState
 
         // Starting with no BPM filter keeps quick-join and list requests unfiltered until a
         // JOIN_RAN command sets a value.
-        findBPM = (byte)UIHelper.BPMFilterIndex.NONE;
+        findBPM = 0;
 
         doReqObserverMode = 0;
 
@@ -180,7 +180,7 @@ public class PVPUILobby : UIBaseState
         if (!NetUDPController.Instance.mainHandler.isNetAlive)
             NetUDPController.Instance.chatHandler.chat.SetTransition(ChAT_TRANSITION.TO_ENFORCE_CONNECT, true);
 
-        while ((int)NetUDPController.Instance.chatHandler.chat.currentState < (int)ChatApi.State.READY) //준비완료가 안되면 기다린다.
+        while ((int)NetUDPController.Instance.chatHandler.chat.currentState < (int)ChatState.READY) //준비완료가 안되면 기다린다.
             yield return WaitSecond.EndOfFrame;
         viewer.gameObject.SetActive(true);
         viewer.OnEnter();
@@ -188,7 +188,7 @@ public class PVPUILobby : UIBaseState
         StopCoroutine("OnShowInviteMsg");
         StartCoroutine("OnShowInviteMsg");
 
-        if (!GameConfiguration.Instance.IsTutoComplete((int)GameConfiguration.TutorialBit.CLASSIC_READY))
+        if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A5))
         {
             // The tutorial is only shown if the page is still active after the waits above.
             if (gameObject.activeSelf)
@@ -511,8 +511,8 @@ public class PVPUILobby : UIBaseState
             {
                 InviteMsg pMsg = msgInviteList.Dequeue();
 
-                // inviteType is a uint, so it is compared with the enum cast to int.
-                string strInvite = pMsg.inviteType == (int)UIHelper.PvpInviteType.PLAY ?
+                // inviteType is a uint: 1 invites to play, 2 to watch (see PVPRoom's invite requests).
+                string strInvite = pMsg.inviteType == 1 ?
                             string.Format(NetTable.GetUITxt("inviteplayer_receive"), pMsg.byUserNick, 3f) :
                             string.Format(NetTable.GetUITxt("invitewatch_receive"), pMsg.byUserNick, 3f);
 
@@ -523,7 +523,7 @@ public class PVPUILobby : UIBaseState
                         case AlertBox.UserSelect.YES:
                             // Accepting an invite joins by room seq and password: as a player for
                             // PLAY invites, as an observer otherwise.
-                            SetUDPCommand((pMsg.inviteType == (int)UIHelper.PvpInviteType.PLAY ? PVPUILobby.DO_COMMAND.JOIN_NUM : PVPUILobby.DO_COMMAND.JOIN_OBSERVER),
+                            SetUDPCommand((pMsg.inviteType == 1 ? PVPUILobby.DO_COMMAND.JOIN_NUM : PVPUILobby.DO_COMMAND.JOIN_OBSERVER),
                                 new object[]{pMsg.byRoomSeq, pMsg.byRoomPW});
                             break;
                     }

@@ -1184,7 +1184,7 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
 
         // A user-count failure still marks the start as handled before OnBeginFailur runs. Any
         // reset is left to the room.
-        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL_USERCOUNT)
+        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL)
         {
             UISceneController.Instance.AlertBox(
                 new AlertBox.AlertParam(
@@ -1210,7 +1210,7 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
         UIRoom.OneGameStartSetting = true;
         UIRoom.RecvPlay = true;
 
-        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL_USERCOUNT)
+        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL)
         {
             UISceneController.Instance.AlertBox(
                 new AlertBox.AlertParam(
@@ -1239,7 +1239,7 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
         if (!UIRoom.isActiveAndEnabled)
             return;
 
-        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL_USERCOUNT)
+        if (pResult == PVPLobby_NetHandler.PVPGameBegin.FAIL)
         {
             UISceneController.Instance.AlertBox(
                 new AlertBox.AlertParam(
@@ -1525,9 +1525,14 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
         if (!IsValidHideRecive(PVPUICommand.REC_SYNC_CHK))
             return;
 
+        remainTime = pRemainTime;
+
         if (UIRoom != null && UIRoom.isActiveAndEnabled)
             UIRoom.OnBeginAllSync(pRemainTime);
     }
+
+    // The last remaining sync time the server sent.
+    public int remainTime;
 
     public void OnReciveSyncStatus(uint pSlot, long pSeq, PVPLobby_NetHandler.PVPSYNC pResult)
     {

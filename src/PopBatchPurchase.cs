@@ -1365,8 +1365,8 @@ public class PopBatchPurchase : UIBasePopup
     private void ShowChargePopup(bool isRuby)
     {
         string msg = isRuby ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-        // Ruby shortages open the ruby store; all others open the coin store.
-        UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.COIN;
+        // Ruby shortages open the ruby store; all others open the den exchange store.
+        UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400),
                                                         msg,

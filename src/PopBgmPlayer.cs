@@ -17,6 +17,13 @@ public partial class PopBgmPlayer : UIBasePopup
         public MusicParam param;
         public int orderKeyIdx;
         public bool isSelect;
+
+        // A new entry is in no playlist yet (orderKeyIdx -1) and not ticked.
+        public ExpendMusicParam(MusicParam pParam)
+        {
+            param = pParam;
+            orderKeyIdx = -1;
+        }
     }
 
     public enum GridTab

@@ -216,8 +216,8 @@ public class PopBonusAttendReward : UIBasePopup {
             RewardData	reward = rewardList[i - 1].rewardBase.rewardData;
             // Suffix 2 picks the text for the final day, 1 for an ordinary day.
             string	key = string.Format("push_key_{0}_{1}", pType, (i == lastAttend) ? 2 : 1);
-            NetData.LocalPush	localPush = new NetData.LocalPush("BonusAttendPush",
-                string.Format(NetTable.GetUITxt(key), paramList[i - 1].reward_qty, reward.strRewardName), NetManager.ServerTime, new int[] { 24, 72, 168 });
+            NetData.LocalPush	localPush = new NetData.LocalPush { key = "BonusAttendPush",
+                message = string.Format(NetTable.GetUITxt(key), paramList[i - 1].reward_qty, reward.strRewardName), time = NetManager.ServerTime, AddHourTimeList = new List<int> { 24, 72, 168 } };
             NetManager.localPushes.Add(localPush);
         }
     }

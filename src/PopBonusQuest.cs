@@ -409,11 +409,11 @@ public class PopBonusQuest : UIBasePopup
 				ChatUINetController.bWeddingOrCouple = false;
 				MainUIDefault.IsRefreshAvatar = true;
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_COUPLE, false, true, false);
-				// An empty or null result opens the blind category with no data. Otherwise it
-				// opens the couple category with the first entry.
+				// An empty or null result opens the no-couple category with no data. Otherwise it
+				// opens the info category with the first entry.
 				bool flag = pResult != null && pResult.Count > 0;
 				UISceneController.Instance.current.GetComponent<MainUICouple>().InitData((!flag) ? null : pResult[0]);
-				UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce((!flag) ? MainUICouple.Category.BLIND : MainUICouple.Category.COUPLE, true);
+				UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce((!flag) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO, true);
 			}
 			else
 			{

@@ -140,7 +140,7 @@ public class PopBuyCoupleRing : GameLib.UIBasePopup
     public void ShowChargePopup(bool isRuby)
     {
         string strLackMsg = isRuby ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-        UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.STAR;
+        UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new UnityEngine.Vector2(700, 400), strLackMsg), delegate (AlertBox.UserSelect userSelect)
         {

@@ -29,7 +29,7 @@ public class PopClearTicketBuy : GameLib.UIBasePopup
 		purchaseID = pID;
 		price = pPrice;
 		onCompleteCallback = pCallback;
-		imgMoney.sprite = SprRefer.Instance.GetMoneySprite(pMoneyType, blockbreak: false);
+		imgMoney.sprite = SprRefer.Instance.GetMoneySprite(pMoneyType, isBig: false);
 		txtLimit.text = string.Format(GameLib.NetTable.GetUITxt("clear_ticket2"), pCount, pLimit);
 		txtPrice.text = string.Format(GameLib.NetTable.GetUITxt("clear_ticket1"), price, BUY_PER_ONCE);
 		// Listeners are cleared before adding so that calling InitData again on a reused pop-up
@@ -49,7 +49,7 @@ public class PopClearTicketBuy : GameLib.UIBasePopup
 		{
 			// The loader shown here is hidden only in PurchaseCallback, so every path through the
 			// request must reach that callback.
-			UISceneController.Instance.TCPLoader(loading: true);
+			UISceneController.Instance.TCPLoader(pIsShow: true);
 			GameLib.NetManager.ReqExchangePayment(purchaseID, PurchaseCallback);
 		}
 		else

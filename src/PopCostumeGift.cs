@@ -191,7 +191,7 @@ public class PopCostumeGift : UIBasePopup
             var itemProduct = ShopHelper.GetItemProduct(itemID);
             var isItemNull = itemProduct == null;
             // An item with no shop product gets no badge and no sale.
-            badgeType = isItemNull ? ShopHelper.BadgeType.none : ShopHelper.GetBadgeTypeFromString(itemProduct.badge);
+            badgeType = isItemNull ? ShopHelper.BadgeType.x : ShopHelper.GetBadgeTypeFromString(itemProduct.badge);
             int itemSaleRate = isItemNull ? 0 : itemProduct.sale_s;
             objLic.SetActive(false);
             objMotion.SetActive(costumeParam != null && costumeParam.hasMotion);
@@ -248,7 +248,7 @@ public class PopCostumeGift : UIBasePopup
         // Only Brand gets the brand background; BrandPD does not.
         bool isBrand = purchaseType == PopItemBuy.PurchaseType.Brand;
         objBrandBg.SetActive(isBrand);
-        imgItemBg.sprite = SprRefer.Instance.GetCostumeBg(isBrand ? SprRefer.Slot_BG.brand : SprRefer.Slot_BG.normal);
+        imgItemBg.sprite = SprRefer.Instance.GetCostumeBg(isBrand ? SprRefer.Slot_BG.BRAND : SprRefer.Slot_BG.BASIC);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -603,7 +603,7 @@ public class PopCostumeGift : UIBasePopup
         // true offers a ruby top-up and false a den top-up; the store opens only when the player
         // confirms.
         string msg = pRuby ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-        UIStore.IAP iapType = pRuby ? UIStore.IAP.ruby : UIStore.IAP.den;
+        UIStore.IAP iapType = pRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), msg, 32,
             "message_btn_confirm", "message_btn_cancel"), (userSelect) =>

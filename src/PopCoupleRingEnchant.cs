@@ -102,8 +102,8 @@ public class PopCoupleRingEnchant : UIBasePopup
 
         enchant = pCoupleRing.enchant;
         ringParam = NetTable.GetCoupleRingParam(pCoupleRing.ring_id);
-        ringScripts[0].InitData(isMine : true, pCoupleRing.ring_id, pCoupleRing.enchant);
-        ringScripts[1].InitData(isMine : true, pCoupleRing.ring_id, pCoupleRing.enchant + 1);
+        ringScripts[0].InitData(true, pCoupleRing.ring_id, pCoupleRing.enchant);
+        ringScripts[1].InitData(true, pCoupleRing.ring_id, pCoupleRing.enchant + 1);
 
         bonus = ringParam.base_bonus + ringParam.enchant_bonus * pCoupleRing.enchant;
         txtCpBonuses[0].text = string.Format(NetTable.GetUITxt("couple_ring_bonus"), (object)bonus);
@@ -266,11 +266,11 @@ public class PopCoupleRingEnchant : UIBasePopup
 
         // The loader is shown here and hidden again at the start of the callback, whatever the
         // result.
-        UISceneController.Instance.TCPLoader(b: true);
+        UISceneController.Instance.TCPLoader(true);
 
         NetManager.ReqEnchantCoupleRing(ringParam.id, ringParam.ring_type, enchant, toggleUseTicket.isOn, (pError, pSuccess, pEnchant)=> 
         {
-            UISceneController.Instance.TCPLoader(b: false);
+            UISceneController.Instance.TCPLoader(false);
 
             if (pError == NetManager.ErrorCode.OK)
             {

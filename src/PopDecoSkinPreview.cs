@@ -385,21 +385,21 @@ public class PopDecoSkinPreview : UIBasePopup
         // Set skin for BUBBLE and BEATUP array Image
         Panttagi.sprite = curNoteBgSkin.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BUBBLE_BG).targetSpr;
         beatupBg.sprite = curNoteBgSkin.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_BG).targetSpr;
-        for (int i = (int)UIHelper.SkinDetailType.BEATUP_BACK; i <= (int)UIHelper.SkinDetailType.BEATUP_FUSION; i++)
+        for (int i = (int)UIHelper.SkinDetailType.BEATUP_KEYBOX; i <= (int)UIHelper.SkinDetailType.BEATUP_KEYBOX3; i++)
         {
             var bg = curNoteBgSkin.decoSkin.GetSkinSprite((UIHelper.SkinDetailType)i);
             // Only as many skin types as there are beatupBarBgs are applied. Types after
-            // BEATUP_BACK that the skin lacks reuse the BEATUP_BACK sprite.
-            if ((i - (int)UIHelper.SkinDetailType.BEATUP_BACK) < beatupBarBgs.Length)
+            // BEATUP_KEYBOX that the skin lacks reuse the BEATUP_KEYBOX sprite.
+            if ((i - (int)UIHelper.SkinDetailType.BEATUP_KEYBOX) < beatupBarBgs.Length)
             {
                 // apply base on Keynote fever, showtime
-                if (i > (int)UIHelper.SkinDetailType.BEATUP_BACK && bg == null)
+                if (i > (int)UIHelper.SkinDetailType.BEATUP_KEYBOX && bg == null)
                 {
-                    beatupBarBgs[i - (int)UIHelper.SkinDetailType.BEATUP_BACK].sprite = curNoteBgSkin.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_BACK).targetSpr;
+                    beatupBarBgs[i - (int)UIHelper.SkinDetailType.BEATUP_KEYBOX].sprite = curNoteBgSkin.decoSkin.GetSkinSprite(UIHelper.SkinDetailType.BEATUP_KEYBOX).targetSpr;
                 }
                 else
                 {
-                    beatupBarBgs[i - (int)UIHelper.SkinDetailType.BEATUP_BACK].sprite = bg.targetSpr;
+                    beatupBarBgs[i - (int)UIHelper.SkinDetailType.BEATUP_KEYBOX].sprite = bg.targetSpr;
                 }
             }
         }
@@ -1285,7 +1285,7 @@ public class PopDecoSkinPreview : UIBasePopup
         {
             // Each character of the pattern becomes a beatup note key. A non-digit character makes
             // int.Parse throw.
-            beatupNotes.Add(new BeatupNoteParam.BeatupNote(string.Empty, 2, int.Parse(pNoteData[i].ToString())));
+            beatupNotes.Add(new BeatupNoteParam.BeatupNote { propertie = string.Empty, position = 2, Key = int.Parse(pNoteData[i].ToString()) });
         }
 
         baseNoteBoard.SetActive (true);

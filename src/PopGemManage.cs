@@ -531,12 +531,12 @@ public class PopGemManage : UIBasePopup
         btnAction.enabled = bEnable;
         // A gray background is the only visual sign that the action is unavailable, since only
         // enabled changes.
-        imgAction.sprite = (SprRefer.Instance.GetButtonBg(bEnable ? SprRefer.BUTTON_BG.BUTTON_LARGE_WHITE : SprRefer.BUTTON_BG.BUTTON_LARGE_GRAY));
+        imgAction.sprite = (SprRefer.Instance.GetButtonBg(bEnable ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY));
 
         txtCost.color = txtCostType.color = imgCost.color = (bEnable ? Color.white : Color.gray);
 
         btnCube.enabled = bEnable;
-        btnCube.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(bEnable ? SprRefer.BUTTON_BG.BUTTON_LARGE_WHITE : SprRefer.BUTTON_BG.BUTTON_LARGE_GRAY); ;
+        btnCube.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(bEnable ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY); ;
     }
 
     /// <summary>

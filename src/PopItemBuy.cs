@@ -569,7 +569,7 @@ public class PopItemBuy : UIBasePopup
     {
         btnBuys[pIdx].interactable = bBuyInteractable;
         // Greys the button when a surprise-sale item has reached its buy limit.
-        btnBuys[pIdx].image.sprite = SprRefer.Instance.GetButtonBg(bBuyInteractable ? SprRefer.BUTTON_BG.POPUP_WHITE_GRAY : SprRefer.BUTTON_BG.POPUP_GRAY);
+        btnBuys[pIdx].image.sprite = SprRefer.Instance.GetButtonBg(bBuyInteractable ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
         btnBuys[pIdx].gameObject.SetActive(bBuyable);
         btnBuys[pIdx].onClick.RemoveAllListeners();
         if (bBuyable)
@@ -613,7 +613,7 @@ public class PopItemBuy : UIBasePopup
     void UpdateBg()
     {
         var brand = purchaseType == PurchaseType.Brand;
-        imgItemBg.sprite = SprRefer.Instance.GetCostumeBg(brand ? SprRefer.Slot_BG.TICKET_BG : SprRefer.Slot_BG.NORMAL_BG);
+        imgItemBg.sprite = SprRefer.Instance.GetCostumeBg(brand ? SprRefer.Slot_BG.BRAND : SprRefer.Slot_BG.BASIC);
         // Always uses the first slot position; the second entry of ITEM_SLOT_POSITION is not read
         // here.
         rectItemSlot.anchoredPosition = ITEM_SLOT_POSITION[0];
@@ -839,7 +839,7 @@ public class PopItemBuy : UIBasePopup
                 return;
             }
 
-            if (nowPriceType != ShopHelper.PriceType.Ticket && revalueType == UIHelper.Money.den && NetManager.monetary.dn < buyPrice)
+            if (nowPriceType != ShopHelper.PriceType.Ticket && revalueType == UIHelper.Money.dn && NetManager.monetary.dn < buyPrice)
             {
                 ShowChargePopup(false);
                 return;
@@ -984,7 +984,7 @@ public class PopItemBuy : UIBasePopup
                 {
                     // For a set, only the first piece carries the coupon; the other pieces send 0,
                     // so a coupon is applied once.
-                    cart.Add(new NetData.CostumeBasket(list[i].costume_id, i == 0 ? coupon_seq : 0));
+                    cart.Add(new NetData.CostumeBasket { costume_id = list[i].costume_id, coupon_seq = i == 0 ? coupon_seq : 0 });
                 }
             }
             else
@@ -1000,7 +1000,7 @@ public class PopItemBuy : UIBasePopup
         {
             if (bSurprise)
             {
-                cart.Add(new NetData.CostumeBasket(itemID, coupon_seq));
+                cart.Add(new NetData.CostumeBasket { costume_id = itemID, coupon_seq = coupon_seq });
             }
             else
             {
@@ -1024,7 +1024,7 @@ public class PopItemBuy : UIBasePopup
             // The rb price is sent in the den_price field and the den price in the ruby_price
             // field; both the normal and the surprise branches follow this mapping.
             den_price = revalueType == UIHelper.Money.rb ? buyPrice : 0;
-            ruby_price = revalueType == UIHelper.Money.den ? buyPrice : 0;
+            ruby_price = revalueType == UIHelper.Money.dn ? buyPrice : 0;
 
             if (den_price > 0)
             {
@@ -1035,7 +1035,7 @@ public class PopItemBuy : UIBasePopup
         else
         {
             git_den_price = revalueType == UIHelper.Money.rb ? buyPrice : 0;
-            git_ruby_price = revalueType == UIHelper.Money.den ? buyPrice : 0;
+            git_ruby_price = revalueType == UIHelper.Money.dn ? buyPrice : 0;
 
             if (git_den_price > 0)
             {
@@ -1175,7 +1175,7 @@ public class PopItemBuy : UIBasePopup
         UISceneController.Instance.TCPLoader(true);
 
         var den_price = revalueType == UIHelper.Money.rb ? buyPrice : 0;
-        var ruby_price = revalueType == UIHelper.Money.den ? buyPrice : 0;
+        var ruby_price = revalueType == UIHelper.Money.dn ? buyPrice : 0;
         // Periods that set nothing stay -1, and like 0 they are sent as an empty string. Example:
         // th gives "3", i gives "".
         int period = -1;

@@ -180,9 +180,9 @@ public class PopItemDetail : UIBasePopup
             btnSell.gameObject.SetActive(bTypeGem);//보석일 때만 판매버튼이 보인다.
             btnSell.onClick.AddListener(() => {
                 PopGemManage pop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGemManage>();
-                // The sell button is active only for gems, so the CoupleItem branch of this
+                // The sell button is active only for gems, so the CoupleMaterial branch of this
                 // expression is not reached from a visible button.
-                pop.InitData(PopGemManage.Mode.Sell, bTypeGem ? PopGemManage.Type.Gem : PopGemManage.Type.CoupleItem, itemKey, amount);
+                pop.InitData(PopGemManage.Mode.Sell, bTypeGem ? PopGemManage.Type.Gem : PopGemManage.Type.CoupleMaterial, itemKey, amount);
             });
             if(bTypeGem)
             {
@@ -225,7 +225,7 @@ public class PopItemDetail : UIBasePopup
             btnExchange.onClick.AddListener(() =>
             {
                 PopGemManage pop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGemManage>();
-                pop.InitData(PopGemManage.Mode.Upgrade, bTypeGem ? PopGemManage.Type.Gem : PopGemManage.Type.CoupleItem, itemKey, amount);
+                pop.InitData(PopGemManage.Mode.Upgrade, bTypeGem ? PopGemManage.Type.Gem : PopGemManage.Type.CoupleMaterial, itemKey, amount);
             });
         }
     }

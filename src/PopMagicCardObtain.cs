@@ -53,7 +53,7 @@ public class PopMagicCardObtain : UIBasePopup {
 			onCloseCallback();
 		}
 		avatarViewer.OnLeave();
-		mainScript.SetActiveCam3dFromPopLeave();
+		mainScript.SetActiveCam3dFromPopLeave(true);
 		base.OnLeave();
 	}
 
@@ -232,8 +232,8 @@ public class PopMagicCardObtain : UIBasePopup {
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void UpdateBtnImg()
 	{
-		btnMale.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(nowGender.Equals("m") ? SprRefer.BUTTON_BG.ON : SprRefer.BUTTON_BG.OFF);
-		btnFemale.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(nowGender.Equals("f") ? SprRefer.BUTTON_BG.ON : SprRefer.BUTTON_BG.OFF);
+		btnMale.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(nowGender.Equals("m") ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
+		btnFemale.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(nowGender.Equals("f") ? SprRefer.BUTTON_BG.BLUE : SprRefer.BUTTON_BG.GRAY);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -26,8 +26,8 @@ public class PopMainGuide : GameLib.UIBasePopup {
 
     private readonly string guideAssetName = "FixGuide";
 
-    private readonly string CHECK_CH   = PopupManager.FT_GUILD_NOTE;
-    private readonly string CHANGE_CH  = PopupManager.FT_GUILDNOTE;
+    private readonly string CHECK_CH   = "\\n";
+    private readonly string CHANGE_CH  = "\n";
 
 	private readonly int    SHOP_GUIDE = 7;
 	private readonly float  MARGIN     = 10f;

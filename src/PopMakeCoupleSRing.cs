@@ -252,7 +252,7 @@ public class PopMakeCoupleSRing : UIBasePopup
 	public void ShowChargePopup(bool isRuby)
 	{
 		string msg = isRuby ? NetTable.GetUITxt("ruby_lack") : NetTable.GetUITxt("den_lack");
-		UIStore.IAP iapType = isRuby ? UIStore.IAP.JEWELRY : UIStore.IAP.CURRENCY;
+		UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 		UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), msg), delegate(AlertBox.UserSelect userSelect)
 		{
 			switch (userSelect)

@@ -445,7 +445,7 @@ public class PopMyCoordi : UIBasePopup
         string strMsg = string.Format(NetTable.GetUITxt("costume_mycodi_confirmwear"), coordi.cody_nm);
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700f, 400f), strMsg, 32, "message_btn_confirm", "message_btn_cancel"), delegate (AlertBox.UserSelect select) {
-            if (select == AlertBox.UserSelect.LEFT)
+            if (select == AlertBox.UserSelect.OK)
             {
                 List<string> coordiEquippedList = new List<string>(new string[7] { coordi.w, coordi.x, coordi.y, coordi.z, coordi.f, coordi.a, coordi.b });
                 // Becomes the new baseline that later previews and cancels fall back to.
@@ -464,7 +464,7 @@ public class PopMyCoordi : UIBasePopup
         string strMsg = string.Format(NetTable.GetUITxt("costume_mycodi_confirmdel"), coordi.cody_nm);
 
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700f, 400f), strMsg, 32, "message_btn_confirm", "message_btn_cancel"), delegate (AlertBox.UserSelect select) {
-            if (select == AlertBox.UserSelect.LEFT)
+            if (select == AlertBox.UserSelect.OK)
             {
                 UISceneController.Instance.TCPLoader(true);
                 NetManager.DeleteCody(nowEquipCodiSlot, delegate (NetManager.ErrorCode errCode)
@@ -628,7 +628,7 @@ public class PopMyCoordi : UIBasePopup
         regSlotNum = slotNum;
 
         UISceneController.Instance.InputBox(20, new AlertBox.AlertParam(AlertBox.AlertType.IUPUT_FIELD, new Vector2(700f, 500f), msg, 32, "message_btn_confirm", "message_btn_cancel"), delegate (AlertBox.UserSelect userInput, string codyName) {
-            if (userInput == AlertBox.UserSelect.LEFT)
+            if (userInput == AlertBox.UserSelect.OK)
             {
                 // An empty name shows a notice and sends nothing. regSlotNum stays set until the
                 // next save attempt overwrites it.

@@ -68,7 +68,7 @@ public class PopMyFan : UIBasePopup
     {
         bool bEnable = (enableFsCnt > 0);
         btnSendAll.enabled = bEnable;
-        btnSendAll.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(bEnable?SprRefer.BUTTON_BG.BTN_YELLOW:SprRefer.BUTTON_BG.BTN_GRAY);
+        btnSendAll.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(bEnable?SprRefer.BUTTON_BG.YELLOW:SprRefer.BUTTON_BG.GRAY);
         btnSendAll.GetComponentInChildren<Text>().color = bEnable ? Color.white : Color.gray;
     }
 

@@ -110,9 +110,9 @@ public class PopNiceRank : UIBasePopup {
 
     private IEnumerator WaitForRequest(int pReqPage) {
         while (true) {
-            // Waits until no scene animation is running before showing the loader and issuing the
+            // Waits until no page change is running before showing the loader and issuing the
             // request.
-            if(UISceneController.Instance.AniState != UISceneController.AniStateType.NONE) {
+            if(UISceneController.Instance.IsChanging) {
                 yield return null;
             } else {
                 UISceneController.Instance.CompueteLoader(true, false);

@@ -407,7 +407,7 @@ public class PopOption : UIBasePopup
     {
         UISceneController.Instance.InputBox(COUPON_LENGTH, new AlertBox.AlertParam(AlertBox.AlertType.IUPUT_FIELD, new Vector2(700.0f, 400.0f), NetTable.GetUITxt("coupon_enter"), 32, "message_btn_confirm", "message_btn_cancel"), (pUserSelect, pKey) =>
         {
-            if (pUserSelect == AlertBox.UserSelect.RIGHT)
+            if (pUserSelect == AlertBox.UserSelect.OK)
             {
                 // Input is rejected locally unless its length equals COUPON_LENGTH exactly.
                 if (pKey.Length != COUPON_LENGTH)
@@ -438,7 +438,7 @@ public class PopOption : UIBasePopup
     {
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), NetTable.GetUITxt("set_logout"), 32), (AlertBox.UserSelect pUserSelect) =>
         {
-            if (pUserSelect == AlertBox.UserSelect.RIGHT)
+            if (pUserSelect == AlertBox.UserSelect.OK)
             {
                 // Back navigation stays blocked from confirmation until the Intro scene has
                 // loaded. The failure branch must turn it back on, or the player is stuck.
@@ -545,7 +545,7 @@ public class PopOption : UIBasePopup
         var cs_url = WWW.EscapeURL(AccountConfiguration.Instance.AccountAuth);
         // Half of the hidden screen width is used as the left and right inset of the web view. The
         // top inset is 80, the bottom 0.
-        float iPhoneX = GameUtil.GetIPhoneHideWidth() / 2;
+        float iPhoneX = GameUtil.GetIPhoneHideWidth(false) / 2;
         SingletonWithMono<NPluginController>.Instance.ShowObsanorWeb(BuildConfiguration.HOST_CS(DynamicEnvironment.MP_ID,AccountConfiguration.Instance.AccountType,cs_url), new Vector4(iPhoneX,80.0f,iPhoneX,0.0f),  ()=>{ isHoldCs = false;});
 
         // The coroutine waits until the web view's close callback clears isHoldCs. Only then is
@@ -569,7 +569,7 @@ public class PopOption : UIBasePopup
         // warning blocks back navigation.
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), NetTable.GetUITxt("out_warning1"), 26), (pUserSelect) =>
         {
-            if (pUserSelect == AlertBox.UserSelect.RIGHT)
+            if (pUserSelect == AlertBox.UserSelect.OK)
             {
                 UISceneController.Instance.IsAllowMoveBack = false;
                 OnOpenRespite();
@@ -581,7 +581,7 @@ public class PopOption : UIBasePopup
     {
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), NetTable.GetUITxt("out_warning2"), 26), (pUserSelect) =>
         {
-            if (pUserSelect == AlertBox.UserSelect.RIGHT)
+            if (pUserSelect == AlertBox.UserSelect.OK)
             {
                 UISceneController.Instance.IsAllowMoveBack = false;
                 OnOpenConfirm();
@@ -593,7 +593,7 @@ public class PopOption : UIBasePopup
     {
         UISceneController.Instance.InputBox(COFIRM_LENGTH, new AlertBox.AlertParam(AlertBox.AlertType.IUPUT_FIELD, new Vector2(700.0f, 400.0f), NetTable.GetUITxt("out_warning3"), 26, "message_btn_confirm", "message_btn_cancel", string.Empty, NetTable.GetUITxt("out_word")), (pUserSelect, pKey) =>
         {
-            if (pUserSelect == AlertBox.UserSelect.RIGHT)
+            if (pUserSelect == AlertBox.UserSelect.OK)
             {
                 // The typed text must equal the localized out_warning4 string exactly, with case
                 // and spacing included.

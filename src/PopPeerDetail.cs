@@ -114,7 +114,7 @@ public class PopPeerDetail : UIBasePopup
 		// Removes all button listeners before the per-caller visibility is set; the OnBtnAction*
 		// calls after it bind only to buttons left active.
 		SetActionFromByCaller(pCaller,
-			userInfo.friendship == UIHelper.FriendType.Friend);
+			userInfo.friendship == UIHelper.FriendType.f);
 
 		OnBtnActionWishList();
 		OnBtnActionReport(userInfo.GetSeq());
@@ -147,14 +147,14 @@ public class PopPeerDetail : UIBasePopup
 			return;
 		}
         
-		UISceneController.Instance.TCPLoader();
+		UISceneController.Instance.TCPLoader(true);
 
 		NetManager.NiceToUser(userInfo.user_seq, OnNiceResult);
 	}
 
 	private void OnRequestFamInfo()
 	{
-		UISceneController.Instance.TCPLoader();
+		UISceneController.Instance.TCPLoader(true);
 
 		int pFamSeq = userInfo.fam_seq;
 
@@ -609,10 +609,10 @@ public class PopPeerDetail : UIBasePopup
 		}
 		else
 		{
-			GameConfiguration.WishItem pItem = new GameConfiguration.WishItem(pEmptySlot,
-				userInfo.nickname, userInfo.sex,
-				userInfo.costume.w, userInfo.costume.x, userInfo.costume.y, userInfo.costume.z,
-				userInfo.costume.f, userInfo.costume.a, userInfo.costume.b);
+			GameConfiguration.WishItem pItem = new GameConfiguration.WishItem { slotNum = pEmptySlot,
+				nickName = userInfo.nickname, gender = userInfo.sex,
+				w = userInfo.costume.w, x = userInfo.costume.x, y = userInfo.costume.y, z = userInfo.costume.z,
+				f = userInfo.costume.f, a = userInfo.costume.a, b = userInfo.costume.b };
 
 			GameConfiguration.Instance.AddWishList(pItem);
 		}

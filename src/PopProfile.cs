@@ -214,7 +214,7 @@ public class PopProfile : UIBasePopup
                         // popup still switches to blocked mode.
                         if (error == GameLib.NetManager.ErrorCode.ERROR_PROFILE_IMAGE_BLOCK_00)
                         {
-                            DateTime dateTime;
+                            DateTime dateTime = default(DateTime);
                             bool isParseTime = messages != null && messages.Length >= 1 ? DateTime.TryParse(messages[0], out dateTime) : false;
                             if (isParseTime)
                                 GameLib.NetManager.ProfileBlockTime = dateTime;

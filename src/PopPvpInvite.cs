@@ -122,7 +122,7 @@ public class PopPvpInvite : UIBasePopup
                 myCheck = !(Tab.Recommand == selectTab ||
                     Tab.None == selectTab);
                 break;
-            case PVPDataRoom.ObserverMode.NONE:
+            case PVPDataRoom.ObserverMode.NOT_ALLOW:
             default:
                 myCheck = false;
                 break;

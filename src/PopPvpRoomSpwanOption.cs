@@ -305,7 +305,7 @@ public class PopPvpRoomSpwanOption : UIBasePopup
                     dropBGColor.value + 1,
                     dropTxtColor.value + 1,
                     this.observerModeIdx,
-                    !(this.toggleSilence.isOn) ? UIHelper.PvpRoomQuiteMode.BASE : UIHelper.PvpRoomQuiteMode.QUIET);
+                    !(this.toggleSilence.isOn) ? UIHelper.PvpRoomQuiteMode.OFF : UIHelper.PvpRoomQuiteMode.ON);
             }
 
             SingletonWithMono<PopupManager>.Instance.ClosePopup();

@@ -81,14 +81,14 @@ public class PopPvpRoomVehicle : GameLib.UIBasePopup
     {
         grid.SetSelectListener(OnSelectVehicle);
 
-        currentVehicle = GameLib.NetManager.user.costume.vehicles;
+        currentVehicle = GameLib.NetManager.user.costume.v;
 
         vehicleParams.Clear();
         // The null first entry stands for no vehicle; selecting it sets currentVehicle to an empty
         // string.
         vehicleParams.Add(null);
         var partList =
-            GameLib.NetManager.invenCostume.GetCostumesListParts(GameLib.UIHelper.PartsCostume.vehicles, true);
+            GameLib.NetManager.invenCostume.GetCostumesListParts(GameLib.UIHelper.PartsCostume.v, true);
         for (int i = 0; i < partList.Count; i++)
         {
             var item = partList [i];

@@ -38,7 +38,7 @@ public class PopPvpSetEffectQuality : GameLib.UIBasePopup
 		btnClose.ClearAndAddListener ( SingletonWithMono<PopupManager>.Instance.ClosePopup);
 		tgGroup.SetAllTogglesOff ();
 		// The toggle index is cast straight to QUALITY, so toggle order must match the enum order.
-		tgQualitySetting.ArrayAddListener (  GradeIndex => 
+		tgQualitySetting.ArrayAddListener<int> (  GradeIndex => 
 			{
 				quality = (PVPRoomHelper.QUALITY)GradeIndex;
 				// The text key comes from the lowercased enum name, so renaming a QUALITY value

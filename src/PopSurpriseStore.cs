@@ -149,7 +149,7 @@ public class PopSurpriseStore : UIBasePopup {
 
 	IEnumerator UpdateRemainTime()
 	{
-		WaitSecond wait;
+		WaitForSeconds wait;
 		DateTime toDt;
 		float waitTime = 1f;
 		TimeSpan term;
@@ -203,10 +203,9 @@ public class PopSurpriseStore : UIBasePopup {
 		UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700, 400), NetTable.GetUITxt("surpriseshop_buy"), 32, "message_btn_confirm", "message_btn_cancel"), delegate(AlertBox.UserSelect pSelect) {
 			switch(pSelect)
 			{
-			case AlertBox.UserSelect.SECOND: 
 			case AlertBox.UserSelect.CLOSE:
 				break;
-			case AlertBox.UserSelect.FIRST:
+			case AlertBox.UserSelect.OK:
 				{
 					UISceneController.Instance.TCPLoader(true);
 					NetManager.ReqPurchaseSurpriseProduct(product.surprise_id, delegate(NetManager.ErrorCode errCode)

@@ -216,10 +216,10 @@ public class PopTicketDetail : UIBasePopup
                 ChatUINetController.bWeddingOrCouple = false;
                 MainUIDefault.IsRefreshAvatar = true;
                 UISceneController.Instance.TCPLoader(false);
-                // Any non-empty result is treated as a pending invitation, and only the first
+                // Any non-empty result opens the couple info category, and only the first
                 // entry is used.
                 bool flag = pResult != null && pResult.Count > 0;
-                OpenCouplePage((!flag) ? null : pResult[0], (!flag) ? MainUICouple.Category.NOT : MainUICouple.Category.INVITATION);
+                OpenCouplePage((!flag) ? null : pResult[0], (!flag) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO);
             }
             else
             {
@@ -274,7 +274,7 @@ public class PopTicketDetail : UIBasePopup
         // alert is shown.
         if (MusicStation_Defender.isDenfenceOn)
         {
-            UISceneController.Instance.AlertBox(AlertBox.AlertParam.alertParam_confirm_700_400.SetContentsByUIKey("gm_tournament_lack_00", null, null), null);
+            UISceneController.Instance.AlertBox(AlertBox.AlertParam.alertParam_confirm_700_400.SetContentsByUIKey("gm_tournament_lack_00"), null);
             return;
         }
         // A positive user_tournament_no from hot time means the player enters that tournament

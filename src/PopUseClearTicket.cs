@@ -21,6 +21,12 @@ public partial class PopUseClearTicket : UIBasePopup
         public int maxCount;
         public bool isSelect;
 
+        public ExpendSenarioParam(NetData.SenarioRecord pParam)
+        {
+            param = pParam;
+            stageParam = NetTable.GetStoryParam(pParam.episode, pParam.stage, pParam.mode);
+        }
+
         /// <summary>
         /// Energy for this slot's batch. For example, 3 runs at 6 energy each need 18.
         /// </summary>

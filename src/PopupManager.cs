@@ -127,7 +127,7 @@ public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManag
             // The blocker is placed before the swap, using the new pop-up's current sibling index.
             SetPrevent(target);
             ChangePopup(target);
-            UISceneController.Instance.chatRefer.ResizeChatWindow(ChatWindowBase.AnchorAndPivot.LeftBottom);
+            UISceneController.Instance.chatRefer.ResizeChatWindow(ChatWindowBase.AnchorAndPivot.LeftBottom, Vector2.zero, new Vector2(426f, 181f));
 
         }
 
@@ -156,7 +156,7 @@ public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManag
             target.rectTransform.SetSiblingIndex(sibilingIndex + 2);
             
             ShowChildPopup(target);
-            UISceneController.Instance.chatRefer.ResizeChatWindow(ChatWindowBase.AnchorAndPivot.LeftBottom);
+            UISceneController.Instance.chatRefer.ResizeChatWindow(ChatWindowBase.AnchorAndPivot.LeftBottom, Vector2.zero, new Vector2(426f, 181f));
 
         }
 

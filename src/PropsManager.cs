@@ -180,4 +180,18 @@ public class PropsManager : MonoBehaviour
             }
         }
     }
+
+    public void OnReciveSpeechBubble(string pNick, string pSpeechDoc)
+    {
+        AvatarController[] avatars = FindObjectsOfType<AvatarController>();
+        for (int i = 0; i < avatars.Length; i++)
+        {
+            if (null != avatars[i].avatarBase.GetNickname() &&
+                avatars[i].avatarBase.GetNickname().Equals(pNick))
+            {
+                ShowSpeechBubble(avatars[i], pSpeechDoc);
+                break;
+            }
+        }
+    }
 }

@@ -157,7 +157,7 @@ public class PvpSubPageRecord : PvpSubPageBase
 			historyRooms[i].gameObject.SetActive(isActive);
 
 			if (isActive)
-				historyRooms[i].OnUpdate(results[i], OnReqRoomUpdate, OnReqJoinRoom);
+				historyRooms[i].OnUpdate(results[i], OnReqRoomUpdate, OnReqJoinRoom, null);
 		}
 
 		OnUpdateHistoryRoomGrids(nCount);
@@ -181,7 +181,7 @@ public class PvpSubPageRecord : PvpSubPageBase
 			// ended.
 			if (historyRooms[i].SeqRoom == pResult.roomNum && pResult.roomNum > 0)
 			{
-				if(pResult.state != (uint)PVP.ROOM_STATE.END)
+				if(pResult.state != (uint)GameLib.UIHelper.PvpRoomStatus.NOEXIST)
 					historyRooms[i].UpdateRoom(pResult);
 				else
 					historyRooms[i].gameObject.SetActive(false);

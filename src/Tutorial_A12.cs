@@ -20,9 +20,8 @@ public class Tutorial_A12 : GameLib.ControllerBase<A12> {
 	private IEnumerator STATE_INIT() {
 		yield return WaitSecond.EndOfFrame;
 
-		// If IsEncryptionCompleted is false on the first check, the loop is skipped and the
-		// tutorial never reaches INTRO.
-		while (true == GameLib.AutoCode.IsEncryptionCompleted()) {
+		// Runs once while the state is still INIT, as in the other page tutorials.
+		while (currentState == A12.INIT) {
 			tutoSupport.TutoInit();
 
 			SetState(A12.INTRO);

@@ -130,7 +130,7 @@ public class UIPackage : MonoBehaviour {
         EventBoxParam param = NetTable.GetEventBoxParam(pEventboxId);
         if ( param == null ) return;
 
-        PopObtainInfo item = SingletonWithMono<PopupManager>.Instance.OpenStorePopup<PopObtainInfo>(panelPop.transform, SaveDataType.USER_CONFIG);
+        PopObtainInfo item = SingletonWithMono<PopupManager>.Instance.OpenStorePopup<PopObtainInfo>(panelPop.transform, UIStore.POP_SIBLING_INDEX);
         if ( item == null ) {
             return;
         }
@@ -159,7 +159,7 @@ public class UIPackage : MonoBehaviour {
     }
 
     public void ShowPopGetItem (List<ObtainObj> pObtainList) {
-        PopGetItem item = SingletonWithMono<PopupManager>.Instance.OpenStorePopup<PopGetItem>(panelPop.transform, SaveDataType.USER_CONFIG);
+        PopGetItem item = SingletonWithMono<PopupManager>.Instance.OpenStorePopup<PopGetItem>(panelPop.transform, UIStore.POP_SIBLING_INDEX);
         if ( item == null ) {
             return;
         }
@@ -828,7 +828,7 @@ public class UIPackage : MonoBehaviour {
                         if ( pRecive != null ) pRecive();
                     });
 
-                    iapModule.DoIAPObsanor(pStore, pProductID, pPrice);
+                    iapModule.DoIAPObsanor(pStore, pProductID, pPrice, -1);
                 }
                 break;
             case UIPacakgeProduct.PACKAGE_PRODUCTS.ACTION.MOVE_RUBY_STORE: {

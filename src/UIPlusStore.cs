@@ -340,7 +340,7 @@ public class UIPlusStore : MonoBehaviour
 
         // Only rb and dn balances are checked here; any other pay id goes straight to the confirm
         // prompt and the server decides.
-        object payObj = plusStoreInfo.pay_id.ConvertEnumObjectDefaultNull<UIHelper.Money>();
+        object payObj = GameUtil.ConvertEnumObjectDefaultNull<UIHelper.Money>(plusStoreInfo.pay_id);
         if (payObj != null && (UIHelper.Money)payObj == UIHelper.Money.rb && plusStoreInfo.pay_qty > NetManager.monetary.rb)
         {
             ShowChargePopup(true);
@@ -423,7 +423,7 @@ public class UIPlusStore : MonoBehaviour
     private void ShowChargePopup(bool isRuby)
     {
         string txt = isRuby ? NetTable.GetUITxt("plusstore_01") : NetTable.GetUITxt("den_lack");
-        UIStore.IAP iapType = isRuby ? UIStore.IAP.IAP_RB : UIStore.IAP.IAP_DN;
+        UIStore.IAP iapType = isRuby ? UIStore.IAP.RUBY : UIStore.IAP.DEN;
 
         ShowAlertBox(AlertBox.AlertType.SELECTABLE, txt, () => UISceneController.Instance.SpwanStoreIAP(iapType));
     }

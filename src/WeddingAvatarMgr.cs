@@ -130,7 +130,7 @@ public class WeddingAvatarMgr : MonoBehaviour {
 				// later.
 				new GameTimer ().Interval (this, 0.2f, delegate() {
 					fxSync.SetActive (true);
-					weddingStage.PlaySFX (SFX.CRITICAL);
+					weddingStage.PlaySFX ((int)WeddingStage.STAGE_SFX.synchro_perfect);
 					new GameTimer ().Interval (this, 1.5f, delegate() {
 						fxSync.SetActive (false);
 					});

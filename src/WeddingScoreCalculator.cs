@@ -31,7 +31,7 @@ public class WeddingScoreCalculator : MonoBehaviour
 		float charbo_lev_seed = GetChaboLevSeed(isFinish);
 		float charbo_judge_inc = GetJudgeInc(pResultJudge);
 		float charbo_judge_user_ratio = GetJudgeUserRatio(pResultJudge);
-		int total_correct_count = weddingStage.musicStation.prop_NoteBoard.GetTotalCorrectCount ();
+		int total_correct_count = (int)weddingStage.musicStation.prop_NoteBoard.GetTotalCorrectCount ();
 		// Example: seed 100, ratio 1.5, 10 correct, PERFECT_INC 20 gives 100 * 1.5 * 10 * 1.2 =
 		// 1800.
 		score = charbo_lev_seed * charbo_judge_user_ratio * total_correct_count * (1.0f + charbo_judge_inc * 0.01f);

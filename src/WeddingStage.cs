@@ -154,7 +154,7 @@ public class WeddingStage : MultiStageBase
         // moves itself on to SHOW_FX.
         if (!isValidate)
         {
-            ForceExit();
+            ForceExit(0L);
         }
         else
         {
@@ -259,7 +259,7 @@ public class WeddingStage : MultiStageBase
                 }
                 else
                 {
-                    ForceExit();
+                    ForceExit(0L);
 
                     while (currentState == MULTI_STATE.READY)
                         yield return WaitSecond.EndOfFrame;
@@ -352,7 +352,7 @@ public class WeddingStage : MultiStageBase
                     if (myPlayer != null && myPlayer.avatarController != null && myPlayer.avatarController.avatarBase != null)
                         ForceExit(myPlayer.avatarController.avatarBase.GetNickname());
                     else
-                        ForceExit();
+                        ForceExit(0L);
 
                     while (currentState == MULTI_STATE.ENDING)
                         yield return WaitSecond.EndOfFrame;
@@ -395,7 +395,7 @@ public class WeddingStage : MultiStageBase
                     {
                         // The bounds check skips a player whose judgeResults is too short for this
                         // chabo, so that player adds nothing to the sum.
-                        if (i < inPlayers[j].judgeResults.Length && inPlayers[j].judgeResults[i] == (int)MusicStation.MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT)
+                        if (i < inPlayers[j].judgeResults.Length && inPlayers[j].judgeResults[i] == (int)MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT)
                             pairCheckSum++;
                     }
 
@@ -468,7 +468,7 @@ public class WeddingStage : MultiStageBase
 
         if (pResult == null)
         {
-            ForceExit();
+            ForceExit(0L);
             return;
         }
 
@@ -493,7 +493,7 @@ public class WeddingStage : MultiStageBase
         }
         catch (Exception)
         {
-            ForceExit();
+            ForceExit(0L);
         }
     }
     private IEnumerator SHOW_RESULT(Wedding_NetHandler.WeddingResult pResult, NetPlayer[] pNetPlayers)
@@ -611,8 +611,8 @@ public class WeddingStage : MultiStageBase
         do
         {
             NetPlayer _user = GetPlayer(pUserSeq);
-            // Nothing is updated while the user is unknown or the state is below THIZ_FORCE_EXIT.
-            if (_user == null || (int)currentState < (int)MULTI_STATE.THIZ_FORCE_EXIT)
+            // Nothing is updated while the user is unknown or the state is below BEGIN_MUSIC.
+            if (_user == null || (int)currentState < (int)MULTI_STATE.BEGIN_MUSIC)
                 break;
 
             // An exited player keeps its last score and judgements, but its endpoint and effect

@@ -278,9 +278,9 @@ public class WeddingUI : MonoBehaviour
         Time.timeScale = 1;
         DynamicEnvironment.SetFinishMode(UIHelper.GameMode.PVP_CLEAR);
 
-        // Returns to the skin-edit lobby page when the stage is in editor mode, otherwise to the
-        // normal lobby.
-        UISceneController.Instance.ChangePage( weddingStage.isEditorMode ? UISceneController.Page.LobbySkinEditStage : UISceneController.Page.LobbySkin, false, true, false );
+        // Returns to the lobby page when the stage is in editor mode (no room), otherwise to the
+        // game room, as the other stages do after a clear.
+        UISceneController.Instance.ChangePage( weddingStage.isEditorMode ? UISceneController.Page.MAIN_PAGE_LOBBY : UISceneController.Page.MAIN_PAGE_GAMEROOM, false, true, false );
     }
     #endregion
 

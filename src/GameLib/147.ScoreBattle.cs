@@ -57,7 +57,7 @@ namespace GameLib
             // controller still exists, since the scene may have changed while waiting.
             UISceneController.Instance.TCPLoader(true);
             NetManager.BeginNCustomApply( reqMsg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)=>{
-                if( UISceneController.IsInstanceOn ) UISceneController.Instance.TCPLoader(false);
+                if( UISceneController.Isable() ) UISceneController.Instance.TCPLoader(false);
                 if( pErCode != ErrorCode.CLEAR) {
                     // An error passes nulls to the page, which shows the error.
                     pPage.ProgressTodayBattleData(pErCode, null, null);

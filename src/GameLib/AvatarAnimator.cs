@@ -379,6 +379,13 @@ namespace GameLib
         public partial class AvatarPartsObject : BaseAvatarObject
         {
             public UIHelper.PartsCostume key;
+
+            public AvatarPartsObject(UIHelper.PartsCostume pKey, string pThumb, GameObject pPartsObject)
+            {
+                key = pKey;
+                thumb = pThumb;
+                partsObject = pPartsObject;
+            }
         }
 
         public class BaseSubPartsAvatarObject : BaseAvatarObject
@@ -432,7 +439,7 @@ namespace GameLib
         {
             // The pet is placed half a unit to the right of the avatar root. Its controller takes
             // the key that ChangeSubParts stored.
-            petObject = this.ChangeSubParts<PetParam, AvatarPetObject>(petObject, pPetBase, ResourceManager.LoadPet, transform, Vector3.right * 0.5f);
+            petObject = CostumeBaseExtension.ChangeSubParts<PetParam, AvatarPetObject>(petObject, pPetBase, ResourceManager.LoadPet, transform, Vector3.right * 0.5f);
 
             PetController petController = petObject.petObject.GetorAddComponent<PetController>();
             petController.petID = petObject.key;
@@ -451,7 +458,7 @@ namespace GameLib
         public void ChangeDJBox(NetData.DJBox pDJBoxBase)
         {
             // The DJ box is placed 0.2 units in front of the avatar root.
-            djboxObject = this.ChangeSubParts<DJBoxParam, AvatarDJBoxObject>(djboxObject, pDJBoxBase, ResourceManager.LoadDJBox, transform, Vector3.forward * 0.2f);
+            djboxObject = CostumeBaseExtension.ChangeSubParts<DJBoxParam, AvatarDJBoxObject>(djboxObject, pDJBoxBase, ResourceManager.LoadDJBox, transform, Vector3.forward * 0.2f);
         }
 
         public void UnloadDJBox()
@@ -755,7 +762,7 @@ namespace GameLib
             return ani[pAniKey].length;
         }
 
-        public float CrossFade(AvatarAnimationType pAniType, string pAniKey, float pSpeed, WrapMode pWarpMode, bool pIsAfterIdle = false, bool pSyncVehicle = false)
+        public float CrossFade(AvatarAnimationType pAniType, string pAniKey, float pSpeed = 1.0f, WrapMode pWarpMode = WrapMode.Loop, bool pIsAfterIdle = false, bool pSyncVehicle = false)
         {
             try
             {
@@ -787,7 +794,7 @@ namespace GameLib
             return ani[pAniKey].length;
         }
 
-        public float CrossFadeQueued(AvatarAnimationType pAniType, string pAniKey, float pSpeed, WrapMode pWarpMode, bool pIsAfterIdle = false)
+        public float CrossFadeQueued(AvatarAnimationType pAniType, string pAniKey, float pSpeed = 1.0f, WrapMode pWarpMode = WrapMode.Loop, bool pIsAfterIdle = false)
         {
             try
             {

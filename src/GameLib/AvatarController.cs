@@ -274,7 +274,7 @@ namespace GameLib
 
 		public void ShowHandtail()
 		{
-			this.avatarProps.ShowHandtail();
+			this.avatarProps.ShowHandtail(0);
 		}
 
 		public void HideHandtail()
@@ -346,7 +346,7 @@ namespace GameLib
 			this.avatarCanvas.gradationNickName.ChangeEffectSize();
 
 			this.avatarProps.ShowCircle(pUnderCircle);
-			this.avatarProps.ShowHandtail();
+			this.avatarProps.ShowHandtail(0);
 
 			ShowProfile(pIsMyteam, pIsMyteam, pIsMyteam, false, true, null);
 
@@ -365,7 +365,7 @@ namespace GameLib
 			this.avatarCanvas.gradationNickName.ChangeEffectSize();
 
 			this.avatarProps.ShowCircle(pUnderCircle);
-			this.avatarProps.ShowHandtail();
+			this.avatarProps.ShowHandtail(0);
 
 			ShowProfile(pIsPlayer, false, pIsPlayer, false, true, null);
 
@@ -378,7 +378,7 @@ namespace GameLib
 			this.avatarCanvas.gradationNickName.ChangeEffectSize();
 
 			this.avatarProps.ShowCircle(pUnderCircle);
-			this.avatarProps.ShowHandtail();
+			this.avatarProps.ShowHandtail(0);
 
 			ShowProfile(true, false, true, false, true);
 			HideVehicle();

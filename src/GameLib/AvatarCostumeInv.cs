@@ -90,7 +90,7 @@ namespace GameLib
     }
 
     [System.Serializable] //with unity.serialization
-    public class AvatarBase : NetData.User
+    public partial class AvatarBase : NetData.User
     {
         public AvatarCostumeInv costumeInv;
 

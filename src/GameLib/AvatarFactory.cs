@@ -23,8 +23,8 @@ namespace GameLib
                 NetTable.LoadForce(true);
 #endif
 
-            var aBasicMotionParam = NetTable.GetMotionList().Where(x => x.motion_type == MotionParam.MotionType.BASIC).Select(x => x.motion_key).ToList();
-            var aClips = ResourceManager.LoadAvatarAnimations(AvatarAnimationType.Basic, pAvatarController.avatarBase.GetGender().ConvertEnum(UIHelper.Gender.Female), aBasicMotionParam);
+            var aBasicMotionParam = NetTable.GetMotionList().Where(x => x.motion_type == MotionParam.MotionType.c).Select(x => x.motion_key).ToList();
+            var aClips = ResourceManager.LoadAvatarAnimations(AvatarAnimationType.Basic, pAvatarController.avatarBase.GetGender().ConvertEnum(UIHelper.Gender.f), aBasicMotionParam);
             for (int i = 0; i < aClips.Length; ++i)
             {
                 if (aClips[i] != null)

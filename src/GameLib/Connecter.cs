@@ -529,7 +529,7 @@ namespace GameLib
             switch (AccountConfiguration.Instance.AccountType)
             {
                 case BuildConfiguration.AccountType.Google:
-                    pAddParam.AppendFormat("userEmail={0}", WWW.EscapeURL(SingletonWithMono<NPluginController>.Instance._GoogleLogin.GetEmail()));
+                    pAddParam.AppendFormat("userEmail={0}", WWW.EscapeURL(SingletonWithMono<NPluginController>.Instance._GameCenter.ID));
                     break;
                 case BuildConfiguration.AccountType.Naver:
                     pAddParam.AppendFormat("userEmail={0}", WWW.EscapeURL(SingletonWithMono<NPluginController>.Instance._NaverLogin.GetEmail()));

@@ -461,6 +461,9 @@ namespace GameLib
             set { syncPrevPvpMode = value; }
         }
 
+        /// <summary> Set when the player turned down the mission change offered after a cleared wedding or love party. </summary>
+        public static bool HadAlert;
+
         static bool _isClearWp = false;
         public static bool IsClearWp
         {

@@ -485,6 +485,11 @@ namespace GameLib
 			set { _getEnergyGift = value; Update(); }
 		}
 
+		//----- Energy a player must hold to enter a game room: battle party, family/couple battle party, other modes
+		public int deductBPminimumENHaving = 1;
+		public int deductFPminimumENHaving = 1;
+		public int deductminimumENHaving = 1;
+
 		//----- Wish list
 		public static readonly int MAX_ALLOW_WISHLIST = 10;
 		List<WishItem> _wishList = null;

@@ -40,13 +40,16 @@ namespace GameLib
                 new ReqStructUser.Monetary(true, true, true, true, true)
             );
 
-            NetManager.BeginNCustomApply(wMsgSet, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wMsgSet, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
+                if (te == ErrorCode.CLEAR)
+                    CustomApplyReciveUserNickName(pNick);
+
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te);
                 }
 
                 // The flag is cleared after the caller's callback runs, so the callback still sees
@@ -72,12 +75,13 @@ namespace GameLib
             // off, so it is expected to be already on when they are called.
             UISceneController.Instance.TCPLoader(true);
 
-            NetManager.BeginNCustomApply(wMsgSet, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wMsgSet, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 UISceneController.Instance.TCPLoader(false);
 
                 // The caller's Action takes no result, so it runs on success and failure alike and
                 // cannot tell which happened.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
                 if (te == NetProtocols.NP_RES_DAT_SUCCESS)
                 {
                     // This runs only on data success and before DataRenewal, so the renewal below
@@ -86,6 +90,14 @@ namespace GameLib
                     NetData.Setting.STORAGE.IsCostumeUserInfoRenewal = false;
                     NetData.User.DataRenewal(false, true, null); // 보유액 갱신
                 }
+#else
+                if (te == ErrorCode.CLEAR)
+                {
+                    // The sale answers the ticket count left ("ea") and the dn balance after it.
+                    monetary[pKey] = pk[0].ConvertToInData<int>("ea");
+                    monetary.dn = pk[0].ConvertToInData<int>("dn"); // 보유액 갱신
+                }
+#endif
 
                 if (pCallback != null)
                 {
@@ -108,13 +120,13 @@ namespace GameLib
             
             UISceneController.Instance.TCPLoader(true);
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 UISceneController.Instance.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<int>("cnt") : 0, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<int>("receive_cnt") : 0);
                 }
             });
         }
@@ -174,16 +186,17 @@ namespace GameLib
                 new ReqStructUser.Monetary(true, true, true, true, true)
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 if(pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te);
                 }
 
                 // The caller's callback runs before the local refresh, so it reads the user data
                 // from before DataRenewal. Only a success result inside a data-success packet
                 // marks the costume info stale and renews it.
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
                 switch(te)
                 {
                     case NetProtocols.NP_RES_DAT_SUCCESS:
@@ -201,6 +214,10 @@ namespace GameLib
                         }
                         break;
                 }
+#else
+                if (te == ErrorCode.CLEAR)
+                    CustomApplyReciveUserGrade(pk[0].ConvertToInData<int>("grade"));
+#endif
             });
         }
         #endregion            
@@ -215,13 +232,13 @@ namespace GameLib
                 new NetMsg.Request.NoParam.Command(CMD.get_gacha_free_cooltime.ToString())
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].Convert<NetData.CoolTimeGacha>() : new NetData.CoolTimeGacha());
                 }
             });
         }
@@ -244,13 +261,13 @@ namespace GameLib
                 new ReqStructUser.Monetary(true, true, true, true, true)
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<List<NetData.ObtainGacha>>("obtain_list") : new List<NetData.ObtainGacha>());
                 }
             });
         }
@@ -271,13 +288,13 @@ namespace GameLib
                 new ReqStructUser.Monetary(true, true, true, true, true)
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : new List<NetData.ObtainObj>());
                 }
             });
         }
@@ -305,11 +322,17 @@ namespace GameLib
 
             // No loader call here, unlike most requests, so any loader the caller showed stays up
             // until the caller clears it.
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
+                if (te == ErrorCode.CLEAR)
+                {
+                    user.photo.use = pUse ? "y" : "n";
+                    user.photo.url = pk[0].ConvertToInData<string>("url");
+                }
+
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, pk.Count > 0 ? pk[0].messages : null, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<string>("url") : string.Empty);
                 }
             });
         }        
@@ -330,7 +353,7 @@ namespace GameLib
                 new ReqStructUser.SetProfilePublic(pType)
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
             });
@@ -348,15 +371,15 @@ namespace GameLib
                 new ReqStructUser.GetUserInfo(pSeq)
             );
 
-            NetManager.BeginNCustomApply(wMsgSet, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wMsgSet, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    // The callback receives User.BasicInfo whatever the protocol result, so on
-                    // failure it gets the previously cached info rather than the info for pSeq.
-                    pCallback(User.BasicInfo);
+                    // The callback receives the user of the reply block; on failure an empty one,
+                    // not the info for pSeq.
+                    pCallback(te == ErrorCode.CLEAR ? pk[0].Convert<NetData.Friend>() : new NetData.Friend());
                 }
             });
         }
@@ -394,13 +417,13 @@ namespace GameLib
                 );
             }
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].Convert<NetData.BadgeSaleInfo>() : new NetData.BadgeSaleInfo(), te == ErrorCode.CLEAR ? pk[1].ConvertToInData<List<NetData.Codi>>("cody_list") : new List<NetData.Codi>());
                 }
             });
         }
@@ -427,13 +450,13 @@ namespace GameLib
                 new NetMsg.Request.NoParam.Command(CMD.get_fashion_sale.ToString())
             );
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].Convert<NetData.BadgeSaleInfo>() : new NetData.BadgeSaleInfo());
                 }
             });
         }
@@ -458,13 +481,13 @@ namespace GameLib
                 new ReqStructUser.Monetary(true, true, true, true, true)
             );                       
 
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    pCallback(te, pk);
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<int>("sur_dc_buy_cnt") : 0, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<int>("cnt") : 0, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<List<NetData.SurpriseShopProduct>>("product_list") : new List<NetData.SurpriseShopProduct>());
                 }
             });
         }
@@ -602,15 +625,14 @@ namespace GameLib
             }
 
             // 코스튬 갱신
-            NetManager.BeginNCustomApply(wReq, (NetProtocols te, Packet pk) =>
+            NetManager.BeginNCustomApply(wReq, (ErrorCode te, List<NetMsg.NetMsgRes.NetMsgResBlock> pk) =>
             {
                 SceneManager.TCPLoader(false);
 
                 if (pCallback != null)
                 {
-                    // The raw data array and XML are passed straight on with no check of the
-                    // result, so the callback must deal with failure payloads itself.
-                    pCallback(pk.datArray, pk.xmlDat);
+                    // The cody list of the reply, empty on failure.
+                    pCallback(te, te == ErrorCode.CLEAR ? pk[0].ConvertToInData<List<NetData.Codi>>("cody_list") : new List<NetData.Codi>());
                 }
             });
         }

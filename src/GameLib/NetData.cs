@@ -1068,6 +1068,15 @@ namespace GameLib {
 					parts = param == null ? UIHelper.PartsCostume.none : param.parts;
 				}
 
+				/// <summary>
+				/// The slot is given by the caller, and param is the table row matching both id and slot.
+				/// </summary>
+				public Costume(string pCostumeID, UIHelper.PartsCostume pParts) {
+					costume_id = pCostumeID;
+					parts = pParts;
+					FindParam();
+				}
+
 				public override string ID { get { return costume_id; } set { costume_id = value; } }
 				public bool hasMotion { get { return param != null && param.hasMotion; } }
 				/// <summary>

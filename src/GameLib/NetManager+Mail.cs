@@ -125,8 +125,8 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    bool tOK = pErCode == ErrorCode.CLEAR;
-		    pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<int>("spent_dn") : 0, tOK ? pCmdList[0].ConvertToInData<List<long>>("to_users") : new List<long>());
+			bool tOK = pErCode == ErrorCode.CLEAR;
+			pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<int>("spent_dn") : 0, tOK ? pCmdList[0].ConvertToInData<List<long>>("to_users") : new List<long>());
 		});
 #endif
 	}
@@ -365,11 +365,11 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    // A grade change applies only the grade; other gifts are applied here, as no money refresh rides along.
-		    List<ObtainObj> tObtains = pErCode == ErrorCode.CLEAR && pChangeGrade <= 0 ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>();
-		    if (pErCode == ErrorCode.CLEAR && pChangeGrade > 0) CustomApplyReciveUserGrade(pChangeGrade);
-		    CustomApplyObtain(tObtains);
-		    pCallback(pErCode, tObtains);
+			// A grade change applies only the grade; other gifts are applied here, as no money refresh rides along.
+			List<ObtainObj> tObtains = pErCode == ErrorCode.CLEAR && pChangeGrade <= 0 ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>();
+			if (pErCode == ErrorCode.CLEAR && pChangeGrade > 0) CustomApplyReciveUserGrade(pChangeGrade);
+			CustomApplyObtain(tObtains);
+			pCallback(pErCode, tObtains);
 		});
 #endif
 	}
@@ -416,7 +416,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<TS_Product>>("prod_list") : new List<TS_Product>());
+			pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<TS_Product>>("prod_list") : new List<TS_Product>());
 		});
 #endif
 	}
@@ -443,7 +443,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>());
+			pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : new List<ObtainObj>());
 		});
 #endif
 	}
@@ -482,7 +482,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<SurpriseProduct>() : new SurpriseProduct());
+			pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<SurpriseProduct>() : new SurpriseProduct());
 		});
 #endif
 	}
@@ -513,13 +513,13 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    // Block 0 holds the store list and the basic product (bp_*); block 1 the store info when asked.
-		    bool tOK = pErCode == ErrorCode.CLEAR;
-		    ObtainObj tBasic = new ObtainObj();
-		    tBasic.type = tOK ? pCmdList[0].ConvertToInData<string>("bp_type") ?? string.Empty : string.Empty;
-		    tBasic.id = tOK ? pCmdList[0].ConvertToInData<string>("bp_id") ?? string.Empty : string.Empty;
-		    tBasic.qty_days = tOK ? pCmdList[0].ConvertToInData<int>("bp_qty") : 0;
-		    pCallback(pErCode, tOK && pIsReqInfo ? pCmdList[1].Convert<PlusStoreInfo>() : null, tBasic, tOK ? pCmdList[0].ConvertToInData<List<PlusProduct>>("store_list") : null);
+			// Block 0 holds the store list and the basic product (bp_*); block 1 the store info when asked.
+			bool tOK = pErCode == ErrorCode.CLEAR;
+			ObtainObj tBasic = new ObtainObj();
+			tBasic.type = tOK ? pCmdList[0].ConvertToInData<string>("bp_type") ?? string.Empty : string.Empty;
+			tBasic.id = tOK ? pCmdList[0].ConvertToInData<string>("bp_id") ?? string.Empty : string.Empty;
+			tBasic.qty_days = tOK ? pCmdList[0].ConvertToInData<int>("bp_qty") : 0;
+			pCallback(pErCode, tOK && pIsReqInfo ? pCmdList[1].Convert<PlusStoreInfo>() : null, tBasic, tOK ? pCmdList[0].ConvertToInData<List<PlusProduct>>("store_list") : null);
 		});
 #endif
 	}
@@ -563,7 +563,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		});
 #else
 		BeginNCustomApply(lMsg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) => {
-		    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<GrowthStatus>() : new GrowthStatus());
+			pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<GrowthStatus>() : new GrowthStatus());
 		});
 #endif
 	}

@@ -17,15 +17,14 @@ namespace GameLib
         {
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFriend.DivorceInQuery(pSeq));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                // The divorce query result is applied before the callback. The callback itself
-                // takes no arguments.
-                Refresh.StructFriend.Apply_InQueryDivorce(CheckHashTable);
+                // The divorce query result ("ex_couple") is read before the callback.
+                NetData.DivorceResult tResult = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<NetData.DivorceResult>("ex_couple") : null;
                 // pCallback may be null, in which case the request still runs and its result is
                 // still applied.
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tResult);
             });
         }
 
@@ -45,12 +44,12 @@ namespace GameLib
         {
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ReqConnectPeer(pFlag));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 // The peer list is applied before the optional callback fires.
-                Refresh.StructFriend.Apply_ConnectPeer(CheckHashTable);
+                List<long> tPlayers = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<List<long>>("players") : new List<long>();
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tPlayers);
             });
         }
 
@@ -63,10 +62,10 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_ring_list.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFriend.CoupleInQuery(pOtherSeq));
 
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<List<NetData.CoupleRing>>("ring_list") : null, pErCode == ErrorCode.CLEAR ? CheckHashTable[1].ConvertToInData<List<NetData.CoupleInQuery>>("couple_info") : null);
             });
         }
 
@@ -78,10 +77,10 @@ namespace GameLib
 
             // The equip response isn't applied here. The caller has to refresh ring state itself
             // if it needs to.
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 if (pCallback != null)
-                    pCallback();
+                    pCallback(pErCode);
             });
         }
 
@@ -92,10 +91,10 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_ring_takeoff.ToString()));
 
             // The takeoff response isn't applied here. Only the callback runs.
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 if (pCallback != null)
-                    pCallback();
+                    pCallback(pErCode);
             });
         }
 
@@ -104,14 +103,13 @@ namespace GameLib
         {
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ReqPurchaseCoupleRing(pRingID, pRingType));
-            // Monetary is queued after the purchase so RefreshMonetary can read the post-purchase
+            // Monetary is queued after the purchase so the reply stores the post-purchase
             // balance from the same response.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.RefreshMonetary(CheckHashTable);
                 if (pCallback != null)
-                    pCallback();
+                    pCallback(pErCode);
             });
         }
 
@@ -119,17 +117,16 @@ namespace GameLib
         public static void ReqEnchantCoupleRing(string pRingID, string pRingType, int pEnchant, bool pIsUseTicket, OnResultCoupleRingEnchant pCallback)
         {
             var msg = GetMsgHolder();
-            // The enchant result is applied before the monetary refresh. Both read from the same
-            // response table.
+            // The enchant result is read from block 0; the monetary refresh stores the balance.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ReqEnchantCoupleRing(pRingID, pRingType, pEnchant, pIsUseTicket));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
 
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.StructFriend.Apply_EnchantCoupleRing(CheckHashTable);
-                Refresh.RefreshMonetary(CheckHashTable);
+                bool tSuccess = pErCode == ErrorCode.CLEAR && CheckHashTable[0].ConvertToInData<string>("success") == "y";
+                int tEnchant = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<int>("enchant") : 0;
                 if (pCallback != null)
-                    pCallback();
+                    pCallback(pErCode, tSuccess, tEnchant);
             });
         }
 
@@ -142,11 +139,10 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_couple_ex_reset.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
 
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.RefreshMonetary(CheckHashTable);
                 if (pCallback != null)
-                    pCallback();
+                    pCallback(pErCode);
             });
         }
 
@@ -156,7 +152,7 @@ namespace GameLib
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.SetSigninPlus(pAuth, pAccount_id_2nd, pAccount_Type_2nd));
             // The response is ignored and the callback gets no result data.
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 if (pCallback != null)
                     pCallback();
@@ -168,13 +164,12 @@ namespace GameLib
         {
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_signin_plus_info.ToString()));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                // Each value falls back to 0 when the response table is null or lacks the section
-                // or key, so the callback always receives two ints. A missing record can't be told
+                // Each value falls back to 0 when the request fails or the reply lacks the key, so the callback always receives two ints. A missing record can't be told
                 // apart from a real 0.
-                int linkStatus = (null != CheckHashTable && CheckHashTable.ContainsKey("user") && CheckHashTable.ContainValueKey("user", "plus_mileage") ? CheckHashTable.GetValuePrimitive_Int("user", "plus_mileage") : 0);
-                int listStatus = (null != CheckHashTable && CheckHashTable.ContainsKey("signin_plus_list") && CheckHashTable.ContainValueKey("signin_plus_list", "day") ? CheckHashTable.GetValuePrimitive_Int("signin_plus_list", "day") : 0);
+                int linkStatus = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<int>("plus_mileage") : 0;
+                int listStatus = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<int>("day") : 0;
 
                 if (pCallback != null)
                     pCallback(linkStatus, listStatus);
@@ -207,12 +202,11 @@ namespace GameLib
             // before the callback runs.
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_story_team_recommand.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fam_buff.ToString()));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.Apply_GetStoryTeam(CheckHashTable);
-                Refresh.Apply_GetFamBuff(CheckHashTable);
+                List<NetData.Friend> tPlayers = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<List<NetData.Friend>>("friend_list") : new List<NetData.Friend>();
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tPlayers);
             });
         }
 
@@ -221,13 +215,13 @@ namespace GameLib
         {
             var msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.BeginGame(pMissionID, pMode, pEpisode, pStage, pFriendSeq1, pFriendSeq2, pUseAutoPlay));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 // The begin response is applied before the callback, so the callback sees the
                 // updated state.
-                Refresh.StructStoryMode.Apply_BeginGame(CheckHashTable);
+                bool tOK = pErCode == ErrorCode.CLEAR;
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tOK ? CheckHashTable[0].ConvertToInData<int>("play_seq") : 0, tOK ? CheckHashTable[0].ConvertToInData<string>("m_reward") : null, tOK ? CheckHashTable[0].ConvertToInData<int>("m_reward_qty") : 0);
             });
         }
 
@@ -254,11 +248,11 @@ namespace GameLib
                 msg.cmd_list.Add(new NetMsg.Request.ReqStructConfig.ApplyTuto(GameConfiguration.Instance.TutoProgress));
             }
 
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.StructStoryMode.Apply_FinishGame(CheckHashTable);
+                NetData.GameResult tResult = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].Convert<NetData.GameResult>() : null;
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tResult);
             });
         }
 
@@ -291,11 +285,12 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.RateExchangeReward(pMode, pToRating));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.RateStatus());
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.StructStoryMode.Apply_RateExchangeReward(CheckHashTable);
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : new List<NetData.ObtainObj>();
+                CustomApplyObtain(tObtains);
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tObtains);
             });
         }
 
@@ -313,11 +308,11 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.RateStatus());
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_costume_list.ToString()));
 
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
-                Refresh.StructStoryMode.Apply_ImmediatlyFinishGame(CheckHashTable);
+                NetData.ImmediateGameResult tResult = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].Convert<NetData.ImmediateGameResult>() : null;
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tResult);
             });
         }
 
@@ -334,13 +329,13 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.RecordEpisode(new List<int>() { pEpisode }));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructStoryMode.RateStatus());
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_costume_list.ToString()));
-            BeginNCustomApply(msg, (CheckHashTable) =>
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 // The bulk clear reuses the single-clear apply routine. A change to
                 // Apply_ImmediatlyFinishGame affects both paths.
-                Refresh.StructStoryMode.Apply_ImmediatlyFinishGame(CheckHashTable);
+                NetData.ImmediateAllGameResult tResult = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].Convert<NetData.ImmediateAllGameResult>() : null;
                 if (null != pCallback)
-                    pCallback();
+                    pCallback(pErCode, tResult);
             });
         }
     }

@@ -96,9 +96,9 @@ namespace GameLib
 #else
 			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
 			{
-			    bool tOK = pErCode == ErrorCode.CLEAR;
-			    if (null != pCallback)
-			        pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPeriodAlert>>("achiev_dur_success") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPermanentAlert>>("achiev_success") : null);
+				bool tOK = pErCode == ErrorCode.CLEAR;
+				if (null != pCallback)
+					pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPeriodAlert>>("achiev_dur_success") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.QuestPermanentAlert>>("achiev_success") : null);
 			});
 #endif
 
@@ -419,9 +419,9 @@ namespace GameLib
 #else
 			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
 			{
-			    bool tOK = pErCode == ErrorCode.CLEAR;
-			    if (null != pCallback)
-			        pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
+				bool tOK = pErCode == ErrorCode.CLEAR;
+				if (null != pCallback)
+					pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[0].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
 			});
 #endif
 		}
@@ -455,9 +455,9 @@ namespace GameLib
 #else
 			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
 			{
-			    bool tOK = pErCode == ErrorCode.CLEAR;
-			    if (null != pCallback)
-			        pCallback(pErCode, tOK ? pCmdList[1].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[1].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
+				bool tOK = pErCode == ErrorCode.CLEAR;
+				if (null != pCallback)
+					pCallback(pErCode, tOK ? pCmdList[1].ConvertToInData<List<NetData.NewbieQuestInfo>>("quest_status") : null, tOK ? pCmdList[1].ConvertToInData<List<NetData.RecommendObj>>("rcmd") : null);
 			});
 #endif
 		}

@@ -20,7 +20,8 @@ namespace GameLib
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
 			// The loader shown here is removed only inside the result callback, on both branches;
 			// every path through the switch must reach the removal or the loader stays up.
-			UISceneController.Instance.TCPLoader();
+			UISceneController.Instance.TCPLoader(true);
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (List<NetMsg.Response.Msg> pResultData) =>
 				InvalidCheck(pResultData, (code, cmd, body) =>
 				{
@@ -40,6 +41,13 @@ namespace GameLib
 					UISceneController.Instance.TCPLoaderRemove();
 				}
 			));
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
+				UISceneController.Instance.TCPLoader(false);
+			});
+#endif
 		}
 
 		#region Friends
@@ -60,6 +68,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.f));   //following
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -119,6 +128,13 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				// The following list itself is stored as invenFriends when the reply is applied.
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<int>("Xcnt") : 0);
+			});
+#endif
 		}
 
         /// <summary>
@@ -128,6 +144,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.q));	//requestd
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -152,6 +169,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("friend_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -161,6 +184,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.s));    //waiting
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -183,6 +207,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("friend_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -192,6 +222,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByRecommand(pGradeLimit, pSex, pIsSingle));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -210,6 +241,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("friend_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -220,6 +257,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByNickName(pNick));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -238,6 +276,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("friend_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -247,6 +291,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(pSeqIDs));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -265,6 +310,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("others_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -290,6 +341,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.RecommendMeList(pPage));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -317,6 +369,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.FriendRecommend>>("list") : null, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<int>("total") : 0);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -326,6 +384,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.RecommendQuestStatus());
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -345,6 +404,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.RecommendStatus>>("rcmd_status") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -359,6 +424,7 @@ namespace GameLib
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ReceiveRecommendReward(pIndex, pSboxList));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
 			param.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -380,6 +446,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -404,6 +476,7 @@ namespace GameLib
             NetMsg.Request.Msg param = GetMsgHolder();
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.UnFollow(pSeqIDs));
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.f));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -462,6 +535,13 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				// Block 1 is the refreshed following list.
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[1].ConvertToInData<int>("Xcnt") : 0);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -471,6 +551,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.SendSocial(pSeqIDs));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -489,6 +570,15 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				// No money refresh rides in this batch, so the grants are applied here.
+				List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+				CustomApplyObtain(tObtains);
+				pCallback(pErCode, tObtains);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -499,6 +589,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			// Sends to every eligible friend at once; unlike FriendSendSC it takes no target id.
 			param.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_friend_gift_bulk.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -517,6 +608,14 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+				CustomApplyObtain(tObtains);
+				pCallback(pErCode, tObtains);
+			});
+#endif
 		}
 
 		#endregion
@@ -535,6 +634,7 @@ namespace GameLib
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(new List<long>() {
 				user.couple_seq}));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.CoupleInQuery(pOtherSeq));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -554,6 +654,16 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				// Block 0 holds the partner ("others_list"), block 1 the pair ("couple_info").
+				List<NetData.Friend> tOthers = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("others_list") : null;
+				if (tOthers != null && tOthers.Count > 0 && tOthers[0] != null && tOthers[0].couple_seq == user.user_seq)
+					coupleUser = tOthers[0];
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[1].ConvertToInData<List<NetData.CoupleInQuery>>("couple_info") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -564,6 +674,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(new List<long>() {
 					user.couple_seq}));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -587,6 +698,16 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				// The fetched partner profile is kept before the callback.
+				List<NetData.Friend> tOthers = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("others_list") : null;
+				if (tOthers != null && tOthers.Count > 0)
+					coupleUser = tOthers[0];
+				pCallback(pErCode);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -596,6 +717,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.CoupleInQuery(pOtherSeq));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -615,6 +737,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.CoupleInQuery>>("couple_info") : null);
+			});
+#endif
 		}
 
 		/// <summary>
@@ -647,11 +775,12 @@ namespace GameLib
 
 			BeginNResultApply(param, (pResult) =>
 			{
-				if (pResult)
+				if (pResult == ErrorCode.CLEAR)
 				{
 					// Local couple state is cleared only after the server confirms; on failure
 					// nothing local changes.
 					user.couple_seq = 0;
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else line clears the partner kept here
 					user.couple_status = false;
 
 					data.de.checkSlotFreeChargeTime();
@@ -659,6 +788,9 @@ namespace GameLib
                     // start from this moment.
                     SphynxIntegrationData.ResetCoupleBreakTime((long)ServerTime.NowLocal.ToUnixTimeStamp());
 					data.Save();
+#else
+					CoupleBreak();
+#endif
 				}
 				pCallback(pResult);
 			});
@@ -674,6 +806,7 @@ namespace GameLib
             // pAccountType is sent as its integer value, so reordering the enum changes what the
             // server receives.
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.PlatformFriends((int)pAccountType, pAccountIDs.ToArray()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -707,6 +840,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.PlatformFriends>>("friends") : null);
+			});
+#endif
 		}
         
         /// <summary>
@@ -729,6 +868,7 @@ namespace GameLib
 			// Monetary follows the exchange so the updated balance comes back in the same reply.
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.ExchangeTrashBox(pExchangeItems));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -747,6 +887,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainGacha>>("obtain_list") : null);
+			});
+#endif
 		}
         
         /// <summary>
@@ -756,6 +902,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryRecCoupleMe(pPage));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -788,6 +935,12 @@ namespace GameLib
 					}
 				});
 			});
+#else
+			BeginNCustomApply(param, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList) =>
+			{
+				pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("friend_list") : null);
+			});
+#endif
 		}
 	}
 }

@@ -29,12 +29,12 @@ namespace GameLib
 			// the Command constructor that takes it is not shown here.
 			_msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_energy.ToString()));
 			_msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-			BeginNCustomApply(_msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(_msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 
 				// The callback is optional; a null one lets the server response still be applied
 				// without notifying a caller.
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
 			});
 		}
 
@@ -48,9 +48,9 @@ namespace GameLib
 			// The store type is sent as its integer value, so reordering the
 			// BuildConfiguration.StoreType members would change what the server receives.
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructInApp.GetPayEventDatas((int)pStore));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].Convert<NetData.PayEventStatus>() : null);
 			});
 		}
 
@@ -68,9 +68,9 @@ namespace GameLib
 				pBuy_type, pBuy_id, pBuy_qty));
 			_msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 			_msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-			BeginNCustomApply(_msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(_msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
 			});
 		}
 
@@ -82,10 +82,10 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_config.ToString()));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].Convert<NetData.GameConfig>() : null);
 			});
 		}
 
@@ -114,11 +114,11 @@ namespace GameLib
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			// set_attend and set_new_attend below are separate commands with their own result
 			// callback types, so the two attendance flows cannot share one handler.
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(NetDefine.CMD.set_attend.ToString()));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_attend.ToString()));
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].Convert<NetData.AttendObj>() : null);
 			});
 		}
 
@@ -129,10 +129,10 @@ namespace GameLib
         public static void NewAttendRefresh(OnResultNewAttend pCallback)
 		{
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(NetDefine.CMD.set_new_attend.ToString()));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_new_attend.ToString()));
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].Convert<NetData.NewAttendObj>() : null);
 			});
 		}
         /// <summary>
@@ -142,7 +142,7 @@ namespace GameLib
         public static void AccountSingout(OnCompleteResult pCallback)
 		{
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(NetDefine.CMD.set_signout.ToString()));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_signout.ToString()));
 			BeginNResultApply(msg, pCallback);
 		}
 
@@ -156,7 +156,7 @@ namespace GameLib
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			// set_secede and set_secede_reserve below are separate commands; both go out with the
 			// session holder and report only completion.
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(NetDefine.CMD.set_secede.ToString()));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_secede.ToString()));
 			BeginNResultApply(msg, pCallback);
 		}
 
@@ -181,7 +181,7 @@ namespace GameLib
         public static void AvatarDelReserve(OnCompleteResult pCallback)
 		{
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
-			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(NetDefine.CMD.set_secede_reserve.ToString()));
+			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_secede_reserve.ToString()));
 			BeginNResultApply(msg, pCallback);
 		}
 
@@ -206,9 +206,9 @@ namespace GameLib
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			// This only fetches the listing; purchases go through separate requests.
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_secret_list.ToString()));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.CubeStoreProduct>>("secret_list") : null);
 			});
 		}
 
@@ -224,10 +224,10 @@ namespace GameLib
 			// monetary refreshes follow the create command in the same request.
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_account.ToString()));
 			msg.cmd_list.Add(new ReqStructUser.Monetary(true, true, true, true, true));
-			BeginNCustomApply(msg, (NetMsg.Result _result) =>
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) =>
 			{
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode);
 			});
 		}
 
@@ -248,9 +248,9 @@ namespace GameLib
 					pCtg != null ? pCtg : new int[0]
 				));
 			}
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.Fam>>("recommand_list") : null);
 			});
 		}
 
@@ -265,9 +265,9 @@ namespace GameLib
 			// get_fam_join_req here and set_fam_join_req below; the command sent decides which
 			// action the server takes.
 			msg.cmd_list.Add(new ReqStructFAM.ReqFamCommand(CMD.get_fam_join_req, pFamSeq));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<string>("join_immediate") : null);
 			});
 		}
 
@@ -279,9 +279,9 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			msg.cmd_list.Add(new ReqStructFAM.ReqFamCommand(CMD.set_fam_join_req, pFamSeq));
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<string>("join_immediate") : null);
 			});
 		}
 
@@ -307,7 +307,7 @@ namespace GameLib
 			// This goes through BeginNResultApply, like the other OnCompleteResult requests, but
 			// with a lambda that checks for null; the other callers here pass pCallback straight
 			// in.
-			BeginNResultApply(msg, (NetMsg.Result _result) => {
+			BeginNResultApply(msg, (ErrorCode _result) => {
 				if (pCallback != null)
 					pCallback(_result);
 			});
@@ -325,9 +325,9 @@ namespace GameLib
 			// to, in the recommendation result shape.
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fam_wait_confirm.ToString()));
 			
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.Fam>>("wait_list") : null);
 			});
 		}
 
@@ -340,9 +340,9 @@ namespace GameLib
 			NetMsg.Request.Msg msg = GetMsgHolder(true);
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fam_wait_users.ToString()));
 
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.Friend>>("fam_user_list") : null, null);
 			});
 		}
 
@@ -359,9 +359,9 @@ namespace GameLib
 				CMD.get_fam_info,
 				pFamSeq));
 
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.FamInfo>>("info") : null);
 			});
 		}
 
@@ -381,9 +381,9 @@ namespace GameLib
 			if (pReqTodayInfo)
 				msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fam_today_cnt.ToString()));
 
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.Friend>>("fam_user_list") : null, pErCode == ErrorCode.CLEAR && pReqTodayInfo ? _result[1].ConvertToInData<List<NetData.FamWeekUserInfo>>("list") : null);
 			});
 		}
 
@@ -409,9 +409,9 @@ namespace GameLib
 			if (pReqTodayInfo)
 				msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fam_today_cnt.ToString()));
 
-			BeginNCustomApply(msg, (NetMsg.Result _result) => {
+			BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> _result) => {
 				if (pCallback != null)
-					pCallback(_result);
+					pCallback(pErCode, pErCode == ErrorCode.CLEAR ? _result[0].ConvertToInData<List<NetData.FamInfo>>("info") : null, pErCode == ErrorCode.CLEAR ? _result[1].ConvertToInData<List<NetData.Friend>>("fam_user_list") : null, pErCode == ErrorCode.CLEAR && pReqTodayInfo ? _result[2].ConvertToInData<List<NetData.FamWeekUserInfo>>("list") : null);
 			});
 		}
 

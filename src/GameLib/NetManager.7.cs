@@ -101,7 +101,7 @@ namespace GameLib
             // instead of the result-apply path used by simple setters.
             var net = new
             {
-                cso = (OnInvalidCheckCompleteList)OnReceive
+                cso = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<FamAttend>() : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -116,7 +116,7 @@ namespace GameLib
         {
             var net = new
             {
-                csp = (OnInvalidCheckCompleteList)OnReceive
+                csp = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<FamAttendStatus>() : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -130,7 +130,7 @@ namespace GameLib
         {
             var net = new
             {
-                csq = (OnInvalidCheckCompleteList)OnReceive
+                csq = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<Friend>>("not_att_list") : null, new List<FamWeekUserInfo>()))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -146,7 +146,7 @@ namespace GameLib
         {
             var net = new
             {
-                csr = (OnInvalidCheckCompleteList)OnReceive
+                csr = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<FamHistory>>("history") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -172,7 +172,7 @@ namespace GameLib
         {
             var net = new
             {
-                css = (OnInvalidCheckCompleteList)OnReceive
+                css = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -191,7 +191,7 @@ namespace GameLib
         {
             var net = new
             {
-                cst = (OnInvalidCheckCompleteList)OnReceive
+                cst = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -210,7 +210,7 @@ namespace GameLib
         {
             var net = new
             {
-                csu = (OnInvalidCheckCompleteList)OnReceive
+                csu = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<FamSupply>>("famLvlExpList") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -226,7 +226,7 @@ namespace GameLib
         {
             var net = new
             {
-                csv = (OnInvalidCheckCompleteList)OnReceive
+                csv = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<int>("obtain_fc") : 0))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -244,7 +244,7 @@ namespace GameLib
         {
             var net = new
             {
-                csw = (OnInvalidCheckCompleteList)OnReceive
+                csw = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<FamCamp>() : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -258,7 +258,7 @@ namespace GameLib
         {
             var net = new
             {
-                csx = (OnInvalidCheckCompleteList)OnReceive
+                csx = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<int>("fbattle_seq") : 0, pErCode == ErrorCode.CLEAR ? pCmdList[1].ConvertToInData<List<FamSupply>>("famLvlExpList") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -277,7 +277,7 @@ namespace GameLib
         {
             var net = new
             {
-                csy = (OnInvalidCheckCompleteList)OnReceive
+                csy = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<FamGameResult>() : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -295,7 +295,7 @@ namespace GameLib
         {
             var net = new
             {
-                csz = (OnInvalidCheckCompleteList)OnReceive
+                csz = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].Convert<FamBattleResetPrice>() : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -309,7 +309,7 @@ namespace GameLib
         {
             var net = new
             {
-                cta = (OnInvalidCheckCompleteList)OnReceive
+                cta = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -327,7 +327,7 @@ namespace GameLib
         {
             var net = new
             {
-                ctb = (OnInvalidCheckCompleteList)OnReceive
+                ctb = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<FamWeekUserInfo>>("list") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -341,7 +341,7 @@ namespace GameLib
         {
             var net = new
             {
-                ctc = (OnInvalidCheckCompleteList)OnReceive
+                ctc = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<FamBoardNotice>>("notice") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);
@@ -355,7 +355,7 @@ namespace GameLib
         {
             var net = new
             {
-                ctd = (OnInvalidCheckCompleteList)OnReceive
+                ctd = (OnInvalidCheckCompleteList)((pErCode, pCmdList) => pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<FamBoardPost>>("board") : null))
             };
 
             Msg send_msg = GetMsgHolder(true);

@@ -28,11 +28,18 @@ namespace GameLib
             // Their results sit at li[1] and li[2] and are not passed to pCallback.
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_energy.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // li[0] is the score battle result, because it was queued first.
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.ScoreBattleDone>() : null);
+            });
+#endif
         }
 
         /// <summary>
@@ -43,10 +50,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_score_charge.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.ScoreBattleChargeStatus>() : null);
+            });
+#endif
         }
 
         /// <summary>
@@ -60,12 +74,16 @@ namespace GameLib
             // The monetary query follows the charge so its result never shifts li[0] away from the
             // charge result.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // Unlike most helpers here, the callback is not null-checked, so a null pCallback
                 // throws when the response arrives.
                 pCallback(new ApiResults(li[0]));
             });
+#else
+            BeginNResultApply(msg, pCallback);
+#endif
         }
 
         /// <summary>
@@ -76,10 +94,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_score_valid_check.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.ScoreBattleAble>() : null);
+            });
+#endif
         }
 
         /// <summary>
@@ -90,10 +115,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructScoreBattle.ReqScoreBattleRewardInfo(pMode));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.ScoreBattleRewardStatus>() : null);
+            });
+#endif
         }
 
         /// <summary>
@@ -108,10 +140,20 @@ namespace GameLib
             // The coupon list is queued after the reward so it sits at li[1], and the callback
             // ignores it.
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                // No money refresh rides in this batch, so the grants are applied here.
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? li[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+                CustomApplyObtain(tObtains);
+                pCallback?.Invoke(pErCode, tObtains);
+            });
+#endif
         }
 
         #endregion Score battle methods
@@ -126,6 +168,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // The vote is the only command, so the conversion below sees just its result.
             msg.cmd_list.Add(new NetMsg.Request.ReqLocalizePlanS.VOTE(pChoice));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // The whole response list is handed to the converter, not only li[0], unlike the
@@ -134,6 +177,14 @@ namespace GameLib
                 // No null check: a null pCallback throws inside the response handler.
                 pCallback(newIl);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                List<NetData.ObtainObj> tObtains = pErCode == ErrorCode.CLEAR ? li[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null;
+                CustomApplyObtain(tObtains);
+                pCallback(pErCode, tObtains);
+            });
+#endif
         }
 
         /// <summary>
@@ -144,12 +195,19 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_plans.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 var newIl = ConvertPlansVoteInquery(li);
                 // No null check: a null pCallback throws inside the response handler.
                 pCallback(newIl);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.PlansVoteInquery>() : null);
+            });
+#endif
         }
 
         /// <summary>
@@ -160,10 +218,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_plans_t1.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.PlansPermission>() : null);
+            });
+#endif
         }
         #endregion
 
@@ -193,10 +258,19 @@ namespace GameLib
                 msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryJoinedFashion(user.user_seq));
             }
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                // Blocks: 0 info, 1 ranker page, 2 badges (stored already), 3 the joined entry ("user") when entered.
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK ? li[0].Convert<NetData.FashionInfo>() : null, tOK ? li[1].Convert<NetData.FashionRanker>() : null, tOK && pIsEntered ? li[3].ConvertToInData<List<NetData.User>>("user") : null);
+            });
+#endif
         }
 
         #region Ranker methods
@@ -212,10 +286,17 @@ namespace GameLib
 
             // pFlag selects the ranking kind. The param doc gives "hot" for Grand Touch.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryFashionRanker(pPage, pFlag));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.FashionRanker>() : null);
+            });
+#endif
         }
 
         #endregion
@@ -233,11 +314,15 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // No null check: a null pCallback throws inside the response handler.
                 pCallback(new ApiResults(li[0]));
             });
+#else
+            BeginNResultApply(msg, pCallback);
+#endif
         }
 
         #endregion join befashion methods
@@ -258,10 +343,19 @@ namespace GameLib
             if (pIsAll) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_fashion_match.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_vote.ToString()));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                // With pIsAll the match block (the two users) comes first and the vote info last.
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK ? li[li.Count - 1].Convert<NetData.FashionVoteInfo>() : null, tOK && pIsAll ? li[0].ConvertToInData<List<NetData.User>>("first_user") : null, tOK && pIsAll ? li[0].ConvertToInData<List<NetData.User>>("second_user") : null);
+            });
+#endif
         }
         #endregion vote befashion methods
 
@@ -274,10 +368,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_id.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.FashionTopic>() : null);
+            });
+#endif
         }
         #endregion request focus data
 
@@ -296,10 +397,18 @@ namespace GameLib
             // Both seqs go in one command. The param docs describe pLoseSeq as either the losing
             // user or one outside the given pair.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.ReqVoteUser(pWinSeq, pLoseSeq));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK ? li[0].ConvertToInData<int>("win_cnt") : 0, tOK ? li[0].ConvertToInData<int>("lose_cnt") : 0);
+            });
+#endif
         }
         #endregion vote method
         #region dress code method
@@ -314,8 +423,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_dress.ToString()));
             // The loader is shown before the request is sent. The response handler below does not
             // close it.
-            UISceneController.Instance.TCPLoader();
+            UISceneController.Instance.TCPLoader(true);
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // A fresh data object is filled for each response, so earlier results handed to
@@ -325,6 +435,12 @@ namespace GameLib
                 // No null check: a null pAction throws inside the response handler.
                 pAction(data);
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pAction(pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.FashionDressCodeData>() : new NetData.FashionDressCodeData());
+            });
+#endif
         }
 
         #endregion end dress coode method
@@ -340,10 +456,17 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // pWeek is passed through unchanged, and the server decides how it is interpreted.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryFashionistas(pWeek));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.Fashionistas>() : null);
+            });
+#endif
         }
 
         #endregion
@@ -358,10 +481,17 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_best_costume.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].ConvertToInData<List<string>>("costume_list") : null);
+            });
+#endif
         }
 
         #endregion
@@ -378,10 +508,18 @@ namespace GameLib
             // Unlike FashionEnterRequest, this takes the user seq from the caller, so it can check
             // users other than the current one.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryJoinedFashion(pUserSeq));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK ? li[0].ConvertToInData<List<NetData.User>>("user") : null, tOK ? li[0].ConvertToInData<int>("fashion") : -1);
+            });
+#endif
         }
 
         #endregion
@@ -394,10 +532,17 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // pRewardNum is sent as given, with no range check on the client.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.ReqGetFashionReward(pRewardNum));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                pCallback?.Invoke(pErCode, pErCode == ErrorCode.CLEAR ? li[0].ConvertToInData<int>("next_vote_no") : -1);
+            });
+#endif
         }
 
         /// <summary>
@@ -408,10 +553,18 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_valid_check.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK && li[0].ConvertToInData<int>("flag") == 1, tOK ? li[0].ConvertToInData<int>("remain_sec") : -1);
+            });
+#endif
         }
 
         #endregion
@@ -426,10 +579,14 @@ namespace GameLib
             // pSeq is passed straight into the status query. The result goes back as a plain
             // ApiResults through OnCompleteResult.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.InqueryGardenStatus(pSeq));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNResultApply(msg, pCallback);
+#endif
         }
 
 
@@ -441,10 +598,18 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_garden_acc_box.ToString()));
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
             });
+#else
+            BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback?.Invoke(pErCode, tOK ? li[0].ConvertToInData<List<NetData.FlowerBox>>("flower_list") : null, tOK ? li[0].ConvertToInData<List<NetData.FlowerBox>>("acc_list") : null);
+            });
+#endif
         }
         #endregion
     }

@@ -20,11 +20,10 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.InqueryGardenFriends("help"));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                // The callback takes no arguments, so the caller reads the results from state that
-                // the apply step has already updated.
-                pCallback();
+                // Block 0 answers the fam list, block 1 the helper list.
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.Friend>>("user_list") : new List<NetData.Friend>(), pErCode == ErrorCode.CLEAR ? pCmdList[1].ConvertToInData<List<NetData.Friend>>("user_list") : new List<NetData.Friend>());
             });
         }
 
@@ -41,9 +40,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -60,9 +59,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_energy.ToString()));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
             });
         }
 
@@ -78,9 +77,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
             });
         }
 
@@ -92,9 +91,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqGardenHelp(pFrSeq, pProdSeq));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -108,9 +107,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.ObtainObj>>("obtain_list") : null);
             });
         }
 
@@ -124,9 +123,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqSetFertilizer(pSeqs.ToArray(), pFert));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -139,9 +138,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_garden_open_garden_list.ToString()));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.OpenGardenInfo>>("open_garden_list") : null);
             });
         }
 
@@ -155,9 +154,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqRemoveItem(pSeq));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -169,9 +168,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -184,9 +183,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -198,9 +197,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqItemChangePosition(pSeq, pItemID, pX, pY));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -210,9 +209,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqAccToBox(pSeq));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -222,9 +221,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqAccToTile(pID, pX, pY));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -234,9 +233,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_garden_time.ToString()));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode);
             });
         }
 
@@ -247,9 +246,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_garden_put_crop_all.ToString()));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -270,9 +269,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.InqueryCoupleGardenStatus(pX, pY));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -287,9 +286,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqCoupleSetFertilizer(pFert, pSeqs.ToArray()));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -299,9 +298,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.ReqGardenHelped(pProductSeq));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.GardenProduct>>("product_list") : new List<NetData.GardenProduct>());
             });
         }
 
@@ -329,9 +328,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_deco_score_my_rank));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<List<NetData.DecoItemProduct>>("product_list") : new List<NetData.DecoItemProduct>(), pErCode == ErrorCode.CLEAR ? pCmdList[1].ConvertToInData<List<string>>("nice_ranks") : new List<string>(), pErCode == ErrorCode.CLEAR ? pCmdList[2].ConvertToInData<NetData.DecoScoreMarkRank>("score_rank") : null);
             });
         }
 
@@ -346,9 +345,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, (pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Deco>("deco") : null) ?? new NetData.Deco());
             });
         }
 
@@ -375,9 +374,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode, (pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Deco>("deco") : null) ?? new NetData.Deco());
             });
         }
 
@@ -393,9 +392,9 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructDeco.InquerySetDecoSpecial(pNice_s));
 
             BeginNCustomApply(msg,
-            delegate ()
+            delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback();
+                pCallback(pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Deco>("deco") : null);
             });
         }
     }

@@ -140,17 +140,5 @@ namespace GameLib
                     pCallback(new TcpResult { errorCode = pErrorCode, cmdList = pCmdList });
             });
         }
-
-        /// <summary>
-        /// For callbacks that read nothing from the reply; they run once its state is stored.
-        /// </summary>
-        private static void BeginNCustomApply(NetMsg.NetMsgReq msgSet, System.Action pCallback)
-        {
-            DoRequestBegin(msgSet, delegate (ErrorCode pErrorCode, List<NetMsg.NetMsgRes.NetMsgResBlock> pCmdList)
-            {
-                if (pCallback != null)
-                    pCallback();
-            });
-        }
     }
 }

@@ -29,6 +29,7 @@ namespace GameLib {
         /// because each assignment overwrites the previous.
         /// </summary>
         private static void OnResultSetCrownUP (TcpResult config, CrownHelper.CrownType pCrown_type,  Action pSuccessCallback, Action pFailCallback) {
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             var z_List = config.GetResultList<ResultTrainer.SetCrownUP> ();
             foreach (var z_Data in z_List) {
                 Datas.Instance().SetCrownUP = z_Data.get_info.GetResultList();
@@ -54,6 +55,12 @@ namespace GameLib {
             // The success callback runs even when the result list was empty; pFailCallback is
             // never invoked here.
             pSuccessCallback ();
+#else
+            // The crown moves to the step the answer gives ("step"); a refused upgrade goes to pFailCallback.
+            if (config.errorCode == ErrorCode.CLEAR)
+                user[pCrown_type] = config.cmdList[0].ConvertToInData<int> ("step");
+            (config.errorCode == ErrorCode.CLEAR ? pSuccessCallback : pFailCallback) ();
+#endif
         }
 
         /* -------------------------------------------------------------------------------
@@ -71,10 +78,14 @@ namespace GameLib {
         /// </summary>
         private static void OnResultSetDecoScoreMark (TcpResult config, OnResultSetScoreMarkItem pCallback) {
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             var z_List = config.GetResultList<ResultDeco.SetScoreMark> ();
             foreach (var z_Data in z_List) {
                 pCallback (z_Data.deco);
             }
+#else
+            pCallback (config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].ConvertToInData<Deco> ("deco") : null);
+#endif
         }
     }
 }

@@ -19,7 +19,7 @@ namespace GameLib
             // Currency is refreshed after the nickname change, so any charge it made appears in
             // the returned totals.
             z_Msg.cmd_list.Add(new ReqStructUser.Monetary(true, true, true, true, true));
-            BeginNCustomApply(z_Msg, config => OnResultUpdateCoupleNickName(config, pCallback));
+            BeginNCustomApply(z_Msg, config => pCallback(config.errorCode));
         }
 
 		/* -----------------------------------------------------------------------------------
@@ -31,7 +31,7 @@ namespace GameLib
             // pGroupID is not sent; the command asks for the statuses of all couple missions.
             var z_Msg = GetMsgHolder(true);
             z_Msg.cmd_list.Add(new Command(CMD.get_couple_mission_statuses));
-            BeginNCustomApply(z_Msg, config => OnResultCoupleMissionAllStatus(config, pCallback));
+            BeginNCustomApply(z_Msg, config => pCallback(config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].Convert<CoupleMissionStatus>() : null));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -45,6 +45,7 @@ namespace GameLib
 			z_Msg.cmd_list.Add (new Command (CMD.get_user_coupons));
 			z_Msg.cmd_list.Add (new Command (CMD.get_couple_mission_statuses));
 
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
             // Wraps the caller's callback to record analytics for each reward result before
             // handing over the whole response.
             OnInvalidCheckCompleteList tempCallcack = (config) =>
@@ -69,6 +70,15 @@ namespace GameLib
                 // came back.
                 pCallback(config);
             };
+#else
+            // Block 0 answers the claim, block 2 the refreshed statuses; the coupons (block 1)
+            // are stored already.
+            OnInvalidCheckCompleteList tempCallcack = (pErCode, pCmdList) =>
+            {
+                bool tOK = pErCode == ErrorCode.CLEAR;
+                pCallback(pErCode, tOK ? pCmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : null, tOK ? pCmdList[2].Convert<CoupleMissionStatus>() : null);
+            };
+#endif
 
 			BeginNCustomApply (z_Msg, tempCallcack);
 		}
@@ -83,7 +93,7 @@ namespace GameLib
 			// claim in the same batch.
 			z_Msg.cmd_list.Add (new Command (CMD.get_user_coupons));
 			z_Msg.cmd_list.Add (new Command (CMD.get_couple_mission_statuses));
-			BeginNCustomApply (z_Msg, config => OnResultCoupleMissionGetClearReward(config, pCallback));
+			BeginNCustomApply (z_Msg, config => pCallback(config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].ConvertToInData<List<ObtainObj>>("obtain_list") : null, config.errorCode == ErrorCode.CLEAR ? config.cmdList[2].Convert<CoupleMissionStatus>() : null));
 		}
 
 		/* -----------------------------------------------------------------------------------
@@ -94,7 +104,7 @@ namespace GameLib
 		{
 			var z_Msg = GetMsgHolder(true);
 			z_Msg.cmd_list.Add(new ReqStructCoupleMission.CoupleStorage(pStorageType, pCurPage));
-			BeginNCustomApply(z_Msg, config => OnResultCoupleStorage(config, pCallback));
+			BeginNCustomApply(z_Msg, config => pCallback(config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].ConvertToInData<List<CoupleStorageData>>("inven_list") : null));
 		}
 
 		/* =======================================================================================
@@ -106,7 +116,7 @@ namespace GameLib
             var z_Msg = GetMsgHolder (true);
             z_Msg.cmd_list.Add (new ReqStructCoupleMission.CoupleItemSell (pItem_id, pAmount));
 
-            BeginNCustomApply (z_Msg, config => OnResultSellCoupleItem (config, pCallback));
+            BeginNCustomApply (z_Msg, config => pCallback(config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].Convert<SellCoupleItemInfo>() : null));
         }
 
 		/* =======================================================================================
@@ -120,7 +130,7 @@ namespace GameLib
 			// refreshes currency in this batch.
 			z_Msg.cmd_list.Add (new ReqStructCoupleMission.CoupleItemUpgrade (pItem_id, pMonetary, pPrice, pAmount));
 
-			BeginNCustomApply(z_Msg, config => OnResultUpgradeCoupleItem(config, pCallback));
+			BeginNCustomApply(z_Msg, config => pCallback(config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].Convert<UpgradeCoupleItemInfo>() : null));
 		}
 	}
 }

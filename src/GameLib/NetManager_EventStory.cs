@@ -23,7 +23,7 @@ namespace GameLib {
         private static void OnResultEventStoryRecordInfo (TcpResult config, OnResultEventStoryRecord pCallback) {
             var z_List = config.GetResultList<NetData.EventStoryRecord> ();
             foreach (var z_Data in z_List) {
-                pCallback (z_Data);
+                pCallback (config.errorCode, z_Data);
                 return;
             }
         }
@@ -42,9 +42,9 @@ namespace GameLib {
         /// the list is empty.
         /// </summary>
         private static void OnResultEventStoryFriendList (TcpResult config, OnResultEventStoryRecommandList pCallback) {
-            var z_List = config.GetResultList<ResultEventStory.EventStoryFriends> ();
+            var z_List = config.GetResultList<EventStoryCooldown> ();
             foreach (var z_Data in z_List) {
-                pCallback (z_Data);
+                pCallback (config.errorCode, config.cmdList[0].ConvertToInData<System.Collections.Generic.List<EstoryFriend>> ("friend_list"), z_Data);
                 return;
             }
         }
@@ -67,7 +67,7 @@ namespace GameLib {
         private static void OnResultEventStoryReadyStatus (TcpResult config, OnResultEventStoryReady pCallback) {
             var z_List = config.GetResultList<NetData.EventStoryReady> ();
             foreach (var z_Data in z_List) {
-                pCallback (z_Data);
+                pCallback (config.errorCode, z_Data);
                 return;
             }
         }
@@ -95,7 +95,7 @@ namespace GameLib {
         private static void OnResultEventStoryFinish (TcpResult config, OnResultEventStoryDone pCallback) {
             var z_List = config.GetResultList<NetData.EventStoryDone> ();
             foreach (var z_Data in z_List) {
-                pCallback (z_Data);
+                pCallback (config.errorCode, z_Data);
                 return;
             }
         }
@@ -122,7 +122,7 @@ namespace GameLib {
             // Follows the paid cooldown reset with a currency refresh so the spent pCost shows in
             // the totals returned.
             z_Msg.cmd_list.Add (new ReqStructUser.Monetary (true, true, true, true, true));
-            BeginNCustomApply (z_Msg, config => OnResultEventStoryHelperCooldownReset (config, pCallback));
+            BeginNCustomApply (z_Msg, config => pCallback (config.errorCode));
         }
 
         /* -------------------------------------------------------------------------------
@@ -135,7 +135,7 @@ namespace GameLib {
             // Queues the currency refresh after the purchase so the balances returned already
             // include the deduction.
             z_Msg.cmd_list.Add (new ReqStructUser.Monetary (true, true, true, true, true));
-            BeginNCustomApply (z_Msg, config => OnResultEventStoryStorePurchase (config, pCallback));
+            BeginNCustomApply (z_Msg, config => pCallback (config.errorCode));
         }
 
         /* -------------------------------------------------------------------------------
@@ -150,14 +150,11 @@ namespace GameLib {
         }
 
         /// <summary>
-        /// Passes on only the first store list; an empty response leaves pCallback uncalled.
+        /// Passes on the store list ("prod_list") of the answer; a failed request leaves pCallback uncalled.
         /// </summary>
         private static void OnResultEventStoryStoreProduct (TcpResult config, OnResultEventStoryStore pCallback) {
-            var z_List = config.GetResultList<ResultEventStory.EventStoryStoreList> ();
-            foreach (var z_Data in z_List) {
-                pCallback (z_Data);
-                return;
-            }
+            if (config.errorCode == ErrorCode.CLEAR)
+                pCallback (config.errorCode, config.cmdList[0].ConvertToInData<System.Collections.Generic.List<EventStoryStoreProduct>> ("prod_list"));
         }
     }
 }

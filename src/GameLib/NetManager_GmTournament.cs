@@ -34,7 +34,16 @@ namespace GameLib
                 z_Msg.cmd_list.Add(new ReqStructUserTournament.ReqUserTournamentEnter(tourn_num, DynamicEnvironment.UserTournamentPassword));
                 z_Msg.cmd_list.Add(new ReqStructUserTournament.ReqUserTournamentRankList(tourn_num, pPage));
             }
-			BeginNCustomApply (z_Msg, config => OnResultTournamentEnter (config, pCallback));
+			BeginNCustomApply (z_Msg, config =>
+            {
+                // Block 0 answers the status (or the enter), block 1 the rank page; both are kept for the screen.
+                if (config.errorCode == ErrorCode.CLEAR)
+                {
+                    TournamentInfo = config.cmdList[0].Convert<TournamentInfo> ();
+                    TournamentRank = config.cmdList[1].Convert<TournamentRank> ();
+                }
+                pCallback (config.errorCode);
+            });
 		}
 
         // ==============================================================================
@@ -53,7 +62,7 @@ namespace GameLib
                 // User tournaments need the stored id here; GM tournaments send only the page.
                 z_Msg.cmd_list.Add(new ReqStructUserTournament.ReqUserTournamentRankList(DynamicEnvironment.UserTournamentId, pPage));
             }
-            BeginNCustomApply(z_Msg, config => OnResultTournamentRankList (config, pCallback));
+            BeginNCustomApply(z_Msg, config => pCallback (config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].Convert<TournamentRank> () : null));
         }
 
 
@@ -74,7 +83,7 @@ namespace GameLib
 				// DynamicEnvironment.UserTournamentId.
 				z_Msg.cmd_list.Add (new ReqStructUserTournament.ReqGetUserTournamentReward (DynamicEnvironment.UserTournamentId));
             }
-			BeginNCustomApply (z_Msg, config => OnResultGetTournamentReward (config, pCallback));
+			BeginNCustomApply (z_Msg, config => pCallback (config.errorCode));
 
 		}
 
@@ -103,7 +112,7 @@ namespace GameLib
                 z_Msg.cmd_list.Add(new ReqStructUserTournament.ReqUserTournamentRankList(tourn_num, 1));
             }
 
-            BeginNCustomApply (z_Msg, config => OnResultTournamentJoin (config, pCallback));
+            BeginNCustomApply (z_Msg, config => pCallback (config.errorCode, config.errorCode == ErrorCode.CLEAR ? config.cmdList[0].ConvertToInData<int> ("order_num") : 0, config.errorCode == ErrorCode.CLEAR ? config.cmdList[1].Convert<TournamentInfo> () : null, config.errorCode == ErrorCode.CLEAR ? config.cmdList[2].Convert<TournamentRank> () : null));
         }
 
 	}

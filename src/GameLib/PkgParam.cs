@@ -19,6 +19,11 @@ namespace GameLib
 			public int episode;
 			public int stage;
 			public UIHelper.Scenario mode;
+
+			public ObjecticeStage(int pEpisode, int pStage, UIHelper.Scenario pMode)
+			{
+				episode = pEpisode; stage = pStage; mode = pMode;
+			}
 		}
 
 		/// <summary>
@@ -96,6 +101,11 @@ namespace GameLib
 			public string rewardType;
 			public string rewardID;
 			public int rewardQty;
+
+			public Obtain(string pType, string pID, int pQty)
+			{
+				rewardType = pType; rewardID = pID; rewardQty = pQty;
+			}
 		}
 
 		public string mission_id;
@@ -159,6 +169,11 @@ namespace GameLib
 			public string obtainID;
 			public int revalue;
 			public int storeLv;
+
+			public Obtain(string pType, string pID, int pRevalue)
+			{
+				obtainType = pType; obtainID = pID; revalue = pRevalue;
+			}
 		}
 
 		public int store_lv;
@@ -266,6 +281,19 @@ namespace GameLib
 		public int view;
 		public int lvl;
 		public int grade;
+
+		public VipTicketShopParam() {}
+
+		public VipTicketShopParam(VipTicketShopParam pParam) {
+			item_id = pParam.item_id;
+			revalue_type = pParam.revalue_type;
+			shop_type = pParam.shop_type;
+			item_revalue = pParam.item_revalue;
+			revalue = pParam.revalue;
+			view = pParam.view;
+			lvl = pParam.lvl;
+			grade = pParam.grade;
+		}
 	}
 
 	[Serializable]
@@ -574,6 +602,11 @@ namespace GameLib
 			public string rewardType;
 			public string rewardID;
 			public int rewardQty;
+
+			public Obtain(string pType, string pID, int pQty)
+			{
+				rewardType = pType; rewardID = pID; rewardQty = pQty;
+			}
 		}
 
 		public string pakege_id;

@@ -207,7 +207,7 @@ public class RewardBase : MonoBehaviour
 	/// </summary>
 	public void UpdateReward(AttendParam pParam, System.Action pOpenCallback, System.Action pObtatainCallback)
 	{
-		this.UpdateReward(pParam.reward_type, pParam.reward_id, pParam.reward_qty, isBigSpr: true, eboxChildPopup: true, textType: RewardHelper.TEXT_TYPE.ATTEND, pOpenCallback, pObtatainCallback);
+		this.UpdateReward(pParam.reward_type, pParam.reward_id, pParam.reward_qty, isBigSpr: true, eboxChildPopup: true, textType: RewardHelper.TEXT_TYPE.ATTEND, pOpenCallback: pOpenCallback, pObtatainCallback: pObtatainCallback);
 	}
 
 	public void UpdateReward(NetData.DateStoreProduct pProduct)
@@ -257,5 +257,14 @@ namespace GameLib
 		public string strRewardName;
 		public Sprite sprRewardItem;
 		public Sprite sprRewardBgFront;
+
+		public RewardCostumeData() {}
+
+		public RewardCostumeData(Sprite pRewardItem, Sprite pRewardBgFront, string pRewardName)
+		{
+			sprRewardItem = pRewardItem;
+			sprRewardBgFront = pRewardBgFront;
+			strRewardName = pRewardName;
+		}
 	}
 }

@@ -111,7 +111,7 @@ namespace GameLib
 			case UIHelper.ObtainType.gem:
 			case UIHelper.ObtainType.box:
 			{
-				UIHelper.ICO iCO = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.secretCube : UIHelper.ICO.point);
+				UIHelper.ICO iCO = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.ticket : UIHelper.ICO.point);
 				text = UIHelper.GetIconPath(iCO, rewardID);
 				rewardData.sprRewardItem = ResourceManager.LoadSpriteICO(text);
 				rewardData.strRewardName = NetTable.GetObjTxtTitle(UIHelper.GetObjectKeyWithUnderLine(iCO.ToString(), rewardID));
@@ -123,7 +123,7 @@ namespace GameLib
 				// Throws when the id is not a whole number. The costume is picked by the current
 				// user's sex, so the same set id can show different icons per user.
 				int setID = int.Parse(rewardID);
-				AvatarCostumeParam setCostumeData = NetTable.GetAvatarCostumeParamSetIDAndGenderAndNotEqualsRevalue(setID, NetManager.user.sex);
+				AvatarCostumeParam setCostumeData = NetTable.GetAvatarCostumeParamSetIDAndGenderAndNotEqualsRevalue(setID, NetManager.user.sex, 0);
 				// With no matching costume the slot keeps the fallback sprite and an empty name.
 				if (setCostumeData != null)
 				{
@@ -276,7 +276,7 @@ namespace GameLib
 			case UIHelper.ObtainType.gem:
 			case UIHelper.ObtainType.box:
 			{
-				UIHelper.ICO type2 = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.secretCube : UIHelper.ICO.point);
+				UIHelper.ICO type2 = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.ticket : UIHelper.ICO.point);
 				string iconPath = UIHelper.GetIconPath(type2, rewardID);
 				result = ResourceManager.LoadSpriteICO(iconPath);
 				break;
@@ -287,7 +287,7 @@ namespace GameLib
 			case UIHelper.ObtainType.set:
 			{
 				int setID = int.Parse(rewardID);
-				AvatarCostumeParam setCostumeData = NetTable.GetAvatarCostumeParamSetIDAndGenderAndNotEqualsRevalue(setID, NetManager.user.sex);
+				AvatarCostumeParam setCostumeData = NetTable.GetAvatarCostumeParamSetIDAndGenderAndNotEqualsRevalue(setID, NetManager.user.sex, 0);
 				result = ResourceManager.LoadSpriteICO(setCostumeData.iconPath);
 				break;
 			}

@@ -5,12 +5,12 @@ namespace GameLib
 	/// </summary>
 	public class SCORE_INFO
 	{
-		public ShieldInt score	= 0; // 최종 스코어
-		public ShieldInt xPefect= 0; // Exellent 퍼팩트 비율
-		public ShieldInt Perfect= 0;
-		public ShieldInt Great	= 0;
-		public ShieldInt Cool	= 0;
-		public ShieldInt Bad	= 0;
-		public ShieldInt Miss	= 0;
+		public ShieldInt score	= new ShieldInt(); // 최종 스코어
+		public ShieldInt xPefect= new ShieldInt(); // Exellent 퍼팩트 비율
+		public ShieldInt Perfect= new ShieldInt();
+		public ShieldInt Great	= new ShieldInt();
+		public ShieldInt Cool	= new ShieldInt();
+		public ShieldInt Bad	= new ShieldInt();
+		public ShieldInt Miss	= new ShieldInt();
 	}
 }

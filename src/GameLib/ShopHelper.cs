@@ -472,10 +472,10 @@ namespace GameLib
             {
                 isDnPrice = false;
 
-                // Decoration pricing covers every part whose enum value lies from g through q
-                // inclusive. Changing the order of PartsCostume changes which parts fall in this
+                // Decoration pricing covers every part whose enum value lies from g through the
+                // last part, g. Changing the order of PartsCostume changes which parts fall in this
                 // range. It also switches the cap from MAX_SALE_RATE to MAX_DECO_RATE.
-                isDfPrice = ((int)pParts >= (int)UIHelper.PartsCostume.g && (int)pParts <= (int)UIHelper.PartsCostume.q);
+                isDfPrice = ((int)pParts >= (int)UIHelper.PartsCostume.g && (int)pParts <= (int)UIHelper.PartsCostume.g);
 
                 int revalueAtRate = result;
                 int saleRate = 0;
@@ -868,6 +868,23 @@ namespace GameLib
             return result;
         }
 
+        /// <summary>
+        /// The UI text key of the notice shown before buying or using an item, and the size of its
+        /// alert box; an item with no notice gives an empty key.
+        /// </summary>
+        public static string GetItemNoticeKey(string pItemID, out Vector2 pAlertSize)
+        {
+            pAlertSize = new Vector2(700f, 400f);
+            ItemNoticeType type = GetItemNoticeType(pItemID);
+            switch(type)
+            {
+                case ItemNoticeType.NONE:           return string.Empty;
+                case ItemNoticeType.GRADE_ON_OFF:   return "item_grade_onoff";
+                case ItemNoticeType.RING_TIX:       return "ring_shield_usenotice";
+            }
+            return string.Format("item_notice_{0}", type.ToString().ToLower());
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Color GetShopItemColor(bool isHot, bool isNew)
         {
@@ -1072,6 +1089,33 @@ namespace GameLib
             public DateTime             pivotTime;   //! 뽑기 쿨타임 기준 시간
 
             /// <summary>
+            /// A draw: its id is the gacha text key for type and count, e.g. "gacha_rb_10".
+            /// </summary>
+            public ItemShopParam(UIHelper.Money pRevalueType, GachaType pGachaType, int pCount, int pRevalue, CoolTimeGacha.Cool pCoolTimeData, DateTime pPivotTime)
+            {
+                revalueType = pRevalueType;
+                itemID = string.Format(GACHA_PREFIX_KEY, pGachaType.ToString(), pCount);
+                itemType = ItemType.Gacha;
+                gachaType = pGachaType;
+                count = pCount;
+                revalue = pRevalue;
+                coolTimeData = pCoolTimeData;
+                pivotTime = pPivotTime;
+            }
+
+            public ItemShopParam(string pItemID, string pThumb, int pItemType, UIHelper.Money pRevalueType, int pRevalue, int pView, int pLvl, int pGrade)
+            {
+                itemID = pItemID;
+                thumb = pThumb;
+                itemType = (ItemType)pItemType;
+                revalueType = pRevalueType;
+                revalue = pRevalue;
+                view = pView;
+                lvl = pLvl;
+                grade = pGrade;
+            }
+
+            /// <summary>
             /// Maps the gacha type to the ticket it consumes. Every type other than rb1 and rb2
             /// uses tg.
             /// </summary>
@@ -1104,6 +1148,46 @@ namespace GameLib
             public int sale_sw;
             public int sale_sm;
             public int sale_si;
+
+            public CostumeShopParam(BaseCostumeParam pParam) : this(pParam, false) {}
+
+            /// <summary>
+            /// Copies the table row. Pets, DJ boxes, emoticons and motions keep their kind in parts;
+            /// a set piece keeps its own slot. pUpdateSaleInfo also reads the badge and sale rates.
+            /// </summary>
+            public CostumeShopParam(BaseCostumeParam pParam, bool pUpdateSaleInfo)
+            {
+                loadFolder = pParam.loadFolder;
+                view = pParam.view;
+                thumbs = pParam.thumbs;
+                set_motion_id = pParam.set_motion_id;
+                revalue_type = pParam.revalue_type;
+                revalue = pParam.revalue;
+                parts = pParam.isSet ? pParam.parts : pParam.convertParts;
+
+                itemID = pParam.ID;
+                itemType = pParam.GetCostumeType();
+                viewType = (ViewType)pParam.view;
+                AvatarCostumeParam costume = pParam as AvatarCostumeParam;
+                if (costume != null)
+                {
+                    gender = costume.gender;
+                    set_id = costume.set_id;
+                    grade = costume.grade;
+                }
+
+                if (pUpdateSaleInfo)
+                    UpdateBadgeAndSaleInfo();
+            }
+
+            /// <summary>
+            /// The item sold at another price, e.g. a family-shop item priced in family coins.
+            /// </summary>
+            public CostumeShopParam(BaseCostumeParam pParam, int pRevalue, string pRevalueType) : this(pParam, false)
+            {
+                revalue = pRevalue;
+                revalue_type = pRevalueType;
+            }
 
             [System.Runtime.CompilerServices.MethodImpl ( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             public T GetNetTable < T > () where T : class

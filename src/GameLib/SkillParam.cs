@@ -82,6 +82,15 @@ namespace GameLib
         //#TwistedWheel 뮤직스테이션.
         //#TwistedWheel Music station.
         protected MusicStation musicStation;
+
+        public InGameSkillParent(SkillParam pParam, MusicStation pMusicStation)
+        {
+            skill_id = pParam.skill_id;
+            efficacy_1 = pParam.efficacy_1;
+            effect_number = pParam.effect_number;
+            efficacy_2 = pParam.efficacy_2;
+            musicStation = pMusicStation;
+        }
     }
     /// <summary>
     /// 게임 플레이중에만 호출되는 기능들
@@ -159,12 +168,12 @@ namespace GameLib
 
             //#TwistedWheel 즉발형 [Good 만큼 내려줌]
             //#TwistedWheel Instant type [get down as much as Good]
-            if (sub_efficacy == MUSICSTATION_TOUCH_TEMPO_JUDGE.untype && pSubType == efficacy_1)
+            if (sub_efficacy == MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE && pSubType == efficacy_1)
                 return efficacy_2;
 
             //#TwistedWheel 오토 기능이 있는지 체크해서 그것을 돌려줌.
             //#TwistedWheel Check if there is an auto function and return it.
-            if (pParam.Length == 0 || sub_efficacy == MUSICSTATION_TOUCH_TEMPO_JUDGE.untype)
+            if (pParam.Length == 0 || sub_efficacy == MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE)
                 return null;
             {
                 // Needs at least two params: the current count and the threshold. A single param

@@ -1347,6 +1347,7 @@ namespace GameLib
 		public enum PartsCostume : int
 		{
 			none = -1,
+			s = -2,	// set: the part a whole set is shown as (BaseCostumeParam.convertParts)
 			w,	//Setting
 			x,	//update
 			y,	//no display

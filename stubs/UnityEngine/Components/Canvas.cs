@@ -34,6 +34,8 @@ namespace UnityEngine
 
         public void Play(string stateName) { CurrentState = stateName; }
 
+        public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; }
+
         public void SetTrigger(string name) { triggers.Add(name); }
     }
 }

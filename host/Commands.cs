@@ -29,7 +29,7 @@ public static class Commands
     public static void Tap(string path)
     {
         GameObject go = Find(path);
-        if (go == null || (go.GetComponent<Button>() == null && go.GetComponent<Toggle>() == null))
+        if (go == null || (!Has<Button>(go) && !Has<Toggle>(go)))
         {
             Console.Error.WriteLine("no button or toggle at " + path);
             return;
@@ -40,7 +40,7 @@ public static class Commands
     public static void Type(string path, string text)
     {
         GameObject go = Find(path);
-        InputField field = go == null ? null : go.GetComponent<InputField>();
+        InputField field = go == null || !Has<InputField>(go) ? null : go.GetComponent<InputField>();
         if (field == null) { Console.Error.WriteLine("no input field at " + path); return; }
         field.text = text;
         field.onEndEdit.Invoke(text);
@@ -51,9 +51,9 @@ public static class Commands
         var sb = new StringBuilder();
         foreach (Transform t in Active().OrderBy(PathOf, StringComparer.Ordinal))
         {
-            Text text = t.GetComponent<Text>();
+            Text text = Has<Text>(t.gameObject) ? t.GetComponent<Text>() : null;
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(PathOf(t)).Append(": ").AppendLine(text.text.Replace('\n', ' '));
-            else if (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null) sb.Append(PathOf(t)).AppendLine(" [button]");
+            else if (Has<Button>(t.gameObject) || Has<Toggle>(t.gameObject)) sb.Append(PathOf(t)).AppendLine(" [button]");
         }
         return sb.ToString();
     }
@@ -67,6 +67,12 @@ public static class Commands
             if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
         }
         return null;
+    }
+
+    // Asks without adding: the engine stand-in gives a blank object any component it is asked for.
+    private static bool Has<T>(GameObject go) where T : Component
+    {
+        return go.GetComponents<T>().Length > 0;
     }
 
     private static Transform[] Active()

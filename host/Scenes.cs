@@ -40,13 +40,13 @@ public static class Scenes
 
         Root<UISceneController>("UISceneController", ui =>
         {
-            ui.gameObject.AddComponent<ChatRefer>();
-            ui.gameObject.AddComponent<ChatUINetController>();
-            ui.compSynScene = null;
+            ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
+            ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
+            Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
+            EngineHost.KeepNull(ui, "compSynScene");
         });
-        Root<NetUDPController>("NetUDPController", null);
+        Root<NetUDPController>("NetUDPController", udp => EngineHost.KeepNull(udp, "chatHandler", "subHandler"));
         Root<NPluginController>("NPluginController", NativeDevice.Attach);
-        Root<FontManager>("FontManager", f => f.fontsDummy = new[] { new Font(), new Font(), new Font() });
     }
 
     // 01.Intro: IntroMain with its pages.

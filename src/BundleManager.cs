@@ -64,9 +64,9 @@ public class BundleManager : SingletonWithMono<BundleManager>
   List<DownloadBundleInfo> needRequestUpdateFromServerBundle;
 
   // Bundle을 다운 로드 완료 후 List에 추가
-  Dictionary<string, AssetBundle> loadedBundles = null;
+  Dictionary<string, AssetBundle> loadedBundles = new Dictionary<string, AssetBundle>();
   // Audio만 따로 들고갈 list
-  Dictionary<string, AssetBundle> loadedAudioBundles = null;
+  Dictionary<string, AssetBundle> loadedAudioBundles = new Dictionary<string, AssetBundle>();
 
   // Hash값 가격 Local에서 확인
   // Hash값 가격을 서버에서 받아옴.

@@ -10,10 +10,10 @@ using GameLib;
 public class SoundManager : SingletonWithMono<SoundManager>
 {
     public BgmComp bgmComponent;            // BgmComponent
-    ObjectPool<SoundPlayer> soundPool;      // AudioSource Pool
+    ObjectPool<SoundPlayer> soundPool = new ObjectPool<SoundPlayer>();      // AudioSource Pool
     Dictionary<SfxName, AudioClip> sfxSoundDic  // 효과음 AudioClip Dic
         = new Dictionary<SfxName, AudioClip>();
-    List<SoundPlayer> nowPlayList;          // soundPoolList;
+    List<SoundPlayer> nowPlayList = new List<SoundPlayer>();          // soundPoolList;
 
     float fSfxVolume;                       // 효과음 재생음량
     bool isLoadComplete;

@@ -113,7 +113,7 @@ public class UISceneController : UIBaseState
 
     private Scene prevScene;
 
-    private Dictionary<String, UIBaseState[]> _includePages;
+    private Dictionary<String, UIBaseState[]> _includePages = new Dictionary<String, UIBaseState[]>();
     private OnChangePageInSameScene _onChangePageCallback = null; //같은 씬일때 페이지가 바뀌었다는 알림을 받기위한 call back . 현재는 메인씬에서 사용중입니다.
     private bool _isAllowMoveBack = false; //물리키의 Back 버튼을 동작하게 할건지 여부
 

@@ -73,7 +73,7 @@ public class WebNet : IEnumerable
         var BestHTTP_IEnumerator = GetEnumerator();
         while (BestHTTP_IEnumerator.MoveNext())
         {
-            var next = (WebNet)BestHTTP_IEnumerator.Current;
+            var next = BestHTTP_IEnumerator.Current as WebNet;
             yield return WaitSecond.EndOfFrame;
         }
         isDone = true;

@@ -417,6 +417,12 @@ namespace GameLib
 
         IEnumerator CheckBundle()
         {
+            // The checksum list and the stored hashes come first: the size check below reads them.
+            if (SingletonWithMono<BundleManager>.Instance.isLoadBundleHash() == false)
+            {
+                UISceneController.Instance.CurPageSendMessage<IntroConnecter>("SetTextMent");
+                yield return StartCoroutine(SingletonWithMono<BundleManager>.Instance.Ready());
+            }
             if (SingletonWithMono<BundleManager>.Instance.IsNeedUpdateBundle())
             {
                 double one_mb = Math.Pow(1024, 2);
@@ -430,8 +436,8 @@ namespace GameLib
                 bool isContain = popupMsg.Contains("{0}");
                 string resultPopupMsg = isContain == true ? string.Format(popupMsg, mbSize / one_mb + (totalSize % one_mb > 0 ? 1 : 0)) : popupMsg;
                 ShowMsg(resultPopupMsg, AlertBox.AlertType.SELECTABLE, () => {
-                    UISceneController.Instance.CurPageSendMessage<IntroBundleBase>("SetBundleDownload");
                     UISceneController.Instance.ChangePage(UISceneController.Page.DOWN_BUNDLE);
+                    UISceneController.Instance.CurPageSendMessage<IntroBundleBase>("SetBundleDownload");
                     FirebaseLogEvnet.Instance.FirebaseLogEvent("BUNDLE_DOWNLOAD_START");
                 }, Application.Quit);
                 // When a download is needed, this stops here and the bundle page takes over the
@@ -439,11 +445,6 @@ namespace GameLib
                 yield break;
             }
             yield return StartCoroutine(SingletonWithMono<BundleManager>.Instance.BeginUpdateFromServer(null, null));
-            if (SingletonWithMono<BundleManager>.Instance.isLoadBundleHash() == true)
-            {
-                UISceneController.Instance.CurPageSendMessage<IntroConnecter>("SetTextMent");
-                yield return StartCoroutine(SingletonWithMono<BundleManager>.Instance.Ready());
-            }
             UISceneController.Instance.ChangePage(UISceneController.Page.EXTERN_CHECK);
         }
 

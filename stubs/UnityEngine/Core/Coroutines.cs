@@ -171,7 +171,8 @@ namespace UnityEngine
                     var co = y as Coroutine;
                     if (co != null)
                     {
-                        if (co.m_Finished) continue;
+                        // A coroutine that already ended is waited on for one frame, as the engine does.
+                        if (co.m_Finished) { c.m_Wait = Wait.Frame; break; }
                         c.m_Wait = Wait.Routine; c.m_WaitObj = co; co.m_Waiters.Add(c);
                         break;
                     }

@@ -2,6 +2,7 @@
 // The host sets the folders, registers scenes, loads the first one with SceneManager.LoadScene and
 // calls Step once per frame until QuitRequested.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -36,6 +37,14 @@ namespace UnityEngine
         // build makes the scene's root objects (new GameObject, AddComponent, ...). Awake and OnEnable run
         // after it returns, when the scene counts as loaded. The registration order gives buildIndex.
         public static void RegisterScene(string name, Action build) { SceneRegistry.Register(name, build); }
+
+        // Serialized fields of a component that its scene leaves empty: the blank filling skips them.
+        public static void KeepNull(Component component, params string[] fields)
+        {
+            HashSet<string> set;
+            if (!FieldFiller.s_KeepNull.TryGetValue(component, out set)) FieldFiller.s_KeepNull[component] = set = new HashSet<string>();
+            set.UnionWith(fields);
+        }
 
         // Hooks: BeforeFrame runs after Time has advanced, before any script; AfterFrame after the frame.
         public static event Action BeforeFrame, AfterFrame;

@@ -106,9 +106,12 @@ namespace UnityEngine
             s_Building = sd;
             if (mode == LoadSceneMode.Single)
                 foreach (var old in s_Loaded.ToArray()) Unload(old);
+            FieldFiller.s_DeferDepth++;
             try { s_Builders[name]?.Invoke(); }
             catch (Exception e) { Lifecycle.LogException(e); }
+            finally { FieldFiller.s_DeferDepth--; }
             s_Building = previous;
+            if (FieldFiller.s_DeferDepth == 0) FieldFiller.FillDeferred();
             sd.isLoaded = true;
             s_Loaded.Add(sd);
             if (mode == LoadSceneMode.Single || s_Active == null || !s_Active.isLoaded) s_Active = sd;

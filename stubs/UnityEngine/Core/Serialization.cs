@@ -98,8 +98,21 @@ namespace UnityEngine
         const int MaxDepth = 3;
         [ThreadStatic] static int s_Depth;
 
+        // While a scene is being built its objects get their fields from the builder first, as a
+        // scene file would give them; what is still null is filled once the build returns.
+        internal static int s_DeferDepth;
+        static readonly List<MonoBehaviour> s_Deferred = new List<MonoBehaviour>();
+
+        internal static void FillDeferred()
+        {
+            var pending = s_Deferred.ToArray();
+            s_Deferred.Clear();
+            foreach (var mb in pending) if (!mb.m_Destroyed) FillComponent(mb);
+        }
+
         internal static void FillComponent(MonoBehaviour mb)
         {
+            if (s_DeferDepth > 0) { s_Deferred.Add(mb); return; }
             var t = mb.GetType();
             if (SerialRules.IsEngineType(t)) return;
             s_Depth++;
@@ -115,11 +128,16 @@ namespace UnityEngine
             catch (Exception e) { Lifecycle.LogException(e); }
         }
 
+        // Fields a scene leaves empty on purpose (EngineHost.KeepNull).
+        internal static readonly Dictionary<object, HashSet<string>> s_KeepNull = new Dictionary<object, HashSet<string>>(new Cloner.RefEqComparer());
+
         static void Fill(object target, Type type, GameObject owner, HashSet<Type> open)
         {
+            HashSet<string> keep;
+            s_KeepNull.TryGetValue(target, out keep);
             foreach (var f in SerialRules.GameFields(type))
             {
-                if (f.FieldType.IsValueType || f.GetValue(target) != null) continue;
+                if (f.FieldType.IsValueType || f.GetValue(target) != null || (keep != null && keep.Contains(f.Name))) continue;
                 var v = Blank(f.FieldType, f.Name, owner, open);
                 if (v != null) f.SetValue(target, v);
                 if (owner != null && owner.m_Destroyed) return;
@@ -134,6 +152,11 @@ namespace UnityEngine
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
                 if (owner == null || s_Depth > MaxDepth || ft.IsAbstract || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
+                // A reference to a component that an ancestor carries (a window's controller) points there.
+                if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft))
+                    for (Transform t = owner.m_Transform; t != null; t = t.m_Parent)
+                        foreach (var c in t.m_GameObject.m_Components)
+                            if (ft.IsInstanceOfType(c)) return c;
                 var child = GameObject.MakeChild(name, owner.m_Transform, true);
                 if (ft == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(ft) || ft == typeof(Component)) return child.m_Transform;
@@ -152,6 +175,12 @@ namespace UnityEngine
 
     internal static class Cloner
     {
+        internal sealed class RefEqComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object a, object b) { return ReferenceEquals(a, b); }
+            public int GetHashCode(object o) { return RuntimeHelpers.GetHashCode(o); }
+        }
+
         sealed class RefEq : IEqualityComparer<object>
         {
             public new bool Equals(object a, object b) { return ReferenceEquals(a, b); }

@@ -44,6 +44,8 @@ public static class Scenes
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene");
+            ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");
+            ui.compLoader.loaderObj = Objects(ui.compLoader.transform, false, "TCP", "UDP", "COMPUTE", "COMPUTE_BLACK");
         });
         Root<NetUDPController>("NetUDPController", udp => EngineHost.KeepNull(udp, "chatHandler", "subHandler"));
         Root<NPluginController>("NPluginController", NativeDevice.Attach);
@@ -59,7 +61,11 @@ public static class Scenes
             AddPage<IntroGameServer>(main, Page.SERVER_SELECT),
             AddPage<IntroReciveUserData>(main, Page.RECIVE_USERDATA),
             AddPage<IntroLogin>(main, Page.LOGIN),
-            AddPage<IntroMakeCharacter>(main, Page.MAKE_CHARACTER),
+            AddPage<IntroMakeCharacter>(main, Page.MAKE_CHARACTER, make =>
+            {
+                make.btnSexTypes = new[] { Child<Button>(make.transform, "btnMale"), Child<Button>(make.transform, "btnFemale") };
+                make.dimSexs = Objects(make.transform, false, "dimMale", "dimFemale");
+            }),
             AddPage<IntroDownBundle>(main, Page.DOWN_BUNDLE),
             AddPage<IntroBundleSelect>(main, Page.QUESTION_BUNDLE),
             AddPage<IntroStage>(main, Page.MINI_GAME),
@@ -104,16 +110,31 @@ public static class Scenes
         return go.AddComponent<T>();
     }
 
+    // Child objects under parent, one per name, active or not as their scene leaves them.
+    public static GameObject[] Objects(Transform parent, bool active, params string[] names)
+    {
+        return Array.ConvertAll(names, name =>
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go;
+        });
+    }
+
     private static readonly FieldInfo pageField = typeof(UIBaseState).GetField("page", BindingFlags.Instance | BindingFlags.NonPublic);
 
     // A page object under the scene's main object, inactive until entered.
-    public static T AddPage<T>(Component owner, Page page) where T : UIBaseState
+    public static T AddPage<T>(Component owner, Page page, Action<T> setup = null) where T : UIBaseState
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
         go.transform.SetParent(owner.transform, false);
         T comp = go.AddComponent<T>();
         pageField.SetValue(comp, page);
+        // A page that has its own OnUpdate runs it while current, as its scene sets needUpdate.
+        comp.needUpdate = typeof(T).GetMethod("OnUpdate").DeclaringType != typeof(UIBaseState);
+        if (setup != null) setup(comp);
         return comp;
     }
 }

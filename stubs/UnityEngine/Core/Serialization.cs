@@ -162,6 +162,8 @@ namespace UnityEngine
                 if (typeof(Transform).IsAssignableFrom(ft) || ft == typeof(Component)) return child.m_Transform;
                 return child.AddComponent(ft);
             }
+            // A prefab's material is always there (scripts tint it); other assets stay empty.
+            if (ft == typeof(Material)) return SerialRules.NewInstance(ft);
             if (typeof(Object).IsAssignableFrom(ft)) return null;
             if (!SerialRules.IsPlainSerializable(ft, false) || open.Contains(ft) || open.Count > 8) return null;
             var inst = SerialRules.NewInstance(ft);

@@ -25,7 +25,9 @@ namespace UnityEngine.EventSystems
                 // A handler destroyed by an earlier one no longer receives the event.
                 var asObject = handler as Object;
                 if (asObject != null && asObject == null) continue;
-                functor(handler, eventData);
+                // As in the engine, an exception in a handler is logged and the event goes on.
+                try { functor(handler, eventData); }
+                catch (System.Exception e) { Debug.LogException(e); }
             }
             return handlers.Count > 0;
         }

@@ -8,7 +8,7 @@ using Page = UISceneController.Page;
 // The scenes, registered by name. Each creates its root objects with the game's own classes, as the
 // scene files would hold them; the engine stand-in fills every reference left null with a blank
 // object. Pages start inactive and show themselves when entered.
-public static class Scenes
+public static partial class Scenes
 {
     public static void RegisterAll()
     {
@@ -17,6 +17,8 @@ public static class Scenes
         Register(UISceneController.Scene.Main, MainScene);
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
+        RegisterAreaScenes();
+        EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -51,6 +53,20 @@ public static class Scenes
         Root<NPluginController>("NPluginController", NativeDevice.Attach);
     }
 
+    // Base/Avatar: the avatar prefab, with the two skeletons (male, female) its animator picks from.
+    private static void Avatar(GameObject root)
+    {
+        AvatarAnimator animator = Child<AvatarAnimator>(root.transform, "Animator");
+        animator.aniRootbones = Array.ConvertAll(Objects(animator.transform, false, "Bip01_male", "Bip01_female"), go => go.transform);
+        animator.ani = animator.gameObject.AddComponent<Animation>();
+        AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
+        canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
+        canvas.imgCrown = Images(Child<RectTransform>(canvas.transform, "crowns"), "crown", Enum.GetValues(typeof(CrownHelper.CrownType)).Length);
+        AvatarController controller = root.AddComponent<AvatarController>();
+        controller.avatarAnimator = animator;
+        controller.avatarCanvas = canvas;
+    }
+
     // 01.Intro: IntroMain with its pages.
     private static void Intro()
     {
@@ -75,10 +91,7 @@ public static class Scenes
     // 02.Main: the lobby and its pages.
     private static void MainScene()
     {
-        Root<global::Main>("Main", main => main.stateGroup = new UIBaseState[]
-        {
-            AddPage<MainUIDefault>(main, Page.MAIN_DEFAULT),
-        });
+        Root<global::Main>("Main", main => main.stateGroup = MainPages(main));
     }
 
     private static void Sync()
@@ -120,6 +133,14 @@ public static class Scenes
             go.SetActive(active);
             return go;
         });
+    }
+
+    // count Images under parent, named name0, name1, ...
+    public static Image[] Images(Transform parent, string name, int count)
+    {
+        var images = new Image[count];
+        for (int i = 0; i < count; i++) images[i] = Child<Image>(parent, name + i);
+        return images;
     }
 
     private static readonly FieldInfo pageField = typeof(UIBaseState).GetField("page", BindingFlags.Instance | BindingFlags.NonPublic);

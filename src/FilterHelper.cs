@@ -56,8 +56,9 @@ public class FilterHelper
         removedStr = new string[] { " ", ",", "." };
 
         numberPattern = @"(?:\d*\.)?\d";
-        // Used both to mask emoji in ReplaceBanword and to reject input in IsBanword.
-        emojiPattern = @"‼|⁉|‍|⃣|ℹ|[⌚-▟]|[☀-☄]|[☐-☛]|☝|☟|[☠-☿]|[♃-♟]|[♰-⯿]|〰|〽|[㊗-㊙]|[\x000-\x255][\x000-\x255]|[\uFE0F]|[#|*|0-9]\uFE0F";
+        // Used both to mask emoji in ReplaceBanword and to reject input in IsBanword. The surrogate
+        // pair range matches the emoji outside the basic plane.
+        emojiPattern = @"‼|⁉|‍|⃣|ℹ|[⌚-▟]|[☀-☄]|[☐-☛]|☝|☟|[☠-☿]|[♃-♟]|[♰-⯿]|〰|〽|[㊗-㊙]|[\uD800-\uDBFF][\uDC00-\uDFFF]|[\uFE0F]|[#|*|0-9]\uFE0F";
     }
 
     #endregion

@@ -30,6 +30,7 @@ namespace GameLib
                 f = pParam.face, w = pParam.hair, x = pParam.jacket, y = pParam.pants, z = pParam.shose,
                 b = pParam.back, a = pParam.hands, m = pParam.emotion
             };
+            deco = new NetData.Deco { p = "", r = "", u = "", n = "", k = "", h = "", i = "", j = "", g = "", nice_s = "", score_m = "" };
 
             Init();
         }

@@ -1346,8 +1346,8 @@ namespace GameLib
 
 		public enum PartsCostume : int
 		{
-			none = -1,
 			s = -2,	// set: the part a whole set is shown as (BaseCostumeParam.convertParts)
+			none = -1,
 			w,	//Setting
 			x,	//update
 			y,	//no display

@@ -38,6 +38,11 @@ namespace UnityEngine
         // after it returns, when the scene counts as loaded. The registration order gives buildIndex.
         public static void RegisterScene(string name, Action build) { SceneRegistry.Register(name, build); }
 
+        // A prefab the game loads with Resources.Load, built by the host as the prefab file would hold
+        // it: build fills the given root, an asset in no scene (children: SetParent before AddComponent).
+        public static void RegisterPrefab(string path, Action<GameObject> build) { s_Prefabs[path] = build; }
+        internal static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
+
         // Serialized fields of a component that its scene leaves empty: the blank filling skips them.
         public static void KeepNull(Component component, params string[] fields)
         {

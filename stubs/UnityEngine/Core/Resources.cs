@@ -118,6 +118,16 @@ namespace UnityEngine
                 string file = FindFile(path);
                 if (file != null) asset = new TextAsset(File.ReadAllBytes(file), BlankAssets.LastName(path));
             }
+            Action<GameObject> build;
+            if (asset == null && type == typeof(GameObject) && EngineHost.s_Prefabs.TryGetValue(path, out build))
+            {
+                var root = new GameObject(BlankAssets.LastName(path), (SceneData)null);
+                FieldFiller.s_DeferDepth++;
+                try { build(root); }
+                finally { FieldFiller.s_DeferDepth--; }
+                if (FieldFiller.s_DeferDepth == 0) FieldFiller.FillDeferred();
+                asset = root;
+            }
             if (asset == null && typeof(Component).IsAssignableFrom(type))
             {
                 var go = (GameObject)Load(path, typeof(GameObject));   // one prefab per path, whatever part is asked for

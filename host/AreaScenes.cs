@@ -1,0 +1,252 @@
+using System;
+using GameLib;
+using UnityEngine;
+using UnityEngine.UI;
+using Page = UISceneController.Page;
+using Scene = UISceneController.Scene;
+using STAGE_MODE = NetStageForm.STAGE_MODE;
+
+// The scenes of the areas other than the start: stages, dancing hall, garden, tournaments. Each
+// makes the root objects its code looks for (FindObjectOfType, BaseMain<T>.Instance, GetComponent
+// on the controller's own object). Fields a controller fills itself at run time (the music
+// station, camera and props it finds, avatars, net handlers) are kept empty, as the scene leaves
+// them.
+public static partial class Scenes
+{
+    private static void RegisterAreaScenes()
+    {
+        Register(Scene.StoryStage, StoryStageScene);
+        Register(Scene.PVPLobby, PvpLobbyScene);
+        Register(Scene.PVPCombineStage, PvpCombineStageScene);
+        Register(Scene.FamStage, FamStageScene);
+        Register(Scene.ScoreBattleStage, ScoreBattleStageScene);
+        Register(Scene.Garden, GardenScene);
+        Register(Scene.EventStoryStage, EventStoryStageScene);
+        Register(Scene.TournamentLobby, TournamentLobbyScene);
+        Register(Scene.Senario, SenarioScene);
+        Register(Scene.Tutorial_1th, TutorialScene);
+    }
+
+    // 03.StoryStage: StoryStage with the music station, camera and props it finds when it starts.
+    private static void StoryStageScene()
+    {
+        MusicStation music;
+        StoryStageObjects(out music);
+    }
+
+    private static StoryStage StoryStageObjects(out MusicStation music)
+    {
+        music = Root<MusicStation>("MusicStation", null);
+        StageCamera();
+        Root<PropsManager>("PropsManager", null);
+        return Root<StoryStage>("StoryStage", stage => EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"));
+    }
+
+    // The stage camera the stage scripts find: its Camera and the Animation it plays.
+    private static StageCameraController StageCamera()
+    {
+        return Root<StageCameraController>("StageCamera", cam =>
+        {
+            cam.gameObject.AddComponent<Camera>();
+            cam.gameObject.AddComponent<Animation>();
+        });
+    }
+
+    // 04.PVPLobby: MainPvp with the lobby, game room and date room pages. The UI net controller
+    // sits on MainPvp's object, where every page's pvpNet finds it.
+    private static void PvpLobbyScene()
+    {
+        Root<MainPvp>("MainPvp", main =>
+        {
+            var net = main.gameObject.AddComponent<PVPUINetController>();
+            EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
+            var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
+            {
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconMode0", "iconMode1"));
+                page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
+                {
+                    // Two tabs, room history and player history.
+                    sub.btnTabs = Buttons(sub, "btnRooms", "btnPlayers");
+                    sub.scroll = Objects(sub.transform, true, "scrollRooms", "scrollPlayers");
+                    sub.emptyContainer = Objects(sub.transform, false, "emptyRooms", "emptyPlayers");
+                    sub.referSprBtns = new Sprite[2];
+                });
+            });
+            var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => page.pvpUILobby = lobby);
+            var date = AddPage<DateRoom>(main, Page.MAIN_PAGE_DATE);
+            net.UILobby = lobby;
+            net.UIRoom = room;
+            net.dateRoom = date;
+            main.stateGroup = new UIBaseState[] { lobby, room, date };
+        });
+    }
+
+    // 05.PVPCombineStage: PVPStage_Combine spawns the music station and the stage of the room's
+    // stage mode from its prefab rows, then turns on the props and the camera.
+    private static void PvpCombineStageScene()
+    {
+        var cam = StageCamera();
+        var props = Root<PropsManager>("PropsManager", null);
+        cam.gameObject.SetActive(false);
+        props.gameObject.SetActive(false);
+        Root<PVPStage_Combine>("PVPStage_Combine", combine =>
+        {
+            combine.stageMainCam = cam;
+            combine.propsManager = props;
+            var modes = (STAGE_MODE[])Enum.GetValues(typeof(STAGE_MODE));
+            combine.ctrlMusicStation = Array.ConvertAll(modes, mode => mode == STAGE_MODE.FAMWAR ? null : StagePrefab<MusicStationPVP>());
+            combine.ctrlStage = Array.ConvertAll(modes, StagePrefabFor);
+        });
+    }
+
+    // The stage class each stage mode plays (NetStageForm.ConvertBattlePartyMode, the modes the
+    // stage classes test); FAMWAR has no stage class.
+    private static GameObject StagePrefabFor(STAGE_MODE mode)
+    {
+        switch (mode)
+        {
+            case STAGE_MODE.VERSUS_SINGLE:
+            case STAGE_MODE.VERSUS_TEAM:
+            case STAGE_MODE.COUPLE:
+            case STAGE_MODE.BEATUP:
+                return StagePrefab<PVPStages>();
+            case STAGE_MODE.CLUB:
+                return StagePrefab<ClubStage>(typeof(ClubInit), typeof(ClubUI), typeof(ClubAvatarMgr), typeof(ClubScoreCalculater));
+            case STAGE_MODE.BATTLE_PARTY:
+            case STAGE_MODE.FAM_BATTLE_PARTY:
+            case STAGE_MODE.COUPLE_BATTLE_PARTY:
+                return StagePrefab<BattlePartyStage>();
+            case STAGE_MODE.WEDDING:
+            case STAGE_MODE.LOVE_PARTY:
+                return StagePrefab<WeddingStage>();
+            default:
+                return null;
+        }
+    }
+
+    // One prefab per class, carrying T (and the helpers that sit on T's object); the stage's init
+    // finds the music station and the net handler itself.
+    private static GameObject StagePrefab<T>(params Type[] helpers) where T : MonoBehaviour
+    {
+        string path = "Host/PVPCombineStage/" + typeof(T).Name;
+        EngineHost.RegisterPrefab(path, root =>
+        {
+            T comp = root.AddComponent<T>();
+            foreach (Type helper in helpers) root.AddComponent(helper);
+            var clubUI = root.GetComponent<ClubUI>();
+            if (clubUI != null) EngineHost.KeepNull(clubUI, "stageCamera");
+            if (comp is ClubStage) EngineHost.KeepNull(comp, "musicStation", "netHandler");
+            else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
+        });
+        return Resources.Load<GameObject>(path);
+    }
+
+    // 06.FamStage: FamStage with its UI, init and avatar helpers on its object.
+    private static void FamStageScene()
+    {
+        Root<MusicStation>("MusicStation", null);
+        StageCamera();
+        Root<FamStage>("FamStage", stage =>
+        {
+            stage.gameObject.AddComponent<FamUI>();
+            stage.gameObject.AddComponent<FamInit>();
+            stage.gameObject.AddComponent<FamAvatars>();
+            EngineHost.KeepNull(stage, "musicStation", "ownAvatar");
+        });
+    }
+
+    // 07.ScoreBattleStage: ScoreBattleStage with its UI, init and avatar helpers on its object.
+    private static void ScoreBattleStageScene()
+    {
+        Root<MusicStationScoreBattle>("MusicStation", null);
+        StageCamera();
+        Root<ScoreBattleStage>("ScoreBattleStage", stage =>
+        {
+            EngineHost.KeepNull(stage.gameObject.AddComponent<ScoreBattleUI>(), "stageCamera");
+            stage.gameObject.AddComponent<ScoreBattleInit>();
+            stage.gameObject.AddComponent<ScoreBattleAvatarMgr>();
+            EngineHost.KeepNull(stage, "musicStation", "ownAvatar", "enemyAvatar", "bossAvatar");
+        });
+    }
+
+    // 08.Garden: MainGarden with the garden page; its button rows follow MainAction and ToolAction.
+    private static void GardenScene()
+    {
+        Root<MainGarden>("MainGarden", main => main.stateGroup = new UIBaseState[]
+        {
+            AddPage<MainUIGarden>(main, Page.MAIN_PAGE_GARDEN, page =>
+            {
+                page.btnMains = Buttons(page, Names<MainUIGarden.MainAction>("btn"));
+                page.btnTools = Buttons(page, Names<MainUIGarden.ToolAction>("btn", MainUIGarden.ToolAction.NONE));
+            }),
+        });
+    }
+
+    // 09.EventStoryStage: EventStoryStage with the music station and props it finds.
+    private static void EventStoryStageScene()
+    {
+        Root<MusicStationEventStory>("MusicStation", null);
+        StageCamera();
+        Root<PropsManager>("PropsManager", null);
+        Root<EventStoryStage>("EventStoryStage", stage =>
+        {
+            stage.gameObject.AddComponent<EventStoryInit>();
+            stage.gameObject.AddComponent<EventStoryUI>();
+            stage.gameObject.AddComponent<EventStoryAvatarMgr>();
+            stage.gameObject.AddComponent<EventStoryScoreCalcurator>();
+            EngineHost.KeepNull(stage, "musicStation", "propManager", "ownAvatar", "enemyAvatar");
+        });
+    }
+
+    // 10.TournamentLobby: MainTournament with the user-tournament list, the tournament page and
+    // the matching room; the UI net controller sits on MainTournament's object.
+    private static void TournamentLobbyScene()
+    {
+        Root<MainTournament>("MainTournament", main =>
+        {
+            var net = main.gameObject.AddComponent<PVPUINetController>();
+            EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT);
+            var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
+            {
+                // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).
+                page.objPanels = Objects(page.transform, false, "panelGM", "panelUSER");
+                page.txtTimes = Array.ConvertAll(page.objPanels, p => Child<Text>(p.transform, "time"));
+                page.txtRegisterCnts = Array.ConvertAll(page.objPanels, p => Child<Text>(p.transform, "registerCnt"));
+                page.txtModes = Array.ConvertAll(page.objPanels, p => Child<Text>(p.transform, "mode"));
+                page.txtGradeOnOffs = Array.ConvertAll(page.objPanels, p => Child<Text>(p.transform, "gradeOnOff"));
+                page.txtBuffs = Array.ConvertAll(page.objPanels, p => Child<Text>(p.transform, "buff"));
+                page.sliderTimes = Array.ConvertAll(page.objPanels, p => Child<Slider>(p.transform, "sliderTime"));
+                page.imgSliderTimes = Array.ConvertAll(page.sliderTimes, s => Child<Image>(s.transform, "fill"));
+                page.sprRemainTimes = new Sprite[3];
+                page.btnRankTabs = Buttons(page, Names<TournamentUIReady.RANK_TAB>("btn"));
+            });
+            var room = AddPage<TournamentRoom>(main, Page.MAIN_PAGE_MATCHINGROOM);
+            ready.pageTournamentLobby = list;
+            net.UITournLobby = list;
+            net.UITournReady = ready;
+            net.UIRoom = room;
+            main.stateGroup = new UIBaseState[] { list, ready, room };
+        });
+    }
+
+    // 97.Senario: the scenario player the story begin (or the tutorial) initialises.
+    private static void SenarioScene()
+    {
+        Root<SenarioPlayer>("SenarioPlayer", null);
+    }
+
+    // 99.Tutorial_1th: TutorialStory with its helper, driving a story stage whose objects stay
+    // hidden until the play starts.
+    private static void TutorialScene()
+    {
+        MusicStation music;
+        StoryStage stage = StoryStageObjects(out music);
+        Root<TutorialStory>("TutorialStory", tuto =>
+        {
+            tuto.gameObject.AddComponent<TutorialSupport>();
+            tuto.storyStage = stage;
+            tuto.storyIngameObjects = new[] { stage.gameObject, music.gameObject };
+        });
+    }
+}

@@ -62,14 +62,14 @@ public static partial class Scenes
             EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
             var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
             {
-                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconMode0", "iconMode1"));
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade"));
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {
-                    // Two tabs, room history and player history.
-                    sub.btnTabs = Buttons(sub, "btnRooms", "btnPlayers");
-                    sub.scroll = Objects(sub.transform, true, "scrollRooms", "scrollPlayers");
-                    sub.emptyContainer = Objects(sub.transform, false, "emptyRooms", "emptyPlayers");
-                    sub.referSprBtns = new Sprite[2];
+                    // Tabs WithUser and Record, each with its scroll and empty notice.
+                    sub.btnTabs = Buttons(sub, Names<PvpSubPageRecord.Tab>("btn"));
+                    sub.scroll = Objects(sub.transform, true, Names<PvpSubPageRecord.Tab>("scroll"));
+                    sub.emptyContainer = Objects(sub.transform, false, Names<PvpSubPageRecord.Tab>("empty"));
+                    sub.referSprBtns = new Sprite[2];   // selected, unselected
                 });
             });
             var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => page.pvpUILobby = lobby);
@@ -133,9 +133,11 @@ public static partial class Scenes
         {
             T comp = root.AddComponent<T>();
             foreach (Type helper in helpers) root.AddComponent(helper);
-            var clubUI = root.GetComponent<ClubUI>();
-            if (clubUI != null) EngineHost.KeepNull(clubUI, "stageCamera");
-            if (comp is ClubStage) EngineHost.KeepNull(comp, "musicStation", "netHandler");
+            if (comp is ClubStage)
+            {
+                EngineHost.KeepNull(comp, "musicStation", "netHandler");
+                EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
+            }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
         });
         return Resources.Load<GameObject>(path);

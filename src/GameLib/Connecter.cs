@@ -620,6 +620,8 @@ namespace GameLib
 
         public void CallAccountExist()
         {
+            // The stored user state starts empty at each login, as after a restart or logout.
+            NetManager.Clear();
             NetManager.AccountExist(AccountConfiguration.Instance.ServerAccountType, AccountConfiguration.Instance.AccountID, (errorCode, exists) =>
             {
                 if (errorCode != NetManager.ErrorCode.SUCCESS)

@@ -656,13 +656,13 @@ namespace GameLib {
 			/// 보유중인 코스튬, 펫 등을 관리
 			/// </summary>
 			public class WearableInven {
-				private List<Costume>					costumes;
-				private List<Pet>						pets;
-				private List<DJBox>						djBoxes;
-				private List<CostumeEffect>				costumeEffects;
-				private List<Motion>					motion;
-				private List<Emoticon>					emoticon;
-				private List<CostumeItem>				items;
+				private List<Costume>					costumes = new List<Costume>();
+				private List<Pet>						pets = new List<Pet>();
+				private List<DJBox>						djBoxes = new List<DJBox>();
+				private List<CostumeEffect>				costumeEffects = new List<CostumeEffect>();
+				private List<Motion>					motion = new List<Motion>();
+				private List<Emoticon>					emoticon = new List<Emoticon>();
+				private List<CostumeItem>				items = new List<CostumeItem>();
 
 
 				public List<Costume> CostumesList { get { return costumes; } }

@@ -96,7 +96,8 @@ public static partial class Scenes
 
     private static void Sync()
     {
-        Root<SyncScene>("SyncScene", null);
+        // One container per loading-screen type, indexed by SyncScene.SyncType.
+        Root<SyncScene>("SyncScene", sync => sync.objContainers = Objects(sync.transform, false, Enum.GetNames(typeof(SyncScene.SyncType))));
     }
 
     private static void PowerOff()

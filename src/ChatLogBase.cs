@@ -24,7 +24,7 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     string defaultEmotStr;
     string quadStartPattern, quadEndPattern;
 
-    StringBuilder foreStr = null;
+    StringBuilder foreStr = new StringBuilder();
 
     RectTransform chatLogParents = null;
     int headIdx;
@@ -34,7 +34,7 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     StringBuilder logStr;
 
-    List<StringBuilder> fittedLogList;
+    List<StringBuilder> fittedLogList = new List<StringBuilder>();
     Vector3 pivotPos;
 
     public Slider sliderLog;

@@ -10,8 +10,8 @@ using System;
 /// </summary>
 public class NetImagePool : SimpleSingletonWithMono<NetImagePool>
 {
-    Dictionary<string, Texture> urlTextureDic;
-    Queue<ImagePool> urlQueue;
+    Dictionary<string, Texture> urlTextureDic = new Dictionary<string, Texture>();
+    Queue<ImagePool> urlQueue = new Queue<ImagePool>();
     bool isIEnumerator;
 
     /// <summary>

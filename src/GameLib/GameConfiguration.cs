@@ -882,7 +882,7 @@ namespace GameLib
 		}
 
 		public static readonly int MAX_ALLOW_PLAYLIST = 50;
-		List<string> _musicPlayList = null;
+		List<string> _musicPlayList = new List<string>();
 		public List<string> MusicPlayList
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -32,7 +32,7 @@ namespace GameServer
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
-                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = new Obj(),
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = Deco(),
             };
         }
 
@@ -268,5 +268,13 @@ namespace GameServer
         [Tcp] Obj get_surprise_list(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_info(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_rewards(Call c) { return new Obj { ["list"] = new object[0] }; }
+
+        // A new player's decorations: none worn, no rank marks.
+        static Obj Deco()
+        {
+            var deco = new Obj { ["nice_r"] = 0, ["score_r"] = 0 };
+            foreach (string key in new[] { "p", "r", "u", "n", "k", "h", "i", "j", "g", "nice_s", "score_m" }) deco[key] = "";
+            return deco;
+        }
     }
 }

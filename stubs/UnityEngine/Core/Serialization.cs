@@ -157,6 +157,12 @@ namespace UnityEngine
                     for (Transform t = owner.m_Transform; t != null; t = t.m_Parent)
                         foreach (var c in t.m_GameObject.m_Components)
                             if (ft.IsInstanceOfType(c)) return c;
+                // A game script the scene holds once (a controller) is the one referenced.
+                if (!SerialRules.IsEngineType(ft))
+                {
+                    var found = new List<Object>(SceneRegistry.ActiveComponents(ft));
+                    if (found.Count == 1) return found[0];
+                }
                 var child = GameObject.MakeChild(name, owner.m_Transform, true);
                 if (ft == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(ft) || ft == typeof(Component)) return child.m_Transform;

@@ -20,9 +20,9 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     RectTransform rectTransform;
 
     readonly string strColorTagKey = "<color={0}>";
-    string beforeStr;
-    string defaultEmotStr;
-    string quadStartPattern, quadEndPattern;
+    string beforeStr = string.Empty;
+    string defaultEmotStr = string.Empty;
+    string quadStartPattern = "<quad", quadEndPattern = "/>";
 
     StringBuilder foreStr = new StringBuilder();
 
@@ -38,10 +38,10 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     Vector3 pivotPos;
 
     public Slider sliderLog;
-    string findTagKey;
+    string findTagKey = "<color=#";
 
-    char[] colorTag;
-    string endColorTag;
+    char[] colorTag = new char[15];
+    string endColorTag = "</color>";
 
     bool isColorNotice = false;
 

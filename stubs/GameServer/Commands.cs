@@ -253,8 +253,8 @@ namespace GameServer
         {
             return new Obj
             {
-                ["quest_list"] = new object[0],
-                ["rcmd_list"] = Accounts.Where(x => x.HasCharacter && x.rcmd_seq == c.Acc.seq)
+                ["quest_status"] = new object[0],
+                ["rcmd"] = Accounts.Where(x => x.HasCharacter && x.rcmd_seq == c.Acc.seq)
                     .Select(x => new Obj { ["user_seq"] = x.seq, ["lvl"] = x.lvl, ["nickname"] = x.nick, ["deco_n"] = "" }).ToList(),
             };
         }

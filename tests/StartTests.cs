@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
+// against the game-server stand-in on 127.0.0.1.
+public class StartTests
+{
+    static readonly string Repo = FindRepo();
+
+    [Fact]
+    public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+        var server = new Server();
+        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null });
+        ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "other", seq = 900, nick = "Taken", sex = "m" });
+        try
+        {
+            HostSettings.Parse(new[] { "--data", Path.Combine(dir, "client"), "--resources", Path.Combine(Repo, "Resources"),
+                "--server", server.BaseUrl, "--cert", server.CertPath }).Apply();
+            Scenes.RegisterAll();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
+
+            TapWhen(() => AlertSays("download"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
+            TapWhen(() => AlertSays("guest"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroLogin/touchArea"), "IntroMain/IntroLogin/touchArea");
+            TapWhen(() => Active("IntroMain/IntroMakeCharacter/btnFemale"), "IntroMain/IntroMakeCharacter/btnFemale");
+            TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetSex");
+
+            EnterNickname("Taken");
+            TapWhen(() => AlertSays("taken"), "UISceneController/compAlert/btnConfirm");
+            Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_NICKNAME_DUPLICATE_0"), Text("UISceneController/compAlert/textContents"));
+
+            EnterNickname("Mina");
+            TapWhen(() => AlertSays("created"), "UISceneController/compAlert/btnConfirm");
+            TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetRecommender");
+            TapWhen(() => AlertSays("recommender"), "UISceneController/compAlert/btnSelectOK");
+
+            // The lobby opens with the day's attendance; closing it lets the lobby finish.
+            Main main = null;
+            Run(() => (main = UnityEngine.Object.FindObjectOfType<Main>()) != null && Active("PopupManager/prevent/btnClose"));
+            Run(() => { if (Active("PopupManager/prevent/btnClose")) Commands.Tap("PopupManager/prevent/btnClose"); return main.IsInit; });
+
+            Assert.Equal(UISceneController.Page.MAIN_DEFAULT, UISceneController.Instance.CurPage);
+            Assert.Equal("Mina", Text("Main/panelUser/txtNick"));
+            Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(dir, true);
+        }
+    }
+
+    static void EnterNickname(string nick)
+    {
+        Run(() => Active("IntroMain/IntroMakeCharacter/inputNick/inputText"));
+        Commands.Type("IntroMain/IntroMakeCharacter/inputNick/inputText", nick);
+        TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetNick");
+        TapWhen(() => AlertSays("nickname?"), "UISceneController/compAlert/btnSelectOK");
+    }
+
+    // Steps frames at the engine's 60 a second until ready, then taps; a short pause follows, as a
+    // person's would.
+    static void TapWhen(Func<bool> ready, string path)
+    {
+        Run(ready);
+        Run(Wait(40));
+        Commands.Tap(path);
+        Run(Wait(40));
+    }
+
+    static Func<bool> Wait(int frames) { int left = frames; return () => --left <= 0; }
+
+    static void Run(Func<bool> until)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!until())
+        {
+            if (clock.Elapsed > TimeSpan.FromSeconds(60)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
+            EngineHost.Step(1f / 60f);
+            Thread.Sleep(10);
+        }
+    }
+
+    static string Diag()
+    {
+        try { return string.Format("page={0} a2={1} a9={2} pay={3} sur={4} plus={5}", UISceneController.Instance.CurPage, GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2), GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A9), GameLib.DynamicEnvironment.ShowedPayEvent, GameLib.DynamicEnvironment.ShowedSurpriseStore, GameLib.DynamicEnvironment.ShowedPlusStore); }
+        catch (Exception e) { return e.Message; }
+    }
+
+    static bool Active(string path) { return Commands.Find(path) != null; }
+
+    static string Text(string path)
+    {
+        GameObject go = Commands.Find(path);
+        return go == null ? null : go.GetComponent<Text>().text;
+    }
+
+    static bool AlertSays(string words)
+    {
+        string text = Text("UISceneController/compAlert/textContents");
+        return text != null && text.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0;
+    }
+
+    static string FindRepo()
+    {
+        string d = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(d, "Game.sln"))) d = Path.GetDirectoryName(d);
+        return d;
+    }
+}

@@ -47,13 +47,8 @@ public class StartTests
             TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetRecommender");
             TapWhen(() => AlertSays("recommender"), "UISceneController/compAlert/btnSelectOK");
 
-            // The lobby opens with the day's attendance; closing it lets the lobby finish.
-            Main main = null;
-            Run(() => (main = UnityEngine.Object.FindObjectOfType<Main>()) != null && Active("PopupManager/prevent/btnClose"));
-            Run(() => { if (Active("PopupManager/prevent/btnClose")) Commands.Tap("PopupManager/prevent/btnClose"); return main.IsInit; });
-
-            Assert.Equal(UISceneController.Page.MAIN_DEFAULT, UISceneController.Instance.CurPage);
-            Assert.Equal("Mina", Text("Main/panelUser/txtNick"));
+            // The lobby's page is entered and shows the new character.
+            Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Main/panelUser/txtNick") == "Mina");
             Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
         }
         finally

@@ -1,6 +1,6 @@
 // Written for the missing project class NJson (JSON facade used by NetMsg, Connecter, BundleManager,
 // NetTable, GameConfiguration, PlayerPrefsSerializer and others), from its callers in src/.
-// Parsing and writing go through LitJson; mapping is done here on public instance fields, because the
+// Parsing and writing go through LitJson; mapping is done here on instance fields, because the
 // callers need things LitJson's own mapper does not do: a Dictionary<string, object> subclass with
 // get-only properties (NetMsgRes.NetMsgResBlock) keeps every key, its numbers unbox as int (long when
 // too big, double for reals) and nested values stay plain dictionaries and lists; subclass fields of
@@ -17,7 +17,8 @@ public static class NJson
     /// <summary> Date form of the server ("yyyy-MM-dd HH:mm:ss"), used when writing a DateTime. </summary>
     public const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
 
-    const BindingFlags FIELDS = BindingFlags.Public | BindingFlags.Instance;
+    // Private fields too: AccountConfiguration and GameConfiguration keep their saved state in them.
+    const BindingFlags FIELDS = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
     public static string Encode(object pObj)
     {
@@ -77,6 +78,7 @@ public static class NJson
             w.WriteObjectStart();
             foreach (FieldInfo f in t.GetFields(FIELDS))
             {
+                if (f.IsNotSerialized || f.Name[0] == '<') continue;
                 w.WritePropertyName(f.Name);
                 Write(w, f.GetValue(o));
             }

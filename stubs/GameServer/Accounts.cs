@@ -9,7 +9,7 @@ using LitJson;
 namespace GameServer
 {
     /// <summary>One platform account (made by account.php) and its character (made by signup).</summary>
-    public sealed class Account
+    public sealed partial class Account
     {
         public int type;                  // platform account type (1: guest)
         public string id, auth;

@@ -27,13 +27,13 @@ namespace GameServer
         /// <summary>The user record the client keeps (NetData.User fields).</summary>
         Obj UserObj(Account a)
         {
-            return new Obj
+            return SocialFields(a, new Obj
             {
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
                 ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = Deco(),
-            };
+            });
         }
 
         Obj SignIn(Call c, Account a)
@@ -156,7 +156,6 @@ namespace GameServer
         [Tcp] Obj get_costume_list(Call c) { return new Obj { ["costume_list"] = new object[0] }; }
         [Tcp] Obj get_item_list(Call c) { return new Obj { ["item_list"] = new object[0] }; }
         [Tcp] Obj get_cody_list(Call c) { return new Obj { ["cody_list"] = new object[0] }; }
-        [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
         [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }

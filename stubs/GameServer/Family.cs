@@ -1,0 +1,259 @@
+// Stand-in for the game's servers: families (clubs). Families live in the server's memory; the
+// accounts keep their membership, rank and contribution.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public sealed partial class Account
+    {
+        public int fam_seq, fam_auth = 8, contribute;       // auth: 0 master, 8 member
+        public List<int> fam_wait = new List<int>();        // families this character asked to join
+        public DateTime fam_attend_at;
+    }
+
+    /// <summary>One family; `confirm` "y" means joining needs the master's approval.</summary>
+    public sealed class Family
+    {
+        public int seq, lvl = 1, exp;
+        public string name, confirm = "n", notice = "", mark = "";
+        public int[] ctg = new int[0];
+        public DateTime established;
+        public List<Obj> history = new List<Obj>();
+    }
+
+    public sealed partial class Server
+    {
+        public const int FamCreateFee = 1000, FamMaxUser = 30, FamLevel = 5;
+        public const int FAM_NOT_FOUND = 110201, FAM_PERSON_LIMIT = 110202, FAM_NAME_DUPLICATE = 110701, FAM_DEN_LACK = 110702,
+            FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503;
+        readonly List<Family> families = new List<Family>();
+        int nextFamSeq = 1;
+
+        public IEnumerable<Family> Families { get { return families; } }
+
+        public Family FamilyOf(Account a) { return a.fam_seq > 0 ? families.FirstOrDefault(f => f.seq == a.fam_seq) : null; }
+
+        List<Account> Members(Family f) { return Characters.Where(a => a.fam_seq == f.seq).OrderBy(a => a.fam_auth).ToList(); }
+
+        /// <summary>The family named by fam_seq; 0 or less names the caller's own.</summary>
+        Family NamedFamily(Call c) { int seq = c.Int("fam_seq"); return seq > 0 ? families.FirstOrDefault(f => f.seq == seq) : FamilyOf(c.Acc); }
+
+        Family MyFamily(Call c, bool master)
+        {
+            Family f = FamilyOf(c.Acc) ?? throw new Fail(FAM_NOT_FOUND);
+            if (master && c.Acc.fam_auth > 2) throw new Fail(FAM_AUTHORITY_LACK);
+            return f;
+        }
+
+        static int[] Ints(JsonData d)
+        {
+            var list = new List<int>();
+            for (int i = 0; d != null && d.IsArray && i < d.Count; i++) list.Add(int.Parse(d[i].ToString()));
+            return list.ToArray();
+        }
+
+        Obj FamObj(Family f)
+        {
+            Account master = Members(f).FirstOrDefault(a => a.fam_auth == 0);
+            return new Obj
+            {
+                ["fam_seq"] = f.seq, ["fam_lvl"] = f.lvl, ["fam_exp"] = f.exp, ["fam_max_exp"] = 0,
+                ["ctg1"] = f.ctg.Length > 0 ? f.ctg[0] : -1, ["ctg2"] = f.ctg.Length > 1 ? f.ctg[1] : -1, ["ctg3"] = f.ctg.Length > 2 ? f.ctg[2] : -1,
+                ["curr_user"] = Members(f).Count, ["max_user"] = FamMaxUser, ["fam_nm"] = f.name, ["nickname"] = master != null ? master.nick : "",
+                ["confirm"] = f.confirm, ["notice"] = f.notice, ["fam_mark"] = f.mark, ["establish_dt"] = f.established,
+            };
+        }
+
+        void Join(Family f, Account a, int auth, int type)
+        {
+            a.fam_seq = f.seq;
+            a.fam_auth = auth;
+            a.contribute = 0;
+            a.fam_wait.Clear();
+            History(f, type, a.nick);
+        }
+
+        void History(Family f, int type, string name)
+        {
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = 0, ["name"] = name, ["id"] = "", ["reg_dt"] = Now });
+        }
+
+        [Tcp]
+        Obj set_fam_establish(Call c)
+        {
+            string name = c.Need("fam_nm").Trim();
+            if (FamilyOf(c.Acc) != null) throw new Fail(FAM_ARLEADY_JOIN);
+            if (families.Any(f => string.Equals(f.name, name, StringComparison.OrdinalIgnoreCase))) throw new Fail(FAM_NAME_DUPLICATE);
+            if (Money(c.Acc, "dn") < FamCreateFee) throw new Fail(FAM_DEN_LACK);
+            c.Acc.money["dn"] = Money(c.Acc, "dn") - FamCreateFee;
+            var fam = new Family { seq = nextFamSeq++, name = name, confirm = c.Str("confirm") == "y" ? "y" : "n", ctg = Ints(c.Req["ctg"]).Take(3).ToArray(), established = Now };
+            families.Add(fam);
+            Join(fam, c.Acc, 0, 2);
+            return null;
+        }
+
+        [Tcp]
+        Obj get_fam_recommand(Call c)
+        {
+            string name = c.Str("fam_nm") ?? "";
+            int[] ctg = Ints(c.Req["ctg"]);
+            var list = families.Where(f => f.name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0 && (ctg.Length == 0 || f.ctg.Intersect(ctg).Any()));
+            return new Obj { ["recommand_list"] = list.Take(20).Select(FamObj).ToList() };
+        }
+
+        [Tcp]
+        Obj get_fam_wait_confirm(Call c)
+        {
+            return new Obj { ["wait_list"] = families.Where(f => c.Acc.fam_wait.Contains(f.seq)).Select(FamObj).ToList() };
+        }
+
+        /// <summary>Joins at once when the family takes anyone ("y" back), else waits for the master.</summary>
+        [Tcp]
+        Obj set_fam_join_req(Call c)
+        {
+            Family f = NamedFamily(c) ?? throw new Fail(FAM_NOT_FOUND);
+            if (FamilyOf(c.Acc) != null) throw new Fail(FAM_ARLEADY_JOIN);
+            if (Members(f).Count >= FamMaxUser) throw new Fail(FAM_PERSON_LIMIT);
+            if (f.confirm == "y")
+            {
+                if (!c.Acc.fam_wait.Contains(f.seq)) c.Acc.fam_wait.Add(f.seq);
+                return new Obj { ["join_immediate"] = "n" };
+            }
+            Join(f, c.Acc, 8, 4);
+            return new Obj { ["join_immediate"] = "y" };
+        }
+
+        [Tcp]
+        Obj set_fam_join_req_cancel(Call c)
+        {
+            c.Acc.fam_wait.Remove(c.Int("fam_seq"));
+            return null;
+        }
+
+        [Tcp]
+        Obj get_fam_info(Call c)
+        {
+            Family f = NamedFamily(c);
+            return new Obj { ["info"] = f == null ? new List<Obj>() : new List<Obj> { FamObj(f) } };
+        }
+
+        [Tcp]
+        Obj get_fam_users(Call c)
+        {
+            Family f = NamedFamily(c);
+            return new Obj { ["fam_user_list"] = f == null ? new List<Obj>() : Profiles(Members(f), c.Acc) };
+        }
+
+        /// <summary>This week's per-member counts: attendance today.</summary>
+        [Tcp]
+        Obj get_fam_today_cnt(Call c)
+        {
+            Family f = FamilyOf(c.Acc);
+            return new Obj { ["list"] = f == null ? new List<Obj>() : Members(f).Select(a => new Obj {
+                ["user_seq"] = a.seq, ["supply_cnt"] = 0, ["battle_cnt"] = 0, ["att_yn"] = a.fam_attend_at.Date == Now.Date ? "y" : "n" }).ToList() };
+        }
+
+        [Tcp]
+        Obj get_fam_wait_users(Call c)
+        {
+            Family f = MyFamily(c, true);
+            return new Obj { ["fam_user_list"] = Profiles(Characters.Where(a => a.fam_wait.Contains(f.seq)), c.Acc) };
+        }
+
+        Obj ManageEach(Call c, Action<Family, Account> act)
+        {
+            Family f = MyFamily(c, true);
+            foreach (int i in Enumerable.Range(0, c.Req.ContainsKey("user_seqs") && c.Req["user_seqs"].IsArray ? c.Req["user_seqs"].Count : 0))
+            {
+                Account a = FindBySeq(long.Parse(c.Req["user_seqs"][i].ToString()));
+                if (a != null && a != c.Acc) act(f, a);
+            }
+            return null;
+        }
+
+        [Tcp]
+        Obj set_fam_confirm(Call c)
+        {
+            return ManageEach(c, (f, a) =>
+            {
+                if (!a.fam_wait.Contains(f.seq) || a.fam_seq > 0) return;
+                if (Members(f).Count >= FamMaxUser) throw new Fail(FAM_PERSON_LIMIT);
+                Join(f, a, 8, 4);
+            });
+        }
+
+        [Tcp] Obj set_fam_reject(Call c) { return ManageEach(c, (f, a) => a.fam_wait.Remove(f.seq)); }
+
+        [Tcp]
+        Obj set_fam_banish(Call c)
+        {
+            return ManageEach(c, (f, a) =>
+            {
+                if (a.fam_seq != f.seq || a.fam_auth <= c.Acc.fam_auth) return;
+                a.fam_seq = 0;
+                History(f, 6, a.nick);
+            });
+        }
+
+        /// <summary>Leaves the family; the master leaves last, and the family closes with them.</summary>
+        [Tcp]
+        Obj set_fam_leave(Call c)
+        {
+            Family f = MyFamily(c, false);
+            if (c.Acc.fam_auth == 0 && Members(f).Count > 1) throw new Fail(FAM_AUTHORITY_LACK);
+            c.Acc.fam_seq = 0;
+            c.Acc.fam_auth = 8;
+            History(f, 5, c.Acc.nick);
+            if (Members(f).Count == 0) families.Remove(f);
+            return null;
+        }
+
+        [Tcp]
+        Obj set_fam_notice(Call c)
+        {
+            MyFamily(c, true).notice = c.Str("notice") ?? "";
+            return null;
+        }
+
+        [Tcp]
+        Obj set_fam_confirm_type(Call c)
+        {
+            MyFamily(c, true).confirm = c.Str("confirm") == "y" ? "y" : "n";
+            return null;
+        }
+
+        [Tcp] Obj get_fam_history(Call c) { return new Obj { ["history"] = MyFamily(c, false).history }; }
+
+        int Attended(Family f, DateTime day) { return Members(f).Count(a => a.fam_attend_at.Date == day.Date); }
+
+        [Tcp]
+        Obj get_fam_attend(Call c)
+        {
+            Family f = MyFamily(c, false);
+            int today = Attended(f, Now);
+            return new Obj { ["today"] = today, ["yesterday"] = Attended(f, Now.AddDays(-1)), ["remain"] = Members(f).Count - today,
+                ["done"] = c.Acc.fam_attend_at.Date == Now.Date ? 1 : 0 };
+        }
+
+        /// <summary>Daily attendance: the reward is the famAttendRewardParamList row whose check_fr is the
+        /// highest not above yesterday's attendance.</summary>
+        [Tcp]
+        Obj set_fam_attend(Call c)
+        {
+            Family f = MyFamily(c, false);
+            int yesterday = Attended(f, Now.AddDays(-1));
+            bool first = c.Acc.fam_attend_at.Date != Now.Date;
+            if (first)
+            {
+                c.Acc.fam_attend_at = Now;
+                var row = TableRows("famAttendRewardParamList").Where(r => int.Parse(r["check_fr"].ToString()) <= yesterday)
+                    .OrderByDescending(r => int.Parse(r["check_fr"].ToString())).FirstOrDefault();
+                if (row != null) Grant(c.Acc, row["reward_type"].ToString(), row["reward_id"].ToString(), int.Parse(row["reward_qty"].ToString()));
+            }
+            return new Obj { ["yesterday"] = yesterday, ["this_time"] = first ? "y" : "n" };
+        }
+    }
+}

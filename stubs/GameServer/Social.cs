@@ -1,0 +1,255 @@
+// Stand-in for the game's servers: friends and couples. A friend request is a one-way follow; the
+// two are friends once the other follows back. A couple request goes by UDP (qCouple) and is
+// answered by TCP (set_couple_res).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public sealed partial class Account
+    {
+        public List<long> follows = new List<long>();      // characters this one asked (friends when they ask back)
+        public List<long> gifted = new List<long>();       // friends sent a gift on gift_day
+        public DateTime gift_day;
+        public List<long> couple_reqs = new List<long>();  // characters that asked this one to be a couple
+        public long couple_seq;
+        public DateTime couple_dt;
+        public string couple_ment = "";
+        public int couple_cnt;                             // couples this character has had
+    }
+
+    public sealed partial class Server
+    {
+        public const int FriendMax = 30, FriendGiftSc = 10, CoupleLevel = 5;
+        public const int FRIEND_ALREADY_SEND = 30501, FRIEND_ALREADY = 30502, FRIEND_FULL_0 = 30503, FRIEND_FULL_1 = 30504,
+            FRIEND_NOT_FRIEND = 30701, FRIEND_GIFT_ALREADY = 30702, COUPLE_NOT = 31201,
+            COUPLE_APPLICATION_01 = 31501, COUPLE_APPLICATION_02 = 31502, COUPLE_APPLICATION_03 = 31503;
+
+        // "f" friends, "q" asked by me, "s" asking me, "n" none.
+        string Friendship(Account me, Account other)
+        {
+            bool mine = me.follows.Contains(other.seq), theirs = other.follows.Contains(me.seq);
+            return mine && theirs ? "f" : mine ? "q" : theirs ? "s" : "n";
+        }
+
+        IEnumerable<Account> Characters { get { return Accounts.Where(a => a.HasCharacter); } }
+
+        List<Account> Friends(Account me) { return Characters.Where(a => Friendship(me, a) == "f").ToList(); }
+
+        /// <summary>Another character as the client's NetData.Friend, seen by `me`.</summary>
+        Obj Profile(Account a, Account me)
+        {
+            Obj o = UserObj(a);
+            o.Remove("token");
+            o.Remove("ka");
+            o["friendship"] = Friendship(me, a);
+            o["enable_gift"] = GiftsToday(me).Contains(a.seq) ? "n" : "y";
+            return o;
+        }
+
+        /// <summary>The couple and family fields of a user record.</summary>
+        Obj SocialFields(Account a, Obj o)
+        {
+            Account couple = a.couple_seq > 0 ? FindBySeq(a.couple_seq) : null;
+            Family fam = FamilyOf(a);
+            o["couple_seq"] = a.couple_seq;
+            o["couple_nick"] = couple != null ? couple.nick : "";
+            o["couple_lvl"] = couple != null ? 1 : 0;
+            o["fam_seq"] = fam != null ? fam.seq : 0;
+            o["fam_nm"] = fam != null ? fam.name : "";
+            o["fam_mark"] = fam != null ? fam.mark : "";
+            o["auth"] = fam != null ? a.fam_auth : 8;
+            o["contribute"] = a.contribute;
+            return o;
+        }
+
+        List<Obj> Profiles(IEnumerable<Account> list, Account me) { return list.Select(a => Profile(a, me)).ToList(); }
+
+        List<long> GiftsToday(Account me)
+        {
+            if (me.gift_day.Date != Now.Date) { me.gifted.Clear(); me.gift_day = Now; }
+            return me.gifted;
+        }
+
+        // ---- friends ---------------------------------------------------------------------------
+
+        [Tcp]
+        Obj get_friend_list(Call c)
+        {
+            string kind = c.Str("friendship") ?? "f";
+            return new Obj { ["friend_list"] = Profiles(Characters.Where(a => a != c.Acc && Friendship(c.Acc, a) == kind), c.Acc) };
+        }
+
+        [Tcp]
+        Obj get_friend_find_list(Call c)
+        {
+            string nick = c.Need("f_nickname");
+            return new Obj { ["friend_list"] = Profiles(Characters.Where(a => a != c.Acc && a.nick.IndexOf(nick, StringComparison.OrdinalIgnoreCase) >= 0
+                && Friendship(c.Acc, a) != "f"), c.Acc) };
+        }
+
+        /// <summary>Characters not yet asked: of the given sex (m/w), singles only when asked, at my grade or
+        /// above unless all grades are asked.</summary>
+        [Tcp]
+        Obj get_friend_recommand_list(Call c)
+        {
+            string sex = c.Str("sex") ?? "";
+            bool single = c.Str("single_only") == "Y", all = c.Str("grade_all") != "N";
+            var list = Characters.Where(a => a != c.Acc && Friendship(c.Acc, a) == "n"
+                && (sex == "" || (sex == "m" ? a.sex == "m" : a.sex == "f")) && (!single || a.couple_seq == 0) && (all || a.grade >= c.Acc.grade));
+            return new Obj { ["friend_list"] = Profiles(list.Take(20), c.Acc) };
+        }
+
+        [Tcp]
+        Obj get_others_info(Call c)
+        {
+            var seqs = new List<long>();
+            for (int i = 0; c.Req.ContainsKey("others_seq") && c.Req["others_seq"].IsArray && i < c.Req["others_seq"].Count; i++)
+                seqs.Add(long.Parse(c.Req["others_seq"][i].ToString()));
+            return new Obj { ["others_list"] = Profiles(seqs.Take(10).Select(FindBySeq).Where(a => a != null), c.Acc) };
+        }
+
+        /// <summary>Asks a character to be friends, or accepts its request by asking back.</summary>
+        [Tcp]
+        Obj set_friend_follow(Call c)
+        {
+            Account to = FindBySeq(c.Long("friend_seq"));
+            if (to == null || to == c.Acc) throw new Fail(Err.FIELD_MISSING);
+            string now = Friendship(c.Acc, to);
+            if (now == "f") throw new Fail(FRIEND_ALREADY);
+            if (now == "q") throw new Fail(FRIEND_ALREADY_SEND);
+            if (Friends(c.Acc).Count >= FriendMax) throw new Fail(FRIEND_FULL_0);
+            if (now == "s" && Friends(to).Count >= FriendMax) throw new Fail(FRIEND_FULL_1);
+            c.Acc.follows.Add(to.seq);
+            return null;
+        }
+
+        /// <summary>Removes friends, withdraws my requests and declines requests to me.</summary>
+        [Tcp]
+        Obj set_friend_unfollow(Call c)
+        {
+            for (int i = 0; c.Req.ContainsKey("friend_seqs") && c.Req["friend_seqs"].IsArray && i < c.Req["friend_seqs"].Count; i++)
+            {
+                Account other = FindBySeq(long.Parse(c.Req["friend_seqs"][i].ToString()));
+                if (other == null) continue;
+                c.Acc.follows.Remove(other.seq);
+                other.follows.Remove(c.Acc.seq);
+            }
+            return null;
+        }
+
+        /// <summary>A daily gift to a friend: the sender earns FriendGiftSc social coins.</summary>
+        [Tcp]
+        Obj set_friend_gift(Call c)
+        {
+            Account to = FindBySeq(c.Long("friend_seq"));
+            if (to == null || Friendship(c.Acc, to) != "f") throw new Fail(FRIEND_NOT_FRIEND);
+            if (GiftsToday(c.Acc).Contains(to.seq)) throw new Fail(FRIEND_GIFT_ALREADY);
+            return Gift(c.Acc, new[] { to });
+        }
+
+        [Tcp]
+        Obj set_friend_gift_bulk(Call c)
+        {
+            var open = Friends(c.Acc).Where(a => !GiftsToday(c.Acc).Contains(a.seq)).ToList();
+            if (open.Count == 0) throw new Fail(FRIEND_GIFT_ALREADY);
+            return Gift(c.Acc, open);
+        }
+
+        Obj Gift(Account from, IEnumerable<Account> to)
+        {
+            int n = 0;
+            foreach (Account a in to) { from.gifted.Add(a.seq); n++; }
+            Grant(from, "money", "sc", FriendGiftSc * n);
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "money", ["id"] = "sc", ["qty_days"] = FriendGiftSc * n } } };
+        }
+
+        // ---- couples ---------------------------------------------------------------------------
+
+        /// <summary>qCouple(to seq) → sCouple(to seq, CoupleResult) to the sender, sReqCouple(from seq,
+        /// from nick, to nick) to the asked one if connected. Both must be single and level CoupleLevel.</summary>
+        [Udp]
+        void qCouple(UdpMsg m)
+        {
+            Account me = m.Peer.Acc, to = FindBySeq(m.I64());
+            byte result = to == null || to == me ? (byte)3 : me.couple_seq > 0 ? (byte)1 : to.couple_seq > 0 ? (byte)2
+                : to.couple_reqs.Contains(me.seq) ? (byte)5 : me.lvl < CoupleLevel || to.lvl < CoupleLevel ? (byte)4 : (byte)0;
+            if (result == 0)
+            {
+                to.couple_reqs.Add(me.seq);
+                foreach (Peer p in LivePeers.Where(p => p.Acc == to).ToList())
+                    Send(p, me.seq, "sReqCouple", me.seq, me.nick, to.nick);
+            }
+            Send(m.Peer, 0, "sCouple", to != null ? to.seq : 0L, result);
+        }
+
+        [Tcp]
+        Obj get_couple_req(Call c)
+        {
+            return new Obj { ["friend_list"] = Profiles(c.Acc.couple_reqs.Select(FindBySeq).Where(a => a != null), c.Acc) };
+        }
+
+        /// <summary>Accepts the request of couple_seq (the asker's character number).</summary>
+        [Tcp]
+        Obj set_couple_res(Call c)
+        {
+            long seq = c.Long("couple_seq");
+            Account from = FindBySeq(seq);
+            if (c.Acc.couple_seq > 0) throw new Fail(COUPLE_APPLICATION_01);
+            if (from == null || !c.Acc.couple_reqs.Contains(seq)) throw new Fail(COUPLE_APPLICATION_02);
+            c.Acc.couple_reqs.Remove(seq);
+            if (from.couple_seq > 0) throw new Fail(COUPLE_APPLICATION_03);
+            foreach (Account a in new[] { c.Acc, from })
+            {
+                a.couple_seq = a == from ? c.Acc.seq : from.seq;
+                a.couple_dt = Now;
+                a.couple_ment = "";
+                a.couple_cnt++;
+                a.couple_reqs.Remove(a.couple_seq);
+            }
+            return null;
+        }
+
+        [Tcp]
+        Obj get_couple_info(Call c)
+        {
+            long other = c.Long("other_seq");
+            Account a = other > 0 ? FindBySeq(other) : c.Acc;
+            if (a == null) throw new Fail(Err.FIELD_MISSING);
+            bool couple = a.couple_seq > 0;
+            return new Obj { ["couple_info"] = new[] { new Obj {
+                ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = 0, ["kiss_send"] = 0,
+                ["kiss_recv"] = 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
+                ["ring_id"] = "", ["ring_type"] = "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
+        }
+
+        [Tcp]
+        Obj set_couple_ment(Call c)
+        {
+            Account partner = c.Acc.couple_seq > 0 ? FindBySeq(c.Acc.couple_seq) : null;
+            if (partner == null) throw new Fail(COUPLE_NOT);
+            c.Acc.couple_ment = partner.couple_ment = c.Str("ment") ?? "";
+            return null;
+        }
+
+        /// <summary>Ends the couple for both.</summary>
+        [Tcp]
+        Obj set_couple_break(Call c)
+        {
+            Account partner = c.Acc.couple_seq > 0 ? FindBySeq(c.Acc.couple_seq) : null;
+            if (partner == null) throw new Fail(COUPLE_NOT);
+            partner.couple_seq = c.Acc.couple_seq = 0;
+            return null;
+        }
+
+        /// <summary>qLobbyCoupleBreak(partner seq) → bLobbyCoupleBreak to the former partner if connected.</summary>
+        [Udp]
+        void qLobbyCoupleBreak(UdpMsg m)
+        {
+            Account to = FindBySeq(m.I64());
+            foreach (Peer p in LivePeers.Where(p => p.Acc == to && to.couple_seq == 0).ToList())
+                Send(p, m.Peer.Acc.seq, "bLobbyCoupleBreak");
+        }
+    }
+}

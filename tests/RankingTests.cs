@@ -1,0 +1,43 @@
+using System.Linq;
+using GameLib;
+using GameServer;
+using Xunit;
+
+public class RankingTests
+{
+    [Fact]
+    public void TopRankersListAndMyRank()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = s.SignUp("Other");
+            lock (s.Server.Sync) { s.Me.exp = 50; other.exp = 100; }
+            FriendTests.As(s.Me);
+            NetData.InQueryRankingInfo season = null;
+            Session.Ok(cb => NetManager.InQueryTopRanker((e, w, se, h) => { season = se; cb((int)e); }));
+            Assert.Equal("Other", season.top_rankers.Single(t => t.rank_type == "exp").ranker_info.Single().nickname);
+
+            NetData.InQueryRank all = null, friends = null;
+            NetData.InQueryOwnRank own = null;
+            Session.Ok(cb => NetManager.InQueryRank(UIHelper.RankSeason.week, UIHelper.RankType.exp, true, 1, (e, r, cp, fp) => { all = r; cb((int)e); }, true, (e, o) => own = o));
+            Assert.Equal(new[] { "Other", "Mina" }, all.ranking.Select(r => r.nickname));
+            Assert.Equal(2, own.GetMyRank("exp").week.rank);
+            Session.Ok(cb => NetManager.InQueryRank(UIHelper.RankSeason.week, UIHelper.RankType.exp, false, 1, (e, r, cp, fp) => { friends = r; cb((int)e); }));
+            Assert.Equal("Mina", friends.ranking.Single().nickname);
+        }
+    }
+
+    [Fact]
+    public void RewardOncePerTermForRankedPlaces()
+    {
+        using (var s = new Session("Mina"))
+        {
+            NetData.InQueryOwnRewardRank got = null;
+            Session.Ok(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.all, UIHelper.RankType.exp, (e, r) => { got = r; cb((int)e); }));
+            Assert.Equal("1", got.rank);
+            lock (s.Server.Sync) Assert.Equal(1000, s.Server.Money(s.Me, "dn"));
+            Assert.Equal(NetManager.ErrorCode.ERROR_RANK_ALREAD_GET, (NetManager.ErrorCode)Session.Call(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.week, UIHelper.RankType.exp, (e, r) => cb((int)e))));
+            Assert.Equal(NetManager.ErrorCode.ERROR_RANK_NOT_SCORE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.week, UIHelper.RankType.sp, (e, r) => cb((int)e))));
+        }
+    }
+}

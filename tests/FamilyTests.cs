@@ -83,4 +83,28 @@ public class FamilyTests
             Assert.Equal(1, status.done);
         }
     }
+
+    [Fact]
+    public void BoardPostsAndDonations()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            Session.Ok(cb => NetManager.ReqFamSetBoardPost("Hello", e => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAMBOARD_EXCESS_MSG, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqFamSetBoardPost(new string('x', Server.FamPostMax + 1), e => cb((int)e))));
+            List<NetData.FamBoardPost> posts = null;
+            Session.Ok(cb => NetManager.ReqFamMessageBoardPost(0, (e, l) => { posts = l; cb((int)e); }));
+            Assert.Equal("Mina", posts.Single().nickname);
+            Session.Ok(cb => NetManager.ReqFamDelBoardPost(posts[0].post_seq, e => cb((int)e)));
+
+            Assert.Equal(NetManager.ErrorCode.ERROR_GOODS_SHORTAGE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSetFamDonate(10, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["fc"] = 30;
+            Session.Ok(cb => NetManager.ReqSetFamDonate(10, e => cb((int)e)));
+            Assert.Equal(20, NetManager.monetary.fc);
+            NetData.FamDonateRanker rank = null;
+            Session.Ok(cb => NetManager.ReqInQueryFamDonateRank(1, (e, r) => { rank = r; cb((int)e); }));
+            Assert.Equal(10, rank.list.Single().fc);
+            lock (s.Server.Sync) Assert.Empty(s.Server.Families.Single().posts);
+        }
+    }
 }

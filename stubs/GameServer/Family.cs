@@ -22,13 +22,18 @@ namespace GameServer
         public int[] ctg = new int[0];
         public DateTime established;
         public List<Obj> history = new List<Obj>();
+        public List<Obj> posts = new List<Obj>();           // board posts, newest first
+        public string[] board = new string[3];              // board notices by slot
+        public int nextPost = 1;
     }
 
     public sealed partial class Server
     {
         public const int FamCreateFee = 1000, FamMaxUser = 30, FamLevel = 5;
         public const int FAM_NOT_FOUND = 110201, FAM_PERSON_LIMIT = 110202, FAM_NAME_DUPLICATE = 110701, FAM_DEN_LACK = 110702,
-            FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503;
+            FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503, FAMBOARD_EXCESS_MSG = 113701, FAMBOARD_DELETE_MSG = 113801,
+            GOODS_SHORTAGE = 12102;
+        public const int FamPostMax = 100, FamBoardPage = 20;
         readonly List<Family> families = new List<Family>();
         int nextFamSeq = 1;
 
@@ -254,6 +259,85 @@ namespace GameServer
                 if (row != null) Grant(c.Acc, row["reward_type"].ToString(), row["reward_id"].ToString(), int.Parse(row["reward_qty"].ToString()));
             }
             return new Obj { ["yesterday"] = yesterday, ["this_time"] = first ? "y" : "n" };
+        }
+
+        // ---- board and donations ---------------------------------------------------------------
+
+        [Tcp]
+        Obj get_fam_notice_board(Call c)
+        {
+            Family f = MyFamily(c, false);
+            return new Obj { ["notice"] = Enumerable.Range(0, f.board.Length).Where(i => f.board[i] != null)
+                .Select(i => new Obj { ["slot"] = i, ["notice"] = f.board[i] }).ToList() };
+        }
+
+        [Tcp]
+        Obj set_fam_notice_board(Call c)
+        {
+            Family f = MyFamily(c, true);
+            int slot = c.Int("slot");
+            if (slot < 0 || slot >= f.board.Length) throw new Fail(Err.FIELD_MISSING);
+            f.board[slot] = string.IsNullOrEmpty(c.Str("notice")) ? null : c.Str("notice");
+            return null;
+        }
+
+        /// <summary>Posts older than last_seq (0: the newest), a page at a time.</summary>
+        [Tcp]
+        Obj get_fam_board(Call c)
+        {
+            int last = c.Int("last_seq");
+            return new Obj { ["board"] = MyFamily(c, false).posts.Where(p => last <= 0 || (int)p["post_seq"] < last).Take(FamBoardPage).ToList() };
+        }
+
+        [Tcp]
+        Obj set_fam_post_reg(Call c)
+        {
+            Family f = MyFamily(c, false);
+            string text = c.Need("content");
+            if (text.Length > FamPostMax) throw new Fail(FAMBOARD_EXCESS_MSG);
+            Obj post = Ranker(c.Acc, 0, 0);
+            post.Remove("rank");
+            post.Remove("pt");
+            post["post_seq"] = f.nextPost++;
+            post["auth"] = c.Acc.fam_auth;
+            post["content"] = text;
+            f.posts.Insert(0, post);
+            return null;
+        }
+
+        /// <summary>Deletes my post, or anyone's when I manage the family.</summary>
+        [Tcp]
+        Obj set_fam_post_del(Call c)
+        {
+            Family f = MyFamily(c, false);
+            Obj post = f.posts.FirstOrDefault(p => (int)p["post_seq"] == c.Int("post_seq")) ?? throw new Fail(FAMBOARD_DELETE_MSG);
+            if ((long)post["user_seq"] != c.Acc.seq && c.Acc.fam_auth > 2) throw new Fail(FAMBOARD_DELETE_MSG);
+            f.posts.Remove(post);
+            return null;
+        }
+
+        /// <summary>Gives family coins (fc) to the family: its experience and my contribution grow.</summary>
+        [Tcp]
+        Obj set_fam_donate(Call c)
+        {
+            Family f = MyFamily(c, false);
+            int fc = c.Int("donation_fc");
+            if (fc <= 0) throw new Fail(Err.FIELD_MISSING);
+            if (Money(c.Acc, "fc") < fc) throw new Fail(GOODS_SHORTAGE);
+            c.Acc.money["fc"] = Money(c.Acc, "fc") - fc;
+            c.Acc.contribute += fc;
+            f.exp += fc;
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = 10, ["qty"] = fc, ["name"] = c.Acc.nick, ["id"] = "", ["reg_dt"] = Now });
+            return null;
+        }
+
+        [Tcp]
+        Obj get_fam_donate(Call c)
+        {
+            int page = Math.Max(1, c.Int("page"));
+            var list = Members(MyFamily(c, false)).Where(a => a.contribute > 0).OrderByDescending(a => a.contribute)
+                .Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["fc"] = a.contribute; return o; });
+            return new Obj { ["page"] = page, ["list"] = list.Skip((page - 1) * FamBoardPage).Take(FamBoardPage).ToList() };
         }
     }
 }

@@ -182,7 +182,7 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        /// <summary>New-item counters: friend requests waiting for me; nothing else is pending (no mail or notes are kept).</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -191,7 +191,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
-            o["last_nice_time"] = c.Acc.created;
+            o["last_nice_time"] = c.Acc.nice_at;
+            o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             return o;
         }
 

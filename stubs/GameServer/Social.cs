@@ -61,6 +61,8 @@ namespace GameServer
             o["fam_mark"] = fam != null ? fam.mark : "";
             o["auth"] = fam != null ? a.fam_auth : 8;
             o["contribute"] = a.contribute;
+            o["nice"] = SeasonNice(a);
+            o["nice_a"] = a.nice_a;
             return o;
         }
 

@@ -1,0 +1,132 @@
+// Stand-in for the game's servers: likes ("nice") between players, the monthly likes ranking
+// (season yyyyMM) and fan service (gifts back to today's fans, FanServiceCost den each).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public sealed partial class Account
+    {
+        public long nice, nice_a;                     // likes this season and all-time
+        public string nice_season = "";
+        public DateTime nice_at;                      // when this character last liked someone
+        public List<long> fans = new List<long>();    // who liked this character on fan_day (once per like)
+        public List<long> fans_served = new List<long>();
+        public DateTime fan_day;
+    }
+
+    public sealed partial class Server
+    {
+        // The client's cooldown (PopPeerDetail: 6 h) and gift price (UIDefine.FANSERVICE_GOODS_COST), and
+        // PopMyFan's MAX_SENDABLE.
+        public const int NiceCooldownSeconds = 21600, FanServiceCost = 10, FanServiceMax = 50;
+        public const int FRIEND_COOLTIME = 40302, VOTE_SERVICE_SEND = 60901, VOTE_SERVICE_NOT_USER = 60902,
+            VOTE_SERVICE_GOODSSHORTAGE = 60903, VOTE_ALLSERVICE_GOODSSHORTAGE = 61001, VOTE_ALLSERVICE_NOT_USER = 61002;
+
+        string Season { get { return Now.ToString("yyyyMM"); } }
+
+        long SeasonNice(Account a) { return a.nice_season == Season ? a.nice : 0; }
+
+        void FanDay(Account a)
+        {
+            if (a.fan_day.Date == Now.Date) return;
+            a.fans.Clear();
+            a.fans_served.Clear();
+            a.fan_day = Now;
+        }
+
+        List<Account> NiceRanked() { return Characters.Where(a => SeasonNice(a) > 0).OrderByDescending(SeasonNice).ThenBy(a => a.seq).ToList(); }
+
+        [Tcp]
+        Obj set_user_nice(Call c)
+        {
+            Account to = FindBySeq(c.Long("to_user"));
+            if (to == null || to == c.Acc) throw new Fail(Err.FIELD_MISSING);
+            if ((Now - c.Acc.nice_at).TotalSeconds < NiceCooldownSeconds) throw new Fail(FRIEND_COOLTIME);
+            c.Acc.nice_at = Now;
+            if (to.nice_season != Season) { to.nice = 0; to.nice_season = Season; }
+            to.nice++;
+            to.nice_a++;
+            FanDay(to);
+            to.fans.Add(c.Acc.seq);
+            return null;
+        }
+
+        [Tcp] Obj get_nice_season(Call c) { return new Obj { ["seasons"] = new[] { Season } }; }
+
+        [Tcp]
+        Obj get_nice_rank_top5(Call c)
+        {
+            return new Obj { ["season"] = Season, ["top5"] = NiceRanked().Take(5).Select(a => { Obj o = Profile(a, c.Acc); o["nice"] = SeasonNice(a); return o; }).ToList() };
+        }
+
+        [Tcp]
+        Obj get_nice_rank_list(Call c)
+        {
+            int page = Math.Max(1, c.Int("page"));
+            return new Obj { ["page"] = page, ["ranking"] = NiceRanked().Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["nice"] = SeasonNice(a); return o; })
+                .Skip((page - 1) * RankPage).Take(RankPage).ToList() };
+        }
+
+        [Tcp]
+        Obj get_my_nice(Call c)
+        {
+            FanDay(c.Acc);
+            return new Obj { ["rank"] = NiceRanked().IndexOf(c.Acc) + 1, ["accumulate"] = c.Acc.nice_a, ["today"] = c.Acc.fans.Count,
+                ["fs_enable"] = c.Acc.fans.Distinct().Count(s => !c.Acc.fans_served.Contains(s)) };
+        }
+
+        [Tcp]
+        Obj get_my_fan(Call c)
+        {
+            FanDay(c.Acc);
+            int page = Math.Max(1, c.Int("page"));
+            var list = c.Acc.fans.Distinct().Select(FindBySeq).Where(a => a != null).Select(a =>
+            {
+                Obj o = Ranker(a, 0, 0);
+                o.Remove("rank"); o.Remove("pt");
+                o["nice"] = SeasonNice(a);
+                o["today_nice"] = c.Acc.fans.Count(s => s == a.seq);
+                o["enable_fs"] = c.Acc.fans_served.Contains(a.seq) ? "n" : "y";
+                return o;
+            });
+            return new Obj { ["page"] = page, ["my_fans"] = list.Skip((page - 1) * RankPage).Take(RankPage).ToList() };
+        }
+
+        /// <summary>Sends today's fans a gift of FanServiceCost den each, paid by me.</summary>
+        List<long> ServeFans(Account me, IEnumerable<Account> fans, int shortage)
+        {
+            var list = fans.ToList();
+            if (Money(me, "dn") < FanServiceCost * list.Count) throw new Fail(shortage);
+            foreach (Account fan in list)
+            {
+                me.money["dn"] = Money(me, "dn") - FanServiceCost;
+                Grant(fan, "money", "dn", FanServiceCost);
+                me.fans_served.Add(fan.seq);
+            }
+            return list.Select(a => a.seq).ToList();
+        }
+
+        [Tcp]
+        Obj set_my_fan_service(Call c)
+        {
+            FanDay(c.Acc);
+            long seq = c.Long("to_user");
+            if (!c.Acc.fans.Contains(seq)) throw new Fail(VOTE_SERVICE_NOT_USER);
+            if (c.Acc.fans_served.Contains(seq)) throw new Fail(VOTE_SERVICE_SEND);
+            ServeFans(c.Acc, new[] { FindBySeq(seq) }, VOTE_SERVICE_GOODSSHORTAGE);
+            return null;
+        }
+
+        [Tcp]
+        Obj set_my_fan_service_bulk(Call c)
+        {
+            FanDay(c.Acc);
+            var open = c.Acc.fans.Distinct().Where(s => !c.Acc.fans_served.Contains(s)).Select(FindBySeq).Where(a => a != null).Take(FanServiceMax).ToList();
+            if (open.Count == 0) throw new Fail(VOTE_ALLSERVICE_NOT_USER);
+            List<long> served = ServeFans(c.Acc, open, VOTE_ALLSERVICE_GOODSSHORTAGE);
+            return new Obj { ["spent_dn"] = FanServiceCost * served.Count, ["to_users"] = served };
+        }
+    }
+}

@@ -56,4 +56,27 @@ public class CoupleTests
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_APPLICATION_02, (NetManager.ErrorCode)Session.Call(cb => NetManager.RequestAcceptCouple(s.Me.seq, e => cb((int)e))));
         }
     }
+
+    [Fact]
+    public void RingBuyWearAndRules()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = s.SignUp("Other", "m");
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_NOT_ALEADY_01, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleRing("ring_g01", "grade", e => cb((int)e))));
+            lock (s.Server.Sync) { other.couple_seq = s.Me.seq; s.Me.couple_seq = other.seq; other.money["rb"] = 100; }
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_GRADE_LACK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleRing("ring_g02", "grade", e => cb((int)e))));
+            Session.Ok(cb => NetManager.ReqPurchaseCoupleRing("ring_g01", "grade", e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            Session.Ok(cb => NetManager.ReqEquipCoupleRing("ring_g01", "grade", e => cb((int)e)));
+            List<NetData.CoupleRing> rings = null;
+            List<NetData.CoupleInQuery> info = null;
+            Session.Ok(cb => NetManager.ReqInqueryCoupleRingList(0, (e, r, i) => { rings = r; info = i; cb((int)e); }));
+            Assert.Equal("ring_g01", rings.Single().ring_id);
+            Assert.Equal("ring_g01", info.Single().ring_id);
+            Session.Ok(cb => NetManager.ReqUnequipCoupleRing(e => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_NONEXISTENT_03, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUnequipCoupleRing(e => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal("", other.ring_id);
+        }
+    }
 }

@@ -17,6 +17,8 @@ namespace GameServer
         public DateTime couple_dt;
         public string couple_ment = "";
         public int couple_cnt;                             // couples this character has had
+        public Dictionary<string, int> rings = new Dictionary<string, int>();  // "type/id" bought → enchant
+        public string ring_id = "", ring_type = "";        // the ring worn
     }
 
     public sealed partial class Server
@@ -24,7 +26,9 @@ namespace GameServer
         public const int FriendMax = 30, FriendGiftSc = 10, CoupleLevel = 5;
         public const int FRIEND_ALREADY_SEND = 30501, FRIEND_ALREADY = 30502, FRIEND_FULL_0 = 30503, FRIEND_FULL_1 = 30504,
             FRIEND_NOT_FRIEND = 30701, FRIEND_GIFT_ALREADY = 30702, COUPLE_NOT = 31201,
-            COUPLE_APPLICATION_01 = 31501, COUPLE_APPLICATION_02 = 31502, COUPLE_APPLICATION_03 = 31503;
+            COUPLE_APPLICATION_01 = 31501, COUPLE_APPLICATION_02 = 31502, COUPLE_APPLICATION_03 = 31503,
+            COUPLERING_NONEXISTENT_03 = 31903, COUPLERING_NONEXISTENT_01 = 32002, COUPLERING_NOT_ALEADY_01 = 32102,
+            COUPLERING_NONEXISTENT_02 = 32103, COUPLERING_ALREADY = 32104, COUPLERING_GRADE_LACK = 32106;
 
         // "f" friends, "q" asked by me, "s" asking me, "n" none.
         string Friendship(Account me, Account other)
@@ -61,6 +65,9 @@ namespace GameServer
             o["fam_mark"] = fam != null ? fam.mark : "";
             o["auth"] = fam != null ? a.fam_auth : 8;
             o["contribute"] = a.contribute;
+            o["ring_id"] = a.couple_seq > 0 ? a.ring_id : "";
+            o["ring_type"] = a.couple_seq > 0 ? a.ring_type : "";
+            o["ring_enchant"] = a.couple_seq > 0 && a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0;
             o["nice"] = SeasonNice(a);
             o["nice_a"] = a.nice_a;
             return o;
@@ -223,7 +230,7 @@ namespace GameServer
             return new Obj { ["couple_info"] = new[] { new Obj {
                 ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = 0, ["kiss_send"] = 0,
                 ["kiss_recv"] = 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
-                ["ring_id"] = "", ["ring_type"] = "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
+                ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
         }
 
         [Tcp]
@@ -252,6 +259,52 @@ namespace GameServer
             Account to = FindBySeq(m.I64());
             foreach (Peer p in LivePeers.Where(p => p.Acc == to && to.couple_seq == 0).ToList())
                 Send(p, m.Peer.Acc.seq, "bLobbyCoupleBreak");
+        }
+
+        // ---- couple rings ----------------------------------------------------------------------
+
+        [Tcp]
+        Obj get_ring_list(Call c)
+        {
+            return new Obj { ["ring_list"] = c.Acc.rings.Select(kv => new Obj {
+                ["ring_type"] = kv.Key.Split('/')[0], ["ring_id"] = kv.Key.Split('/')[1], ["enchant"] = kv.Value }).ToList() };
+        }
+
+        /// <summary>Buys a coupleRingList ring at its price in its monetary; only in a couple of its grade.</summary>
+        [Tcp]
+        Obj set_ring_purchase(Call c)
+        {
+            string id = c.Need("ring_id"), type = c.Need("ring_type");
+            if (c.Acc.couple_seq == 0) throw new Fail(COUPLERING_NOT_ALEADY_01);
+            var row = TableRows("coupleRingList").FirstOrDefault(r => r["id"].ToString() == id && r["ring_type"].ToString() == type)
+                ?? throw new Fail(COUPLERING_NONEXISTENT_02);
+            if (c.Acc.rings.ContainsKey(type + "/" + id)) throw new Fail(COUPLERING_ALREADY);
+            int grade;
+            if (int.TryParse(row["require_grade"].ToString(), out grade) && grade > 1) throw new Fail(COUPLERING_GRADE_LACK);
+            string money = row["monetary"].ToString();
+            int price = int.Parse(row["price"].ToString());
+            if (Money(c.Acc, money) < price) throw new Fail(GOODS_SHORTAGE);
+            c.Acc.money[money] = Money(c.Acc, money) - price;
+            c.Acc.rings[type + "/" + id] = 0;
+            return null;
+        }
+
+        [Tcp]
+        Obj set_ring_puton(Call c)
+        {
+            string id = c.Need("ring_id"), type = c.Need("ring_type");
+            if (!c.Acc.rings.ContainsKey(type + "/" + id)) throw new Fail(COUPLERING_NONEXISTENT_01);
+            c.Acc.ring_id = id;
+            c.Acc.ring_type = type;
+            return null;
+        }
+
+        [Tcp]
+        Obj set_ring_takeoff(Call c)
+        {
+            if (c.Acc.ring_id == "") throw new Fail(COUPLERING_NONEXISTENT_03);
+            c.Acc.ring_id = c.Acc.ring_type = "";
+            return null;
         }
     }
 }

@@ -79,4 +79,23 @@ public class CoupleTests
             lock (s.Server.Sync) Assert.Equal("", other.ring_id);
         }
     }
+
+    [Fact]
+    public void KissOncePerDayAndMotto()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = s.SignUp("Other", "m");
+            lock (s.Server.Sync) { other.couple_seq = s.Me.seq; s.Me.couple_seq = other.seq; }
+            Session.Ok(cb => NetManager.CoupleSendKiss(e => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_ALEADY_KISS, (NetManager.ErrorCode)Session.Call(cb => NetManager.CoupleSendKiss(e => cb((int)e))));
+            Session.Ok(cb => NetManager.UpdateMentCouple("Together", e => cb((int)e)));
+            FriendTests.As(s.Me);
+            List<NetData.CoupleInQuery> info = null;
+            Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal(1, info[0].kisspt);
+            Assert.True(info[0].IsRecivedKiss);
+            Assert.Equal("Together", info[0].couple_ment);
+        }
+    }
 }

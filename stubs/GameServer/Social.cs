@@ -19,6 +19,8 @@ namespace GameServer
         public int couple_cnt;                             // couples this character has had
         public Dictionary<string, int> rings = new Dictionary<string, int>();  // "type/id" bought → enchant
         public string ring_id = "", ring_type = "";        // the ring worn
+        public DateTime kiss_at;                           // last kiss sent to the partner
+        public int kisspt;                                 // kisses of the current couple (both keep the same)
     }
 
     public sealed partial class Server
@@ -26,7 +28,7 @@ namespace GameServer
         public const int FriendMax = 30, FriendGiftSc = 10, CoupleLevel = 5;
         public const int FRIEND_ALREADY_SEND = 30501, FRIEND_ALREADY = 30502, FRIEND_FULL_0 = 30503, FRIEND_FULL_1 = 30504,
             FRIEND_NOT_FRIEND = 30701, FRIEND_GIFT_ALREADY = 30702, COUPLE_NOT = 31201,
-            COUPLE_APPLICATION_01 = 31501, COUPLE_APPLICATION_02 = 31502, COUPLE_APPLICATION_03 = 31503,
+            COUPLE_ALEADY_KISS = 31002, COUPLE_APPLICATION_01 = 31501, COUPLE_APPLICATION_02 = 31502, COUPLE_APPLICATION_03 = 31503,
             COUPLERING_NONEXISTENT_03 = 31903, COUPLERING_NONEXISTENT_01 = 32002, COUPLERING_NOT_ALEADY_01 = 32102,
             COUPLERING_NONEXISTENT_02 = 32103, COUPLERING_ALREADY = 32104, COUPLERING_GRADE_LACK = 32106;
 
@@ -214,6 +216,7 @@ namespace GameServer
                 a.couple_seq = a == from ? c.Acc.seq : from.seq;
                 a.couple_dt = Now;
                 a.couple_ment = "";
+                a.kisspt = 0;
                 a.couple_cnt++;
                 a.couple_reqs.Remove(a.couple_seq);
             }
@@ -227,10 +230,23 @@ namespace GameServer
             Account a = other > 0 ? FindBySeq(other) : c.Acc;
             if (a == null) throw new Fail(Err.FIELD_MISSING);
             bool couple = a.couple_seq > 0;
+            Account partner = couple ? FindBySeq(a.couple_seq) : null;
             return new Obj { ["couple_info"] = new[] { new Obj {
-                ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = 0, ["kiss_send"] = 0,
-                ["kiss_recv"] = 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
+                ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = couple ? a.kisspt : 0,
+                ["kiss_send"] = couple && a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
                 ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
+        }
+
+        /// <summary>One kiss a day to the partner; each adds a kiss point to the couple.</summary>
+        [Tcp]
+        Obj set_couple_kiss(Call c)
+        {
+            Account partner = c.Acc.couple_seq > 0 ? FindBySeq(c.Acc.couple_seq) : null;
+            if (partner == null) throw new Fail(COUPLE_NOT);
+            if (c.Acc.kiss_at.Date == Now.Date) throw new Fail(COUPLE_ALEADY_KISS);
+            c.Acc.kiss_at = Now;
+            c.Acc.kisspt = ++partner.kisspt;
+            return null;
         }
 
         [Tcp]

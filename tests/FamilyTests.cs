@@ -107,4 +107,21 @@ public class FamilyTests
             lock (s.Server.Sync) Assert.Empty(s.Server.Families.Single().posts);
         }
     }
+
+    [Fact]
+    public void StoreSellsForFamilyCoinsByLevel()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_SHOP_FCOIN_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseFromFamStore("ticket", "tc", 1, new List<NetData.SelectSbox>(), (e, o) => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["fc"] = 300;
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_SHOP_LV_NOTBUY, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseFromFamStore("ticket", "tf", 1, new List<NetData.SelectSbox>(), (e, o) => cb((int)e))));
+            List<NetData.ObtainObj> got = null;
+            Session.Ok(cb => NetManager.ReqPurchaseFromFamStore("ticket", "tc", 1, new List<NetData.SelectSbox>(), (e, o) => { got = o; cb((int)e); }));
+            Assert.Equal("tc", got.Single().id);
+            Assert.Equal(200, NetManager.monetary.fc);
+            Assert.Equal(1, NetManager.monetary.tc);
+        }
+    }
 }

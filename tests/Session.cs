@@ -46,10 +46,15 @@ public sealed class Session : IDisposable
         int? code = null;
         request(e => code = e);
         var clock = Stopwatch.StartNew();
+        TimeSpan last = TimeSpan.Zero;
         while (code == null)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(15)) throw new TimeoutException("no answer");
-            UnityEngine.EngineHost.Step(1 / 60f);
+            // Frames advance by the real time passed, so the client's request timeout (5 s of game
+            // time) is not reached early and a slow answer is not sent again.
+            TimeSpan now = clock.Elapsed;
+            UnityEngine.EngineHost.Step((float)(now - last).TotalSeconds);
+            last = now;
             System.Threading.Thread.Sleep(5);
         }
         return code.Value;
@@ -59,6 +64,7 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
+        AccountConfiguration.Instance.Clear();  // the next test's client starts signed out
         Server.Stop();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }

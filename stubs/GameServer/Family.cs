@@ -32,7 +32,7 @@ namespace GameServer
         public const int FamCreateFee = 1000, FamMaxUser = 30, FamLevel = 5;
         public const int FAM_NOT_FOUND = 110201, FAM_PERSON_LIMIT = 110202, FAM_NAME_DUPLICATE = 110701, FAM_DEN_LACK = 110702,
             FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503, FAMBOARD_EXCESS_MSG = 113701, FAMBOARD_DELETE_MSG = 113801,
-            GOODS_SHORTAGE = 12102;
+            GOODS_SHORTAGE = 12102, FAM_SHOP_NOTBUY = 112401, FAM_SHOP_LV_NOTBUY = 112402, FAM_SHOP_FCOIN_LOCK = 112406;
         public const int FamPostMax = 100, FamBoardPage = 20;
         readonly List<Family> families = new List<Family>();
         int nextFamSeq = 1;
@@ -338,6 +338,31 @@ namespace GameServer
             var list = Members(MyFamily(c, false)).Where(a => a.contribute > 0).OrderByDescending(a => a.contribute)
                 .Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["fc"] = a.contribute; return o; });
             return new Obj { ["page"] = page, ["list"] = list.Skip((page - 1) * FamBoardPage).Take(FamBoardPage).ToList() };
+        }
+
+        /// <summary>Buys one famStoreList item (one of a row's '|' lists) for its revalue in family coins (fc) each;
+        /// the row's store_lv is the family level it needs.</summary>
+        [Tcp]
+        Obj set_fam_store_purchase(Call c)
+        {
+            Family f = MyFamily(c, false);
+            string type = c.Need("stock_type"), id = c.Need("stock_id");
+            int amount = Math.Max(1, c.Int("amount"));
+            foreach (var row in TableRows("famStoreList"))
+            {
+                string[] types = row["obtain_type"].ToString().Split('|'), ids = row["obtain_id"].ToString().Split('|'), prices = row["revalue"].ToString().Split('|');
+                for (int i = 0; i < types.Length && i < ids.Length && i < prices.Length; i++)
+                {
+                    if (types[i] != type || ids[i] != id) continue;
+                    if (f.lvl < int.Parse(row["store_lv"].ToString())) throw new Fail(FAM_SHOP_LV_NOTBUY);
+                    int price = int.Parse(prices[i]) * amount;
+                    if (Money(c.Acc, "fc") < price) throw new Fail(FAM_SHOP_FCOIN_LOCK);
+                    c.Acc.money["fc"] = Money(c.Acc, "fc") - price;
+                    Grant(c.Acc, type, id, amount);
+                    return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = type, ["id"] = id, ["qty_days"] = amount } } };
+                }
+            }
+            throw new Fail(FAM_SHOP_NOTBUY);
         }
     }
 }

@@ -56,6 +56,7 @@ public static partial class Scenes
     // sits on MainPvp's object, where every page's pvpNet finds it.
     private static void PvpLobbyScene()
     {
+        Popups();
         Root<MainPvp>("MainPvp", main =>
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
@@ -174,6 +175,7 @@ public static partial class Scenes
     // 08.Garden: MainGarden with the garden page; its button rows follow MainAction and ToolAction.
     private static void GardenScene()
     {
+        Popups();
         Root<MainGarden>("MainGarden", main => main.stateGroup = new UIBaseState[]
         {
             AddPage<MainUIGarden>(main, Page.MAIN_PAGE_GARDEN, page =>
@@ -204,6 +206,7 @@ public static partial class Scenes
     // the matching room; the UI net controller sits on MainTournament's object.
     private static void TournamentLobbyScene()
     {
+        Popups();
         Root<MainTournament>("MainTournament", main =>
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();

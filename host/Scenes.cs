@@ -19,6 +19,8 @@ public static partial class Scenes
         EngineHost.RegisterScene("98.Sync", Sync);
         RegisterAreaScenes();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
+        // A list that no prefab lays out is one item per line.
+        EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -51,6 +53,12 @@ public static partial class Scenes
         });
         Root<NetUDPController>("NetUDPController", udp => EngineHost.KeepNull(udp, "chatHandler", "subHandler"));
         Root<NPluginController>("NPluginController", NativeDevice.Attach);
+    }
+
+    // The popup layer of a lobby scene, with the blocker it puts behind the open popup.
+    private static void Popups()
+    {
+        Root<PopupManager>("PopupManager", pm => pm.prevent = Child<Image>(pm.transform, "prevent").gameObject);
     }
 
     // Base/Avatar: the avatar prefab, with the two skeletons (male, female) its animator picks from.
@@ -91,6 +99,7 @@ public static partial class Scenes
     // 02.Main: the lobby and its pages.
     private static void MainScene()
     {
+        Popups();
         Root<global::Main>("Main", main => main.stateGroup = MainPages(main));
     }
 

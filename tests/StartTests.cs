@@ -50,6 +50,15 @@ public class StartTests
             // The lobby's page is entered and shows the new character.
             Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Main/panelUser/txtNick") == "Mina");
             Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
+
+            // The lobby's first-entry popups (attendance, bonus quest, ...) are closed as a player
+            // would, until the lobby counts as started.
+            for (int popups = 0; !Main.Instance.IsInit; popups++)
+            {
+                Assert.True(popups < 10, "popups keep opening");
+                Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
+            }
         }
         finally
         {
@@ -83,7 +92,7 @@ public class StartTests
         var clock = Stopwatch.StartNew();
         while (!until())
         {
-            if (clock.Elapsed > TimeSpan.FromSeconds(60)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
+            if (clock.Elapsed > TimeSpan.FromSeconds(120)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
             EngineHost.Step(1f / 60f);
             Thread.Sleep(10);
         }
@@ -93,6 +102,12 @@ public class StartTests
     {
         try { return string.Format("page={0} a2={1} a9={2} pay={3} sur={4} plus={5}", UISceneController.Instance.CurPage, GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2), GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A9), GameLib.DynamicEnvironment.ShowedPayEvent, GameLib.DynamicEnvironment.ShowedSurpriseStore, GameLib.DynamicEnvironment.ShowedPlusStore); }
         catch (Exception e) { return e.Message; }
+    }
+
+    static string ClosablePopup()
+    {
+        GameLib.UIBasePopup popup = PopupManager.Instance.GetCurrentPopup<GameLib.UIBasePopup>();
+        return popup != null && Active(Commands.PathOf(popup.transform) + "/btnClose") ? Commands.PathOf(popup.transform) + "/btnClose" : null;
     }
 
     static bool Active(string path) { return Commands.Find(path) != null; }

@@ -43,6 +43,16 @@ namespace UnityEngine
         public static void RegisterPrefab(string path, Action<GameObject> build) { s_Prefabs[path] = build; }
         internal static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
 
+        // What a part that no prefab holds is made with: setup runs on each component of type T (or a
+        // subtype) that the stand-in adds in place of a missing part, as the prefab's values would.
+        public static void RegisterBlank<T>(Action<T> setup) where T : Component { s_BlankSetups.Add(c => { if (c is T) setup((T)c); }); }
+        internal static readonly List<Action<Component>> s_BlankSetups = new List<Action<Component>>();
+        internal static Component SetUpBlank(Component c)
+        {
+            if (c != null) foreach (var setup in s_BlankSetups) setup(c);
+            return c;
+        }
+
         // Serialized fields of a component that its scene leaves empty: the blank filling skips them.
         public static void KeepNull(Component component, params string[] fields)
         {

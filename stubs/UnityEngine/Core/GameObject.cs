@@ -144,7 +144,7 @@ namespace UnityEngine
         internal Component BlankAdd(Type type)
         {
             if (!m_Blank || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
-            return AddComponent(type);
+            return EngineHost.SetUpBlank(AddComponent(type));
         }
 
         public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }

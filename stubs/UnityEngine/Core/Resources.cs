@@ -109,6 +109,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             var type = systemTypeInstance ?? typeof(Object);
+            if (path == null || path.EndsWith("/")) return null;   // a folder is no asset
             string key = path + "|" + type.FullName;
             Object cached;
             if (s_Cache.TryGetValue(key, out cached) && cached) return cached;

@@ -166,7 +166,7 @@ namespace UnityEngine
                 var child = GameObject.MakeChild(name, owner.m_Transform, true);
                 if (ft == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(ft) || ft == typeof(Component)) return child.m_Transform;
-                return child.AddComponent(ft);
+                return EngineHost.SetUpBlank(child.AddComponent(ft));
             }
             // A prefab's material is always there (scripts tint it); other assets stay empty.
             if (ft == typeof(Material)) return SerialRules.NewInstance(ft);

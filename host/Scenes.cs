@@ -45,6 +45,8 @@ public static partial class Scenes
         Root<UISceneController>("UISceneController", ui =>
         {
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
+            ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
+            ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene");

@@ -39,8 +39,9 @@ public class StartTests
             TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetSex");
 
             EnterNickname("Taken");
-            TapWhen(() => AlertSays("taken"), "UISceneController/compAlert/btnConfirm");
+            Run(() => AlertSays("taken"));
             Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_NICKNAME_DUPLICATE_0"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
 
             EnterNickname("Mina");
             TapWhen(() => AlertSays("created"), "UISceneController/compAlert/btnConfirm");

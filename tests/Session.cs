@@ -46,13 +46,21 @@ public sealed class Session : IDisposable
         int? code = null;
         request(e => code = e);
         var clock = Stopwatch.StartNew();
-        while (code == null)
+        for (long frame = 0; code == null; frame++)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(15)) throw new TimeoutException("no answer");
-            UnityEngine.EngineHost.Step(1 / 60f);
-            System.Threading.Thread.Sleep(5);
+            Frame(clock, frame);
         }
         return code.Value;
+    }
+
+    /// <summary>One engine frame, 60 a second: frame time never runs ahead of the real time on clock,
+    /// so the code's timeouts (counted in frame time) last as long as they say.</summary>
+    public static void Frame(Stopwatch clock, long frame)
+    {
+        UnityEngine.EngineHost.Step(1 / 60f);
+        long wait = (frame + 1) * 1000 / 60 - clock.ElapsedMilliseconds;
+        if (wait > 0) System.Threading.Thread.Sleep((int)wait);
     }
 
     public static void Ok(Action<Action<int>> request) { Assert.Equal(0, Call(request)); }

@@ -91,11 +91,10 @@ public class StartTests
     static void Run(Func<bool> until)
     {
         var clock = Stopwatch.StartNew();
-        while (!until())
+        for (long frame = 0; !until(); frame++)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(120)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
-            EngineHost.Step(1f / 60f);
-            Thread.Sleep(10);
+            Session.Frame(clock, frame);
         }
     }
 

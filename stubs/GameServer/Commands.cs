@@ -32,7 +32,7 @@ namespace GameServer
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
-                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = Deco(),
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(),
             };
         }
 
@@ -143,19 +143,7 @@ namespace GameServer
             return new Obj { ["status"] = status };
         }
 
-        [Tcp] Obj get_costume_wearing(Call c) { return Fields(c.Acc.wearing); }
-
-        static Obj Fields<T>(Dictionary<string, T> d)
-        {
-            var o = new Obj();
-            foreach (var kv in d) o[kv.Key] = kv.Value;
-            return o;
-        }
-
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_costume_list(Call c) { return new Obj { ["costume_list"] = new object[0] }; }
-        [Tcp] Obj get_item_list(Call c) { return new Obj { ["item_list"] = new object[0] }; }
-        [Tcp] Obj get_cody_list(Call c) { return new Obj { ["cody_list"] = new object[0] }; }
         [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
         [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }

@@ -1,0 +1,270 @@
+// Stand-in for the game's servers: the avatar shop, the wardrobe (worn parts and saved outfits) and
+// the costume and item inventories. Prices and slots come from the shipped data table.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public static class ShopErr
+    {
+        public const int PRICE_DIFFERENT_0 = 20201, RUBY_LACK = 20202, PRICE_DIFFERENT_1 = 20203, DEN_LACK_1 = 20204;
+        public const int COSTUME_DIFFERENT_GENDER = 20211, COSTUME_NOT_BUY = 20213, COSTUME_NOTFOUND = 20501, COSTUME_NOT_ON = 20502;
+        public const int COSTUME_CODY_LOT = 20801;
+    }
+
+    /// <summary>A saved outfit (NetData.Codi).</summary>
+    public sealed class CodySlot
+    {
+        public int slot;
+        public string cody_nm, w, x, y, z, f, a, b;
+    }
+
+    public sealed partial class Account
+    {
+        public Dictionary<string, string> costumes = new Dictionary<string, string>();   // costume id -> expiry ("infinity" or a date)
+        public Dictionary<string, DateTime> items = new Dictionary<string, DateTime>();  // item id -> expiry
+        public List<CodySlot> codies = new List<CodySlot>();
+    }
+
+    public sealed partial class Server
+    {
+        /// <summary>Part letters in the order of the data's `parts` numbers (UIHelper.PartsCostume from w).</summary>
+        static readonly string[] PartLetters = { "w", "x", "y", "z", "t", "f", "a", "b", "c", "d", "o", "e", "m", "v" };
+        /// <summary>The parts a character wears (NetData.User.Costume).</summary>
+        static readonly string[] WornParts = { "w", "x", "y", "z", "f", "a", "b", "c", "d", "o", "e", "m", "v" };
+        public const string Infinity = "infinity";
+
+        static string S(JsonData r, string key) { return r.ContainsKey(key) && r[key] != null ? r[key].ToString() : ""; }
+        static int N(JsonData r, string key) { int v; return int.TryParse(S(r, key), out v) ? v : 0; }
+
+        static List<string> Strs(Call c, string key)
+        {
+            var list = new List<string>();
+            JsonData d = c.Req != null && c.Req.IsObject && c.Req.ContainsKey(key) ? c.Req[key] : null;
+            for (int i = 0; d != null && d.IsArray && i < d.Count; i++) list.Add(d[i].ToString());
+            return list;
+        }
+
+        JsonData CostumeRow(string id) { return TableRows("avatarCostumeList").FirstOrDefault(r => S(r, "costume_id") == id); }
+
+        static string Part(JsonData row) { int p = N(row, "parts"); return p >= 0 && p < PartLetters.Length ? PartLetters[p] : "w"; }
+
+        /// <summary>Sold in the shop: view Sell (1), SellSet (3) or SellActEmot (7), with a price.</summary>
+        static bool OnSale(JsonData row) { int v = N(row, "view"); return (v == 1 || v == 3 || v == 7) && N(row, "revalue") > 0; }
+
+        bool Owns(Account a, string id)
+        {
+            string exp;
+            if (!a.costumes.TryGetValue(id, out exp)) return false;
+            DateTime until;
+            return exp == Infinity || !DateTime.TryParse(exp, CultureInfo.InvariantCulture, DateTimeStyles.None, out until) || until > Now;
+        }
+
+        /// <summary>Owned, or a free piece of the data (the starting costumes).</summary>
+        bool MayWear(Account a, string id)
+        {
+            JsonData row = CostumeRow(id);
+            return Owns(a, id) || row != null && N(row, "revalue") == 0 && S(row, "gender") == a.sex;
+        }
+
+        /// <summary>The worn parts with every part present ("" for none).</summary>
+        public Obj Wearing(Account a)
+        {
+            var o = new Obj();
+            foreach (string p in WornParts) { string id; o[p] = a.wearing.TryGetValue(p, out id) && id != null ? id : ""; }
+            return o;
+        }
+
+        Obj CostumeObj(string id, string exp)
+        {
+            JsonData row = CostumeRow(id);
+            return new Obj { ["costume_id"] = id, ["parts"] = row != null ? Part(row) : "w", ["expire_dt"] = exp };
+        }
+
+        /// <summary>Price factor of a period for a costume (ShopHelper.GetItemPrice, normal and gift prices).</summary>
+        static int PeriodFactor(string period, string part)
+        {
+            if (period == "i" && (part == "c" || part == "d")) period = "q";
+            switch (period)
+            {
+                case "w": case "td": case "oh": case "gift_rb_1": return 1;
+                case "m": case "th": return 2;
+                case "gift_rb_3": return 3;
+                case "q": return 4;
+                case "i": return 6;
+                default: throw new Fail(ShopErr.PRICE_DIFFERENT_1);
+            }
+        }
+
+        string Expiry(string period)
+        {
+            switch (period)
+            {
+                case "w": return Now.AddDays(7).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "m": return Now.AddDays(30).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "q": return Now.AddDays(90).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "td": case "th": return Now.AddDays(3).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "oh": return Now.AddDays(1).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                default: return Infinity;
+            }
+        }
+
+        /// <summary>Takes a price in rb and dn after checking it against the balance.</summary>
+        void Pay(Account a, int rb, int dn)
+        {
+            if (Money(a, "rb") < rb) throw new Fail(ShopErr.RUBY_LACK);
+            if (Money(a, "dn") < dn) throw new Fail(ShopErr.DEN_LACK_1);
+            a.money["rb"] = Money(a, "rb") - rb;
+            a.money["dn"] = Money(a, "dn") - dn;
+        }
+
+        // ---- avatar shop ----------------------------------------------------------------------
+
+        /// <summary>The costumes on sale (no badges, sales or surprise offers run here).</summary>
+        [Tcp]
+        Obj get_costume_product_list(Call c)
+        {
+            return new Obj
+            {
+                ["product_list"] = TableRows("avatarCostumeList").Where(OnSale)
+                    .Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = "x", ["sale_w"] = 0, ["sale_m"] = 0, ["sale_i"] = 0 }).ToList(),
+                ["license_list"] = new object[0], ["brand_list"] = new object[0], ["surprise_products"] = new object[0],
+                ["c_surprise_products"] = new object[0], ["surprise_dc"] = new object[0], ["cnt"] = 0, ["sur_dc_buy_cnt"] = 0,
+                ["couple_fashiony_star_sale"] = 0,
+            };
+        }
+
+        /// <summary>Buys costumes (for oneself or a friend): the prices sent must be the data's price
+        /// (revalue in revalue_type, times the period factor), and the balance must cover them.</summary>
+        [Tcp]
+        Obj set_costume_purchase(Call c)
+        {
+            Account a = c.Acc, to = a;
+            long friend = c.Long("friend_seq");
+            if (friend > 0) to = FindBySeq(friend) ?? throw new Fail(Err.ACCOUNT_MISSING);
+            if (c.Str("use_ticket") == "y") throw new Fail(ShopErr.COSTUME_NOT_BUY);
+            List<string> ids = Strs(c, "costumes");
+            if (ids.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            string period = c.Str("period") ?? "";
+            int rb = 0, dn = 0;
+            foreach (string id in ids)
+            {
+                JsonData row = CostumeRow(id);
+                if (row == null || !OnSale(row)) throw new Fail(ShopErr.COSTUME_NOT_BUY);
+                if (S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
+                int price = N(row, "revalue") * PeriodFactor(period, Part(row));
+                if (S(row, "revalue_type") == "dn") dn += price; else rb += price;
+            }
+            if (c.Int("price_r") != rb || c.Int("price_d") != dn) throw new Fail(ShopErr.PRICE_DIFFERENT_0);
+            Pay(a, rb, dn);
+            var bought = new List<Obj>();
+            foreach (string id in ids)
+            {
+                to.costumes[id] = Expiry(period);
+                bought.Add(CostumeObj(id, to.costumes[id]));
+            }
+            return new Obj { ["costume_list"] = to == a ? bought : new List<Obj>(), ["sur_dc_buy_cnt"] = 0 };
+        }
+
+        [Tcp]
+        Obj get_costume_list(Call c)
+        {
+            return new Obj { ["costume_list"] = c.Acc.costumes.Where(kv => Owns(c.Acc, kv.Key)).Select(kv => CostumeObj(kv.Key, kv.Value)).ToList() };
+        }
+
+        // ---- wardrobe -------------------------------------------------------------------------
+
+        [Tcp] Obj get_costume_wearing(Call c) { return Wearing(c.Acc); }
+
+        /// <summary>Puts on owned (or free) costumes, each in its own part.</summary>
+        [Tcp]
+        Obj set_costume_puton(Call c)
+        {
+            List<string> ids = Strs(c, "costume_ids");
+            if (ids.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            foreach (string id in ids)
+                if (CostumeRow(id) == null) throw new Fail(ShopErr.COSTUME_NOTFOUND);
+                else if (!MayWear(c.Acc, id)) throw new Fail(ShopErr.COSTUME_NOT_ON);
+            foreach (string id in ids) c.Acc.wearing[Part(CostumeRow(id))] = id;
+            return null;
+        }
+
+        /// <summary>Takes off the named parts ("ALL": every part).</summary>
+        [Tcp]
+        Obj set_costume_takeoff(Call c)
+        {
+            List<string> parts = Strs(c, "parts_array");
+            if (parts.Contains("ALL")) parts = WornParts.ToList();
+            foreach (string p in parts)
+                if (WornParts.Contains(p)) c.Acc.wearing[p] = "";
+                else throw new Fail(ShopErr.COSTUME_NOTFOUND);
+            return null;
+        }
+
+        /// <summary>Saved outfits; one is wearable when every piece in it may be worn.</summary>
+        [Tcp]
+        Obj get_cody_list(Call c)
+        {
+            return new Obj
+            {
+                ["cody_list"] = c.Acc.codies.OrderBy(s => s.slot).Select(s => new Obj
+                {
+                    ["slot"] = s.slot, ["cody_nm"] = s.cody_nm, ["w"] = s.w, ["x"] = s.x, ["y"] = s.y, ["z"] = s.z, ["f"] = s.f, ["a"] = s.a, ["b"] = s.b,
+                    ["wearable"] = CodyParts(s).All(id => string.IsNullOrEmpty(id) || MayWear(c.Acc, id)) ? "y" : "n",
+                }).ToList(),
+            };
+        }
+
+        static string[] CodyParts(CodySlot s) { return new[] { s.w, s.x, s.y, s.z, s.f, s.a, s.b }; }
+
+        /// <summary>Outfit slots of the account's VIP level (the data's vipCondition cody_slot).</summary>
+        int CodySlots(Account a)
+        {
+            var row = TableRows("vipCondition").FirstOrDefault(r => S(r, "vip") == a.vip.ToString());
+            return row != null ? N(row, "cody_slot") : 0;
+        }
+
+        /// <summary>Saves an outfit into a slot (a new slot only while slots are free).</summary>
+        [Tcp]
+        Obj set_cody_save(Call c)
+        {
+            int slot = c.Int("slot");
+            string name = c.Need("cody_nm");
+            CodySlot s = c.Acc.codies.FirstOrDefault(x => x.slot == slot);
+            if (s == null)
+            {
+                if (slot < 0 || c.Acc.codies.Count >= CodySlots(c.Acc)) throw new Fail(ShopErr.COSTUME_CODY_LOT);
+                c.Acc.codies.Add(s = new CodySlot { slot = slot });
+            }
+            s.cody_nm = name;
+            s.w = c.Str("w"); s.x = c.Str("x"); s.y = c.Str("y"); s.z = c.Str("z"); s.f = c.Str("f"); s.a = c.Str("a"); s.b = c.Str("b");
+            return null;
+        }
+
+        CodySlot Cody(Call c) { return c.Acc.codies.FirstOrDefault(x => x.slot == c.Int("slot")) ?? throw new Fail(ShopErr.COSTUME_NOTFOUND); }
+
+        [Tcp] Obj set_cody_del(Call c) { c.Acc.codies.Remove(Cody(c)); return null; }
+
+        /// <summary>Wears a saved outfit; every piece in it must be wearable.</summary>
+        [Tcp]
+        Obj set_cody_puton(Call c)
+        {
+            CodySlot s = Cody(c);
+            string[] ids = CodyParts(s);
+            if (ids.Any(id => !string.IsNullOrEmpty(id) && !MayWear(c.Acc, id))) throw new Fail(ShopErr.COSTUME_NOT_ON);
+            for (int i = 0; i < ids.Length; i++) c.Acc.wearing[WornParts[i]] = ids[i] ?? "";
+            return null;
+        }
+
+        // ---- items ----------------------------------------------------------------------------
+
+        [Tcp]
+        Obj get_item_list(Call c)
+        {
+            return new Obj { ["item_list"] = c.Acc.items.Where(kv => kv.Value > Now).Select(kv => new Obj { ["item_id"] = kv.Key, ["expire_dt"] = kv.Value }).ToList() };
+        }
+    }
+}

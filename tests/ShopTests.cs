@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameLib;
+using Xunit;
+
+public static class Tables
+{
+    /// <summary>Loads the game data table as a returning client does: the cached gametable bundle
+    /// named in the saved bundle hashes is cached by BundleManager.RequestCaching, then NetTable.Init.</summary>
+    public static void Load()
+    {
+        if (NetTable.Init()) return;
+        string dir = Path.Combine(Session.Repo, "Resources", "Bundles", "gametable");
+        new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath("gametable.ad"), dir, true, null);
+        PlayerPrefsSerializer.Serialize("BundleManager", new Dictionary<string, string> { ["gametable.ad"] = "" });
+        BundleManager bundles = BundleManager.Instance;
+        typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
+        bool done = false;
+        bundles.StartCoroutine(bundles.RequestCaching(() => done = true));
+        Session.Call(cb => { if (done) cb(0); else bundles.StartCoroutine(WaitFor(() => done, cb)); });
+        Assert.True(NetTable.Init());
+    }
+
+    static System.Collections.IEnumerator WaitFor(System.Func<bool> cond, System.Action<int> cb)
+    {
+        while (!cond()) yield return null;
+        cb(0);
+    }
+
+}
+
+// Avatar shop (set_costume_purchase) through the client's NetManager.BuyCostume, priced by the data.
+public class ShopTests
+{
+    public static int Buy(string id, UIHelper.Period period, int rb, int dn, long friend = -1)
+    {
+        return Session.Call(cb => NetManager.BuyCostume(new List<string> { id }, period, rb, dn, 0, 0, false, friend, new List<int> { 0 },
+            new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e)));
+    }
+
+    [Fact]
+    public void BuyingACostumeTakesTheDataPriceAndAddsItToTheWardrobe()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Tables.Load();
+            lock (s.Server.Sync) s.Me.money["dn"] = 1000;
+            // fx0101 costs 300 den a week; a month is twice that.
+            Assert.Equal(0, Buy("fx0101", UIHelper.Period.m, 0, 600));
+
+            Assert.True(NetManager.invenCostume.FindeCostumesIndexID("fx0101") >= 0);
+            Assert.Equal(400, NetManager.monetary.dn);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(400, s.Me.money["dn"]);
+                Assert.True(s.Me.costumes.ContainsKey("fx0101"));
+            }
+        }
+    }
+
+    [Fact]
+    public void PurchaseRulesShortBalanceWrongPriceGenderAndGift()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Tables.Load();
+            var friend = new GameServer.Account { type = 1, id = "friend", seq = 900, nick = "Jun", sex = "m" };
+            lock (s.Server.Sync)
+            {
+                ((List<GameServer.Account>)s.Server.Accounts).Add(friend);
+                s.Me.money["dn"] = 100;
+                s.Me.money["rb"] = 50;
+            }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_DEN_LACK_1, Buy("fx0101", UIHelper.Period.w, 0, 300));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_RUBY_1, Buy("fw0101", UIHelper.Period.i, 120, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_PRICE_DIFFERENT_0, Buy("fw0101", UIHelper.Period.w, 1, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_DIFFERENT_GENDER, Buy("mw0101", UIHelper.Period.w, 20, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOT_BUY, Buy("fw0000", UIHelper.Period.w, 0, 0));
+            // A gift goes to the friend's wardrobe and is paid from mine.
+            Assert.Equal(0, Buy("mw0101", UIHelper.Period.w, 20, 0, friend.seq));
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(30, s.Me.money["rb"]);
+                Assert.Equal(100, s.Me.money["dn"]);
+                Assert.True(friend.costumes.ContainsKey("mw0101"));
+                Assert.Empty(s.Me.costumes);
+            }
+        }
+    }
+}

@@ -22,6 +22,15 @@ public static class Tables
         Assert.True(NetTable.Init());
     }
 
+    /// <summary>The scene's loader overlay, which requests that show it need (the bare UISceneController has none).</summary>
+    public static void Loader()
+    {
+        UISceneController ui = UISceneController.Instance;
+        if (ui.compLoader != null) return;
+        ui.compLoader = new UnityEngine.GameObject("loader").AddComponent<PreventLoader>();
+        ui.compLoader.loaderObj = new[] { new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject() };
+    }
+
     static System.Collections.IEnumerator WaitFor(System.Func<bool> cond, System.Action<int> cb)
     {
         while (!cond()) yield return null;

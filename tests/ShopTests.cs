@@ -98,3 +98,33 @@ public class ShopTests
         }
     }
 }
+
+// Item shop (set_item_purchase) through NetManager.CostumeItemPurchase, priced by the data's itemStoreList.
+public class ItemShopTests
+{
+    static int Buy(string period, string id, int type, int rb, int dn)
+    {
+        return Session.Call(cb => NetManager.CostumeItemPurchase(period, id, type, rb, dn, -1, (e, list) => cb((int)e)));
+    }
+
+    [Fact]
+    public void BuyingAnItemAddsTimeAtTheDataPrice()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["rb"] = 25;
+            // item_exp_up costs 10 rubies for 3 days, twice that for 7.
+            Assert.Equal(0, Buy("7", "item_exp_up", (int)PopItemBuy.PurchaseType.ItemDay, 20, 0));
+            Assert.Equal("item_exp_up", NetManager.invenCostume.ItemsList[0].item_id);
+            Assert.Equal(5, NetManager.monetary.rb);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PURCHASE_RUBY_BUY, Buy("3", "item_exp_up", 2, 10, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_NOT_RUBY_BUY, Buy("3", "item_exp_up", 2, 5, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_NOT_BUY, Buy("30", "item_exp_up", 2, 5, 0));
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(5, s.Me.money["rb"]);
+                Assert.InRange((s.Me.items["item_exp_up"] - s.Server.Now).TotalDays, 6.9, 7);
+            }
+        }
+    }
+}

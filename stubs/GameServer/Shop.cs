@@ -13,6 +13,8 @@ namespace GameServer
         public const int PRICE_DIFFERENT_0 = 20201, RUBY_LACK = 20202, PRICE_DIFFERENT_1 = 20203, DEN_LACK_1 = 20204;
         public const int COSTUME_DIFFERENT_GENDER = 20211, COSTUME_NOT_BUY = 20213, COSTUME_NOTFOUND = 20501, COSTUME_NOT_ON = 20502;
         public const int COSTUME_CODY_LOT = 20801;
+        public const int ITEM_NOT_RUBY_BUY = 130201, ITEM_RUBY_LACK = 130202, ITEM_NOT_DEN_BUY = 130203, ITEM_DEN_LACK = 130204;
+        public const int ITEM_PRICE_NOT_BUY = 130206, ITEM_LV_NOTBUY = 130207, ITEM_GRADE_NOTBUY = 130208, ITEM_DIFFERENT = 130211;
     }
 
     /// <summary>A saved outfit (NetData.Codi).</summary>
@@ -265,6 +267,64 @@ namespace GameServer
         Obj get_item_list(Call c)
         {
             return new Obj { ["item_list"] = c.Acc.items.Where(kv => kv.Value > Now).Select(kv => new Obj { ["item_id"] = kv.Key, ["expire_dt"] = kv.Value }).ToList() };
+        }
+
+        JsonData ItemRow(string id) { return TableRows("itemStoreList").FirstOrDefault(r => S(r, "item_id") == id); }
+
+        /// <summary>The item shop: the data's items on view (no badges or sales run here).</summary>
+        [Tcp]
+        Obj get_item_product_list(Call c)
+        {
+            return new Obj
+            {
+                ["product_list"] = TableRows("itemStoreList").Where(r => N(r, "view") == 1)
+                    .Select(r => new Obj { ["item_id"] = S(r, "item_id"), ["badge"] = "x", ["sale_s"] = 0, ["sale_l"] = 0 }).ToList(),
+            };
+        }
+
+        /// <summary>Price factor and time of an item period: day items ("3" days x1, "7" days x2), hour
+        /// items ("1" hour x1, "3" hours x2), unlimited items ("" x1) (ShopHelper.GetItemPrice for items).</summary>
+        static bool ItemPeriod(int itemType, string period, out int factor, out TimeSpan span)
+        {
+            factor = 1;
+            span = TimeSpan.MaxValue;
+            switch (itemType + ":" + period)
+            {
+                case "0:3": span = TimeSpan.FromDays(3); return true;
+                case "0:7": factor = 2; span = TimeSpan.FromDays(7); return true;
+                case "1:1": span = TimeSpan.FromHours(1); return true;
+                case "1:3": factor = 2; span = TimeSpan.FromHours(3); return true;
+                case "2:": return true;
+                default: return false;
+            }
+        }
+
+        /// <summary>Buys a period item (for oneself or a friend) at the data's price; time bought adds to
+        /// the time left.</summary>
+        [Tcp]
+        Obj set_item_purchase(Call c)
+        {
+            Account a = c.Acc, to = a;
+            long friend = c.Long("friend_seq");
+            if (friend > 0) to = FindBySeq(friend) ?? throw new Fail(Err.ACCOUNT_MISSING);
+            string id = c.Need("item_id");
+            JsonData row = ItemRow(id);
+            if (row == null || N(row, "view") != 1) throw new Fail(ShopErr.ITEM_DIFFERENT);
+            int factor;
+            TimeSpan span;
+            if (!ItemPeriod(N(row, "item_type"), c.Str("period") ?? "", out factor, out span)) throw new Fail(ShopErr.ITEM_PRICE_NOT_BUY);
+            if (a.lvl < N(row, "lvl")) throw new Fail(ShopErr.ITEM_LV_NOTBUY);
+            if (a.grade < N(row, "grade")) throw new Fail(ShopErr.ITEM_GRADE_NOTBUY);
+            bool dn = S(row, "revalue_type") == "dn";
+            int price = N(row, "revalue") * factor;
+            if (c.Int(dn ? "price_d" : "price_r") != price || c.Int(dn ? "price_r" : "price_d") != 0)
+                throw new Fail(dn ? ShopErr.ITEM_NOT_DEN_BUY : ShopErr.ITEM_NOT_RUBY_BUY);
+            if (Money(a, dn ? "dn" : "rb") < price) throw new Fail(dn ? ShopErr.ITEM_DEN_LACK : ShopErr.ITEM_RUBY_LACK);
+            a.money[dn ? "dn" : "rb"] = Money(a, dn ? "dn" : "rb") - price;
+            DateTime from;
+            if (!to.items.TryGetValue(id, out from) || from < Now) from = Now;
+            to.items[id] = span == TimeSpan.MaxValue || from > DateTime.MaxValue - span ? DateTime.MaxValue.Date : from + span;
+            return null;
         }
     }
 }

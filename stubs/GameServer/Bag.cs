@@ -1,0 +1,69 @@
+// Stand-in for the game's servers: the bag (dancer grade promotion with gems, selling gems and
+// tickets). Costs and values come from the shipped data table.
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public static class BagErr
+    {
+        public const int GEM_LACK_0 = 11601, GEM_GRADE_MAX_0 = 11701, DEN_LACK_0 = 11901, GEM_LACK_2 = 11902, GOODS_SHORTAGE = 12102;
+    }
+
+    public sealed partial class Server
+    {
+        /// <summary>Promotes the dancer one grade: the next gradeParamList row's den price and gems
+        /// (require_jewel "gem:qty,...") are taken.</summary>
+        [Tcp]
+        Obj set_dancer_upgrade(Call c)
+        {
+            Account a = c.Acc;
+            JsonData next = TableRows("gradeParamList").Where(r => N(r, "grade") > a.grade).OrderBy(r => N(r, "grade")).FirstOrDefault();
+            if (next == null) throw new Fail(BagErr.GEM_GRADE_MAX_0);
+            var gems = S(next, "require_jewel").Split(',').Where(g => g.Contains(':')).Select(g => g.Split(':'))
+                .Select(g => new { key = g[0], qty = int.Parse(g[1]) }).ToList();
+            int price = N(next, "upgrade_price");
+            if (Money(a, "dn") < price) throw new Fail(BagErr.DEN_LACK_0);
+            if (gems.Any(g => Money(a, g.key) < g.qty)) throw new Fail(BagErr.GEM_LACK_2);
+            a.money["dn"] = Money(a, "dn") - price;
+            foreach (var g in gems) a.money[g.key] = Money(a, g.key) - g.qty;
+            a.grade = N(next, "grade");
+            return new Obj { ["grade"] = a.grade };
+        }
+
+        /// <summary>Sells gems for den at the gemParamList revalue each.</summary>
+        [Tcp]
+        Obj set_gem_sell(Call c)
+        {
+            Account a = c.Acc;
+            JsonData list = c.Req.ContainsKey("gems") ? c.Req["gems"] : null;
+            if (list == null || !list.IsArray || list.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            int earned = 0;
+            for (int i = 0; i < list.Count; i++)
+            {
+                string key = S(list[i], "gem");
+                int qty = N(list[i], "qty");
+                JsonData row = TableRows("gemParamList").FirstOrDefault(r => S(r, "gem_key") == key);
+                if (row == null || qty <= 0 || Money(a, key) < qty) throw new Fail(BagErr.GEM_LACK_0);
+                earned += N(row, "revalue") * qty;
+            }
+            for (int i = 0; i < list.Count; i++) a.money[S(list[i], "gem")] -= N(list[i], "qty");
+            a.money["dn"] = Money(a, "dn") + earned;
+            return null;
+        }
+
+        /// <summary>Sells tickets for den at the ticketParamList revalue each.</summary>
+        [Tcp]
+        Obj set_ticket_sell(Call c)
+        {
+            Account a = c.Acc;
+            string key = c.Need("ticket");
+            int ea = c.Int("ea");
+            JsonData row = TableRows("ticketParamList").FirstOrDefault(r => S(r, "ticket_key") == key);
+            if (row == null || ea <= 0 || Money(a, key) < ea) throw new Fail(BagErr.GOODS_SHORTAGE);
+            a.money[key] -= ea;
+            a.money["dn"] = Money(a, "dn") + N(row, "revalue") * ea;
+            return null;
+        }
+    }
+}

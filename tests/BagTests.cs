@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using GameLib;
+using Xunit;
+
+// The bag: dancer grade promotion (set_dancer_upgrade) and selling gems (set_gem_sell).
+public class BagTests
+{
+    [Fact]
+    public void PromotingTheDancerTakesTheDataPriceAndGems()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) { s.Me.money["dn"] = 600; s.Me.money["a1"] = 3; s.Me.money["c1"] = 5; }
+            Session.Ok(cb => NetManager.UpdateUserGrade(e => cb((int)e)));
+
+            Assert.Equal(1, NetManager.user.grade);
+            Assert.Equal(100, NetManager.monetary.dn);
+            Assert.Equal(3, NetManager.monetary.c1);
+            lock (s.Server.Sync) { Assert.Equal(1, s.Me.grade); Assert.Equal(0, s.Me.money["a1"]); }
+
+            // Grade 2 needs 1500 den, then a2 and c2 gems; after the last row there is no grade.
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_DEN_LACK_0, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["dn"] = 1500;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_LACK_2, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));
+            lock (s.Server.Sync) { s.Me.money["a2"] = 3; s.Me.money["c2"] = 2; }
+            Session.Ok(cb => NetManager.UpdateUserGrade(e => cb((int)e)));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_GRADE_MAX_0, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));
+            Assert.Equal(2, NetManager.user.grade);
+        }
+    }
+
+    [Fact]
+    public void SellingGemsPaysTheirValueAndNeedsThemHeld()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["a1"] = 4;
+            Session.Ok(cb => NetManager.SellGem(new List<NetMsg.Request.ParamGem> { new NetMsg.Request.ParamGem("a1", 3) }, e => cb((int)e)));
+            Assert.Equal(150, NetManager.monetary.dn);
+            Assert.Equal(1, NetManager.monetary.a1);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_LACK_0,
+                Session.Call(cb => NetManager.SellGem(new List<NetMsg.Request.ParamGem> { new NetMsg.Request.ParamGem("a1", 2) }, e => cb((int)e))));
+            lock (s.Server.Sync) { Assert.Equal(150, s.Me.money["dn"]); Assert.Equal(1, s.Me.money["a1"]); }
+        }
+    }
+}

@@ -128,3 +128,30 @@ public class ItemShopTests
         }
     }
 }
+
+// VIP ticket shop (set_vip_store_purchase) through NetManager.ReqPurchaseFromVipShop.
+public class VipShopTests
+{
+    static int Buy(int price, List<NetData.ObtainObj> got = null)
+    {
+        return Session.Call(cb => NetManager.ReqPurchaseFromVipShop("gem", "a1", 5, new List<NetData.SelectSbox>(), "ticket", "tv", price,
+            (e, list) => { if (got != null && list != null) got.AddRange(list); cb((int)e); }));
+    }
+
+    [Fact]
+    public void BuyingWithAVipTicketGivesTheRowGoods()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["tv"] = 1;
+            var got = new List<NetData.ObtainObj>();
+            Assert.Equal(0, Buy(1, got));
+            Assert.Equal("a1", got[0].id);
+            Assert.Equal(5, NetManager.monetary.a1);
+            Assert.Equal(0, NetManager.monetary.tv);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_VIPSHOP_01, Buy(1));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_VIPSHOP_00, Buy(2));
+            lock (s.Server.Sync) Assert.Equal(5, s.Me.money["a1"]);
+        }
+    }
+}

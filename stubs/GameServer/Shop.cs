@@ -14,6 +14,7 @@ namespace GameServer
         public const int COSTUME_DIFFERENT_GENDER = 20211, COSTUME_NOT_BUY = 20213, COSTUME_NOTFOUND = 20501, COSTUME_NOT_ON = 20502;
         public const int COSTUME_CODY_LOT = 20801;
         public const int ITEM_NOT_RUBY_BUY = 130201, ITEM_RUBY_LACK = 130202, ITEM_NOT_DEN_BUY = 130203, ITEM_DEN_LACK = 130204;
+        public const int VIPSHOP_00 = 82001, VIPSHOP_01 = 82002, CROWN_TYPE_00 = 180101, CROWN_TYPE_01 = 180102, CROWN_TYPE_02 = 180103;
         public const int ITEM_PRICE_NOT_BUY = 130206, ITEM_LV_NOTBUY = 130207, ITEM_GRADE_NOTBUY = 130208, ITEM_DIFFERENT = 130211;
     }
 
@@ -325,6 +326,26 @@ namespace GameServer
             if (!to.items.TryGetValue(id, out from) || from < Now) from = Now;
             to.items[id] = span == TimeSpan.MaxValue || from > DateTime.MaxValue - span ? DateTime.MaxValue.Date : from + span;
             return null;
+        }
+
+        /// <summary>The VIP ticket shop: the vipTicketShopList row is bought with its ticket (buy_id x
+        /// buy_qty) and gives its goods (prod_type, prod_id x prod_qty).</summary>
+        [Tcp]
+        Obj set_vip_store_purchase(Call c)
+        {
+            Account a = c.Acc;
+            string type = c.Need("prod_type"), id = c.Need("prod_id"), ticket = c.Need("buy_id");
+            int qty = c.Int("prod_qty"), price = c.Int("buy_qty");
+            JsonData row = TableRows("vipTicketShopList").FirstOrDefault(r => S(r, "item_id") == id && N(r, "view") == 1);
+            if (row == null || c.Str("buy_type") != "ticket" || S(row, "revalue_type") != ticket || N(row, "revalue") != price
+                || N(row, "item_revalue") != qty || a.lvl < N(row, "lvl") || a.grade < N(row, "grade"))
+                throw new Fail(ShopErr.VIPSHOP_00);
+            if (Money(a, ticket) < price) throw new Fail(ShopErr.VIPSHOP_01);
+            a.money[ticket] = Money(a, ticket) - price;
+            if (type == "costume") a.costumes[id] = Infinity;
+            else if (type == "item") a.items[id] = DateTime.MaxValue.Date;
+            else Grant(a, type, id, qty);
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = type, ["id"] = id, ["qty_days"] = type == "costume" || type == "item" ? 0 : qty } } };
         }
     }
 }

@@ -21,6 +21,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
+        RegisterShops();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -47,7 +48,7 @@ public static partial class Scenes
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
-            EngineHost.KeepNull(ui, "compSynScene");
+            EngineHost.KeepNull(ui, "compSynScene", "tutorialMgr");   // made when a tutorial starts
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");
             ui.compLoader.loaderObj = Objects(ui.compLoader.transform, false, "TCP", "UDP", "COMPUTE", "COMPUTE_BLACK");
         });

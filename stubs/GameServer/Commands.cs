@@ -27,13 +27,13 @@ namespace GameServer
         /// <summary>The user record the client keeps (NetData.User fields).</summary>
         Obj UserObj(Account a)
         {
-            return new Obj
+            return SocialFields(a, new Obj
             {
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
                 ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(),
-            };
+            });
         }
 
         Obj SignIn(Call c, Account a)
@@ -144,7 +144,6 @@ namespace GameServer
         }
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
         [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
@@ -171,7 +170,7 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        /// <summary>New-item counters: friend requests waiting for me; nothing else is pending (no mail or notes are kept).</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -180,7 +179,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
-            o["last_nice_time"] = c.Acc.created;
+            o["last_nice_time"] = c.Acc.nice_at;
+            o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             return o;
         }
 

@@ -158,7 +158,6 @@ namespace GameServer
         [Tcp] Obj get_cody_list(Call c) { return new Obj { ["cody_list"] = new object[0] }; }
         [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
-        [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
         [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }

@@ -1,0 +1,170 @@
+// Stand-in for the game's servers: the single-player stages (story, score battle, event story). A ready
+// command opens a play (its energy is spent then), the done command closes it and gives the rewards of
+// the stage's row in the shipped game data.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    /// <summary>One open or finished stage play.</summary>
+    public sealed class StagePlay
+    {
+        public int seq;
+        public string kind, mode, music, mission;   // kind: story, score, estory
+        public int episode, stage, hero;
+        public string state = "open";               // open, won, lost
+    }
+
+    /// <summary>The best result of one story stage.</summary>
+    public sealed class StoryRecord
+    {
+        public int episode, stage, score, today_clear, rating;
+        public string mode;
+        public DateTime day;                        // the day today_clear counts
+    }
+
+    public sealed partial class Account
+    {
+        public int next_play = 1;
+        public List<StagePlay> plays = new List<StagePlay>();
+        public List<StoryRecord> story_records = new List<StoryRecord>();
+    }
+
+    public static class StageErr
+    {
+        public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
+    }
+
+    public sealed partial class Server
+    {
+        /// <summary>Exp a level needs: the data table has no level list, so the stand-in's rule is 100 per level.</summary>
+        public static int MaxExp(int lvl) { return 100 * lvl; }
+
+        static int I(JsonData row, string key)
+        {
+            int v;
+            return row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
+        }
+
+        static string S(JsonData row, string key) { return row.ContainsKey(key) && row[key] != null ? row[key].ToString() : ""; }
+
+        JsonData StoryRow(string mode, int episode, int stage)
+        {
+            return TableRows("storyList").FirstOrDefault(r => S(r, "storytype") == mode && I(r, "episode") == episode && I(r, "stage") == stage);
+        }
+
+        /// <summary>Spends the energy a stage costs (after the refill), or fails with the shortage code.</summary>
+        void SpendEnergy(Account a, int cost)
+        {
+            RefillEnergy(a);
+            if (a.energy < cost) throw new Fail(StageErr.SHORTAGE_ENERGY);
+            a.energy -= cost;
+        }
+
+        StagePlay OpenPlay(Account a, StagePlay p)
+        {
+            p.seq = a.next_play++;
+            a.plays.RemoveAll(x => x.state != "open" && x.kind == p.kind);
+            a.plays.Add(p);
+            return p;
+        }
+
+        StagePlay FindPlay(Call c, string kind)
+        {
+            int seq = c.Int("play_seq");
+            return c.Acc.plays.FirstOrDefault(p => p.seq == seq && p.kind == kind) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+        }
+
+        static Obj Level(Account a) { return new Obj { ["lvl"] = a.lvl, ["exp"] = a.exp, ["max_exp"] = MaxExp(a.lvl), ["episode"] = 0, ["mode"] = "" }; }
+
+        /// <summary>Adds exp, raising the level while it is full.</summary>
+        static void GainExp(Account a, int exp)
+        {
+            a.exp += exp;
+            while (a.exp >= MaxExp(a.lvl)) { a.exp -= MaxExp(a.lvl); a.lvl++; }
+        }
+
+        // ---- story -----------------------------------------------------------------------------
+
+        [Tcp]
+        Obj get_story_record_list(Call c)
+        {
+            var episodes = new HashSet<int>();
+            if (c.Req.ContainsKey("episode") && c.Req["episode"] != null && c.Req["episode"].IsArray)
+                for (int i = 0; i < c.Req["episode"].Count; i++) episodes.Add(int.Parse(c.Req["episode"][i].ToString()));
+            int stage = c.Int("stage");
+            string mode = c.Str("mode");
+            var list = c.Acc.story_records.Where(r => (episodes.Count == 0 || episodes.Contains(r.episode)) && (stage == 0 || r.stage == stage)
+                && (string.IsNullOrEmpty(mode) || r.mode == mode)).ToList();
+            foreach (StoryRecord r in list) if (r.day != Now.Date) { r.day = Now.Date; r.today_clear = 0; }
+            return new Obj { ["record_list"] = list.Select(r => new Obj { ["episode"] = r.episode, ["stage"] = r.stage, ["mode"] = r.mode,
+                ["score"] = r.score, ["today_clear"] = r.today_clear, ["rating"] = r.rating }).ToList() };
+        }
+
+        /// <summary>Opens a story play: the stage's row gives its energy cost, the mission row its reward.</summary>
+        [Tcp]
+        Obj set_story_ready(Call c)
+        {
+            string mode = c.Need("mode");
+            JsonData row = StoryRow(mode, c.Int("episode"), c.Int("stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == c.Str("mission_id"));
+            SpendEnergy(c.Acc, I(row, "energy"));
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "story", mode = mode, episode = I(row, "episode"), stage = I(row, "stage"), mission = c.Str("mission_id") });
+            return new Obj { ["play_seq"] = p.seq, ["m_reward"] = mission != null ? S(mission, "reward_type") : "", ["m_reward_qty"] = mission != null ? I(mission, "reward_value") : 0 };
+        }
+
+        /// <summary>Closes a story play. Reaching resultscore1 wins: the row's exp and den, the mission
+        /// reward when its mission was done, and the record (best score, stars by resultscore1..3).</summary>
+        [Tcp]
+        Obj set_story_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "story");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = StoryRow(p.mode, p.episode, p.stage);
+            int score = c.Int("score");
+            Obj before = Level(a);
+            bool won = score >= I(row, "resultscore1");
+            p.state = won ? "won" : "lost";
+            int exp = 0, den = 0;
+            var missionReward = new List<Obj>();
+            if (won)
+            {
+                exp = I(row, "exp");
+                den = I(row, "den");
+                GainExp(a, exp);
+                Grant(a, "money", "dn", den);
+                JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == p.mission);
+                if (mission != null && c.Str("mission_success") == "y")
+                {
+                    Grant(a, "money", S(mission, "reward_type"), I(mission, "reward_value"));
+                    missionReward.Add(new Obj { ["type"] = S(mission, "reward_type"), ["id"] = S(mission, "reward_type"), ["qty_days"] = 0 });
+                }
+                StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == p.episode && r.stage == p.stage && r.mode == p.mode);
+                if (rec == null) a.story_records.Add(rec = new StoryRecord { episode = p.episode, stage = p.stage, mode = p.mode, day = Now.Date });
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+                rec.score = Math.Max(rec.score, score);
+                rec.rating = Math.Max(rec.rating, new[] { "resultscore1", "resultscore2", "resultscore3" }.Count(k => score >= I(row, k)));
+            }
+            return new Obj
+            {
+                ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["ex_reward"] = new object[0], ["mission_reward"] = missionReward,
+                ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a),
+            };
+        }
+
+        /// <summary>Replays a lost story play, spending the stage's energy again.</summary>
+        [Tcp]
+        Obj set_story_retry(Call c)
+        {
+            StagePlay p = FindPlay(c, "story");
+            if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
+            SpendEnergy(c.Acc, I(StoryRow(p.mode, p.episode, p.stage), "energy"));
+            p.state = "open";
+            return null;
+        }
+    }
+}

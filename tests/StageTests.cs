@@ -1,0 +1,84 @@
+using System.Linq;
+using GameLib;
+using GameServer;
+using Xunit;
+
+// The single-player stages' server round: ready (energy spent, play opened), done (rewards from the
+// stage's data row), retry; through the client's NetManager requests.
+public class StageTests
+{
+    static int Begin(string mode, int episode, int stage, out int seq)
+    {
+        int s = 0;
+        int code = Session.Call(cb => NetManager.StoryGameBegin("story_mission_1", mode, episode, stage, 0, 0, false, (e, playSeq, reward, qty) =>
+        {
+            s = playSeq;
+            if (e == 0) { Assert.Equal("dn", reward); Assert.Equal(50, qty); }
+            cb((int)e);
+        }));
+        seq = s;
+        return code;
+    }
+
+    static NetData.GameResult Finish(int seq, int score, bool mission)
+    {
+        NetData.GameResult result = null;
+        if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");   // as UISceneController does after sign-in
+        Session.Ok(cb => NetManager.StoryGameFinish("n", 1, 1, seq, score, mission, 0, 0, (e, r) => { result = r; cb((int)e); }));
+        return result;
+    }
+
+    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 3000/8000/15000;
+    // mission story_mission_1 rewards 50 dn.
+    [Fact]
+    public void StoryStageWonGivesTheRowsRewardAndRecord()
+    {
+        using (var s = new Session("Story"))
+        {
+            int seq;
+            Assert.Equal(0, Begin("n", 1, 1, out seq));
+            NetData.GameResult r = Finish(seq, 9000, true);
+
+            Assert.Equal(60, r.base_reward.exp);
+            Assert.Equal(150, r.base_reward.den);
+            Assert.Equal("dn", r.mission_reward.Single().type);
+            Assert.Equal(1, r.before.lvl);
+            Assert.Equal(60, r.after.exp);
+            Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal(8, NetManager.energyStatus.energy);
+            NetData.SenarioRecord rec = NetManager.GetSenarioRecordList().Single();
+            Assert.Equal(new[] { 9000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(200, s.Me.money["dn"]);
+                Assert.Equal("won", s.Me.plays.Single().state);
+            }
+        }
+    }
+
+    // A loss (the fail screen reports score 0) gives nothing and may be retried for the energy again;
+    // a won or closed play may not; too little energy is refused with the code the begin path checks.
+    [Fact]
+    public void StoryLossRetryAndRefusals()
+    {
+        using (var s = new Session("Loser"))
+        {
+            int seq;
+            Assert.Equal(0, Begin("n", 1, 1, out seq));
+            NetData.GameResult r = Finish(seq, 0, false);
+            Assert.Equal(0, r.base_reward.exp);
+            Assert.Empty(NetManager.GetSenarioRecordList());
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_ALREADY_COMPLETE,
+                Session.Call(cb => NetManager.StoryGameFinish("n", 1, 1, seq, 5000, false, 0, 0, (e, x) => cb((int)e))));
+
+            Session.Ok(cb => NetManager.StoryReGame(seq, e => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal(6, s.Me.energy);
+            Finish(seq, 3000, false);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_NOTFAIL, Session.Call(cb => NetManager.StoryReGame(seq, e => cb((int)e))));
+
+            lock (s.Server.Sync) s.Me.energy = 1;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY, Begin("n", 1, 1, out seq));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND, Begin("n", 9, 9, out seq));
+        }
+    }
+}

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 // The lines a person or a script types to the host:
 //   tap PATH         presses the Button or Toggle at that object path
 //   type PATH TEXT   fills an InputField
+//   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
 //   screen           prints the active objects with their Text
 //   quit             ends the program
 public static class Commands
@@ -19,6 +20,7 @@ public static class Commands
         {
             case "tap": Tap(part[1]); break;
             case "type": Type(part[1], part.Length > 2 ? part[2] : string.Empty); break;
+            case "key": Key(part[1]); break;
             case "screen": Console.Out.Write(Screen()); Console.Out.Flush(); break;
             case "quit": EngineHost.RequestQuit(); break;
             case "": break;
@@ -35,6 +37,14 @@ public static class Commands
             return;
         }
         ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    public static void Key(string name)
+    {
+        KeyCode key;
+        if (!Enum.TryParse(name, true, out key)) { Console.Error.WriteLine("no key " + name); return; }
+        EngineHost.PressKey(key);
+        EngineHost.ReleaseKey(key);
     }
 
     public static void Type(string path, string text)

@@ -81,4 +81,58 @@ public class StageTests
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND, Begin("n", 9, 9, out seq));
         }
     }
+
+    // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
+    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused.
+    [Fact]
+    public void ScoreBattleReadyAndDonePayTheReachedStep()
+    {
+        using (var s = new Session("Scorer"))
+        {
+            NetData.ScoreBattleAble able = null;
+            NetData.TodayScoreBattle today = null;
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { able = a; today = t; cb((int)e); }));
+            Assert.Equal(1, able.flag);
+            Assert.Equal("1", today.played);
+
+            NetData.ScoreBattleReady ready = null;
+            Session.Ok(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => { ready = r; cb((int)e); }));
+            Assert.InRange(ready.hero, 0, 3);
+            NetData.ScoreBattleDone done = null;
+            Session.Ok(cb => NetManager.ScoreBattleFinish(ready.play_seq, "1", 16000, true, (e, r) => { done = r; cb((int)e); }));
+            Assert.Equal(400, done.base_reward.den);
+            Assert.Equal("g1", done.obtain_list.Single().id);
+            Assert.Equal(400, NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_MUSIC,
+                Session.Call(cb => NetManager.ReqScoreBattleReady("2", "n", false, (e, r) => cb((int)e))));
+            lock (s.Server.Sync) s.Me.score_used = Server.ScoreBattleTries;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_NOT_AVAILABLE,
+                Session.Call(cb => NetManager.ReqScoreBattleReady("1", "n", false, (e, r) => cb((int)e))));
+        }
+    }
+
+    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200. Played to the end with the team
+    // above the NPCs wins; an error now reaches the begin path's callback (energy shortage).
+    [Fact]
+    public void EventStoryReadyAndDone()
+    {
+        using (var s = new Session("Eventer"))
+        {
+            NetData.EventStoryReady ready = null;
+            Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => { ready = r; cb((int)e); }));
+            Assert.NotEqual(ready.hero1, ready.hero2);
+            NetData.EventStoryDone done = null;
+            Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 3000, 2000, 1000, 2000, 2000, 1000, (e, r) => { done = r; cb((int)e); }));
+            Assert.Equal(80, done.after.exp);
+            Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal(7, NetManager.energyStatus.energy);
+            lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
+
+            lock (s.Server.Sync) s.Me.energy = 2;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY,
+                Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
+        }
+    }
 }

@@ -61,8 +61,7 @@ namespace GameLib {
         }
 
         /// <summary>
-        /// Delivers only the first ready result; callers get no callback when the server returns
-        /// none.
+        /// Delivers only the first ready result; with none (an error) the callback gets the code and null.
         /// </summary>
         private static void OnResultEventStoryReadyStatus (TcpResult config, OnResultEventStoryReady pCallback) {
             var z_List = config.GetResultList<NetData.EventStoryReady> ();
@@ -70,6 +69,7 @@ namespace GameLib {
                 pCallback (config.errorCode, z_Data);
                 return;
             }
+            pCallback (config.errorCode, null);
         }
 
         /* -------------------------------------------------------------------------------
@@ -90,7 +90,7 @@ namespace GameLib {
         }
 
         /// <summary>
-        /// Only the first EventStoryDone result reaches pCallback; later ones are dropped.
+        /// Only the first EventStoryDone result reaches pCallback; with none (an error) it gets the code and null.
         /// </summary>
         private static void OnResultEventStoryFinish (TcpResult config, OnResultEventStoryDone pCallback) {
             var z_List = config.GetResultList<NetData.EventStoryDone> ();
@@ -98,6 +98,7 @@ namespace GameLib {
                 pCallback (config.errorCode, z_Data);
                 return;
             }
+            pCallback (config.errorCode, null);
         }
 
         /* -------------------------------------------------------------------------------

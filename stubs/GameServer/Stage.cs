@@ -30,10 +30,13 @@ namespace GameServer
         public int next_play = 1;
         public List<StagePlay> plays = new List<StagePlay>();
         public List<StoryRecord> story_records = new List<StoryRecord>();
+        public int score_used, score_best;         // score-battle tries used on score_day, best score this week
+        public DateTime score_day, score_week;
     }
 
     public static class StageErr
     {
+        public const int NOT_SCORE_BATTLE_TIME = 140401, DIFFRENT_MUSIC = 140402, NOT_AVAILABLE = 140405;
         public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
     }
 
@@ -163,6 +166,135 @@ namespace GameServer
             StagePlay p = FindPlay(c, "story");
             if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
             SpendEnergy(c.Acc, I(StoryRow(p.mode, p.episode, p.stage), "energy"));
+            p.state = "open";
+            return null;
+        }
+
+        // ---- score battle ----------------------------------------------------------------------
+
+        /// <summary>Daily tries: the data table has no row for them, so the stand-in gives 3 a day.</summary>
+        public const int ScoreBattleTries = 3;
+
+        /// <summary>Today's battle: the scoreBattleList rows take turns by day.</summary>
+        JsonData TodayScoreRow()
+        {
+            var rows = TableRows("scoreBattleList").ToList();
+            return rows.Count == 0 ? null : rows[Now.DayOfYear % rows.Count];
+        }
+
+        int ScoreTriesLeft(Account a)
+        {
+            if (a.score_day != Now.Date) { a.score_day = Now.Date; a.score_used = 0; }
+            return ScoreBattleTries - a.score_used;
+        }
+
+        DateTime WeekStart { get { return Now.Date.AddDays(-(((int)Now.DayOfWeek + 6) % 7)); } }
+        int SecondsToMidnight { get { return (int)(Now.Date.AddDays(1) - Now).TotalSeconds; } }
+
+        [Tcp] Obj get_score_valid_check(Call c) { return new Obj { ["flag"] = TodayScoreRow() != null ? 1 : 0, ["remain_sec"] = SecondsToMidnight }; }
+
+        [Tcp] Obj get_score_cnt(Call c) { return new Obj { ["remain_cnt"] = ScoreTriesLeft(c.Acc), ["remain_sec"] = SecondsToMidnight }; }
+
+        /// <summary>Today's music and the week's top scorers (the client shows the first as the rival).</summary>
+        [Tcp]
+        Obj get_score_info(Call c)
+        {
+            JsonData row = TodayScoreRow();
+            var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
+                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing }).ToList();
+            return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
+        }
+
+        /// <summary>Starts today's battle: a try is spent and a boss (hero 0..3) drawn.</summary>
+        [Tcp]
+        Obj set_score_ready(Call c)
+        {
+            JsonData row = TodayScoreRow() ?? throw new Fail(StageErr.NOT_SCORE_BATTLE_TIME);
+            if (c.Str("played") != S(row, "music")) throw new Fail(StageErr.DIFFRENT_MUSIC);
+            if (ScoreTriesLeft(c.Acc) <= 0) throw new Fail(StageErr.NOT_AVAILABLE);
+            c.Acc.score_used++;
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "score", music = S(row, "music"), hero = new Random().Next(4) });
+            return new Obj { ["play_seq"] = p.seq, ["hero"] = p.hero };
+        }
+
+        /// <summary>Ends a battle: each resultscore step reached gives that step's drop_den (the highest
+        /// reached is paid) and the gem of drop_num; the week's best score is kept for the ranking.</summary>
+        [Tcp]
+        Obj set_score_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "score");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = TableRows("scoreBattleList").FirstOrDefault(r => S(r, "music") == p.music);
+            int score = c.Int("score");
+            p.state = "won";
+            Obj before = Level(a);
+            int[] steps = S(row, "resultscore").Split(',').Select(int.Parse).ToArray();
+            int reached = steps.Count(x => score >= x);
+            int den = 0;
+            var obtain = new List<Obj>();
+            if (reached > 0)
+            {
+                den = int.Parse(S(row, "drop_den").Split(',')[reached - 1]);
+                Grant(a, "money", "dn", den);
+                string gem = S(row, "drop_num").Split(',')[reached - 1];
+                if (gem != "")
+                {
+                    Grant(a, "gem", gem, 1);
+                    obtain.Add(new Obj { ["type"] = "gem", ["id"] = gem, ["qty_days"] = 0 });
+                }
+            }
+            if (a.score_week != WeekStart) { a.score_week = WeekStart; a.score_best = 0; }
+            a.score_best = Math.Max(a.score_best, score);
+            return new Obj { ["before"] = before, ["after"] = Level(a), ["base_reward"] = new Obj { ["exp"] = 0, ["den"] = den },
+                ["plus_reward"] = new Obj { ["exp"] = 0, ["den"] = 0 }, ["obtain_list"] = obtain };
+        }
+
+        // ---- event story -----------------------------------------------------------------------
+
+        JsonData EventRow(int episode, int stage, string mode)
+        {
+            return TableRows("eventStoryList").FirstOrDefault(r => I(r, "episode") == episode && I(r, "stage") == stage && S(r, "mode") == mode);
+        }
+
+        /// <summary>Opens an event-story play: the row's energy is spent; the two rival heroes are drawn.</summary>
+        [Tcp]
+        Obj set_estory_ready(Call c)
+        {
+            JsonData row = EventRow(c.Int("episode"), c.Int("stage"), c.Str("mode")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            SpendEnergy(c.Acc, I(row, "energy"));
+            var rnd = new Random();
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "estory", mode = S(row, "mode"), episode = I(row, "episode"), stage = I(row, "stage"),
+                music = c.Str("played"), hero = rnd.Next(3) });
+            return new Obj { ["play_seq"] = p.seq, ["hero1"] = p.hero, ["hero2"] = (p.hero + 1 + rnd.Next(2)) % 3 };
+        }
+
+        /// <summary>Ends an event-story play: played to the end with the team's sum above the NPCs' wins
+        /// the row's exp and den.</summary>
+        [Tcp]
+        Obj set_estory_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "estory");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = EventRow(p.episode, p.stage, p.mode);
+            Func<string, int> sum = k => c.Int(k + "1_s") + c.Int(k + "2_s") + c.Int(k + "3_s");
+            bool won = c.Str("is_done") == "y" && sum("user") > sum("npc");
+            p.state = won ? "won" : "lost";
+            Obj before = Level(a);
+            int exp = won ? I(row, "exp") : 0, den = won ? I(row, "den") : 0;
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            return new Obj { ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["reward"] = new object[0],
+                ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a) };
+        }
+
+        [Tcp]
+        Obj set_estory_retry(Call c)
+        {
+            StagePlay p = FindPlay(c, "estory");
+            if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
+            SpendEnergy(c.Acc, I(EventRow(p.episode, p.stage, p.mode), "energy"));
             p.state = "open";
             return null;
         }

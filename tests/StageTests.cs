@@ -35,6 +35,11 @@ public class StageTests
     {
         using (var s = new Session("Story"))
         {
+            lock (s.Server.Sync) ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" });
+            System.Collections.Generic.List<NetData.Friend> helpers = null;
+            Session.Ok(cb => NetManager.StoryRndUsersRefresh((e, list) => { helpers = list; cb((int)e); }));
+            Assert.Equal(900, helpers.Single().user_seq);
+
             int seq;
             Assert.Equal(0, Begin("n", 1, 1, out seq));
             NetData.GameResult r = Finish(seq, 9000, true);
@@ -129,6 +134,9 @@ public class StageTests
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(7, NetManager.energyStatus.energy);
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
+            NetData.EventStoryRecord record = null;
+            Session.Ok(cb => NetManager.ReqEventStoryRecord(1, (e, r) => { record = r; cb((int)e); }));
+            Assert.Equal(1, record.GetRecord(1, 1, "n").today_clear);
 
             lock (s.Server.Sync) s.Me.energy = 2;
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY,

@@ -32,6 +32,7 @@ namespace GameServer
         public List<StoryRecord> story_records = new List<StoryRecord>();
         public int score_used, score_best;         // score-battle tries used on score_day, best score this week
         public DateTime score_day, score_week;
+        public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
     }
 
     public static class StageErr
@@ -89,7 +90,21 @@ namespace GameServer
             while (a.exp >= MaxExp(a.lvl)) { a.exp -= MaxExp(a.lvl); a.lvl++; }
         }
 
+        /// <summary>Another character as the helper lists show it (the user record without its keys).</summary>
+        Obj HelperObj(Account x)
+        {
+            Obj o = UserObj(x);
+            o.Remove("token");
+            o.Remove("ka");
+            return o;
+        }
+
+        IEnumerable<Account> Others(Account a) { return Accounts.Where(x => x.HasCharacter && x != a).Take(20); }
+
         // ---- story -----------------------------------------------------------------------------
+
+        /// <summary>The helpers the story begin page offers: the other characters.</summary>
+        [Tcp] Obj get_story_team_recommand(Call c) { return new Obj { ["friend_list"] = Others(c.Acc).Select(HelperObj).ToList() }; }
 
         [Tcp]
         Obj get_story_record_list(Call c)
@@ -252,6 +267,25 @@ namespace GameServer
 
         // ---- event story -----------------------------------------------------------------------
 
+        /// <summary>The stages of one event episode won so far; today_clear counts today's wins.</summary>
+        [Tcp]
+        Obj get_estory_records(Call c)
+        {
+            int episode = c.Int("episode");
+            var list = c.Acc.estory_records.Where(r => episode == 0 || r.episode == episode).ToList();
+            foreach (StoryRecord r in list) if (r.day != Now.Date) { r.day = Now.Date; r.today_clear = 0; }
+            return new Obj { ["remain_sec"] = SecondsToMidnight, ["record_list"] = list.Select(r => new Obj { ["episode"] = r.episode,
+                ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
+        }
+
+        /// <summary>The helpers the event ready page offers: the other characters (no hire cooldown is kept).</summary>
+        [Tcp]
+        Obj get_estory_friends(Call c)
+        {
+            return new Obj { ["friend_list"] = Others(c.Acc).Select(x => { Obj o = HelperObj(x); o["estory_hire_sec"] = 0; return o; }).ToList(),
+                ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
+        }
+
         JsonData EventRow(int episode, int stage, string mode)
         {
             return TableRows("eventStoryList").FirstOrDefault(r => I(r, "episode") == episode && I(r, "stage") == stage && S(r, "mode") == mode);
@@ -285,6 +319,13 @@ namespace GameServer
             int exp = won ? I(row, "exp") : 0, den = won ? I(row, "den") : 0;
             GainExp(a, exp);
             Grant(a, "money", "dn", den);
+            if (won)
+            {
+                StoryRecord rec = a.estory_records.FirstOrDefault(r => r.episode == p.episode && r.stage == p.stage && r.mode == p.mode);
+                if (rec == null) a.estory_records.Add(rec = new StoryRecord { episode = p.episode, stage = p.stage, mode = p.mode, day = Now.Date });
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+            }
             return new Obj { ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["reward"] = new object[0],
                 ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a) };
         }

@@ -20,6 +20,13 @@ public class StageTests
         return code;
     }
 
+    static int BeginOk()
+    {
+        int seq;
+        Assert.Equal(0, Begin("n", 1, 1, out seq));
+        return seq;
+    }
+
     static NetData.GameResult Finish(int seq, int score, bool mission)
     {
         NetData.GameResult result = null;
@@ -58,6 +65,18 @@ public class StageTests
                 Assert.Equal(200, s.Me.money["dn"]);
                 Assert.Equal("won", s.Me.plays.Single().state);
             }
+
+            // Clear tickets clear only a three-star stage; with 4 energy (2 a run) two of three runs are made.
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND,
+                Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
+            Finish(BeginOk(), 15000, false);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00,
+                Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
+            lock (s.Server.Sync) { s.Me.money["ts"] = 5; s.Me.energy = 4; }
+            NetData.ImmediateGameResult clear = null;
+            Session.Ok(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 3, (e, x) => { clear = x; cb((int)e); }));
+            Assert.Equal(2, clear.story_histories.Count);
+            Assert.Equal(new[] { 3, 4 }, new[] { NetManager.monetary.ts, NetManager.GetSenarioRecordList().Single().today_clear });
         }
     }
 

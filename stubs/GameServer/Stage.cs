@@ -38,6 +38,7 @@ namespace GameServer
     public static class StageErr
     {
         public const int NOT_SCORE_BATTLE_TIME = 140401, DIFFRENT_MUSIC = 140402, NOT_AVAILABLE = 140405;
+        public const int FREEPASS_LACK = 40901;
         public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
     }
 
@@ -183,6 +184,35 @@ namespace GameServer
             SpendEnergy(c.Acc, I(StoryRow(p.mode, p.episode, p.stage), "energy"));
             p.state = "open";
             return null;
+        }
+
+        /// <summary>Clears a three-star stage cnt times with clear tickets (ts): each run spends a ticket and
+        /// the stage's energy and gives its exp and den; the runs stop when the energy runs out.</summary>
+        [Tcp]
+        Obj set_story_immediately(Call c)
+        {
+            Account a = c.Acc;
+            string mode = c.Need("mode");
+            JsonData row = StoryRow(mode, c.Int("episode"), c.Int("stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == I(row, "episode") && r.stage == I(row, "stage") && r.mode == mode);
+            if (rec == null || rec.rating < 3) throw new Fail(StageErr.RECORD_NOTFOUND);
+            int cnt = c.Int("cnt");
+            if (cnt <= 0 || Money(a, "ts") < cnt) throw new Fail(StageErr.FREEPASS_LACK);
+            RefillEnergy(a);
+            var runs = new List<Obj>();
+            for (int i = 0; i < cnt && a.energy >= I(row, "energy"); i++)
+            {
+                SpendEnergy(a, I(row, "energy"));
+                a.money["ts"] = Money(a, "ts") - 1;
+                Obj before = Level(a);
+                GainExp(a, I(row, "exp"));
+                Grant(a, "money", "dn", I(row, "den"));
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+                runs.Add(new Obj { ["base_reward"] = new Obj { ["exp"] = I(row, "exp"), ["den"] = I(row, "den") }, ["ex_reward"] = new object[0],
+                    ["before"] = before, ["after"] = Level(a) });
+            }
+            return new Obj { ["buff"] = new Obj(), ["plusReward"] = new Obj(), ["story_histories"] = runs };
         }
 
         // ---- score battle ----------------------------------------------------------------------

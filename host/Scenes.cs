@@ -18,6 +18,7 @@ public static partial class Scenes
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
         RegisterAreaScenes();
+        RegisterStages();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {

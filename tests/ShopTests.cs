@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameLib;
+using Xunit;
+
+public static class Tables
+{
+    /// <summary>Loads the game data table as a returning client does: the cached gametable bundle
+    /// named in the saved bundle hashes is cached by BundleManager.RequestCaching, then NetTable.Init.</summary>
+    public static void Load()
+    {
+        if (NetTable.Init()) return;
+        string dir = Path.Combine(Session.Repo, "Resources", "Bundles", "gametable");
+        new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath("gametable.ad"), dir, true, null);
+        PlayerPrefsSerializer.Serialize("BundleManager", new Dictionary<string, string> { ["gametable.ad"] = "" });
+        BundleManager bundles = BundleManager.Instance;
+        typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
+        bool done = false;
+        bundles.StartCoroutine(bundles.RequestCaching(() => done = true));
+        Session.Call(cb => { if (done) cb(0); else bundles.StartCoroutine(WaitFor(() => done, cb)); });
+        Assert.True(NetTable.Init());
+    }
+
+    /// <summary>The scene's loader overlay, which requests that show it need (the bare UISceneController has none).</summary>
+    public static void Loader()
+    {
+        UISceneController ui = UISceneController.Instance;
+        if (ui.compLoader != null) return;
+        ui.compLoader = new UnityEngine.GameObject("loader").AddComponent<PreventLoader>();
+        ui.compLoader.loaderObj = new[] { new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject() };
+    }
+
+    static System.Collections.IEnumerator WaitFor(System.Func<bool> cond, System.Action<int> cb)
+    {
+        while (!cond()) yield return null;
+        cb(0);
+    }
+
+}
+
+// Avatar shop (set_costume_purchase) through the client's NetManager.BuyCostume, priced by the data.
+public class ShopTests
+{
+    public static int Buy(string id, UIHelper.Period period, int rb, int dn, long friend = -1)
+    {
+        return Session.Call(cb => NetManager.BuyCostume(new List<string> { id }, period, rb, dn, 0, 0, false, friend, new List<int> { 0 },
+            new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e)));
+    }
+
+    [Fact]
+    public void BuyingACostumeTakesTheDataPriceAndAddsItToTheWardrobe()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Tables.Load();
+            lock (s.Server.Sync) s.Me.money["dn"] = 1000;
+            // fx0101 costs 300 den a week; a month is twice that.
+            Assert.Equal(0, Buy("fx0101", UIHelper.Period.m, 0, 600));
+
+            Assert.True(NetManager.invenCostume.FindeCostumesIndexID("fx0101") >= 0);
+            Assert.Equal(400, NetManager.monetary.dn);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(400, s.Me.money["dn"]);
+                Assert.True(s.Me.costumes.ContainsKey("fx0101"));
+            }
+        }
+    }
+
+    [Fact]
+    public void PurchaseRulesShortBalanceWrongPriceGenderAndGift()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Tables.Load();
+            var friend = new GameServer.Account { type = 1, id = "friend", seq = 900, nick = "Jun", sex = "m" };
+            lock (s.Server.Sync)
+            {
+                ((List<GameServer.Account>)s.Server.Accounts).Add(friend);
+                s.Me.money["dn"] = 100;
+                s.Me.money["rb"] = 50;
+            }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_DEN_LACK_1, Buy("fx0101", UIHelper.Period.w, 0, 300));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_RUBY_1, Buy("fw0101", UIHelper.Period.i, 120, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_PRICE_DIFFERENT_0, Buy("fw0101", UIHelper.Period.w, 1, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_DIFFERENT_GENDER, Buy("mw0101", UIHelper.Period.w, 20, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOT_BUY, Buy("fw0000", UIHelper.Period.w, 0, 0));
+            // A gift goes to the friend's wardrobe and is paid from mine.
+            Assert.Equal(0, Buy("mw0101", UIHelper.Period.w, 20, 0, friend.seq));
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(30, s.Me.money["rb"]);
+                Assert.Equal(100, s.Me.money["dn"]);
+                Assert.True(friend.costumes.ContainsKey("mw0101"));
+                Assert.Empty(s.Me.costumes);
+            }
+        }
+    }
+}
+
+// Item shop (set_item_purchase) through NetManager.CostumeItemPurchase, priced by the data's itemStoreList.
+public class ItemShopTests
+{
+    static int Buy(string period, string id, int type, int rb, int dn)
+    {
+        return Session.Call(cb => NetManager.CostumeItemPurchase(period, id, type, rb, dn, -1, (e, list) => cb((int)e)));
+    }
+
+    [Fact]
+    public void BuyingAnItemAddsTimeAtTheDataPrice()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["rb"] = 25;
+            // item_exp_up costs 10 rubies for 3 days, twice that for 7.
+            Assert.Equal(0, Buy("7", "item_exp_up", (int)PopItemBuy.PurchaseType.ItemDay, 20, 0));
+            Assert.Equal("item_exp_up", NetManager.invenCostume.ItemsList[0].item_id);
+            Assert.Equal(5, NetManager.monetary.rb);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PURCHASE_RUBY_BUY, Buy("3", "item_exp_up", 2, 10, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_NOT_RUBY_BUY, Buy("3", "item_exp_up", 2, 5, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_NOT_BUY, Buy("30", "item_exp_up", 2, 5, 0));
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(5, s.Me.money["rb"]);
+                Assert.InRange((s.Me.items["item_exp_up"] - s.Server.Now).TotalDays, 6.9, 7);
+            }
+        }
+    }
+}
+
+// VIP ticket shop (set_vip_store_purchase) through NetManager.ReqPurchaseFromVipShop.
+public class VipShopTests
+{
+    static int Buy(int price, List<NetData.ObtainObj> got = null)
+    {
+        return Session.Call(cb => NetManager.ReqPurchaseFromVipShop("gem", "a1", 5, new List<NetData.SelectSbox>(), "ticket", "tv", price,
+            (e, list) => { if (got != null && list != null) got.AddRange(list); cb((int)e); }));
+    }
+
+    [Fact]
+    public void BuyingWithAVipTicketGivesTheRowGoods()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["tv"] = 1;
+            var got = new List<NetData.ObtainObj>();
+            Assert.Equal(0, Buy(1, got));
+            Assert.Equal("a1", got[0].id);
+            Assert.Equal(5, NetManager.monetary.a1);
+            Assert.Equal(0, NetManager.monetary.tv);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_VIPSHOP_01, Buy(1));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_VIPSHOP_00, Buy(2));
+            lock (s.Server.Sync) Assert.Equal(5, s.Me.money["a1"]);
+        }
+    }
+}

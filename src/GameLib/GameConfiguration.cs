@@ -1041,8 +1041,8 @@ namespace GameLib
 		}
 
 		//----- friendMemo
-		List<long> _friendMemoSeqs;
-		List<string> _friendMemoTexts;
+		List<long> _friendMemoSeqs = new List<long>();
+		List<string> _friendMemoTexts = new List<string>();
 
 		public List<long> FriendMemoSeqs
 		{

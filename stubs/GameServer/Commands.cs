@@ -127,7 +127,7 @@ namespace GameServer
             return new Obj
             {
                 ["vip_title"] = "n", ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
-                ["cody"] = perk("cody_slot"), ["friend"] = 0, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
+                ["cody"] = perk("cody_slot"), ["friend"] = FriendMax, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
                 ["nick_color"] = perk("nick_color"),
             };
         }

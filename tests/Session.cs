@@ -67,6 +67,10 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
+        // What the client made while the session ran (singletons, alerts) goes with it, as a new run
+        // of the program starts with none.
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+            if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
         Server.Stop();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }

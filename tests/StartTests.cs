@@ -8,14 +8,25 @@ using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("StartTests+StartFirst", "Game.Tests")]
 
 // The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
 // against the game-server stand-in on 127.0.0.1.
 public class StartTests
 {
     static readonly string Repo = FindRepo();
+
+    // The start runs first, as a new run of the program: no state that other tests leave behind.
+    public sealed class StartFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+        }
+    }
 
     [Fact]
     public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()

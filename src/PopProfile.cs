@@ -202,6 +202,7 @@ public class PopProfile : UIBasePopup
 				{
 					if (error == GameLib.NetManager.ErrorCode.SUCCESS)
                     {
+                        GameLib.NetManager.user.ment = ment;
                         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), NetTable.GetUITxt("main_myinfo_change"), 32, "message_btn_confirm", "message_btn_cancel"));
 						SingletonWithMono<PopupManager>.Instance.ClosePopup();
                     }

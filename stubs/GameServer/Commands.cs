@@ -183,7 +183,7 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box; nothing else is kept yet.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -192,6 +192,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
+            o["gift"] = c.Acc.gifts.Count;
+            o["note"] = c.Acc.notes_in.Count(n => n.read_yn == "n");
             o["last_nice_time"] = c.Acc.created;
             return o;
         }

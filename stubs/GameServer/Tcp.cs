@@ -126,7 +126,7 @@ namespace GameServer
             else
             {
                 try { block = handler(call) ?? new Obj(); }
-                catch (Fail f) { block = new Obj(); code = f.Code; }
+                catch (Fail f) { block = new Obj(); code = f.Code; if (f.Data["message"] is string m) block["message"] = m; }
                 catch (Exception e) { Log("tcp {0} failed: {1}", call.Cmd, e); block = new Obj(); code = Err.SERVER; }
             }
             block["cmd"] = call.Cmd;

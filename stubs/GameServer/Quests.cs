@@ -1,0 +1,87 @@
+// Stand-in for the game's servers: quests. A permanent quest is a row group of the data's questRewardList
+// (one row per step arch_no, the step's target); the account keeps the last step it was rewarded for.
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public sealed partial class Account
+    {
+        public Dictionary<string, int> quest_done = new Dictionary<string, int>();   // quest id → last rewarded step
+        public Dictionary<string, long> quest_count = new Dictionary<string, long>(); // progress the other contents count
+    }
+
+    public sealed partial class Server
+    {
+        public const int ACHIEVEMENT_SHORTFALL = 50401, ACHIEVEMENT_ALREADY_GET = 50402;
+
+        /// <summary>Progress of a quest: gr01 is the level reached; others count what the contents add up.</summary>
+        long QuestProgress(Account a, string id)
+        {
+            long n;
+            return id == "gr01" ? a.lvl : a.quest_count.TryGetValue(id, out n) ? n : 0;
+        }
+
+        /// <summary>The steps of each permanent quest (ids start with the category letter s, b, g or f).</summary>
+        Dictionary<string, List<JsonData>> QuestSteps()
+        {
+            return TableRows("questRewardList").Where(r => "sbgf".IndexOf(r["arch_id"].ToString()[0]) >= 0)
+                .GroupBy(r => r["arch_id"].ToString())
+                .ToDictionary(g => g.Key, g => g.OrderBy(r => (int)r["arch_no"]).ToList());
+        }
+
+        /// <summary>The status of one quest: its next step (or the last one, completed).</summary>
+        Obj QuestStatus(Account a, string id, List<JsonData> steps)
+        {
+            int done;
+            a.quest_done.TryGetValue(id, out done);
+            JsonData next = steps.FirstOrDefault(r => (int)r["arch_no"] > done);
+            int step = (int)(next ?? steps.Last())["arch_no"];
+            long progress = QuestProgress(a, id);
+            return new Obj { ["achiev_id"] = id, ["achiev_no"] = step, ["to_num"] = step, ["achiev_num"] = progress,
+                ["success"] = next == null || progress >= step ? "y" : "n", ["complete"] = next == null ? "y" : "n" };
+        }
+
+        /// <summary>Permanent quests, all or those of one id / category (cond1: story, battle, grow, friend).</summary>
+        [Tcp]
+        Obj get_achiev_status(Call c)
+        {
+            string id = c.Str("achiev_id"), cond = c.Str("cond1");
+            return new Obj { ["achiev_status"] = QuestSteps()
+                .Where(q => (string.IsNullOrEmpty(id) || q.Key == id) && (string.IsNullOrEmpty(cond) || q.Key[0] == cond[0]))
+                .Select(q => QuestStatus(c.Acc, q.Key, q.Value)).ToList() };
+        }
+
+        /// <summary>Rewards step achiev_no of a quest once its target is reached, with that step's data row.</summary>
+        [Tcp]
+        Obj set_achiev_complete(Call c)
+        {
+            string id = c.Need("achiev_id");
+            int no = c.Int("achiev_no"), done;
+            List<JsonData> steps;
+            if (!QuestSteps().TryGetValue(id, out steps) || !steps.Any(r => (int)r["arch_no"] == no)) throw new Fail(Err.FIELD_MISSING);
+            c.Acc.quest_done.TryGetValue(id, out done);
+            if (no <= done) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (steps.Any(r => (int)r["arch_no"] > done && (int)r["arch_no"] < no) || QuestProgress(c.Acc, id) < no)
+                throw new Fail(ACHIEVEMENT_SHORTFALL);
+            JsonData row = steps.First(r => (int)r["arch_no"] == no);
+            Grant(c.Acc, row["rewar_type"].ToString(), row["reward_id"].ToString(), (int)row["reward_qty"]);
+            c.Acc.quest_done[id] = no;
+            return new Obj { ["obtain"] = new[] { new Obj { ["type"] = row["rewar_type"].ToString(), ["id"] = row["reward_id"].ToString(),
+                ["qty_days"] = (int)row["reward_qty"] } } };
+        }
+
+        /// <summary>Period (daily, weekly, limited) quests: the data holds none, so the list is empty.</summary>
+        [Tcp] Obj get_achiev_dur_status(Call c) { return new Obj { ["achiev_dur_status"] = new object[0] }; }
+
+        /// <summary>Finished quests the lobby announces: the permanent steps ready to be rewarded.</summary>
+        [Tcp]
+        Obj get_achiev_success(Call c)
+        {
+            return new Obj { ["achiev_dur_success"] = new object[0], ["achiev_success"] = QuestSteps()
+                .Select(q => QuestStatus(c.Acc, q.Key, q.Value)).Where(s => (string)s["success"] == "y" && (string)s["complete"] == "n")
+                .Select(s => new Obj { ["achiev_id"] = s["achiev_id"], ["achiev_no"] = s["achiev_no"] }).ToList() };
+        }
+    }
+}

@@ -12,7 +12,7 @@ public class ChatBanTimer
     /// <summary>
     /// 횟수만큼 받은 채팅실 타임스탬프의 리스트
     /// </summary>
-    private List<DateTime> timeStampList;
+    private List<DateTime> timeStampList = new List<DateTime>();
 
     public float banSpan;
 

@@ -52,7 +52,7 @@ public partial class ChatRefer : UIBehaviour {
 	public ChatSmall chatSmall;
 	public ChatOrigin chatOrigin;
 	
-	ChatBanTimer banTimer;
+	ChatBanTimer banTimer = new ChatBanTimer { stampInterval = 5, banSpan = 4f, banTime = 30f };
 
 	bool bNewWhisper     = false;
 	bool bNewCoupleChat  = false;

@@ -60,6 +60,8 @@ public sealed class Session : IDisposable
     public void Dispose()
     {
         Server.Stop();
+        AccountConfiguration.Instance.Clear();   // the next test's client starts signed out
+        NetManager.Clear();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }
 

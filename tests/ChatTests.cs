@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using GameLib;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// Lobby chat over UDP (jobs_main L14): the server relays what one client's ChatNetHandler sends to the
+// other client's ChatNetHandler, which hands it to its ChatUINetController.
+public class ChatTests
+{
+    sealed class Client : IDisposable
+    {
+        public ChatNetHandler Net;
+        public ChatUINetController Ui;
+        public List<string> Whispers { get { return Ui.GetWhisperLog; } }
+        public int Queued { get { return ((Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController)
+            .GetField("messageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ui)).Count; } }
+
+        public void Dispose()
+        {
+            Net.netUdpClient.Release();
+            UnityEngine.Object.DestroyImmediate(Net.gameObject);
+            UnityEngine.Object.DestroyImmediate(Ui.gameObject);
+        }
+    }
+
+    // A chat client of the signed-in character, switched to `acc` when given (as UpdateMyServerInfos does);
+    // its controller is connected and kept inactive, so the messages it takes stay queued.
+    static Client Connect(Account acc = null)
+    {
+        var net = new GameObject("chat").AddComponent<ChatNetHandler>();
+        UnityEngine.Object.DestroyImmediate(net.chat.gameObject);   // the blank one the engine stand-in put there
+        net.Initialize();
+        if (acc != null) net.UpdateMyServerInfos(acc.seq, acc.ka);
+        var inactive = new GameObject("chatUi");
+        inactive.SetActive(false);
+        var ui = inactive.AddComponent<ChatUINetController>();
+        ui.currentState = ChatState.CONNECT_MAIN;
+        net.chat = ui;
+        return new Client { Net = net, Ui = ui };
+    }
+
+    static void Until(Func<bool> done)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed > TimeSpan.FromSeconds(15)) throw new TimeoutException("no relay");
+            EngineHost.Step(1 / 60f);
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    static Session Start(out Client mina, out Client bob)
+    {
+        // A lobby another test left behind still keeps its chat link alive; it is cut so that it
+        // cannot pass for a character of this server.
+        foreach (ChatNetHandler old in UnityEngine.Object.FindObjectsOfType<ChatNetHandler>())
+        {
+            old.isKeepAliveEnabled = false;
+            old.netUdpClient.Release();
+        }
+        var s = new Session("Mina");
+        DynamicEnvironment.NowGameServer.play = s.Server.UdpPort.ToString();
+        Account me = s.Me;
+        s.SignUp("Bob");
+        bob = Connect();
+        mina = Connect(me);
+        Until(() => { lock (s.Server.Sync) return s.Server.LivePeers.Count() == 2; });
+        return s;
+    }
+
+    [Fact]
+    public void ChannelChatReachesEveryoneInTheChannel()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            // Both sit in channel 3 (entering one answers to the lobby's chat window, which is not here).
+            lock (s.Server.Sync) foreach (Peer p in s.Server.LivePeers) p.Channel = 3;
+            mina.Net.Request_SendMsg(true, "hi all");
+            mina.Net.Request_SendPvpMsg("", "wave");
+            Until(() => bob.Queued == 2 && mina.Queued == 2);
+        }
+    }
+
+    [Fact]
+    public void WhisperAndItsResult()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            mina.Net.Request_SendWhisperMsg("Bob", true, "psst");
+            Until(() => bob.Whispers.Contains("Mina") && mina.Whispers.Contains("Bob"));
+            // To a nickname nobody has, only the sender hears back.
+            mina.Net.Request_SendWhisperMsg("Nobody", true, "psst");
+            Until(() => mina.Whispers.Contains("Nobody"));
+            Assert.Equal(new[] { "Mina" }, bob.Whispers);
+        }
+    }
+}

@@ -18,7 +18,11 @@ public static partial class Scenes
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
         RegisterAreaScenes();
+        RegisterStages();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
+        // A list that no prefab lays out is one item per line.
+        EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
+        RegisterShops();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -43,14 +47,22 @@ public static partial class Scenes
         Root<UISceneController>("UISceneController", ui =>
         {
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
+            ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
+            ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
-            EngineHost.KeepNull(ui, "compSynScene");
+            EngineHost.KeepNull(ui, "compSynScene", "tutorialMgr");   // made when a tutorial starts
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");
             ui.compLoader.loaderObj = Objects(ui.compLoader.transform, false, "TCP", "UDP", "COMPUTE", "COMPUTE_BLACK");
         });
         Root<NetUDPController>("NetUDPController", udp => EngineHost.KeepNull(udp, "chatHandler", "subHandler"));
         Root<NPluginController>("NPluginController", NativeDevice.Attach);
+    }
+
+    // The popup layer of a lobby scene, with the blocker it puts behind the open popup.
+    private static void Popups()
+    {
+        Root<PopupManager>("PopupManager", pm => pm.prevent = Child<Image>(pm.transform, "prevent").gameObject);
     }
 
     // Base/Avatar: the avatar prefab, with the two skeletons (male, female) its animator picks from.
@@ -91,6 +103,7 @@ public static partial class Scenes
     // 02.Main: the lobby and its pages.
     private static void MainScene()
     {
+        Popups();
         Root<global::Main>("Main", main => main.stateGroup = MainPages(main));
     }
 

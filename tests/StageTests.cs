@@ -1,0 +1,165 @@
+using System.Linq;
+using GameLib;
+using GameServer;
+using Xunit;
+
+// The single-player stages' server round: ready (energy spent, play opened), done (rewards from the
+// stage's data row), retry; through the client's NetManager requests.
+public class StageTests
+{
+    static int Begin(string mode, int episode, int stage, out int seq)
+    {
+        int s = 0;
+        int code = Session.Call(cb => NetManager.StoryGameBegin("story_mission_1", mode, episode, stage, 0, 0, false, (e, playSeq, reward, qty) =>
+        {
+            s = playSeq;
+            if (e == 0) { Assert.Equal("dn", reward); Assert.Equal(50, qty); }
+            cb((int)e);
+        }));
+        seq = s;
+        return code;
+    }
+
+    static int BeginOk()
+    {
+        int seq;
+        Assert.Equal(0, Begin("n", 1, 1, out seq));
+        return seq;
+    }
+
+    static NetData.GameResult Finish(int seq, int score, bool mission)
+    {
+        NetData.GameResult result = null;
+        if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");   // as UISceneController does after sign-in
+        Session.Ok(cb => NetManager.StoryGameFinish("n", 1, 1, seq, score, mission, 0, 0, (e, r) => { result = r; cb((int)e); }));
+        return result;
+    }
+
+    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 3000/8000/15000;
+    // mission story_mission_1 rewards 50 dn.
+    [Fact]
+    public void StoryStageWonGivesTheRowsRewardAndRecord()
+    {
+        using (var s = new Session("Story"))
+        {
+            lock (s.Server.Sync) ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" });
+            System.Collections.Generic.List<NetData.Friend> helpers = null;
+            Session.Ok(cb => NetManager.StoryRndUsersRefresh((e, list) => { helpers = list; cb((int)e); }));
+            Assert.Equal(900, helpers.Single().user_seq);
+
+            int seq;
+            Assert.Equal(0, Begin("n", 1, 1, out seq));
+            NetData.GameResult r = Finish(seq, 9000, true);
+
+            Assert.Equal(60, r.base_reward.exp);
+            Assert.Equal(150, r.base_reward.den);
+            Assert.Equal("dn", r.mission_reward.Single().type);
+            Assert.Equal(1, r.before.lvl);
+            Assert.Equal(60, r.after.exp);
+            Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal(8, NetManager.energyStatus.energy);
+            NetData.SenarioRecord rec = NetManager.GetSenarioRecordList().Single();
+            Assert.Equal(new[] { 9000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(200, s.Me.money["dn"]);
+                Assert.Equal("won", s.Me.plays.Single().state);
+            }
+
+            // Clear tickets clear only a three-star stage; with 4 energy (2 a run) two of three runs are made.
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND,
+                Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
+            Finish(BeginOk(), 15000, false);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00,
+                Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
+            lock (s.Server.Sync) { s.Me.money["ts"] = 5; s.Me.energy = 4; }
+            NetData.ImmediateGameResult clear = null;
+            Session.Ok(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 3, (e, x) => { clear = x; cb((int)e); }));
+            Assert.Equal(2, clear.story_histories.Count);
+            Assert.Equal(new[] { 3, 4 }, new[] { NetManager.monetary.ts, NetManager.GetSenarioRecordList().Single().today_clear });
+        }
+    }
+
+    // A loss (the fail screen reports score 0) gives nothing and may be retried for the energy again;
+    // a won or closed play may not; too little energy is refused with the code the begin path checks.
+    [Fact]
+    public void StoryLossRetryAndRefusals()
+    {
+        using (var s = new Session("Loser"))
+        {
+            int seq;
+            Assert.Equal(0, Begin("n", 1, 1, out seq));
+            NetData.GameResult r = Finish(seq, 0, false);
+            Assert.Equal(0, r.base_reward.exp);
+            Assert.Empty(NetManager.GetSenarioRecordList());
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_ALREADY_COMPLETE,
+                Session.Call(cb => NetManager.StoryGameFinish("n", 1, 1, seq, 5000, false, 0, 0, (e, x) => cb((int)e))));
+
+            Session.Ok(cb => NetManager.StoryReGame(seq, e => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal(6, s.Me.energy);
+            Finish(seq, 3000, false);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_NOTFAIL, Session.Call(cb => NetManager.StoryReGame(seq, e => cb((int)e))));
+
+            lock (s.Server.Sync) s.Me.energy = 1;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY, Begin("n", 1, 1, out seq));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND, Begin("n", 9, 9, out seq));
+        }
+    }
+
+    // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
+    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused.
+    [Fact]
+    public void ScoreBattleReadyAndDonePayTheReachedStep()
+    {
+        using (var s = new Session("Scorer"))
+        {
+            NetData.ScoreBattleAble able = null;
+            NetData.TodayScoreBattle today = null;
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { able = a; today = t; cb((int)e); }));
+            Assert.Equal(1, able.flag);
+            Assert.Equal("1", today.played);
+
+            NetData.ScoreBattleReady ready = null;
+            Session.Ok(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => { ready = r; cb((int)e); }));
+            Assert.InRange(ready.hero, 0, 3);
+            NetData.ScoreBattleDone done = null;
+            Session.Ok(cb => NetManager.ScoreBattleFinish(ready.play_seq, "1", 16000, true, (e, r) => { done = r; cb((int)e); }));
+            Assert.Equal(400, done.base_reward.den);
+            Assert.Equal("g1", done.obtain_list.Single().id);
+            Assert.Equal(400, NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_MUSIC,
+                Session.Call(cb => NetManager.ReqScoreBattleReady("2", "n", false, (e, r) => cb((int)e))));
+            lock (s.Server.Sync) s.Me.score_used = Server.ScoreBattleTries;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_NOT_AVAILABLE,
+                Session.Call(cb => NetManager.ReqScoreBattleReady("1", "n", false, (e, r) => cb((int)e))));
+        }
+    }
+
+    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200. Played to the end with the team
+    // above the NPCs wins; an error now reaches the begin path's callback (energy shortage).
+    [Fact]
+    public void EventStoryReadyAndDone()
+    {
+        using (var s = new Session("Eventer"))
+        {
+            NetData.EventStoryReady ready = null;
+            Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => { ready = r; cb((int)e); }));
+            Assert.NotEqual(ready.hero1, ready.hero2);
+            NetData.EventStoryDone done = null;
+            Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 3000, 2000, 1000, 2000, 2000, 1000, (e, r) => { done = r; cb((int)e); }));
+            Assert.Equal(80, done.after.exp);
+            Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal(7, NetManager.energyStatus.energy);
+            lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
+            NetData.EventStoryRecord record = null;
+            Session.Ok(cb => NetManager.ReqEventStoryRecord(1, (e, r) => { record = r; cb((int)e); }));
+            Assert.Equal(1, record.GetRecord(1, 1, "n").today_clear);
+
+            lock (s.Server.Sync) s.Me.energy = 2;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY,
+                Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
+        }
+    }
+}

@@ -72,6 +72,8 @@ public sealed class Session : IDisposable
         foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
             if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
         Server.Stop();
+        AccountConfiguration.Instance.Clear();   // the next test's client starts signed out
+        NetManager.Clear();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }
 

@@ -169,7 +169,7 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: friend requests waiting for me; nothing else is pending (no mail or notes are kept).</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -178,6 +178,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
+            o["gift"] = c.Acc.gifts.Count;
+            o["note"] = c.Acc.notes_in.Count(n => n.read_yn == "n");
             o["last_nice_time"] = c.Acc.nice_at;
             o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             return o;

@@ -44,6 +44,7 @@ public static partial class Scenes
         {
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
+            ChatParts(ui.chatRefer);
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene");
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");

@@ -211,13 +211,12 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         // The first parameter must be a boxed bool. False sends 0 and true sends 1.
         if ((bool)param[0] == false)
             OpenClosePass = 0;
-        byte difficult= (byte)param[1];
-        byte mode = (byte)param[2];    
-
-        byte state = (byte)param[3];
-        byte Cate = (byte)param[4];
-        // The wire order is Cate before state, which is the reverse of the parameter order.
-        Call("qRoomIdList", OpenClosePass, difficult, mode, Cate, state, server);
+        // RequestShowRoomList passes mode, category, quiet mode and BPM, in that order.
+        byte mode = (byte)param[1];
+        byte Cate = (byte)param[2];
+        byte quiet = (byte)param[3];
+        byte bpm = (byte)param[4];
+        Call("qRoomIdList", OpenClosePass, mode, Cate, quiet, bpm, server);
     }
 
     // 방의 상태를 요청
@@ -279,24 +278,20 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
     // 대기실을 만듬, REQ_ROOMINFO를 이용해서 입장.
     private void REQ_SPWANROOM(params object[] param)
     {
-        // These parameters must be boxed int. Unboxing straight to byte would throw, so each value
-        // is unboxed to int first and then narrowed to byte.
+        // RequestHideSpwanRoom's order: mode, category, title, locked flag (boxed int), password,
+        // bg and text colour, observer mode (boxed uint), quiet mode, music, BPM (boxed byte).
         byte roomMode = (byte)(int)param[0];
-        byte roomDifficult = (byte)(int)param[1];
+        byte roomCate = (byte)(int)param[1];
         string roomTitle = param[2].ToString();
-        byte roomCate = (byte)(int)param[3];
+        byte roomLocked = (byte)(int)param[3];
         string roomPass = param[4].ToString();
-
-        // These three must be boxed uint, while index 8 and index 10 must already be boxed bytes.
-        // A mismatch throws InvalidCastException.
-        byte roomObserveMode = (byte)(uint)param[5];
-        byte roomQuite = (byte)(uint)param[6];
-        byte roomGradeOff = (byte)(uint)param[7];
-        byte roomMusicSelect = (byte)param[8];
-
-        string tourn = param[9].ToString();          // 참가 토너먼트 정보
-        byte fromCate = (byte)param[10];      // 생성 위치 정보
-        Call("qMakeRoom", roomMode, roomDifficult, roomTitle, roomCate, roomPass, roomObserveMode, roomQuite, roomGradeOff, roomMusicSelect, tourn, fromCate, server);
+        byte roomBg = (byte)(uint)param[5];
+        byte roomTxt = (byte)(uint)param[6];
+        byte roomObserveMode = (byte)(uint)param[7];
+        byte roomQuite = (byte)param[8];
+        string roomMusic = param[9].ToString();
+        byte roomBpm = (byte)param[10];
+        Call("qMakeRoom", roomMode, roomCate, roomTitle, roomLocked, roomPass, roomBg, roomTxt, roomObserveMode, roomQuite, roomMusic, roomBpm, server);
     }
 
     // 대기실을 만듬, REQ_ROOMINFO를 이용해서 입장.

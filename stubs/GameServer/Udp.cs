@@ -205,13 +205,12 @@ namespace GameServer
             return row != null && row.ContainsKey("nick_color") ? byte.Parse(row["nick_color"].ToString()) : (byte)0;
         }
 
-        /// <summary>qChat(emoticon, text) → bChat(0, nick, emoticon, text, nick colour, 0) to everyone in the channel.</summary>
+        /// <summary>qChat(emoticon, text) → bChat(0, nick, emoticon, text, nick colour, 0) to everyone in the channel (or the room).</summary>
         [Udp]
         void qChat(UdpMsg m)
         {
             string emot = m.Str(), text = m.Str();
-            if (m.Peer.Channel == 0) return;
-            foreach (Peer p in LivePeers.Where(p => p.Channel == m.Peer.Channel).ToList())
+            foreach (Peer p in ChatTargets(m.Peer).ToList())
                 Send(p, m.Peer.Acc.seq, "bChat", (byte)0, m.Peer.Acc.nick, emot, text, NickColor(m.Peer.Acc), (byte)0);
         }
 

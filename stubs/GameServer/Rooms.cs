@@ -1,0 +1,321 @@
+// Stand-in for the game's servers: the dancing-hall rooms on the UDP side (list, create, join,
+// quick-join, leave, ready, team, slot lock, start, ban, in-room chat and the stage relay).
+// Slots are 1..6 on the wire; an empty slot's user is -1.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    /// <summary>One game room. Slot states follow the client's BaseRoom.UserState: 0 empty, 1 idle,
+    /// 2 ready, 8 locked, 9 master.</summary>
+    public sealed class Room
+    {
+        public const int Size = 6;
+        public int Seq;
+        public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Master = 1;
+        public string Title = "", Pass = "", Music = "", Stage = "";
+        public bool Prevent, Playing;
+        public readonly Peer[] Slots = new Peer[Size];
+        public readonly byte[] State = new byte[Size], Team = new byte[Size];
+        public readonly Dictionary<byte, byte[]> Data = new Dictionary<byte, byte[]>();   // Net_PVP_Set_Data slots
+        public readonly HashSet<Peer> Loaded = new HashSet<Peer>();
+
+        public IEnumerable<Peer> Members { get { return Slots.Where(p => p != null); } }
+        public int SlotOf(Peer p) { return System.Array.IndexOf(Slots, p) + 1; }
+        public int FreeSlot() { for (int i = 0; i < Size; i++) if (Slots[i] == null && State[i] != 8) return i + 1; return 0; }
+    }
+
+    /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
+    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, NoRoom = 14 }
+
+    public sealed partial class Server
+    {
+        public readonly Dictionary<int, Room> Rooms = new Dictionary<int, Room>();
+        int nextRoom = 1;
+
+        public Room RoomOf(Peer p) { return Rooms.Values.FirstOrDefault(r => r.Slots.Contains(p)); }
+
+        void ToRoom(Room r, long sender, string cmd, params object[] args)
+        {
+            foreach (Peer p in r.Members.ToList()) Send(p, sender, cmd, args);
+        }
+
+        static byte TeamMode(byte mode)
+        {
+            switch (mode)
+            {
+                case 2: case 6: case 7: return 1;      // couple, wedding, love party: teams
+                case 4: return 2;                      // club
+                case 5: case 8: case 11: return 3;     // battle parties
+                default: return 0;
+            }
+        }
+
+        /// <summary>The room snapshot read by ConvertDataRoom (sJoinRoom, sRoomInfo).</summary>
+        object[] RoomData(Room r, RoomResult result)
+        {
+            var a = new List<object> { r.Seq, (byte)result, r.Mode, r.Cate, r.Title, r.Phase, r.Stage, r.Music, r.Master };
+            System.Func<int, long> seq = i => r.Slots[i] == null ? -1L : r.Slots[i].Acc.seq;
+            for (int i = 0; i < 4; i++) a.Add(seq(i));
+            a.Add((byte)Room.Size);
+            for (int i = 0; i < 4; i++) a.Add(r.State[i]);
+            a.Add(TeamMode(r.Mode));
+            for (int i = 0; i < 4; i++) a.Add(r.Team[i]);
+            a.AddRange(new object[] { (byte)(r.Prevent ? 1 : 0), (byte)0, r.Observer, r.Bg, r.Txt, r.Quiet, r.GradeOff,
+                seq(4), seq(5), r.State[4], r.State[5], r.Team[4], r.Team[5],
+                (byte)(r.Playing ? 1 : 0), (byte)1, (byte)0, "", (byte)0, (byte)0, (byte)(r.Pass.Length > 0 ? 1 : 0) });
+            for (int i = 0; i < Room.Size; i++) a.Add("");
+            return a.ToArray();
+        }
+
+        void Seat(Room r, Peer p, int slot)
+        {
+            r.Slots[slot - 1] = p;
+            r.State[slot - 1] = (byte)(slot == r.Master ? 9 : 1);
+            r.Team[slot - 1] = (byte)(TeamMode(r.Mode) == 1 ? (slot % 2 == 1 ? 1 : 2) : 0);
+        }
+
+        /// <summary>Puts the peer in the room and tells it (sJoinRoom) and the others (bEnter).</summary>
+        void Join(Peer p, Room r, string pass)
+        {
+            RoomResult res = r == null ? RoomResult.NoRoom : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
+                : r.FreeSlot() == 0 ? RoomResult.Full : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Clear;
+            if (res != RoomResult.Clear) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
+            Leave(p);
+            int slot = r.FreeSlot();
+            Seat(r, p, slot);
+            Send(p, 0, "sJoinRoom", RoomData(r, RoomResult.Clear));
+            foreach (Peer o in r.Members.Where(o => o != p).ToList())
+                Send(o, p.Acc.seq, "bEnter", r.Team[slot - 1], (byte)slot);
+        }
+
+        /// <summary>Takes the peer out of its room; the master's seat passes to the next member (bQuit).</summary>
+        void Leave(Peer p)
+        {
+            Room r = RoomOf(p);
+            if (r == null) return;
+            int slot = r.SlotOf(p);
+            byte team = r.Team[slot - 1];
+            r.Slots[slot - 1] = null;
+            r.State[slot - 1] = 0;
+            r.Team[slot - 1] = 0;
+            r.Loaded.Remove(p);
+            if (!r.Members.Any()) { Rooms.Remove(r.Seq); return; }
+            if (slot == r.Master)
+            {
+                r.Master = (byte)r.SlotOf(r.Members.First());
+                r.State[r.Master - 1] = 9;
+            }
+            ToRoom(r, p.Acc.seq, "bQuit", (byte)slot, team, (byte)0, r.Master, (byte)0, (byte)0);
+        }
+
+        // ---- lobby -----------------------------------------------------------------------------
+
+        /// <summary>qAmIRoom → sYouAreRoom(2 in a room / 0 in the lobby, room number).</summary>
+        [Udp]
+        void qAmIRoom(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            Send(m.Peer, 0, "sYouAreRoom", (byte)(r != null ? 2 : 0), r != null ? r.Seq : 0);
+        }
+
+        [Udp]
+        void qLeave(UdpMsg m) { Leave(m.Peer); }
+
+        /// <summary>qRoomIdList(with locked, mode, category, quiet, bpm; 0 / quiet 2: any) → sRoomIdList(n, room numbers).</summary>
+        [Udp]
+        void qRoomIdList(UdpMsg m)
+        {
+            bool locked = m.U8() == 1;
+            byte mode = m.U8(), cate = m.U8(), quiet = m.U8(), bpm = m.U8();
+            var found = Rooms.Values.Where(r => (locked || r.Pass.Length == 0) && (mode == 0 || r.Mode == mode) && (cate == 0 || r.Cate == cate)
+                && (quiet == 2 || r.Quiet == quiet) && (bpm == 0 || r.Phase == bpm)).Take(255).Select(r => (object)r.Seq).ToList();
+            Send(m.Peer, 0, "sRoomIdList", new object[] { (byte)found.Count }.Concat(found).ToArray());
+        }
+
+        /// <summary>qRoomStatus(room) → sRoomStatus: the list row of one room.</summary>
+        [Udp]
+        void qRoomStatus(UdpMsg m)
+        {
+            Room r;
+            if (!Rooms.TryGetValue(m.I32(), out r)) return;
+            var members = r.Members.ToList();
+            Send(m.Peer, 0, "sRoomStatus", r.Seq, (byte)(r.Playing ? 1 : 0), r.Mode, r.Cate, (byte)members.Count(p => p.Acc.sex == "m"),
+                (byte)members.Count(p => p.Acc.sex != "m"), (byte)Room.Size, r.Title, (byte)(r.Pass.Length > 0 ? 1 : 0), (byte)0,
+                r.Bg, r.Txt, r.Observer, r.Quiet, r.GradeOff);
+        }
+
+        /// <summary>qRoomDetail(room) → sRoomDetail: music, difficulty and the players.</summary>
+        [Udp]
+        void qRoomDetail(UdpMsg m)
+        {
+            Room r;
+            if (!Rooms.TryGetValue(m.I32(), out r)) return;
+            var a = new List<object> { r.Seq, r.Music, r.Phase, (byte)r.Members.Count() };
+            foreach (Account acc in r.Members.Select(p => p.Acc))
+                a.AddRange(new object[] { acc.seq, acc.sex ?? "f", "", "", acc.nick ?? "", (byte)acc.lvl, (short)acc.grade, (byte)0, "" });
+            a.AddRange(new object[] { (byte)0, r.Quiet, r.GradeOff });
+            Send(m.Peer, 0, "sRoomDetail", a.ToArray());
+        }
+
+        /// <summary>qMakeRoom(mode, category, title, locked, password, bg, text colour, observer mode,
+        /// quiet, music, bpm) → sJoinRoom with the maker in slot 1 as master.</summary>
+        [Udp]
+        void qMakeRoom(UdpMsg m)
+        {
+            var r = new Room { Mode = m.U8(), Cate = m.U8(), Title = m.Str() };
+            m.U8();
+            r.Pass = m.Str();
+            r.Bg = m.U8(); r.Txt = m.U8(); r.Observer = m.U8(); r.Quiet = m.U8();
+            r.Music = m.Str(); r.Phase = m.U8();
+            Leave(m.Peer);
+            r.Seq = nextRoom++;
+            Rooms[r.Seq] = r;
+            Seat(r, m.Peer, 1);
+            Send(m.Peer, 0, "sJoinRoom", RoomData(r, RoomResult.Clear));
+        }
+
+        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password: the result only).</summary>
+        [Udp]
+        void qJoinRoom(UdpMsg m)
+        {
+            Room r;
+            Rooms.TryGetValue(m.I32(), out r);
+            Join(m.Peer, r, m.Str());
+        }
+
+        /// <summary>qJoinQuick(mode, bpm, quiet) → sJoinRoom into the first open room of the mode, or "none found".</summary>
+        [Udp]
+        void qJoinQuick(UdpMsg m)
+        {
+            byte mode = m.U8(), bpm = m.U8(), quiet = m.U8();
+            Room r = Rooms.Values.FirstOrDefault(x => x.Mode == mode && (bpm == 0 || x.Phase == bpm) && (quiet == 2 || x.Quiet == quiet)
+                && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer));
+            if (r == null) Send(m.Peer, 0, "sJoinRoom", RoomData(new Room(), RoomResult.NoneFound));
+            else Join(m.Peer, r, "");
+        }
+
+        // ---- in the room -----------------------------------------------------------------------
+
+        [Udp]
+        void qRoomInfo(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            if (r != null) Send(m.Peer, 0, "sRoomInfo", RoomData(r, RoomResult.Clear));
+        }
+
+        /// <summary>qReady(2 ready / 1 not) → bReady(slot, state) to the room; the master stays master.</summary>
+        [Udp]
+        void qReady(UdpMsg m)
+        {
+            byte state = m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null || (state != 1 && state != 2)) return;
+            int slot = r.SlotOf(m.Peer);
+            if (slot != r.Master) r.State[slot - 1] = state;
+            ToRoom(r, m.Peer.Acc.seq, "bReady", (byte)slot, r.State[slot - 1]);
+        }
+
+        /// <summary>qTeam(team) → bTeam(slot, team).</summary>
+        [Udp]
+        void qTeam(UdpMsg m)
+        {
+            byte team = m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null) return;
+            int slot = r.SlotOf(m.Peer);
+            r.Team[slot - 1] = team;
+            ToRoom(r, m.Peer.Acc.seq, "bTeam", (byte)slot, team);
+        }
+
+        /// <summary>qLockSlot(slot, toggle) by the master → bLockSLot(slot, 0 opened / 1 locked / 2 unchanged: taken).</summary>
+        [Udp]
+        void qLockSlot(UdpMsg m)
+        {
+            int slot = m.U8();
+            m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master || slot < 1 || slot > Room.Size) return;
+            byte result = 2;
+            if (r.Slots[slot - 1] == null)
+            {
+                r.State[slot - 1] = (byte)(r.State[slot - 1] == 8 ? 0 : 8);
+                result = (byte)(r.State[slot - 1] == 8 ? 1 : 0);
+            }
+            ToRoom(r, m.Peer.Acc.seq, "bLockSLot", (byte)slot, result);
+        }
+
+        /// <summary>qLockRoom(1 shut / 0 open) by the master → bLockRoom(1 "already playing" while shut, else 0).</summary>
+        [Udp]
+        void qLockRoom(UdpMsg m)
+        {
+            bool shut = m.U8() == 1;
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master) return;
+            r.Prevent = shut;
+            ToRoom(r, m.Peer.Acc.seq, "bLockRoom", (byte)(shut ? 1 : 0));
+        }
+
+        [Udp]
+        void qPlay(UdpMsg m) { Play(m, false); }
+
+        [Udp]
+        void qBeatPlay(UdpMsg m) { Play(m, true); }
+
+        /// <summary>qPlay(music, stage) by the master: everyone else seated must be ready →
+        /// bPlay(1, music, stage) to the room (bBeatPlay adds the six lane keys); else bPlay(0) to the master.</summary>
+        void Play(UdpMsg m, bool beat)
+        {
+            string music = m.Str(), stage = m.Str();
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master) return;
+            string cmd = beat ? "bBeatPlay" : "bPlay";
+            var keys = beat ? new object[] { (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 } : new object[0];
+            bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
+            if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
+            r.Music = music; r.Stage = stage; r.Playing = true;
+            r.Data.Clear(); r.Loaded.Clear();
+            ToRoom(r, m.Peer.Acc.seq, cmd, new object[] { (byte)1, music, stage }.Concat(keys).ToArray());
+        }
+
+        /// <summary>qBanish(slot) by the master → bBanish(slot, 1) to the room, the banished included.</summary>
+        [Udp]
+        void qBanish(UdpMsg m)
+        {
+            int slot = m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master || slot < 1 || slot > Room.Size || r.Slots[slot - 1] == null || slot == r.Master) return;
+            ToRoom(r, m.Peer.Acc.seq, "bBanish", (byte)slot, (byte)1);
+            Leave(r.Slots[slot - 1]);
+        }
+
+        /// <summary>The master's count-down (sync_check) and the members' answers (sync_res) go to the room.</summary>
+        [Udp]
+        void sync_check(UdpMsg m) { Relay(m, m.I32()); }
+
+        [Udp]
+        void sync_res(UdpMsg m) { Relay(m, m.U8(), m.I64(), m.U8()); }
+
+        void Relay(UdpMsg m, params object[] args)
+        {
+            Room r = RoomOf(m.Peer);
+            if (r != null) ToRoom(r, m.Peer.Acc.seq, m.Cmd, args);
+        }
+
+        /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>
+        IEnumerable<Peer> ChatTargets(Peer from)
+        {
+            Room r = RoomOf(from);
+            return r != null ? r.Members : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
+        }
+
+        /// <summary>qMacro(motion, text) → bMacro(0, nick, motion, text, nick colour, 0), to whom qChat goes.</summary>
+        [Udp]
+        void qMacro(UdpMsg m)
+        {
+            string motion = m.Str(), text = m.Str();
+            foreach (Peer p in ChatTargets(m.Peer).ToList())
+                Send(p, m.Peer.Acc.seq, "bMacro", (byte)0, m.Peer.Acc.nick, motion, text, NickColor(m.Peer.Acc), (byte)0);
+        }
+    }
+}

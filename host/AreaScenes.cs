@@ -72,7 +72,7 @@ public static partial class Scenes
                     sub.referSprBtns = new Sprite[2];   // selected, unselected
                 });
             });
-            var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => page.pvpUILobby = lobby);
+            var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => { page.pvpUILobby = lobby; RoomParts(page); });
             var date = AddPage<DateRoom>(main, Page.MAIN_PAGE_DATE);
             net.UILobby = lobby;
             net.UIRoom = room;

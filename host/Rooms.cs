@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public static partial class Scenes
 {
     // ChatRefer's windows and log as objects of their own, so their fields (log and billboard
@@ -10,5 +12,50 @@ public static partial class Scenes
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
+    }
+}
+
+public static partial class Scenes
+{
+    // The game room's status panel with its observer list (in its scroll view): the list's grid lays
+    // out one column and one row per item (inspector values the blank grid would leave at zero).
+    private static void RoomParts(PVPRoom room)
+    {
+        room.backable = true;   // the back key returns to the lobby page the room sets as its previous one
+        room.Status_UI = Child<PVPRoom_Status_UI>(room.transform, "Status_UI");
+        ScrollGrid grid = Child<ScrollGrid>(Child<ScrollRectFlip>(room.Status_UI.transform, "observerScroll").transform, "observerGrid");
+        grid.columRowAmount = grid.columColAmount = 1;
+        room.Status_UI.observerGrid = grid.gameObject.AddComponent<ExtendScrollPvpObserver>();
+        room.Avatar_UI = Child<PVPRoom_Avatar_UI>(room.transform, "Avatar_UI");
+        room.Avatar_Ctrl = Child<PVPRoom_AvatarCtrl>(room.transform, "Avatar_Ctrl");
+        SlotArrays(room.Avatar_UI);
+        SlotArrays(room.Avatar_Ctrl);
+        room.Avatar_Ctrl.sprPin = new Sprite[5];     // the spotlight pins: none, blue, red, green, not playing
+        SpriteArrays(room.Status_UI);
+    }
+
+    // The per-seat arrays of a room panel (buttons, marks, pivots): one object for each of the six seats.
+    private static void SlotArrays(Component panel)
+    {
+        foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+        {
+            System.Type e = f.FieldType.GetElementType();
+            if (!f.FieldType.IsArray || (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e))) continue;
+            var items = System.Array.CreateInstance(e, 6);
+            for (int i = 0; i < 6; i++)
+            {
+                var go = new GameObject(f.Name + i);
+                go.transform.SetParent(panel.transform, false);
+                items.SetValue(e == typeof(GameObject) ? (object)go : typeof(Transform).IsAssignableFrom(e) ? go.transform : go.AddComponent(e), i);
+            }
+            f.SetValue(panel, items);
+        }
+    }
+
+    // A panel's sprite sets (team marks, badges, on/off states): empty entries, ten of each.
+    private static void SpriteArrays(Component panel)
+    {
+        foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            if (f.FieldType == typeof(Sprite[]) && f.GetValue(panel) == null) f.SetValue(panel, new Sprite[10]);
     }
 }

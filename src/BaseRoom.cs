@@ -15,7 +15,7 @@ public abstract class BaseRoom : UIBaseState
 
     // 룸에 대한 정보
     [SerializeField]
-    protected RoomInfo info;
+    protected RoomInfo info = new RoomInfo();
 
     protected PVPLobby_NetHandler.BattlePartyInfo battlePartyInfo;
     protected bool _userAuto;

@@ -86,7 +86,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
     private bool _IsAvatarSpwaning = false;        // ロード中？
 
     private GameObject _mCircle;                                                    // マスターのマスマークのプレイヤー
-    private List<GameObject> _underCirlces = new List<GameObject>(MAX_SLOT_CNT);    //スポットライトの下の円
+    private List<GameObject> _underCirlces = new List<GameObject>(new GameObject[MAX_SLOT_CNT]);    //スポットライトの下の円
 
     private Dictionary<long, DateTime> _fireMessageIsShowing = new Dictionary<long, DateTime>(); //放送コマンドによるidによる表示している時間
     private float reviseOverCanvasHeight;
@@ -346,8 +346,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
     /// <param name="pIsShow"></param>
     public void Update3D_SetUnderCircle(int pSlot, UserState pState, bool pIsShow = true)
     {
-        // _underCirlces starts empty with only a capacity set. It needs one entry per slot before
-        // this index works.
+        // _underCirlces holds one entry per slot, empty until the slot's circle is made.
         GameObject pObj = _underCirlces[pSlot];
 
         bool pResetPrefab = false;

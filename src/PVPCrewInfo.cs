@@ -35,7 +35,7 @@ public class PVPCrewInfo : UIBehaviour
     private int selectGroup = 0;
     private int selectCrew = 0;
 
-    List<PVPLobby_NetHandler.BattlePartyGroupInfo> viewList;
+    List<PVPLobby_NetHandler.BattlePartyGroupInfo> viewList = new List<PVPLobby_NetHandler.BattlePartyGroupInfo>();
     protected BattlePartyParam btParam;
     UIHelper.PvpMode cur_mode = 0;
     private OnSelectCrewCallback callback;

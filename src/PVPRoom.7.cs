@@ -5,7 +5,7 @@ using GameLib;
 
 public partial class PVPRoom : BaseRoom
 {
-    protected virtual IEnumerator CoroutineFirstShowing()
+    public override IEnumerator OnUpdate()
     {
         // Waits until the handler exists and any UDP state change has settled, so the room
         // requests below are not sent too early.
@@ -121,7 +121,7 @@ public partial class PVPRoom : BaseRoom
         ), null);    
     }
 
-	protected virtual IEnumerator CoroutineRequestExitProcess()
+	protected virtual IEnumerator DoReqExitProcess()
     {
         UISceneController.Instance.UDPLoader(true);
         pvpNet.RequestHideExitRoom();

@@ -20,14 +20,14 @@ public partial class PVPRoom : BaseRoom
     private bool isChangeCostume;
     private bool isComplt;      // a cleared wedding / love party alert is still unanswered
     private static bool isCreatePool = false;
-    private List<PVPRoom.PVP_PlayerInfo> changeCpstumePool;
+    private List<PVPRoom.PVP_PlayerInfo> changeCpstumePool = new List<PVPRoom.PVP_PlayerInfo>();
 
     public PVPRoom_Status_UI Status_UI = null;
     public PVPRoom_AvatarCtrl Avatar_Ctrl = null;
     public PVPRoom_Avatar_UI Avatar_UI = null;
 
-    protected List<PVPRoomHelper.ObserverInfo> observerInfoList;
-    protected List<PVPRoomHelper.ObserverInfo.Observer> observerUserList;
+    protected List<PVPRoomHelper.ObserverInfo> observerInfoList = new List<PVPRoomHelper.ObserverInfo>();
+    protected List<PVPRoomHelper.ObserverInfo.Observer> observerUserList = new List<PVPRoomHelper.ObserverInfo.Observer>();
     protected bool _systemLock;
 
     protected bool _reqObserverAction;
@@ -42,7 +42,7 @@ public partial class PVPRoom : BaseRoom
 
     protected BaseRoom.LockDownState _lockDownDisplay;
 
-    protected List<PVPRoom.PVP_PlayerInfo> playerList;
+    protected List<PVPRoom.PVP_PlayerInfo> playerList = new List<PVPRoom.PVP_PlayerInfo>();
 
     private int try_access_exitCnt;
 
@@ -190,7 +190,7 @@ public partial class PVPRoom : BaseRoom
         this.isChangeCostume = false;
         this.isObWait = false;
         this.isCancelOut = false;
-        base.StartCoroutine("InitReferFun");
+        base.StartCoroutine("OnAvatarSetting");
         UISceneController.Instance.chatRefer.IsQuiet = false;
         UISceneController.Instance.chatRefer.SetMotionCallBack(new ChatRefer.OnReceiveMotionMacro(this.Avatar_Ctrl.OnBeginAvtarMotionByChatMacro));
         // Listeners are keyed by event. OnLeave and OnDisable remove these same five keys, so any
@@ -507,7 +507,7 @@ public partial class PVPRoom : BaseRoom
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void OnDisable()
     {
-        base.StopCoroutine("InitReferFun");
+        base.StopCoroutine("OnAvatarSetting");
         base.StopCoroutine("OnWaitUpdateCoupleSeq");
         base.StopCoroutine("UpdateCoupleMission");
         // Pending observer actions are settled here as well as in OnLeave, so a disable without a

@@ -17,17 +17,36 @@ using Page = UISceneController.Page;
 // The dancing hall (04.PVPLobby) as the program opens it, against the in-process server: the
 // signed-in client's UDP controller, the lobby page and the game room, driven through
 // PVPUILobby/PVPUINetController. A second character ("Other") speaks the UDP wire from a plain socket.
-public class RoomTests
+[TestCaseOrderer("RoomTests+ByName", "Game.Tests")]
+public class RoomTests : IClassFixture<RoomTests.Hall>
 {
-    sealed class Hall : IDisposable
+    /// <summary>The tests share one hall, so they run in name order: starting a game, which leaves for the stage, comes last.</summary>
+    public sealed class ByName : Xunit.Sdk.ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : Xunit.Abstractions.ITestCase
+        {
+            return cases.OrderBy(c => c.TestMethod.Method.Name, StringComparer.Ordinal);
+        }
+    }
+
+    readonly Hall h;
+    static StreamWriter Log;
+    public RoomTests(Hall hall) { h = hall; }
+
+    /// <summary>The signed-in client in the dancing hall's lobby, shared by the tests (the engine's
+    /// persistent objects live once per process); each test ends back in the lobby.</summary>
+    public sealed class Hall : IDisposable
     {
         public readonly Session S;
-        public readonly Peer2 Other;
+        int others;
 
-        public Hall(string nick)
+        public Hall()
         {
-            S = new Session(nick);
+            S = new Session("Mina");
+            if (Log == null) Log = new StreamWriter("/tmp/a11/log.txt") { AutoFlush = true }; S.Server.Options.Log = Log; Console.SetOut(Log); Console.SetError(Log); //("/tmp/a11/log.txt", true) { AutoFlush = true }; Console.SetOut(S.Server.Options.Log); Console.SetError(S.Server.Options.Log);
             DynamicEnvironment.NowGameServer.play = S.Server.UdpPort.ToString();
+            HostSettings.Parse(new[] { "--data", Path.Combine(S.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
+                "--server", S.Server.BaseUrl, "--cert", S.Server.CertPath }).Apply();
             Scenes.RegisterAll();
             if (UISceneController.Instance == null)
             {
@@ -36,13 +55,43 @@ public class RoomTests
                 UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
             }
             UISceneController.Instance.IsCompleteNet = true;
+            UISceneController.Instance.RefreshAccount();
             NetUDPController.Instance.chatHandler = null;
             NetUDPController.Instance.SetTransition(NET_UDP_CONTROLLER_TRANSITION.MAIN);
+            if (!NetTable.isLoadComplete)
+            {
+                // The game data bundle as the intro takes it from the server (Connecter.CheckBundle), then the table.
+                var bundles = SingletonWithMono<BundleManager>.Instance;
+                bundles.AllocateBasePath(S.Server.BaseUrl + "asset/" + S.Server.Options.BundleVersion + "/", GameServer.Server.BundleListFile);
+                DynamicEnvironment.ClientBundleVersion = S.Server.Options.BundleVersion;
+                bundles.StartCoroutine(LoadTable(bundles));
+                Run(() => NetTable.isLoadComplete);
+            }
             Run(() => NetUDPController.Instance.isMainEnabled && S.Server.ConnectedCount() > 0);
-            UISceneController.Instance.ChangePage(Page.MAIN_PAGE_LOBBY, false);
+            UISceneController.Instance.ChangePage(Page.MAIN_PAGE_LOBBY, false, true, true);
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Net != null && Net.Handler != null);
             Settle();
-            Other = new Peer2(S.Server, "Other");
+        }
+
+        /// <summary>Another character, on its own socket.</summary>
+        public Peer2 Other() { return new Peer2(S.Server, "Other" + ++others, 5000 + others); }
+
+        public bool InRoom(long seq) { lock (S.Server.Sync) return S.Server.Rooms.Values.Any(r => r.Members.Any(p => p.Acc.seq == seq)); }
+
+        /// <summary>Back to the lobby the way the room's back key goes (PVPRoom.OnPrevLeave).</summary>
+        public void BackToLobby()
+        {
+            Settle();
+            if (UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM) Room.OnPrevLeave();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && !InRoom(S.Me.seq));
+            Settle();
+        }
+
+        static System.Collections.IEnumerator LoadTable(BundleManager bundles)
+        {
+            yield return bundles.StartCoroutine(bundles.Ready());
+            yield return bundles.StartCoroutine(bundles.BeginUpdateFromServer());
+            NetTable.LoadForce();
         }
 
         /// <summary>Steps until the page's own requests are answered (the UDP loader is down).</summary>
@@ -59,24 +108,29 @@ public class RoomTests
 
         public void Dispose()
         {
-            Other.Dispose();
-            NetUDPController.Instance.SetTransition(NET_UDP_CONTROLLER_TRANSITION.WAIT);
-            Run(() => NetUDPController.Instance.isChangeComplete);
+            // Out of the hall, and the persistent objects made here gone, as before the class ran.
+            UISceneController.Instance.StartCoroutine(UISceneController.Instance.ClearData());
+            Run(() => NetUDPController.Instance.currentState == NET_UDP_CONTROLLER_STATE.WAIT);
+            foreach (string root in new[] { "UISceneController", "NetUDPController", "NPluginController" })
+                UnityEngine.Object.DestroyImmediate(GameObject.Find(root));
+            EngineHost.RegisterScene("RoomTests.Out", () => { });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("RoomTests.Out");
+            EngineHost.Step(1f / 60f);
             S.Dispose();
         }
     }
 
     /// <summary>A second signed-in character on a bare UDP socket: sends commands, keeps what comes back.</summary>
-    sealed class Peer2 : IDisposable
+    public sealed class Peer2 : IDisposable
     {
         readonly UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         readonly IPEndPoint server;
         public readonly Account Acc;
         public readonly List<string> Got = new List<string>();
 
-        public Peer2(Server s, string nick)
+        public Peer2(Server s, string nick, long seq)
         {
-            Acc = new Account { seq = 5000, nick = nick, sex = "m", ka = "ka-" + nick };
+            Acc = new Account { seq = seq, nick = nick, sex = "m", ka = "ka-" + nick };
             lock (s.Sync) ((List<Account>)s.Accounts).Add(Acc);
             server = new IPEndPoint(IPAddress.Loopback, s.UdpPort);
             udp.Client.ReceiveTimeout = 3000;
@@ -122,7 +176,7 @@ public class RoomTests
         var clock = Stopwatch.StartNew();
         while (!until())
         {
-            if (clock.Elapsed > TimeSpan.FromSeconds(20)) throw new TimeoutException("stalled; screen:\n" + Commands.Screen());
+            if (clock.Elapsed > TimeSpan.FromSeconds(20)) throw new TimeoutException("stalled at udp " + NetUDPController.Instance.currentState + " main=" + NetUDPController.Instance.isMainEnabled + " page=" + UISceneController.Instance.CurPage + "; screen:\n" + Commands.Screen());
             EngineHost.Step(1f / 60f);
             System.Threading.Thread.Sleep(5);
         }
@@ -130,27 +184,106 @@ public class RoomTests
 
     static string Alert() { var t = Commands.Find("UISceneController/compAlert/textContents"); return t == null ? null : t.GetComponent<UnityEngine.UI.Text>().text; }
 
-    [Fact]
-    public void CreateARoomThenTheOtherFindsAndJoinsIt()
+    void Create(string title)
     {
-        using (var h = new Hall("Mina"))
+        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+        h.Settle();
+    }
+
+    GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
+
+    [Fact]
+    public void CreateARoomThenAnotherFindsAndJoinsIt()
+    {
+        using (Peer2 other = h.Other())
         {
             // Create: the room page opens with Mina as master in slot 1.
-            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, new object[] { UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, "Dance!", "", 0u, 0u, 1u, UIHelper.PvpRoomQuiteMode.OFF });
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.ServerRoom != null);
-            GameServer.Room r = h.ServerRoom;
+            Create("Dance!");
+            GameServer.Room r = MyRoom();
             Assert.Equal("Dance!", r.Title);
-            Assert.Equal(h.S.Me.seq, r.Slots[0].Acc.seq);
             Assert.Equal(9, r.State[0]);
+            Assert.Equal(r.Seq, h.Room.GetSeq);
 
-            // The other lists rooms of the mode and joins; Mina's room page sees the entry.
-            h.Other.Send("qRoomIdList", (byte)1, (byte)UIHelper.PvpMode.MOTION, (byte)0, (byte)2, (byte)0);
-            byte[] list = h.Other.Recv("sRoomIdList");
+            // The other lists the mode's rooms and joins; Mina's room seats the newcomer in slot 2.
+            other.Send("qRoomIdList", (byte)1, (byte)UIHelper.PvpMode.MOTION, (byte)0, (byte)2, (byte)0);
+            byte[] list = other.Recv("sRoomIdList");
             Assert.Equal(1, list[0]);
             Assert.Equal(r.Seq, BitConverter.ToInt32(list, 1));
-            h.Other.Send("qJoinRoom", r.Seq, "");
-            Assert.Equal(0, h.Other.Recv("sJoinRoom")[4]);
-            Run(() => { lock (h.S.Server.Sync) return r.Slots[1] != null; });
+            other.Send("qJoinRoom", r.Seq, "");
+            Assert.Equal(0, other.Recv("sJoinRoom")[4]);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.Slot == 2));
+            h.BackToLobby();
+            Assert.True(h.InRoom(other.Acc.seq));
+        }
+    }
+
+    [Fact]
+    public void JoinByNumberAndQuickJoinWithTheirRefusals()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // No open room of the mode: quick-join finds none, with the code's message.
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
+            Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
+            Commands.Tap("UISceneController/compAlert/btnConfirm");
+
+            // The other's room has a password: a wrong one is refused with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, seq, "0000");
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_DANCE_JOIN_PASSWORD"));
+            Assert.False(h.InRoom(h.S.Me.seq));
+            Commands.Tap("UISceneController/compAlert/btnConfirm");
+
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, seq, "1234");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            Assert.Equal((byte)2, other.Recv("bEnter")[0]);
+
+            // Leaving frees the seat and tells the master.
+            h.BackToLobby();
+            other.Recv("bQuit");
+            Assert.True(h.InRoom(other.Acc.seq));
+
+            // Quick-join takes a room without a password: the other's next room is one.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Open", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            Assert.Equal("Open", MyRoom().Title);
+            h.Settle();
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
+    public void ReadyChatAndStartTheGame()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Start");
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+
+            // The master can't start while the other isn't ready: the code's own message.
+            h.Net.RequestGameBegin("music1", "stage1");
+            Run(() => Alert() == NetTable.GetUITxt("pvproom_not_ready_all"));
+            Commands.Tap("UISceneController/compAlert/btnConfirm");
+            Assert.False(r.Playing);
+            h.Room.OneGameStartSetting = false;
+
+            // Chat in the room reaches the other member.
+            NetUDPController.Instance.chatHandler.Request_SendMsg(true, "hello");
+            Assert.Contains("hello", Encoding.UTF8.GetString(other.Recv("bChat")));
+
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Net.RequestGameBegin("music1", "stage1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo != null);
+            Assert.True(r.Playing);
+            Assert.Equal("music1", r.Music);
         }
     }
 }

@@ -75,7 +75,8 @@ namespace GameServer
             r.Team[slot - 1] = (byte)(TeamMode(r.Mode) == 1 ? (slot % 2 == 1 ? 1 : 2) : 0);
         }
 
-        /// <summary>Puts the peer in the room and tells it (sJoinRoom) and the others (bEnter).</summary>
+        /// <summary>Puts the peer in the room and tells it (sJoinRoom) and the others (bEnter: slot, team,
+        /// in the order PVPUINetController.OnReciveEnterRoom takes them).</summary>
         void Join(Peer p, Room r, string pass)
         {
             RoomResult res = r == null ? RoomResult.NoRoom : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
@@ -86,16 +87,16 @@ namespace GameServer
             Seat(r, p, slot);
             Send(p, 0, "sJoinRoom", RoomData(r, RoomResult.Clear));
             foreach (Peer o in r.Members.Where(o => o != p).ToList())
-                Send(o, p.Acc.seq, "bEnter", r.Team[slot - 1], (byte)slot);
+                Send(o, p.Acc.seq, "bEnter", (byte)slot, r.Team[slot - 1]);
         }
 
-        /// <summary>Takes the peer out of its room; the master's seat passes to the next member (bQuit).</summary>
+        /// <summary>Takes the peer out of its room; the master's seat passes to the next member. bQuit carries
+        /// slot, master slot, vip, colours and grade-off, as PVPUINetController.OnReciveExitRoom takes them.</summary>
         void Leave(Peer p)
         {
             Room r = RoomOf(p);
             if (r == null) return;
             int slot = r.SlotOf(p);
-            byte team = r.Team[slot - 1];
             r.Slots[slot - 1] = null;
             r.State[slot - 1] = 0;
             r.Team[slot - 1] = 0;
@@ -106,7 +107,7 @@ namespace GameServer
                 r.Master = (byte)r.SlotOf(r.Members.First());
                 r.State[r.Master - 1] = 9;
             }
-            ToRoom(r, p.Acc.seq, "bQuit", (byte)slot, team, (byte)0, r.Master, (byte)0, (byte)0);
+            ToRoom(r, p.Acc.seq, "bQuit", (byte)slot, r.Master, (byte)0, r.Bg, r.Txt, r.GradeOff);
         }
 
         // ---- lobby -----------------------------------------------------------------------------

@@ -50,6 +50,7 @@ public static partial class Scenes
             ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
             ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
+            ChatParts(ui.chatRefer);
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene", "tutorialMgr");   // made when a tutorial starts
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");

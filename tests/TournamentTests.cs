@@ -1,0 +1,176 @@
+using System.Linq;
+using GameLib;
+using GameServer;
+using Xunit;
+using Code = GameLib.NetManager.ErrorCode;
+
+// Tournaments through the client's NetManager requests against the server stand-in: user tournaments
+// (list, create, enter, join, leave, start, rank, reward) and the official tournament.
+public class TournamentTests
+{
+    // Signs the client in as an account made earlier in the session.
+    static void As(Account a)
+    {
+        AccountConfiguration.Instance.AccountID = a.id;
+        AccountConfiguration.Instance.AccountAuth = a.auth;
+        Session.Ok(cb => NetManager.AccountJoin(e => cb((int)e)));
+    }
+
+    static int Create(string monetary, int price, string password = "", string utId = "ut_1", int mode = 31)
+    {
+        int id = 0;
+        int code = Session.Call(cb => NetManager.ReqCreateUserTournament("Cup", mode, "s", "n", password, utId, monetary, price, (e, m, t) => { id = t; cb((int)e); }));
+        return code == 0 ? id : -code;
+    }
+
+    static void UserTournament(int id, string password)
+    {
+        DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
+        DynamicEnvironment.UserTournamentId = id;
+        DynamicEnvironment.UserTournamentPassword = password;
+    }
+
+    [Fact]
+    public void CreatePaysTheDataPriceAndTheListShowsIt()
+    {
+        using (var s = new Session("Host"))
+        {
+            lock (s.Server.Sync) s.Me.money["dn"] = 5000;
+            int id = Create("dn", 3000);
+            Assert.True(id > 0);
+            Assert.Equal(2000, NetManager.monetary.dn);
+
+            Session.Ok(cb => NetManager.ReqUserTournamentList((e, info) => { NetManager.UserTournamentInfo = info; cb((int)e); }));
+            NetData.UserTournamentInfo list = NetManager.UserTournamentInfo;  // read once: reading clears it
+            var listed = list.utourn_list.Single();
+            Assert.Equal(id, listed.utourn_id);
+            Assert.Equal("Host", listed.host_user.nickname);
+            Assert.Equal(1, list.my_record.host_cnt);
+            lock (s.Server.Sync)
+            {
+                Tourn t = s.Server.Tourns.Single();
+                Assert.Equal(2000, s.Me.money["dn"]);
+                Assert.Equal(20, t.max);
+                Assert.Equal(s.Me.seq, t.entries.Single().seq);
+            }
+        }
+    }
+
+    [Fact]
+    public void CreateRefusesShortCurrencyBadOptionsAndASecondTournament()
+    {
+        using (var s = new Session("Host"))
+        {
+            Assert.Equal(-(int)Code.ERROR_USER_TOURNAMENT_27, Create("dn", 3000));
+            Assert.Equal(-(int)Code.ERROR_USER_TOURNAMENT_03, Create("rb", 30, utId: "ut_2"));
+            Assert.Equal(-(int)Code.ERROR_USER_TOURNAMENT_26, Create("tt", 1, utId: "ut_2"));
+            Assert.Equal(-(int)Code.ERROR_USER_TOURNAMENT_24, Create("dn", 3000, mode: 1));
+            lock (s.Server.Sync) s.Me.money["rb"] = 100;
+            Assert.True(Create("rb", 30, utId: "ut_2") > 0);
+            Assert.Equal(-(int)Code.ERROR_USER_TOURNAMENT_04, Create("rb", 30, utId: "ut_2"));
+            Assert.Equal(70, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Single(s.Server.Tourns);
+        }
+    }
+
+    [Fact]
+    public void EnterChecksThePasswordThenJoinAndLeave()
+    {
+        using (var s = new Session("Host"))
+        {
+            lock (s.Server.Sync) s.Me.money["dn"] = 3000;
+            int id = Create("dn", 3000, "pw");
+            Account b = s.SignUp("Guest");
+
+            UserTournament(id, "no");
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_06, Session.Call(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e))));
+            UserTournament(id, "pw");
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            NetData.TournamentInfo entered = NetManager.TournamentInfo;
+            Assert.Equal("n", entered.enter_yn);
+            Assert.Equal("Host", entered.host_user.nickname);
+            Assert.Equal(0, entered.round_state);
+
+            int order = 0;
+            NetData.TournamentInfo info = null;
+            Session.Ok(cb => NetManager.ReqJoinTournament((e, o, i, r) => { order = o; info = i; cb((int)e); }));
+            Assert.Equal(2, order);
+            Assert.Equal("y", info.enter_yn);
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_09, Session.Call(cb => NetManager.ReqJoinTournament((e, o, i, r) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(2, s.Server.Tourns.Single().entries.Count);
+
+            Session.Ok(cb => NetManager.ReqUserTournamentLeave(id, e => cb((int)e)));
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_12, Session.Call(cb => NetManager.ReqUserTournamentLeave(id, e => cb((int)e))));
+            lock (s.Server.Sync) Assert.Null(s.Server.Tourns.Single().Entry(b.seq));
+        }
+    }
+
+    [Fact]
+    public void HostStartsMatchesRankByPointsAndTheWinnerTakesTheReward()
+    {
+        using (var s = new Session("Host"))
+        {
+            Account host = s.Me;
+            lock (s.Server.Sync) host.money["dn"] = 3000;
+            int id = Create("dn", 3000);
+            UserTournament(id, "");
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_15, Session.Call(cb => NetManager.ReqUserTournamentForceStart(id, (e, i, r) => cb((int)e))));
+
+            Account b = s.SignUp("Guest");
+            Session.Ok(cb => NetManager.ReqJoinTournament((e, o, i, r) => cb((int)e)));
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_13, Session.Call(cb => NetManager.ReqUserTournamentForceStart(id, (e, i, r) => cb((int)e))));
+            As(host);
+            NetData.TournamentInfo info = null;
+            Session.Ok(cb => NetManager.ReqUserTournamentForceStart(id, (e, i, r) => { info = i; cb((int)e); }));
+            Assert.Equal((int)TournamentHelper.RoundState.ROUND_START, info.round_state);
+
+            Tourn t;
+            lock (s.Server.Sync)
+            {
+                t = s.Server.Tourns.Single();
+                s.Server.TournamentMatch(t, new[] { b.seq, host.seq });
+            }
+            NetData.TournamentRank rank = null;
+            Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, r) => { rank = r; cb((int)e); }));
+            Assert.Equal(new[] { "Guest", "Host" }, rank.ranking.Select(r => r.nickname));
+            Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(r => r.score));
+            Assert.Equal(2, rank.my_rank);
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_20, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
+
+            lock (s.Server.Sync) t.end = s.Server.Now.AddSeconds(-1);
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_18, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
+            As(b);
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            Assert.Equal("y", NetManager.TournamentInfo.exist_reward);
+            Session.Ok(cb => NetManager.ReqGetTournamentReward(e => cb((int)e)));
+            Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_19, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(5000, b.money["dn"]);
+                Assert.Equal(5, b.money["rb"]);
+                Assert.Equal(1, b.utourn_win);
+            }
+        }
+    }
+
+    [Fact]
+    public void OfficialTournamentRegistersOnce()
+    {
+        using (var s = new Session("Player"))
+        {
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            NetData.TournamentInfo info = NetManager.TournamentInfo;
+            Assert.Equal("gm", info.tourn_id);
+            Assert.Equal("n", info.enter_yn);
+
+            int order = 0;
+            NetData.TournamentRank rank = null;
+            Session.Ok(cb => NetManager.ReqJoinTournament((e, o, i, r) => { order = o; rank = r; cb((int)e); }));
+            Assert.Equal(1, order);
+            Assert.Equal(1, rank.entry_cnt);
+            Assert.Equal((int)Code.ERROR_TOURNAMENT_FAIL_01, Session.Call(cb => NetManager.ReqJoinTournament((e, o, i, r) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(s.Me.seq, s.Server.Gm.entries.Single().seq);
+        }
+    }
+}

@@ -173,4 +173,36 @@ public class TournamentTests
             lock (s.Server.Sync) Assert.Equal(s.Me.seq, s.Server.Gm.entries.Single().seq);
         }
     }
+
+    [Fact]
+    public void TournamentRankingsCountHostedTournamentsAndOfficialPoints()
+    {
+        using (var s = new Session("Host"))
+        {
+            Account host = s.Me;
+            lock (s.Server.Sync) host.money["dn"] = 3000;
+            Create("dn", 3000);
+            Account b = s.SignUp("Guest");
+            lock (s.Server.Sync)
+            {
+                s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });
+                s.Server.Gm.entries.Add(new TournEntry { seq = host.seq });
+                s.Server.TournamentMatch(s.Server.Gm, new[] { b.seq, host.seq });
+            }
+
+            NetData.TournamentRankingInfo opened = null, official = null;
+            Session.Ok(cb => NetManager.InQueryTournamentTopRanker(false, (e, uo, up, gp, gc, gf) => { opened = uo; official = gp; cb((int)e); }));
+            Assert.Equal("Host", opened.top5.Single().ranker_info[0].nickname);
+            Assert.Equal(new[] { 2, 1 }, official.top5.Select(r => r.pt));
+
+            System.Collections.Generic.List<NetData.OwnTournamentRank> mine = null;
+            NetData.InQueryRank list = null;
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankTournament.gm_person, true, 1, (e, r, cp, f) => { list = r; cb((int)e); }, true, (e, own) => mine = own));
+            Assert.Equal(new[] { "Guest", "Host" }, list.ranking.Select(r => r.nickname));
+            var myOfficial = mine[(int)UIHelper.RankTournament.gm_person];
+            Assert.Equal(1, myOfficial.rank);
+            Assert.Equal(2, myOfficial.pt);
+            Assert.Equal(0, mine[(int)UIHelper.RankTournament.user_open].rank);
+        }
+    }
 }

@@ -55,6 +55,7 @@ namespace GameServer
     public sealed partial class Account
     {
         public int utourn_join, utourn_challenge, utourn_win, utourn_host;  // the user-tournament record
+        public int tourn_pt;                                                // points won in official tournaments
     }
 
     public sealed partial class Server
@@ -99,6 +100,7 @@ namespace GameServer
                 if (i == 0) e.wins++;
                 Account a = FindBySeq(e.seq);
                 if (a != null && t.id > 0) a.utourn_challenge++;
+                if (a != null && t.id == 0) a.tourn_pt += MatchPoints[byPlace.Count - 1][i] * t.buff / 100;
             }
         }
 
@@ -328,6 +330,73 @@ namespace GameServer
             GiveReward(t, c.Acc, TournErr.REWARD_NONE, TournErr.REWARD_TAKEN, TournErr.REWARD_EARLY);
             c.Acc.utourn_win++;
             return null;
+        }
+    
+        // ---- tournament rankings ---------------------------------------------------------------
+
+        /// <summary>UIHelper.RankTournament order: user_open (tournaments hosted), user_person (user
+        /// tournaments won), gm_person (official points); no couples or families are kept here.</summary>
+        static readonly string[] RankTypes = { "user_open", "user_person", "gm_person", "gm_couple", "gm_fam" };
+
+        static int RankPoints(Account a, string type)
+        {
+            return type == "user_open" ? a.utourn_host : type == "user_person" ? a.utourn_win : type == "gm_person" ? a.tourn_pt : 0;
+        }
+
+        List<Account> Ranked(string type)
+        {
+            return Accounts.Where(a => a.HasCharacter && RankPoints(a, type) > 0).OrderByDescending(a => RankPoints(a, type)).ThenBy(a => a.seq).ToList();
+        }
+
+        Obj Friend(Account a)
+        {
+            Obj o = HostUser(a.seq);
+            o["user_seq"] = a.seq;
+            return o;
+        }
+
+        Obj Ranker(Account a, string type, int rank)
+        {
+            Obj o = HostUser(a.seq);
+            o["rank"] = rank;
+            o["pt"] = RankPoints(a, type);
+            o["user_seq"] = a.seq;
+            return o;
+        }
+
+        [Tcp]
+        Obj get_tourn_utourn_rank_top5(Call c)
+        {
+            string type = c.Need("rank_type");
+            return new Obj
+            {
+                ["top5"] = Ranked(type).Take(5).Select(a => new Obj { ["pt"] = RankPoints(a, type), ["ranker_info"] = new[] { Friend(a) } }).ToList(),
+                ["reward_data"] = new object[0],
+            };
+        }
+
+        [Tcp]
+        Obj get_my_tourn_utourn_rank(Call c)
+        {
+            return new Obj
+            {
+                ["my_rank"] = RankTypes.Select(type => new Obj
+                {
+                    ["rank_type"] = type, ["pt"] = RankPoints(c.Acc, type), ["rank"] = Ranked(type).IndexOf(c.Acc) + 1,
+                }).ToList(),
+            };
+        }
+
+        /// <summary>Ten rankers a page (page 1 first); couple and family lists stay empty.</summary>
+        [Tcp]
+        Obj get_tourn_utourn_rank_list(Call c)
+        {
+            string type = c.Need("rank_type");
+            int page = Math.Max(1, c.Int("page"));
+            List<Account> all = Ranked(type);
+            var rows = all.Skip((page - 1) * 10).Take(10).Select((a, i) => Ranker(a, type, (page - 1) * 10 + i + 1)).ToList();
+            string key = type == "gm_couple" ? "ranking_c" : type == "gm_fam" ? "ranking_f" : "ranking";
+            return new Obj { ["page"] = page, [key] = key == "ranking" ? rows : new List<Obj>() };
         }
     }
 }

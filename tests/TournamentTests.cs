@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using GameLib;
 using GameServer;
 using Xunit;
@@ -6,8 +8,12 @@ using Code = GameLib.NetManager.ErrorCode;
 
 // Tournaments through the client's NetManager requests against the server stand-in: user tournaments
 // (list, create, enter, join, leave, start, rank, reward) and the official tournament.
-public class TournamentTests
+public class TournamentTests : System.IDisposable
 {
+    // The sign-in kept in the client's static account configuration would make a later start a
+    // returning guest's.
+    public void Dispose() { AccountConfiguration.Instance.Clear(); }
+
     // Signs the client in as an account made earlier in the session.
     static void As(Account a)
     {
@@ -203,6 +209,83 @@ public class TournamentTests
             Assert.Equal(1, myOfficial.rank);
             Assert.Equal(2, myOfficial.pt);
             Assert.Equal(0, mine[(int)UIHelper.RankTournament.user_open].rank);
+        }
+    }
+
+    // A UDP client of the game's own NetUDPClient/NetUDPHandler, reading room snapshots with
+    // PVPLobby_NetHandler.ConvertDataRoom; it keeps the tournament messages it is sent.
+    public class Probe : NetUDPHandler
+    {
+        public readonly List<string> Got = new List<string>();
+        public PVPLobby_NetHandler.PVPDataRoom Room;
+        public PVPLobby_NetHandler.PVPResult Result;
+
+        public static Probe Connect(Session s, Account a)
+        {
+            var probe = new UnityEngine.GameObject("probe-" + a.nick).AddComponent<Probe>();
+            probe.netUdpClient = new NetUDPClient().Init(probe);
+            probe.server = new NetUser(0, new IPEndPoint(IPAddress.Loopback, s.Server.UdpPort), true);
+            probe.owner = new NetUser(a.seq, new IPEndPoint(IPAddress.Loopback, probe.netUdpClient.localIPEndPoint.Port), false);
+            probe.Call("keepalive", new object[] { a.ka }, new[] { probe.server });
+            probe.Until(() => probe.Got.Contains("keepalive"));
+            return probe;
+        }
+
+        public void Until(System.Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 10, "no udp answer");
+                UnityEngine.EngineHost.Step(1 / 60f);
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        public override void keepalive(NetMessage m) { Got.Add("keepalive"); }
+        public void sJoinRoom(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sJoinRoom"); }
+        public void sRoomInfo(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sRoomInfo"); }
+        public void bTimerTourn(NetMessage m) { Got.Add("bTimerTourn " + m.Int16); }
+        public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8); }
+    }
+
+    [Fact]
+    public void EntrantsAreMatchedIntoOneRoomThatCountsDownAndPlays()
+    {
+        using (var s = new Session("Host"))
+        {
+            // The probes send to the play port of the current server; the session's own entry is put back after.
+            Connecter.GameServer home = DynamicEnvironment.RemotServer;
+            DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
+                host = home.server.host, character = home.server.character, play = s.Server.UdpPort.ToString() } };
+            Account host = s.Me, b = s.SignUp("Guest"), c = s.SignUp("Late");
+            Tourn t;
+            lock (s.Server.Sync)
+            {
+                s.Server.TournCountdown = 1;
+                t = new Tourn { id = 7, name = "Cup", mode = 31, host = host.seq, start = s.Server.Now, end = s.Server.Now.AddHours(1), close = s.Server.Now.AddDays(1) };
+                t.entries.Add(new TournEntry { seq = host.seq });
+                t.entries.Add(new TournEntry { seq = b.seq });
+                s.Server.Tourns.Add(t);
+            }
+            Probe ph = Probe.Connect(s, host), pb = Probe.Connect(s, b), pc = Probe.Connect(s, c);
+
+            pc.Call("qJoinUtourn", new object[] { 7 }, new[] { pc.server });
+            pc.Until(() => pc.Got.Contains("sJoinRoom"));
+            Assert.Equal(PVPLobby_NetHandler.PVPResult.NOT_TOURNAMENT_JOIN, pc.Result);
+
+            ph.Call("qJoinUtourn", new object[] { 7 }, new[] { ph.server });
+            ph.Until(() => ph.Got.Contains("sJoinRoom"));
+            Assert.Equal(PVPLobby_NetHandler.PVPResult.CLEAR, ph.Result);
+            pb.Call("qJoinUtourn", new object[] { 7 }, new[] { pb.server });
+            pb.Until(() => pb.Got.Contains("bPlay 0") && ph.Got.Contains("bPlay 0"));
+            Assert.Equal(ph.Room.Seq, pb.Room.Seq);
+            Assert.Equal(new[] { host.seq, b.seq }, pb.Room.UserSeq.Take(2));
+            Assert.Contains("sRoomInfo", ph.Got);
+            Assert.Contains("bTimerTourn 0", pb.Got);
+            lock (s.Server.Sync) Assert.True(s.Server.TournRoomOf(b.seq).playing);
+            foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
+            DynamicEnvironment.RemotServer = home;
         }
     }
 }

@@ -1,0 +1,167 @@
+// Stand-in for the game's servers: tournament matching over UDP. Entrants who ask to play while a
+// tournament's matches run are put together into its match rooms (up to four players, in the order
+// they come); once two are in, a countdown (bTimerTourn) runs and the room starts (bPlay). The room
+// snapshot is the layout PVPLobby_NetHandler.ConvertDataRoom reads. Also the user-tournament lobby:
+// presence, invitations and the host sending an entrant away.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace GameServer
+{
+    /// <summary>A tournament match room; empty slots hold -1.</summary>
+    public sealed class TournRoom
+    {
+        public int seq;
+        public Tourn tourn;
+        public readonly long[] slots = { -1, -1, -1, -1 };
+        public int countdown = -1;                 // seconds left before the start; -1: not counting
+        public bool playing;
+        public Timer timer;
+
+        public IEnumerable<long> Players { get { return slots.Where(s => s >= 0); } }
+    }
+
+    public sealed partial class Server
+    {
+        // PVPLobby_NetHandler.PVPResult values the tournament join answers with.
+        const byte RoomClear = 0, NotTournamentTime = 51, NotTournamentJoin = 52;
+        public int TournCountdown = 15;                   // seconds from two players to the start
+
+        public readonly List<TournRoom> TournRooms = new List<TournRoom>();
+        int nextTournRoom = 9001;
+        readonly Dictionary<long, DateTime> tournLobby = new Dictionary<long, DateTime>();  // seq → last keep
+
+        /// <summary>qJoinUtourn(utourn id) → sJoinRoom: a seat in a match room of the user tournament.</summary>
+        [Udp]
+        void qJoinUtourn(UdpMsg m)
+        {
+            int id = m.I32();
+            JoinTournRoom(m.Peer, Tourns.FirstOrDefault(t => t.id == id));
+        }
+
+        /// <summary>qJoinTourn(tourn id, round) → sJoinRoom: the same for the official tournament.</summary>
+        [Udp]
+        void qJoinTourn(UdpMsg m)
+        {
+            string id = m.Str();
+            m.U8();
+            JoinTournRoom(m.Peer, id == "gm" ? Gm : null);
+        }
+
+        void JoinTournRoom(Peer p, Tourn t)
+        {
+            long seq = p.Acc.seq;
+            byte result = t == null || t.State(Now) != 1 ? NotTournamentTime : t.Entry(seq) == null ? NotTournamentJoin : RoomClear;
+            if (result != RoomClear)
+            {
+                Send(p, 0, "sJoinRoom", RoomSnapshot(new TournRoom { tourn = t ?? new Tourn() }, result));
+                return;
+            }
+            LeaveTournRooms(seq);
+            TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Contains(-1));
+            if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom++, tourn = t });
+            room.slots[Array.IndexOf(room.slots, -1L)] = seq;
+            Send(p, 0, "sJoinRoom", RoomSnapshot(room, RoomClear));
+            foreach (Peer other in RoomPeers(room).Where(o => o.Acc.seq != seq))
+                Send(other, 0, "sRoomInfo", RoomSnapshot(room, RoomClear));
+            if (room.Players.Count() >= 2 && room.countdown < 0)
+            {
+                room.countdown = TournCountdown;
+                room.timer = new Timer(_ => TournTick(room), null, 0, 1000);
+            }
+        }
+
+        /// <summary>One second of a room's countdown: bTimerTourn(seconds left) to its players; at
+        /// zero the room plays (bPlay) unless fewer than two players are left.</summary>
+        public void TournTick(TournRoom room)
+        {
+            lock (Sync)
+            {
+                if (!running || room.countdown < 0) { room.timer?.Dispose(); return; }
+                if (room.Players.Count() < 2) { room.countdown = -1; room.timer?.Dispose(); return; }
+                foreach (Peer p in RoomPeers(room)) Send(p, 0, "bTimerTourn", (short)room.countdown);
+                if (room.countdown-- > 0) return;
+                room.playing = true;
+                room.timer?.Dispose();
+                foreach (Peer p in RoomPeers(room)) Send(p, 0, "bPlay", (byte)0, "", "");
+                Log("tournament room {0} plays: {1}", room.seq, string.Join(",", room.Players));
+            }
+        }
+
+        /// <summary>The tournament match room a player sits in (null: none).</summary>
+        public TournRoom TournRoomOf(long seq) { return TournRooms.FirstOrDefault(r => r.slots.Contains(seq)); }
+
+        void LeaveTournRooms(long seq)
+        {
+            foreach (TournRoom r in TournRooms.Where(r => r.slots.Contains(seq)).ToList())
+            {
+                r.slots[Array.IndexOf(r.slots, seq)] = -1;
+                if (!r.Players.Any()) { r.timer?.Dispose(); TournRooms.Remove(r); }
+                else foreach (Peer p in RoomPeers(r)) Send(p, 0, "sRoomInfo", RoomSnapshot(r, RoomClear));
+            }
+        }
+
+        IEnumerable<Peer> RoomPeers(TournRoom room) { return LivePeers.Where(p => room.slots.Contains(p.Acc.seq)).ToList(); }
+
+        /// <summary>The room snapshot in the order PVPLobby_NetHandler.ConvertDataRoom reads it.</summary>
+        object[] RoomSnapshot(TournRoom r, byte result)
+        {
+            Tourn t = r.tourn;
+            var a = new List<object> { r.seq, result, (byte)t.mode, (byte)0, t.name ?? "", (byte)(r.playing ? 1 : 0), "", "", (byte)0 };
+            for (int i = 0; i < 4; i++) a.Add(r.slots[i]);
+            a.Add((byte)4);
+            for (int i = 0; i < 4; i++) a.Add((byte)0);           // slot status: open
+            a.Add((byte)0);                                        // team system: solo
+            for (int i = 0; i < 4; i++) a.Add((byte)0);           // team of each slot
+            // lock, vip, observer mode, background and text colours, quiet, grade off
+            a.AddRange(new object[] { (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)(t.apply_grade == "n" ? 1 : 0) });
+            a.AddRange(new object[] { -1L, -1L, (byte)1, (byte)1, (byte)0, (byte)0 });  // slots 5 and 6: closed
+            a.AddRange(new object[] { (byte)(r.playing ? 1 : 0), (byte)0, (byte)0, t.id == 0 ? "gm" : t.id.ToString(), (byte)5, (byte)0, (byte)0 });
+            for (int i = 0; i < 6; i++) a.Add("");                 // vehicles
+            return a.ToArray();
+        }
+
+        // ---- user-tournament lobby -------------------------------------------------------------
+
+        /// <summary>qUtournLobbyKeep: the player is on the user-tournament list (and can be invited).</summary>
+        [Udp]
+        void qUtournLobbyKeep(UdpMsg m) { tournLobby[m.Peer.Acc.seq] = Now; }
+
+        [Udp]
+        void qUtournLobbyOut(UdpMsg m) { tournLobby.Remove(m.Peer.Acc.seq); }
+
+        /// <summary>qUtournInvite(utourn id, user seq) → bUtournInvite(password, utourn id, inviter) to
+        /// the invitee when an entrant asks and the invitee is on the list page.</summary>
+        [Udp]
+        void qUtournInvite(UdpMsg m)
+        {
+            int id = m.I32();
+            long seq = m.I64();
+            Tourn t = Tourns.FirstOrDefault(x => x.id == id);
+            DateTime seen;
+            if (t == null || t.State(Now) != 0 || t.Entry(m.Peer.Acc.seq) == null) return;
+            if (!tournLobby.TryGetValue(seq, out seen) || (Now - seen).TotalSeconds > 30) return;
+            foreach (Peer p in LivePeers.Where(p => p.Acc.seq == seq).ToList())
+                Send(p, m.Peer.Acc.seq, "bUtournInvite", t.password, id, m.Peer.Acc.nick);
+        }
+
+        /// <summary>qUtournBanish(utourn id, user seq): the host removes an entrant before the start;
+        /// bUtournBanish(utourn id, user seq) goes to the host and to the one sent away.</summary>
+        [Udp]
+        void qUtournBanish(UdpMsg m)
+        {
+            int id = m.I32();
+            long seq = m.I64();
+            Tourn t = Tourns.FirstOrDefault(x => x.id == id);
+            TournEntry e = t == null ? null : t.Entry(seq);
+            if (e == null || t.host != m.Peer.Acc.seq || seq == t.host || t.State(Now) != 0) return;
+            t.entries.Remove(e);
+            Account gone = FindBySeq(seq);
+            if (gone != null) gone.utourn_join--;
+            foreach (Peer p in LivePeers.Where(p => p.Acc.seq == seq || p.Acc.seq == t.host).ToList())
+                Send(p, m.Peer.Acc.seq, "bUtournBanish", id, seq);
+        }
+    }
+}

@@ -27,13 +27,13 @@ namespace GameServer
         /// <summary>The user record the client keeps (NetData.User fields).</summary>
         Obj UserObj(Account a)
         {
-            return new Obj
+            return SocialFields(a, new Obj
             {
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
-                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = a.wearing, ["deco"] = Deco(),
-            };
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(),
+            });
         }
 
         Obj SignIn(Call c, Account a)
@@ -143,22 +143,8 @@ namespace GameServer
             return new Obj { ["status"] = status };
         }
 
-        [Tcp] Obj get_costume_wearing(Call c) { return Fields(c.Acc.wearing); }
-
-        static Obj Fields<T>(Dictionary<string, T> d)
-        {
-            var o = new Obj();
-            foreach (var kv in d) o[kv.Key] = kv.Value;
-            return o;
-        }
-
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_costume_list(Call c) { return new Obj { ["costume_list"] = new object[0] }; }
-        [Tcp] Obj get_item_list(Call c) { return new Obj { ["item_list"] = new object[0] }; }
-        [Tcp] Obj get_cody_list(Call c) { return new Obj { ["cody_list"] = new object[0] }; }
-        [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
-        [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
         [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
@@ -183,7 +169,7 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        /// <summary>New-item counters: friend requests waiting for me; nothing else is pending (no mail or notes are kept).</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -192,7 +178,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
-            o["last_nice_time"] = c.Acc.created;
+            o["last_nice_time"] = c.Acc.nice_at;
+            o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             return o;
         }
 

@@ -164,23 +164,6 @@ namespace GameServer
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
-        [Tcp]
-        Obj get_garden_product_list(Call c)
-        {
-            long owner = c.Long("to_user_seq");
-            return new Obj
-            {
-                ["product_list"] = new object[0], ["couple_visit"] = "n",
-                ["my_garden"] = owner <= 0 || owner == c.Acc.seq ? "y" : "n", ["remain_help_cnt"] = 0,
-            };
-        }
-
-        [Tcp]
-        Obj get_garden_time(Call c)
-        {
-            return new Obj { ["time_status"] = 0, ["time_water"] = 0, ["time_fertilizer"] = 0, ["time_dn_tree"] = 0, ["time_rb_tree"] = 0 };
-        }
-
         // ---- lobby -----------------------------------------------------------------------------
 
         /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>

@@ -9,8 +9,12 @@ using ErrorCode = GameLib.NetManager.ErrorCode;
 // The garden jobs through the client's NetManager garden requests against the server stand-in.
 // Growth is never skipped: a test moves the last watering time back in the server's state by the
 // data's time_water, as if that time had passed.
-public class GardenTests
+public class GardenTests : IDisposable
 {
+    // A Session signs its characters in through AccountConfiguration, which the client keeps loaded
+    // (a static instance); cleared, a later start is a new guest again.
+    public void Dispose() { AccountConfiguration.Instance.Clear(); }
+
     const int TimeWater = 1800;   // gardenParamList time_water
 
     static void Money(Session s, int dn) { lock (s.Server.Sync) s.Me.money["dn"] = dn; }
@@ -257,6 +261,28 @@ public class GardenTests
             Assert.Equal(0, NetManager.gardenInfo.product_list.First(p => p.product_seq == seq).status);
             Wait(s, s.Me, seq);
             Assert.Equal((int)ErrorCode.ERROR_GARDEN_FLOWER_ACTION_LACK_01, Water(s, seq));
+        }
+    }
+
+    [Fact]
+    public void TheGardenKeepAliveReachesTheServer()
+    {
+        using (var s = new Session("Alive"))
+        using (var udp = new System.Net.Sockets.UdpClient("127.0.0.1", s.Server.UdpPort))
+        {
+            // The datagrams ChatNetHandler sends: its keepalive (with the sign-in key), then SendGardenAlive's.
+            Action<object[]> send = args =>
+            {
+                var msg = new NetMessage().SetParam(NetManager.user.user_seq);
+                foreach (object a in args) msg.SetParam(a);
+                udp.Send(msg.MSG, msg.MSG.Length);
+            };
+            send(new object[] { "keepalive", NetManager.user.GetKeepAliveKEY() });
+            send(new object[] { "qGardenConnected" });
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Func<bool> seen = () => { lock (s.Server.Sync) return s.Me.garden_alive > DateTime.Now.AddMinutes(-1); };
+            while (!seen() && clock.ElapsedMilliseconds < 5000) System.Threading.Thread.Sleep(10);
+            Assert.True(seen());
         }
     }
 }

@@ -170,6 +170,8 @@ namespace GameLib
 				netState.asyncResult = netState.socket.BeginConnect(DynamicEnvironment.NowGameServer.host , DynamicEnvironment.NowGameServer.PortCharacterServer(),
 				                                                  new AsyncCallback(
 					delegate(IAsyncResult AR) {
+						// The answer can arrive before BeginConnect returns; Dispose needs the result then.
+						netState.asyncResult = AR;
 						if(netState.socket.Connected){
 							netCheckCount = 0;
 							

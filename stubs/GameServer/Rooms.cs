@@ -120,9 +120,6 @@ namespace GameServer
             Send(m.Peer, 0, "sYouAreRoom", (byte)(r != null ? 2 : 0), r != null ? r.Seq : 0);
         }
 
-        [Udp]
-        void qLeave(UdpMsg m) { Leave(m.Peer); }
-
         /// <summary>qRoomIdList(with locked, mode, category, quiet, bpm; 0 / quiet 2: any) → sRoomIdList(n, room numbers).</summary>
         [Udp]
         void qRoomIdList(UdpMsg m)

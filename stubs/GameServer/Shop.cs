@@ -40,7 +40,7 @@ namespace GameServer
         static readonly string[] WornParts = { "w", "x", "y", "z", "f", "a", "b", "c", "d", "o", "e", "m", "v" };
         public const string Infinity = "infinity";
 
-        static string S(JsonData r, string key) { return r.ContainsKey(key) && r[key] != null ? r[key].ToString() : ""; }
+        static string S(JsonData r, string key) { return r != null && r.ContainsKey(key) && r[key] != null ? r[key].ToString() : ""; }
         static int N(JsonData r, string key) { int v; return int.TryParse(S(r, key), out v) ? v : 0; }
 
         static List<string> Strs(Call c, string key)

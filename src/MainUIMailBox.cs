@@ -51,8 +51,8 @@ public class MainUIMailBox : GameLib.UIBaseState
 
     public ExtendScrollMailBox gridMailBox;
 
-    private List<MailObtainObj> giftList;
-    private List<MailMsg> mailList;
+    private List<MailObtainObj> giftList = new List<MailObtainObj>();
+    private List<MailMsg> mailList = new List<MailMsg>();
 
     /// <summary>
     /// Set to true once a page comes back empty. After that, RequestItem stops asking for more

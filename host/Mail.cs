@@ -1,0 +1,18 @@
+using UnityEngine;
+
+// Mail box, quests and missions: the reward pop-up they open.
+public static partial class Scenes
+{
+    // The reward pop-up (PopGetItem) lays out a page of six reward slots.
+    private static void RegisterRewardPopup()
+    {
+        EngineHost.RegisterBlank<PopGetItem>(pop =>
+        {
+            GameObject[] slots = Objects(pop.transform, false, Numbered("slot", 6));
+            pop.rtItems = System.Array.ConvertAll(slots, o => o.GetComponent<RectTransform>());
+            pop.objJackpot = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "jackpot")[0]);
+            pop.objNotObtains = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "notObtain")[0]);
+            SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
+        });
+    }
+}

@@ -5,15 +5,8 @@ using UnityEngine;
 // Shops, bag and wardrobe.
 public static partial class Scenes
 {
-    // The shared sprite sheet (UI/common/SprRefer) has a sprite per badge, button colour, slot
-    // background, ... : its lists get room for every index the code asks for.
     private static void RegisterShops()
     {
-        EngineHost.RegisterBlank<SprRefer>(refer =>
-        {
-            foreach (FieldInfo f in typeof(SprRefer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (f.FieldType == typeof(Sprite[])) f.SetValue(refer, new Sprite[32]);
-        });
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
     }
 

@@ -18,6 +18,7 @@ using Xunit.Abstractions;
 public class StartTests
 {
     static readonly string Repo = FindRepo();
+    const string PackageHash = "00112233445566778899aabbccddeeff";   // the package the server accepts, and this one
 
     // The start runs first, as a new run of the program: no state that other tests leave behind.
     public sealed class StartFirst : ITestCollectionOrderer
@@ -33,12 +34,12 @@ public class StartTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var server = new Server();
-        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null });
+        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", PackageHash = PackageHash, Log = null });
         ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "other", seq = 900, nick = "Taken", sex = "m" });
         try
         {
             HostSettings.Parse(new[] { "--data", Path.Combine(dir, "client"), "--resources", Path.Combine(Repo, "Resources"),
-                "--server", server.BaseUrl, "--cert", server.CertPath }).Apply();
+                "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
 

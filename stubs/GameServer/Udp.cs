@@ -39,7 +39,7 @@ namespace GameServer
         public int I32() { pos += 4; return BitConverter.ToInt32(data, pos - 4); }
         public long I64() { pos += 8; return BitConverter.ToInt64(data, pos - 8); }
         public string Str() { int n = U8(); pos += n; return Encoding.UTF8.GetString(data, pos - n, n); }
-        public byte[] Bytes(int n) { var b = new byte[n]; Buffer.BlockCopy(data, pos, b, 0, n); pos += n; return b; }
+        public byte[] Bytes(int n) { var b = new byte[Math.Min(n, data.Length - pos)]; Buffer.BlockCopy(data, pos, b, 0, b.Length); pos += b.Length; return b; }
     }
 
     public sealed partial class Server
@@ -80,9 +80,9 @@ namespace GameServer
             Peer peer;
             if (!peers.TryGetValue(from, out peer) || peer.Acc.seq != msg.Sender)
             {
-                // A client starts with keepalive (which carries its key), as a signed-in character.
+                // A client starts with qConnect or keepalive (which carries its key), as a signed-in character.
                 Account acc = FindBySeq(msg.Sender);
-                if (acc == null || msg.Cmd != "keepalive") { Log("udp: {0} from unknown sender {1}", msg.Cmd, msg.Sender); return; }
+                if (acc == null || msg.Cmd != "keepalive" && msg.Cmd != "qConnect") { Log("udp: {0} from unknown sender {1}", msg.Cmd, msg.Sender); return; }
                 peers[from] = peer = new Peer { EndPoint = from, Acc = acc, Ka = acc.ka };
             }
             peer.Seen = Now;

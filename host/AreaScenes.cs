@@ -180,6 +180,7 @@ public static partial class Scenes
             {
                 page.btnMains = Buttons(page, Names<MainUIGarden.MainAction>("btn"));
                 page.btnTools = Buttons(page, Names<MainUIGarden.ToolAction>("btn", MainUIGarden.ToolAction.NONE));
+                GardenParts(page);
             }),
         });
     }

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using GameLib;
+using GameLib.ScriptableData;
+using UnityEngine;
+
+// The garden page's scene content: the tile prefab it instantiates per cell and its base map (a
+// 20x20 grid of GardenHelper.TileType: free ground around a fence at 6..12, the 5x5 crop plots
+// inside it still closed; the server tells which plots are open).
+public static partial class Scenes
+{
+    private static void GardenParts(MainUIGarden page)
+    {
+        EngineHost.RegisterPrefab("Host/Garden/GardenTileItem", root => root.AddComponent<GardenTileItem>().sprBubbles = new Sprite[7]);
+        page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");
+        // The loading picture sits on the loading panel, which LoadData shows and hides.
+        page.imgLoadMap = Child<UnityEngine.UI.RawImage>(Child<RectTransform>(page.transform, "loading"), "imgLoadMap");
+        page.baseMapData = ScriptableObject.CreateInstance<GardenMapAsset>();
+        page.baseMapData.mapInfo.mapData = new List<GardenMap.MapInfo>();
+        for (int y = 0; y < GardenHelper.MAX_TILE_HEIGHT; y++)
+        {
+            var row = new GardenMap.MapInfo { list = new List<int>() };
+            for (int x = 0; x < GardenHelper.MAX_TILE_WIDTH; x++) row.list.Add((int)GardenCell(x, y));
+            page.baseMapData.mapInfo.mapData.Add(row);
+        }
+    }
+
+    private static GardenHelper.TileType GardenCell(int x, int y)
+    {
+        int from = GardenHelper.FENCE_START_X, to = from + GardenHelper.FENCE_LENGTH - 1;
+        bool l = x == from, r = x == to, b = y == from, t = y == to;
+        if (x < from || x > to || y < from || y > to) return GardenHelper.TileType.AVAILABLE;
+        if (l || r) return b ? (l ? GardenHelper.TileType.FENCE_EDGE_LB : GardenHelper.TileType.FENCE_EDGE_RB)
+            : t ? (l ? GardenHelper.TileType.FENCE_EDGE_LT : GardenHelper.TileType.FENCE_EDGE_RT)
+            : l ? GardenHelper.TileType.FENCE_SIDE_L : GardenHelper.TileType.FENCE_SIDE_R;
+        if (b) return GardenHelper.TileType.FENCE_SIDE_B;
+        if (t) return GardenHelper.TileType.FENCE_SIDE_T;
+        return GardenHelper.TileType.NOT_OPEN_GARDEN;
+    }
+}

@@ -299,7 +299,7 @@ namespace GameServer
             Account a = c.Acc;
             Garden(a);
             JsonData row = GardenItem(c.Need("acc_id"));
-            if (row == null || I(row, "buyable") != 1 || (I(row, "objectType") != Landscape && I(row, "objectType") != Functional))
+            if (row == null || I(row, "buyable") != 1 || I(row, "skill") == SkillUnlock || (I(row, "objectType") != Landscape && I(row, "objectType") != Functional))
                 throw new Fail(GardenErr.ACC_NOTFOUND);
             string currency = S(row, "revalue_type");
             int price = I(row, "revalue");

@@ -56,6 +56,7 @@ public static partial class Scenes
     // sits on MainPvp's object, where every page's pvpNet finds it.
     private static void PvpLobbyScene()
     {
+        Popups();
         Root<MainPvp>("MainPvp", main =>
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
@@ -72,7 +73,7 @@ public static partial class Scenes
                     sub.referSprBtns = new Sprite[2];   // selected, unselected
                 });
             });
-            var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => page.pvpUILobby = lobby);
+            var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => { page.pvpUILobby = lobby; RoomParts(page); });
             var date = AddPage<DateRoom>(main, Page.MAIN_PAGE_DATE);
             net.UILobby = lobby;
             net.UIRoom = room;
@@ -174,6 +175,7 @@ public static partial class Scenes
     // 08.Garden: MainGarden with the garden page; its button rows follow MainAction and ToolAction.
     private static void GardenScene()
     {
+        Popups();
         Root<MainGarden>("MainGarden", main => main.stateGroup = new UIBaseState[]
         {
             AddPage<MainUIGarden>(main, Page.MAIN_PAGE_GARDEN, page =>
@@ -205,6 +207,7 @@ public static partial class Scenes
     // the matching room; the UI net controller sits on MainTournament's object.
     private static void TournamentLobbyScene()
     {
+        Popups();
         Root<MainTournament>("MainTournament", main =>
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();

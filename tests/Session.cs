@@ -46,20 +46,34 @@ public sealed class Session : IDisposable
         int? code = null;
         request(e => code = e);
         var clock = Stopwatch.StartNew();
-        while (code == null)
+        for (long frame = 0; code == null; frame++)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(15)) throw new TimeoutException("no answer");
-            UnityEngine.EngineHost.Step(1 / 60f);
-            System.Threading.Thread.Sleep(5);
+            Frame(clock, frame);
         }
         return code.Value;
+    }
+
+    /// <summary>One engine frame, 60 a second: frame time never runs ahead of the real time on clock,
+    /// so the code's timeouts (counted in frame time) last as long as they say.</summary>
+    public static void Frame(Stopwatch clock, long frame)
+    {
+        UnityEngine.EngineHost.Step(1 / 60f);
+        long wait = (frame + 1) * 1000 / 60 - clock.ElapsedMilliseconds;
+        if (wait > 0) System.Threading.Thread.Sleep((int)wait);
     }
 
     public static void Ok(Action<Action<int>> request) { Assert.Equal(0, Call(request)); }
 
     public void Dispose()
     {
+        // What the client made while the session ran (singletons, alerts) goes with it, as a new run
+        // of the program starts with none.
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+            if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
         Server.Stop();
+        AccountConfiguration.Instance.Clear();   // the next test's client starts signed out
+        NetManager.Clear();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }
 

@@ -57,8 +57,6 @@ namespace GameServer
             return TableRows("gardenItemList").FirstOrDefault(r => r["item_id"].ToString() == id);
         }
 
-        static int I(JsonData row, string key) { return row != null && row.ContainsKey(key) ? int.Parse(row[key].ToString()) : 0; }
-        static string S(JsonData row, string key) { return row != null && row.ContainsKey(key) && row[key] != null ? row[key].ToString() : ""; }
 
         /// <summary>The one row of garden times and limits.</summary>
         int GardenParam(string key) { return I(TableRows("gardenParamList").FirstOrDefault(), key); }

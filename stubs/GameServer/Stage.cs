@@ -1,0 +1,372 @@
+// Stand-in for the game's servers: the single-player stages (story, score battle, event story). A ready
+// command opens a play (its energy is spent then), the done command closes it and gives the rewards of
+// the stage's row in the shipped game data.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    /// <summary>One open or finished stage play.</summary>
+    public sealed class StagePlay
+    {
+        public int seq;
+        public string kind, mode, music, mission;   // kind: story, score, estory
+        public int episode, stage, hero;
+        public string state = "open";               // open, won, lost
+    }
+
+    /// <summary>The best result of one story stage.</summary>
+    public sealed class StoryRecord
+    {
+        public int episode, stage, score, today_clear, rating;
+        public string mode;
+        public DateTime day;                        // the day today_clear counts
+    }
+
+    public sealed partial class Account
+    {
+        public int next_play = 1;
+        public List<StagePlay> plays = new List<StagePlay>();
+        public List<StoryRecord> story_records = new List<StoryRecord>();
+        public int score_used, score_best;         // score-battle tries used on score_day, best score this week
+        public DateTime score_day, score_week;
+        public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
+    }
+
+    public static class StageErr
+    {
+        public const int NOT_SCORE_BATTLE_TIME = 140401, DIFFRENT_MUSIC = 140402, NOT_AVAILABLE = 140405;
+        public const int FREEPASS_LACK = 40901;
+        public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
+    }
+
+    public sealed partial class Server
+    {
+        /// <summary>Exp a level needs: the data table has no level list, so the stand-in's rule is 100 per level.</summary>
+        public static int MaxExp(int lvl) { return 100 * lvl; }
+
+        static int I(JsonData row, string key)
+        {
+            int v;
+            return row != null && row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
+        }
+
+
+        JsonData StoryRow(string mode, int episode, int stage)
+        {
+            return TableRows("storyList").FirstOrDefault(r => S(r, "storytype") == mode && I(r, "episode") == episode && I(r, "stage") == stage);
+        }
+
+        /// <summary>Spends the energy a stage costs (after the refill), or fails with the shortage code.</summary>
+        void SpendEnergy(Account a, int cost)
+        {
+            RefillEnergy(a);
+            if (a.energy < cost) throw new Fail(StageErr.SHORTAGE_ENERGY);
+            a.energy -= cost;
+        }
+
+        StagePlay OpenPlay(Account a, StagePlay p)
+        {
+            p.seq = a.next_play++;
+            a.plays.RemoveAll(x => x.state != "open" && x.kind == p.kind);
+            a.plays.Add(p);
+            return p;
+        }
+
+        StagePlay FindPlay(Call c, string kind)
+        {
+            int seq = c.Int("play_seq");
+            return c.Acc.plays.FirstOrDefault(p => p.seq == seq && p.kind == kind) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+        }
+
+        static Obj Level(Account a) { return new Obj { ["lvl"] = a.lvl, ["exp"] = a.exp, ["max_exp"] = MaxExp(a.lvl), ["episode"] = 0, ["mode"] = "" }; }
+
+        /// <summary>Adds exp, raising the level while it is full.</summary>
+        static void GainExp(Account a, int exp)
+        {
+            a.exp += exp;
+            while (a.exp >= MaxExp(a.lvl)) { a.exp -= MaxExp(a.lvl); a.lvl++; }
+        }
+
+        /// <summary>Another character as the helper lists show it (the user record without its keys).</summary>
+        Obj HelperObj(Account x)
+        {
+            Obj o = UserObj(x);
+            o.Remove("token");
+            o.Remove("ka");
+            return o;
+        }
+
+        IEnumerable<Account> Others(Account a) { return Accounts.Where(x => x.HasCharacter && x != a).Take(20); }
+
+        // ---- story -----------------------------------------------------------------------------
+
+        /// <summary>The helpers the story begin page offers: the other characters.</summary>
+        [Tcp] Obj get_story_team_recommand(Call c) { return new Obj { ["friend_list"] = Others(c.Acc).Select(HelperObj).ToList() }; }
+
+        [Tcp]
+        Obj get_story_record_list(Call c)
+        {
+            var episodes = new HashSet<int>();
+            if (c.Req.ContainsKey("episode") && c.Req["episode"] != null && c.Req["episode"].IsArray)
+                for (int i = 0; i < c.Req["episode"].Count; i++) episodes.Add(int.Parse(c.Req["episode"][i].ToString()));
+            int stage = c.Int("stage");
+            string mode = c.Str("mode");
+            var list = c.Acc.story_records.Where(r => (episodes.Count == 0 || episodes.Contains(r.episode)) && (stage == 0 || r.stage == stage)
+                && (string.IsNullOrEmpty(mode) || r.mode == mode)).ToList();
+            foreach (StoryRecord r in list) if (r.day != Now.Date) { r.day = Now.Date; r.today_clear = 0; }
+            return new Obj { ["record_list"] = list.Select(r => new Obj { ["episode"] = r.episode, ["stage"] = r.stage, ["mode"] = r.mode,
+                ["score"] = r.score, ["today_clear"] = r.today_clear, ["rating"] = r.rating }).ToList() };
+        }
+
+        /// <summary>Opens a story play: the stage's row gives its energy cost, the mission row its reward.</summary>
+        [Tcp]
+        Obj set_story_ready(Call c)
+        {
+            string mode = c.Need("mode");
+            JsonData row = StoryRow(mode, c.Int("episode"), c.Int("stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == c.Str("mission_id"));
+            SpendEnergy(c.Acc, I(row, "energy"));
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "story", mode = mode, episode = I(row, "episode"), stage = I(row, "stage"), mission = c.Str("mission_id") });
+            return new Obj { ["play_seq"] = p.seq, ["m_reward"] = mission != null ? S(mission, "reward_type") : "", ["m_reward_qty"] = mission != null ? I(mission, "reward_value") : 0 };
+        }
+
+        /// <summary>Closes a story play. Reaching resultscore1 wins: the row's exp and den, the mission
+        /// reward when its mission was done, and the record (best score, stars by resultscore1..3).</summary>
+        [Tcp]
+        Obj set_story_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "story");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = StoryRow(p.mode, p.episode, p.stage);
+            int score = c.Int("score");
+            Obj before = Level(a);
+            bool won = score >= I(row, "resultscore1");
+            p.state = won ? "won" : "lost";
+            int exp = 0, den = 0;
+            var missionReward = new List<Obj>();
+            if (won)
+            {
+                exp = I(row, "exp");
+                den = I(row, "den");
+                GainExp(a, exp);
+                Grant(a, "money", "dn", den);
+                JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == p.mission);
+                if (mission != null && c.Str("mission_success") == "y")
+                {
+                    Grant(a, "money", S(mission, "reward_type"), I(mission, "reward_value"));
+                    missionReward.Add(new Obj { ["type"] = S(mission, "reward_type"), ["id"] = S(mission, "reward_type"), ["qty_days"] = 0 });
+                }
+                StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == p.episode && r.stage == p.stage && r.mode == p.mode);
+                if (rec == null) a.story_records.Add(rec = new StoryRecord { episode = p.episode, stage = p.stage, mode = p.mode, day = Now.Date });
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+                rec.score = Math.Max(rec.score, score);
+                rec.rating = Math.Max(rec.rating, new[] { "resultscore1", "resultscore2", "resultscore3" }.Count(k => score >= I(row, k)));
+            }
+            return new Obj
+            {
+                ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["ex_reward"] = new object[0], ["mission_reward"] = missionReward,
+                ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a),
+            };
+        }
+
+        /// <summary>Replays a lost story play, spending the stage's energy again.</summary>
+        [Tcp]
+        Obj set_story_retry(Call c)
+        {
+            StagePlay p = FindPlay(c, "story");
+            if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
+            SpendEnergy(c.Acc, I(StoryRow(p.mode, p.episode, p.stage), "energy"));
+            p.state = "open";
+            return null;
+        }
+
+        /// <summary>Clears a three-star stage cnt times with clear tickets (ts): each run spends a ticket and
+        /// the stage's energy and gives its exp and den; the runs stop when the energy runs out.</summary>
+        [Tcp]
+        Obj set_story_immediately(Call c)
+        {
+            Account a = c.Acc;
+            string mode = c.Need("mode");
+            JsonData row = StoryRow(mode, c.Int("episode"), c.Int("stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == I(row, "episode") && r.stage == I(row, "stage") && r.mode == mode);
+            if (rec == null || rec.rating < 3) throw new Fail(StageErr.RECORD_NOTFOUND);
+            int cnt = c.Int("cnt");
+            if (cnt <= 0 || Money(a, "ts") < cnt) throw new Fail(StageErr.FREEPASS_LACK);
+            RefillEnergy(a);
+            var runs = new List<Obj>();
+            for (int i = 0; i < cnt && a.energy >= I(row, "energy"); i++)
+            {
+                SpendEnergy(a, I(row, "energy"));
+                a.money["ts"] = Money(a, "ts") - 1;
+                Obj before = Level(a);
+                GainExp(a, I(row, "exp"));
+                Grant(a, "money", "dn", I(row, "den"));
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+                runs.Add(new Obj { ["base_reward"] = new Obj { ["exp"] = I(row, "exp"), ["den"] = I(row, "den") }, ["ex_reward"] = new object[0],
+                    ["before"] = before, ["after"] = Level(a) });
+            }
+            return new Obj { ["buff"] = new Obj(), ["plusReward"] = new Obj(), ["story_histories"] = runs };
+        }
+
+        // ---- score battle ----------------------------------------------------------------------
+
+        /// <summary>Daily tries: the data table has no row for them, so the stand-in gives 3 a day.</summary>
+        public const int ScoreBattleTries = 3;
+
+        /// <summary>Today's battle: the scoreBattleList rows take turns by day.</summary>
+        JsonData TodayScoreRow()
+        {
+            var rows = TableRows("scoreBattleList").ToList();
+            return rows.Count == 0 ? null : rows[Now.DayOfYear % rows.Count];
+        }
+
+        int ScoreTriesLeft(Account a)
+        {
+            if (a.score_day != Now.Date) { a.score_day = Now.Date; a.score_used = 0; }
+            return ScoreBattleTries - a.score_used;
+        }
+
+        DateTime WeekStart { get { return Now.Date.AddDays(-(((int)Now.DayOfWeek + 6) % 7)); } }
+        int SecondsToMidnight { get { return (int)(Now.Date.AddDays(1) - Now).TotalSeconds; } }
+
+        [Tcp] Obj get_score_valid_check(Call c) { return new Obj { ["flag"] = TodayScoreRow() != null ? 1 : 0, ["remain_sec"] = SecondsToMidnight }; }
+
+        [Tcp] Obj get_score_cnt(Call c) { return new Obj { ["remain_cnt"] = ScoreTriesLeft(c.Acc), ["remain_sec"] = SecondsToMidnight }; }
+
+        /// <summary>Today's music and the week's top scorers (the client shows the first as the rival).</summary>
+        [Tcp]
+        Obj get_score_info(Call c)
+        {
+            JsonData row = TodayScoreRow();
+            var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
+                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing }).ToList();
+            return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
+        }
+
+        /// <summary>Starts today's battle: a try is spent and a boss (hero 0..3) drawn.</summary>
+        [Tcp]
+        Obj set_score_ready(Call c)
+        {
+            JsonData row = TodayScoreRow() ?? throw new Fail(StageErr.NOT_SCORE_BATTLE_TIME);
+            if (c.Str("played") != S(row, "music")) throw new Fail(StageErr.DIFFRENT_MUSIC);
+            if (ScoreTriesLeft(c.Acc) <= 0) throw new Fail(StageErr.NOT_AVAILABLE);
+            c.Acc.score_used++;
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "score", music = S(row, "music"), hero = new Random().Next(4) });
+            return new Obj { ["play_seq"] = p.seq, ["hero"] = p.hero };
+        }
+
+        /// <summary>Ends a battle: each resultscore step reached gives that step's drop_den (the highest
+        /// reached is paid) and the gem of drop_num; the week's best score is kept for the ranking.</summary>
+        [Tcp]
+        Obj set_score_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "score");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = TableRows("scoreBattleList").FirstOrDefault(r => S(r, "music") == p.music);
+            int score = c.Int("score");
+            p.state = "won";
+            Obj before = Level(a);
+            int[] steps = S(row, "resultscore").Split(',').Select(int.Parse).ToArray();
+            int reached = steps.Count(x => score >= x);
+            int den = 0;
+            var obtain = new List<Obj>();
+            if (reached > 0)
+            {
+                den = int.Parse(S(row, "drop_den").Split(',')[reached - 1]);
+                Grant(a, "money", "dn", den);
+                string gem = S(row, "drop_num").Split(',')[reached - 1];
+                if (gem != "")
+                {
+                    Grant(a, "gem", gem, 1);
+                    obtain.Add(new Obj { ["type"] = "gem", ["id"] = gem, ["qty_days"] = 0 });
+                }
+            }
+            if (a.score_week != WeekStart) { a.score_week = WeekStart; a.score_best = 0; }
+            a.score_best = Math.Max(a.score_best, score);
+            return new Obj { ["before"] = before, ["after"] = Level(a), ["base_reward"] = new Obj { ["exp"] = 0, ["den"] = den },
+                ["plus_reward"] = new Obj { ["exp"] = 0, ["den"] = 0 }, ["obtain_list"] = obtain };
+        }
+
+        // ---- event story -----------------------------------------------------------------------
+
+        /// <summary>The stages of one event episode won so far; today_clear counts today's wins.</summary>
+        [Tcp]
+        Obj get_estory_records(Call c)
+        {
+            int episode = c.Int("episode");
+            var list = c.Acc.estory_records.Where(r => episode == 0 || r.episode == episode).ToList();
+            foreach (StoryRecord r in list) if (r.day != Now.Date) { r.day = Now.Date; r.today_clear = 0; }
+            return new Obj { ["remain_sec"] = SecondsToMidnight, ["record_list"] = list.Select(r => new Obj { ["episode"] = r.episode,
+                ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
+        }
+
+        /// <summary>The helpers the event ready page offers: the other characters (no hire cooldown is kept).</summary>
+        [Tcp]
+        Obj get_estory_friends(Call c)
+        {
+            return new Obj { ["friend_list"] = Others(c.Acc).Select(x => { Obj o = HelperObj(x); o["estory_hire_sec"] = 0; return o; }).ToList(),
+                ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
+        }
+
+        JsonData EventRow(int episode, int stage, string mode)
+        {
+            return TableRows("eventStoryList").FirstOrDefault(r => I(r, "episode") == episode && I(r, "stage") == stage && S(r, "mode") == mode);
+        }
+
+        /// <summary>Opens an event-story play: the row's energy is spent; the two rival heroes are drawn.</summary>
+        [Tcp]
+        Obj set_estory_ready(Call c)
+        {
+            JsonData row = EventRow(c.Int("episode"), c.Int("stage"), c.Str("mode")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+            SpendEnergy(c.Acc, I(row, "energy"));
+            var rnd = new Random();
+            StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "estory", mode = S(row, "mode"), episode = I(row, "episode"), stage = I(row, "stage"),
+                music = c.Str("played"), hero = rnd.Next(3) });
+            return new Obj { ["play_seq"] = p.seq, ["hero1"] = p.hero, ["hero2"] = (p.hero + 1 + rnd.Next(2)) % 3 };
+        }
+
+        /// <summary>Ends an event-story play: played to the end with the team's sum above the NPCs' wins
+        /// the row's exp and den.</summary>
+        [Tcp]
+        Obj set_estory_done(Call c)
+        {
+            Account a = c.Acc;
+            StagePlay p = FindPlay(c, "estory");
+            if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
+            JsonData row = EventRow(p.episode, p.stage, p.mode);
+            Func<string, int> sum = k => c.Int(k + "1_s") + c.Int(k + "2_s") + c.Int(k + "3_s");
+            bool won = c.Str("is_done") == "y" && sum("user") > sum("npc");
+            p.state = won ? "won" : "lost";
+            Obj before = Level(a);
+            int exp = won ? I(row, "exp") : 0, den = won ? I(row, "den") : 0;
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            if (won)
+            {
+                StoryRecord rec = a.estory_records.FirstOrDefault(r => r.episode == p.episode && r.stage == p.stage && r.mode == p.mode);
+                if (rec == null) a.estory_records.Add(rec = new StoryRecord { episode = p.episode, stage = p.stage, mode = p.mode, day = Now.Date });
+                if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
+                rec.today_clear++;
+            }
+            return new Obj { ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["reward"] = new object[0],
+                ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a) };
+        }
+
+        [Tcp]
+        Obj set_estory_retry(Call c)
+        {
+            StagePlay p = FindPlay(c, "estory");
+            if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
+            SpendEnergy(c.Acc, I(EventRow(p.episode, p.stage, p.mode), "energy"));
+            p.state = "open";
+            return null;
+        }
+    }
+}

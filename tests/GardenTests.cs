@@ -9,12 +9,8 @@ using ErrorCode = GameLib.NetManager.ErrorCode;
 // The garden jobs through the client's NetManager garden requests against the server stand-in.
 // Growth is never skipped: a test moves the last watering time back in the server's state by the
 // data's time_water, as if that time had passed.
-public class GardenTests : IDisposable
+public class GardenTests
 {
-    // A Session signs its characters in through AccountConfiguration, which the client keeps loaded
-    // (a static instance); cleared, a later start is a new guest again.
-    public void Dispose() { AccountConfiguration.Instance.Clear(); }
-
     const int TimeWater = 1800;   // gardenParamList time_water
 
     static void Money(Session s, int dn) { lock (s.Server.Sync) s.Me.money["dn"] = dn; }

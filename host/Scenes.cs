@@ -23,6 +23,7 @@ public static partial class Scenes
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
         RegisterShops();
+        RegisterRewardPopup();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -50,6 +51,7 @@ public static partial class Scenes
             ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
             ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
+            ChatParts(ui.chatRefer);
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene", "tutorialMgr");   // made when a tutorial starts
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");

@@ -67,8 +67,13 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
-        AccountConfiguration.Instance.Clear();  // the next test's client starts signed out
+        // What the client made while the session ran (singletons, alerts) goes with it, as a new run
+        // of the program starts with none.
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+            if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
         Server.Stop();
+        AccountConfiguration.Instance.Clear();   // the next test's client starts signed out
+        NetManager.Clear();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }
 

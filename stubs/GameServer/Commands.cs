@@ -150,26 +150,9 @@ namespace GameServer
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
-        [Tcp]
-        Obj get_garden_product_list(Call c)
-        {
-            long owner = c.Long("to_user_seq");
-            return new Obj
-            {
-                ["product_list"] = new object[0], ["couple_visit"] = "n",
-                ["my_garden"] = owner <= 0 || owner == c.Acc.seq ? "y" : "n", ["remain_help_cnt"] = 0,
-            };
-        }
-
-        [Tcp]
-        Obj get_garden_time(Call c)
-        {
-            return new Obj { ["time_status"] = 0, ["time_water"] = 0, ["time_fertilizer"] = 0, ["time_dn_tree"] = 0, ["time_rb_tree"] = 0 };
-        }
-
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: friend requests waiting for me; nothing else is pending (no mail or notes are kept).</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -178,6 +161,8 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
+            o["gift"] = c.Acc.gifts.Count;
+            o["note"] = c.Acc.notes_in.Count(n => n.read_yn == "n");
             o["last_nice_time"] = c.Acc.nice_at;
             o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             return o;

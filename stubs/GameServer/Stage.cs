@@ -50,7 +50,7 @@ namespace GameServer
         static int I(JsonData row, string key)
         {
             int v;
-            return row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
+            return row != null && row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
         }
 
 

@@ -9,12 +9,14 @@ public static partial class Scenes
     // background, ... : its lists get room for every index the code asks for.
     private static void RegisterShops()
     {
-        EngineHost.RegisterBlank<SprRefer>(refer =>
-        {
-            foreach (FieldInfo f in typeof(SprRefer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (f.FieldType == typeof(Sprite[])) f.SetValue(refer, new Sprite[32]);
-        });
+        EngineHost.RegisterBlank<SprRefer>(SpriteRows);
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
+    }
+
+    private static void SpriteRows(SprRefer refer)
+    {
+        foreach (FieldInfo f in typeof(SprRefer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            if (f.FieldType == typeof(Sprite[])) f.SetValue(refer, new Sprite[32]);
     }
 
     // The buy pop-up: three period slots (period, price, currency icon, buy and gift buttons) and

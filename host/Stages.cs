@@ -7,8 +7,7 @@ public static partial class Scenes
 {
     private static void RegisterStages()
     {
-        // The shared sprite table: its content-mark row (NEW, HOT) is indexed by the lists' marks.
-        EngineHost.RegisterPrefab("UI/common/SprRefer", root => typeof(SprRefer).GetField("markSprite", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(root.AddComponent<SprRefer>(), new Sprite[Enum.GetValues(typeof(SprRefer.CONTENT_MARK)).Length]));
+        // The shared sprite table: its rows (content marks NEW, HOT; money icons; ...) have room for every index asked for.
+        EngineHost.RegisterPrefab("UI/common/SprRefer", root => SpriteRows(root.AddComponent<SprRefer>()));
     }
 }

@@ -1,0 +1,18 @@
+using System;
+using GameLib;
+using UnityEngine;
+
+// Host wiring for the tournaments (TournamentLobby scene).
+public static partial class Scenes
+{
+    private static void RegisterTournaments()
+    {
+        // The ranking list of the tournament page: a score sprite per TournamentHelper.TmType and
+        // the medal sprites of the first three places.
+        EngineHost.RegisterBlank<ExtendScrollTournamentRanking>(grid =>
+        {
+            grid.sprScores = new Sprite[Enum.GetValues(typeof(TournamentHelper.TmType)).Length];
+            grid.sprRanks = new Sprite[3];
+        });
+    }
+}

@@ -52,6 +52,8 @@ public class TournamentTests : System.IDisposable
             Assert.Equal(id, listed.utourn_id);
             Assert.Equal("Host", listed.host_user.nickname);
             Assert.Equal(1, list.my_record.host_cnt);
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal(id, NetManager.hotTimeStatus.user_tournament_no);  // the lobby button opens it
             lock (s.Server.Sync)
             {
                 Tourn t = s.Server.Tourns.Single();

@@ -187,7 +187,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = 0 };
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = UserTournamentNo(c.Acc) };
         }
 
         [Tcp]

@@ -188,6 +188,13 @@ namespace GameServer
             foreach (Obj r in Rewards(t.ut_id)) Grant(a, (string)r["type"], (string)r["id"], (int)r["qty"]);
         }
 
+        /// <summary>The user tournament the player is in and not done with (0: none): the lobby button opens it.</summary>
+        int UserTournamentNo(Account a)
+        {
+            Tourn t = Tourns.FirstOrDefault(x => x.Entry(a.seq) != null && Now < x.close && (x.State(Now) < 4 || x.Winner(Now) == x.Entry(a.seq) && !x.Entry(a.seq).rewarded));
+            return t == null ? 0 : t.id;
+        }
+
         // ---- the official tournament -----------------------------------------------------------
 
         [Tcp] Obj get_tourn_status(Call c) { return TournInfo(Gm, c.Acc); }

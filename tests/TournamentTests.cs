@@ -249,6 +249,8 @@ public class TournamentTests : System.IDisposable
         public void sRoomInfo(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sRoomInfo"); }
         public void bTimerTourn(NetMessage m) { Got.Add("bTimerTourn " + m.Int16); }
         public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8); }
+        public void bUtournInvite(NetMessage m) { Got.Add("bUtournInvite " + m.String + " " + m.Int32 + " " + m.String); }
+        public void bUtournBanish(NetMessage m) { Got.Add("bUtournBanish " + m.Int32 + " " + m.Int64); }
     }
 
     [Fact]
@@ -286,6 +288,44 @@ public class TournamentTests : System.IDisposable
             Assert.Contains("sRoomInfo", ph.Got);
             Assert.Contains("bTimerTourn 0", pb.Got);
             lock (s.Server.Sync) Assert.True(s.Server.TournRoomOf(b.seq).playing);
+            foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
+            DynamicEnvironment.RemotServer = home;
+        }
+    }
+
+    [Fact]
+    public void HostInvitesFromTheListPageAndSendsAnEntrantAway()
+    {
+        using (var s = new Session("Host"))
+        {
+            Connecter.GameServer home = DynamicEnvironment.RemotServer;
+            DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
+                host = home.server.host, character = home.server.character, play = s.Server.UdpPort.ToString() } };
+            Account host = s.Me, b = s.SignUp("Guest"), c = s.SignUp("Other");
+            lock (s.Server.Sync)
+            {
+                var t = new Tourn { id = 8, name = "Cup", password = "pw", host = host.seq, start = s.Server.Now.AddHours(1), end = s.Server.Now.AddHours(2), close = s.Server.Now.AddDays(1) };
+                t.entries.Add(new TournEntry { seq = host.seq });
+                t.entries.Add(new TournEntry { seq = b.seq });
+                s.Server.Tourns.Add(t);
+            }
+            Probe ph = Probe.Connect(s, host), pb = Probe.Connect(s, b), pc = Probe.Connect(s, c);
+
+            ph.Call("qUtournInvite", new object[] { 8, c.seq }, new[] { ph.server });   // not on the list page: nothing
+            ph.Call("keepalive", new object[] { host.ka }, new[] { ph.server });           // answered after the invite
+            ph.Until(() => ph.Got.Count(g => g == "keepalive") >= 2);
+            pc.Call("qUtournLobbyKeep", new object[0], new[] { pc.server });
+            pc.Call("keepalive", new object[] { c.ka }, new[] { pc.server });
+            pc.Until(() => pc.Got.Count(g => g == "keepalive") >= 2);
+            ph.Call("qUtournInvite", new object[] { 8, c.seq }, new[] { ph.server });
+            pc.Until(() => pc.Got.Any(g => g.StartsWith("bUtournInvite")));
+            Assert.Equal(new[] { "bUtournInvite pw 8 Host" }, pc.Got.Where(g => g.StartsWith("bUtournInvite")));
+
+            pb.Call("qUtournBanish", new object[] { 8, host.seq }, new[] { pb.server });  // only the host sends away
+            ph.Call("qUtournBanish", new object[] { 8, b.seq }, new[] { ph.server });
+            ph.Until(() => ph.Got.Contains("bUtournBanish 8 " + b.seq) && pb.Got.Contains("bUtournBanish 8 " + b.seq));
+            Assert.DoesNotContain(pc.Got, g => g.StartsWith("bUtournBanish"));
+            lock (s.Server.Sync) Assert.Equal(new[] { host.seq }, s.Server.Tourns.Single().entries.Select(e => e.seq));
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
             DynamicEnvironment.RemotServer = home;
         }

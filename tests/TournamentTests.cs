@@ -8,12 +8,8 @@ using Code = GameLib.NetManager.ErrorCode;
 
 // Tournaments through the client's NetManager requests against the server stand-in: user tournaments
 // (list, create, enter, join, leave, start, rank, reward) and the official tournament.
-public class TournamentTests : System.IDisposable
+public class TournamentTests
 {
-    // The sign-in kept in the client's static account configuration would make a later start a
-    // returning guest's.
-    public void Dispose() { AccountConfiguration.Instance.Clear(); }
-
     // Signs the client in as an account made earlier in the session.
     static void As(Account a)
     {

@@ -24,6 +24,7 @@ public static partial class Scenes
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
         RegisterShops();
         RegisterRewardPopup();
+        RegisterTournaments();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);

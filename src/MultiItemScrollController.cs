@@ -18,8 +18,8 @@ public abstract class MultiItemScrollController : UIBehaviour, IScrollSetup
     public ScrollGrid.Direction direction = ScrollGrid.Direction.Horizontal;
     public List<RectTransform> InstantiateTrs;
     public RectTransform dummySlot;
-    protected List<RectTransform> itemList;
-    protected List<int> spawnList;
+    protected List<RectTransform> itemList = new List<RectTransform>();
+    protected List<int> spawnList = new List<int>();
 
     [HideInInspector]
     public Vector2 sizeDelta;

@@ -27,8 +27,8 @@ public class EventStoryForm {
     public float percentAttackBomb;        //펫 폭탄발동까지 공격성공할 확률 
 
     public List<EventStoryParam> eventParams;
-    public AvatarTeamBase myTeam;
-    public AvatarTeamBase enemyTeam;
+    public AvatarTeamBase myTeam = new AvatarTeamBase();
+    public AvatarTeamBase enemyTeam = new AvatarTeamBase();
 
 	//이번 게임에서 각 멤버가 획득한 점수 {my 1, my 2, my 3 , My 4, my 5 }
 	public int[] myMemberScores = new int[]{0,0,0,0,0};

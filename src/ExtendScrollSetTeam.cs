@@ -16,7 +16,7 @@ public class ExtendScrollSetTeam : ScrollLimitedController
 
 	// GridItem View List
 	private static readonly string KEY_NPC = "npc00{0}"; 
-	private List<Friend> friendList;
+	private List<Friend> friendList = new List<Friend>();
 
 	// Register Avatar event
 	OnRegisterAvatar onRegisterCallback;

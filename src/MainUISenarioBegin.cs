@@ -27,8 +27,8 @@ public class MainUISenarioBegin : MainUIBaseAuto
 
 	UIHelper.Scenario mode;
 
-	int?[] friendGrades;
-	int[] friendFamNpcBuff;
+	int?[] friendGrades = new int?[2];
+	int[] friendFamNpcBuff = new int[2];
 
 	bool bStartStory;
 

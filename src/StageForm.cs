@@ -47,8 +47,8 @@ public class StageForm : BaseStageForm<StageForm>
     public StoryMissionParam missionParam;
     public StoryParam param;
 
-    public AvatarTeamBase myTeam;
-    public AvatarTeamBase enemyTeam;
+    public AvatarTeamBase myTeam = new AvatarTeamBase();
+    public AvatarTeamBase enemyTeam = new AvatarTeamBase();
 
     public bool crown_auto;
 

@@ -8,14 +8,25 @@ using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("StartTests+StartFirst", "Game.Tests")]
 
 // The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
 // against the game-server stand-in on 127.0.0.1.
 public class StartTests
 {
     static readonly string Repo = FindRepo();
+
+    // The start runs first, as a new run of the program: no state that other tests leave behind.
+    public sealed class StartFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+        }
+    }
 
     [Fact]
     public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()
@@ -39,8 +50,9 @@ public class StartTests
             TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetSex");
 
             EnterNickname("Taken");
-            TapWhen(() => AlertSays("taken"), "UISceneController/compAlert/btnConfirm");
+            Run(() => AlertSays("taken"));
             Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_NICKNAME_DUPLICATE_0"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
 
             EnterNickname("Mina");
             TapWhen(() => AlertSays("created"), "UISceneController/compAlert/btnConfirm");
@@ -90,11 +102,10 @@ public class StartTests
     static void Run(Func<bool> until)
     {
         var clock = Stopwatch.StartNew();
-        while (!until())
+        for (long frame = 0; !until(); frame++)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(120)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
-            EngineHost.Step(1f / 60f);
-            Thread.Sleep(10);
+            Session.Frame(clock, frame);
         }
     }
 

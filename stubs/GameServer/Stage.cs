@@ -50,10 +50,9 @@ namespace GameServer
         static int I(JsonData row, string key)
         {
             int v;
-            return row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
+            return row != null && row.ContainsKey(key) && row[key] != null && int.TryParse(row[key].ToString(), out v) ? v : 0;
         }
 
-        static string S(JsonData row, string key) { return row.ContainsKey(key) && row[key] != null ? row[key].ToString() : ""; }
 
         JsonData StoryRow(string mode, int episode, int stage)
         {

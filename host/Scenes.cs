@@ -18,6 +18,7 @@ public static partial class Scenes
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
         RegisterAreaScenes();
+        RegisterStages();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });

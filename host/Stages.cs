@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 // Host wiring for the single-player stages' way in from the lobby.
 public static partial class Scenes
@@ -16,4 +18,26 @@ public static partial class Scenes
                 if (f.FieldType == typeof(Sprite[])) f.SetValue(refer, new Sprite[Math.Max(32, Enum.GetValues(typeof(SprRefer.CONTENT_MARK)).Length)]);
         });
     }
+
+    // The story map page: one episode map per episode of the data (the prefab each episode loads),
+    // each with a slot per stage of the data's first episode (three stars each) that open the ready page.
+    private static void StorySelectPage(MainUISenarioSelect page)
+    {
+        ((RectTransform)page.transform).sizeDelta = new Vector2(1280f, 720f);
+        page.grid = Child<ExtendScrollEpisodeMap>(page.transform, "grid");
+        // The map prefab is kept under an inactive holder: it is active itself, as its clones must be.
+        ItemEpisodeMap map = Child<ItemEpisodeMap>(Objects(page.grid.transform, false, "prefabs")[0].transform, "map");
+        map.stageList = new System.Collections.Generic.List<ItemStageSlot>();
+        int slots = GameLib.NetTable.GetStoryList().Where(r => r.episode == 1 && r.storytype == "n").Count();
+        for (int i = 1; i <= slots; i++)
+        {
+            ItemStageSlot slot = Child<ItemStageSlot>(map.transform, "stage" + i);
+            slot.btnSlot = Child<Button>(slot.transform, "btnSlot");
+            slot.imgStars = Row<Image>(Child<RectTransform>(slot.transform, "stars"), "star1", "star2", "star3");
+            map.stageList.Add(slot);
+        }
+        page.grid.InstantiateTrs = new System.Collections.Generic.List<RectTransform>();
+        for (int e = 0; e < MainUISenarioSelect.GetMaxEpisode(); e++) page.grid.InstantiateTrs.Add((RectTransform)map.transform);
+    }
+
 }

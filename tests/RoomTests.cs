@@ -30,7 +30,6 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     readonly Hall h;
-    static StreamWriter Log;
     public RoomTests(Hall hall) { h = hall; }
 
     /// <summary>The signed-in client in the dancing hall's lobby, shared by the tests (the engine's
@@ -43,17 +42,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         public Hall()
         {
             S = new Session("Mina");
-            if (Log == null) Log = new StreamWriter("/tmp/a11/log.txt") { AutoFlush = true }; S.Server.Options.Log = Log; Console.SetOut(Log); Console.SetError(Log); //("/tmp/a11/log.txt", true) { AutoFlush = true }; Console.SetOut(S.Server.Options.Log); Console.SetError(S.Server.Options.Log);
             DynamicEnvironment.NowGameServer.play = S.Server.UdpPort.ToString();
             HostSettings.Parse(new[] { "--data", Path.Combine(S.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
                 "--server", S.Server.BaseUrl, "--cert", S.Server.CertPath }).Apply();
             Scenes.RegisterAll();
-            if (UISceneController.Instance == null)
-            {
-                // 00.Splash's persistent roots, without the splash itself.
-                typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
-            }
+            // 00.Splash's persistent roots, fresh (without the splash itself).
+            DestroyRoots();
+            typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
             UISceneController.Instance.IsCompleteNet = true;
             UISceneController.Instance.RefreshAccount();
             NetUDPController.Instance.chatHandler = null;
@@ -71,6 +67,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             UISceneController.Instance.ChangePage(Page.MAIN_PAGE_LOBBY, false, true, true);
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Net != null && Net.Handler != null);
             Settle();
+        }
+
+        static void DestroyRoots()
+        {
+            foreach (string root in new[] { "UISceneController", "NetUDPController", "NPluginController", "BundleManager" })
+                UnityEngine.Object.DestroyImmediate(GameObject.Find(root));
         }
 
         /// <summary>Another character, on its own socket.</summary>
@@ -108,11 +110,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
         public void Dispose()
         {
-            // Out of the hall, and the persistent objects made here gone, as before the class ran.
+            // Out of the hall, and the persistent objects made here gone.
             UISceneController.Instance.StartCoroutine(UISceneController.Instance.ClearData());
             Run(() => NetUDPController.Instance.currentState == NET_UDP_CONTROLLER_STATE.WAIT);
-            foreach (string root in new[] { "UISceneController", "NetUDPController", "NPluginController" })
-                UnityEngine.Object.DestroyImmediate(GameObject.Find(root));
+            DestroyRoots();
             EngineHost.RegisterScene("RoomTests.Out", () => { });
             UnityEngine.SceneManagement.SceneManager.LoadScene("RoomTests.Out");
             EngineHost.Step(1f / 60f);
@@ -191,6 +192,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         h.Settle();
     }
 
+    /// <summary>Closes the alert as a player would: a moment after it opened.</summary>
+    static void Dismiss()
+    {
+        int frames = 0;
+        Run(() => ++frames > 40);
+        Commands.Tap("UISceneController/compAlert/btnConfirm");
+        Run(() => UISceneController.Instance.compAlert.STATEPOP == AlertBox.State.IDLE);
+    }
+
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
     [Fact]
@@ -226,7 +236,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             // No open room of the mode: quick-join finds none, with the code's message.
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
-            Commands.Tap("UISceneController/compAlert/btnConfirm");
+            Dismiss();
 
             // The other's room has a password: a wrong one is refused with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
@@ -234,7 +244,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, seq, "0000");
             Run(() => Alert() == NetTable.GetSystemTxt("ERROR_DANCE_JOIN_PASSWORD"));
             Assert.False(h.InRoom(h.S.Me.seq));
-            Commands.Tap("UISceneController/compAlert/btnConfirm");
+            Dismiss();
 
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, seq, "1234");
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
@@ -269,7 +279,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             // The master can't start while the other isn't ready: the code's own message.
             h.Net.RequestGameBegin("music1", "stage1");
             Run(() => Alert() == NetTable.GetUITxt("pvproom_not_ready_all"));
-            Commands.Tap("UISceneController/compAlert/btnConfirm");
+            Dismiss();
             Assert.False(r.Playing);
             h.Room.OneGameStartSetting = false;
 

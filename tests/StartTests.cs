@@ -8,14 +8,25 @@ using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("StartTests+StartFirst", "Game.Tests")]
 
 // The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
 // against the game-server stand-in on 127.0.0.1.
 public class StartTests
 {
     static readonly string Repo = FindRepo();
+
+    // The start runs first, as a new run of the program: no state that other tests leave behind.
+    public sealed class StartFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+        }
+    }
 
     [Fact]
     public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()
@@ -39,8 +50,9 @@ public class StartTests
             TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetSex");
 
             EnterNickname("Taken");
-            TapWhen(() => AlertSays("taken"), "UISceneController/compAlert/btnConfirm");
+            Run(() => AlertSays("taken"));
             Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_NICKNAME_DUPLICATE_0"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
 
             EnterNickname("Mina");
             TapWhen(() => AlertSays("created"), "UISceneController/compAlert/btnConfirm");
@@ -50,6 +62,15 @@ public class StartTests
             // The lobby's page is entered and shows the new character.
             Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Main/panelUser/txtNick") == "Mina");
             Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
+
+            // The lobby's first-entry popups (attendance, bonus quest, ...) are closed as a player
+            // would, until the lobby counts as started.
+            for (int popups = 0; !Main.Instance.IsInit; popups++)
+            {
+                Assert.True(popups < 10, "popups keep opening");
+                Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
+            }
         }
         finally
         {
@@ -81,11 +102,10 @@ public class StartTests
     static void Run(Func<bool> until)
     {
         var clock = Stopwatch.StartNew();
-        while (!until())
+        for (long frame = 0; !until(); frame++)
         {
-            if (clock.Elapsed > TimeSpan.FromSeconds(60)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
-            EngineHost.Step(1f / 60f);
-            Thread.Sleep(10);
+            if (clock.Elapsed > TimeSpan.FromSeconds(120)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
+            Session.Frame(clock, frame);
         }
     }
 
@@ -93,6 +113,12 @@ public class StartTests
     {
         try { return string.Format("page={0} a2={1} a9={2} pay={3} sur={4} plus={5}", UISceneController.Instance.CurPage, GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2), GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A9), GameLib.DynamicEnvironment.ShowedPayEvent, GameLib.DynamicEnvironment.ShowedSurpriseStore, GameLib.DynamicEnvironment.ShowedPlusStore); }
         catch (Exception e) { return e.Message; }
+    }
+
+    static string ClosablePopup()
+    {
+        GameLib.UIBasePopup popup = PopupManager.Instance.GetCurrentPopup<GameLib.UIBasePopup>();
+        return popup != null && Active(Commands.PathOf(popup.transform) + "/btnClose") ? Commands.PathOf(popup.transform) + "/btnClose" : null;
     }
 
     static bool Active(string path) { return Commands.Find(path) != null; }

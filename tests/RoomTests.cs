@@ -48,8 +48,13 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Scenes.RegisterAll();
             // 00.Splash's persistent roots, fresh (without the splash itself).
             DestroyRoots();
-            typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+            EngineHost.RegisterScene("RoomTests.Roots", () =>
+            {
+                typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<global::Splash>().gameObject);
+            });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("RoomTests.Roots");
+            Run(() => UISceneController.Instance != null);
             UISceneController.Instance.IsCompleteNet = true;
             UISceneController.Instance.RefreshAccount();
             NetUDPController.Instance.chatHandler = null;
@@ -72,7 +77,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         static void DestroyRoots()
         {
             foreach (string root in new[] { "UISceneController", "NetUDPController", "NPluginController", "BundleManager" })
-                UnityEngine.Object.DestroyImmediate(GameObject.Find(root));
+                for (GameObject go; (go = GameObject.Find(root)) != null; ) UnityEngine.Object.DestroyImmediate(go);
         }
 
         /// <summary>Another character, on its own socket.</summary>
@@ -183,7 +188,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
-    static string Alert() { var t = Commands.Find("UISceneController/compAlert/textContents"); return t == null ? null : t.GetComponent<UnityEngine.UI.Text>().text; }
+    static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
 
     void Create(string title)
     {

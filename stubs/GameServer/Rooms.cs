@@ -120,9 +120,6 @@ namespace GameServer
             Send(m.Peer, 0, "sYouAreRoom", (byte)(r != null ? 2 : 0), r != null ? r.Seq : 0);
         }
 
-        [Udp]
-        void qLeave(UdpMsg m) { Leave(m.Peer); }
-
         /// <summary>qRoomIdList(with locked, mode, category, quiet, bpm; 0 / quiet 2: any) → sRoomIdList(n, room numbers).</summary>
         [Udp]
         void qRoomIdList(UdpMsg m)
@@ -308,15 +305,6 @@ namespace GameServer
         {
             Room r = RoomOf(from);
             return r != null ? r.Members : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
-        }
-
-        /// <summary>qMacro(motion, text) → bMacro(0, nick, motion, text, nick colour, 0), to whom qChat goes.</summary>
-        [Udp]
-        void qMacro(UdpMsg m)
-        {
-            string motion = m.Str(), text = m.Str();
-            foreach (Peer p in ChatTargets(m.Peer).ToList())
-                Send(p, m.Peer.Acc.seq, "bMacro", (byte)0, m.Peer.Acc.nick, motion, text, NickColor(m.Peer.Acc), (byte)0);
         }
     }
 }

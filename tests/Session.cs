@@ -6,6 +6,8 @@ using GameLib;
 using GameServer;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // Test helper: the game-server stand-in in-process on 127.0.0.1 and the client signed in to it by
 // its own NetManager calls (signup, then signin), as Connecter does. Job tests then call the
 // client's NetManager requests and check the client's state and the server's.
@@ -54,6 +56,14 @@ public sealed class Session : IDisposable
         return code.Value;
     }
 
+    /// <summary>What the client made while a test ran (singletons, alerts, persistent roots) goes with it,
+    /// as a new run of the program starts with none.</summary>
+    public static void ClearObjects()
+    {
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+            if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
+    }
+
     /// <summary>One engine frame, 60 a second: frame time never runs ahead of the real time on clock,
     /// so the code's timeouts (counted in frame time) last as long as they say.</summary>
     public static void Frame(Stopwatch clock, long frame)
@@ -67,10 +77,7 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
-        // What the client made while the session ran (singletons, alerts) goes with it, as a new run
-        // of the program starts with none.
-        foreach (var t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
-            if (t != null && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
+        ClearObjects();
         Server.Stop();
         AccountConfiguration.Instance.Clear();   // the next test's client starts signed out
         NetManager.Clear();

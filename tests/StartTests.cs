@@ -8,10 +8,7 @@ using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-[assembly: TestCollectionOrderer("StartTests+StartFirst", "Game.Tests")]
 
 // The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
 // against the game-server stand-in on 127.0.0.1.
@@ -19,15 +16,6 @@ public class StartTests
 {
     static readonly string Repo = FindRepo();
     const string PackageHash = "00112233445566778899aabbccddeeff";   // the package the server accepts, and this one
-
-    // The start runs first, as a new run of the program: no state that other tests leave behind.
-    public sealed class StartFirst : ITestCollectionOrderer
-    {
-        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
-        {
-            return collections.OrderBy(c => c.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
-        }
-    }
 
     [Fact]
     public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()
@@ -75,6 +63,7 @@ public class StartTests
         }
         finally
         {
+            Session.ClearObjects();
             server.Stop();
             Directory.Delete(dir, true);
         }

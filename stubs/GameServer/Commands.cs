@@ -165,6 +165,8 @@ namespace GameServer
             o["note"] = c.Acc.notes_in.Count(n => n.read_yn == "n");
             o["last_nice_time"] = c.Acc.nice_at;
             o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
+            o["fashion_enter"] = Fashion(c.Acc).fashion_costumes.Count > 0 ? 0 : 1;
+            o["fashion_cnt"] = c.Acc.fashion_vote_cnt;
             return o;
         }
 

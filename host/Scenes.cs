@@ -23,6 +23,7 @@ public static partial class Scenes
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
         RegisterShops();
+        RegisterFamily();
         RegisterRewardPopup();
         RegisterTournaments();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))

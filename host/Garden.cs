@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using GameLib;
 using GameLib.ScriptableData;
 using UnityEngine;
+using UnityEngine.UI;
 
 // The garden page's scene content: the tile prefab it instantiates per cell and its base map (a
 // 20x20 grid of GardenHelper.TileType: free ground around a fence at 6..12, the 5x5 crop plots
@@ -10,10 +11,21 @@ public static partial class Scenes
 {
     private static void GardenParts(MainUIGarden page)
     {
-        EngineHost.RegisterPrefab("Host/Garden/GardenTileItem", root => root.AddComponent<GardenTileItem>().sprBubbles = new Sprite[7]);
+        EngineHost.RegisterPrefab("Host/Garden/GardenTileItem", root =>
+        {
+            root.AddComponent<GardenTileItem>().sprBubbles = new Sprite[7];
+            root.AddComponent<GardenTileName>();
+        });
         page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");
         // The loading picture sits on the loading panel, which LoadData shows and hides.
         page.imgLoadMap = Child<UnityEngine.UI.RawImage>(Child<RectTransform>(page.transform, "loading"), "imgLoadMap");
+        // The placement gesture (shown while one item is placed) finds its marks and buttons by name.
+        page.gardenGesture = Child<GardenGesture>(page.transform, "gardenGesture");
+        Transform gesture = page.gardenGesture.transform;
+        Objects(gesture, false, "imgAble", "imgDisable");
+        Child<Text>(Child<RectTransform>(gesture, "imgTxtBG"), "txtRemain");
+        Buttons(Child<RectTransform>(gesture, "objBtns"), "btnTurn", "btnConfirm", "btnDelete", "btnStorage");
+        gesture.gameObject.SetActive(false);
         page.baseMapData = ScriptableObject.CreateInstance<GardenMapAsset>();
         page.baseMapData.mapInfo.mapData = new List<GardenMap.MapInfo>();
         for (int y = 0; y < GardenHelper.MAX_TILE_HEIGHT; y++)
@@ -35,5 +47,16 @@ public static partial class Scenes
         if (b) return GardenHelper.TileType.FENCE_SIDE_B;
         if (t) return GardenHelper.TileType.FENCE_SIDE_T;
         return GardenHelper.TileType.NOT_OPEN_GARDEN;
+    }
+}
+
+// Names each garden tile by its cell ("tile9_8"), so `tap .../tileParents/tile9_8/btnTouch` reaches one crop.
+public class GardenTileName : MonoBehaviour
+{
+    private void Update()
+    {
+        GardenHelper.Location at = GetComponent<GardenTileItem>().Location;
+        string name = at == null ? gameObject.name : "tile" + at.x + "_" + at.y;
+        if (gameObject.name != name) gameObject.name = name;
     }
 }

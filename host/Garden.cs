@@ -16,6 +16,9 @@ public static partial class Scenes
             root.AddComponent<GardenTileItem>().sprBubbles = new Sprite[7];
             root.AddComponent<GardenTileName>();
         });
+        // The friend popup's tabs follow PopGardenFriend.Tab (friends, family, helpers).
+        EngineHost.RegisterPrefab("UI/Pop/PopGardenFriend", root =>
+            root.AddComponent<PopGardenFriend>().btnTabs = Buttons(root.transform, Names<PopGardenFriend.Tab>("btn")));
         page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");
         // The loading picture sits on the loading panel, which LoadData shows and hides.
         page.imgLoadMap = Child<UnityEngine.UI.RawImage>(Child<RectTransform>(page.transform, "loading"), "imgLoadMap");
@@ -26,6 +29,7 @@ public static partial class Scenes
         Child<Text>(Child<RectTransform>(gesture, "imgTxtBG"), "txtRemain");
         Buttons(Child<RectTransform>(gesture, "objBtns"), "btnTurn", "btnConfirm", "btnDelete", "btnStorage");
         gesture.gameObject.SetActive(false);
+        page.sprConditions = new Sprite[6];     // one per GardenHelper.FlowerStatus
         page.baseMapData = ScriptableObject.CreateInstance<GardenMapAsset>();
         page.baseMapData.mapInfo.mapData = new List<GardenMap.MapInfo>();
         for (int y = 0; y < GardenHelper.MAX_TILE_HEIGHT; y++)
@@ -50,13 +54,15 @@ public static partial class Scenes
     }
 }
 
-// Names each garden tile by its cell ("tile9_8"), so `tap .../tileParents/tile9_8/btnTouch` reaches one crop.
+// Names each garden tile by its cell: "tile9_8" for the ground, "item9_8" for the crop or decoration
+// on it, so `tap .../tileParents/item9_8/btnTouch` reaches one crop.
 public class GardenTileName : MonoBehaviour
 {
     private void Update()
     {
-        GardenHelper.Location at = GetComponent<GardenTileItem>().Location;
-        string name = at == null ? gameObject.name : "tile" + at.x + "_" + at.y;
+        GardenTileItem tile = GetComponent<GardenTileItem>();
+        GardenHelper.Location at = tile.Location;
+        string name = at == null ? gameObject.name : (tile.Product != null ? "item" : "tile") + at.x + "_" + at.y;
         if (gameObject.name != name) gameObject.name = name;
     }
 }

@@ -386,7 +386,7 @@ namespace GameServer
             {
                 ["user_list"] = list.Select(x => new Obj
                 {
-                    ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["grade"] = x.grade, ["ment"] = x.ment, ["deco"] = Deco(),
+                    ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["grade"] = x.grade, ["ment"] = x.ment, ["deco"] = Deco(), ["costume"] = Wearing(x),
                 }).ToList(),
             };
         }

@@ -220,6 +220,7 @@ public class GardenTests
             List<NetData.Friend> helpList = null;
             Session.Ok(cb => NetManager.ReqInqueryGardenFriends((e, fam, help) => { helpList = help; cb((int)e); }));
             Assert.Equal("Owner", helpList.Single().nickname);
+            Assert.NotNull(helpList[0].costume);     // the visit list slot shows the worn parts
             Session.Ok(cb => NetManager.ReqInqueryGardenProducts(ownerSeq, e => cb((int)e)));
             Assert.Equal("n", NetManager.otherGardenInfo.my_garden);
             Assert.Equal(9, NetManager.otherGardenInfo.product_list.Count);

@@ -1,0 +1,120 @@
+// Stand-in for the game's servers: missions (jobs_main §4). The BM weekly missions are the rows of the
+// data's bmQuestList, the event missions those of missionEventList (rows "clear" are the clear-count
+// rewards). The data has no target column: as with the permanent quests, a row's mission_no is its target.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public sealed partial class Account
+    {
+        public Dictionary<string, long> mission_count = new Dictionary<string, long>(); // "bm/id", "group/id": what the contents add up
+        public List<string> mission_done = new List<string>();                          // "bm/id/no", "group/id/no", "group/clear/n"
+    }
+
+    public sealed partial class Server
+    {
+        public const int BM_MISSION_SHORTFALL = 50801, BM_MISSION_ALREADY_GET = 50802, MISSIONEVENT_NOTFOUND = 51101;
+
+        long MissionCount(Account a, string key) { long n; return a.mission_count.TryGetValue(key, out n) ? n : 0; }
+
+        /// <summary>Grants a row's '|' separated rewards and lists them as the client's obtain_list.</summary>
+        Obj GrantRow(Account a, JsonData row)
+        {
+            string[] types = S(row, "reward_type").Split('|'), ids = S(row, "reward_id").Split('|'), qtys = S(row, "reward_qty").Split('|');
+            var got = new List<Obj>();
+            for (int i = 0; i < types.Length; i++)
+            {
+                Grant(a, types[i], ids[i], int.Parse(qtys[i]));
+                got.Add(new Obj { ["type"] = types[i], ["id"] = ids[i], ["qty_days"] = int.Parse(qtys[i]) });
+            }
+            return new Obj { ["obtain_list"] = got };
+        }
+
+        /// <summary>A weekly mission ends at the next Monday 00:00.</summary>
+        int WeekRemainSec() { DateTime d = Now.Date.AddDays(1); while (d.DayOfWeek != DayOfWeek.Monday) d = d.AddDays(1); return (int)(d - Now).TotalSeconds; }
+
+        [Tcp]
+        Obj get_bm_mission_status(Call c)
+        {
+            return new Obj { ["bm_mission_status"] = TableRows("bmQuestList").Select(r =>
+            {
+                string id = S(r, "mission_id"); int no = N(r, "mission_no"); long num = MissionCount(c.Acc, "bm/" + id);
+                return new Obj { ["mission_id"] = id, ["mission_no"] = no, ["num"] = num, ["to_num"] = no, ["remain_sec"] = WeekRemainSec(),
+                    ["success"] = num >= no ? "y" : "n", ["complete"] = c.Acc.mission_done.Contains("bm/" + id + "/" + no) ? "y" : "n" };
+            }).ToList() };
+        }
+
+        [Tcp]
+        Obj set_bm_mission_complete(Call c)
+        {
+            string id = c.Need("mission_id"); int no = c.Int("mission_no");
+            JsonData row = TableRows("bmQuestList").FirstOrDefault(r => S(r, "mission_id") == id && N(r, "mission_no") == no);
+            if (row == null) throw new Fail(MISSIONEVENT_NOTFOUND);
+            if (c.Acc.mission_done.Contains("bm/" + id + "/" + no)) throw new Fail(BM_MISSION_ALREADY_GET);
+            if (MissionCount(c.Acc, "bm/" + id) < no) throw new Fail(BM_MISSION_SHORTFALL);
+            c.Acc.mission_done.Add("bm/" + id + "/" + no);
+            return GrantRow(c.Acc, row);
+        }
+
+        /// <summary>The missions of an event (group), without its clear-count rows.</summary>
+        List<JsonData> EventMissions(string group)
+        {
+            var rows = TableRows("missionEventList").Where(r => S(r, "group_id") == group).ToList();
+            if (rows.Count == 0) throw new Fail(MISSIONEVENT_NOTFOUND);
+            return rows.Where(r => S(r, "mission_id") != "clear").ToList();
+        }
+
+        bool EventMissionDone(Account a, string group, JsonData r) { return MissionCount(a, group + "/" + S(r, "mission_id")) >= N(r, "mission_no"); }
+
+        [Tcp]
+        Obj get_mission_event_status(Call c)
+        {
+            string group = c.Need("mission_id");
+            return new Obj { ["mission_status"] = EventMissions(group).Select(r => new Obj { ["mission_no"] = N(r, "mission_no"),
+                ["curr_num"] = MissionCount(c.Acc, group + "/" + S(r, "mission_id")), ["to_num"] = N(r, "mission_no"),
+                ["success"] = EventMissionDone(c.Acc, group, r) ? "y" : "n",
+                ["complete"] = c.Acc.mission_done.Contains(group + "/" + S(r, "mission_id") + "/" + N(r, "mission_no")) ? "y" : "n" }).ToList() };
+        }
+
+        /// <summary>The clear count is the number of the event's missions reached; each "clear" row rewards a count.</summary>
+        [Tcp]
+        Obj get_mission_event_clear_status(Call c)
+        {
+            string group = c.Need("mission_id");
+            int cleared = EventMissions(group).Count(r => EventMissionDone(c.Acc, group, r));
+            return new Obj { ["clear_cnt"] = cleared, ["clear_status"] = TableRows("missionEventList")
+                .Where(r => S(r, "group_id") == group && S(r, "mission_id") == "clear").Select(r => new Obj { ["clear_cnt"] = N(r, "mission_no"),
+                    ["success"] = cleared >= N(r, "mission_no") ? "y" : "n",
+                    ["complete"] = c.Acc.mission_done.Contains(group + "/clear/" + N(r, "mission_no")) ? "y" : "n" }).ToList() };
+        }
+
+        [Tcp]
+        Obj set_mission_event_complete(Call c)
+        {
+            string group = c.Need("mission_id"); int no = c.Int("mission_no");
+            JsonData row = EventMissions(group).FirstOrDefault(r => N(r, "mission_no") == no);
+            if (row == null) throw new Fail(MISSIONEVENT_NOTFOUND);
+            string key = group + "/" + S(row, "mission_id") + "/" + no;
+            if (c.Acc.mission_done.Contains(key)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (!EventMissionDone(c.Acc, group, row)) throw new Fail(ACHIEVEMENT_SHORTFALL);
+            c.Acc.mission_done.Add(key);
+            return GrantRow(c.Acc, row);
+        }
+
+        [Tcp]
+        Obj set_mission_event_clear_complete(Call c)
+        {
+            string group = c.Need("mission_id"); int n = c.Int("clear_cnt");
+            List<JsonData> missions = EventMissions(group);
+            JsonData row = TableRows("missionEventList").FirstOrDefault(r => S(r, "group_id") == group && S(r, "mission_id") == "clear" && N(r, "mission_no") == n);
+            if (row == null) throw new Fail(MISSIONEVENT_NOTFOUND);
+            if (c.Acc.mission_done.Contains(group + "/clear/" + n)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (missions.Count(r => EventMissionDone(c.Acc, group, r)) < n) throw new Fail(ACHIEVEMENT_SHORTFALL);
+            c.Acc.mission_done.Add(group + "/clear/" + n);
+            return GrantRow(c.Acc, row);
+        }
+    }
+}

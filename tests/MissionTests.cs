@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameLib;
+using GameServer;
+using Xunit;
+
+// Missions (jobs_main §4): the BM weekly missions (bmQuestList) and the event missions
+// (missionEventList) of the data; a row's mission_no is its target.
+public class MissionTests
+{
+    static readonly List<NetData.SelectSbox> NoBox = new List<NetData.SelectSbox>();
+
+    [Fact]
+    public void BmMissionStatusAndReward()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.mission_count["bm/mission_txt_1"] = 5;
+            List<NetData.SpecialInQuery> list = null;
+            Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(new[] { "y", "y" }, list.Select(m => m.success));
+            Assert.Equal(5, list[1].to_num);
+            List<NetData.ObtainObj> got = null;
+            Session.Ok(cb => NetManager.SpecialAchieveReward("mission_txt_1", 5, NoBox, (e, o) => { got = o; cb((int)e); }));
+            Assert.Equal(new[] { 500, 5 }, got.Select(o => o.qty_days));
+            Assert.Equal(500, NetManager.monetary.dn);
+            Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(new[] { "n", "y" }, list.Select(m => m.complete));
+            lock (s.Server.Sync)
+            {
+                Assert.Contains("bm/mission_txt_1/5", s.Me.mission_done);
+                Assert.Equal(5, s.Server.Money(s.Me, "rb"));
+            }
+        }
+    }
+
+    [Fact]
+    public void EventMissionAndClearReward()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.mission_count["ev01/mission_txt_1"] = 2;
+            List<NetData.MissionEvtStatus> list = null;
+            NetData.MissionEvtClearStatus clear = null;
+            Session.Ok(cb => NetManager.MissionEventAllStatus("ev01", (e, l, c) => { list = l; clear = c; cb((int)e); }));
+            Assert.Equal(new[] { "y", "n" }, list.Select(m => m.success));
+            Assert.Equal(1, clear.clear_cnt);
+            Assert.Equal("y", clear.GetMissionEvtClear(1).success);
+            Session.Ok(cb => NetManager.MissionEventReward("ev01", 2, NoBox, (e, o) => cb((int)e)));
+            Session.Ok(cb => NetManager.MissionEventClearReward("ev01", 1, NoBox, (e, o) => cb((int)e)));
+            Assert.Equal(1200, NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Equal(new[] { "ev01/mission_txt_1/2", "ev01/clear/1" }, s.Me.mission_done);
+        }
+    }
+
+    [Fact]
+    public void MissionRules()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.mission_count["bm/mission_txt_1"] = 3;
+            // A target not reached, a reward taken twice, an unknown mission or event.
+            Assert.Equal(Server.BM_MISSION_SHORTFALL, Session.Call(cb => NetManager.SpecialAchieveReward("mission_txt_1", 5, NoBox, (e, o) => cb((int)e))));
+            Session.Ok(cb => NetManager.SpecialAchieveReward("mission_txt_1", 3, NoBox, (e, o) => cb((int)e)));
+            Assert.Equal(Server.BM_MISSION_ALREADY_GET, Session.Call(cb => NetManager.SpecialAchieveReward("mission_txt_1", 3, NoBox, (e, o) => cb((int)e))));
+            Assert.Equal(Server.MISSIONEVENT_NOTFOUND, Session.Call(cb => NetManager.SpecialAchieveReward("mission_txt_1", 4, NoBox, (e, o) => cb((int)e))));
+            Assert.Equal(Server.ACHIEVEMENT_SHORTFALL, Session.Call(cb => NetManager.MissionEventClearReward("ev01", 1, NoBox, (e, o) => cb((int)e))));
+            Assert.Equal(Server.MISSIONEVENT_NOTFOUND, Session.Call(cb => NetManager.MissionEventAllStatus("ev99", (e, l, c) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(300, s.Server.Money(s.Me, "dn"));
+        }
+    }
+}

@@ -128,6 +128,9 @@ public static partial class Scenes
         var go = new GameObject(name);
         go.SetActive(false);
         T comp = go.AddComponent<T>();
+        // A scene's main object sits under the scene's canvas: BaseMain keeps a root one across
+        // scene loads, which would leave it, and its pages, in the next scene.
+        if (comp is BaseMain) go.transform.SetParent(new GameObject("Canvas").transform, false);
         if (setup != null) setup(comp);
         go.SetActive(true);
         return comp;

@@ -61,7 +61,7 @@ public class StartTests
             TapWhen(() => AlertSays("recommender"), "UISceneController/compAlert/btnSelectOK");
 
             // The lobby's page is entered and shows the new character.
-            Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Main/panelUser/txtNick") == "Mina");
+            Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Canvas/Main/panelUser/txtNick") == "Mina");
             Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
 
             // The lobby's first-entry popups (attendance, bonus quest, ...) are closed as a player
@@ -72,6 +72,14 @@ public class StartTests
                 Run(() => Main.Instance.IsInit || ClosablePopup() != null);
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
+
+            // One exit: the dancing menu's dancing hall loads PVPLobby, whose main object enters its
+            // lobby page; the back button there returns to the Main scene's lobby.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnDancing");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot");
+            Run(() => UnityEngine.Object.FindObjectOfType<MainPvp>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_PAGE_LOBBY);
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
+            Run(() => Active("Canvas/Main/MainUIDefault") && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT);
         }
         finally
         {

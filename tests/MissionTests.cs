@@ -5,7 +5,7 @@ using GameServer;
 using Xunit;
 
 // Missions (jobs_main §4): the BM weekly missions (bmQuestList) and the event missions
-// (missionEventList) of the data; a row's mission_no is its target.
+// (missionEventList) and the couple missions (coupleMissionList) of the data; a row's mission_no is its target.
 public class MissionTests
 {
     static readonly List<NetData.SelectSbox> NoBox = new List<NetData.SelectSbox>();
@@ -54,6 +54,38 @@ public class MissionTests
     }
 
     [Fact]
+    public void CoupleMissionAndHeartStamp()
+    {
+        using (var s = new Session("Mina"))
+        {
+            var partner = new Account { type = 1, id = "partner", seq = 900, nick = "Jun", sex = "m" };
+            lock (s.Server.Sync)
+            {
+                ((List<Account>)s.Server.Accounts).Add(partner);
+                s.Me.couple_seq = partner.seq;
+                partner.couple_seq = s.Me.seq;
+                s.Me.mission_count["cm01/mission_txt_1"] = 2;
+            }
+            // A heart stamp needs both partners' missions.
+            Assert.Equal(Server.ACHIEVEMENT_SHORTFALL, Session.Call(cb => NetManager.CoupleMissionGetClearReward("cm01", 1, NoBox, (e, o, x) => cb((int)e))));
+            NetData.CoupleMissionStatus st = null;
+            Session.Ok(cb => NetManager.CoupleMissionGetReward("cm01", "mission_txt_1", 2, NoBox, (e, o, x) => { st = x; cb((int)e); }));
+            Assert.Equal("y", st.my_cm.Single().complete);
+            Assert.Equal("n", st.couple_cm.Single().success);
+            lock (s.Server.Sync) partner.mission_count["cm01/mission_txt_1"] = 2;
+            Session.Ok(cb => NetManager.CoupleMissionGetClearReward("cm01", 1, NoBox, (e, o, x) => { st = x; cb((int)e); }));
+            Assert.Equal("y", st.my_heartstamps.Single().complete);
+            Assert.Equal("n", st.couple_heartstamps.Single().complete);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(100, s.Server.Money(s.Me, "dn"));
+                Assert.Equal(10, s.Server.Money(s.Me, "rb"));
+                Assert.Empty(partner.mission_done);
+            }
+        }
+    }
+
+    [Fact]
     public void MissionRules()
     {
         using (var s = new Session("Mina"))
@@ -66,6 +98,7 @@ public class MissionTests
             Assert.Equal(Server.MISSIONEVENT_NOTFOUND, Session.Call(cb => NetManager.SpecialAchieveReward("mission_txt_1", 4, NoBox, (e, o) => cb((int)e))));
             Assert.Equal(Server.ACHIEVEMENT_SHORTFALL, Session.Call(cb => NetManager.MissionEventClearReward("ev01", 1, NoBox, (e, o) => cb((int)e))));
             Assert.Equal(Server.MISSIONEVENT_NOTFOUND, Session.Call(cb => NetManager.MissionEventAllStatus("ev99", (e, l, c) => cb((int)e))));
+            Assert.Equal(Server.MISSIONEVENT_NOTFOUND, Session.Call(cb => NetManager.CoupleMissionAllStatus("", (e, st) => cb((int)e))));   // no couple
             lock (s.Server.Sync) Assert.Equal(300, s.Server.Money(s.Me, "dn"));
         }
     }

@@ -79,7 +79,8 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot");
             Run(() => UnityEngine.Object.FindObjectOfType<MainPvp>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_PAGE_LOBBY);
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
-            Run(() => Active("Canvas/Main/MainUIDefault") && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT);
+            Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
+                && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
         }
         finally
         {

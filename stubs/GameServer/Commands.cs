@@ -168,11 +168,13 @@ namespace GameServer
             return o;
         }
 
-        /// <summary>Running boosts and timed sales: none are scheduled on this server.</summary>
+        /// <summary>Running boosts and timed sales: none are scheduled on this server. The BM mission button
+        /// shows while the data lists BM missions.</summary>
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = UserTournamentNo(c.Acc) };
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = UserTournamentNo(c.Acc),
+                ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 
         [Tcp]

@@ -1,6 +1,7 @@
 // Stand-in for the game's servers: missions (jobs_main §4). The BM weekly missions are the rows of the
 // data's bmQuestList, the event missions those of missionEventList (rows "clear" are the clear-count
-// rewards). The data has no target column: as with the permanent quests, a row's mission_no is its target.
+// rewards), the couple missions those of coupleMissionList. The data has no target column: as with the
+// permanent quests, a row's mission_no is its target.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,6 +114,63 @@ namespace GameServer
             if (row == null) throw new Fail(MISSIONEVENT_NOTFOUND);
             if (c.Acc.mission_done.Contains(group + "/clear/" + n)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
             if (missions.Count(r => EventMissionDone(c.Acc, group, r)) < n) throw new Fail(ACHIEVEMENT_SHORTFALL);
+            c.Acc.mission_done.Add(group + "/clear/" + n);
+            return GrantRow(c.Acc, row);
+        }
+        /// <summary>The couple missions of the data's first coupleMissionList group (the running one), its
+        /// "clear" rows the heart stamps; a stamp is reached when both partners reached that many missions.</summary>
+        List<JsonData> CoupleMissions(Account a, out string group, out Account partner)
+        {
+            partner = a.couple_seq > 0 ? FindBySeq(a.couple_seq) : null;
+            JsonData first = TableRows("coupleMissionList").FirstOrDefault();
+            if (partner == null || first == null) throw new Fail(MISSIONEVENT_NOTFOUND);
+            string g = group = S(first, "group_id");
+            return TableRows("coupleMissionList").Where(r => S(r, "group_id") == g).ToList();
+        }
+
+        int CoupleReached(Account a, string group, IEnumerable<JsonData> missions)
+        {
+            return missions.Count(r => S(r, "mission_id") != "clear" && MissionCount(a, group + "/" + S(r, "mission_id")) >= N(r, "mission_no"));
+        }
+
+        [Tcp]
+        Obj get_couple_mission_statuses(Call c)
+        {
+            string group; Account partner;
+            List<JsonData> rows = CoupleMissions(c.Acc, out group, out partner);
+            int both = Math.Min(CoupleReached(c.Acc, group, rows), CoupleReached(partner, group, rows));
+            Func<Account, object> missions = a => rows.Where(r => S(r, "mission_id") != "clear").Select(r => new Obj { ["group_id"] = group,
+                ["mission_id"] = S(r, "mission_id"), ["mission_no"] = N(r, "mission_no"), ["num"] = MissionCount(a, group + "/" + S(r, "mission_id")),
+                ["to_num"] = N(r, "mission_no"), ["remain_sec"] = WeekRemainSec(),
+                ["success"] = MissionCount(a, group + "/" + S(r, "mission_id")) >= N(r, "mission_no") ? "y" : "n",
+                ["complete"] = a.mission_done.Contains(group + "/" + S(r, "mission_id") + "/" + N(r, "mission_no")) ? "y" : "n" }).ToList();
+            Func<Account, object> stamps = a => rows.Where(r => S(r, "mission_id") == "clear").Select(r => new Obj { ["group_id"] = group,
+                ["num"] = N(r, "mission_no"), ["success"] = both >= N(r, "mission_no") ? "y" : "n",
+                ["complete"] = a.mission_done.Contains(group + "/clear/" + N(r, "mission_no")) ? "y" : "n" }).ToList();
+            return new Obj { ["my_cm"] = missions(c.Acc), ["couple_cm"] = missions(partner), ["my_heartstamps"] = stamps(c.Acc), ["couple_heartstamps"] = stamps(partner) };
+        }
+
+        [Tcp]
+        Obj set_couple_mission_complete(Call c)
+        {
+            string group, id = c.Need("mission_id"); int no = c.Int("mission_no"); Account partner;
+            JsonData row = CoupleMissions(c.Acc, out group, out partner).FirstOrDefault(r => S(r, "mission_id") == id && id != "clear" && N(r, "mission_no") == no);
+            if (row == null || c.Str("group_id") != group) throw new Fail(MISSIONEVENT_NOTFOUND);
+            if (c.Acc.mission_done.Contains(group + "/" + id + "/" + no)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (MissionCount(c.Acc, group + "/" + id) < no) throw new Fail(ACHIEVEMENT_SHORTFALL);
+            c.Acc.mission_done.Add(group + "/" + id + "/" + no);
+            return GrantRow(c.Acc, row);
+        }
+
+        [Tcp]
+        Obj set_couple_mission_heartstamp_complete(Call c)
+        {
+            string group; int n = c.Int("num"); Account partner;
+            List<JsonData> rows = CoupleMissions(c.Acc, out group, out partner);
+            JsonData row = rows.FirstOrDefault(r => S(r, "mission_id") == "clear" && N(r, "mission_no") == n);
+            if (row == null || c.Str("group_id") != group) throw new Fail(MISSIONEVENT_NOTFOUND);
+            if (c.Acc.mission_done.Contains(group + "/clear/" + n)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (Math.Min(CoupleReached(c.Acc, group, rows), CoupleReached(partner, group, rows)) < n) throw new Fail(ACHIEVEMENT_SHORTFALL);
             c.Acc.mission_done.Add(group + "/clear/" + n);
             return GrantRow(c.Acc, row);
         }

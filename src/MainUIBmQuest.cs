@@ -43,8 +43,8 @@ public class MainUIBmQuest : UIBaseState
     #endregion
 
     #region Private Variables
-    private List<string> categoryList;
-    private List<DateTime> remainTimeList;
+    private List<string> categoryList = new List<string>();
+    private List<DateTime> remainTimeList = new List<DateTime>();
     private List<SpecialInQuery> bmQuestList;
     private int nowTab;
     #endregion

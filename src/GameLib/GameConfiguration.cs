@@ -817,7 +817,7 @@ namespace GameLib
 		//----- Cart
 
 		public static readonly int MAX_ALLOW_CART = 50;
-		List<string> _cartList = null;
+		List<string> _cartList = new List<string>();
 		public List<string> CartList { 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return _cartList; } 

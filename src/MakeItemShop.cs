@@ -25,7 +25,7 @@ public class MakeItemShop : MonoBehaviour, IItemShop
     private readonly string[] prefixKey = { "GIEQ", "GIIQ" };
     private NetData.CoolTimeGacha.Price priceInfo;
 
-    List<ShopHelper.ItemShopParam> itemList;
+    List<ShopHelper.ItemShopParam> itemList = new List<ShopHelper.ItemShopParam>();
     private string strMoveItemId;
 
 

@@ -16,8 +16,8 @@ public class CrownTests
     public void ReinforcingACrownTakesTheStepCostsAtTheRowLevel()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Loader())
         {
-            Tables.Loader();
             lock (s.Server.Sync) { s.Me.money["a1"] = 5; s.Me.money["dn"] = 1000; }
             Assert.False(Up(101));                      // level 25 is needed
             lock (s.Server.Sync) s.Me.lvl = 25;

@@ -59,6 +59,7 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
+        AccountConfiguration.Instance.Clear();   // signed out, as a logout leaves it: a later start is a new guest
         Server.Stop();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -7,36 +8,47 @@ using Xunit;
 public static class Tables
 {
     /// <summary>Loads the game data table as a returning client does: the cached gametable bundle
-    /// named in the saved bundle hashes is cached by BundleManager.RequestCaching, then NetTable.Init.</summary>
-    public static void Load()
+    /// named in the saved bundle hashes is cached by BundleManager.RequestCaching, then NetTable.Init.
+    /// Disposing unloads it again (tables, bundle, saved hash), as a logout does.</summary>
+    public static IDisposable Load()
     {
-        if (NetTable.Init()) return;
+        UnityEngine.EngineHost.ResourcesPath = Path.Combine(Session.Repo, "Resources");
+        NetTable.LoadSystemTable();
         string dir = Path.Combine(Session.Repo, "Resources", "Bundles", "gametable");
         new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath("gametable.ad"), dir, true, null);
         PlayerPrefsSerializer.Serialize("BundleManager", new Dictionary<string, string> { ["gametable.ad"] = "" });
         BundleManager bundles = BundleManager.Instance;
         typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
-        bool done = false;
-        bundles.StartCoroutine(bundles.RequestCaching(() => done = true));
-        Session.Call(cb => { if (done) cb(0); else bundles.StartCoroutine(WaitFor(() => done, cb)); });
+        Session.Call(cb => bundles.StartCoroutine(bundles.RequestCaching(() => cb(0))));
         Assert.True(NetTable.Init());
+        return new Unload();
     }
 
-    /// <summary>The scene's loader overlay, which requests that show it need (the bare UISceneController has none).</summary>
-    public static void Loader()
+    sealed class Unload : IDisposable
+    {
+        public void Dispose()
+        {
+            NetTable.Clear();
+            NetTable.LoadSystemTable();
+            BundleManager.Instance.ClearALL();
+            BundleManager.Instance.EnforceCachingCleanHash();
+        }
+    }
+
+    /// <summary>The scene's loader overlay, which requests that show it need (the bare UISceneController
+    /// has none). Disposing ends that bare controller (its quit), so a later scene brings its own.</summary>
+    public static IDisposable Loader()
     {
         UISceneController ui = UISceneController.Instance;
-        if (ui.compLoader != null) return;
         ui.compLoader = new UnityEngine.GameObject("loader").AddComponent<PreventLoader>();
         ui.compLoader.loaderObj = new[] { new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject(), new UnityEngine.GameObject() };
+        return new Quit();
     }
 
-    static System.Collections.IEnumerator WaitFor(System.Func<bool> cond, System.Action<int> cb)
+    sealed class Quit : IDisposable
     {
-        while (!cond()) yield return null;
-        cb(0);
+        public void Dispose() { UISceneController.Instance.OnApplicationQuit(); }
     }
-
 }
 
 // Avatar shop (set_costume_purchase) through the client's NetManager.BuyCostume, priced by the data.
@@ -52,8 +64,8 @@ public class ShopTests
     public void BuyingACostumeTakesTheDataPriceAndAddsItToTheWardrobe()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
-            Tables.Load();
             lock (s.Server.Sync) s.Me.money["dn"] = 1000;
             // fx0101 costs 300 den a week; a month is twice that.
             Assert.Equal(0, Buy("fx0101", UIHelper.Period.m, 0, 600));
@@ -72,8 +84,8 @@ public class ShopTests
     public void PurchaseRulesShortBalanceWrongPriceGenderAndGift()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
-            Tables.Load();
             var friend = new GameServer.Account { type = 1, id = "friend", seq = 900, nick = "Jun", sex = "m" };
             lock (s.Server.Sync)
             {

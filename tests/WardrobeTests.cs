@@ -14,8 +14,8 @@ public class WardrobeTests
     public void PuttingOnAnOwnedCostumeAndTakingOffAPart()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
-            Tables.Load();
             lock (s.Server.Sync) s.Me.money["dn"] = 300;
             Assert.Equal(0, ShopTests.Buy("fx0101", UIHelper.Period.w, 0, 300));
 
@@ -34,8 +34,8 @@ public class WardrobeTests
     public void WearingRulesUnownedCostumeOtherGenderAndUnknownId()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
-            Tables.Load();
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOT_ON, Wear(new List<string> { "fw0101" }, new List<string>()));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOT_ON, Wear(new List<string> { "mw0000" }, new List<string>()));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOTFOUND, Wear(new List<string> { "zz9999" }, new List<string>()));
@@ -52,8 +52,9 @@ public class WardrobeTests
     public void SavingAndDeletingOutfitsWithinTheVipSlots()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
         {
-            Tables.Load();
             Assert.Equal(0, Save(1, "Party"));
             Assert.Equal(0, Save(1, "Stage"));   // the same slot is overwritten
             Assert.Equal(0, Save(2, "Walk"));
@@ -63,7 +64,6 @@ public class WardrobeTests
             Assert.Equal(0, Session.Call(cb => NetManager.DeleteCody(2, e => cb((int)e))));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOTFOUND, Session.Call(cb => NetManager.DeleteCody(2, e => cb((int)e))));
 
-            Tables.Loader();
             List<NetData.Codi> codies = null;
             Session.Ok(cb => NetManager.CodyRefresh((e, list) => { codies = list; cb((int)e); }));
             Assert.Equal(new[] { "Stage", "Rain" }, codies.ConvertAll(x => x.cody_nm));

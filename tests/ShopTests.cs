@@ -17,6 +17,7 @@ public static class Tables
         string dir = Path.Combine(Session.Repo, "Resources", "Bundles", "gametable");
         new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath("gametable.ad"), dir, true, null);
         PlayerPrefsSerializer.Serialize("BundleManager", new Dictionary<string, string> { ["gametable.ad"] = "" });
+        UnityEngine.Object.DestroyImmediate(BundleManager.Instance.gameObject);   // a fresh one, as at a start
         BundleManager bundles = BundleManager.Instance;
         typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
         Session.Call(cb => bundles.StartCoroutine(bundles.RequestCaching(() => cb(0))));
@@ -32,6 +33,7 @@ public static class Tables
             NetTable.LoadSystemTable();
             BundleManager.Instance.ClearALL();
             BundleManager.Instance.EnforceCachingCleanHash();
+            UnityEngine.Object.DestroyImmediate(BundleManager.Instance.gameObject);   // the next start makes its own
         }
     }
 

@@ -18,10 +18,14 @@ public static partial class Scenes
         Register(UISceneController.Scene.PowerOFF, PowerOff);
         EngineHost.RegisterScene("98.Sync", Sync);
         RegisterAreaScenes();
+        RegisterStages();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
         RegisterShops();
+        RegisterFamily();
+        RegisterRewardPopup();
+        RegisterTournaments();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);
@@ -46,7 +50,10 @@ public static partial class Scenes
         Root<UISceneController>("UISceneController", ui =>
         {
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
+            ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
+            ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
+            ChatParts(ui.chatRefer);
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };
             EngineHost.KeepNull(ui, "compSynScene", "tutorialMgr");   // made when a tutorial starts
             ui.compLoader = Child<PreventLoader>(ui.transform, "compLoader");

@@ -9,25 +9,25 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The program's start, as the host runs it: 00.Splash through make-character to the main lobby,
 // against the game-server stand-in on 127.0.0.1.
 public class StartTests
 {
     static readonly string Repo = FindRepo();
+    const string PackageHash = "00112233445566778899aabbccddeeff";   // the package the server accepts, and this one
 
     [Fact]
     public void NewGuestReachesTheLobbyAndATakenNicknameIsRefused()
     {
         string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var server = new Server();
-        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null });
+        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", PackageHash = PackageHash, Log = null });
         ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "other", seq = 900, nick = "Taken", sex = "m" });
         try
         {
             HostSettings.Parse(new[] { "--data", Path.Combine(dir, "client"), "--resources", Path.Combine(Repo, "Resources"),
-                "--server", server.BaseUrl, "--cert", server.CertPath }).Apply();
+                "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
 
@@ -39,8 +39,9 @@ public class StartTests
             TapWhen(() => true, "IntroMain/IntroMakeCharacter/btnSetSex");
 
             EnterNickname("Taken");
-            TapWhen(() => AlertSays("taken"), "UISceneController/compAlert/btnConfirm");
+            Run(() => AlertSays("taken"));
             Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_NICKNAME_DUPLICATE_0"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
 
             EnterNickname("Mina");
             TapWhen(() => AlertSays("created"), "UISceneController/compAlert/btnConfirm");
@@ -62,6 +63,7 @@ public class StartTests
         }
         finally
         {
+            Session.ClearObjects();
             server.Stop();
             Directory.Delete(dir, true);
         }
@@ -90,11 +92,10 @@ public class StartTests
     static void Run(Func<bool> until)
     {
         var clock = Stopwatch.StartNew();
-        while (!until())
+        for (long frame = 0; !until(); frame++)
         {
             if (clock.Elapsed > TimeSpan.FromSeconds(120)) throw new TimeoutException("the start stalled at " + Diag() + "; screen:\n" + Commands.Screen());
-            EngineHost.Step(1f / 60f);
-            Thread.Sleep(10);
+            Session.Frame(clock, frame);
         }
     }
 

@@ -27,13 +27,13 @@ namespace GameServer
         /// <summary>The user record the client keeps (NetData.User fields).</summary>
         Obj UserObj(Account a)
         {
-            return new Obj
+            return SocialFields(a, new Obj
             {
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
                 ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(),
-            };
+            });
         }
 
         Obj SignIn(Call c, Account a)
@@ -127,7 +127,7 @@ namespace GameServer
             return new Obj
             {
                 ["vip_title"] = "n", ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
-                ["cody"] = perk("cody_slot"), ["friend"] = 0, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
+                ["cody"] = perk("cody_slot"), ["friend"] = FriendMax, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
                 ["nick_color"] = perk("nick_color"),
             };
         }
@@ -144,34 +144,15 @@ namespace GameServer
         }
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_friend_list(Call c) { return new Obj { ["friend_list"] = new object[0] }; }
         [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
-        [Tcp] Obj get_story_record_list(Call c) { return new Obj { ["record_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
         [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
-        [Tcp]
-        Obj get_garden_product_list(Call c)
-        {
-            long owner = c.Long("to_user_seq");
-            return new Obj
-            {
-                ["product_list"] = new object[0], ["couple_visit"] = "n",
-                ["my_garden"] = owner <= 0 || owner == c.Acc.seq ? "y" : "n", ["remain_help_cnt"] = 0,
-            };
-        }
-
-        [Tcp]
-        Obj get_garden_time(Call c)
-        {
-            return new Obj { ["time_status"] = 0, ["time_water"] = 0, ["time_fertilizer"] = 0, ["time_dn_tree"] = 0, ["time_rb_tree"] = 0 };
-        }
-
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: nothing is pending for anyone (no mail, notes or requests are kept).</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -180,7 +161,12 @@ namespace GameServer
                 "rank_daily", "bm_mission", "gacha_free", "fam_notice", "fashion_enter", "fashion_cnt", "score_battle_h",
                 "score_battle_n", "score_battle_e" })
                 o[k] = 0;
-            o["last_nice_time"] = c.Acc.created;
+            o["gift"] = c.Acc.gifts.Count;
+            o["note"] = c.Acc.notes_in.Count(n => n.read_yn == "n");
+            o["last_nice_time"] = c.Acc.nice_at;
+            o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
+            o["fashion_enter"] = Fashion(c.Acc).fashion_costumes.Count > 0 ? 0 : 1;
+            o["fashion_cnt"] = c.Acc.fashion_vote_cnt;
             return o;
         }
 
@@ -188,7 +174,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = 0 };
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = new object[0], ["user_tournament_no"] = UserTournamentNo(c.Acc) };
         }
 
         [Tcp]

@@ -250,7 +250,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void EntrantsAreMatchedIntoOneRoomThatCountsDownAndPlays()
+    public void EntrantsAreMatchedIntoOneRoomThatPlaysAnswersRoomInfoAndScoresTheResult()
     {
         using (var s = new Session("Host"))
         {
@@ -284,6 +284,22 @@ public class TournamentTests
             Assert.Contains("sRoomInfo", ph.Got);
             Assert.Contains("bTimerTourn 0", pb.Got);
             lock (s.Server.Sync) Assert.True(s.Server.TournRoomOf(b.seq).playing);
+
+            // The room answers the generic room messages; the game's end result ranks the match.
+            pb.Got.Clear();
+            pb.Call("qRoomInfo", new object[0], new[] { pb.server });
+            pb.Until(() => pb.Got.Contains("sRoomInfo"));
+            Assert.Equal(ph.Room.Seq, pb.Room.Seq);
+            Assert.Equal("7", pb.Room.tournId);
+            pb.Call("Net_PVP_PlayEnd", new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, host.seq, 100, b.seq, 900, (byte)0, (short)0 }, new[] { pb.server });
+            pb.Until(() => { lock (s.Server.Sync) return t.Entry(b.seq).wins == 1; });
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(new[] { 2, 1 }, new[] { t.Entry(b.seq).score, t.Entry(host.seq).score });
+                Assert.Equal(1, t.Entry(host.seq).games);
+                Assert.Null(s.Server.TournRoomOf(b.seq));
+            }
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
             DynamicEnvironment.RemotServer = home;
         }

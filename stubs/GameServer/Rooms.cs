@@ -33,7 +33,7 @@ namespace GameServer
         public readonly Dictionary<int, Room> Rooms = new Dictionary<int, Room>();
         int nextRoom = 1;
 
-        public Room RoomOf(Peer p) { return Rooms.Values.FirstOrDefault(r => r.Slots.Contains(p)); }
+        public Room RoomOf(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Slots.Contains(p)); }
 
         void ToRoom(Room r, long sender, string cmd, params object[] args)
         {
@@ -199,7 +199,8 @@ namespace GameServer
         void qRoomInfo(UdpMsg m)
         {
             Room r = RoomOf(m.Peer);
-            if (r != null) Send(m.Peer, 0, "sRoomInfo", RoomData(r, RoomResult.Clear));
+            TournRoom t = TournRoomOf(m.Peer.Acc.seq);
+            if (r != null) Send(m.Peer, 0, "sRoomInfo", t != null ? RoomSnapshot(t, RoomClear) : RoomData(r, RoomResult.Clear));
         }
 
         /// <summary>qReady(2 ready / 1 not) → bReady(slot, state) to the room; the master stays master.</summary>

@@ -19,6 +19,7 @@ namespace GameServer
         public int countdown = -1;                 // seconds left before the start; -1: not counting
         public bool playing;
         public Timer timer;
+        public readonly Room Room = new Room();    // the same players seen by the generic room handlers (Rooms.cs)
 
         public IEnumerable<long> Players { get { return slots.Where(s => s >= 0); } }
     }
@@ -63,6 +64,7 @@ namespace GameServer
             TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Contains(-1));
             if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom++, tourn = t });
             room.slots[Array.IndexOf(room.slots, -1L)] = seq;
+            Seat(room.Room, p, Array.IndexOf(room.slots, seq) + 1);
             Send(p, 0, "sJoinRoom", RoomSnapshot(room, RoomClear));
             foreach (Peer other in RoomPeers(room).Where(o => o.Acc.seq != seq))
                 Send(other, 0, "sRoomInfo", RoomSnapshot(room, RoomClear));
@@ -98,9 +100,25 @@ namespace GameServer
             foreach (TournRoom r in TournRooms.Where(r => r.slots.Contains(seq)).ToList())
             {
                 r.slots[Array.IndexOf(r.slots, seq)] = -1;
+                for (int i = 0; i < Room.Size; i++) if (r.Room.Slots[i]?.Acc.seq == seq) { r.Room.Slots[i] = null; r.Room.State[i] = 0; }
                 if (!r.Players.Any()) { r.timer?.Dispose(); TournRooms.Remove(r); }
                 else foreach (Peer p in RoomPeers(r)) Send(p, 0, "sRoomInfo", RoomSnapshot(r, RoomClear));
             }
+        }
+
+        /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
+        /// chance level, chance count), sent by each player at the end (PVPStages_NetHandler.SetGameResult):
+        /// the first result of a playing tournament room ranks its players by score and closes the room.</summary>
+        [Udp]
+        void Net_PVP_PlayEnd(UdpMsg m)
+        {
+            for (int i = 0; i < 7; i++) m.I16();
+            var scores = new Dictionary<long, int>();
+            for (int n = m.U8(); n > 0; n--) scores[m.I64()] = m.I32();
+            TournRoom r = TournRoomOf(m.Peer.Acc.seq);
+            if (r == null || !r.playing) return;
+            TournRooms.Remove(r);
+            TournamentMatch(r.tourn, r.Players.OrderByDescending(s => scores.TryGetValue(s, out int v) ? v : -1).ToList());
         }
 
         IEnumerable<Peer> RoomPeers(TournRoom room) { return LivePeers.Where(p => room.slots.Contains(p.Acc.seq)).ToList(); }

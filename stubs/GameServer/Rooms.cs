@@ -96,6 +96,7 @@ namespace GameServer
         {
             Room r = RoomOf(p);
             if (r == null) return;
+            if (!Rooms.ContainsValue(r)) { LeaveTournRooms(p.Acc.seq); return; }   // a tournament match room
             int slot = r.SlotOf(p);
             r.Slots[slot - 1] = null;
             r.State[slot - 1] = 0;

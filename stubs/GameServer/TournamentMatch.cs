@@ -62,7 +62,7 @@ namespace GameServer
             }
             LeaveTournRooms(seq);
             TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Contains(-1));
-            if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom++, tourn = t });
+            if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom, tourn = t, Room = { Seq = nextTournRoom++ } });
             room.slots[Array.IndexOf(room.slots, -1L)] = seq;
             Seat(room.Room, p, Array.IndexOf(room.slots, seq) + 1);
             Send(p, 0, "sJoinRoom", RoomSnapshot(room, RoomClear));

@@ -37,9 +37,9 @@ public static partial class Scenes
     private static StoryStage StoryStageObjects(out MusicStation music)
     {
         music = Root<MusicStation>("MusicStation", null);
-        StageCamera();
-        Root<PropsManager>("PropsManager", null);
-        return Root<StoryStage>("StoryStage", stage => EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"));
+        Camera world = StageCamera().GetComponent<Camera>();
+        Root<PropsManager>("PropsManager", props => PropsParts(props, world));
+        return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
     }
 
     // The stage camera the stage scripts find: its Camera and the Animation it plays.
@@ -47,6 +47,7 @@ public static partial class Scenes
     {
         return Root<StageCameraController>("StageCamera", cam =>
         {
+            StageCameraClips(cam);
             cam.gameObject.AddComponent<Camera>();
             cam.gameObject.AddComponent<Animation>();
         });

@@ -10,7 +10,7 @@ using DifficultyMode = GameLib.UIHelper.Scenario;
 
 public class StoryStage : StageBase
 {
-    private string[] arrFormationNames;
+    private string[] arrFormationNames = { "Formation1", "Formation2", "Formation3", "Formation4", "Formation5", "Formation6" };
 
     public Image judgeCount;
     public Sprite[] judgeCountSpr;

@@ -1,0 +1,94 @@
+using System;
+using GameLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+// 03.StoryStage's inspector content: the arrays and parts its scripts index, in their plainest form
+// (blank objects, unnamed sprites and clips, one name per camera clip), as the scene file holds them.
+public static partial class Scenes
+{
+    static T[] Parts<T>(Transform parent, string name, int count) where T : Component
+    {
+        var parts = new T[count];
+        for (int i = 0; i < count; i++) parts[i] = Child<T>(parent, name + i);
+        return parts;
+    }
+
+    // The stage's own UI: score steps, bars, marks, the effects and the chabo preview.
+    static void StoryStageParts(StoryStage stage)
+    {
+        Transform t = stage.transform;
+        stage.hpBar = Parts<RectTransform>(t, "hpBar", 2);
+        stage.feverBar = Parts<Image>(t, "feverBar", 3);
+        stage.stepScore = new int[3];
+        stage.stepScoreImages = Parts<Image>(t, "stepScore", 3);
+        stage.stepScorePointSrcs = new Sprite[2];
+        stage.noteLevelMark = Parts<Image>(t, "noteLevelMark", Enum.GetValues(typeof(StoryStage.STORYSTAGE_NOTE_LEVEL_MARK)).Length);
+        stage.judgeCountSpr = new Sprite[4];
+        stage.missionRewardIcons = new Sprite[3];   // dn, rb, other
+        stage.cameraButtonSprites = new Sprite[2];
+        stage.backgroundToggleButtonSprites = new Sprite[2];
+        stage.handTails = Objects(t, false, "handTail0", "handTail1");
+        stage.underCircles = Objects(t, false, "underCircle0", "underCircle1", "underCircle2");
+        stage.sfxClips = new AudioClip[Enum.GetValues(typeof(StoryStage.STAGE_SFX)).Length];
+        // The formation points the teams stand on: three players, then the enemies.
+        foreach (string name in new[] { "Formation1", "Formation2", "Formation3", "Formation4", "Formation5", "Formation6" }) new GameObject(name);
+
+        Story_Prop_NoteEffect effect = Child<Story_Prop_NoteEffect>(t, "noteEffect");
+        effect.normalAttackDmg = new Text[9];
+        effect.normalAttackDmg[0] = Child<Text>(effect.transform, "normalAttackDmg");
+        effect.criticalAttackDmg = new Text[9];
+        effect.criticalAttackDmg[0] = Child<Text>(effect.transform, "criticalAttackDmg");
+        effect.dodgeAttackDmg = new Image[9];
+        effect.dodgeAttackDmg[0] = Child<Image>(effect.transform, "dodgeAttackDmg");
+        effect.bonusScoreDmg = new Image[9];
+        effect.bonusScoreDmg[0] = Child<Image>(effect.transform, "bonusScoreDmg");
+        effect.effectFeverCoin = new GameObject[18];
+        effect.effectFeverCoin[0] = Objects(effect.transform, false, "effectFeverCoin")[0];
+        stage.noteEffectManager = effect;
+
+        Story_ChaboPreview preview = Child<Story_ChaboPreview>(t, "chaboPreview");
+        preview.noteSkins = NoteSkins();
+        preview.attackChaboPreviewBoard = Parts<Story_ChaboPreviewBoard>(preview.transform, "board", 4);
+        stage.chaboPreview = preview;
+    }
+
+    // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum.
+    static readonly string[] NoteKeys = { "1", "2", "3", "4" };
+
+    // The note skins (normal, half-and-half): one sprite set per note key.
+    static NoteSkinAsset[] NoteSkins()
+    {
+        return Array.ConvertAll(new[] { "normal", "half" }, name =>
+        {
+            var skin = ScriptableObject.CreateInstance<NoteSkinAsset>();
+            skin.name = name;
+            skin.noteSkin = new GameLib.ScriptableData.MusicStation_NoteSkin
+            {
+                skinInfos = Array.ConvertAll(NoteKeys, key => new GameLib.ScriptableData.MusicStation_NoteSkin.SkinInfo { key = key })
+            };
+            return skin;
+        });
+    }
+
+    // The stage camera's clips, one each (two for the battle party).
+    static void StageCameraClips(StageCameraController cam)
+    {
+        cam.start_anim_names = new[] { "cam_start" };
+        cam.boss_anim_names = new[] { "cam_boss" };
+        cam.ko_anim_names = new[] { "cam_ko" };
+        cam.result_anim_names = new[] { "cam_result" };
+        cam.battleParty_anim_names = new[] { "cam_party_a", "cam_party_b" };
+        cam.dance_anim_names = new[] { "cam_dance" };
+    }
+
+    // The speech bubble and emoticon of slot 0, which PropsManager clones into slots 1-3.
+    static void PropsParts(PropsManager props, Camera world)
+    {
+        props.worldCamera = world;
+        props.mSpeechBubbleSrc = new Props_Speech_Bubble[4];
+        props.mSpeechBubbleSrc[0] = Child<Props_Speech_Bubble>(props.transform, "speechBubble");
+        props.mSpeechEmoticonSrc = new Props_Speech_Emoticon[4];
+        props.mSpeechEmoticonSrc[0] = Child<Props_Speech_Emoticon>(props.transform, "speechEmoticon");
+    }
+}

@@ -30,7 +30,8 @@ public class StoryPlayTests
                 UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
             }
             UISceneController.Instance.IsCompleteNet = true;
-            Tables.Load();
+            Bundles("gametable", "stage");
+            Assert.True(NetTable.Init());
             if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");
             GameConfiguration.Instance.SetTutoProgress(s.Me.tutorial);
 
@@ -48,5 +49,23 @@ public class StoryPlayTests
             }
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
         }
+    }
+
+    // The shipped bundles as a returning client has them: cached files named in the saved bundle
+    // hashes, loaded by BundleManager.RequestCaching.
+    static void Bundles(params string[] names)
+    {
+        var hashes = new System.Collections.Generic.Dictionary<string, string>();
+        foreach (string name in names)
+        {
+            new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath(name + ".ad"), Path.Combine(Session.Repo, "Resources", "Bundles", name), true, null);
+            hashes[name + ".ad"] = "";
+        }
+        PlayerPrefsSerializer.Serialize("BundleManager", hashes);
+        BundleManager bundles = BundleManager.Instance;
+        typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
+        bool done = false;
+        bundles.StartCoroutine(bundles.RequestCaching(() => done = true));
+        while (!done) UnityEngine.EngineHost.Step(1 / 60f);
     }
 }

@@ -135,6 +135,8 @@ namespace UnityEngine
                 asset = go.GetComponent(type);
             }
             if (asset == null) asset = BlankAssets.Make(type, BlankAssets.LastName(path));
+            // A clip's file holds the JSON of its serialized fields (its length), as a bundle's .asset entry does.
+            if (asset is AudioClip && FindFile(path) != null) JsonUtility.FromJsonOverwrite(File.ReadAllText(FindFile(path)), asset);
             if (asset != null) s_Cache[key] = asset;
             return asset;
         }

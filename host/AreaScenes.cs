@@ -36,7 +36,7 @@ public static partial class Scenes
 
     private static StoryStage StoryStageObjects(out MusicStation music)
     {
-        music = Root<MusicStation>("MusicStation", null);
+        music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
         return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });

@@ -91,4 +91,61 @@ public static partial class Scenes
         props.mSpeechEmoticonSrc = new Props_Speech_Emoticon[4];
         props.mSpeechEmoticonSrc[0] = Child<Props_Speech_Emoticon>(props.transform, "speechEmoticon");
     }
+
+    // The music station's parts: the standard note board with its note, the skins (note keys, note
+    // board background, judge bar, input keys, judge effects) whose prefabs sit under an inactive
+    // holder, and one sound slot per STAGE_SFX.
+    static void MusicStationParts(MusicStation music)
+    {
+        Transform prefabs = Objects(music.transform, false, "prefabs")[0].transform;
+        music.noteSkins = NoteSkins();
+        music.sfxClips = new AudioClip[Enum.GetValues(typeof(MusicStation.STAGE_SFX)).Length];
+
+        MusicStation_Prop_NoteBoard board = Child<MusicStation_Prop_NoteBoard>(music.transform, "noteBoard");
+        board.NOTE_MAX_COUNT = 8;
+        board.NOTE_WITDH = 80f;
+        board.noteProps = new System.Collections.Generic.List<MusicStation_Prop_Note>();
+        board.keynoteSrc = Child<MusicStation_Prop_Note>(board.transform, "keynote").gameObject;
+        music.standard_NoteBoard = board;
+
+        music.noteBgSkin = Skin(prefabs, UIHelper.SkinDetailType.KEYNOTE_BG_MUSICSTATION, bg =>
+            Objects(bg, true, "Keynote_Board_BG_normal", "Keynote_Board_BG_fever", "Keynote_Board_BG_show", "Keynote_Board_BG_highlight"));
+        music.judgeBarSkin = Skin(prefabs, UIHelper.SkinDetailType.JUDGEBAR_MUSICSTATION, bar =>
+        {
+            foreach (string name in new[] { "Judge_light_musicstation", "B_Judge_light_musicstation", "Judge_beads_on_0", "Judge_beads_on_1",
+                "TouchKey_Judge_Beat_0", "TouchKey_Judge_Beat_1", "frontCover_0", "frontCover_1", "backCover_0", "backCover_1" })
+                Child<Image>(bar, name);
+        });
+        // Two keys on each side (L/R), sorted by the last letter of their name: key i presses note i+1.
+        music.inputSkin = Skin(prefabs, UIHelper.SkinDetailType.INPUT_MUSICSTATION, input =>
+        {
+            string[] names = { "Btn_Note_L1", "Btn_Note_R1", "Btn_Note_L2", "Btn_Note_R2" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                var key = Child<MusicStation_Prop_TouchNote>(Objects(input, true, "keys" + i)[0].transform, names[i]);
+                key.gameObject.AddComponent<Button>().targetGraphic = key.gameObject.AddComponent<Image>();
+                key.eventTrigger = key.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                key.inputKeyNum = NoteKeys[i];
+            }
+        });
+        music.judgeEffSkin = ScriptableObject.CreateInstance<DecoSkinAsset>();
+        music.judgeEffSkin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
+        for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
+            music.judgeEffSkin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type, targetObj = Objects(prefabs, true, type.ToString())[0] });
+    }
+
+    // A deco skin asset holding one prefab of the given type, built under the holder.
+    static DecoSkinAsset Skin(Transform prefabs, UIHelper.SkinDetailType type, Action<Transform> build)
+    {
+        GameObject prefab = Objects(prefabs, true, type.ToString())[0];
+        prefab.AddComponent<RectTransform>();
+        build(prefab.transform);
+        var skin = ScriptableObject.CreateInstance<DecoSkinAsset>();
+        skin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin
+        {
+            skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(),
+            skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab> { new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type, targetObj = prefab } }
+        };
+        return skin;
+    }
 }

@@ -714,14 +714,14 @@ public partial class MusicStation : MonoBehaviour
         var data = pUser.GetCrownData(pType);
         if (data != null)
         {
-            SkillList.AddRange(NetTable.GetSKillsInfo(data.skill_ids).Select(x => SkillParam.CreateSkill(x, this)));
+            SkillList.AddRange((NetTable.GetSKillsInfo(data.skill_ids) ?? new SkillParam[0]).Select(x => SkillParam.CreateSkill(x, this)));
         }
         else if (isCrownAutoNote)
         {
             data = GameLib.NetManager.user.GetCrownData(pType);
             if (data != null)
             {
-                SkillList.AddRange(NetTable.GetSKillsInfo(data.skill_ids).Where(x => x.effect_number == 
+                SkillList.AddRange((NetTable.GetSKillsInfo(data.skill_ids) ?? new SkillParam[0]).Where(x => x.effect_number == 
                     CrownHelper.CrownEffect.Auto).Select(x => SkillParam.CreateSkill(x, this)));
             }
         }

@@ -51,6 +51,16 @@ public static partial class Scenes
         preview.noteSkins = NoteSkins();
         preview.attackChaboPreviewBoard = Parts<Story_ChaboPreviewBoard>(preview.transform, "board", 4);
         stage.chaboPreview = preview;
+
+        // The pause panel and the result pages wait inactive until the stage opens them.
+        stage.displayPauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
+        stage.resultSuccessUI = Inactive<Story_Result_Success_UI>(t, "resultSuccessUI");
+        stage.resultFailUI = Inactive<Story_Result_Fail_UI>(t, "resultFailUI");
+    }
+
+    static T Inactive<T>(Transform parent, string name) where T : Component
+    {
+        return Objects(parent, false, name)[0].AddComponent<T>();
     }
 
     // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum.

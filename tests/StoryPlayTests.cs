@@ -46,6 +46,8 @@ public class StoryPlayTests
             {
                 lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
                 UnityEngine.EngineHost.Step(1 / 60f);
+                var m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (frame % 60 == 0 && m != null) Console.WriteLine("DIAG f={0} madi={1} chabo={2}/{3} t={4} playing={5} clip={6} page={7} tempo={8}/{9} ts={10}", frame, m.currentMadi, m.currentCHABO, m.musicInfo == null ? -1 : m.musicInfo.totalChabo, m.musicPlayer == null ? -1 : m.musicPlayer.time, m.musicPlayer != null && m.musicPlayer.isPlaying, m.musicPlayer == null || m.musicPlayer.clip == null ? -1 : m.musicPlayer.clip.length, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, m.prop_TouchTempo != null && m.prop_TouchTempo.gameObject.activeInHierarchy, m.prop_TouchTempo == null ? -1 : m.prop_TouchTempo.speed, Time.timeScale);
             }
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
         }

@@ -56,7 +56,7 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
 
     private int danceIndex;
 
-    private Dictionary<string, int> keypar;
+    private Dictionary<string, int> keypar = new Dictionary<string, int>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void CreateBombEffect(bool pisSkillBomb)

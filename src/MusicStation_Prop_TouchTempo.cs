@@ -32,7 +32,7 @@ public class MusicStation_Prop_TouchTempo : MonoBehaviour
     public EventTrigger eventTrigger;
     private MusicStation musicStation;
     private int skinIndex;
-    private Dictionary<string, int> keypar;
+    private Dictionary<string, int> keypar = new Dictionary<string, int>();
 
 
     private MUSICSTATION_CONTROLL_MODE controlMode;

@@ -117,6 +117,13 @@ public static partial class Scenes
         board.noteProps = new System.Collections.Generic.List<MusicStation_Prop_Note>();
         board.keynoteSrc = Child<MusicStation_Prop_Note>(board.transform, "keynote").gameObject;
         music.standard_NoteBoard = board;
+        // The beat bar: a press on it judges the madi.
+        MusicStation_Prop_TouchTempo tempo = Child<MusicStation_Prop_TouchTempo>(music.transform, "touchTempo");
+        tempo.eventTrigger = tempo.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+        var press = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown };
+        press.callback.AddListener(data => tempo.Touch());
+        tempo.eventTrigger.triggers.Add(press);
+        music.prop_TouchTempo = tempo;
 
         music.noteBgSkin = Skin(prefabs, UIHelper.SkinDetailType.KEYNOTE_BG_MUSICSTATION, bg =>
             Objects(bg, true, "Keynote_Board_BG_normal", "Keynote_Board_BG_fever", "Keynote_Board_BG_show", "Keynote_Board_BG_highlight"));

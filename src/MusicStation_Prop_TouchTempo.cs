@@ -231,6 +231,12 @@ public class MusicStation_Prop_TouchTempo : MonoBehaviour
         musicStation = pMusicStation;
 
         var tmpJudgeBar = judge_beads_on[skinIndex].GetComponent<RectTransform>();
+        // The judge windows were never set (every tap judged MISS). They scale with one beat of
+        // the 580-unit madi sweep below, as the beat-up bar scales its windows with its key width.
+        TEMPO_JUDGE_PERFECT = 145f * 0.045f;
+        TEMPO_JUDGE_GREAT = 145f * 0.175f;
+        TEMPO_JUDGE_COOL = 145f * 0.375f;
+        TEMPO_JUDGE_BAD = 145f * 0.5f;
 
         speed = pSpeed;
         var currentMADI = 0;

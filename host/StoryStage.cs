@@ -55,6 +55,12 @@ public static partial class Scenes
         // The pause panel and the result pages wait inactive until the stage opens them.
         stage.displayPauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
         stage.resultSuccessUI = Inactive<Story_Result_Success_UI>(t, "resultSuccessUI");
+        Transform success = stage.resultSuccessUI.transform;
+        stage.resultSuccessUI.sprBtnRefer = new Sprite[2];   // next stage open, closed
+        stage.resultSuccessUI.resultStar = Parts<Image>(success, "star", 3);
+        stage.resultSuccessUI.txtJudgeResult = Parts<Text>(success, "judge", 6);
+        stage.resultSuccessUI.objBuffIcons = Objects(success, false, "buffExp", "buffDen", "buffSp", "buffGem");
+        foreach (GameObject icon in stage.resultSuccessUI.objBuffIcons) Child<Text>(icon.transform, "value");
         stage.resultFailUI = Inactive<Story_Result_Fail_UI>(t, "resultFailUI");
     }
 

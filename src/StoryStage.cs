@@ -162,7 +162,12 @@ public class StoryStage : StageBase
         ingame_misson_clear
     };
 
-    private Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int> feverPointDic;
+    // Fever points per judge (never filled before: every scored chabo threw here): 3 for PERFECT down to 0 for BAD.
+    private Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int> feverPointDic = new Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int>
+    {
+        { MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, 3 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.GREAT, 2 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.COOL, 1 },
+        { MUSICSTATION_TOUCH_TEMPO_JUDGE.BAD, 0 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS, 0 }
+    };
     private Dictionary<int, int> finishLevelDic;
 
     public GameObject finishShow;

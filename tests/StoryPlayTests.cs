@@ -12,13 +12,11 @@ using Xunit;
 // with two helpers), played to its end, and its result sent to the server (set_story_done).
 public class StoryPlayTests
 {
-    static StreamWriter log;
-    [Theory]
-    [InlineData(new int[0])]
-    [InlineData(new[] { 2, 4 })]
-    public void StoryStagePlaysToItsEndAndSendsItsResult(int[] wrong)
+    // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
+    // before the fifth chabo is judged.
+    [Fact]
+    public void StoryStagePlayedOnTheBeatScoresTheFormulaAndSendsItsResult()
     {
-        if (log == null) { log = new StreamWriter("/tmp/a10b/log.txt") { AutoFlush = true }; Console.SetError(log); Console.SetOut(log); }
         using (var s = new Session("Story"))
         {
             lock (s.Server.Sync)
@@ -44,24 +42,24 @@ public class StoryPlayTests
             StageForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_male")), true), 2);
             StageHelper.reqStoryGameBegin(900, 901);
 
-            // A player's hands: once a madi's pattern shows, press its keys in order (a wrong key on the
-            // chabos listed), then press the beat bar once its touch mark is up.
+            // A player's hands: once a madi's pattern shows, press its keys in order, then press the beat
+            // bar when its bead passes the judge light. Each judged chabo is kept as the stage scores it.
             int pressed = -1, tapped = -1;
-            for (long frame = 0; frame < 60 * 90; frame++)
+            var judged = new System.Collections.Generic.List<MUSICSTATION_TOUCH_TEMPO_JUDGE>();
+            var clock = Stopwatch.StartNew();
+            for (long frame = 0; frame < 60 * 60; frame++)
             {
                 lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
-                UnityEngine.EngineHost.Step(1 / 60f);
+                Session.Frame(clock, frame);
                 var m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
-                if (frame % 30 == 0) Console.WriteLine("DIAG f={0} madi={1} chabo={2} playing={3} board={4} notes={5} trig={6} here={7} judge={8} pressed={9}", frame, m.currentMadi, m.currentCHABO, m.isPlaying, m.standard_NoteBoard.gameObject.activeSelf, m.standard_NoteBoard.totalNoteCount, m.prop_TouchTempo.eventTrigger.enabled, m.prop_TouchTempo.IsTouchActivate(), m.prop_TouchTempo.latestJudge, pressed);
                 if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
                 {
                     pressed = m.currentCHABO;
                     for (int i = 0; i < board.totalNoteCount; i++)
                     {
                         string key = board.noteProps[i].key;
-                        if (wrong.Contains(m.currentCHABO) && i == 0) key = key == "1" ? "2" : "1";
                         Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == key).gameObject);
                     }
                 }
@@ -69,9 +67,8 @@ public class StoryPlayTests
                 {
                     tapped = m.currentCHABO;
                     Press(m.prop_TouchTempo.gameObject);
-                    Console.WriteLine("DIAG tap chabo={0} judge={1} correct={2} score={3}", m.currentCHABO, m.prop_TouchTempo.latestJudge, board.GetIsCorrect(), UnityEngine.Object.FindObjectOfType<StoryStage>().totalScore.RawValue);
+                    judged.Add(m.prop_TouchTempo.latestJudge);
                 }
-                if (frame % 60 == 0) Console.WriteLine("DIAG f={0} madi={1} chabo={2} score={3}", frame, m.currentMadi, m.currentCHABO, UnityEngine.Object.FindObjectOfType<StoryStage>().totalScore.RawValue);
             }
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
         }

@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameLib;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// A story stage played in 03.StoryStage: entered as MainUISenarioBegin enters it (StageHelper.reqStoryGameBegin
+// with two helpers), played to its end, and its result sent to the server (set_story_done).
+public class StoryPlayTests
+{
+    // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
+    // before the fifth chabo is judged.
+    [Fact]
+    public void StoryStagePlayedOnTheBeatScoresTheFormulaAndSendsItsResult()
+    {
+        using (var s = new Session("Story"))
+        {
+            lock (s.Server.Sync)
+                foreach (int seq in new[] { 900, 901 })
+                    ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper" + seq, seq = seq, nick = "Helper" + seq, sex = "m" });
+            HostSettings.Parse(new[] { "--data", Path.Combine(s.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
+                "--server", s.Server.BaseUrl, "--cert", s.Server.CertPath }).Apply();
+            Scenes.RegisterAll();
+            if (UISceneController.Instance == null)
+            {
+                typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+            }
+            UISceneController.Instance.IsCompleteNet = true;
+            Bundles("gametable", "stage");
+            Assert.True(NetTable.Init());
+            if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");
+            GameConfiguration.Instance.SetTutoProgress(s.Me.tutorial);
+
+            DynamicEnvironment.SetSelectSenarioIndex(UIHelper.Scenario.NORMAL, 1, 1);
+            StageForm.EnterTo.myTeam.EnterTo(NetManager.MyAvatar, 0);
+            StageForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_female")), true), 1);
+            StageForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_male")), true), 2);
+            StageHelper.reqStoryGameBegin(900, 901);
+
+            // A player's hands: once a madi's pattern shows, press its keys in order, then press the beat
+            // bar when its bead passes the judge light. Each judged chabo is kept as the stage scores it.
+            int pressed = -1, tapped = -1;
+            var judged = new System.Collections.Generic.List<MUSICSTATION_TOUCH_TEMPO_JUDGE>();
+            var clock = Stopwatch.StartNew();
+            for (long frame = 0; frame < 60 * 60; frame++)
+            {
+                lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
+                Session.Frame(clock, frame);
+                var m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                {
+                    pressed = m.currentCHABO;
+                    for (int i = 0; i < board.totalNoteCount; i++)
+                    {
+                        string key = board.noteProps[i].key;
+                        Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == key).gameObject);
+                    }
+                }
+                if (tapped != m.currentCHABO && pressed == m.currentCHABO && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = m.currentCHABO;
+                    Press(m.prop_TouchTempo.gameObject);
+                    judged.Add(m.prop_TouchTempo.latestJudge);
+                }
+            }
+            lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
+        }
+    }
+
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
+    {
+        RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
+        RectTransform light = parts.First(r => r.name == "Judge_light_musicstation"), bead = parts.First(r => r.name == "Judge_beads_on_0");
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+    }
+
+    static void Press(GameObject target)
+    {
+        UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+    }
+
+    // The shipped bundles as a returning client has them: cached files named in the saved bundle
+    // hashes, loaded by BundleManager.RequestCaching.
+    static void Bundles(params string[] names)
+    {
+        var hashes = new System.Collections.Generic.Dictionary<string, string>();
+        foreach (string name in names)
+        {
+            new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath(name + ".ad"), Path.Combine(Session.Repo, "Resources", "Bundles", name), true, null);
+            hashes[name + ".ad"] = "";
+        }
+        PlayerPrefsSerializer.Serialize("BundleManager", hashes);
+        BundleManager bundles = BundleManager.Instance;
+        typeof(BundleManager).GetMethod("SetHashPreferens", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bundles, null);
+        bool done = false;
+        bundles.StartCoroutine(bundles.RequestCaching(() => done = true));
+        while (!done) UnityEngine.EngineHost.Step(1 / 60f);
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for the game's servers: the decoration shop (backgrounds, nicknames and skins), priced by
+// the data's decoShopList rows (deco_id, parts, revalue, revalue_type, view).
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public static class DecoErr
+    {
+        public const int PRICE_DIFFERENT = 170201, RUBY_LACK = 170202, DEN_LACK = 170204, NOT_FIND = 170205, COUPLE_BG = 170207;
+    }
+
+    public sealed partial class Account
+    {
+        public Dictionary<string, string> deco = new Dictionary<string, string>();  // part letter (n, r, p, k, h, ...) -> worn deco id
+    }
+
+    public sealed partial class Server
+    {
+        /// <summary>UIHelper.PartsCostume letters from n (14) on, in enum order.</summary>
+        static readonly string[] DecoLetters = { "n", "r", "p", "u", "k", "h", "i", "j", "g" };
+
+        static string DecoPart(string v)
+        {
+            int p;
+            return int.TryParse(v, out p) ? (p >= 14 && p < 14 + DecoLetters.Length ? DecoLetters[p - 14] : "") : v ?? "";
+        }
+
+        static Obj Deco(Account a)
+        {
+            Obj deco = Deco();
+            foreach (var x in a.deco) deco[x.Key] = x.Value;
+            return deco;
+        }
+
+        /// <summary>The decorations on sale: the data's rows with a price (no badges or sales run here).</summary>
+        [Tcp]
+        Obj get_deco_product_list(Call c)
+        {
+            return new Obj { ["product_list"] = TableRows("decoShopList").Where(r => N(r, "revalue") > 0)
+                .Select(r => new Obj { ["deco_id"] = S(r, "deco_id"), ["badge"] = "x", ["sale"] = 0 }).ToList() };
+        }
+
+        [Tcp] Obj get_deco_special(Call c) { return new Obj { ["nice_ranks"] = new string[0] }; }
+        [Tcp] Obj get_deco_score_my_rank(Call c) { return new Obj { ["score_rank"] = new Obj { ["h"] = 0, ["n"] = 0, ["e"] = 0, ["couple_m"] = "", ["couple_r"] = 0 } }; }
+
+        /// <summary>Buys and wears a decoration: the row's part must be the one sent, a couple background
+        /// needs a couple, the price sent must be the row's (none for the one already worn), and the
+        /// balance must cover it.</summary>
+        [Tcp]
+        Obj set_deco_change(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("deco_id"), part = DecoPart(c.Str("parts"));
+            JsonData row = TableRows("decoShopList").FirstOrDefault(r => S(r, "deco_id") == id);
+            if (row == null || DecoPart(S(row, "parts")) != part) throw new Fail(DecoErr.NOT_FIND);
+            if (part == "p" && a.couple_seq <= 0) throw new Fail(DecoErr.COUPLE_BG);
+            string worn;
+            int price = a.deco.TryGetValue(part, out worn) && worn == id ? 0 : N(row, "revalue");
+            bool den = S(row, "revalue_type") == "dn";
+            if (c.Int("price_r") != (den ? 0 : price) || c.Int("price_d") != (den ? price : 0)) throw new Fail(DecoErr.PRICE_DIFFERENT);
+            string key = den ? "dn" : "rb";
+            if (Money(a, key) < price) throw new Fail(den ? DecoErr.DEN_LACK : DecoErr.RUBY_LACK);
+            a.money[key] = Money(a, key) - price;
+            a.deco[part] = id;
+            return new Obj { ["deco"] = Deco(a) };
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameLib;
+using Xunit;
+
+// Decoration shop (get_deco_product_list, set_deco_change) through NetManager.ReqDecoProductList and
+// ReqSetDecoBuy, priced by the data's decoShopList.
+public class DecoTests
+{
+    static int Buy(DecoShopParam row, int rb, int dn, string owns = "")
+    {
+        return Session.Call(cb => NetManager.ReqSetDecoBuy(rb, dn, row, owns, 0, (e, deco) => { if (e == NetManager.ErrorCode.SUCCESS) NetManager.SetUpdateDeco(deco); cb((int)e); }));
+    }
+
+    [Fact]
+    public void BuyingADecorationTakesTheRowPriceAndWearsIt()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
+        {
+            List<NetData.DecoItemProduct> list = null;
+            Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { list = l; cb(0); }));
+            Assert.Equal(new[] { "ni0001", "sb0001" }, list.Select(p => p.deco_id));
+            DecoShopParam nick = NetTable.decoShopList.First(r => r.deco_id == "ni0001"), skin = NetTable.decoShopList.First(r => r.deco_id == "sb0001");
+            lock (s.Server.Sync) { s.Me.money["rb"] = 350; s.Me.money["dn"] = 100; }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_DIFFERENT_2, Buy(nick, 100, 0));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PURCHASE_DEN_LACK, Buy(skin, 0, 5000));
+            Assert.Equal(0, Buy(nick, 300, 0));
+            Assert.Equal("ni0001", NetManager.user.deco.n);
+            Assert.Equal(50, NetManager.monetary.rb);
+            Assert.Equal(0, Buy(nick, 0, 0));                 // worn already: no charge
+            lock (s.Server.Sync) { Assert.Equal("ni0001", s.Me.deco["n"]); Assert.Equal(50, s.Me.money["rb"]); Assert.Equal(100, s.Me.money["dn"]); }
+        }
+    }
+}

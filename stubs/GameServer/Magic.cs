@@ -1,0 +1,54 @@
+// Stand-in for the game's servers: the magic card draw (set_magic_gacha_exec). The running draws and
+// their unit prices are the data's magicGachaList rows (type, unit_price, fr_dt, to_dt); the cards
+// are drawn from the magicCardObtainList rows of that type for the receiver's gender.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public sealed partial class Server
+    {
+        const int MagicCnt = 12301, MagicExpired = 12302, MagicRuby = 12303;
+        readonly Random magicRnd = new Random();
+
+        /// <summary>The draws for the hot-time status, by type (1, 2, ...), as NetData.MagicGacha.</summary>
+        List<Obj> MagicGachas()
+        {
+            return TableRows("magicGachaList").OrderBy(r => N(r, "type"))
+                .Select(r => new Obj { ["fr_dt"] = S(r, "fr_dt"), ["to_dt"] = S(r, "to_dt"), ["unit_price"] = N(r, "unit_price") }).ToList();
+        }
+
+        /// <summary>Draws 1 card for a single draw and 6 for a pack (UIHelper.GetMagicCardPickCnt), for
+        /// cnt x the unit price in rubies, while the draw runs; a friend_seq above 0 receives them.</summary>
+        [Tcp]
+        Obj set_magic_gacha_exec(Call c)
+        {
+            Account a = c.Acc, to = a;
+            int type = c.Int("type"), cnt = c.Int("cnt");
+            if (c.Long("friend_seq") > 0) to = FindBySeq(c.Long("friend_seq")) ?? throw new Fail(Err.ACCOUNT_MISSING);
+            if (cnt != 1 && cnt != 10) throw new Fail(MagicCnt);
+            JsonData row = TableRows("magicGachaList").FirstOrDefault(r => N(r, "type") == type);
+            DateTime fr, until;
+            if (row == null || !DateTime.TryParse(S(row, "fr_dt"), CultureInfo.InvariantCulture, DateTimeStyles.None, out fr)
+                || !DateTime.TryParse(S(row, "to_dt"), CultureInfo.InvariantCulture, DateTimeStyles.None, out until) || Now < fr || Now > until)
+                throw new Fail(MagicExpired);
+            List<string> pool = TableRows("magicCardObtainList").Where(r => N(r, "type") == type && S(CostumeRow(S(r, "id")), "gender") == to.sex)
+                .Select(r => S(r, "id")).ToList();
+            if (pool.Count == 0) throw new Fail(MagicExpired);
+            int price = cnt * N(row, "unit_price");
+            if (Money(a, "rb") < price) throw new Fail(MagicRuby);
+            a.money["rb"] = Money(a, "rb") - price;
+            var got = new List<Obj>();
+            for (int i = 0; i < (cnt == 1 ? 1 : 6); i++)
+            {
+                string id = pool[magicRnd.Next(pool.Count)];
+                to.costumes[id] = Infinity;
+                got.Add(new Obj { ["type"] = "costume", ["id"] = id, ["qty_days"] = 0 });
+            }
+            return new Obj { ["obtain_list"] = got };
+        }
+    }
+}

@@ -9,9 +9,19 @@ public static partial class Scenes
     private static void ChatParts(ChatRefer chat)
     {
         chat.baseLog = Child<ChatLogBase>(chat.transform, "baseLog");
+        chat.baseLog.logTextMesh = LogMesh(chat.baseLog, "logText");
+        chat.baseLog.emotTextMesh = LogMesh(chat.baseLog, "emotText");
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
+    }
+
+    // A chat log text mesh: its renderer draws the font's material and the emoticon material.
+    private static TextMesh LogMesh(ChatLogBase log, string name)
+    {
+        TextMesh mesh = Child<TextMesh>(log.transform, name);
+        mesh.gameObject.AddComponent<MeshRenderer>().materials = Materials(2);
+        return mesh;
     }
 }
 

@@ -291,8 +291,10 @@ public class TournamentTests
             pb.Until(() => pb.Got.Contains("sRoomInfo"));
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal("7", pb.Room.tournId);
-            pb.Call("Net_PVP_PlayEnd", new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
-                (byte)2, host.seq, 100, b.seq, 900, (byte)0, (short)0 }, new[] { pb.server });
+            var end = new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, host.seq, 100, b.seq, 900, (byte)0, (short)0 };
+            pb.Call("Net_PVP_PlayEnd", end, new[] { pb.server });
+            ph.Call("Net_PVP_PlayEnd", end, new[] { ph.server });
             pb.Until(() => { lock (s.Server.Sync) return t.Entry(b.seq).wins == 1; });
             lock (s.Server.Sync)
             {

@@ -3,6 +3,7 @@
 // Slots are 1..6 on the wire; an empty slot's user is -1.
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 
 namespace GameServer
 {
@@ -17,12 +18,23 @@ namespace GameServer
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
-        public readonly Dictionary<byte, byte[]> Data = new Dictionary<byte, byte[]>();   // Net_PVP_Set_Data slots
-        public readonly HashSet<Peer> Loaded = new HashSet<Peer>();
+        public readonly Dictionary<byte, string> Data = new Dictionary<byte, string>();   // Net_PVP_Set_Data slots
+        public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
+        public readonly Dictionary<long, StageEnd> Ends = new Dictionary<long, StageEnd>();  // Net_PVP_PlayEnd by player
+        public readonly Dictionary<long, object[]> Results = new Dictionary<long, object[]>();  // the answers sent
+        public System.DateTime FirstEnd;
 
         public IEnumerable<Peer> Members { get { return Slots.Where(p => p != null); } }
         public int SlotOf(Peer p) { return System.Array.IndexOf(Slots, p) + 1; }
         public int FreeSlot() { for (int i = 0; i < Size; i++) if (Slots[i] == null && State[i] != 8) return i + 1; return 0; }
+    }
+
+    /// <summary>One player's end of a stage: its seven judge counts, everyone's scores as it saw them, its chance level.</summary>
+    public sealed class StageEnd
+    {
+        public short[] Counts;
+        public readonly Dictionary<long, int> Scores = new Dictionary<long, int>();
+        public byte Chance;
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
@@ -101,7 +113,6 @@ namespace GameServer
             r.Slots[slot - 1] = null;
             r.State[slot - 1] = 0;
             r.Team[slot - 1] = 0;
-            r.Loaded.Remove(p);
             if (!r.Members.Any()) { Rooms.Remove(r.Seq); return; }
             if (slot == r.Master)
             {
@@ -274,7 +285,7 @@ namespace GameServer
             bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
             if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
             r.Music = music; r.Stage = stage; r.Playing = true;
-            r.Data.Clear(); r.Loaded.Clear();
+            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear();
             ToRoom(r, m.Peer.Acc.seq, cmd, new object[] { (byte)1, music, stage }.Concat(keys).ToArray());
         }
 
@@ -300,6 +311,128 @@ namespace GameServer
         {
             Room r = RoomOf(m.Peer);
             if (r != null) ToRoom(r, m.Peer.Acc.seq, m.Cmd, args);
+        }
+
+        // ---- the stage (PVPCombineStage), relayed by room -----------------------------------------
+
+        /// <summary>Net_PVP_Set_Data(slot, text): kept in the room (slot 1: the master's note seed; the
+        /// observer's player info and time slots).</summary>
+        [Udp]
+        void Net_PVP_Set_Data(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            byte slot = m.U8();
+            if (r != null) r.Data[slot] = m.Str();
+        }
+
+        /// <summary>Net_PVP_Get_Data(slot) → Net_PVP_Get_Data(text; empty while unset).</summary>
+        [Udp]
+        void Net_PVP_Get_Data(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            string data;
+            if (r != null) Send(m.Peer, 0, m.Cmd, r.Data.TryGetValue(m.U8(), out data) ? data : "");
+        }
+
+        /// <summary>Net_EnterPlayer(state, rank points), resent each second while loading → Net_EnterPlayer
+        /// to the room: n × (seq, address, port, state), loading complete (all seated have reported),
+        /// the n who left while loading and their seqs, three reserved bytes (MultiStage_NetHandler.Net_EnterPlayer).</summary>
+        [Udp]
+        void Net_EnterPlayer(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            if (r == null) return;
+            r.Entered[m.Peer.Acc.seq] = m.U8();
+            var members = r.Members.ToList();
+            var a = new List<object> { (byte)members.Count };
+            foreach (Peer p in members)
+            {
+                byte st;
+                r.Entered.TryGetValue(p.Acc.seq, out st);
+                a.AddRange(new object[] { p.Acc.seq, p.EndPoint.Address.ToString(), p.EndPoint.Port, st });
+            }
+            var gone = members.Where(p => r.Entered.TryGetValue(p.Acc.seq, out byte st) && st == 3).Select(p => (object)p.Acc.seq).ToList();
+            a.Add((byte)(members.All(p => r.Entered.ContainsKey(p.Acc.seq)) ? 1 : 0));
+            a.Add((byte)gone.Count);
+            a.AddRange(gone);
+            a.AddRange(new object[] { (byte)0, (byte)0, (byte)0 });
+            ToRoom(r, 0, m.Cmd, a.ToArray());
+        }
+
+        /// <summary>The begin signals and the judgements of each mode go as they are to the whole room
+        /// (the sender's own echo refreshes its address on the stage).</summary>
+        void Relay(UdpMsg m) { Relay(m, m.Bytes(int.MaxValue)); }
+        [Udp] void Net_PVPSTAGES_BEGIN(UdpMsg m) { Relay(m); }
+        [Udp] void Net_PVPSTAGES_PlayScore(UdpMsg m) { Relay(m); }
+        [Udp] void Net_BATTLEPARTY_BEGIN(UdpMsg m) { Relay(m); }
+        [Udp] void Net_BATTLE_PlayScore(UdpMsg m) { Relay(m); }
+        [Udp] void Net_CLUB_BEGIN(UdpMsg m) { Relay(m); }
+        [Udp] void Net_CLUB_DASH_LADY(UdpMsg m) { Relay(m); }
+        [Udp] void Net_CLUB_SCORE(UdpMsg m) { Relay(m); }
+        [Udp] void Net_WEDDING_BEGIN(UdpMsg m) { Relay(m); }
+        [Udp] void Net_WEDDING_PlayScore(UdpMsg m) { Relay(m); }
+
+        /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
+        /// chance level, chance count), resent by each player every 0.5 s (PVPStages_NetHandler.SetGameResult).
+        /// Once every player still in has sent it (or 5 s after the first), each gets its result
+        /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, everyone's
+        /// score (each player's own report first) and judge counts; the room opens again. A tournament
+        /// room's match is then scored by rank.</summary>
+        [Udp]
+        void Net_PVP_PlayEnd(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            long me = m.Peer.Acc.seq;
+            object[] sent;
+            if (r == null) return;
+            if (r.Results.TryGetValue(me, out sent)) { Send(m.Peer, 0, m.Cmd, sent); return; }
+            var end = new StageEnd { Counts = Enumerable.Range(0, 7).Select(i => m.I16()).ToArray() };
+            for (int n = m.U8(); n > 0; n--) end.Scores[m.I64()] = m.I32();
+            end.Chance = m.U8();
+            if (r.Ends.Count == 0) r.FirstEnd = Now;
+            r.Ends[me] = end;
+            var players = r.Members.Where(p => !r.Entered.TryGetValue(p.Acc.seq, out byte st) || st != 3).ToList();
+            if (players.Any(p => !r.Ends.ContainsKey(p.Acc.seq)) && (Now - r.FirstEnd).TotalSeconds < 5) return;
+
+            System.Func<long, int> score = s => r.Ends.ContainsKey(s) && r.Ends[s].Scores.ContainsKey(s) ? r.Ends[s].Scores[s]
+                : r.Ends.Values.Select(e => e.Scores.TryGetValue(s, out int v) ? v : 0).DefaultIfEmpty(0).Max();
+            List<long> ranking = r.Ends.Values.SelectMany(e => e.Scores.Keys).Distinct().OrderByDescending(score).ToList();
+            var users = new List<object> { (byte)ranking.Count };
+            foreach (long s in ranking)
+            {
+                StageEnd e;
+                r.Ends.TryGetValue(s, out e);
+                users.AddRange(new object[] { s, score(s) });
+                users.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
+                users.Add(e == null ? (byte)0 : e.Chance);
+            }
+            foreach (Peer p in players)
+            {
+                Account a = p.Acc;
+                JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(a.seq) + 1);
+                int den = I(row, "den"), exp = I(row, "exp");
+                var before = new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
+                GainExp(a, exp);
+                Grant(a, "money", "dn", den);
+                var res = new List<object> { den, 0, exp, 0 };
+                res.AddRange(before);
+                res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 });
+                res.AddRange(users);
+                res.AddRange(new object[] { (short)0, (short)0, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp, cp, pet, dj box, kiss, sync perfect
+                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)0));                       // bonus cp, five buffs, bonus bp
+                res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
+                r.Results[a.seq] = res.ToArray();
+                Send(p, 0, m.Cmd, r.Results[a.seq]);
+            }
+            SaveState();
+            r.Playing = r.Prevent = false;
+            for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;
+            TournRoom t = TournRooms.FirstOrDefault(x => x.Room == r);
+            if (t != null && t.playing)
+            {
+                TournRooms.Remove(t);
+                TournamentMatch(t.tourn, ranking.Where(s => t.slots.Contains(s)).Concat(t.Players.Where(s => !ranking.Contains(s))).ToList());
+            }
         }
 
         /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>

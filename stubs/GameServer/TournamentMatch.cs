@@ -106,21 +106,6 @@ namespace GameServer
             }
         }
 
-        /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
-        /// chance level, chance count), sent by each player at the end (PVPStages_NetHandler.SetGameResult):
-        /// the first result of a playing tournament room ranks its players by score and closes the room.</summary>
-        [Udp]
-        void Net_PVP_PlayEnd(UdpMsg m)
-        {
-            for (int i = 0; i < 7; i++) m.I16();
-            var scores = new Dictionary<long, int>();
-            for (int n = m.U8(); n > 0; n--) scores[m.I64()] = m.I32();
-            TournRoom r = TournRoomOf(m.Peer.Acc.seq);
-            if (r == null || !r.playing) return;
-            TournRooms.Remove(r);
-            TournamentMatch(r.tourn, r.Players.OrderByDescending(s => scores.TryGetValue(s, out int v) ? v : -1).ToList());
-        }
-
         IEnumerable<Peer> RoomPeers(TournRoom room) { return LivePeers.Where(p => room.slots.Contains(p.Acc.seq)).ToList(); }
 
         /// <summary>The room snapshot in the order PVPLobby_NetHandler.ConvertDataRoom reads it.</summary>

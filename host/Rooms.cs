@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -27,10 +28,33 @@ public static partial class Scenes
 
 public static partial class Scenes
 {
+    // The room-making pop-up: six category toggles, a toggle per observer mode with its highlight, the
+    // five discs of the mode carousel and a disc sprite per mode (UIHelper.PvpMode 0..11).
+    private static void RegisterRooms()
+    {
+        EngineHost.RegisterPrefab("UI/Pop/PopPvpRoomSpwanOption", root =>
+        {
+            var pop = root.AddComponent<PopPvpRoomSpwanOption>();
+            pop.btnCateGroups = Row<Toggle>(pop, Numbered("tgCate", 6));
+            foreach (Toggle t in pop.btnCateGroups) { t.image = t.gameObject.AddComponent<Image>(); Child<Text>(t.transform, "Text"); }
+            string[] observers = Names<PVPLobby_NetHandler.PVPDataRoom.ObserverMode>("tg");
+            pop.tgObservers = Row<Toggle>(pop, observers);
+            foreach (Toggle t in pop.tgObservers) t.image = t.gameObject.AddComponent<Image>();
+            pop.objObserverHls = Objects(pop.transform, false, observers);
+            pop.showModeList = new System.Collections.Generic.List<Image>(Images(pop.transform, "disc", 5));
+            pop.referSprDisc = new Sprite[12];
+            pop.referSprBtn = new Sprite[4];    // normal, disabled, category on, freshman
+            pop.referSprBG = new Sprite[10];
+        });
+    }
+
     // The game room's status panel with its observer list (in its scroll view): the list's grid lays
     // out one column and one row per item (inspector values the blank grid would leave at zero).
     private static void RoomParts(PVPRoom room)
     {
+        // The scene's main camera (the room's notices are placed by its rect).
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
         room.backable = true;   // the back key returns to the lobby page the room sets as its previous one
         room.Status_UI = Child<PVPRoom_Status_UI>(room.transform, "Status_UI");
         ScrollGrid grid = Child<ScrollGrid>(Child<ScrollRectFlip>(room.Status_UI.transform, "observerScroll").transform, "observerGrid");

@@ -26,6 +26,7 @@ public static partial class Scenes
         RegisterFamily();
         RegisterRewardPopup();
         RegisterTournaments();
+        RegisterRooms();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);

@@ -86,11 +86,11 @@ public class PopPvpRoomSpwanOption : UIBasePopup
     /// Available modes in carousel order. Key is the disc resource index, which is used as the mode
     /// value. InitDisc skips entries the user cannot access.
     /// </summary>
-    private List< KeyValuePair<int, Sprite> >       modeList;
+    private List< KeyValuePair<int, Sprite> >       modeList = new List<KeyValuePair<int, Sprite>>();
     /// <summary>
     /// Parallel to showModeList: for each visible slot, the index into modeList that it shows.
     /// </summary>
-    private List<int>                               modeSprIdxList;
+    private List<int>                               modeSprIdxList = new List<int>();
 
     [SerializeField]
     private int optionCateIndex = 0;

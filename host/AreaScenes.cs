@@ -141,6 +141,7 @@ public static partial class Scenes
                 EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
+            if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
         });
         return Resources.Load<GameObject>(path);
     }

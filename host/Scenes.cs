@@ -78,6 +78,7 @@ public static partial class Scenes
         animator.ani = animator.gameObject.AddComponent<Animation>();
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
+        canvas.gradationNickName = Child<Gradation>(canvas.transform, "nickName");
         canvas.imgCrown = Images(Child<RectTransform>(canvas.transform, "crowns"), "crown", Enum.GetValues(typeof(CrownHelper.CrownType)).Length);
         AvatarController controller = root.AddComponent<AvatarController>();
         controller.avatarAnimator = animator;

@@ -18,6 +18,7 @@ public partial class PVPRoom : BaseRoom
 			{
 				UISceneController.Instance.UDPLoader(false);
 				base.StartCoroutine(this.OnSendIntervalSync());
+				base.StartCoroutine(this.BeginGameSync());
 				break;
 			}
 			// About 9 seconds of accumulated frame time without ALREADY_PLAY or a member change

@@ -91,6 +91,7 @@ public static partial class Scenes
         var props = Root<PropsManager>("PropsManager", null);
         cam.gameObject.SetActive(false);
         props.gameObject.SetActive(false);
+        StagePositions();
         Root<PVPStage_Combine>("PVPStage_Combine", combine =>
         {
             combine.stageMainCam = cam;
@@ -111,7 +112,7 @@ public static partial class Scenes
             case STAGE_MODE.VERSUS_TEAM:
             case STAGE_MODE.COUPLE:
             case STAGE_MODE.BEATUP:
-                return StagePrefab<PVPStages>();
+                return StagePrefab<PVPStages>(typeof(PVPStagesAvatarMgr), typeof(PVPStagesUI));
             case STAGE_MODE.CLUB:
                 return StagePrefab<ClubStage>(typeof(ClubInit), typeof(ClubUI), typeof(ClubAvatarMgr), typeof(ClubScoreCalculater));
             case STAGE_MODE.BATTLE_PARTY:
@@ -134,7 +135,9 @@ public static partial class Scenes
         EngineHost.RegisterPrefab(path, root =>
         {
             T comp = root.AddComponent<T>();
+            if (comp is MusicStation) MusicStationParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
+            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI) SlotArrays(helper);   // per-seat parts
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
@@ -142,6 +145,7 @@ public static partial class Scenes
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
+            if (comp is PVPStages) ((PVPStages)(object)comp).sfxClips = new AudioClip[Enum.GetValues(typeof(PVPStages.STAGE_SFX)).Length];
         });
         return Resources.Load<GameObject>(path);
     }

@@ -48,6 +48,18 @@ public static partial class Scenes
         });
     }
 
+    // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
+    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups.
+    private static void StagePositions()
+    {
+        for (int count = 1; count <= 6; count++)
+            for (int n = 1; n <= 6; n++)
+            {
+                if (n <= count) new GameObject("position 0_" + count + "_" + n);
+                new GameObject("position 1_" + count + "_" + n);
+            }
+    }
+
     // The game room's status panel with its observer list (in its scroll view): the list's grid lays
     // out one column and one row per item (inspector values the blank grid would leave at zero).
     private static void RoomParts(PVPRoom room)

@@ -20,7 +20,7 @@ using Page = UISceneController.Page;
 [TestCaseOrderer("RoomTests+ByName", "Rooms.Tests")]
 public class RoomTests : IClassFixture<RoomTests.Hall>
 {
-    /// <summary>The tests share one hall, so they run in name order: starting a game, which leaves for the stage, comes last.</summary>
+    /// <summary>The tests share one hall, so they run in name order: starting and playing a game, which leaves for the stage, comes last.</summary>
     public sealed class ByName : Xunit.Sdk.ITestCaseOrderer
     {
         public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : Xunit.Abstractions.ITestCase
@@ -154,6 +154,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 if (a is string) { byte[] t = Encoding.UTF8.GetBytes((string)a); w.WriteByte((byte)t.Length); put(t); }
                 else if (a is byte) w.WriteByte((byte)a);
                 else if (a is int) put(BitConverter.GetBytes((int)a));
+                else if (a is short) put(BitConverter.GetBytes((short)a));
+                else if (a is long) put(BitConverter.GetBytes((long)a));
             }
             byte[] payload = w.ToArray(), gram;
             using (var sha = SHA1.Create()) gram = sha.ComputeHash(payload).Concat(payload).ToArray();
@@ -177,12 +179,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         public void Dispose() { udp.Close(); }
     }
 
-    static void Run(Func<bool> until)
+    static void Run(Func<bool> until, int seconds = 20)
     {
         var clock = Stopwatch.StartNew();
         while (!until())
         {
-            if (clock.Elapsed > TimeSpan.FromSeconds(20)) throw new TimeoutException("stalled at udp " + NetUDPController.Instance.currentState + " main=" + NetUDPController.Instance.isMainEnabled + " page=" + UISceneController.Instance.CurPage + "; screen:\n" + Commands.Screen());
+            if (clock.Elapsed > TimeSpan.FromSeconds(seconds)) throw new TimeoutException("stalled at stage " + UnityEngine.Object.FindObjectOfType<PVPStages>()?.currentState + " udp " + NetUDPController.Instance.currentState + " main=" + NetUDPController.Instance.isMainEnabled + " page=" + UISceneController.Instance.CurPage + "; screen:\n" + Commands.Screen());
             EngineHost.Step(1f / 60f);
             System.Threading.Thread.Sleep(5);
         }
@@ -272,7 +274,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
-    public void ReadyChatAndStartTheGame()
+    public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())
         {
@@ -294,11 +296,29 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
             other.Send("qReady", (byte)2);
             Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
-            h.Net.RequestGameBegin("music1", "stage1");
+            h.Net.RequestGameBegin("1", "1");
             Assert.Equal(1, other.Recv("bPlay")[0]);
             Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo != null);
             Assert.True(r.Playing);
-            Assert.Equal("music1", r.Music);
+            Assert.Equal("1", r.Music);
+
+            // The stage: Mina (master) leaves the note seed in slot 1, both report in, the song
+            // plays, each sends its end result; the server ranks them and pays the rank's row.
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; });
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 60);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, 0, other.Acc.seq, 5000, (byte)0, (short)0);
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
+            Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 200);    // second place: pvpRewardList rank 2
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 200, h.S.Me.money["dn"]);
+                Assert.False(r.Playing);
+            }
         }
     }
 }

@@ -19,7 +19,7 @@ namespace GameLib
 				return avatarController != null ? avatarController.avatarBase != null ? avatarController.avatarBase.GetNickname() : string.Empty : Nick;
 			}
 		}
-		public ShieldInt score;
+		public ShieldInt score = new ShieldInt();
 		public int xPerfect;
 		public int Perfect;
 		public int Great;

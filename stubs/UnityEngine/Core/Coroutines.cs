@@ -178,6 +178,8 @@ namespace UnityEngine
                     }
                     if (y is AsyncOperation) { c.m_Wait = Wait.Async; c.m_WaitObj = y; break; }
                     var nested = y as IEnumerator;
+                    // A custom yield instruction is first asked the next frame, as the engine does.
+                    if (y is CustomYieldInstruction && !c.m_Stack.Contains(nested)) { c.m_Stack.Add(nested); c.m_Wait = Wait.Frame; break; }
                     if (nested != null && !c.m_Stack.Contains(nested)) { c.m_Stack.Add(nested); continue; }
                     c.m_Wait = Wait.Frame;
                     break;

@@ -274,6 +274,30 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void MasterConfiguresTheRoomAndTheReadyWaitAgain()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Config");
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+
+            // The master picks the 101-120 bpm band and a password: the room and both members follow.
+            h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Renamed", 1, "77", 1, 1, 0, 0, "", "RND_3", 3, 3, 0, 0, 0);
+            Assert.Contains("RND_3", Encoding.UTF8.GetString(other.Recv("bConfigRoom")));
+            Run(() => h.Room.Status_UI.GetRoomInfo().music == "RND_3" && h.Room.Status_UI.GetRoomInfo().topic == "Renamed");
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
+            }
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())

@@ -239,6 +239,39 @@ namespace GameServer
             ToRoom(r, m.Peer.Acc.seq, "bTeam", (byte)slot, team);
         }
 
+        /// <summary>qConfigRoom(mode, category, title, password lock, password, bg, text colour, observer mode,
+        /// quiet, stage, music, bpm, phase, team mode, crew group, crew) by the master → bConfigRoom to the
+        /// room, in the order PVPUINetController.OnReciveUpdateConfigRoom takes it (success 0, mode, category,
+        /// title, 0 when shut, bg, text colour, observer mode, quiet, stage, music, phase, team mode, six
+        /// teams, password lock, crew group, crew); the ready players wait again.</summary>
+        [Udp]
+        void qConfigRoom(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            byte mode = m.U8(), cate = m.U8();
+            string title = m.Str();
+            bool locked = m.U8() == 1;
+            string pass = m.Str();
+            byte bg = m.U8(), txt = m.U8(), observer = m.U8(), quiet = m.U8();
+            string stage = m.Str(), music = m.Str();
+            m.U8();
+            byte phase = m.U8();
+            m.U8();
+            byte crewGroup = m.U8(), crew = m.U8();
+            if (r == null || r.SlotOf(m.Peer) != r.Master) return;
+            r.Mode = mode; r.Cate = cate; r.Title = title; r.Pass = locked ? pass : "";
+            r.Bg = bg; r.Txt = txt; r.Observer = observer; r.Quiet = quiet; r.Stage = stage; r.Music = music; r.Phase = phase;
+            for (int i = 0; i < Room.Size; i++)
+            {
+                if (r.State[i] == 2) r.State[i] = 1;
+                if (r.Slots[i] != null) r.Team[i] = (byte)(TeamMode(mode) == 1 ? (i % 2 == 0 ? 1 : 2) : 0);
+            }
+            var a = new List<object> { (byte)0, mode, cate, title, (byte)(r.Prevent ? 0 : 1), bg, txt, observer, quiet, stage, music, phase, TeamMode(mode) };
+            a.AddRange(r.Team.Select(t => (object)t));
+            a.AddRange(new object[] { (byte)(locked ? 1 : 0), crewGroup, crew });
+            ToRoom(r, m.Peer.Acc.seq, "bConfigRoom", a.ToArray());
+        }
+
         /// <summary>qLockSlot(slot, toggle) by the master → bLockSLot(slot, 0 opened / 1 locked / 2 unchanged: taken).</summary>
         [Udp]
         void qLockSlot(UdpMsg m)

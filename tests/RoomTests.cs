@@ -282,6 +282,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameServer.Room r = MyRoom();
             other.Send("qJoinRoom", r.Seq, "");
             other.Recv("sJoinRoom");
+            Assert.Equal(0, other.Recv("sBtInfo")[0]);     // the crew info the settings page copies
             other.Send("qReady", (byte)2);
             Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
 

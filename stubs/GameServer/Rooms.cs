@@ -13,7 +13,7 @@ namespace GameServer
     {
         public const int Size = 6;
         public int Seq;
-        public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Master = 1;
+        public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Master = 1, CrewGroup, Crew;
         public string Title = "", Pass = "", Music = "", Stage = "";
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
@@ -98,6 +98,7 @@ namespace GameServer
             int slot = r.FreeSlot();
             Seat(r, p, slot);
             Send(p, 0, "sJoinRoom", RoomData(r, RoomResult.Clear));
+            BtInfo(p, r);
             foreach (Peer o in r.Members.Where(o => o != p).ToList())
                 Send(o, p.Acc.seq, "bEnter", (byte)slot, r.Team[slot - 1]);
         }
@@ -183,6 +184,7 @@ namespace GameServer
             Rooms[r.Seq] = r;
             Seat(r, m.Peer, 1);
             Send(m.Peer, 0, "sJoinRoom", RoomData(r, RoomResult.Clear));
+            BtInfo(m.Peer, r);
         }
 
         /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password: the result only).</summary>
@@ -206,6 +208,17 @@ namespace GameServer
         }
 
         // ---- in the room -----------------------------------------------------------------------
+
+        /// <summary>sBtInfo(result 0, crew group, crew, clear count): the room's battle-party crew, sent on
+        /// entering and on qBtInfo (the room keeps it for its settings page).</summary>
+        void BtInfo(Peer p, Room r) { Send(p, 0, "sBtInfo", (byte)0, r.CrewGroup, r.Crew, 0); }
+
+        [Udp]
+        void qBtInfo(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            if (r != null) BtInfo(m.Peer, r);
+        }
 
         [Udp]
         void qRoomInfo(UdpMsg m)
@@ -261,6 +274,7 @@ namespace GameServer
             if (r == null || r.SlotOf(m.Peer) != r.Master) return;
             r.Mode = mode; r.Cate = cate; r.Title = title; r.Pass = locked ? pass : "";
             r.Bg = bg; r.Txt = txt; r.Observer = observer; r.Quiet = quiet; r.Stage = stage; r.Music = music; r.Phase = phase;
+            r.CrewGroup = crewGroup; r.Crew = crew;
             for (int i = 0; i < Room.Size; i++)
             {
                 if (r.State[i] == 2) r.State[i] = 1;

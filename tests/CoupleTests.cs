@@ -80,22 +80,107 @@ public class CoupleTests
         }
     }
 
+    static Account Couple(Session s, string nick = "Other")
+    {
+        Account other = s.SignUp(nick, "m");
+        lock (s.Server.Sync) { other.couple_seq = s.Me.seq; s.Me.couple_seq = other.seq; }
+        return other;
+    }
+
     [Fact]
-    public void KissOncePerDayAndMotto()
+    public void KissDaysMarryAndRaiseTheGrade()
     {
         using (var s = new Session("Mina"))
         {
-            Account other = s.SignUp("Other", "m");
-            lock (s.Server.Sync) { other.couple_seq = s.Me.seq; s.Me.couple_seq = other.seq; }
+            Account other = Couple(s);
+            lock (s.Server.Sync) other.kisspt = s.Me.kisspt = 4;
             Session.Ok(cb => NetManager.CoupleSendKiss(e => cb((int)e)));
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_ALEADY_KISS, (NetManager.ErrorCode)Session.Call(cb => NetManager.CoupleSendKiss(e => cb((int)e))));
             Session.Ok(cb => NetManager.UpdateMentCouple("Together", e => cb((int)e)));
             FriendTests.As(s.Me);
             List<NetData.CoupleInQuery> info = null;
             Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));
-            Assert.Equal(1, info[0].kisspt);
+            Assert.Equal(4, info[0].kisspt);
             Assert.True(info[0].IsRecivedKiss);
             Assert.Equal("Together", info[0].couple_ment);
+            // The fifth kiss day marries the couple; married kiss days earn min(kisspt + 1, 5) + grade - 1 points
+            // and cg02's 20 points raise the grade to 3.
+            Session.Ok(cb => NetManager.CoupleSendKiss(e => cb((int)e)));
+            lock (s.Server.Sync) { Assert.Equal(2, other.couple_lvl); other.couple_exp = s.Me.couple_exp = 14; other.kiss_at = s.Me.kiss_at = DateTime.Now.AddDays(-1); other.kiss_at = DateTime.Now; }
+            Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal(14, info[0].couple_exp);
+            Session.Ok(cb => NetManager.CoupleSendKiss(e => cb((int)e)));
+            Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal(3, info[0].couple_lvl);
+            Assert.Equal(20, info[0].couple_exp);
+            lock (s.Server.Sync) Assert.Equal(3, other.couple_lvl);
+        }
+    }
+
+    [Fact]
+    public void MaterialsSellToTheBankBook()
+    {
+        using (var s = new Session("Mina"))
+        {
+            s.SignUp("Single", "m");
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_NOT_2, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqCoupleStorageList("a", 1, (e, l) => cb((int)e))));
+            Account other = Couple(s);
+            lock (s.Server.Sync) s.Server.Grant(s.Me, "ringmt", "mt_stone", 5);
+            List<NetData.CoupleStorageData> items = null;
+            Session.Ok(cb => NetManager.ReqCoupleStorageList("STICKY", 1, (e, l) => { items = l; cb((int)e); }));
+            Assert.Equal(5, items.Single(i => i.item_id == "mt_stone").amount);
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_02, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSellCoupleItem("mt_stone", 6, (e, r) => cb((int)e))));
+            NetData.SellCoupleItemInfo sold = null;
+            Session.Ok(cb => NetManager.ReqSellCoupleItem("mt_stone", 2, (e, r) => { sold = r; cb((int)e); }));
+            Assert.Equal("hc", sold.result_monetary);
+            Assert.Equal(20, sold.result_amount);
+            NetData.CoupleBankBookData book = null;
+            Session.Ok(cb => NetManager.ReqGetCoupleBankBookHistory("", "desc", 0, (e, b) => { book = b; cb((int)e); }));
+            Assert.Equal("Mina", book.book.nickname2);
+            Assert.Equal(20, book.list.Single().amount);
+            lock (s.Server.Sync) { Assert.Equal(20, s.Me.couple_money["hc"]); Assert.Equal(3, s.Me.couple_items["mt_stone"]); }
+        }
+    }
+
+    [Fact]
+    public void SpecialRingAndEnchant()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = Couple(s);
+            lock (s.Server.Sync) { other.money["dn"] = 3000; s.Server.Grant(other, "ringmt", "mt_stone", 2); }
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_08, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e))));
+            lock (s.Server.Sync) s.Server.Grant(other, "ringmt", "mt_stone", 3);
+            Session.Ok(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e)));
+            Assert.Equal(2000, NetManager.monetary.dn);
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_09, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e))));
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_SYNC_00, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqEnchantCoupleRing("ring_s01", "special", 1, false, (e, ok, n) => cb((int)e))));
+            bool success = false; int enchant = 0;
+            Session.Ok(cb => NetManager.ReqEnchantCoupleRing("ring_s01", "special", 0, false, (e, ok, n) => { success = ok; enchant = n; cb((int)e); }));
+            Assert.True(success);
+            Assert.Equal(1, enchant);
+            Assert.Equal(1000, NetManager.monetary.dn);
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_MAXGRADE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqEnchantCoupleRing("ring_s01", "special", 1, false, (e, ok, n) => cb((int)e))));
+            lock (s.Server.Sync) { Assert.Equal(1, other.rings["special/ring_s01"]); Assert.Equal(0, s.Me.couple_items["mt_stone"]); }
+        }
+    }
+
+    [Fact]
+    public void BreakRecordAndItsReset()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = Couple(s);
+            Session.Ok(cb => NetManager.CoupleBreak(e => cb((int)e)));
+            NetData.DivorceResult ex = null;
+            Session.Ok(cb => NetManager.InQueryDivorce(other.seq, (e, r) => { ex = r; cb((int)e); }));
+            Assert.Equal("Mina", ex.ex_nick);
+            Assert.Equal(DateTime.Now.Date, ex.break_dt.Date);
+            Assert.Equal(NetManager.ErrorCode.ERROR_DIVORCE_INITIALIZE_RUBY_LACK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqCoupleBreakResest(e => cb((int)e))));
+            lock (s.Server.Sync) other.money["rb"] = Server.CoupleExResetRb;
+            Session.Ok(cb => NetManager.ReqCoupleBreakResest(e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            lock (s.Server.Sync) { Assert.Equal(0, other.ex_seq); Assert.Equal(other.seq, s.Me.ex_seq); }
         }
     }
 }

@@ -923,7 +923,7 @@ namespace GameLib
 
                     public DivorceInQuery(long pOtherSeq)
                     {
-                        cmd = CMD.set_couple_break.ToString();
+                        cmd = CMD.get_couple_ex.ToString();
                         other_seq = pOtherSeq;
                     }
                 }

@@ -128,6 +128,9 @@ namespace GameServer
                 case "money": case "ticket": case "gem": case "medal": case "reform":
                     a.money[id] = Money(a, id) + qty;
                     break;
+                case "ringmt":
+                    GrantCoupleItem(a, id, qty);
+                    break;
                 case "energy":
                     RefillEnergy(a);
                     a.energy += qty;

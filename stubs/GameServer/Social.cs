@@ -61,7 +61,7 @@ namespace GameServer
             Family fam = FamilyOf(a);
             o["couple_seq"] = a.couple_seq;
             o["couple_nick"] = couple != null ? couple.nick : "";
-            o["couple_lvl"] = couple != null ? 1 : 0;
+            o["couple_lvl"] = couple != null ? a.couple_lvl : 0;
             o["fam_seq"] = fam != null ? fam.seq : 0;
             o["fam_nm"] = fam != null ? fam.name : "";
             o["fam_mark"] = fam != null ? fam.mark : "";
@@ -220,6 +220,7 @@ namespace GameServer
                 a.couple_cnt++;
                 a.couple_reqs.Remove(a.couple_seq);
             }
+            NewCouple(c.Acc, from);
             return null;
         }
 
@@ -232,9 +233,9 @@ namespace GameServer
             bool couple = a.couple_seq > 0;
             Account partner = couple ? FindBySeq(a.couple_seq) : null;
             return new Obj { ["couple_info"] = new[] { new Obj {
-                ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = couple ? a.kisspt : 0,
-                ["kiss_send"] = couple && a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
-                ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
+                ["couple_lvl"] = couple ? a.couple_lvl : 0, ["couple_exp"] = couple ? a.couple_exp : 0, ["couple_rank"] = 0, ["kisspt"] = couple ? a.kisspt : 0,
+                ["kiss_send"] = couple && a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = couple && a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
+                ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.wedding_dt } } };
         }
 
         /// <summary>One kiss a day to the partner; each adds a kiss point to the couple.</summary>
@@ -245,7 +246,7 @@ namespace GameServer
             if (partner == null) throw new Fail(COUPLE_NOT);
             if (c.Acc.kiss_at.Date == Now.Date) throw new Fail(COUPLE_ALEADY_KISS);
             c.Acc.kiss_at = Now;
-            c.Acc.kisspt = ++partner.kisspt;
+            if (partner.kiss_at.Date == Now.Date) KissDay(c.Acc, partner);
             return null;
         }
 
@@ -264,7 +265,12 @@ namespace GameServer
         {
             Account partner = c.Acc.couple_seq > 0 ? FindBySeq(c.Acc.couple_seq) : null;
             if (partner == null) throw new Fail(COUPLE_NOT);
-            partner.couple_seq = c.Acc.couple_seq = 0;
+            foreach (Account a in new[] { c.Acc, partner })
+            {
+                a.ex_seq = a.couple_seq;
+                a.break_dt = Now;
+                a.couple_seq = 0;
+            }
             return null;
         }
 

@@ -124,4 +124,80 @@ public class FamilyTests
             Assert.Equal(1, NetManager.monetary.tc);
         }
     }
+
+    [Fact]
+    public void MasterRaisesEffectBuffsFromDonations()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            lock (s.Server.Sync) s.Me.money["fc"] = 150;
+            Session.Ok(cb => NetManager.ReqSetFamDonate(150, e => cb((int)e)));
+            Account other = s.SignUp("Other");
+            Session.Ok(cb => NetManager.ReqSendJoinFam(s.Me.fam_seq, (e, r) => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_BUFF_UPGRADE_LACK_00, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpgradeFamBuff("exp", e => cb((int)e))));
+
+            FriendTests.As(s.Me);
+            Session.Ok(cb => NetManager.ReqUpgradeFamBuff("exp", e => cb((int)e)));
+            NetData.FamEffectInfo info = null;
+            Session.Ok(cb => NetManager.ReqFamEffectInfo((e, i, m) => { info = i; cb((int)e); }));
+            Assert.Equal(50, info.fc);
+            Assert.Equal(1, info.buff.exp_lvl);
+            Assert.Equal(5, info.buff.exp_per);
+            // exp's next row needs family level 2; den's first needs 100 coins.
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_BUFF_UPGRADE_LACK_02, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpgradeFamBuff("exp", e => cb((int)e))));
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_BUFF_UPGRADE_LACK_03, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpgradeFamBuff("den", e => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(1, s.Server.Families.Single().buffs["exp"]);
+        }
+    }
+
+    [Fact]
+    public void SupplyRaisesTracksAtTheDaysPrice()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_SUPPOET_DEN_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSupplyFam(FamHelper.SupportType.b, (e, fc) => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["dn"] = Server.SupplyDen * 3;
+            int got = 0;
+            Session.Ok(cb => NetManager.ReqSupplyFam(FamHelper.SupportType.b, (e, fc) => { got = fc; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqSupplyFam(FamHelper.SupportType.b, (e, fc) => cb((int)e)));
+            Assert.Equal(Server.SupplyFc, got);
+            Assert.Equal(0, NetManager.monetary.dn);
+            Assert.Equal(2 * Server.SupplyFc, NetManager.monetary.fc);
+            List<NetData.FamSupply> tracks = null;
+            Session.Ok(cb => NetManager.ReqInQuerySupplyFam(FamHelper.SupportType.a, (e, l) => { tracks = l; cb((int)e); }));
+            NetData.FamSupply buff = tracks.Single(t => t.type == "b");
+            Assert.Equal(2, buff.lvl);
+            Assert.Equal(0, buff.exp);
+            Assert.Equal(2, buff.cnt);
+            lock (s.Server.Sync) { Assert.Equal(2, s.Me.contribute); Assert.Equal(1, s.Server.Families.Single().supply["m"][0]); }
+        }
+    }
+
+    [Fact]
+    public void BattleCampAgainstTheNextFamilyAndRenewedTries()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            NetData.FamCamp camp = null;
+            Session.Ok(cb => NetManager.ReqInQueryFamCampStatus((e, c) => { camp = c; cb((int)e); }));
+            Assert.Equal(3, camp.flag);
+            Account other = s.SignUp("Other");
+            Found(s, other, "Moons", "n");
+            Session.Ok(cb => NetManager.ReqInQueryFamCampStatus((e, c) => { camp = c; cb((int)e); }));
+            Assert.Equal(1, camp.flag);
+            Assert.Equal(new[] { "Moons", "Stars" }, camp.camp_status.Select(c => c.fam_nm));
+            Assert.Equal(Server.FamBattleTries, camp.remain_cnt);
+            NetData.FamBattleResetPrice price = null;
+            Session.Ok(cb => NetManager.ReqResetFamBattlePrice((e, p) => { price = p; cb((int)e); }));
+            Assert.Equal(Server.FamBattleResetRb, price.price);
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_BATTLE_RUBY_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseResetFamBattleCnt(e => cb((int)e))));
+            lock (s.Server.Sync) { other.money["rb"] = price.price; other.battle_day = System.DateTime.Now; other.battle_cnt = 3; }
+            Session.Ok(cb => NetManager.ReqPurchaseResetFamBattleCnt(e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Equal(0, other.battle_cnt);
+        }
+    }
 }

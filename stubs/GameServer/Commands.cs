@@ -178,12 +178,6 @@ namespace GameServer
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 
-        [Tcp]
-        Obj get_fam_buff(Call c)
-        {
-            return new Obj { ["exp_lvl"] = 0, ["den_lvl"] = 0, ["npc_lvl"] = 0, ["exp_per"] = 0, ["den_per"] = 0, ["npc_per"] = 0 };
-        }
-
         /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>
         [Tcp] Obj get_winners(Call c) { return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = new object[0] }; }
 

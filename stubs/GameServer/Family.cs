@@ -25,6 +25,11 @@ namespace GameServer
         public List<Obj> posts = new List<Obj>();           // board posts, newest first
         public string[] board = new string[3];              // board notices by slot
         public int nextPost = 1;
+        public int fc, pt;                                  // the family's coins (from donations) and mission points
+        public Dictionary<string, int> buffs = new Dictionary<string, int> { ["exp"] = 0, ["den"] = 0, ["npc"] = 0 };
+        public Dictionary<string, int[]> supply = new Dictionary<string, int[]> { ["m"] = new[] { 1, 0 }, ["b"] = new[] { 1, 0 }, ["s"] = new[] { 1, 0 } };  // lvl, exp
+        public Dictionary<string, int> event_bought = new Dictionary<string, int>();
+        public int[] camps = new int[5];                    // camp gauges the family battle fills
     }
 
     public sealed partial class Server
@@ -158,7 +163,7 @@ namespace GameServer
         {
             Family f = FamilyOf(c.Acc);
             return new Obj { ["list"] = f == null ? new List<Obj>() : Members(f).Select(a => new Obj {
-                ["user_seq"] = a.seq, ["supply_cnt"] = 0, ["battle_cnt"] = 0, ["att_yn"] = a.fam_attend_at.Date == Now.Date ? "y" : "n" }).ToList() };
+                ["user_seq"] = a.seq, ["supply_cnt"] = SuppliesToday(a), ["battle_cnt"] = BattlesToday(a), ["att_yn"] = a.fam_attend_at.Date == Now.Date ? "y" : "n" }).ToList() };
         }
 
         [Tcp]
@@ -327,6 +332,7 @@ namespace GameServer
             c.Acc.money["fc"] = Money(c.Acc, "fc") - fc;
             c.Acc.contribute += fc;
             f.exp += fc;
+            f.fc += fc;
             f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = 10, ["qty"] = fc, ["name"] = c.Acc.nick, ["id"] = "", ["reg_dt"] = Now });
             return null;
         }
@@ -341,7 +347,7 @@ namespace GameServer
         }
 
         /// <summary>Buys one famStoreList item (one of a row's '|' lists) for its revalue in family coins (fc) each;
-        /// the row's store_lv is the family level it needs.</summary>
+        /// the row's store_lv is the store level (the family's store supply) it needs.</summary>
         [Tcp]
         Obj set_fam_store_purchase(Call c)
         {
@@ -354,7 +360,7 @@ namespace GameServer
                 for (int i = 0; i < types.Length && i < ids.Length && i < prices.Length; i++)
                 {
                     if (types[i] != type || ids[i] != id) continue;
-                    if (f.lvl < int.Parse(row["store_lv"].ToString())) throw new Fail(FAM_SHOP_LV_NOTBUY);
+                    if (f.supply["s"][0] < int.Parse(row["store_lv"].ToString())) throw new Fail(FAM_SHOP_LV_NOTBUY);
                     int price = int.Parse(prices[i]) * amount;
                     if (Money(c.Acc, "fc") < price) throw new Fail(FAM_SHOP_FCOIN_LOCK);
                     c.Acc.money["fc"] = Money(c.Acc, "fc") - price;

@@ -230,12 +230,13 @@ namespace GameServer
             long other = c.Long("other_seq");
             Account a = other > 0 ? FindBySeq(other) : c.Acc;
             if (a == null) throw new Fail(Err.FIELD_MISSING);
-            bool couple = a.couple_seq > 0;
-            Account partner = couple ? FindBySeq(a.couple_seq) : null;
+            Account partner = a.couple_seq > 0 ? FindBySeq(a.couple_seq) : null;
+            // A single gets no entry: the couple page takes any entry for a couple.
+            if (partner == null) return new Obj { ["couple_info"] = new Obj[0] };
             return new Obj { ["couple_info"] = new[] { new Obj {
-                ["couple_lvl"] = couple ? a.couple_lvl : 0, ["couple_exp"] = couple ? a.couple_exp : 0, ["couple_rank"] = 0, ["kisspt"] = couple ? a.kisspt : 0,
-                ["kiss_send"] = couple && a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = couple && a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
-                ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.wedding_dt } } };
+                ["couple_lvl"] = a.couple_lvl, ["couple_exp"] = a.couple_exp, ["couple_rank"] = 0, ["kisspt"] = a.kisspt,
+                ["kiss_send"] = a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
+                ["ring_id"] = a.ring_id, ["ring_type"] = a.ring_type, ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.wedding_dt } } };
         }
 
         /// <summary>One kiss a day to the partner; each adds a kiss point to the couple.</summary>

@@ -201,7 +201,8 @@ namespace GameServer
             return new Obj { ["friend_list"] = Profiles(c.Acc.couple_reqs.Select(FindBySeq).Where(a => a != null), c.Acc) };
         }
 
-        /// <summary>Accepts the request of couple_seq (the asker's character number).</summary>
+        /// <summary>Accepts the request of couple_seq (the asker's character number); bCouple(asker, acceptor,
+        /// asker's nick, acceptor's nick) tells both, if connected.</summary>
         [Tcp]
         Obj set_couple_res(Call c)
         {
@@ -221,6 +222,8 @@ namespace GameServer
                 a.couple_reqs.Remove(a.couple_seq);
             }
             NewCouple(c.Acc, from);
+            foreach (Peer p in LivePeers.Where(p => p.Acc == from || p.Acc == c.Acc).ToList())
+                Send(p, from.seq, "bCouple", c.Acc.seq, from.nick, c.Acc.nick);
             return null;
         }
 
@@ -273,6 +276,14 @@ namespace GameServer
                 a.couple_seq = 0;
             }
             return null;
+        }
+
+        /// <summary>qCoupleOn → sCoupleOn(0 partner off, 1 on, 2 no couple).</summary>
+        [Udp]
+        void qCoupleOn(UdpMsg m)
+        {
+            Account me = m.Peer.Acc, partner = me.couple_seq > 0 ? FindBySeq(me.couple_seq) : null;
+            Send(m.Peer, 0, "sCoupleOn", partner == null ? (byte)2 : LivePeers.Any(p => p.Acc == partner) ? (byte)1 : (byte)0);
         }
 
         /// <summary>qLobbyCoupleBreak(partner seq) → bLobbyCoupleBreak to the former partner if connected.</summary>

@@ -104,7 +104,7 @@ public class CoupleTests
             Assert.True(info[0].IsRecivedKiss);
             Assert.Equal("Together", info[0].couple_ment);
             // The fifth kiss day marries the couple; married kiss days earn min(kisspt + 1, 5) + grade - 1 points
-            // and cg02's 20 points raise the grade to 3.
+            // and l0002's 20 points raise the grade to 3.
             Session.Ok(cb => NetManager.CoupleSendKiss(e => cb((int)e)));
             lock (s.Server.Sync) { Assert.Equal(2, other.couple_lvl); other.couple_exp = s.Me.couple_exp = 14; other.kiss_at = s.Me.kiss_at = DateTime.Now.AddDays(-1); other.kiss_at = DateTime.Now; }
             Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));

@@ -304,7 +304,7 @@ namespace GameServer
                 ["ring_type"] = kv.Key.Split('/')[0], ["ring_id"] = kv.Key.Split('/')[1], ["enchant"] = kv.Value }).ToList() };
         }
 
-        /// <summary>Buys a coupleRingList ring at its price in its monetary; only in a couple of its grade.</summary>
+        /// <summary>Buys a coupleRingList ring at its price in its monetary; only in a couple of its grade (require_grade, the couple level) or above.</summary>
         [Tcp]
         Obj set_ring_purchase(Call c)
         {
@@ -314,7 +314,7 @@ namespace GameServer
                 ?? throw new Fail(COUPLERING_NONEXISTENT_02);
             if (c.Acc.rings.ContainsKey(type + "/" + id)) throw new Fail(COUPLERING_ALREADY);
             int grade;
-            if (int.TryParse(row["require_grade"].ToString(), out grade) && grade > 1) throw new Fail(COUPLERING_GRADE_LACK);
+            if (int.TryParse(row["require_grade"].ToString(), out grade) && grade > c.Acc.couple_lvl) throw new Fail(COUPLERING_GRADE_LACK);
             string money = row["monetary"].ToString();
             int price = int.Parse(row["price"].ToString());
             if (Money(c.Acc, money) < price) throw new Fail(GOODS_SHORTAGE);

@@ -1,8 +1,9 @@
+using System.Linq;
 using GameLib;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Family pop-ups.
+// Family pop-ups and the supply tab.
 public static partial class Scenes
 {
     // The family creation pop-up: one toggle per family category, in FamCategories order, each with its image.
@@ -15,5 +16,26 @@ public static partial class Scenes
             pop.toggleCates = Row<Toggle>(pop, Names<FamHelper.FamCategories>("tog"));
             pop.imgToggles = Each<Image>(pop.toggleCates);
         });
+        // The effect buff pop-up: a button and a rate text per buff (exp, den, npc).
+        EngineHost.RegisterPrefab("UI/Pop/PopFamEffectBuff", root =>
+        {
+            var pop = root.AddComponent<PopFamEffectBuff>();
+            pop.btnBuffs = Buttons(pop, Names<PopFamEffectBuff.FamBuffType>("btn"));
+            pop.txtBuffs = Labels(pop.btnBuffs);
+            pop.sprBuffs = new Sprite[pop.btnBuffs.Length];
+        });
+    }
+
+    // The family supply tab: a button, gauge and level text per supply (mark, buff, store: SupportType
+    // order), each button with its label.
+    public static void FamSupportTab(FamSubPageInfo page)
+    {
+        var tab = page.supportTab = Child<ElementFamSupport>(page.transform, "supportTab");
+        tab.subPageInfo = page;
+        string[] kinds = Names<FamHelper.SupportType>("", FamHelper.SupportType.a);
+        tab.btnSupports = Buttons(tab, kinds.Select(k => "btn" + k).ToArray());
+        Labels(tab.btnSupports);
+        tab.sliderExps = Row<Slider>(tab, kinds.Select(k => "slider" + k).ToArray());
+        tab.txtSliders = Row<Text>(tab, kinds.Select(k => "txtLv" + k).ToArray());
     }
 }

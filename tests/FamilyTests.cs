@@ -167,7 +167,8 @@ public class FamilyTests
             Assert.Equal(2 * Server.SupplyFc, NetManager.monetary.fc);
             List<NetData.FamSupply> tracks = null;
             Session.Ok(cb => NetManager.ReqInQuerySupplyFam(FamHelper.SupportType.a, (e, l) => { tracks = l; cb((int)e); }));
-            NetData.FamSupply buff = tracks.Single(t => t.type == "b");
+            Session.Ok(cb => NetManager.ReqInQuerySupplyFam(FamHelper.SupportType.b, (e, l) => { tracks = l; cb((int)e); }));
+            NetData.FamSupply buff = tracks.Single();
             Assert.Equal(2, buff.lvl);
             Assert.Equal(0, buff.exp);
             Assert.Equal(2, buff.cnt);

@@ -137,15 +137,16 @@ namespace GameServer
 
         // ---- battle camp -----------------------------------------------------------------------
 
-        /// <summary>The family's camps against the next family (by number, round the list): blue and red, the
-        /// member's tries left today, until midnight. Flag 1 (open) with an opponent, else 3 (no entry).</summary>
+        /// <summary>The family's camps against the next family (by number, round the list), blue (0) and red (1)
+        /// as the page reads them; the member's tries left today, until midnight. Flag 1 (open) with an
+        /// opponent, else 3 (no entry).</summary>
         [Tcp]
         Obj get_fam_battle_camp(Call c)
         {
             Family f = MyFamily(c, false);
             Family vs = families.Where(x => x != f).OrderBy(x => x.seq <= f.seq ? x.seq + int.MaxValue / 2 : x.seq).FirstOrDefault();
             var camps = new List<Obj>();
-            foreach (var pair in new[] { new { fam = f, color = 1 }, new { fam = vs, color = 2 } }.Where(p => p.fam != null))
+            foreach (var pair in new[] { new { fam = f, color = 0 }, new { fam = vs, color = 1 } }.Where(p => p.fam != null))
             {
                 Obj o = new Obj { ["fam_nm"] = pair.fam.name, ["fam_seq"] = pair.fam.seq, ["blue_red"] = pair.color };
                 for (int i = 0; i < 5; i++) o["camp" + (i + 1)] = pair.fam.camps[i];

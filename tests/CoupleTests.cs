@@ -118,6 +118,26 @@ public class CoupleTests
     }
 
     [Fact]
+    public void CoupleNameFirstFreeThenForRubies()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_NOT_1, (NetManager.ErrorCode)Session.Call(cb => NetManager.UpdateCoupleNickName("", "Stars", e => cb((int)e))));
+            Account other = Couple(s);
+            Session.Ok(cb => NetManager.UpdateCoupleNickName("", "Stars", e => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_NICKNAME_01, (NetManager.ErrorCode)Session.Call(cb => NetManager.UpdateCoupleNickName("", "Moons", e => cb((int)e))));
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RUBY_01, (NetManager.ErrorCode)Session.Call(cb => NetManager.UpdateCoupleNickName("Stars", "Moons", e => cb((int)e))));
+            lock (s.Server.Sync) other.money["rb"] = Server.CoupleNickRb;
+            Session.Ok(cb => NetManager.UpdateCoupleNickName("Stars", "Moons", e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            List<NetData.CoupleInQuery> info = null;
+            Session.Ok(cb => NetManager.CoupleInformation(0, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal("Moons", info[0].couple_nickname);
+            lock (s.Server.Sync) Assert.Equal("Moons", s.Me.couple_nickname);
+        }
+    }
+
+    [Fact]
     public void MaterialsSellToTheBankBook()
     {
         using (var s = new Session("Mina"))

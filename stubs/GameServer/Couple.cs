@@ -19,14 +19,17 @@ namespace GameServer
         public DateTime wedding_dt, break_dt;
         public long ex_seq;                                                            // partner of the last break-up
         public int wedding_cnt;
+        public string couple_nickname = "";                                           // the couple's name
     }
 
     public sealed partial class Server
     {
         /// <summary>Kiss days that fill the dating hearts (the client's FULL_KISS_POINT); rubies to clear the
-        /// break-up record (the data has no column for it); materials listed a page at a time (the client's 9).</summary>
-        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9;
-        public const int DIVORCE_INITIALIZE_RUBY_LACK = 32301, COUPLE_NOT_2 = 240500, COUPLE_NOT_3 = 240600, COUPLE_RING_02 = 240601,
+        /// break-up record and to rename the couple (the data has no column for them); materials listed a page
+        /// at a time (the client's 9).</summary>
+        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9, CoupleNickRb = 100;
+        public const int DIVORCE_INITIALIZE_RUBY_LACK = 32301, COUPLE_NICKNAME_02 = 240100, COUPLE_NOT_1 = 240101,
+            COUPLE_NICKNAME_01 = 240102, COUPLE_RUBY_01 = 240103, COUPLE_NOT_2 = 240500, COUPLE_NOT_3 = 240600, COUPLE_RING_02 = 240601,
             COUPLE_NOT_6 = 241200, COUPLE_RING_08 = 241201, COUPLE_RING_09 = 241202,
             COUPLERING_SYNC_00 = 32201, COUPLERING_NOT_ALEADY_00 = 32202, COUPLERING_NONEXISTENT_00 = 32203,
             COUPLERING_MAXGRADE = 32204, COUPLERING_MATERIAL_LACK_00 = 32205, COUPLERING_ITEMMATERIAL_LACK = 32206;
@@ -51,7 +54,7 @@ namespace GameServer
         {
             foreach (string id in a.couple_items.Keys.Union(b.couple_items.Keys).ToList())
                 a.couple_items[id] = b.couple_items[id] = Count(a.couple_items, id) + Count(b.couple_items, id);
-            Both(a, b, x => { x.couple_lvl = 1; x.couple_exp = 0; x.couple_money.Clear(); x.couple_bank.Clear(); });
+            Both(a, b, x => { x.couple_lvl = 1; x.couple_exp = 0; x.couple_nickname = ""; x.couple_money.Clear(); x.couple_bank.Clear(); });
         }
 
         /// <summary>Adds to (or, negative, takes from) a shared couple field on both partners.</summary>
@@ -98,6 +101,22 @@ namespace GameServer
                 if (iq.Length == 2) list.Add(new KeyValuePair<string, KeyValuePair<string, int>>(t[i], new KeyValuePair<string, int>(iq[0], int.Parse(iq[1]))));
             }
             return list;
+        }
+
+        /// <summary>Names the couple: the first name is free, a new one costs CoupleNickRb rubies; cur_nick must be
+        /// the name the server has, and no other couple may have the new one.</summary>
+        [Tcp]
+        Obj set_couple_nickname(Call c)
+        {
+            Account partner = Partner(c.Acc, COUPLE_NOT_1);
+            string nick = c.Need("nick").Trim();
+            if ((c.Str("cur_nick") ?? "") != c.Acc.couple_nickname) throw new Fail(COUPLE_NICKNAME_01);
+            if (Characters.Any(a => a != c.Acc && a != partner && a.couple_seq > 0 && a.couple_nickname == nick)) throw new Fail(COUPLE_NICKNAME_02);
+            int price = c.Acc.couple_nickname == "" ? 0 : CoupleNickRb;
+            if (Money(c.Acc, "rb") < price) throw new Fail(COUPLE_RUBY_01);
+            c.Acc.money["rb"] = Money(c.Acc, "rb") - price;
+            Both(c.Acc, partner, x => x.couple_nickname = nick);
+            return null;
         }
 
         // ---- storage and bank ------------------------------------------------------------------

@@ -201,4 +201,41 @@ public class FamilyTests
             lock (s.Server.Sync) Assert.Equal(0, other.battle_cnt);
         }
     }
+
+    [Fact]
+    public void MasterManagesRanksNameMarkAndHistory()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            Account other = s.SignUp("Other");
+            Session.Ok(cb => NetManager.ReqSendJoinFam(s.Me.fam_seq, (e, r) => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_NOT_CHANGE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSetFamMaster(s.Me.seq, e => cb((int)e))));
+
+            FriendTests.As(s.Me);
+            Session.Ok(cb => NetManager.ReqSetFamManager(other.seq, false, 2, e => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal(2, other.fam_auth);
+            Session.Ok(cb => NetManager.ReqSetFamCtg(new[] { 1, 3 }, e => cb((int)e)));
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_NAME_CHANGE_RB_LACK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpdateFamName("Suns", e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["rb"] = Server.FamNameRb;
+            Session.Ok(cb => NetManager.ReqUpdateFamName("Suns", e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            // The mark supply is at level 1: bg_001 needs level 2.
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_MARK_EXP_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpdateFamMark("ac_001,bg_001", e => cb((int)e))));
+            Session.Ok(cb => NetManager.ReqUpdateFamMark("ac_001", e => cb((int)e)));
+            Session.Ok(cb => NetManager.ReqSetFamMaster(other.seq, e => cb((int)e)));
+            List<NetData.FamHistory> history = null;
+            Session.Ok(cb => NetManager.ReqInqueryHistoryFam((e, h) => { history = h; cb((int)e); }));
+            Assert.Equal(new[] { (int)FamHelper.HistoryType.MasterSet, (int)FamHelper.HistoryType.ManagerSet, (int)FamHelper.HistoryType.FamJoin,
+                (int)FamHelper.HistoryType.FamCreate }, history.Select(h => h.type));
+            lock (s.Server.Sync)
+            {
+                Family f = s.Server.Families.Single();
+                Assert.Equal("Suns", f.name);
+                Assert.Equal("ac_001", f.mark);
+                Assert.Equal(new[] { 1, 3 }, f.ctg);
+                Assert.Equal(new[] { 8, 0 }, new[] { s.Me.fam_auth, other.fam_auth });
+            }
+        }
+    }
 }

@@ -25,9 +25,9 @@ namespace GameServer
     public sealed partial class Server
     {
         /// <summary>Kiss days that fill the dating hearts (the client's FULL_KISS_POINT); rubies to clear the
-        /// break-up record and to rename the couple (the data has no column for them); materials listed a page
-        /// at a time (the client's 9).</summary>
-        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9, CoupleNickRb = 100;
+        /// break-up record (the data has no column for it); materials listed a page at a time (the client's 9);
+        /// rubies to rename the couple (the client's COUPLE_NAME_CHANGE_PRICE).</summary>
+        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9, CoupleNickRb = 300;
         public const int DIVORCE_INITIALIZE_RUBY_LACK = 32301, COUPLE_NICKNAME_02 = 240100, COUPLE_NOT_1 = 240101,
             COUPLE_NICKNAME_01 = 240102, COUPLE_RUBY_01 = 240103, COUPLE_NOT_2 = 240500, COUPLE_NOT_3 = 240600, COUPLE_RING_02 = 240601,
             COUPLE_NOT_6 = 241200, COUPLE_RING_08 = 241201, COUPLE_RING_09 = 241202,

@@ -38,7 +38,9 @@ namespace GameServer
         public const int FAM_NOT_FOUND = 110201, FAM_PERSON_LIMIT = 110202, FAM_NAME_DUPLICATE = 110701, FAM_DEN_LACK = 110702,
             FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503, FAMBOARD_EXCESS_MSG = 113701, FAMBOARD_DELETE_MSG = 113801,
             GOODS_SHORTAGE = 12102, FAM_SHOP_NOTBUY = 112401, FAM_SHOP_LV_NOTBUY = 112402, FAM_SHOP_FCOIN_LOCK = 112406;
-        public const int FamPostMax = 100, FamBoardPage = 20;
+        public const int FamPostMax = 100, FamBoardPage = 20, FamNameRb = 500;   // the client's FAM_NAME_CHANGE_PRICE
+        public const int FAM_MARK_EXP_LOCK = 112901, FAM_MARK_NOT_DATA = 112902, FAM_NAME_CHANGE_MISSING = 113301,
+            FAM_NAME_CHANGE_DUPLICATE = 113302, FAM_NAME_CHANGE_RB_LACK = 113303;
         readonly List<Family> families = new List<Family>();
         int nextFamSeq = 1;
 
@@ -86,9 +88,14 @@ namespace GameServer
             History(f, type, a.nick);
         }
 
-        void History(Family f, int type, string name)
+        /// <summary>History types as the client's FamHelper.HistoryType numbers them.</summary>
+        public const int HistCreate = 1, HistJoin = 2, HistLeave = 3, HistExile = 4, HistDonate = 5, HistMaster = 6, HistSubMasterSet = 7,
+            HistSubMasterDemote = 8, HistSupply = 10,
+            HistManagerSet = 13, HistManagerDemote = 14;
+
+        void History(Family f, int type, string name, string id = "", int qty = 0)
         {
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = 0, ["name"] = name, ["id"] = "", ["reg_dt"] = Now });
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["reg_dt"] = Now });
         }
 
         [Tcp]
@@ -101,7 +108,7 @@ namespace GameServer
             c.Acc.money["dn"] = Money(c.Acc, "dn") - FamCreateFee;
             var fam = new Family { seq = nextFamSeq++, name = name, confirm = c.Str("confirm") == "y" ? "y" : "n", ctg = Ints(c.Req["ctg"]).Take(3).ToArray(), established = Now };
             families.Add(fam);
-            Join(fam, c.Acc, 0, 2);
+            Join(fam, c.Acc, 0, HistCreate);
             return null;
         }
 
@@ -132,7 +139,7 @@ namespace GameServer
                 if (!c.Acc.fam_wait.Contains(f.seq)) c.Acc.fam_wait.Add(f.seq);
                 return new Obj { ["join_immediate"] = "n" };
             }
-            Join(f, c.Acc, 8, 4);
+            Join(f, c.Acc, 8, HistJoin);
             return new Obj { ["join_immediate"] = "y" };
         }
 
@@ -191,7 +198,7 @@ namespace GameServer
             {
                 if (!a.fam_wait.Contains(f.seq) || a.fam_seq > 0) return;
                 if (Members(f).Count >= FamMaxUser) throw new Fail(FAM_PERSON_LIMIT);
-                Join(f, a, 8, 4);
+                Join(f, a, 8, HistJoin);
             });
         }
 
@@ -204,7 +211,7 @@ namespace GameServer
             {
                 if (a.fam_seq != f.seq || a.fam_auth <= c.Acc.fam_auth) return;
                 a.fam_seq = 0;
-                History(f, 6, a.nick);
+                History(f, HistExile, a.nick);
             });
         }
 
@@ -216,7 +223,7 @@ namespace GameServer
             if (c.Acc.fam_auth == 0 && Members(f).Count > 1) throw new Fail(FAM_AUTHORITY_LACK);
             c.Acc.fam_seq = 0;
             c.Acc.fam_auth = 8;
-            History(f, 5, c.Acc.nick);
+            History(f, HistLeave, c.Acc.nick);
             if (Members(f).Count == 0) families.Remove(f);
             return null;
         }
@@ -232,6 +239,73 @@ namespace GameServer
         Obj set_fam_confirm_type(Call c)
         {
             MyFamily(c, true).confirm = c.Str("confirm") == "y" ? "y" : "n";
+            return null;
+        }
+
+        [Tcp]
+        Obj set_fam_ctg(Call c)
+        {
+            MyFamily(c, true).ctg = Ints(c.Req.ContainsKey("ctg") ? c.Req["ctg"] : null).Take(3).ToArray();
+            return null;
+        }
+
+        /// <summary>The master appoints (revoke n) a member to rank `type` (1 sub-master, 2 manager) or sends an
+        /// officer back to the ranks (revoke y).</summary>
+        [Tcp]
+        Obj set_fam_manager(Call c)
+        {
+            Family f = MyFamily(c, true);
+            if (c.Acc.fam_auth != 0) throw new Fail(FAM_AUTHORITY_LACK);
+            Account a = FindBySeq(c.Long("manager"));
+            int type = c.Int("type");
+            if (a == null || a == c.Acc || a.fam_seq != f.seq || type < 1 || type > 2) throw new Fail(Err.FIELD_MISSING);
+            bool revoke = c.Str("revoke") == "y";
+            a.fam_auth = revoke ? 8 : type;
+            History(f, type == 1 ? (revoke ? HistSubMasterDemote : HistSubMasterSet) : revoke ? HistManagerDemote : HistManagerSet, a.nick);
+            return null;
+        }
+
+        /// <summary>The master hands the family to a member and becomes a member.</summary>
+        [Tcp]
+        Obj set_fam_master(Call c)
+        {
+            Family f = MyFamily(c, true);
+            Account a = FindBySeq(c.Long("new_master"));
+            if (c.Acc.fam_auth != 0) throw new Fail(FAM_AUTHORITY_LACK);
+            if (a == null || a == c.Acc || a.fam_seq != f.seq) throw new Fail(Err.FIELD_MISSING);
+            a.fam_auth = 0;
+            c.Acc.fam_auth = 8;
+            History(f, HistMaster, a.nick);
+            return null;
+        }
+
+        /// <summary>Renames the family for FamNameRb rubies.</summary>
+        [Tcp]
+        Obj set_fam_name_modify(Call c)
+        {
+            Family f = MyFamily(c, true);
+            string name = (c.Str("newFamName") ?? "").Trim();
+            if (name == "") throw new Fail(FAM_NAME_CHANGE_MISSING);
+            if (families.Any(x => x != f && string.Equals(x.name, name, StringComparison.OrdinalIgnoreCase))) throw new Fail(FAM_NAME_CHANGE_DUPLICATE);
+            if (Money(c.Acc, "rb") < FamNameRb) throw new Fail(FAM_NAME_CHANGE_RB_LACK);
+            c.Acc.money["rb"] = Money(c.Acc, "rb") - FamNameRb;
+            f.name = name;
+            return null;
+        }
+
+        /// <summary>Sets the mark "a,b,c" (one famMarkList icon per mark type); each needs its row's mark_lv
+        /// within the family's mark supply level.</summary>
+        [Tcp]
+        Obj set_fam_mark(Call c)
+        {
+            Family f = MyFamily(c, true);
+            string mark = c.Need("mark");
+            foreach (string icon in mark.Split(','))
+            {
+                JsonData row = TableRows("famMarkList").FirstOrDefault(r => r["icon_name"].ToString() == icon) ?? throw new Fail(FAM_MARK_NOT_DATA);
+                if (int.Parse(row["mark_lv"].ToString()) > f.supply["m"][0]) throw new Fail(FAM_MARK_EXP_LOCK);
+            }
+            f.mark = mark;
             return null;
         }
 
@@ -333,7 +407,7 @@ namespace GameServer
             c.Acc.contribute += fc;
             f.exp += fc;
             f.fc += fc;
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = 10, ["qty"] = fc, ["name"] = c.Acc.nick, ["id"] = "", ["reg_dt"] = Now });
+            History(f, HistDonate, c.Acc.nick, "", fc);
             return null;
         }
 

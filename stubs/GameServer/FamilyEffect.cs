@@ -130,7 +130,7 @@ namespace GameServer
             c.Acc.supply_cnt = n + 1;
             c.Acc.contribute++;
             track[1] += SupplyExp;
-            if (track[1] >= need) { track[0]++; track[1] -= need; History(f, 10, c.Acc.nick); }
+            if (track[1] >= need) { track[0]++; track[1] -= need; History(f, HistSupply, c.Acc.nick, type); }
             Grant(c.Acc, "money", "fc", SupplyFc);
             return new Obj { ["obtain_fc"] = SupplyFc };
         }

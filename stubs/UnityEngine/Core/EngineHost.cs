@@ -47,6 +47,8 @@ namespace UnityEngine
         // subtype) that the stand-in adds in place of a missing part, as the prefab's values would.
         public static void RegisterBlank<T>(Action<T> setup) where T : Component { s_BlankSetups.Add(c => { if (c is T) setup((T)c); }); }
         internal static readonly List<Action<Component>> s_BlankSetups = new List<Action<Component>>();
+        // Which parts a blank object may take (null: any); a part it may not take is missing, as in the engine.
+        public static Func<GameObject, Type, bool> BlankTakes;
         internal static Component SetUpBlank(Component c)
         {
             if (c != null) foreach (var setup in s_BlankSetups) setup(c);

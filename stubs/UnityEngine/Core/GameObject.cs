@@ -144,6 +144,7 @@ namespace UnityEngine
         internal Component BlankAdd(Type type)
         {
             if (!m_Blank || m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
+            if (EngineHost.BlankTakes != null && !EngineHost.BlankTakes(this, type)) return null;
             return EngineHost.SetUpBlank(AddComponent(type));
         }
 

@@ -26,6 +26,7 @@ public static partial class Scenes
         EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name;
         RegisterShops();
         RegisterFamily();
+        RegisterLobbyPopups();
         RegisterRewardPopup();
         RegisterTournaments();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))

@@ -9,7 +9,7 @@ public class PopOption : UIBasePopup
     public enum RecvSetting { a, f, x }
     public enum PushSetting { y, n }
 
-    private readonly int COUPON_LENGTH;
+    private readonly int COUPON_LENGTH = 12;
     private readonly int COFIRM_LENGTH;
 
     public Sprite sprOn;

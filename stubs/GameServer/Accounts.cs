@@ -128,6 +128,10 @@ namespace GameServer
                 case "money": case "ticket": case "gem": case "medal": case "reform":
                     a.money[id] = Money(a, id) + qty;
                     break;
+                case "coupon":
+                    for (int i = 0; i < qty; i++)
+                        a.coupons.Add(new Coupon { coupon_seq = a.next_coupon++, coupon_id = id, possession_dt = Now, reg_dt = Now, expire_dt = Now.AddDays(365) });
+                    break;
                 case "energy":
                     RefillEnergy(a);
                     a.energy += qty;

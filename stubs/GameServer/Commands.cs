@@ -126,9 +126,9 @@ namespace GameServer
             Func<string, int> perk = k => row != null && row.ContainsKey(k) ? int.Parse(row[k].ToString()) : 0;
             return new Obj
             {
-                ["vip_title"] = "n", ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
+                ["vip_title"] = c.Acc.vip_title, ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
                 ["cody"] = perk("cody_slot"), ["friend"] = FriendMax, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
-                ["nick_color"] = perk("nick_color"),
+                ["nick_color"] = c.Acc.nick_color,
             };
         }
 
@@ -144,7 +144,6 @@ namespace GameServer
         }
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
         [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }

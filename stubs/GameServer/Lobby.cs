@@ -1,8 +1,28 @@
-// Stand-in for the game's servers: the lobby's profile commands (comment, nickname).
+// Stand-in for the game's servers: the lobby's profile commands (comment, nickname), settings, VIP
+// options and coupon codes.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace GameServer
 {
+    /// <summary>A discount coupon held (NetData.Coupon fields).</summary>
+    public sealed class Coupon
+    {
+        public int coupon_seq;
+        public string coupon_id;
+        public DateTime expire_dt, possession_dt, reg_dt;
+    }
+
+    public sealed partial class Account
+    {
+        public Dictionary<string, string> config = new Dictionary<string, string>();
+        public string vip_title = "n";
+        public int nick_color, next_coupon = 1;
+        public List<string> coupon_codes = new List<string>();   // codes this account has used
+        public List<Coupon> coupons = new List<Coupon>();
+    }
+
     public sealed partial class Server
     {
         /// <summary>A nickname change costs this many rubies (the client's PopChangeName shows the same price).</summary>
@@ -39,6 +59,78 @@ namespace GameServer
             c.Acc.money["rb"] = Money(c.Acc, "rb") - NickPrice;
             c.Acc.nick = nick;
             return null;
+        }
+
+        // Settings (NetData.GameConfig): receive options a/f/x, push options y/n (set_config sends them as Y/N).
+        static readonly string[] RecvKeys = { "whisp", "note", "invite" }, PushKeys = { "notice", "night", "gift", "energy", "profile" };
+
+        [Tcp]
+        Obj get_config(Call c)
+        {
+            var o = new Obj();
+            foreach (string k in RecvKeys.Concat(PushKeys))
+            {
+                string v;
+                o[k] = c.Acc.config.TryGetValue(k, out v) ? v : RecvKeys.Contains(k) ? "a" : "y";
+            }
+            return o;
+        }
+
+        [Tcp]
+        Obj set_config(Call c)
+        {
+            var sent = RecvKeys.Concat(PushKeys).ToDictionary(k => k, k => c.Need(k).ToLowerInvariant());
+            if (RecvKeys.Any(k => !"afx".Contains(sent[k]) || sent[k].Length != 1) || PushKeys.Any(k => sent[k] != "y" && sent[k] != "n"))
+                throw new Fail(Err.FIELD_MISSING);
+            c.Acc.config = sent;
+            return null;
+        }
+
+        /// <summary>Shows or hides the VIP mark ("y"/"n").</summary>
+        [Tcp]
+        Obj set_vip_title(Call c)
+        {
+            string v = c.Need("vip_title");
+            if (v != "y" && v != "n") throw new Fail(Err.FIELD_MISSING);
+            c.Acc.vip_title = v;
+            return null;
+        }
+
+        /// <summary>Nickname colour: one of the client's NICK_COLOR_TAG (9), open from the first VIP level
+        /// whose vipCondition row counts that many colours (none counting it: open to all, as the client reads it).</summary>
+        [Tcp]
+        Obj set_vip_nick_color(Call c)
+        {
+            int idx = c.Int("nick_color");
+            var need = TableRows("vipCondition").Where(r => int.Parse(r["nick_color"].ToString()) >= idx + 1).Select(r => int.Parse(r["vip"].ToString()));
+            if (idx < 0 || idx >= 9 || (need.Any() && need.Min() > c.Acc.vip)) throw new Fail(Err.FIELD_MISSING);
+            c.Acc.nick_color = idx;
+            return null;
+        }
+
+        public const int COUPON_EMPTY = 80501, COUPON_ALREADY_USE = 80502;
+
+        /// <summary>A coupon code (the operator's --coupons list, CODE=type:id:qty): once per account, its
+        /// reward goes to the mail box.</summary>
+        [Tcp]
+        Obj set_use_coupon(Call c)
+        {
+            string code = c.Need("couponNum").Trim().ToUpperInvariant();
+            string[] reward = (Options.Coupons ?? "").Split(';').Select(e => e.Split('='))
+                .Where(e => e.Length == 2 && e[0].Trim().ToUpperInvariant() == code).Select(e => e[1].Split(':')).FirstOrDefault(r => r.Length == 3);
+            if (reward == null) throw new Fail(COUPON_EMPTY);
+            if (c.Acc.coupon_codes.Contains(code)) throw new Fail(COUPON_ALREADY_USE);
+            c.Acc.coupon_codes.Add(code);
+            Give(c.Acc, reward[0], reward[1], int.Parse(reward[2]), "coupon");
+            return null;
+        }
+
+        /// <summary>Discount coupons held and still good.</summary>
+        [Tcp]
+        Obj get_user_coupons(Call c)
+        {
+            c.Acc.coupons.RemoveAll(x => x.expire_dt <= Now);
+            return new Obj { ["coupon_list"] = c.Acc.coupons };
         }
     }
 }

@@ -30,6 +30,7 @@ namespace GameServer
         public string UiOff = "n,n,n,,n,n,n,n,n,n,n,n,n,n,n,n";  // per-feature switches, comma list
         public string EventKeys = "";                       // web-portal event keys, '|' separated
         public string Notice = "";                          // web-portal notice text
+        public string Coupons = "";                         // coupon codes: CODE=type:id:qty, ';' separated
         public string NewTutorial = "nnnnnnnnnnnn";         // tutorial steps (y/n) a new character starts with
         public int MaxEnergy = 10, EnergySeconds = 120;
         public int Channels = 10, ChannelSize = 100;

@@ -102,7 +102,7 @@ namespace GameServer
         Obj set_vip_nick_color(Call c)
         {
             int idx = c.Int("nick_color");
-            var need = TableRows("vipCondition").Where(r => int.Parse(r["nick_color"].ToString()) >= idx + 1).Select(r => int.Parse(r["vip"].ToString()));
+            var need = TableRows("vipCondition").Where(r => int.Parse(r["nick_color"].ToString()) >= idx + 1).Select(r => int.Parse(r["vip"].ToString().Substring(4)));
             if (idx < 0 || idx >= 9 || (need.Any() && need.Min() > c.Acc.vip)) throw new Fail(Err.FIELD_MISSING);
             c.Acc.nick_color = idx;
             return null;

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using GameLib;
 using GameServer;
 using Xunit;
 
-// Lobby (jobs_main §1): profile comment, nickname change, attendance.
+// Lobby (jobs_main §1): profile comment, nickname change, attendance, settings, VIP options, coupons.
 public class LobbyTests
 {
     [Fact]
@@ -64,6 +66,56 @@ public class LobbyTests
                 Assert.Equal(50, s.Server.Money(s.Me, "dn"));
                 Assert.Equal(5, s.Server.Money(s.Me, "rb"));
             }
+        }
+    }
+
+    [Fact]
+    public void SettingsAreKept()
+    {
+        using (var s = new Session("Mina"))
+        {
+            NetData.GameConfig config = null;
+            Session.Ok(cb => NetManager.ApplyConfig("x", "f", "a", false, true, false, true, false, e => cb((int)e)));
+            Session.Ok(cb => NetManager.ConfigRefresh((e, c) => { config = c; cb((int)e); }));
+            Assert.Equal(new[] { "x", "f", "a", "n", "y", "n", "y", "n" },
+                new[] { config.whisp, config.note, config.invite, config.notice, config.night, config.gift, config.energy, config.profile });
+            Assert.Equal(Err.FIELD_MISSING, Session.Call(cb => NetManager.ApplyConfig("q", "f", "a", true, true, true, true, true, e => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal("x", s.Me.config["whisp"]);
+        }
+    }
+
+    [Fact]
+    public void VipMarkAndNickColour()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Session.Ok(cb => NetManager.UpdateUserMarkVIP(true, e => cb((int)e)));
+            // vipCondition opens the nickname colours from VIP 1.
+            Assert.Equal(Err.FIELD_MISSING, Session.Call(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.vip = 1;
+            Session.Ok(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e)));
+            Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
+            Assert.Equal("y", NetManager.vipStatus.vip_title);
+            Assert.Equal(2, NetManager.vipStatus.nick_color);
+            lock (s.Server.Sync) Assert.Equal(2, s.Me.nick_color);
+        }
+    }
+
+    [Fact]
+    public void CouponCodeOncePerAccount()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Server.Options.Coupons = "WELCOME12345=money:rb:30;SALE10COSTUM=coupon:cc10:1";
+            Session.Ok(cb => NetManager.ReqCuponUse("SALE10COSTUM", e => cb((int)e)));
+            Assert.Equal(Server.COUPON_ALREADY_USE, Session.Call(cb => NetManager.ReqCuponUse("SALE10COSTUM", e => cb((int)e))));
+            Assert.Equal(Server.COUPON_EMPTY, Session.Call(cb => NetManager.ReqCuponUse("NOSUCHCODE12", e => cb((int)e))));
+            int seq;
+            lock (s.Server.Sync) seq = s.Me.gifts.Single().gift_seq;
+            // The coupon's reward waits in the mail box; collecting it brings the held coupons.
+            Session.Ok(cb => NetManager.ObtainGiftMail(seq, 1, false, "a", new List<NetData.SelectSbox>(), -1, (e, l) => cb((int)e)));
+            Assert.Equal("cc10", NetManager.invenCoupon.Single().coupon_id);
+            lock (s.Server.Sync) Assert.Equal("cc10", s.Me.coupons.Single().coupon_id);
         }
     }
 }

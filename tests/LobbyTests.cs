@@ -5,7 +5,7 @@ using GameLib;
 using GameServer;
 using Xunit;
 
-// Lobby (jobs_main §1): profile comment, nickname change, attendance, settings, VIP options, coupons.
+// Lobby (jobs_main §1): profile comment, nickname change, attendance, settings, VIP options, coupons, profile photo.
 public class LobbyTests
 {
     [Fact]
@@ -116,6 +116,24 @@ public class LobbyTests
             Session.Ok(cb => NetManager.ObtainGiftMail(seq, 1, false, "a", new List<NetData.SelectSbox>(), -1, (e, l) => cb((int)e)));
             Assert.Equal("cc10", NetManager.invenCoupon.Single().coupon_id);
             lock (s.Server.Sync) Assert.Equal("cc10", s.Me.coupons.Single().coupon_id);
+        }
+    }
+
+    [Fact]
+    public void ProfilePhotoKeptAsSent()
+    {
+        using (var s = new Session("Mina"))
+        {
+            string photo = Convert.ToBase64String(new byte[] { 0xff, 0xd8, 0xff, 0xd9 });
+            Session.Ok(cb => NetManager.ChangePhoto(true, photo, (e, m, url) => cb((int)e)));
+            Assert.Equal("y", NetManager.user.photo.use);
+            Assert.EndsWith(".jpg", NetManager.user.photo.url);
+            lock (s.Server.Sync) Assert.Equal(photo, s.Me.photo);
+            Assert.Equal(Server.PROFILE_NO_IMAGE, Session.Call(cb => NetManager.ChangePhoto(true, "", (e, m, url) => cb((int)e))));
+            Session.Ok(cb => NetManager.ChangePhoto(false, "", (e, m, url) => cb((int)e)));
+            Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
+            Assert.Equal("n", NetManager.user.photo.use);
+            lock (s.Server.Sync) Assert.Equal(photo, s.Me.photo);
         }
     }
 }

@@ -119,6 +119,8 @@ namespace GameServer
                 return Text(Json.Write(new Obj { ["aos"] = Options.BundleVersion, ["ios"] = Options.BundleVersion }));
             if (path == assetBase + BundleListFile)
                 return Text(Json.Write(bundles));
+            byte[] photo = path.StartsWith("/photo/") ? PhotoFile(path) : null;
+            if (photo != null) { type = "image/jpeg"; return photo; }
             Bundle bundle = bundles.FirstOrDefault(b => path == assetBase + "file/Android/" + b.path);
             if (bundle != null) { type = "application/octet-stream"; return bundle.Bytes; }
             status = 404;

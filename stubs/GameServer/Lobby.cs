@@ -21,6 +21,8 @@ namespace GameServer
         public int nick_color, next_coupon = 1;
         public List<string> coupon_codes = new List<string>();   // codes this account has used
         public List<Coupon> coupons = new List<Coupon>();
+        public string photo_use = "n", photo = "", photo_public = "a";   // the profile photo (base64 JPEG) as sent
+        public int photo_no;
     }
 
     public sealed partial class Server
@@ -131,6 +133,51 @@ namespace GameServer
         {
             c.Acc.coupons.RemoveAll(x => x.expire_dt <= Now);
             return new Obj { ["coupon_list"] = c.Acc.coupons };
+        }
+
+        public const int PROFILE_NO_IMAGE = 12701, PROFILE_IMAGE_ENCODE = 12703;
+
+        /// <summary>The profile photo (NetData.Photo); its image is served at its url.</summary>
+        Obj PhotoObj(Account a)
+        {
+            return new Obj { ["use"] = a.photo_use, ["url"] = a.photo_use == "y" ? BaseUrl + "photo/" + a.seq + "_" + a.photo_no + ".jpg" : "",
+                ["profile_public"] = a.photo_public };
+        }
+
+        /// <summary>Uses the sent photo ("Y", base64 JPEG) or the avatar ("N"); refused while the profile is blocked.</summary>
+        [Tcp]
+        Obj set_photo(Call c)
+        {
+            if (Now < c.Acc.ment_block) return Refuse(PROFILE_BLOCK, c.Acc.ment_block.ToString(Json.DateFormat));
+            bool use = c.Need("use") == "Y";
+            if (use)
+            {
+                string photo = c.Str("photo") ?? "";
+                if (photo == "") throw new Fail(PROFILE_NO_IMAGE);
+                try { Convert.FromBase64String(photo); } catch (FormatException) { throw new Fail(PROFILE_IMAGE_ENCODE); }
+                c.Acc.photo = photo;
+                c.Acc.photo_no++;
+            }
+            c.Acc.photo_use = use ? "y" : "n";
+            return new Obj { ["url"] = PhotoObj(c.Acc)["url"] };
+        }
+
+        /// <summary>Who sees the photo: a (all), f (friends), m (me).</summary>
+        [Tcp]
+        Obj set_profile_public(Call c)
+        {
+            string v = c.Need("profile_public");
+            if (v != "a" && v != "f" && v != "m") throw new Fail(Err.FIELD_MISSING);
+            c.Acc.photo_public = v;
+            return null;
+        }
+
+        /// <summary>The image at a photo url (photo/SEQ_NO.jpg), while that photo is in use.</summary>
+        byte[] PhotoFile(string path)
+        {
+            string[] key = path.Substring("/photo/".Length).Replace(".jpg", "").Split('_');
+            Account a = key.Length == 2 ? Accounts.FirstOrDefault(x => x.HasCharacter && x.seq.ToString() == key[0]) : null;
+            return a != null && a.photo_use == "y" && a.photo_no.ToString() == key[1] ? Convert.FromBase64String(a.photo) : null;
         }
     }
 }

@@ -17,6 +17,20 @@ public static partial class Scenes
             pop.tgNight = Toggles(pop, Names<PopOption.PushSetting>("tgNight_"));
             pop.tgEnergy = Toggles(pop, Names<PopOption.PushSetting>("tgEnergy_"));
         });
+        RegisterProfilePhoto();
+    }
+
+    // The profile's photo panel (shown by its photo button): avatar, camera and album buttons, and one toggle per
+    // photo visibility (a, f, m).
+    private static void RegisterProfilePhoto()
+    {
+        EngineHost.RegisterBlank<PopProfile>(pop =>
+        {
+            pop.objPopChangePhoto.SetActive(false);
+            var panel = pop.objPopChangePhoto.AddComponent<PopProfileChangePhoto>();
+            panel.parent = pop;
+            panel.tgPublicType = Toggles(panel, Names<GameLib.NetData.Photo.PublicPhotoType>("tgPublic_"));
+        });
     }
 
     private static Toggle[] Toggles(Component owner, string[] names)

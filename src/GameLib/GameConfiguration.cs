@@ -702,7 +702,7 @@ namespace GameLib
 		//----- IAP
 		
 		// 구매 결과 리시트
-		List<string> _recipet = null;
+		List<string> _recipet = new List<string>();
 		public List<string> IAPRecipets {
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return _recipet; }
@@ -735,7 +735,7 @@ namespace GameLib
 		}
 
 		// 결제 시 사용한 서버 정보 리시트 (orderNum:server_id)
-		List<string> _iapReceiptServers = null;
+		List<string> _iapReceiptServers = new List<string>();
 		readonly string PREFIX_RECEIPT_SERVER = "{0}:{1}";
 		public List<string> IapReceiptServers {
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -238,10 +238,9 @@ namespace GameServer
         /// <summary>A pending couple break: never, as no couples are kept.</summary>
         [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
 
-        // Shop events (accumulated-payment event, surprise sale, plus store): none are running here, so the
-        // answers carry no event.
+        // Shop events (accumulated-payment event, plus store): none are running here, so the answers carry
+        // no event (the surprise store is in Store.cs).
         [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
-        [Tcp] Obj get_surprise_list(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_info(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_rewards(Call c) { return new Obj { ["list"] = new object[0] }; }
 

@@ -270,14 +270,6 @@ namespace GameServer
             return new Obj { ["item_list"] = c.Acc.items.Where(kv => kv.Value > Now).Select(kv => new Obj { ["item_id"] = kv.Key, ["expire_dt"] = kv.Value }).ToList() };
         }
 
-        /// <summary>Lucky-box prices and free-draw timers: the shipped data prices no lucky box, so none
-        /// is offered (no prices, no free draws).</summary>
-        [Tcp]
-        Obj get_gacha_free_cooltime(Call c)
-        {
-            return new Obj { ["unit_price"] = new Obj { ["rb"] = 0, ["sc"] = 0, ["dn"] = 0, ["rb1"] = 0, ["rb2"] = 0 }, ["cooltime"] = new object[0] };
-        }
-
         JsonData ItemRow(string id) { return TableRows("itemStoreList").FirstOrDefault(r => S(r, "item_id") == id); }
 
         /// <summary>The item shop: the data's items on view (no badges or sales run here).</summary>

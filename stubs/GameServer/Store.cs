@@ -1,0 +1,220 @@
+// Stand-in for the game's servers: the stores opened from the lobby and the lucky box.
+// - Real-money products (get_iap_list) are the server-only iapProductList rows. An order number is
+//   issued for a listed product at its listed price (set_iap_ready); the receipt that follows
+//   (set_iap_done) is refused: this stand-in has no store to verify a receipt with, so no purchase
+//   with real money is ever granted.
+// - The currency exchange (set_exchange) sells the data's exchangeParamList rows for game currency.
+// - The surprise store sells the server-only surpriseStoreList row that is running, buy_max per character.
+// - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
+//   a quality with a cooltime gives one free draw per cooltime.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+    public static class StoreErr
+    {
+        public const int GACHA_CNT = 12101, GOODS_SHORTAGE = 12102, GOODS_SHORTAGE_1 = 12103, GOODS_SHORTAGE_2 = 12104;
+        public const int PAY_FAIL01 = 80201, INAPP_NOT_FIND = 80301, INAPP_RUBY_LACK = 80302;
+        public const int ORDER_NOT_FIND = 80401, ORDER_NUMBER_EXCEED = 80402;
+        public const int SURPRISE_NOT_FIND = 80901, SURPRISE_SHORTAGE = 80902, SURPRISE_COUNT_EXCESS = 80903, SURPRISE_PERIOD_EXCESS = 80904;
+    }
+
+    public sealed partial class Account
+    {
+        public Dictionary<string, string> iap_orders = new Dictionary<string, string>();    // order number -> store product id
+        public Dictionary<string, int> surprise_bought = new Dictionary<string, int>();     // surprise id -> times bought
+        public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
+    }
+
+    public sealed partial class Server
+    {
+        readonly Random storeRnd = new Random();
+        int orderSeq;
+
+        static DateTime Date(JsonData r, string key)
+        {
+            DateTime d;
+            return DateTime.TryParse(S(r, key), CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : DateTime.MinValue;
+        }
+
+        static double Price(JsonData r, string key)
+        {
+            double v;
+            return double.TryParse(S(r, key), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0;
+        }
+
+        // ---- real-money products ------------------------------------------------------------------
+
+        IEnumerable<JsonData> IapRows(int store) { return TableRows("iapProductList").Where(r => N(r, "store") == store); }
+
+        /// <summary>The products of one kind (prod_type) on one store, as NetData.IAP_Product.</summary>
+        [Tcp]
+        Obj get_iap_list(Call c)
+        {
+            string type = c.Str("prod_type");
+            return new Obj
+            {
+                ["iap_list"] = IapRows(c.Int("store")).Where(r => S(r, "prod_type") == type).Select(r => new Obj
+                {
+                    ["store_prod_id"] = S(r, "store_prod_id"), ["prod_id"] = S(r, "prod_id"), ["prod_type"] = type,
+                    ["base_ruby"] = N(r, "base_ruby"), ["bonus_ruby"] = N(r, "bonus_ruby"), ["max_buy"] = N(r, "max_buy"), ["curr_buy"] = 0,
+                    ["remain_days"] = -1, ["fr_dt"] = S(r, "fr_dt"), ["to_dt"] = S(r, "to_dt"),
+                }).ToList(),
+            };
+        }
+
+        /// <summary>Issues an order number for a listed product at its listed price.</summary>
+        [Tcp]
+        Obj set_iap_ready(Call c)
+        {
+            string id = c.Need("store_prod_id");
+            JsonData row = IapRows(c.Int("store")).FirstOrDefault(r => S(r, "store_prod_id") == id);
+            double price;
+            double.TryParse(c.Str("price"), NumberStyles.Float, CultureInfo.InvariantCulture, out price);
+            if (row == null || Math.Abs(Price(row, "price") - price) > 0.001) throw new Fail(StoreErr.INAPP_NOT_FIND);
+            string order = string.Format("A{0:yyyyMMddHHmmss}{1:D4}", Now, ++orderSeq % 10000);
+            c.Acc.iap_orders[order] = id;
+            return new Obj { ["orderNum"] = order, ["server_id"] = 1 };
+        }
+
+        /// <summary>The store's receipt for an order: the order must be this character's, for that
+        /// product; the receipt itself cannot be verified here (no store), so the payment is refused
+        /// and nothing is granted.</summary>
+        [Tcp]
+        Obj set_iap_done(Call c)
+        {
+            string order = c.Need("orderNum"), id;
+            if (!c.Acc.iap_orders.TryGetValue(order, out id) || id != c.Str("store_prod_id")) throw new Fail(StoreErr.ORDER_NOT_FIND);
+            c.Acc.iap_orders.Remove(order);
+            Log("receipt for order {0} ({1}) not verified: no store to check it with", order, id);
+            throw new Fail(StoreErr.PAY_FAIL01);
+        }
+
+        // ---- currency exchange --------------------------------------------------------------------
+
+        /// <summary>Buys an exchangeParamList row: price in prod_type money for amount + amount_bonus of goods.</summary>
+        [Tcp]
+        Obj set_exchange(Call c)
+        {
+            string id = c.Need("prod_id");
+            JsonData row = TableRows("exchangeParamList").FirstOrDefault(r => S(r, "prod_id") == id);
+            if (row == null) throw new Fail(StoreErr.INAPP_NOT_FIND);
+            string pay = S(row, "prod_type");
+            int price = (int)Price(row, "price"), qty = N(row, "amount") + N(row, "amount_bonus");
+            if (Money(c.Acc, pay) < price) throw new Fail(StoreErr.INAPP_RUBY_LACK);
+            c.Acc.money[pay] = Money(c.Acc, pay) - price;
+            if (S(row, "goods") == "en") Grant(c.Acc, "energy", "", qty);
+            else Grant(c.Acc, "money", S(row, "goods"), qty);
+            return null;
+        }
+
+        // ---- surprise store -----------------------------------------------------------------------
+
+        JsonData RunningSurprise() { return TableRows("surpriseStoreList").FirstOrDefault(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt")); }
+
+        int Bought(Account a, string id) { int n; return a.surprise_bought.TryGetValue(id, out n) ? n : 0; }
+
+        /// <summary>The running surprise offer with this character's purchases (an empty answer when none runs).</summary>
+        [Tcp]
+        Obj get_surprise_list(Call c)
+        {
+            JsonData row = RunningSurprise();
+            if (row == null) return new Obj();
+            string id = S(row, "surprise_id");
+            return new Obj
+            {
+                ["surprise_id"] = id, ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt"), ["buy_cnt"] = Bought(c.Acc, id),
+                ["buy_max"] = N(row, "buy_max"), ["remain_cnt"] = -1, ["buy_type"] = S(row, "buy_type"), ["buy_id"] = S(row, "buy_id"),
+                ["buy_qty"] = N(row, "buy_qty"),
+                ["prod_list"] = new[] { new Obj { ["prod_type"] = S(row, "prod_type"), ["prod_id"] = S(row, "prod_id"), ["prod_qty"] = N(row, "prod_qty") } },
+            };
+        }
+
+        [Tcp]
+        Obj set_surprise_purchase(Call c)
+        {
+            string id = c.Need("surprise_id");
+            JsonData row = TableRows("surpriseStoreList").FirstOrDefault(r => S(r, "surprise_id") == id);
+            if (row == null) throw new Fail(StoreErr.SURPRISE_NOT_FIND);
+            if (row != RunningSurprise()) throw new Fail(StoreErr.SURPRISE_PERIOD_EXCESS);
+            if (Bought(c.Acc, id) >= N(row, "buy_max")) throw new Fail(StoreErr.SURPRISE_COUNT_EXCESS);
+            string pay = S(row, "buy_id");
+            if (Money(c.Acc, pay) < N(row, "buy_qty")) throw new Fail(StoreErr.SURPRISE_SHORTAGE);
+            c.Acc.money[pay] = Money(c.Acc, pay) - N(row, "buy_qty");
+            c.Acc.surprise_bought[id] = Bought(c.Acc, id) + 1;
+            Grant(c.Acc, S(row, "prod_type"), S(row, "prod_id"), N(row, "prod_qty"));
+            return null;
+        }
+
+        // ---- lucky box ----------------------------------------------------------------------------
+
+        /// <summary>Seconds to the next free draw of a gachaList row (0: free now).</summary>
+        int FreeIn(Account a, JsonData row)
+        {
+            DateTime last;
+            if (!a.gacha_free_at.TryGetValue(S(row, "quality"), out last)) return 0;
+            return Math.Max(0, (int)Math.Ceiling((last.AddSeconds(N(row, "cooltime")) - Now).TotalSeconds));
+        }
+
+        /// <summary>Lucky-box unit prices by quality (gachaList) and the free-draw timers of the qualities with a cooltime.</summary>
+        [Tcp]
+        Obj get_gacha_free_cooltime(Call c)
+        {
+            var price = new Obj { ["rb"] = 0, ["sc"] = 0, ["dn"] = 0, ["rb1"] = 0, ["rb2"] = 0 };
+            foreach (JsonData r in TableRows("gachaList")) price[S(r, "quality")] = N(r, "unit_price");
+            return new Obj
+            {
+                ["unit_price"] = price,
+                ["cooltime"] = TableRows("gachaList").Where(r => N(r, "cooltime") > 0)
+                    .Select(r => new Obj { ["quality"] = S(r, "quality"), ["cooltime"] = N(r, "cooltime"), ["remain_sec"] = FreeIn(c.Acc, r) }).ToList(),
+            };
+        }
+
+        /// <summary>Draws cnt (1 or 10) prizes of a quality: a single draw is free when its timer is
+        /// out; rb draws are paid with tg tickets and rb2 draws with tl tickets while they last, else
+        /// in the quality's money at the unit price.</summary>
+        [Tcp]
+        Obj set_gacha_exec(Call c)
+        {
+            Account a = c.Acc;
+            string quality = c.Need("quality");
+            int cnt = c.Int("cnt");
+            JsonData row = TableRows("gachaList").FirstOrDefault(r => S(r, "quality") == quality);
+            List<JsonData> pool = TableRows("gachaObtainList").Where(r => S(r, "quality") == quality).ToList();
+            if ((cnt != 1 && cnt != 10) || row == null || pool.Count == 0) throw new Fail(StoreErr.GACHA_CNT);
+            string ticket = quality == "rb" ? "tg" : quality == "rb2" ? "tl" : null;
+            if (cnt == 1 && N(row, "cooltime") > 0 && FreeIn(a, row) == 0) a.gacha_free_at[quality] = Now;
+            else if (ticket != null && Money(a, ticket) >= cnt) a.money[ticket] = Money(a, ticket) - cnt;
+            else
+            {
+                string money = quality.StartsWith("rb") ? "rb" : quality;
+                int price = cnt * N(row, "unit_price");
+                if (Money(a, money) < price)
+                    throw new Fail(money == "rb" ? StoreErr.GOODS_SHORTAGE : money == "dn" ? StoreErr.GOODS_SHORTAGE_1 : StoreErr.GOODS_SHORTAGE_2);
+                a.money[money] = Money(a, money) - price;
+            }
+            int total = pool.Sum(r => N(r, "rate"));
+            var got = new List<Obj>();
+            for (int i = 0; i < cnt; i++)
+            {
+                int roll = storeRnd.Next(total);
+                JsonData prize = pool.First(r => (roll -= N(r, "rate")) < 0);
+                string type = S(prize, "type"), id = S(prize, "id");
+                int qty = N(prize, "qty_days");
+                if (type == "item")
+                {
+                    DateTime from;
+                    if (!a.items.TryGetValue(id, out from) || from < Now) from = Now;
+                    a.items[id] = from.AddDays(qty);
+                }
+                else Grant(a, type, id, qty);
+                got.Add(new Obj { ["type"] = type, ["id"] = id, ["qty_days"] = qty, ["jackpot"] = S(prize, "jackpot") });
+            }
+            return new Obj { ["obtain_list"] = got };
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using GameLib;
+using UnityEngine;
+using Xunit;
+
+// The stores opened from the lobby: the currency exchange (set_exchange, the data's exchangeParamList),
+// the surprise store (get_surprise_list, set_surprise_purchase), real-money products through the
+// billing stand-in (get_iap_list, set_iap_ready, set_iap_done) and the lucky box (set_gacha_exec).
+public class StoreTests
+{
+    static void Run(Func<bool> until)
+    {
+        var clock = Stopwatch.StartNew();
+        for (long frame = 0; !until(); frame++)
+        {
+            if (clock.Elapsed > TimeSpan.FromSeconds(15)) throw new TimeoutException("no answer");
+            Session.Frame(clock, frame);
+        }
+    }
+
+    static int Exchange(string id) { return Session.Call(cb => NetManager.ReqExchangePayment(id, e => cb((int)e))); }
+
+    [Fact]
+    public void ExchangingRubiesGivesTheRowGoodsAtItsPrice()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["rb"] = 15;
+            // ex_dn_1000: 10 rubies for 1000 den and 100 more.
+            Assert.Equal(0, Exchange("ex_dn_1000"));
+            Assert.Equal(5, NetManager.monetary.rb);
+            Assert.Equal(1100, NetManager.monetary.dn);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_INAPP_PURCHASE_RUBY_LACK, Exchange("ex_en_10"));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_INAPP_PURCHASE_NOT_FIND, Exchange("ex_none"));
+            lock (s.Server.Sync) Assert.Equal(1100, s.Me.money["dn"]);
+        }
+    }
+
+    static int BuySurprise(string id) { return Session.Call(cb => NetManager.ReqPurchaseSurpriseProduct(id, e => cb((int)e))); }
+
+    [Fact]
+    public void TheSurpriseOfferSellsItsGoodsUpToItsLimit()
+    {
+        using (var s = new Session("Mina"))
+        {
+            NetData.SurpriseProduct offer = null;
+            Session.Ok(cb => NetManager.ReqInquerySurpriseProduct((e, p) => { offer = p; cb((int)e); }));
+            Assert.Equal("sp1", offer.surprise_id);
+            Assert.Equal(0, offer.buy_cnt);
+            Assert.Equal(1, offer.buy_max);
+            Assert.Equal("dn", offer.prod_list[0].prod_id);
+
+            lock (s.Server.Sync) s.Me.money["rb"] = 40;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_SHORTAGE, BuySurprise("sp1"));
+            lock (s.Server.Sync) s.Me.money["rb"] = 60;
+            Assert.Equal(0, BuySurprise("sp1"));
+            Assert.Equal(10, NetManager.monetary.rb);
+            Assert.Equal(5000, NetManager.monetary.dn);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_COUNT_EXCESS, BuySurprise("sp1"));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_NOT_FIND, BuySurprise("sp9"));
+            lock (s.Server.Sync) Assert.Equal(1, s.Me.surprise_bought["sp1"]);
+        }
+    }
+
+    [Fact]
+    public void ARealMoneyPurchaseEndsCancelledAndAReceiptIsNotTaken()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            if (GameConfiguration.Instance == null) GameConfiguration.Create("store");   // as UISceneController does after sign-in
+            // The store's blank prefab gives the module its manager, loader and alert.
+            var module = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/STORE_PAYMENT")).GetComponent<NetInAppModule>();
+            module._net = module.gameObject.AddComponent<NetStoreManager>();
+            SingletonWithMono<NPluginController>.Instance.NIAP = module.gameObject.AddComponent<NIAP>();
+
+            var products = new System.Collections.Generic.List<NetData.IAP_Product>();
+            Session.Ok(cb => module._net.LOAD_CASH_PRODUCT(BuildConfiguration.StoreType.Google, (e, list, real, free) => { products = list; cb((int)e); }));
+            Assert.Equal("ruby_100", products.Single().store_prod_id);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_INAPP_PURCHASE_NOT_FIND,
+                Session.Call(cb => module._net.REQ_ORDER_NUM("ruby_100", BuildConfiguration.StoreType.Google, 0.5f, "", (e, order, server) => cb((int)e))));
+
+            // The billing stand-in answers cancelled: the order stays unpaid, nothing is granted.
+            module.DoIAPObsanor(BuildConfiguration.StoreType.Google, "ruby_100", 1.99f, -1);
+            Run(() => !module._loader.activeSelf);
+            Assert.True(module._allowExit);
+            lock (s.Server.Sync) Assert.Equal("ruby_100", s.Me.iap_orders.Values.Single());
+
+            // A store answer that says paid still needs the server to accept its receipt; it refuses.
+            NIAP.GrantNextPurchaseForTest("GPA.0001", "token-0001");
+            module.DoIAPObsanor(BuildConfiguration.StoreType.Google, "ruby_100", 1.99f, -1);
+            Run(() => !module._loader.activeSelf && module._alert.textContents.text != "");
+            Assert.Equal(NetTable.GetSystemTxt("ERROR_RUBY_STORE_PAY_FAIL01"), module._alert.textContents.text);
+            Assert.Empty(GameConfiguration.Instance.IAPRecipets);
+            Assert.Equal(0, NetManager.monetary.rb);
+            lock (s.Server.Sync)
+            {
+                Assert.Single(s.Me.iap_orders);
+                Assert.Equal(0, s.Server.Money(s.Me, "rb"));
+            }
+        }
+    }
+
+    static int Draw(ShopHelper.GachaType quality, int cnt)
+    {
+        return Session.Call(cb => NetManager.ExcuteGacha(quality, cnt, (e, got) => cb((int)e)));
+    }
+
+    [Fact]
+    public void TheLuckyBoxDrawsFreeOncePerCooltimeThenForItsPrice()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            NetData.CoolTimeGacha cool = null;
+            Session.Ok(cb => NetManager.GachaCoolTimeRefresh((e, c) => { cool = c; cb((int)e); }));
+            Assert.Equal(30, cool.unit_price.rb);
+            Assert.Equal(0, cool.cooltime.Single(c => c.quality == "dn").remain_sec);
+
+            lock (s.Server.Sync) { s.Me.money["dn"] = 1000; s.Me.money["rb"] = 0; s.Me.money["tg"] = 1; }
+            Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // free
+            lock (s.Server.Sync) s.Me.money["dn"] = 1000;
+            Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // 1000 den
+            lock (s.Server.Sync) s.Me.money["dn"] = 999;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GOODS_SHORTAGE_1, Draw(ShopHelper.GachaType.dn, 1));
+            Assert.Equal(0, Draw(ShopHelper.GachaType.rb, 1));     // a tg ticket
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GOODS_SHORTAGE, Draw(ShopHelper.GachaType.rb, 1));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GACHA_CNT, Draw(ShopHelper.GachaType.rb, 3));
+            Assert.Equal(0, NetManager.monetary.tg);
+
+            Session.Ok(cb => NetManager.GachaCoolTimeRefresh((e, c) => { cool = c; cb((int)e); }));
+            Assert.InRange(cool.cooltime.Single(c => c.quality == "dn").remain_sec, 86000, 86400);
+            lock (s.Server.Sync) Assert.True(s.Me.items.ContainsKey("item_exp_up") || s.Me.money["dn"] > 999);
+        }
+    }
+}

@@ -132,6 +132,9 @@ namespace GameServer
                     for (int i = 0; i < qty; i++)
                         a.coupons.Add(new Coupon { coupon_seq = a.next_coupon++, coupon_id = id, possession_dt = Now, reg_dt = Now, expire_dt = Now.AddDays(365) });
                     break;
+                case "ringmt":
+                    GrantCoupleItem(a, id, qty);
+                    break;
                 case "energy":
                     RefillEnergy(a);
                     a.energy += qty;

@@ -145,7 +145,6 @@ namespace GameServer
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
-        [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
@@ -176,12 +175,6 @@ namespace GameServer
         {
             return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
-        }
-
-        [Tcp]
-        Obj get_fam_buff(Call c)
-        {
-            return new Obj { ["exp_lvl"] = 0, ["den_lvl"] = 0, ["npc_lvl"] = 0, ["exp_per"] = 0, ["den_per"] = 0, ["npc_per"] = 0 };
         }
 
         /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>

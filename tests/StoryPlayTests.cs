@@ -13,9 +13,12 @@ using Xunit;
 public class StoryPlayTests
 {
     // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
-    // before the fifth chabo is judged.
-    [Fact]
-    public void StoryStagePlayedOnTheBeatScoresTheFormulaAndSendsItsResult()
+    // before the fifth chabo is judged. A chabo of wrong keys only is a MISS, and a miss skips the
+    // next madi (the music station's miss penalty): with misses on 2 and 4, chabo 3 never shows.
+    [Theory]
+    [InlineData(new int[0], "won")]
+    [InlineData(new[] { 2, 4 }, "lost")]
+    public void StoryStagePlayedScoresTheFormulaAndSendsItsResult(int[] wrong, string state)
     {
         using (var s = new Session("Story"))
         {
@@ -25,6 +28,10 @@ public class StoryPlayTests
             HostSettings.Parse(new[] { "--data", Path.Combine(s.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
                 "--server", s.Server.BaseUrl, "--cert", s.Server.CertPath }).Apply();
             Scenes.RegisterAll();
+            // A run starts in no scene (the last test's stage scene would keep ChangeScene from entering it again).
+            EngineHost.RegisterScene("Blank", () => { });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
+            EngineHost.Step(1 / 60f);
             if (UISceneController.Instance == null)
             {
                 typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -43,15 +50,18 @@ public class StoryPlayTests
             StageHelper.reqStoryGameBegin(900, 901);
 
             // A player's hands: once a madi's pattern shows, press its keys in order, then press the beat
-            // bar when its bead passes the judge light. Each judged chabo is kept as the stage scores it.
-            int pressed = -1, tapped = -1;
-            var judged = new System.Collections.Generic.List<MUSICSTATION_TOUCH_TEMPO_JUDGE>();
+            // bar when its bead passes the judge light. The song's madis run on frame time, so its frames
+            // need not wait for the clock; the rest (loading, the server's replies) keeps real time.
+            int pressed = -1, tapped = -1, combo = 0, expected = 0;
+            StoryStage stage = null;
             var clock = Stopwatch.StartNew();
-            for (long frame = 0; frame < 60 * 60; frame++)
+            MusicStation m = null;
+            for (long frame = 0, real = 0; frame < 60 * 60; frame++)
             {
                 lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
-                Session.Frame(clock, frame);
-                var m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+                else Session.Frame(clock, real++);
+                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
                 if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
@@ -60,6 +70,7 @@ public class StoryPlayTests
                     for (int i = 0; i < board.totalNoteCount; i++)
                     {
                         string key = board.noteProps[i].key;
+                        if (wrong.Contains(m.currentCHABO)) key = key == "1" ? "2" : "1";
                         Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == key).gameObject);
                     }
                 }
@@ -67,10 +78,21 @@ public class StoryPlayTests
                 {
                     tapped = m.currentCHABO;
                     Press(m.prop_TouchTempo.gameObject);
-                    judged.Add(m.prop_TouchTempo.latestJudge);
+                    // The team's formula: level score x judge (PERFECT by its combo) x correct notes x bonuses.
+                    bool miss = wrong.Contains(m.currentCHABO);
+                    combo = miss ? 0 : combo + 1;
+                    Assert.Equal(miss ? MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS : MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    expected += (int)StageForm.EnterTo.myTeam.GetStoryNormalScore(m.keynoteParams[m.currentCHABO - 1].level, 4, miss ? "MISS" : "PERFECT" + combo);
+                    stage = UnityEngine.Object.FindObjectOfType<StoryStage>();
                 }
             }
-            lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
+            Assert.Equal(4, tapped);
+            Assert.Equal(expected, stage.totalScore.RawValue);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(state, s.Me.plays.Single().state);
+                Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
+            }
         }
     }
 

@@ -77,6 +77,10 @@ public static partial class Scenes
         animator.ani = animator.gameObject.AddComponent<Animation>();
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
+        // The nickname text carries its gradation (left to the filler, it took another scene's one).
+        canvas.txtNickName = Child<Text>(canvas.transform, "txtNickName");
+        canvas.gradationNickName = canvas.txtNickName.gameObject.AddComponent<Gradation>();
+        canvas.gradationNickName.text = canvas.txtNickName;
         canvas.imgCrown = Images(Child<RectTransform>(canvas.transform, "crowns"), "crown", Enum.GetValues(typeof(CrownHelper.CrownType)).Length);
         AvatarController controller = root.AddComponent<AvatarController>();
         controller.avatarAnimator = animator;

@@ -62,6 +62,7 @@ public static partial class Scenes
         stage.resultSuccessUI.objBuffIcons = Objects(success, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in stage.resultSuccessUI.objBuffIcons) Child<Text>(icon.transform, "value");
         stage.resultFailUI = Inactive<Story_Result_Fail_UI>(t, "resultFailUI");
+        Child<Button>(stage.resultFailUI.transform, "btnExit").onClick.AddListener(stage.resultFailUI.ExitBattle);   // its inspector call
     }
 
     static T Inactive<T>(Transform parent, string name) where T : Component

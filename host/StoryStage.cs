@@ -62,7 +62,10 @@ public static partial class Scenes
         stage.resultSuccessUI.objBuffIcons = Objects(success, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in stage.resultSuccessUI.objBuffIcons) Child<Text>(icon.transform, "value");
         stage.resultFailUI = Inactive<Story_Result_Fail_UI>(t, "resultFailUI");
-        Child<Button>(stage.resultFailUI.transform, "btnExit").onClick.AddListener(stage.resultFailUI.ExitBattle);   // its inspector call
+        // The fail page's buttons call it from the inspector.
+        Child<Button>(stage.resultFailUI.transform, "btnExit").onClick.AddListener(stage.resultFailUI.ExitBattle);
+        stage.resultFailUI.btnRetry = Child<Button>(stage.resultFailUI.transform, "btnRetry");
+        stage.resultFailUI.btnRetry.onClick.AddListener(stage.resultFailUI.RetryBattle);
     }
 
     static T Inactive<T>(Transform parent, string name) where T : Component

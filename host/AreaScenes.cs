@@ -251,6 +251,7 @@ public static partial class Scenes
         StoryStage stage = StoryStageObjects(out music);
         Root<TutorialStory>("TutorialStory", tuto =>
         {
+            tuto.gameObject.AddComponent<Tutorial_UI>();   // TutorialSupport's own object carries the tutorial's UI
             tuto.gameObject.AddComponent<TutorialSupport>();
             tuto.storyStage = stage;
             tuto.storyIngameObjects = new[] { stage.gameObject, music.gameObject };

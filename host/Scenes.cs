@@ -29,6 +29,7 @@ public static partial class Scenes
         RegisterLobbyPopups();
         RegisterRewardPopup();
         RegisterTournaments();
+        RegisterRooms();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))
         {
             string name = UISceneController.GetSceneName(scene);

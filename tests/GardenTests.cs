@@ -242,6 +242,51 @@ public class GardenTests
     }
 
     [Fact]
+    public void TonicsGrowOrHealACropAtTheirDataPriceOrForATicket()
+    {
+        using (var s = new Session("Tonic"))
+        {
+            Money(s, 190);
+            int seq = Plant(s)[0].product_seq;
+            Func<int, int, int> tonic = (kind, dn) => Session.Call(cb => NetManager.ReqGardenNutrient(new[] { seq }, kind, 0, dn, (e, l) => cb((int)e)));
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_DIFFERENT_02, tonic(1, 1));
+            Assert.Equal(0, tonic(1, 100));
+            Assert.Equal(1, NetManager.gardenInfo.product_list.First(p => p.product_seq == seq).lvl);
+            Assert.Equal(0, NetManager.monetary.dn);
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_DEN_LACK_01, tonic(1, 100));
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_FLOWER_ACTION_LACK_01, tonic(2, 50));   // in full health
+            lock (s.Server.Sync) { s.Me.garden.First(p => p.product_seq == seq).status = 40; s.Me.money["ge"] = 1; }
+            Assert.Equal(0, tonic(2, 0));
+            Assert.Equal(100, NetManager.gardenInfo.product_list.First(p => p.product_seq == seq).status);
+            lock (s.Server.Sync) Assert.Equal(0, s.Server.Money(s.Me, "ge"));
+        }
+    }
+
+    [Fact]
+    public void ATreeYieldsOncePerItsTimeAndBuyingItAgainLengthensIt()
+    {
+        using (var s = new Session("Tree"))
+        {
+            Money(s, 2000);
+            Session.Ok(cb => NetManager.ReqInqueryGardenProducts(NetManager.user.user_seq, e => cb((int)e)));
+            Session.Ok(cb => NetManager.ReqGardenBuyAcc("tree_dn", 0, 1000, 2, 2, 2, 2, e => cb((int)e)));
+            NetData.GardenProduct tree = NetManager.gardenInfo.GetGardenProduct(2, 2);
+            List<NetData.ObtainObj> got = null;
+            Func<int> reward = () => Session.Call(cb => NetManager.ReqGardenAccHarvest(tree.product_seq, (e, l) => { got = l; cb((int)e); }));
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_GENERAL_REWARD_FAIL_01, reward());
+            lock (s.Server.Sync) s.Me.garden[0].last_status_time -= TimeSpan.FromSeconds(86400);   // time_dn_tree
+            Assert.Equal(0, reward());
+            Assert.Equal(200, got.Single().qty_days);
+            Assert.Equal(1200, NetManager.monetary.dn);
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_GENERAL_REWARD_FAIL_01, reward());
+            Session.Ok(cb => NetManager.ReqGardenBuyAcc("tree_dn", 0, 1000, 2, 2, 2, 2, e => cb((int)e)));
+            Assert.Equal(TimeSpan.FromDays(30), NetManager.gardenInfo.GetGardenProduct(2, 2).expiration_time - tree.expiration_time);
+            Assert.Equal(200, NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Single(s.Me.garden);
+        }
+    }
+
+    [Fact]
     public void CropsLoseHealthOverTimeWithoutCare()
     {
         using (var s = new Session("Neglect"))

@@ -4,7 +4,9 @@
 // garden times come from the data's gardenItemList and gardenParamList rows; the times are measured
 // on this server's clock: a crop grows one level per watering and can be watered once every
 // time_water seconds, is ripe from level 5, and loses one health point per time_status seconds
-// since its last water and since its last fertiliser.
+// since its last water and since its last fertiliser. A tree (skill GET_RB/GET_DN) lasts TreeDays
+// from its purchase (each purchase of the same tree adds that much) and yields its row's
+// sell_revalue once every time_rb_tree/time_dn_tree since it was placed or last harvested.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +19,8 @@ namespace GameServer
         public const int FIELD_LACK = 160403, PRICE = 160501, RUBY_LACK = 160503, DEN_LACK = 160504, ACC_NOTFOUND = 160508;
         public const int PLACE = 160510, NOT_RIPE = 160601, HELP_NONE_LEFT = 160801, HELPED_ALREADY = 160802, HELP_TARGET = 160803;
         public const int SELL_LACK = 160901, TOO_EARLY = 161001, PRODUCT_MISSING = 161201, OPEN_FAIL = 161302, OPEN_RUBY_LACK = 161303;
+        public const int TONIC_PRICE = 161401, TONIC_RUBY_LACK = 161402, TONIC_DEN_LACK = 161403;
+        public const int NOT_TREE = 160701, TREE_EARLY = 160702;
         public const int MOVE_PLACE = 161501, KEEP_FAIL = 161601, TILE_PLACE = 161701, BOX_LACK = 161703, NO_HELP = 162201;
     }
 
@@ -50,7 +54,8 @@ namespace GameServer
     {
         const int PlotFrom = 7, PlotTo = 11, FenceFrom = 6, FenceTo = 12, GardenSize = 20;
         const int Plot = 1, Landscape = 2, Functional = 3, Tool = 4;
-        const int SkillWater = 2, SkillFert = 3, SkillSeed = 6, SkillUnlock = 10;
+        const int SkillWater = 2, SkillFert = 3, SkillTonic = 4, SkillSeed = 6, SkillRbTree = 7, SkillDnTree = 8, SkillUnlock = 10;
+        const int TreeDays = 30;    // the client's own figure in its tree-extension question
 
         JsonData GardenItem(string id)
         {
@@ -85,7 +90,8 @@ namespace GameServer
 
         List<GardenProduct> Products(Account a)
         {
-            foreach (GardenProduct p in Garden(a)) Settle(p);
+            Garden(a).RemoveAll(p => p.expiration_time != default(DateTime) && p.expiration_time <= Now);
+            foreach (GardenProduct p in a.garden) Settle(p);
             return a.garden;
         }
 
@@ -253,6 +259,55 @@ namespace GameServer
             return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "flower", ["id"] = id, ["qty_days"] = 0 } } };
         }
 
+        /// <summary>Tonic 1 (the first tonic row) grows an unripe crop one level at once; tonic 2 brings a
+        /// crop's health back to 100. A held tonic ticket (gg, ge) pays when no price is sent.</summary>
+        [Tcp]
+        Obj set_garden_put_tonic(Call c)
+        {
+            Account a = c.Acc;
+            int kind = c.Int("tonic");
+            JsonData row = TableRows("gardenItemList").Where(r => I(r, "objectType") == Tool && I(r, "skill") == SkillTonic).ElementAtOrDefault(kind - 1);
+            if (row == null || kind > 2) throw new Fail(GardenErr.ACC_NOTFOUND);
+            JsonData seqs = c.Req.ContainsKey("product_seqs") ? c.Req["product_seqs"] : null;
+            var crops = new List<GardenProduct>();
+            for (int i = 0; seqs != null && seqs.IsArray && i < seqs.Count; i++)
+            {
+                GardenProduct p = Product(a, int.Parse(seqs[i].ToString()), GardenErr.PRODUCT_MISSING);
+                if (p.type != Plot || p.status <= 0 || (kind == 1 ? p.lvl >= 5 : p.status >= 100)) throw new Fail(GardenErr.PRODUCT_MISSING);
+                crops.Add(p);
+            }
+            string currency = S(row, "revalue_type"), ticket = kind == 1 ? "gg" : "ge";
+            int sent = c.Int(currency == "rb" ? "price_r" : "price_d") + c.Int(currency == "rb" ? "price_d" : "price_r");
+            if (sent == 0 && Money(a, ticket) >= crops.Count) a.money[ticket] = Money(a, ticket) - crops.Count;
+            else if (sent != I(row, "revalue")) throw new Fail(GardenErr.TONIC_PRICE);
+            else Pay(a, currency, sent * crops.Count, GardenErr.TONIC_RUBY_LACK, GardenErr.TONIC_DEN_LACK);
+            foreach (GardenProduct p in crops)
+            {
+                if (kind == 1) p.lvl++;
+                else { p.status = 100; p.last_water_dn_time = p.last_fertilizer_dn_time = Now; }
+            }
+            return ProductList(crops);
+        }
+
+        /// <summary>A grown tree's yield: its row's sell_revalue, once per tree time.</summary>
+        [Tcp]
+        Obj set_garden_acc_ex_reward(Call c)
+        {
+            Account a = c.Acc;
+            GardenProduct p = Product(a, c.Int("product_seq"), GardenErr.PRODUCT_MISSING);
+            JsonData row = GardenItem(p.acc_id);
+            int skill = I(row, "skill");
+            if (skill != SkillRbTree && skill != SkillDnTree) throw new Fail(GardenErr.NOT_TREE);
+            if (Now < p.last_status_time.AddSeconds(GardenParam(skill == SkillRbTree ? "time_rb_tree" : "time_dn_tree"))) throw new Fail(GardenErr.TREE_EARLY);
+            string currency = S(row, "sell_revalue_type");
+            int amount = I(row, "sell_revalue");
+            a.money[currency] = Money(a, currency) + amount;
+            p.last_status_time = Now;
+            Obj o = ProductList(new[] { p });
+            o["obtain_list"] = new[] { new Obj { ["type"] = "money", ["id"] = currency, ["qty_days"] = amount } };
+            return o;
+        }
+
         /// <summary>Takes a crop or a decoration off the garden for good.</summary>
         [Tcp]
         Obj set_garden_product_remove(Call c)
@@ -303,10 +358,16 @@ namespace GameServer
             int price = I(row, "revalue");
             if (c.Int(currency == "rb" ? "price_r" : "price_d") != price || c.Int(currency == "rb" ? "price_d" : "price_r") != 0)
                 throw new Fail(GardenErr.PRICE);
+            // One tree of a kind: buying the same tree again lengthens its time.
+            int skill = I(row, "skill");
+            GardenProduct tree = skill != SkillRbTree && skill != SkillDnTree ? null : Products(a).FirstOrDefault(p => I(GardenItem(p.acc_id), "skill") == skill);
+            if (tree != null && tree.acc_id != S(row, "item_id")) throw new Fail(GardenErr.PLACE);
             int x = c.Int("loc_x"), y = c.Int("loc_y");
-            if (!Fits(a, row, x, y, null)) throw new Fail(GardenErr.PLACE);
+            if (tree == null && !Fits(a, row, x, y, null)) throw new Fail(GardenErr.PLACE);
             Pay(a, currency, price, GardenErr.RUBY_LACK, GardenErr.DEN_LACK);
-            return ProductList(new[] { Place(a, row, x, y) });
+            if (tree == null && (skill == SkillRbTree || skill == SkillDnTree)) (tree = Place(a, row, x, y)).expiration_time = Now;
+            if (tree != null) tree.expiration_time = tree.expiration_time.AddDays(TreeDays);
+            return ProductList(new[] { tree ?? Place(a, row, x, y) });
         }
 
         [Tcp]

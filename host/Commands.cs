@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -8,6 +9,7 @@ using UnityEngine.UI;
 // The lines a person or a script types to the host:
 //   tap PATH         presses the Button or Toggle at that object path
 //   type PATH TEXT   fills an InputField
+//   drag PATH X,Y X,Y  drags on the object at that path from one screen point to the other
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
 //   screen           prints the active objects with their Text
 //   quit             ends the program
@@ -21,6 +23,7 @@ public static class Commands
             case "tap": Tap(part[1]); break;
             case "type": Type(part[1], part.Length > 2 ? part[2] : string.Empty); break;
             case "key": Key(part[1]); break;
+            case "drag": Drag(part[1], part.Length > 2 ? part[2] : string.Empty); break;
             case "screen": Console.Out.Write(Screen()); Console.Out.Flush(); break;
             case "quit": EngineHost.RequestQuit(); break;
             case "": break;
@@ -37,6 +40,23 @@ public static class Commands
             return;
         }
         ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+    }
+
+    /// <summary>Presses, drags (the move as the event's delta) and lets go, through the object's handlers.</summary>
+    public static void Drag(string path, string points)
+    {
+        GameObject go = Find(path);
+        Vector2[] at = points.Split(' ').Select(p => p.Split(',')).Where(p => p.Length == 2)
+            .Select(p => new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))).ToArray();
+        if (go == null || at.Length != 2) { Console.Error.WriteLine("no drag at " + path + " " + points); return; }
+        var data = new PointerEventData(EventSystem.current) { position = at[0] };
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
+        data.delta = at[1] - at[0];
+        data.position = at[1];
+        ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
     }
 
     public static void Key(string name)

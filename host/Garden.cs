@@ -17,6 +17,9 @@ public static partial class Scenes
             root.AddComponent<GardenTileName>();
         });
         // The friend popup's tabs follow PopGardenFriend.Tab (friends, family, helpers).
+        // The shop's tabs follow PopGardenShop.Tab (decorations, functional items, flowers, storage).
+        EngineHost.RegisterPrefab("UI/Pop/PopGardenShop", root =>
+            root.AddComponent<PopGardenShop>().btnTabs = Buttons(root.transform, Names<PopGardenShop.Tab>("btn")));
         EngineHost.RegisterPrefab("UI/Pop/PopGardenFriend", root =>
             root.AddComponent<PopGardenFriend>().btnTabs = Buttons(root.transform, Names<PopGardenFriend.Tab>("btn")));
         page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");
@@ -55,14 +58,17 @@ public static partial class Scenes
 }
 
 // Names each garden tile by its cell: "tile9_8" for the ground, "item9_8" for the crop or decoration
-// on it, so `tap .../tileParents/item9_8/btnTouch` reaches one crop.
+// on it, "new9_8" for a shop or storage item being placed (its placement gesture sits under it,
+// so `drag .../tileParents/new10_10/gardenGesture 0,0 -800,0` moves it 8 cells left), so
+// `tap .../tileParents/item9_8/btnTouch` reaches one crop.
 public class GardenTileName : MonoBehaviour
 {
     private void Update()
     {
         GardenTileItem tile = GetComponent<GardenTileItem>();
         GardenHelper.Location at = tile.Location;
-        string name = at == null ? gameObject.name : (tile.Product != null ? "item" : "tile") + at.x + "_" + at.y;
+        bool placing = tile.Product == null && tile.GardenItem != null && tile.GardenItem.objectType >= (int)GardenHelper.ObjectType.LANDSCAPE;
+        string name = at == null ? gameObject.name : (tile.Product != null ? "item" : placing ? "new" : "tile") + at.x + "_" + at.y;
         if (gameObject.name != name) gameObject.name = name;
     }
 }

@@ -20,6 +20,9 @@ public static partial class Scenes
         // The shop's tabs follow PopGardenShop.Tab (decorations, functional items, flowers, storage).
         EngineHost.RegisterPrefab("UI/Pop/PopGardenShop", root =>
             root.AddComponent<PopGardenShop>().btnTabs = Buttons(root.transform, Names<PopGardenShop.Tab>("btn")));
+        // The tool popup's slots: three fertilisers or two tonics.
+        EngineHost.RegisterPrefab("UI/Pop/PopGardenItem", root =>
+            root.AddComponent<PopGardenItem>().toolItems = Row<GardenToolItem>(root.transform, Numbered("tool", 3)));
         EngineHost.RegisterPrefab("UI/Pop/PopGardenFriend", root =>
             root.AddComponent<PopGardenFriend>().btnTabs = Buttons(root.transform, Names<PopGardenFriend.Tab>("btn")));
         page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");

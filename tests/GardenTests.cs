@@ -282,6 +282,7 @@ public class GardenTests
             Session.Ok(cb => NetManager.ReqGardenBuyAcc("tree_dn", 0, 1000, 2, 2, 2, 2, e => cb((int)e)));
             Assert.Equal(TimeSpan.FromDays(30), NetManager.gardenInfo.GetGardenProduct(2, 2).expiration_time - tree.expiration_time);
             Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_INVENTORY_KEEP_FAIL, Session.Call(cb => NetManager.ReqGardenAccToBox(tree.product_seq, e => cb((int)e))));
             lock (s.Server.Sync) Assert.Single(s.Me.garden);
         }
     }

@@ -393,7 +393,7 @@ namespace GameServer
         {
             Account a = c.Acc;
             GardenProduct p = Product(a, c.Int("product_seq"), GardenErr.PRODUCT_MISSING);
-            if (p.type == Plot) throw new Fail(GardenErr.KEEP_FAIL);
+            if (p.type != Landscape) throw new Fail(GardenErr.KEEP_FAIL);   // the client stores decorations only
             a.garden.Remove(p);
             Add(a.garden_accs, p.acc_id, 1);
             return null;

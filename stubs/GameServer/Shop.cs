@@ -226,7 +226,7 @@ namespace GameServer
         /// <summary>Outfit slots of the account's VIP level (the data's vipCondition cody_slot).</summary>
         int CodySlots(Account a)
         {
-            var row = TableRows("vipCondition").FirstOrDefault(r => S(r, "vip") == a.vip.ToString());
+            var row = TableRows("vipCondition").FirstOrDefault(r => S(r, "vip") == "vip_" + a.vip);
             return row != null ? N(row, "cody_slot") : 0;
         }
 
@@ -268,14 +268,6 @@ namespace GameServer
         Obj get_item_list(Call c)
         {
             return new Obj { ["item_list"] = c.Acc.items.Where(kv => kv.Value > Now).Select(kv => new Obj { ["item_id"] = kv.Key, ["expire_dt"] = kv.Value }).ToList() };
-        }
-
-        /// <summary>Lucky-box prices and free-draw timers: the shipped data prices no lucky box, so none
-        /// is offered (no prices, no free draws).</summary>
-        [Tcp]
-        Obj get_gacha_free_cooltime(Call c)
-        {
-            return new Obj { ["unit_price"] = new Obj { ["rb"] = 0, ["sc"] = 0, ["dn"] = 0, ["rb1"] = 0, ["rb2"] = 0 }, ["cooltime"] = new object[0] };
         }
 
         JsonData ItemRow(string id) { return TableRows("itemStoreList").FirstOrDefault(r => S(r, "item_id") == id); }

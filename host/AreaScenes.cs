@@ -240,7 +240,12 @@ public static partial class Scenes
     // 97.Senario: the scenario player the story begin (or the tutorial) initialises.
     private static void SenarioScene()
     {
-        Root<SenarioPlayer>("SenarioPlayer", null);
+        // The skip button the tutorial finds by name, beside its inactive skip popup.
+        Root<SenarioPlayer>("SenarioPlayer", player =>
+        {
+            player.btnSkip = Child<Button>(player.transform, "BtnSkip");
+            Objects(player.transform, false, "skipPopup")[0].AddComponent<InGamePause_UI>();
+        });
     }
 
     // 99.Tutorial_1th: TutorialStory with its helper, driving a story stage whose objects stay

@@ -9,7 +9,8 @@ using UnityEngine;
 using Xunit;
 
 // A story stage played in 03.StoryStage: entered as MainUISenarioBegin enters it (StageHelper.reqStoryGameBegin
-// with two helpers), played to its end, and its result sent to the server (set_story_done).
+// with two helpers), played to its end, and its result sent to the server (set_story_done); and the tutorial
+// (99.Tutorial_1th) up to its stage.
 public class StoryPlayTests
 {
     // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
@@ -25,23 +26,7 @@ public class StoryPlayTests
             lock (s.Server.Sync)
                 foreach (int seq in new[] { 900, 901 })
                     ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper" + seq, seq = seq, nick = "Helper" + seq, sex = "m" });
-            HostSettings.Parse(new[] { "--data", Path.Combine(s.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
-                "--server", s.Server.BaseUrl, "--cert", s.Server.CertPath }).Apply();
-            Scenes.RegisterAll();
-            // A run starts in no scene (the last test's stage scene would keep ChangeScene from entering it again).
-            EngineHost.RegisterScene("Blank", () => { });
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
-            EngineHost.Step(1 / 60f);
-            if (UISceneController.Instance == null)
-            {
-                typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
-            }
-            UISceneController.Instance.IsCompleteNet = true;
-            Bundles("gametable", "stage");
-            Assert.True(NetTable.Init());
-            if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");
-            GameConfiguration.Instance.SetTutoProgress(s.Me.tutorial);
+            StartClient(s);
 
             DynamicEnvironment.SetSelectSenarioIndex(UIHelper.Scenario.NORMAL, 1, 1);
             StageForm.EnterTo.myTeam.EnterTo(NetManager.MyAvatar, 0);
@@ -94,6 +79,55 @@ public class StoryPlayTests
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
             }
         }
+    }
+
+    // The client as the program has it in the lobby: the persistent root, the shipped bundles, the game
+    // table and the signed-in user's tutorial steps.
+    static void StartClient(Session s)
+    {
+        HostSettings.Parse(new[] { "--data", Path.Combine(s.Dir, "client"), "--resources", Path.Combine(Session.Repo, "Resources"),
+            "--server", s.Server.BaseUrl, "--cert", s.Server.CertPath }).Apply();
+        Scenes.RegisterAll();
+        // A run starts in no scene (the last test's stage scene would keep ChangeScene from entering it again).
+        EngineHost.RegisterScene("Blank", () => { });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
+        EngineHost.Step(1 / 60f);
+        if (UISceneController.Instance == null)
+        {
+            typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+        }
+        UISceneController.Instance.IsCompleteNet = true;
+        Bundles("gametable", "stage");
+        Assert.True(NetTable.Init());
+        if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");
+        GameConfiguration.Instance.SetTutoProgress(s.Me.tutorial);
+    }
+
+    // Tutorial_1th, entered as the story page's tutorial button enters it: its prologue (the scenario
+    // text senario_0_1) talks, and the next button moves on to its stage, whose music starts.
+    [Fact]
+    public void TutorialTalksItsPrologueThenPlaysItsStage()
+    {
+        using (var s = new Session("Tuto"))
+        {
+            StartClient(s);
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.Tutorial_1th, false);
+            SenarioPlayer talk = null;
+            Assert.True(Until(() => (talk = UnityEngine.Object.FindObjectOfType<SenarioPlayer>()) != null && talk.txtDialogue.text == "Welcome to the street. Let's warm up first."));
+            Commands.Tap("SenarioPlayer/btnNext");
+            Assert.True(Until(() => { var m = UnityEngine.Object.FindObjectOfType<MusicStation>(); return m != null && m.isPlaying; }));
+        }
+    }
+
+    static bool Until(Func<bool> done)
+    {
+        for (int frame = 0; frame < 60 * 60; frame++)
+        {
+            UnityEngine.EngineHost.Step(1 / 60f);
+            if (done()) return true;
+        }
+        return false;
     }
 
     // The moving bead is over the judge light (the bar's own measure: light x + 8.2).

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 // The lines a person or a script types to the host:
-//   tap PATH         presses the Button or Toggle at that object path
+//   tap PATH         presses the Button, Toggle or touch area (EventTrigger) at that object path
 //   type PATH TEXT   fills an InputField
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
 //   screen           prints the active objects with their Text
@@ -31,11 +31,15 @@ public static class Commands
     public static void Tap(string path)
     {
         GameObject go = Find(path);
-        if (go == null || (!Has<Button>(go) && !Has<Toggle>(go)))
+        bool touch = go != null && Has<EventTrigger>(go);
+        if (go == null || (!Has<Button>(go) && !Has<Toggle>(go) && !touch))
         {
-            Console.Error.WriteLine("no button or toggle at " + path);
+            Console.Error.WriteLine("no button, toggle or touch area at " + path);
             return;
         }
+        // A touch area (the stage's keys and beat bar) reads the finger going down and up.
+        if (touch) ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+        if (touch) ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
         ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 

@@ -61,7 +61,7 @@ namespace GameServer
             Family fam = FamilyOf(a);
             o["couple_seq"] = a.couple_seq;
             o["couple_nick"] = couple != null ? couple.nick : "";
-            o["couple_lvl"] = couple != null ? 1 : 0;
+            o["couple_lvl"] = couple != null ? a.couple_lvl : 0;
             o["fam_seq"] = fam != null ? fam.seq : 0;
             o["fam_nm"] = fam != null ? fam.name : "";
             o["fam_mark"] = fam != null ? fam.mark : "";
@@ -201,7 +201,8 @@ namespace GameServer
             return new Obj { ["friend_list"] = Profiles(c.Acc.couple_reqs.Select(FindBySeq).Where(a => a != null), c.Acc) };
         }
 
-        /// <summary>Accepts the request of couple_seq (the asker's character number).</summary>
+        /// <summary>Accepts the request of couple_seq (the asker's character number); bCouple(asker, acceptor,
+        /// asker's nick, acceptor's nick) tells both, if connected.</summary>
         [Tcp]
         Obj set_couple_res(Call c)
         {
@@ -220,6 +221,9 @@ namespace GameServer
                 a.couple_cnt++;
                 a.couple_reqs.Remove(a.couple_seq);
             }
+            NewCouple(c.Acc, from);
+            foreach (Peer p in LivePeers.Where(p => p.Acc == from || p.Acc == c.Acc).ToList())
+                Send(p, from.seq, "bCouple", c.Acc.seq, from.nick, c.Acc.nick);
             return null;
         }
 
@@ -229,12 +233,13 @@ namespace GameServer
             long other = c.Long("other_seq");
             Account a = other > 0 ? FindBySeq(other) : c.Acc;
             if (a == null) throw new Fail(Err.FIELD_MISSING);
-            bool couple = a.couple_seq > 0;
-            Account partner = couple ? FindBySeq(a.couple_seq) : null;
+            Account partner = a.couple_seq > 0 ? FindBySeq(a.couple_seq) : null;
+            // A single gets no entry: the couple page takes any entry for a couple.
+            if (partner == null) return new Obj { ["couple_info"] = new Obj[0] };
             return new Obj { ["couple_info"] = new[] { new Obj {
-                ["couple_lvl"] = couple ? 1 : 0, ["couple_exp"] = 0, ["couple_rank"] = 0, ["kisspt"] = couple ? a.kisspt : 0,
-                ["kiss_send"] = couple && a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = "",
-                ["ring_id"] = couple ? a.ring_id : "", ["ring_type"] = couple ? a.ring_type : "", ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.couple_dt } } };
+                ["couple_lvl"] = a.couple_lvl, ["couple_exp"] = a.couple_exp, ["couple_rank"] = 0, ["kisspt"] = a.kisspt,
+                ["kiss_send"] = a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = a.couple_nickname,
+                ["ring_id"] = a.ring_id, ["ring_type"] = a.ring_type, ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.wedding_dt } } };
         }
 
         /// <summary>One kiss a day to the partner; each adds a kiss point to the couple.</summary>
@@ -245,7 +250,7 @@ namespace GameServer
             if (partner == null) throw new Fail(COUPLE_NOT);
             if (c.Acc.kiss_at.Date == Now.Date) throw new Fail(COUPLE_ALEADY_KISS);
             c.Acc.kiss_at = Now;
-            c.Acc.kisspt = ++partner.kisspt;
+            if (partner.kiss_at.Date == Now.Date) KissDay(c.Acc, partner);
             return null;
         }
 
@@ -264,8 +269,21 @@ namespace GameServer
         {
             Account partner = c.Acc.couple_seq > 0 ? FindBySeq(c.Acc.couple_seq) : null;
             if (partner == null) throw new Fail(COUPLE_NOT);
-            partner.couple_seq = c.Acc.couple_seq = 0;
+            foreach (Account a in new[] { c.Acc, partner })
+            {
+                a.ex_seq = a.couple_seq;
+                a.break_dt = Now;
+                a.couple_seq = 0;
+            }
             return null;
+        }
+
+        /// <summary>qCoupleOn → sCoupleOn(0 partner off, 1 on, 2 no couple).</summary>
+        [Udp]
+        void qCoupleOn(UdpMsg m)
+        {
+            Account me = m.Peer.Acc, partner = me.couple_seq > 0 ? FindBySeq(me.couple_seq) : null;
+            Send(m.Peer, 0, "sCoupleOn", partner == null ? (byte)2 : LivePeers.Any(p => p.Acc == partner) ? (byte)1 : (byte)0);
         }
 
         /// <summary>qLobbyCoupleBreak(partner seq) → bLobbyCoupleBreak to the former partner if connected.</summary>
@@ -286,7 +304,7 @@ namespace GameServer
                 ["ring_type"] = kv.Key.Split('/')[0], ["ring_id"] = kv.Key.Split('/')[1], ["enchant"] = kv.Value }).ToList() };
         }
 
-        /// <summary>Buys a coupleRingList ring at its price in its monetary; only in a couple of its grade.</summary>
+        /// <summary>Buys a coupleRingList ring at its price in its monetary; only in a couple of its grade (require_grade, the couple level) or above.</summary>
         [Tcp]
         Obj set_ring_purchase(Call c)
         {
@@ -296,7 +314,7 @@ namespace GameServer
                 ?? throw new Fail(COUPLERING_NONEXISTENT_02);
             if (c.Acc.rings.ContainsKey(type + "/" + id)) throw new Fail(COUPLERING_ALREADY);
             int grade;
-            if (int.TryParse(row["require_grade"].ToString(), out grade) && grade > 1) throw new Fail(COUPLERING_GRADE_LACK);
+            if (int.TryParse(row["require_grade"].ToString(), out grade) && grade > c.Acc.couple_lvl) throw new Fail(COUPLERING_GRADE_LACK);
             string money = row["monetary"].ToString();
             int price = int.Parse(row["price"].ToString());
             if (Money(c.Acc, money) < price) throw new Fail(GOODS_SHORTAGE);

@@ -377,24 +377,15 @@ public static class StageHelper
             // Only the n difficulty looks up a scenario map; with a map the scenario scene plays,
             // otherwise the story stage opens.
             SenarioMap senarioMap = DynamicEnvironment.SenarioMode == UIHelper.ConvertScenario(UIHelper.ScenarioShort.n.ToString()) ? NetTable.GetSenarioMap(DynamicEnvironment.EpisodeIndex.ToString(), DynamicEnvironment.StageIndex) : null;
-            if (senarioMap != null)
-            {
-                // Set EnterTo
-                StageForm.EnterTo.difficulty_mode = DynamicEnvironment.SenarioMode;
-                StageForm.EnterTo.isBossStage = DynamicEnvironment.IsBoss;
 
-                // Enter
-                toScene = UISceneController.Scene.Senario;
-            }
-            else
-            {
-                // Set EnterTo
-                StageForm.EnterTo.episodeIndex = DynamicEnvironment.EpisodeIndex;
-                StageForm.EnterTo.stageIndex = DynamicEnvironment.StageIndex;
+            // Set EnterTo: the stage reads all four, also when the scenario scene comes first.
+            StageForm.EnterTo.difficulty_mode = DynamicEnvironment.SenarioMode;
+            StageForm.EnterTo.isBossStage = DynamicEnvironment.IsBoss;
+            StageForm.EnterTo.episodeIndex = DynamicEnvironment.EpisodeIndex;
+            StageForm.EnterTo.stageIndex = DynamicEnvironment.StageIndex;
 
-                // Enter
-                toScene = UISceneController.Scene.StoryStage;
-            }
+            // Enter
+            toScene = senarioMap != null ? UISceneController.Scene.Senario : UISceneController.Scene.StoryStage;
         }
 
         // Play 할 스토리 모드 Quality 체크

@@ -120,11 +120,44 @@ public class StoryPlayTests
         }
     }
 
-    static bool Until(Func<bool> done)
+    // Stage 2 has a scenario (senarioMap): the begin goes through the scenario scene (senario_1_2), whose
+    // last line moves on to the story stage of stage 2 (its row's steps 5000/12000/20000).
+    [Fact]
+    public void StoryStageWithAScenarioTalksFirst()
     {
+        using (var s = new Session("Talk"))
+        {
+            lock (s.Server.Sync)
+                foreach (int seq in new[] { 900, 901 })
+                    ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper" + seq, seq = seq, nick = "Helper" + seq, sex = "m" });
+            StartClient(s);
+            DynamicEnvironment.SetSelectSenarioIndex(UIHelper.Scenario.NORMAL, 1, 2);
+            StageForm.EnterTo.myTeam.EnterTo(NetManager.MyAvatar, 0);
+            StageForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_female")), true), 1);
+            StageForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_male")), true), 2);
+            StageHelper.reqStoryGameBegin(900, 901);
+
+            SenarioPlayer talk = null;
+            Assert.True(Until(() => (talk = UnityEngine.Object.FindObjectOfType<SenarioPlayer>()) != null && talk.txtDialogue.text == "The street team is back, and they brought friends.", true));
+            Assert.True(Until(() =>
+            {
+                if (Commands.Find("SenarioPlayer/btnNext") != null) Commands.Tap("SenarioPlayer/btnNext");
+                MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                return m != null && m.isPlaying;
+            }, true));
+            Assert.Equal(2, StageForm.EnterTo.stageIndex);
+            Assert.Equal(5000, UnityEngine.Object.FindObjectOfType<StoryStage>().stepScore[0]);
+        }
+    }
+
+    // Frames until done: as fast as they go, or in real time where the server's replies are waited for.
+    static bool Until(Func<bool> done, bool real = false)
+    {
+        var clock = Stopwatch.StartNew();
         for (int frame = 0; frame < 60 * 60; frame++)
         {
-            UnityEngine.EngineHost.Step(1 / 60f);
+            if (real) Session.Frame(clock, frame);
+            else UnityEngine.EngineHost.Step(1 / 60f);
             if (done()) return true;
         }
         return false;

@@ -245,7 +245,12 @@ public static partial class Scenes
     // 97.Senario: the scenario player the story begin (or the tutorial) initialises.
     private static void SenarioScene()
     {
-        Root<SenarioPlayer>("SenarioPlayer", null);
+        // The skip button the tutorial finds by name, beside its inactive skip popup.
+        Root<SenarioPlayer>("SenarioPlayer", player =>
+        {
+            player.btnSkip = Child<Button>(player.transform, "BtnSkip");
+            Objects(player.transform, false, "skipPopup")[0].AddComponent<InGamePause_UI>();
+        });
     }
 
     // 99.Tutorial_1th: TutorialStory with its helper, driving a story stage whose objects stay
@@ -256,6 +261,7 @@ public static partial class Scenes
         StoryStage stage = StoryStageObjects(out music);
         Root<TutorialStory>("TutorialStory", tuto =>
         {
+            tuto.gameObject.AddComponent<Tutorial_UI>();   // TutorialSupport's own object carries the tutorial's UI
             tuto.gameObject.AddComponent<TutorialSupport>();
             tuto.storyStage = stage;
             tuto.storyIngameObjects = new[] { stage.gameObject, music.gameObject };

@@ -22,8 +22,11 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
+        // A pop-up is the part of its own prefab only: the manager's search through the pop-ups it holds finds no other.
+        EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name;
         RegisterShops();
         RegisterFamily();
+        RegisterLobbyPopups();
         RegisterRewardPopup();
         RegisterTournaments();
         RegisterRooms();
@@ -78,7 +81,10 @@ public static partial class Scenes
         animator.ani = animator.gameObject.AddComponent<Animation>();
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
-        canvas.gradationNickName = Child<Gradation>(canvas.transform, "nickName");
+        // The nickname text carries its gradation (left to the filler, it took another scene's one).
+        canvas.txtNickName = Child<Text>(canvas.transform, "txtNickName");
+        canvas.gradationNickName = canvas.txtNickName.gameObject.AddComponent<Gradation>();
+        canvas.gradationNickName.text = canvas.txtNickName;
         canvas.imgCrown = Images(Child<RectTransform>(canvas.transform, "crowns"), "crown", Enum.GetValues(typeof(CrownHelper.CrownType)).Length);
         AvatarController controller = root.AddComponent<AvatarController>();
         controller.avatarAnimator = animator;

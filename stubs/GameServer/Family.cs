@@ -25,6 +25,11 @@ namespace GameServer
         public List<Obj> posts = new List<Obj>();           // board posts, newest first
         public string[] board = new string[3];              // board notices by slot
         public int nextPost = 1;
+        public int fc, pt;                                  // the family's coins (from donations) and mission points
+        public Dictionary<string, int> buffs = new Dictionary<string, int> { ["exp"] = 0, ["den"] = 0, ["npc"] = 0 };
+        public Dictionary<string, int[]> supply = new Dictionary<string, int[]> { ["m"] = new[] { 1, 0 }, ["b"] = new[] { 1, 0 }, ["s"] = new[] { 1, 0 } };  // lvl, exp
+        public Dictionary<string, int> event_bought = new Dictionary<string, int>();
+        public int[] camps = new int[5];                    // camp gauges the family battle fills
     }
 
     public sealed partial class Server
@@ -33,7 +38,9 @@ namespace GameServer
         public const int FAM_NOT_FOUND = 110201, FAM_PERSON_LIMIT = 110202, FAM_NAME_DUPLICATE = 110701, FAM_DEN_LACK = 110702,
             FAM_ARLEADY_JOIN = 111202, FAM_AUTHORITY_LACK = 111503, FAMBOARD_EXCESS_MSG = 113701, FAMBOARD_DELETE_MSG = 113801,
             GOODS_SHORTAGE = 12102, FAM_SHOP_NOTBUY = 112401, FAM_SHOP_LV_NOTBUY = 112402, FAM_SHOP_FCOIN_LOCK = 112406;
-        public const int FamPostMax = 100, FamBoardPage = 20;
+        public const int FamPostMax = 100, FamBoardPage = 20, FamNameRb = 500;   // the client's FAM_NAME_CHANGE_PRICE
+        public const int FAM_MARK_EXP_LOCK = 112901, FAM_MARK_NOT_DATA = 112902, FAM_NAME_CHANGE_MISSING = 113301,
+            FAM_NAME_CHANGE_DUPLICATE = 113302, FAM_NAME_CHANGE_RB_LACK = 113303;
         readonly List<Family> families = new List<Family>();
         int nextFamSeq = 1;
 
@@ -81,9 +88,14 @@ namespace GameServer
             History(f, type, a.nick);
         }
 
-        void History(Family f, int type, string name)
+        /// <summary>History types as the client's FamHelper.HistoryType numbers them.</summary>
+        public const int HistCreate = 1, HistJoin = 2, HistLeave = 3, HistExile = 4, HistDonate = 5, HistMaster = 6, HistSubMasterSet = 7,
+            HistSubMasterDemote = 8, HistSupply = 10,
+            HistManagerSet = 13, HistManagerDemote = 14;
+
+        void History(Family f, int type, string name, string id = "", int qty = 0)
         {
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = 0, ["name"] = name, ["id"] = "", ["reg_dt"] = Now });
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["reg_dt"] = Now });
         }
 
         [Tcp]
@@ -96,7 +108,7 @@ namespace GameServer
             c.Acc.money["dn"] = Money(c.Acc, "dn") - FamCreateFee;
             var fam = new Family { seq = nextFamSeq++, name = name, confirm = c.Str("confirm") == "y" ? "y" : "n", ctg = Ints(c.Req["ctg"]).Take(3).ToArray(), established = Now };
             families.Add(fam);
-            Join(fam, c.Acc, 0, 2);
+            Join(fam, c.Acc, 0, HistCreate);
             return null;
         }
 
@@ -127,7 +139,7 @@ namespace GameServer
                 if (!c.Acc.fam_wait.Contains(f.seq)) c.Acc.fam_wait.Add(f.seq);
                 return new Obj { ["join_immediate"] = "n" };
             }
-            Join(f, c.Acc, 8, 4);
+            Join(f, c.Acc, 8, HistJoin);
             return new Obj { ["join_immediate"] = "y" };
         }
 
@@ -158,7 +170,7 @@ namespace GameServer
         {
             Family f = FamilyOf(c.Acc);
             return new Obj { ["list"] = f == null ? new List<Obj>() : Members(f).Select(a => new Obj {
-                ["user_seq"] = a.seq, ["supply_cnt"] = 0, ["battle_cnt"] = 0, ["att_yn"] = a.fam_attend_at.Date == Now.Date ? "y" : "n" }).ToList() };
+                ["user_seq"] = a.seq, ["supply_cnt"] = SuppliesToday(a), ["battle_cnt"] = BattlesToday(a), ["att_yn"] = a.fam_attend_at.Date == Now.Date ? "y" : "n" }).ToList() };
         }
 
         [Tcp]
@@ -186,7 +198,7 @@ namespace GameServer
             {
                 if (!a.fam_wait.Contains(f.seq) || a.fam_seq > 0) return;
                 if (Members(f).Count >= FamMaxUser) throw new Fail(FAM_PERSON_LIMIT);
-                Join(f, a, 8, 4);
+                Join(f, a, 8, HistJoin);
             });
         }
 
@@ -199,7 +211,7 @@ namespace GameServer
             {
                 if (a.fam_seq != f.seq || a.fam_auth <= c.Acc.fam_auth) return;
                 a.fam_seq = 0;
-                History(f, 6, a.nick);
+                History(f, HistExile, a.nick);
             });
         }
 
@@ -211,7 +223,7 @@ namespace GameServer
             if (c.Acc.fam_auth == 0 && Members(f).Count > 1) throw new Fail(FAM_AUTHORITY_LACK);
             c.Acc.fam_seq = 0;
             c.Acc.fam_auth = 8;
-            History(f, 5, c.Acc.nick);
+            History(f, HistLeave, c.Acc.nick);
             if (Members(f).Count == 0) families.Remove(f);
             return null;
         }
@@ -227,6 +239,73 @@ namespace GameServer
         Obj set_fam_confirm_type(Call c)
         {
             MyFamily(c, true).confirm = c.Str("confirm") == "y" ? "y" : "n";
+            return null;
+        }
+
+        [Tcp]
+        Obj set_fam_ctg(Call c)
+        {
+            MyFamily(c, true).ctg = Ints(c.Req.ContainsKey("ctg") ? c.Req["ctg"] : null).Take(3).ToArray();
+            return null;
+        }
+
+        /// <summary>The master appoints (revoke n) a member to rank `type` (1 sub-master, 2 manager) or sends an
+        /// officer back to the ranks (revoke y).</summary>
+        [Tcp]
+        Obj set_fam_manager(Call c)
+        {
+            Family f = MyFamily(c, true);
+            if (c.Acc.fam_auth != 0) throw new Fail(FAM_AUTHORITY_LACK);
+            Account a = FindBySeq(c.Long("manager"));
+            int type = c.Int("type");
+            if (a == null || a == c.Acc || a.fam_seq != f.seq || type < 1 || type > 2) throw new Fail(Err.FIELD_MISSING);
+            bool revoke = c.Str("revoke") == "y";
+            a.fam_auth = revoke ? 8 : type;
+            History(f, type == 1 ? (revoke ? HistSubMasterDemote : HistSubMasterSet) : revoke ? HistManagerDemote : HistManagerSet, a.nick);
+            return null;
+        }
+
+        /// <summary>The master hands the family to a member and becomes a member.</summary>
+        [Tcp]
+        Obj set_fam_master(Call c)
+        {
+            Family f = MyFamily(c, true);
+            Account a = FindBySeq(c.Long("new_master"));
+            if (c.Acc.fam_auth != 0) throw new Fail(FAM_AUTHORITY_LACK);
+            if (a == null || a == c.Acc || a.fam_seq != f.seq) throw new Fail(Err.FIELD_MISSING);
+            a.fam_auth = 0;
+            c.Acc.fam_auth = 8;
+            History(f, HistMaster, a.nick);
+            return null;
+        }
+
+        /// <summary>Renames the family for FamNameRb rubies.</summary>
+        [Tcp]
+        Obj set_fam_name_modify(Call c)
+        {
+            Family f = MyFamily(c, true);
+            string name = (c.Str("newFamName") ?? "").Trim();
+            if (name == "") throw new Fail(FAM_NAME_CHANGE_MISSING);
+            if (families.Any(x => x != f && string.Equals(x.name, name, StringComparison.OrdinalIgnoreCase))) throw new Fail(FAM_NAME_CHANGE_DUPLICATE);
+            if (Money(c.Acc, "rb") < FamNameRb) throw new Fail(FAM_NAME_CHANGE_RB_LACK);
+            c.Acc.money["rb"] = Money(c.Acc, "rb") - FamNameRb;
+            f.name = name;
+            return null;
+        }
+
+        /// <summary>Sets the mark "a,b,c" (one famMarkList icon per mark type); each needs its row's mark_lv
+        /// within the family's mark supply level.</summary>
+        [Tcp]
+        Obj set_fam_mark(Call c)
+        {
+            Family f = MyFamily(c, true);
+            string mark = c.Need("mark");
+            foreach (string icon in mark.Split(','))
+            {
+                JsonData row = TableRows("famMarkList").FirstOrDefault(r => r["icon_name"].ToString() == icon) ?? throw new Fail(FAM_MARK_NOT_DATA);
+                if (int.Parse(row["mark_lv"].ToString()) > f.supply["m"][0]) throw new Fail(FAM_MARK_EXP_LOCK);
+            }
+            f.mark = mark;
             return null;
         }
 
@@ -327,7 +406,8 @@ namespace GameServer
             c.Acc.money["fc"] = Money(c.Acc, "fc") - fc;
             c.Acc.contribute += fc;
             f.exp += fc;
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = 10, ["qty"] = fc, ["name"] = c.Acc.nick, ["id"] = "", ["reg_dt"] = Now });
+            f.fc += fc;
+            History(f, HistDonate, c.Acc.nick, "", fc);
             return null;
         }
 
@@ -341,7 +421,7 @@ namespace GameServer
         }
 
         /// <summary>Buys one famStoreList item (one of a row's '|' lists) for its revalue in family coins (fc) each;
-        /// the row's store_lv is the family level it needs.</summary>
+        /// the row's store_lv is the store level (the family's store supply) it needs.</summary>
         [Tcp]
         Obj set_fam_store_purchase(Call c)
         {
@@ -354,7 +434,7 @@ namespace GameServer
                 for (int i = 0; i < types.Length && i < ids.Length && i < prices.Length; i++)
                 {
                     if (types[i] != type || ids[i] != id) continue;
-                    if (f.lvl < int.Parse(row["store_lv"].ToString())) throw new Fail(FAM_SHOP_LV_NOTBUY);
+                    if (f.supply["s"][0] < int.Parse(row["store_lv"].ToString())) throw new Fail(FAM_SHOP_LV_NOTBUY);
                     int price = int.Parse(prices[i]) * amount;
                     if (Money(c.Acc, "fc") < price) throw new Fail(FAM_SHOP_FCOIN_LOCK);
                     c.Acc.money["fc"] = Money(c.Acc, "fc") - price;

@@ -247,6 +247,8 @@ public class TournamentTests
         public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8); }
         public void bUtournInvite(NetMessage m) { Got.Add("bUtournInvite " + m.String + " " + m.Int32 + " " + m.String); }
         public void bUtournBanish(NetMessage m) { Got.Add("bUtournBanish " + m.Int32 + " " + m.Int64); }
+        public MultiStage_NetHandler.MultiStageResult End;
+        public void Net_PVP_PlayEnd(NetMessage m) { End = new MultiStage_NetHandler.MultiStageResult(m); }
     }
 
     [Fact]
@@ -291,13 +293,28 @@ public class TournamentTests
             pb.Until(() => pb.Got.Contains("sRoomInfo"));
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal("7", pb.Room.tournId);
-            pb.Call("Net_PVP_PlayEnd", new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
-                (byte)2, host.seq, 100, b.seq, 900, (byte)0, (short)0 }, new[] { pb.server });
-            pb.Until(() => { lock (s.Server.Sync) return t.Entry(b.seq).wins == 1; });
+            // Each player sends its own counts; the match is scored once both have, and each is answered.
+            System.Action<Probe, short> end = (p, perfect) => p.Call("Net_PVP_PlayEnd", new object[] { (short)0, perfect, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, host.seq, 100, b.seq, 900, (byte)0, (short)0 }, new[] { p.server });
+            end(pb, 9);
+            pb.Until(() => { lock (s.Server.Sync) return s.Server.TournRoomOf(b.seq).judges.ContainsKey(b.seq); });
+            Assert.Null(pb.End);
+            end(ph, 1);
+            ph.Until(() => ph.End != null);
+            end(pb, 9);
+            pb.Until(() => pb.End != null);
+            Assert.Equal(new[] { b.seq, host.seq }, pb.End.userSeqs);
+            Assert.Equal(new[] { 900, 100 }, pb.End.scores);
+            Assert.Equal(new[] { 9, 1 }, ph.End.perfect);
+            Assert.Equal(new[] { 2, 1 }, new[] { pb.End.bp, ph.End.bp });
+            Assert.Equal(2 * Server.TournDenPerPoint, pb.End.den);
+            Assert.Equal(2 * Server.TournExpPerPoint, pb.End.after_exp);
             lock (s.Server.Sync)
             {
                 Assert.Equal(new[] { 2, 1 }, new[] { t.Entry(b.seq).score, t.Entry(host.seq).score });
+                Assert.Equal(1, t.Entry(b.seq).wins);
                 Assert.Equal(1, t.Entry(host.seq).games);
+                Assert.Equal(2 * Server.TournDenPerPoint, b.money["dn"]);
                 Assert.Null(s.Server.TournRoomOf(b.seq));
             }
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);

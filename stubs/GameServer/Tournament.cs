@@ -23,6 +23,7 @@ namespace GameServer
     {
         public long seq;
         public int score, games, wins;
+        public int prev;                            // place before the last match scored (0: none yet)
         public bool rewarded;
     }
 
@@ -87,21 +88,26 @@ namespace GameServer
         static int RowInt(JsonData row, string key) { return row.ContainsKey(key) ? int.Parse(row[key].ToString()) : 0; }
 
         /// <summary>Records one finished match of a tournament: players in order of place earn the
-        /// points of TournamentHelper's table (the top place counts as a win).</summary>
-        public void TournamentMatch(Tourn t, IList<long> byPlace)
+        /// points of TournamentHelper's table (the top place counts as a win); every entrant's place
+        /// before the match is kept for the ranking's change arrows. Answers the points by place.</summary>
+        public int[] TournamentMatch(Tourn t, IList<long> byPlace)
         {
-            if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return;
+            if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return new int[byPlace.Count];
+            List<TournEntry> ranked = t.Ranked();
+            for (int i = 0; i < ranked.Count; i++) ranked[i].prev = i + 1;
+            int[] points = MatchPoints[byPlace.Count - 1];
             for (int i = 0; i < byPlace.Count; i++)
             {
                 TournEntry e = t.Entry(byPlace[i]);
                 if (e == null) continue;
-                e.score += MatchPoints[byPlace.Count - 1][i] * t.buff / 100;
+                e.score += points[i];
                 e.games++;
                 if (i == 0) e.wins++;
                 Account a = FindBySeq(e.seq);
                 if (a != null && t.id > 0) a.utourn_challenge++;
-                if (a != null && t.id == 0) a.tourn_pt += MatchPoints[byPlace.Count - 1][i] * t.buff / 100;
+                if (a != null && t.id == 0) a.tourn_pt += points[i];
             }
+            return points;
         }
 
         /// <summary>The user tournament named by the block, checked against its password when one is sent.</summary>
@@ -154,7 +160,7 @@ namespace GameServer
                 rows.Add(new Obj
                 {
                     ["nickname"] = host["nickname"], ["sex"] = host["sex"], ["w"] = host["w"], ["f"] = host["f"], ["fam_nm"] = "", ["deco"] = host["deco"],
-                    ["rank"] = i + 1, ["prev_rank"] = 0, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
+                    ["rank"] = i + 1, ["prev_rank"] = ranked[i].prev > 0 ? ranked[i].prev : i + 1, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
                     ["room_id"] = 0, ["user_seq"] = ranked[i].seq, ["reward_list"] = i == 0 ? Rewards(t.ut_id) : new List<Obj>(),
                 });
             }

@@ -19,6 +19,11 @@ namespace GameServer
         public int countdown = -1;                 // seconds left before the start; -1: not counting
         public bool playing;
         public Timer timer;
+        public DateTime ended;                     // when the first end result came (MinValue: none yet)
+        public Dictionary<long, int> scores;       // the scores of the first end result
+        public readonly Dictionary<long, object[]> judges = new Dictionary<long, object[]>();  // seq → its own 7 counts and chance level
+        public Dictionary<long, object[]> results; // seq → its result message, once the match is scored
+        public readonly HashSet<long> answered = new HashSet<long>();
         public readonly Room Room = new Room();    // the same players seen by the generic room handlers (Rooms.cs)
 
         public IEnumerable<long> Players { get { return slots.Where(s => s >= 0); } }
@@ -107,18 +112,66 @@ namespace GameServer
         }
 
         /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
-        /// chance level, chance count), sent by each player at the end (PVPStages_NetHandler.SetGameResult):
-        /// the first result of a playing tournament room ranks its players by score and closes the room.</summary>
+        /// chance level, chance count), sent by each player every half second until answered
+        /// (PVPStages_NetHandler.SetGameResult). The match is scored once every player has sent its own
+        /// counts, or TournEndWait seconds after the first: places by the first result's scores. Each
+        /// sender is then answered with its result (MultiStageResult); the room closes once all are.</summary>
         [Udp]
         void Net_PVP_PlayEnd(UdpMsg m)
         {
-            for (int i = 0; i < 7; i++) m.I16();
+            var counts = new object[8];
+            for (int i = 0; i < 7; i++) counts[i] = m.I16();
             var scores = new Dictionary<long, int>();
             for (int n = m.U8(); n > 0; n--) scores[m.I64()] = m.I32();
-            TournRoom r = TournRoomOf(m.Peer.Acc.seq);
+            counts[7] = m.U8();
+            long seq = m.Peer.Acc.seq;
+            TournRoom r = TournRoomOf(seq);
             if (r == null || !r.playing) return;
-            TournRooms.Remove(r);
-            TournamentMatch(r.tourn, r.Players.OrderByDescending(s => scores.TryGetValue(s, out int v) ? v : -1).ToList());
+            if (r.scores == null) { r.ended = Now; r.scores = scores; }
+            r.judges[seq] = counts;
+            if (r.results == null && (r.Players.All(r.judges.ContainsKey) || (Now - r.ended).TotalSeconds >= TournEndWait)) ScoreTournRoom(r);
+            if (r.results == null) return;
+            Send(m.Peer, 0, "Net_PVP_PlayEnd", r.results[seq]);
+            r.answered.Add(seq);
+            if (r.Players.All(r.answered.Contains)) { r.timer?.Dispose(); TournRooms.Remove(r); }
+        }
+
+        public int TournEndWait = 5;
+        // The data has no per-match reward column: a match pays these per tournament point, raised
+        // by the tournament's buff_per (tournamentSpwanList).
+        public const int TournDenPerPoint = 100, TournExpPerPoint = 10;
+
+        /// <summary>Places the room's players, records the points (TournamentMatch) and pays each its den
+        /// and exp; builds each player's result in the order MultiStageResult reads it.</summary>
+        void ScoreTournRoom(TournRoom r)
+        {
+            Tourn t = r.tourn;
+            List<long> places = r.Players.OrderByDescending(s => r.scores.TryGetValue(s, out int v) ? v : -1).ToList();
+            int[] points = TournamentMatch(t, places);
+            var users = new List<object> { (byte)places.Count };
+            foreach (long s in places)
+            {
+                object[] c = r.judges.TryGetValue(s, out object[] j) ? j : new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)0 };
+                users.Add(s);
+                users.Add(r.scores.TryGetValue(s, out int v) ? v : 0);
+                users.AddRange(c);
+            }
+            int buff = Math.Max(0, t.buff - 100);
+            r.results = new Dictionary<long, object[]>();
+            for (int i = 0; i < places.Count; i++)
+            {
+                Account a = FindBySeq(places[i]);
+                int den = TournDenPerPoint * points[i], exp = TournExpPerPoint * points[i], bonusDen = den * buff / 100, bonusExp = exp * buff / 100;
+                int lvl = a.lvl, had = a.exp;
+                a.money["dn"] = Money(a, "dn") + den + bonusDen;
+                GainExp(a, exp + bonusExp);
+                var msg = new List<object> { den, bonusDen, exp, bonusExp, (byte)lvl, had, MaxExp(lvl), (byte)0, (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
+                msg.AddRange(users);
+                msg.AddRange(new object[] { (short)points[i], (short)0, (byte)0, (byte)0, (byte)0, (byte)0, (short)0,
+                    (short)buff, (short)buff, (short)0, (short)0, (short)0, (short)0, (byte)0, (short)Money(a, "to") });
+                r.results[places[i]] = msg.ToArray();
+            }
+            Log("tournament room {0} scored: {1}", r.seq, string.Join(",", places));
         }
 
         IEnumerable<Peer> RoomPeers(TournRoom room) { return LivePeers.Where(p => room.slots.Contains(p.Acc.seq)).ToList(); }

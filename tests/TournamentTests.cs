@@ -210,6 +210,44 @@ public class TournamentTests
         }
     }
 
+    [Fact]
+    public void WorldTournamentEntersWhileTheOfficialOneRunsAndRanksItsPoints()
+    {
+        using (var s = new Session("Player"))
+        {
+            Account b = s.SignUp("Guest");                                       // the client plays as Guest
+            lock (s.Server.Sync)
+            {
+                s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });
+                s.Server.Gm.entries.Add(new TournEntry { seq = s.Me.seq });
+                s.Server.TournamentMatch(s.Server.Gm, new[] { s.Me.seq, b.seq });
+            }
+            DynamicEnvironment.RemotServer.wgServer = DynamicEnvironment.RemotServer.server;  // server.php names this server for both
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsOpenWorldTournament());
+
+            DynamicEnvironment.IsWorldServer = true;
+            Session.Ok(cb => NetManager.ReqWorldGameEnter(e => cb((int)e)));
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            Assert.Equal("y", NetManager.TournamentInfo.enter_yn);
+            NetData.InQueryRank list = null;
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankWorldTournament.gm_person, true, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
+            Assert.Equal(new[] { "Player", "Guest" }, list.ranking.Select(r => r.nickname));
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankWorldTournament.gm_person, false, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
+            Assert.Equal(new[] { "Guest" }, list.ranking.Select(r => r.nickname));  // friends only: the player has none yet
+
+            lock (s.Server.Sync) s.Server.Gm.end = s.Server.Now.AddSeconds(-1);    // the day's matches are over
+            Assert.Equal((int)Code.ERROR_TOURNAMENT_FAIL_00, Session.Call(cb => NetManager.ReqWorldGameEnter(e => cb((int)e))));
+            var udp = new UnityEngine.GameObject("NetUDPController").AddComponent<NetUDPController>();  // leaving the world reads it
+            udp.chatHandler = null;                                                // no chat connection in this test
+            DynamicEnvironment.IsWorldServer = false;
+            Assert.Equal(b.seq, NetManager.user.user_seq);                         // back home as the same character
+            UnityEngine.Object.Destroy(udp.gameObject);
+            NetUDPController.Instance = null;
+        }
+    }
+
     // A UDP client of the game's own NetUDPClient/NetUDPHandler, reading room snapshots with
     // PVPLobby_NetHandler.ConvertDataRoom; it keeps the tournament messages it is sent.
     public class Probe : NetUDPHandler

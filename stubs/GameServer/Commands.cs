@@ -176,6 +176,7 @@ namespace GameServer
         Obj get_hottime(Call c)
         {
             return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+                ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 

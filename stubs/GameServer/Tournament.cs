@@ -406,10 +406,33 @@ namespace GameServer
         {
             string type = c.Need("rank_type");
             int page = Math.Max(1, c.Int("page"));
-            List<Account> all = Ranked(type);
+            List<Account> mine = Friends(c.Acc);
+            List<Account> all = c.Str("filter") == "n" ? Ranked(type).Where(a => a == c.Acc || mine.Contains(a)).ToList() : Ranked(type);
             var rows = all.Skip((page - 1) * 10).Take(10).Select((a, i) => Ranker(a, type, (page - 1) * 10 + i + 1)).ToList();
             string key = type == "gm_couple" ? "ranking_c" : type == "gm_fam" ? "ranking_f" : "ranking";
             return new Obj { ["page"] = page, [key] = key == "ranking" ? rows : new List<Obj>() };
+        }
+    
+        // ---- the world tournament --------------------------------------------------------------
+
+        /// <summary>The official tournament is open for the lobby (hot time gm_tournament / wg_tournament):
+        /// its matches run, or the player still has its reward to take.</summary>
+        string GmOpen(Account a)
+        {
+            Tourn t = Gm;
+            return t.State(Now) < 4 || t.Winner(Now) == t.Entry(a.seq) && t.Entry(a.seq) != null && !t.Entry(a.seq).rewarded ? "y" : "n";
+        }
+
+        /// <summary>Entering the world server (sent without a token). This stand-in is the world server
+        /// too: the world tournament is the official one and its rankings are the gm_* ones. The
+        /// character named by user_seq enters while the tournament is open.</summary>
+        [Tcp(NoToken = true)]
+        Obj wg_enter(Call c)
+        {
+            Account a = FindBySeq(c.Long("user_seq"));
+            if (a == null || !a.HasCharacter) throw new Fail(Err.ACCOUNT_MISSING);
+            if (GmOpen(a) != "y") throw new Fail(TournErr.GM_NONE);
+            return null;
         }
     }
 }

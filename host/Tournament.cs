@@ -15,4 +15,12 @@ public static partial class Scenes
             grid.sprRanks = new Sprite[3];
         });
     }
+
+    // The ranking page's backgrounds by UIHelper.CheckPage: the tournament and world tournament
+    // rankings swap the ranking background for their own.
+    private static void TournamentRankingBgs(MainUIRanking page)
+    {
+        page.pageBgList = Array.ConvertAll(new[] { UIHelper.CheckPage.TOURNAMENT, UIHelper.CheckPage.WORLD_TOURNAMENT },
+            p => new MainUIRanking.BgList { checkPage = p });
+    }
 }

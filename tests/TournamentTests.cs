@@ -282,7 +282,7 @@ public class TournamentTests
         public void sJoinRoom(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sJoinRoom"); }
         public void sRoomInfo(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sRoomInfo"); }
         public void bTimerTourn(NetMessage m) { Got.Add("bTimerTourn " + m.Int16); }
-        public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8); }
+        public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8 + " " + m.String + " " + m.String); }
         public void bUtournInvite(NetMessage m) { Got.Add("bUtournInvite " + m.String + " " + m.Int32 + " " + m.String); }
         public void bUtournBanish(NetMessage m) { Got.Add("bUtournBanish " + m.Int32 + " " + m.Int64); }
         public MultiStage_NetHandler.MultiStageResult End;
@@ -318,7 +318,7 @@ public class TournamentTests
             ph.Until(() => ph.Got.Contains("sJoinRoom"));
             Assert.Equal(PVPLobby_NetHandler.PVPResult.CLEAR, ph.Result);
             pb.Call("qJoinUtourn", new object[] { 7 }, new[] { pb.server });
-            pb.Until(() => pb.Got.Contains("bPlay 0") && ph.Got.Contains("bPlay 0"));
+            pb.Until(() => pb.Got.Contains("bPlay 1 1 1") && ph.Got.Contains("bPlay 1 1 1"));   // music and stage of the data
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal(new[] { host.seq, b.seq }, pb.Room.UserSeq.Take(2));
             Assert.Contains("sRoomInfo", ph.Got);

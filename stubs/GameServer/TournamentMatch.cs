@@ -37,6 +37,7 @@ namespace GameServer
 
         public readonly List<TournRoom> TournRooms = new List<TournRoom>();
         int nextTournRoom = 9001;
+        readonly Random tournRnd = new Random();
         readonly Dictionary<long, DateTime> tournLobby = new Dictionary<long, DateTime>();  // seq → last keep
 
         /// <summary>qJoinUtourn(utourn id) → sJoinRoom: a seat in a match room of the user tournament.</summary>
@@ -81,7 +82,7 @@ namespace GameServer
         }
 
         /// <summary>One second of a room's countdown: bTimerTourn(seconds left) to its players; at
-        /// zero the room plays (bPlay) unless fewer than two players are left.</summary>
+        /// zero the room plays (bPlay(1, music, stage)) unless fewer than two players are left.</summary>
         public void TournTick(TournRoom room)
         {
             lock (Sync)
@@ -92,7 +93,13 @@ namespace GameServer
                 if (room.countdown-- > 0) return;
                 room.playing = true;
                 room.timer?.Dispose();
-                foreach (Peer p in RoomPeers(room)) Send(p, 0, "bPlay", (byte)0, "", "");
+                // A song of the data's musicList on a stage of its stageList, as the hall master's qPlay names them.
+                var songs = TableRows("musicList").ToList();
+                var stages = TableRows("stageList").Where(r => r["use"].ToString() != "0").ToList();
+                room.Room.Music = songs.Count > 0 ? songs[tournRnd.Next(songs.Count)]["id"].ToString() : "";
+                room.Room.Stage = stages.Count > 0 ? stages[tournRnd.Next(stages.Count)]["stage_key"].ToString() : "";
+                room.Room.Playing = true;
+                foreach (Peer p in RoomPeers(room)) Send(p, 0, "bPlay", (byte)1, room.Room.Music, room.Room.Stage);
                 Log("tournament room {0} plays: {1}", room.seq, string.Join(",", room.Players));
             }
         }

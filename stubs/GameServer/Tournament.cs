@@ -361,13 +361,6 @@ namespace GameServer
             return Accounts.Where(a => a.HasCharacter && RankPoints(a, type) > 0).OrderByDescending(a => RankPoints(a, type)).ThenBy(a => a.seq).ToList();
         }
 
-        Obj Friend(Account a)
-        {
-            Obj o = HostUser(a.seq);
-            o["user_seq"] = a.seq;
-            return o;
-        }
-
         Obj Ranker(Account a, string type, int rank)
         {
             Obj o = HostUser(a.seq);
@@ -383,7 +376,7 @@ namespace GameServer
             string type = c.Need("rank_type");
             return new Obj
             {
-                ["top5"] = Ranked(type).Take(5).Select(a => new Obj { ["pt"] = RankPoints(a, type), ["ranker_info"] = new[] { Friend(a) } }).ToList(),
+                ["top5"] = Ranked(type).Take(5).Select(a => new Obj { ["pt"] = RankPoints(a, type), ["ranker_info"] = Profiles(new[] { a }, c.Acc) }).ToList(),
                 ["reward_data"] = new object[0],
             };
         }

@@ -138,6 +138,7 @@ public class TournamentTests
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, r) => { rank = r; cb((int)e); }));
             Assert.Equal(new[] { "Guest", "Host" }, rank.ranking.Select(r => r.nickname));
             Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(r => r.score));
+            Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(r => r.prev_rank));   // the guest climbed from 2nd
             Assert.Equal(2, rank.my_rank);
             Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_20, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
 

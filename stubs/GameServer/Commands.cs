@@ -32,7 +32,7 @@ namespace GameServer
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
-                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(a),
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(a), ["photo"] = PhotoObj(a),
             });
         }
 
@@ -122,13 +122,13 @@ namespace GameServer
         [Tcp]
         Obj get_vip(Call c)
         {
-            var row = TableRows("vipCondition").FirstOrDefault(r => r.ContainsKey("vip") && r["vip"].ToString() == c.Acc.vip.ToString());
+            var row = TableRows("vipCondition").FirstOrDefault(r => r.ContainsKey("vip") && r["vip"].ToString() == "vip_" + c.Acc.vip);
             Func<string, int> perk = k => row != null && row.ContainsKey(k) ? int.Parse(row[k].ToString()) : 0;
             return new Obj
             {
-                ["vip_title"] = "n", ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
+                ["vip_title"] = c.Acc.vip_title, ["vip"] = c.Acc.vip, ["stacked"] = c.Acc.stacked, ["macro"] = perk("macro_slot"),
                 ["cody"] = perk("cody_slot"), ["friend"] = FriendMax, ["inven"] = 0, ["discount"] = 0, ["discount_deco"] = 0,
-                ["nick_color"] = perk("nick_color"),
+                ["nick_color"] = c.Acc.nick_color,
             };
         }
 
@@ -144,9 +144,7 @@ namespace GameServer
         }
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_user_coupons(Call c) { return new Obj { ["coupon_list"] = new object[0] }; }
         [Tcp] Obj get_story_rating_status(Call c) { return new Obj { ["rating_status"] = new object[0] }; }
-        [Tcp] Obj get_couple_monetary_list(Call c) { return new Obj { ["list"] = new object[0] }; }
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
@@ -178,12 +176,6 @@ namespace GameServer
             return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
-        }
-
-        [Tcp]
-        Obj get_fam_buff(Call c)
-        {
-            return new Obj { ["exp_lvl"] = 0, ["den_lvl"] = 0, ["npc_lvl"] = 0, ["exp_per"] = 0, ["den_per"] = 0, ["npc_per"] = 0 };
         }
 
         /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>
@@ -239,10 +231,9 @@ namespace GameServer
         /// <summary>A pending couple break: never, as no couples are kept.</summary>
         [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
 
-        // Shop events (accumulated-payment event, surprise sale, plus store): none are running here, so the
-        // answers carry no event.
+        // Shop events (accumulated-payment event, plus store): none are running here, so the answers carry
+        // no event (the surprise store is in Store.cs).
         [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
-        [Tcp] Obj get_surprise_list(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_info(Call c) { return new Obj(); }
         [Tcp] Obj get_plus_store_rewards(Call c) { return new Obj { ["list"] = new object[0] }; }
 

@@ -228,7 +228,7 @@ public static partial class Scenes
                 page.sprRemainTimes = new Sprite[3];
                 page.btnRankTabs = Buttons(page, Names<TournamentUIReady.RANK_TAB>("btn"));
             });
-            var room = AddPage<TournamentRoom>(main, Page.MAIN_PAGE_MATCHINGROOM);
+            var room = AddPage<TournamentRoom>(main, Page.MAIN_PAGE_MATCHINGROOM, TournamentRoomPanels);
             ready.pageTournamentLobby = list;
             net.UITournLobby = list;
             net.UITournReady = ready;

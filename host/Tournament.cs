@@ -14,6 +14,8 @@ public static partial class Scenes
             grid.sprScores = new Sprite[Enum.GetValues(typeof(TournamentHelper.TmType)).Length];
             grid.sprRanks = new Sprite[3];
         });
+        // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family).
+        EngineHost.RegisterBlank<ItemTournamentRanking>(item => item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info")));
     }
 
     // The ranking page: its backgrounds by UIHelper.CheckPage (the tournament and world tournament
@@ -27,5 +29,21 @@ public static partial class Scenes
         page.txtWinCnts = Row<UnityEngine.UI.Text>(page, Numbered("txtWinCnt", 4));
         page.objFamChairs = Objects(page.transform, false, Numbered("famChair", 4));
         page.sprObjEmptys = new Sprite[5];
+    }
+
+    // The matching room's panels, laid out as the dancing-hall room's: one object per seat in each
+    // per-seat array, and the status panel's sprite sets.
+    private static void TournamentRoomPanels(TournamentRoom room)
+    {
+        room.Status_UI = Child<TournamentRoom_Status_UI>(room.transform, "Status_UI");
+        room.Avatar_UI = Child<TournamentRoom_Avatar_UI>(room.transform, "Avatar_UI");
+        room.Avatar_Ctrl = Child<TournamentRoom_AvatarCtrl>(room.transform, "Avatar_Ctrl");
+        SlotArrays(room.Avatar_UI);
+        SlotArrays(room.Avatar_Ctrl);
+        room.Avatar_Ctrl.sprPin = new Sprite[5];
+        SpriteArrays(room.Status_UI);
+        // The points a place earns, one row per place of TournamentHelper's tables (up to six).
+        room.Status_UI.objObtainPointSlots = Objects(room.Status_UI.transform, false, Numbered("obtainPoint", 6));
+        room.Status_UI.txtObtainPointSlots = Array.ConvertAll(room.Status_UI.objObtainPointSlots, o => Child<UnityEngine.UI.Text>(o.transform, "txtPoint"));
     }
 }

@@ -25,6 +25,17 @@ public class TournamentTests
         return code == 0 ? id : -code;
     }
 
+    // The official tournament of the day with its matches running, whatever the clock says.
+    static Tourn RunningGm(Session s)
+    {
+        lock (s.Server.Sync)
+        {
+            Tourn gm = s.Server.Gm;
+            gm.end = s.Server.Now.AddHours(1);
+            return gm;
+        }
+    }
+
     static void UserTournament(int id, string password)
     {
         DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
@@ -163,6 +174,7 @@ public class TournamentTests
     {
         using (var s = new Session("Player"))
         {
+            RunningGm(s);
             DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
             Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
             NetData.TournamentInfo info = NetManager.TournamentInfo;
@@ -188,6 +200,7 @@ public class TournamentTests
             lock (s.Server.Sync) host.money["dn"] = 3000;
             Create("dn", 3000);
             Account b = s.SignUp("Guest");
+            RunningGm(s);
             lock (s.Server.Sync)
             {
                 s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });
@@ -217,6 +230,7 @@ public class TournamentTests
         using (var s = new Session("Player"))
         {
             Account b = s.SignUp("Guest");                                       // the client plays as Guest
+            RunningGm(s);
             lock (s.Server.Sync)
             {
                 s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });

@@ -318,7 +318,7 @@ public class TournamentTests
             lock (s.Server.Sync)
             {
                 s.Server.TournCountdown = 1;
-                t = new Tourn { id = 7, name = "Cup", mode = 31, host = host.seq, start = s.Server.Now, end = s.Server.Now.AddHours(1), close = s.Server.Now.AddDays(1) };
+                t = new Tourn { id = 7, name = "Cup", mode = 31, buff = 150, host = host.seq, start = s.Server.Now, end = s.Server.Now.AddHours(1), close = s.Server.Now.AddDays(1) };
                 t.entries.Add(new TournEntry { seq = host.seq });
                 t.entries.Add(new TournEntry { seq = b.seq });
                 s.Server.Tourns.Add(t);
@@ -354,9 +354,11 @@ public class TournamentTests
             pb.Until(() => pb.End != null);                                           // each is answered with its result
             Assert.Equal(new[] { b.seq, host.seq }, pb.End.userSeqs);
             Assert.Equal(new[] { 900, 100 }, pb.End.scores);
+            ph.Until(() => ph.End != null);
+            Assert.Equal(new[] { 3, 1, 50 }, new[] { pb.End.bp, ph.End.bp, pb.End.buff_bp });   // 2 and 1 points at 150 %
             lock (s.Server.Sync)
             {
-                Assert.Equal(new[] { 2, 1 }, new[] { t.Entry(b.seq).score, t.Entry(host.seq).score });
+                Assert.Equal(new[] { 3, 1 }, new[] { t.Entry(b.seq).score, t.Entry(host.seq).score });
                 Assert.Equal(1, t.Entry(b.seq).wins);
                 Assert.Equal(1, t.Entry(host.seq).games);
                 Assert.Equal(pb.End.den, b.money["dn"]);

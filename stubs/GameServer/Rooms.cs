@@ -424,7 +424,7 @@ namespace GameServer
         /// Once every player still in has sent it (or 5 s after the first), each gets its result
         /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, everyone's
         /// score (each player's own report first) and judge counts; the room opens again. A tournament
-        /// room's match is then scored by rank.</summary>
+        /// room's match is scored by rank first: the points go in bp, the buff above 100 % in buff_bp.</summary>
         [Udp]
         void Net_PVP_PlayEnd(UdpMsg m)
         {
@@ -453,6 +453,15 @@ namespace GameServer
                 users.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
                 users.Add(e == null ? (byte)0 : e.Chance);
             }
+            TournRoom t = TournRooms.FirstOrDefault(x => x.Room == r);
+            List<long> byPlace = new List<long>();
+            int[] tp = new int[0];
+            if (t != null && t.playing)
+            {
+                TournRooms.Remove(t);
+                byPlace = ranking.Where(s => t.slots.Contains(s)).Concat(t.Players.Where(s => !ranking.Contains(s))).ToList();
+                tp = TournamentMatch(t.tourn, byPlace);
+            }
             foreach (Peer p in players)
             {
                 Account a = p.Acc;
@@ -465,8 +474,9 @@ namespace GameServer
                 res.AddRange(before);
                 res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 });
                 res.AddRange(users);
-                res.AddRange(new object[] { (short)0, (short)0, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp, cp, pet, dj box, kiss, sync perfect
-                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)0));                       // bonus cp, five buffs, bonus bp
+                int at = byPlace.IndexOf(a.seq);
+                res.AddRange(new object[] { (short)(at < 0 ? 0 : tp[at]), (short)0, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp (tournament points), cp, pet, dj box, kiss, sync perfect
+                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)(i == 5 && t != null ? t.tourn.buff - 100 : 0)));   // bonus cp, five buffs (bp: the tournament's), bonus bp
                 res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
                 r.Results[a.seq] = res.ToArray();
                 Send(p, 0, m.Cmd, r.Results[a.seq]);
@@ -474,12 +484,6 @@ namespace GameServer
             SaveState();
             r.Playing = r.Prevent = false;
             for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;
-            TournRoom t = TournRooms.FirstOrDefault(x => x.Room == r);
-            if (t != null && t.playing)
-            {
-                TournRooms.Remove(t);
-                TournamentMatch(t.tourn, ranking.Where(s => t.slots.Contains(s)).Concat(t.Players.Where(s => !ranking.Contains(s))).ToList());
-            }
         }
 
         /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>

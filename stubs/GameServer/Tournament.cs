@@ -88,14 +88,14 @@ namespace GameServer
         static int RowInt(JsonData row, string key) { return row.ContainsKey(key) ? int.Parse(row[key].ToString()) : 0; }
 
         /// <summary>Records one finished match of a tournament: players in order of place earn the
-        /// points of TournamentHelper's table (the top place counts as a win); every entrant's place
+        /// points of TournamentHelper's table times the tournament's buff_per % (the top place counts as a win); every entrant's place
         /// before the match is kept for the ranking's change arrows. Answers the points by place.</summary>
         public int[] TournamentMatch(Tourn t, IList<long> byPlace)
         {
             if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return new int[byPlace.Count];
             List<TournEntry> ranked = t.Ranked();
             for (int i = 0; i < ranked.Count; i++) ranked[i].prev = i + 1;
-            int[] points = MatchPoints[byPlace.Count - 1];
+            int[] points = MatchPoints[byPlace.Count - 1].Select(x => x * t.buff / 100).ToArray();
             for (int i = 0; i < byPlace.Count; i++)
             {
                 TournEntry e = t.Entry(byPlace[i]);

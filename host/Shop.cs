@@ -23,12 +23,17 @@ public static partial class Scenes
         pop.objSetParts = Objects(pop.transform, false, Numbered("set", 4));
     }
 
-    // The lobby's sub-menu pop-up (shop, dancing, challenge, dress room) holds its grid (a
-    // one-per-line list), so the grid is laid out when the pop-up opens.
+    // The lobby's sub-menu pop-up (shop, dancing, challenge, dress room) holds its grid: one row of
+    // buttons in the pop-up, a clamped view wide enough for all of them (ExtendScrollSubMenu centres the row).
     private static void SubMenuPopup(ElementMainCenter center)
     {
         center.objPopup = Objects(center.transform, false, "objPopup")[0];
         center.grid = List<ExtendScrollSubMenu>(center.objPopup.transform, "grid", true);
+        ScrollGrid row = center.grid.GetComponent<ScrollGrid>();
+        row.direction = ScrollGrid.Direction.Horizontal;
+        row.scRect = center.objPopup.AddComponent<ScrollRectFlip>();
+        row.scRect.movementType = UnityEngine.UI.ScrollRect.MovementType.Clamped;
+        ((RectTransform)center.objPopup.transform).sizeDelta = new Vector2(800f, 100f);
     }
 
     // A list of its own: the grid object with a one-per-line layout and the list script on it.

@@ -45,6 +45,8 @@ public class StoreTests
     {
         using (var s = new Session("Mina"))
         {
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal(new DateTime(2027, 12, 31, 23, 59, 59), NetManager.hotTimeStatus.surprise_store.to_dt);
             NetData.SurpriseProduct offer = null;
             Session.Ok(cb => NetManager.ReqInquerySurpriseProduct((e, p) => { offer = p; cb((int)e); }));
             Assert.Equal("sp1", offer.surprise_id);
@@ -61,6 +63,29 @@ public class StoreTests
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_COUNT_EXCESS, BuySurprise("sp1"));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_NOT_FIND, BuySurprise("sp9"));
             lock (s.Server.Sync) Assert.Equal(1, s.Me.surprise_bought["sp1"]);
+        }
+    }
+
+    static int BuyCube(string id)
+    {
+        return Session.Call(cb => NetManager.ReqPurchaseSecreatBox(id, new System.Collections.Generic.List<NetData.SelectSbox>(), (e, got) => cb((int)e)));
+    }
+
+    [Fact]
+    public void TheCubeStoreSellsForCubePointsWithinItsLimit()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["cs"] = 3400;
+            Assert.Equal(0, BuyCube("cube_1"));
+            Assert.Equal(400, NetManager.monetary.cs);
+            System.Collections.Generic.List<NetData.CubeStoreProduct> list = null;
+            Session.Ok(cb => NetManager.InqueryCubeStoreProduct((e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(1, list.Single(p => p.prod_id == "cube_1").cnt);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SECRETCUBE_SHOP_COUNT_EXCESS, BuyCube("cube_1"));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SECRETCUBE_SHOP_CA_SHORTAGE, BuyCube("cube_2"));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SECRETCUBE_SHOP_NOT_FIND, BuyCube("cube_9"));
+            lock (s.Server.Sync) Assert.Equal(GameServer.Server.Infinity, s.Me.costumes["fw0101"]);
         }
     }
 

@@ -175,7 +175,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 

@@ -5,6 +5,8 @@
 //   with real money is ever granted.
 // - The currency exchange (set_exchange) sells the data's exchangeParamList rows for game currency.
 // - The surprise store sells the server-only surpriseStoreList row that is running, buy_max per character.
+// - The secret cube store sells the server-only secretCubeStoreList rows for cube points (stock_max
+//   per character when stock_cond is set).
 // - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
 //   a quality with a cooltime gives one free draw per cooltime.
 using System;
@@ -20,6 +22,7 @@ namespace GameServer
         public const int GACHA_CNT = 12101, GOODS_SHORTAGE = 12102, GOODS_SHORTAGE_1 = 12103, GOODS_SHORTAGE_2 = 12104;
         public const int PAY_FAIL01 = 80201, INAPP_NOT_FIND = 80301, INAPP_RUBY_LACK = 80302;
         public const int ORDER_NOT_FIND = 80401, ORDER_NUMBER_EXCEED = 80402;
+        public const int CUBE_SHOP_NOT_FIND = 80701, CUBE_SHOP_CA_SHORTAGE = 80702, CUBE_SHOP_CP_SHORTAGE = 80703, CUBE_SHOP_COUNT_EXCESS = 80704;
         public const int SURPRISE_NOT_FIND = 80901, SURPRISE_SHORTAGE = 80902, SURPRISE_COUNT_EXCESS = 80903, SURPRISE_PERIOD_EXCESS = 80904;
     }
 
@@ -27,6 +30,7 @@ namespace GameServer
     {
         public Dictionary<string, string> iap_orders = new Dictionary<string, string>();    // order number -> store product id
         public Dictionary<string, int> surprise_bought = new Dictionary<string, int>();     // surprise id -> times bought
+        public Dictionary<string, int> cube_bought = new Dictionary<string, int>();          // cube store prod id -> times bought
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
     }
 
@@ -116,6 +120,13 @@ namespace GameServer
 
         JsonData RunningSurprise() { return TableRows("surpriseStoreList").FirstOrDefault(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt")); }
 
+        /// <summary>The running offer's window for the hot-time status (the lobby's surprise button), or null.</summary>
+        Obj SurpriseWindow()
+        {
+            JsonData row = RunningSurprise();
+            return row == null ? null : new Obj { ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt") };
+        }
+
         int Bought(Account a, string id) { int n; return a.surprise_bought.TryGetValue(id, out n) ? n : 0; }
 
         /// <summary>The running surprise offer with this character's purchases (an empty answer when none runs).</summary>
@@ -148,6 +159,42 @@ namespace GameServer
             c.Acc.surprise_bought[id] = Bought(c.Acc, id) + 1;
             Grant(c.Acc, S(row, "prod_type"), S(row, "prod_id"), N(row, "prod_qty"));
             return null;
+        }
+
+        // ---- secret cube store -------------------------------------------------------------------
+
+        int CubeBought(Account a, string id) { int n; return a.cube_bought.TryGetValue(id, out n) ? n : 0; }
+
+        /// <summary>The cube store's products (NetData.CubeStoreProduct), cnt being this character's purchases.</summary>
+        [Tcp]
+        Obj get_secret_list(Call c)
+        {
+            return new Obj
+            {
+                ["secret_list"] = TableRows("secretCubeStoreList").Select(r => new Obj
+                {
+                    ["prod_id"] = S(r, "prod_id"), ["stock_type"] = S(r, "stock_type"), ["stock_id"] = S(r, "stock_id"), ["monetary"] = S(r, "monetary"),
+                    ["price"] = N(r, "price"), ["stock_cond"] = N(r, "stock_cond"), ["stock_max"] = N(r, "stock_max"), ["stock_amount"] = N(r, "stock_amount"),
+                    ["cnt"] = CubeBought(c.Acc, S(r, "prod_id")),
+                }).ToList(),
+            };
+        }
+
+        [Tcp]
+        Obj set_secret_purchase(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("prod_id");
+            JsonData row = TableRows("secretCubeStoreList").FirstOrDefault(r => S(r, "prod_id") == id);
+            if (row == null) throw new Fail(StoreErr.CUBE_SHOP_NOT_FIND);
+            if (N(row, "stock_cond") != 0 && CubeBought(a, id) >= N(row, "stock_max")) throw new Fail(StoreErr.CUBE_SHOP_COUNT_EXCESS);
+            string pay = S(row, "monetary"), type = S(row, "stock_type"), stock = S(row, "stock_id");
+            if (Money(a, pay) < N(row, "price")) throw new Fail(pay == "cs" ? StoreErr.CUBE_SHOP_CA_SHORTAGE : StoreErr.CUBE_SHOP_CP_SHORTAGE);
+            a.money[pay] = Money(a, pay) - N(row, "price");
+            a.cube_bought[id] = CubeBought(a, id) + 1;
+            if (type == "costume") a.costumes[stock] = Infinity;
+            else Grant(a, type, stock, N(row, "stock_amount"));
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = type, ["id"] = stock, ["qty_days"] = type == "costume" ? 0 : N(row, "stock_amount") } } };
         }
 
         // ---- lucky box ----------------------------------------------------------------------------

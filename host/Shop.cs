@@ -1,6 +1,7 @@
 using System.Reflection;
 using GameLib;
 using UnityEngine;
+using UnityEngine.UI;
 
 // Shops, bag and wardrobe.
 public static partial class Scenes
@@ -8,6 +9,9 @@ public static partial class Scenes
     private static void RegisterShops()
     {
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
+        EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
+        // The currency exchange rows: one price icon per UIHelper.Money.
+        EngineHost.RegisterBlank<ItemExchangePayment>(row => row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length]);
     }
 
     // The buy pop-up: three period slots (period, price, currency icon, buy and gift buttons) and
@@ -47,5 +51,39 @@ public static partial class Scenes
         page.btnSubTabs = Buttons(page, Names<ShopHelper.StoreSubTab>("sub"));
         page.objGrid = Objects(page.transform, true, "objGrid")[0];
         page.grids = List<ExtendScrollShopItem>(page.objGrid.transform, "grids", true);
+    }
+
+    // The item shop's two lists, each in a frame of its own (the page shows one frame and hides
+    // the other), with the five price ribbons ExtendScrollItemShop picks by currency and the
+    // lucky-box pictures.
+    private static void ItemShopGrids(MainUIItemShop page)
+    {
+        page.gridItemShop = List<ExtendScrollItemShop>(Objects(page.transform, true, "objItemShop")[0].transform, "grid", true);
+        page.gridVipShop = List<ExtendScrollItemShop>(Objects(page.transform, true, "objVipShop")[0].transform, "grid", true);
+        page.gridItemShop.sprRibbons = new System.Collections.Generic.List<Sprite>(new Sprite[5]);
+        page.gridVipShop.sprRibbons = new System.Collections.Generic.List<Sprite>(new Sprite[5]);
+        // One treasure picture per lucky-box draw (named as its ShopHelper.GACHA_PREFIX_KEY id).
+        var treasures = new System.Collections.Generic.List<Sprite>();
+        foreach (ShopHelper.GachaType type in System.Enum.GetValues(typeof(ShopHelper.GachaType)))
+            foreach (int count in new[] { 1, 10 })
+            {
+                Sprite spr = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                spr.name = string.Format(ShopHelper.GACHA_PREFIX_KEY, type, count);
+                treasures.Add(spr);
+            }
+        page.gridItemShop.sprTreasures = treasures;
+    }
+
+    // The avatar viewer's part slots (avatar shop, dress room, audition): one per part but t, each a
+    // button frame with its icon and not-owned mark; the empty marks of w..t and v.
+    private static void AvatarSlots(ExtendAvatarStore viewer)
+    {
+        var parts = new System.Collections.Generic.List<string>();
+        for (var p = UIHelper.PartsCostume.w; p <= UIHelper.PartsCostume.v; p++) if (p != UIHelper.PartsCostume.t) parts.Add(p.ToString());
+        viewer.SlotBox = System.Array.ConvertAll(parts.ToArray(), p => Child<Image>(viewer.transform, "slot_" + p));
+        foreach (Image box in viewer.SlotBox) box.gameObject.AddComponent<Button>();
+        viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
+        viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
+        viewer.objEmptySlot = System.Array.ConvertAll(Numbered("empty", 11), n => Objects(viewer.transform, false, n)[0]);
     }
 }

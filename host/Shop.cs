@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
+        EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row => row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length]);
     }

@@ -47,8 +47,8 @@ public partial class MainUISecretCube : UIBaseState
     }
     
     private Category nowTab;
-    private List<ShopHelper.CostumeShopParam> costumeList;
-    private List<GemMaterial> gemList;
+    private List<ShopHelper.CostumeShopParam> costumeList = new List<ShopHelper.CostumeShopParam>();
+    private List<GemMaterial> gemList = new List<GemMaterial>();
 
     private List<ShopHelper.CostumeShopParam> matCosList;
     private List<GemMaterial> matGemList;

@@ -122,7 +122,7 @@ namespace GameServer
         [Tcp]
         Obj get_vip(Call c)
         {
-            var row = TableRows("vipCondition").FirstOrDefault(r => r.ContainsKey("vip") && r["vip"].ToString() == c.Acc.vip.ToString());
+            var row = TableRows("vipCondition").FirstOrDefault(r => r.ContainsKey("vip") && r["vip"].ToString() == "vip_" + c.Acc.vip);
             Func<string, int> perk = k => row != null && row.ContainsKey(k) ? int.Parse(row[k].ToString()) : 0;
             return new Obj
             {

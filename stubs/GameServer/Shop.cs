@@ -226,7 +226,7 @@ namespace GameServer
         /// <summary>Outfit slots of the account's VIP level (the data's vipCondition cody_slot).</summary>
         int CodySlots(Account a)
         {
-            var row = TableRows("vipCondition").FirstOrDefault(r => S(r, "vip") == a.vip.ToString());
+            var row = TableRows("vipCondition").FirstOrDefault(r => S(r, "vip") == "vip_" + a.vip);
             return row != null ? N(row, "cody_slot") : 0;
         }
 

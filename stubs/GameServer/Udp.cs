@@ -201,7 +201,7 @@ namespace GameServer
 
         byte NickColor(Account a)
         {
-            var row = TableRows("vipCondition").FirstOrDefault(r => r["vip"].ToString() == a.vip.ToString());
+            var row = TableRows("vipCondition").FirstOrDefault(r => r["vip"].ToString() == "vip_" + a.vip);
             return row != null && row.ContainsKey("nick_color") ? byte.Parse(row["nick_color"].ToString()) : (byte)0;
         }
 

@@ -10,6 +10,8 @@ public static partial class Scenes
     {
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
+        EngineHost.RegisterBlank<UIStore>(PaymentStore);
+        EngineHost.RegisterBlank<ItemIAPCash>(row => row.sprBorder = new Sprite[2]);   // paid, free
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row => row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length]);
@@ -86,5 +88,14 @@ public static partial class Scenes
         viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
         viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
         viewer.objEmptySlot = System.Array.ConvertAll(Numbered("empty", 11), n => Objects(viewer.transform, false, n)[0]);
+    }
+
+    // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value.
+    private static void PaymentStore(UIStore store)
+    {
+        string[] tabs = { "MONTHLY", "PACKAGE", "RUBY", "ENERGY", "DEN", "GROWTH", "hc" };
+        store.tabBtns = Buttons(store, System.Array.ConvertAll(tabs, t => "tab" + t));
+        store.tabImgs = Each<Image>(store.tabBtns);
+        store.contents = Objects(store.transform, false, System.Array.ConvertAll(tabs, t => "content" + t));
     }
 }

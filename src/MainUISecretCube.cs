@@ -50,8 +50,8 @@ public partial class MainUISecretCube : UIBaseState
     private List<ShopHelper.CostumeShopParam> costumeList = new List<ShopHelper.CostumeShopParam>();
     private List<GemMaterial> gemList = new List<GemMaterial>();
 
-    private List<ShopHelper.CostumeShopParam> matCosList;
-    private List<GemMaterial> matGemList;
+    private List<ShopHelper.CostumeShopParam> matCosList = new List<ShopHelper.CostumeShopParam>();
+    private List<GemMaterial> matGemList = new List<GemMaterial>();
 
     private int remainSlot = 0;
     #endregion

@@ -111,6 +111,24 @@ public class ShopTests
             }
         }
     }
+
+    // A batch (PopBatchPurchase.OnBuy): one request for several pieces, priced in both currencies at once.
+    [Fact]
+    public void ABatchIsBoughtWholeAtItsTotalsOrNotAtAll()
+    {
+        using (var s = new Session("Mina"))
+        {
+            var both = new List<string> { "fw0101", "fx0101" };
+            lock (s.Server.Sync) { s.Me.money["rb"] = 20; s.Me.money["dn"] = 300; }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_PRICE_DIFFERENT_0, Session.Call(cb => NetManager.BuyCostume(both, UIHelper.Period.w, 20, 0, 0, 0, false, -1,
+                new List<int> { 0, 0 }, new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e))));
+            Assert.Equal(0, Session.Call(cb => NetManager.BuyCostume(both, UIHelper.Period.w, 20, 300, 0, 0, false, -1,
+                new List<int> { 0, 0 }, new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e))));
+            Assert.True(NetManager.invenCostume.FindeCostumesIndexID("fx0101") >= 0 && NetManager.invenCostume.FindeCostumesIndexID("fw0101") >= 0);
+            Assert.Equal(0, NetManager.monetary.rb + NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Equal(2, s.Me.costumes.Count);
+        }
+    }
 }
 
 // Item shop (set_item_purchase) through NetManager.CostumeItemPurchase, priced by the data's itemStoreList.

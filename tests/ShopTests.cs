@@ -117,6 +117,7 @@ public class ShopTests
     public void ABatchIsBoughtWholeAtItsTotalsOrNotAtAll()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
             var both = new List<string> { "fw0101", "fx0101" };
             lock (s.Server.Sync) { s.Me.money["rb"] = 20; s.Me.money["dn"] = 300; }

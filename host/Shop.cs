@@ -11,10 +11,18 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
         EngineHost.RegisterBlank<UIStore>(PaymentStore);
-        EngineHost.RegisterBlank<ItemIAPCash>(row => row.sprBorder = new Sprite[2]);   // paid, free
+        EngineHost.RegisterBlank<ItemIAPCash>(row =>
+        {
+            row.sprBorder = new Sprite[2];   // paid, free
+            row.txtDesc = BonusText(row);
+        });
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
-        EngineHost.RegisterBlank<ItemExchangePayment>(row => row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length]);
+        EngineHost.RegisterBlank<ItemExchangePayment>(row =>
+        {
+            row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length];
+            row.txtDesc = BonusText(row);
+        });
     }
 
     // The buy pop-up: three period slots (period, price, currency icon, buy and gift buttons) and
@@ -97,5 +105,11 @@ public static partial class Scenes
         store.tabBtns = Buttons(store, System.Array.ConvertAll(tabs, t => "tab" + t));
         store.tabImgs = Each<Image>(store.tabBtns);
         store.contents = Objects(store.transform, false, System.Array.ConvertAll(tabs, t => "content" + t));
+    }
+
+    // A store row's bonus text sits in a panel of its own, which the row hides when there is no bonus.
+    private static Text BonusText(Component row)
+    {
+        return Child<Text>(Objects(row.transform, true, "bonus")[0].transform, "txtDesc");
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 public class FamilyTests
 {
-    static void Found(Session s, Account a, string name, string confirm)
+    internal static void Found(Session s, Account a, string name, string confirm)
     {
         lock (s.Server.Sync) a.money["dn"] = Server.FamCreateFee;
         Session.Ok(cb => NetManager.ReqCreateFAM(name, confirm, new[] { 2 }, e => cb((int)e)));

@@ -144,7 +144,7 @@ namespace GameServer
         Obj get_fam_battle_camp(Call c)
         {
             Family f = MyFamily(c, false);
-            Family vs = families.Where(x => x != f).OrderBy(x => x.seq <= f.seq ? x.seq + int.MaxValue / 2 : x.seq).FirstOrDefault();
+            Family vs = VsFamily(f);
             var camps = new List<Obj>();
             foreach (var pair in new[] { new { fam = f, color = 0 }, new { fam = vs, color = 1 } }.Where(p => p.fam != null))
             {

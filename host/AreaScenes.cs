@@ -148,7 +148,7 @@ public static partial class Scenes
     // 06.FamStage: FamStage with its UI, init and avatar helpers on its object.
     private static void FamStageScene()
     {
-        Root<MusicStation>("MusicStation", null);
+        Root<MusicStation>("MusicStation", MusicStationParts);
         StageCamera();
         Root<FamStage>("FamStage", stage =>
         {

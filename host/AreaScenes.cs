@@ -150,6 +150,9 @@ public static partial class Scenes
     {
         Root<MusicStation>("MusicStation", MusicStationParts);
         StageCamera();
+        // The face-off spots the stage model holds (the shipped model is blank).
+        new GameObject("position 0_0_2");
+        new GameObject("position 0_0_1");
         Root<FamStage>("FamStage", stage =>
         {
             stage.gameObject.AddComponent<FamUI>();

@@ -162,4 +162,26 @@ public class StageTests
                 Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
         }
     }
+    // Story star rewards: the status counts the mode's stars against its next sr01 row; a row is taken
+    // once, when the stars reach it.
+    [Fact]
+    public void StoryStarRewards()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync)
+            {
+                s.Me.story_records.Add(new StoryRecord { episode = 1, stage = 1, mode = "n", rating = 3 });
+                s.Me.story_records.Add(new StoryRecord { episode = 1, stage = 2, mode = "n", rating = 1 });
+            }
+            Session.Ok(cb => NetManager.StoryClearStarStatusRefresh(e => cb((int)e)));
+            NetData.AchieveSenarioClear n = NetManager.invenStarClear.Single(q => q.mode == "n");
+            Assert.Equal(new object[] { 3L, 4L, "y", "n" }, new object[] { n.to_rating, n.user_rating, n.success, n.complete });
+            Assert.Equal(NetManager.ErrorCode.ERROR_STORYMODE_GETSTAR_LACK, (NetManager.ErrorCode)Session.Call(cb => NetManager.StoryClearStarRewardObtain("n", 6, (e, o) => cb((int)e))));
+            Session.Ok(cb => NetManager.StoryClearStarRewardObtain("n", 3, (e, o) => cb((int)e)));
+            Assert.Equal(6, NetManager.invenStarClear.Single(q => q.mode == "n").to_rating);
+            Assert.Equal(NetManager.ErrorCode.ERROR_STORYMODE_ALREADY_GET, (NetManager.ErrorCode)Session.Call(cb => NetManager.StoryClearStarRewardObtain("n", 3, (e, o) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
+        }
+    }
 }

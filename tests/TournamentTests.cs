@@ -25,6 +25,17 @@ public class TournamentTests
         return code == 0 ? id : -code;
     }
 
+    // The official tournament of the day with its matches running, whatever the clock says.
+    static Tourn RunningGm(Session s)
+    {
+        lock (s.Server.Sync)
+        {
+            Tourn gm = s.Server.Gm;
+            gm.end = s.Server.Now.AddHours(1);
+            return gm;
+        }
+    }
+
     static void UserTournament(int id, string password)
     {
         DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
@@ -138,6 +149,7 @@ public class TournamentTests
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, r) => { rank = r; cb((int)e); }));
             Assert.Equal(new[] { "Guest", "Host" }, rank.ranking.Select(r => r.nickname));
             Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(r => r.score));
+            Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(r => r.prev_rank));   // the guest climbed from 2nd
             Assert.Equal(2, rank.my_rank);
             Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_20, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
 
@@ -162,6 +174,7 @@ public class TournamentTests
     {
         using (var s = new Session("Player"))
         {
+            RunningGm(s);
             DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
             Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
             NetData.TournamentInfo info = NetManager.TournamentInfo;
@@ -187,6 +200,7 @@ public class TournamentTests
             lock (s.Server.Sync) host.money["dn"] = 3000;
             Create("dn", 3000);
             Account b = s.SignUp("Guest");
+            RunningGm(s);
             lock (s.Server.Sync)
             {
                 s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });
@@ -207,6 +221,45 @@ public class TournamentTests
             Assert.Equal(1, myOfficial.rank);
             Assert.Equal(2, myOfficial.pt);
             Assert.Equal(0, mine[(int)UIHelper.RankTournament.user_open].rank);
+        }
+    }
+
+    [Fact]
+    public void WorldTournamentEntersWhileTheOfficialOneRunsAndRanksItsPoints()
+    {
+        using (var s = new Session("Player"))
+        {
+            Account b = s.SignUp("Guest");                                       // the client plays as Guest
+            RunningGm(s);
+            lock (s.Server.Sync)
+            {
+                s.Server.Gm.entries.Add(new TournEntry { seq = b.seq });
+                s.Server.Gm.entries.Add(new TournEntry { seq = s.Me.seq });
+                s.Server.TournamentMatch(s.Server.Gm, new[] { s.Me.seq, b.seq });
+            }
+            DynamicEnvironment.RemotServer.wgServer = DynamicEnvironment.RemotServer.server;  // server.php names this server for both
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsOpenWorldTournament());
+
+            DynamicEnvironment.IsWorldServer = true;
+            Session.Ok(cb => NetManager.ReqWorldGameEnter(e => cb((int)e)));
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            Assert.Equal("y", NetManager.TournamentInfo.enter_yn);
+            NetData.InQueryRank list = null;
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankWorldTournament.gm_person, true, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
+            Assert.Equal(new[] { "Player", "Guest" }, list.ranking.Select(r => r.nickname));
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankWorldTournament.gm_person, false, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
+            Assert.Equal(new[] { "Guest" }, list.ranking.Select(r => r.nickname));  // friends only: the player has none yet
+
+            lock (s.Server.Sync) s.Server.Gm.end = s.Server.Now.AddSeconds(-1);    // the day's matches are over
+            Assert.Equal((int)Code.ERROR_TOURNAMENT_FAIL_00, Session.Call(cb => NetManager.ReqWorldGameEnter(e => cb((int)e))));
+            var udp = new UnityEngine.GameObject("NetUDPController").AddComponent<NetUDPController>();  // leaving the world reads it
+            udp.chatHandler = null;                                                // no chat connection in this test
+            DynamicEnvironment.IsWorldServer = false;
+            Assert.Equal(b.seq, NetManager.user.user_seq);                         // back home as the same character
+            UnityEngine.Object.Destroy(udp.gameObject);
+            NetUDPController.Instance = null;
         }
     }
 
@@ -244,9 +297,11 @@ public class TournamentTests
         public void sJoinRoom(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sJoinRoom"); }
         public void sRoomInfo(NetMessage m) { Room = PVPLobby_NetHandler.ConvertDataRoom(m, out Result); Got.Add("sRoomInfo"); }
         public void bTimerTourn(NetMessage m) { Got.Add("bTimerTourn " + m.Int16); }
-        public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8); }
+        public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8 + " " + m.String + " " + m.String); }
         public void bUtournInvite(NetMessage m) { Got.Add("bUtournInvite " + m.String + " " + m.Int32 + " " + m.String); }
         public void bUtournBanish(NetMessage m) { Got.Add("bUtournBanish " + m.Int32 + " " + m.Int64); }
+        public MultiStage_NetHandler.MultiStageResult End;
+        public void Net_PVP_PlayEnd(NetMessage m) { End = new MultiStage_NetHandler.MultiStageResult(m); }
     }
 
     [Fact]
@@ -278,7 +333,7 @@ public class TournamentTests
             ph.Until(() => ph.Got.Contains("sJoinRoom"));
             Assert.Equal(PVPLobby_NetHandler.PVPResult.CLEAR, ph.Result);
             pb.Call("qJoinUtourn", new object[] { 7 }, new[] { pb.server });
-            pb.Until(() => pb.Got.Contains("bPlay 0") && ph.Got.Contains("bPlay 0"));
+            pb.Until(() => pb.Got.Contains("bPlay 1 1 1") && ph.Got.Contains("bPlay 1 1 1"));   // music and stage of the data
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal(new[] { host.seq, b.seq }, pb.Room.UserSeq.Take(2));
             Assert.Contains("sRoomInfo", ph.Got);
@@ -296,10 +351,15 @@ public class TournamentTests
             pb.Call("Net_PVP_PlayEnd", end, new[] { pb.server });
             ph.Call("Net_PVP_PlayEnd", end, new[] { ph.server });
             pb.Until(() => { lock (s.Server.Sync) return t.Entry(b.seq).wins == 1; });
+            pb.Until(() => pb.End != null);                                           // each is answered with its result
+            Assert.Equal(new[] { b.seq, host.seq }, pb.End.userSeqs);
+            Assert.Equal(new[] { 900, 100 }, pb.End.scores);
             lock (s.Server.Sync)
             {
                 Assert.Equal(new[] { 2, 1 }, new[] { t.Entry(b.seq).score, t.Entry(host.seq).score });
+                Assert.Equal(1, t.Entry(b.seq).wins);
                 Assert.Equal(1, t.Entry(host.seq).games);
+                Assert.Equal(pb.End.den, b.money["dn"]);
                 Assert.Null(s.Server.TournRoomOf(b.seq));
             }
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);

@@ -23,6 +23,7 @@ namespace GameServer
     {
         public long seq;
         public int score, games, wins;
+        public int prev;                            // place before the last match scored (0: none yet)
         public bool rewarded;
     }
 
@@ -87,21 +88,26 @@ namespace GameServer
         static int RowInt(JsonData row, string key) { return row.ContainsKey(key) ? int.Parse(row[key].ToString()) : 0; }
 
         /// <summary>Records one finished match of a tournament: players in order of place earn the
-        /// points of TournamentHelper's table (the top place counts as a win).</summary>
-        public void TournamentMatch(Tourn t, IList<long> byPlace)
+        /// points of TournamentHelper's table (the top place counts as a win); every entrant's place
+        /// before the match is kept for the ranking's change arrows. Answers the points by place.</summary>
+        public int[] TournamentMatch(Tourn t, IList<long> byPlace)
         {
-            if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return;
+            if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return new int[byPlace.Count];
+            List<TournEntry> ranked = t.Ranked();
+            for (int i = 0; i < ranked.Count; i++) ranked[i].prev = i + 1;
+            int[] points = MatchPoints[byPlace.Count - 1];
             for (int i = 0; i < byPlace.Count; i++)
             {
                 TournEntry e = t.Entry(byPlace[i]);
                 if (e == null) continue;
-                e.score += MatchPoints[byPlace.Count - 1][i] * t.buff / 100;
+                e.score += points[i];
                 e.games++;
                 if (i == 0) e.wins++;
                 Account a = FindBySeq(e.seq);
                 if (a != null && t.id > 0) a.utourn_challenge++;
-                if (a != null && t.id == 0) a.tourn_pt += MatchPoints[byPlace.Count - 1][i] * t.buff / 100;
+                if (a != null && t.id == 0) a.tourn_pt += points[i];
             }
+            return points;
         }
 
         /// <summary>The user tournament named by the block, checked against its password when one is sent.</summary>
@@ -154,7 +160,7 @@ namespace GameServer
                 rows.Add(new Obj
                 {
                     ["nickname"] = host["nickname"], ["sex"] = host["sex"], ["w"] = host["w"], ["f"] = host["f"], ["fam_nm"] = "", ["deco"] = host["deco"],
-                    ["rank"] = i + 1, ["prev_rank"] = 0, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
+                    ["rank"] = i + 1, ["prev_rank"] = ranked[i].prev > 0 ? ranked[i].prev : i + 1, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
                     ["room_id"] = 0, ["user_seq"] = ranked[i].seq, ["reward_list"] = i == 0 ? Rewards(t.ut_id) : new List<Obj>(),
                 });
             }
@@ -355,13 +361,6 @@ namespace GameServer
             return Accounts.Where(a => a.HasCharacter && RankPoints(a, type) > 0).OrderByDescending(a => RankPoints(a, type)).ThenBy(a => a.seq).ToList();
         }
 
-        Obj Friend(Account a)
-        {
-            Obj o = HostUser(a.seq);
-            o["user_seq"] = a.seq;
-            return o;
-        }
-
         Obj Ranker(Account a, string type, int rank)
         {
             Obj o = HostUser(a.seq);
@@ -377,7 +376,7 @@ namespace GameServer
             string type = c.Need("rank_type");
             return new Obj
             {
-                ["top5"] = Ranked(type).Take(5).Select(a => new Obj { ["pt"] = RankPoints(a, type), ["ranker_info"] = new[] { Friend(a) } }).ToList(),
+                ["top5"] = Ranked(type).Take(5).Select(a => new Obj { ["pt"] = RankPoints(a, type), ["ranker_info"] = Profiles(new[] { a }, c.Acc) }).ToList(),
                 ["reward_data"] = new object[0],
             };
         }
@@ -400,10 +399,33 @@ namespace GameServer
         {
             string type = c.Need("rank_type");
             int page = Math.Max(1, c.Int("page"));
-            List<Account> all = Ranked(type);
+            List<Account> mine = Friends(c.Acc);
+            List<Account> all = c.Str("filter") == "n" ? Ranked(type).Where(a => a == c.Acc || mine.Contains(a)).ToList() : Ranked(type);
             var rows = all.Skip((page - 1) * 10).Take(10).Select((a, i) => Ranker(a, type, (page - 1) * 10 + i + 1)).ToList();
             string key = type == "gm_couple" ? "ranking_c" : type == "gm_fam" ? "ranking_f" : "ranking";
             return new Obj { ["page"] = page, [key] = key == "ranking" ? rows : new List<Obj>() };
+        }
+    
+        // ---- the world tournament --------------------------------------------------------------
+
+        /// <summary>The official tournament is open for the lobby (hot time gm_tournament / wg_tournament):
+        /// its matches run, or the player still has its reward to take.</summary>
+        string GmOpen(Account a)
+        {
+            Tourn t = Gm;
+            return t.State(Now) < 4 || t.Winner(Now) == t.Entry(a.seq) && t.Entry(a.seq) != null && !t.Entry(a.seq).rewarded ? "y" : "n";
+        }
+
+        /// <summary>Entering the world server (sent without a token). This stand-in is the world server
+        /// too: the world tournament is the official one and its rankings are the gm_* ones. The
+        /// character named by user_seq enters while the tournament is open.</summary>
+        [Tcp(NoToken = true)]
+        Obj wg_enter(Call c)
+        {
+            Account a = FindBySeq(c.Long("user_seq"));
+            if (a == null || !a.HasCharacter) throw new Fail(Err.ACCOUNT_MISSING);
+            if (GmOpen(a) != "y") throw new Fail(TournErr.GM_NONE);
+            return null;
         }
     }
 }

@@ -153,8 +153,11 @@ public static partial class Scenes
     // 06.FamStage: FamStage with its UI, init and avatar helpers on its object.
     private static void FamStageScene()
     {
-        Root<MusicStation>("MusicStation", null);
+        Root<MusicStation>("MusicStation", MusicStationParts);
         StageCamera();
+        // The face-off spots the stage model holds (the shipped model is blank).
+        new GameObject("position 0_0_2");
+        new GameObject("position 0_0_1");
         Root<FamStage>("FamStage", stage =>
         {
             stage.gameObject.AddComponent<FamUI>();

@@ -59,8 +59,8 @@ public class FamUI : MonoBehaviour
 
 	ShieldFloat totalHpDamage;
 
-	int[] NPC_HP;
-	int[] NPC_BAR_AMOUNT;
+	int[] NPC_HP = { HP_PER_SCORE, HP_PER_SCORE, HP_PER_SCORE, HP_PER_SCORE, 0 };
+	int[] NPC_BAR_AMOUNT = { 1, 1, 1, 1, 0 };
 	string[] NPC_TEXTURE;
 	string[] ORG_NPC_SN;
 
@@ -227,8 +227,7 @@ public class FamUI : MonoBehaviour
 		totalHpDamage = new ShieldFloat(0f);
 
 		// The last slot takes whatever remains of the total after the first four enemies, so the
-		// sum of NPC_HP always equals pMaxHpAmount * HP_PER_SCORE. NPC_HP and NPC_BAR_AMOUNT must
-		// hold at least five entries before this runs.
+		// sum of NPC_HP always equals pMaxHpAmount * HP_PER_SCORE.
 		NPC_HP[4] = (pMaxHpAmount * HP_PER_SCORE) - (NPC_HP[0] + NPC_HP[1] + NPC_HP[2] + NPC_HP[3]);
 
 		NPC_BAR_AMOUNT[4] = NPC_HP[4] / HP_PER_SCORE;

@@ -10,9 +10,9 @@ using UnityEngine.UI;
 public partial class MainUISecretCube : UIBaseState
 {
     #region constant
-    private readonly int MAX_MATERIAL_CNT;
-    private readonly int HIDE_MATERIAL_NUM;
-    private readonly string PREFIX_DESC;
+    private readonly int MAX_MATERIAL_CNT = 5;
+    private readonly int HIDE_MATERIAL_NUM = 3;
+    private readonly string PREFIX_DESC = "secretcube_desc{0}";
     #endregion
     #region inspector
     public GameObject objOverlap;

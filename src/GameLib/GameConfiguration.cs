@@ -117,7 +117,7 @@ namespace GameLib
 		// 멘트 매크로
 		static readonly int macroSize = 15;
 		string[] macroMsgs;
-		string[] macroMotions;
+		string[] macroMotions = new string[0];
 		public string[] MacroMsgs {
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
@@ -147,8 +147,7 @@ namespace GameLib
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				// Pads macroMotions the same way MacroMsgs pads its array, and it must also be
-				// non-null.
+				// Pads macroMotions the same way MacroMsgs pads its array.
 				if(macroMotions.Length < macroSize)
 				{
 					string[] arr = new string[macroSize];

@@ -16,6 +16,8 @@ public static partial class Scenes
             row.sprBorder = new Sprite[2];   // paid, free
             row.txtDesc = BonusText(row);
         });
+        EngineHost.RegisterBlank<UIPacakgeProduct>(PackageProduct);
+        EngineHost.RegisterBlank<UIPackage>(store => store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5)));   // the page index marks
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row =>
@@ -96,6 +98,18 @@ public static partial class Scenes
         viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
         viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
         viewer.objEmptySlot = System.Array.ConvertAll(Numbered("empty", 11), n => Objects(viewer.transform, false, n)[0]);
+    }
+
+    // A package store product prefab (the packageproductprefab bundle's blank prefabs, named by their
+    // store product id): one product with its price, and its buy button with the price label.
+    private static void PackageProduct(UIPacakgeProduct prefab)
+    {
+        Button buy = Child<Image>(prefab.transform, "btnAction").gameObject.AddComponent<Button>();
+        Child<Text>(buy.transform, "Text");
+        prefab.AOS_PRODUCT = new[] { new UIPacakgeProduct.PACKAGE_PRODUCTS
+        {
+            STORE_ID = prefab.name.Replace("(Clone)", ""), PRICE = 4.99f, STORE = BuildConfiguration.StoreType.Google, btnAction = buy,
+        } };
     }
 
     // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value.

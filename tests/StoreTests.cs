@@ -66,6 +66,37 @@ public class StoreTests
         }
     }
 
+    static int BuyPlus(NetData.PlusStoreInfo i, NetData.ObtainObj bp, int payQty)
+    {
+        return Session.Call(cb => NetManager.ReqPurchaseStoreProduct(i.plus_id, bp.type, bp.id, bp.qty_days, i.pay_type, i.pay_id, payQty, e => cb((int)e)));
+    }
+
+    [Fact]
+    public void ThePlusOfferGivesItsBasicProductAndTheSlotOfTheBuyCount()
+    {
+        using (var s = new Session("Mina"))
+        {
+            NetData.PlusStoreInfo info = null;
+            NetData.ObtainObj basic = null;
+            System.Collections.Generic.List<NetData.PlusProduct> slots = null;
+            Session.Ok(cb => NetManager.ReqInqueryPlusProduct(true, 1, (e, i, b, l) => { info = i; basic = b; slots = l; cb((int)e); }));
+            Assert.Equal(0, info.buy_cnt);
+            Assert.Equal(2, slots.Count);
+
+            lock (s.Server.Sync) s.Me.money["rb"] = 150;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_PLUSSTORE_05, BuyPlus(info, basic, 1));
+            Assert.Equal(0, BuyPlus(info, basic, info.pay_qty));
+            // 100 rubies for 1000 den and the 1..4 slot's 500 den.
+            Assert.Equal(50, NetManager.monetary.rb);
+            Assert.Equal(1500, NetManager.monetary.dn);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_PLUSSTORE_11, BuyPlus(info, basic, info.pay_qty));
+            Session.Ok(cb => NetManager.ReqInqueryPlusProduct(true, 1, (e, i, b, l) => { info = i; cb((int)e); }));
+            Assert.Equal(1, info.my_buy_cnt);
+            Assert.Equal(1, info.buy_cnt);
+            lock (s.Server.Sync) Assert.Equal(1, s.Me.plus_bought["plus1"]);
+        }
+    }
+
     static int BuyCube(string id)
     {
         return Session.Call(cb => NetManager.ReqPurchaseSecreatBox(id, new System.Collections.Generic.List<NetData.SelectSbox>(), (e, got) => cb((int)e)));

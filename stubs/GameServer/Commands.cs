@@ -172,7 +172,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
@@ -230,11 +230,9 @@ namespace GameServer
         /// <summary>A pending couple break: never, as no couples are kept.</summary>
         [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
 
-        // Shop events (accumulated-payment event, plus store): none are running here, so the answers carry
-        // no event (the surprise store is in Store.cs).
+        // Shop events (accumulated-payment event): none are running here, so the answer carries
+        // no event (the surprise and plus stores are in Store.cs).
         [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
-        [Tcp] Obj get_plus_store_info(Call c) { return new Obj(); }
-        [Tcp] Obj get_plus_store_rewards(Call c) { return new Obj { ["list"] = new object[0] }; }
 
         // A new player's decorations: none worn, no rank marks.
         static Obj Deco()

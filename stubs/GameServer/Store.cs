@@ -7,6 +7,10 @@
 // - The surprise store sells the server-only surpriseStoreList row that is running, buy_max per character.
 // - The secret cube store sells the server-only secretCubeStoreList rows for cube points (stock_max
 //   per character when stock_cond is set).
+// - The plus store sells the server-only plusStoreList row that is running, buy_max_cnt per character,
+//   in game currency (pay_*) for its basic product (bp_*) and the plusStoreRewardList slot whose
+//   buy_fr..buy_to holds the offer's total purchase count (buy_cnt, all characters; my_buy_cnt is
+//   this character's). An offer with a store_prod_id is real money: only an order is issued.
 // - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
 //   a quality with a cooltime gives one free draw per cooltime.
 using System;
@@ -23,6 +27,7 @@ namespace GameServer
         public const int PAY_FAIL01 = 80201, INAPP_NOT_FIND = 80301, INAPP_RUBY_LACK = 80302;
         public const int ORDER_NOT_FIND = 80401, ORDER_NUMBER_EXCEED = 80402;
         public const int CUBE_SHOP_NOT_FIND = 80701, CUBE_SHOP_CA_SHORTAGE = 80702, CUBE_SHOP_CP_SHORTAGE = 80703, CUBE_SHOP_COUNT_EXCESS = 80704;
+        public const int PLUS_NOT_FIND = 81700, PLUS_PERIOD = 81701, PLUS_COUNT = 81702, PLUS_SHORTAGE = 81706, PLUS_IAP_NOT_FIND = 81800;
         public const int SURPRISE_NOT_FIND = 80901, SURPRISE_SHORTAGE = 80902, SURPRISE_COUNT_EXCESS = 80903, SURPRISE_PERIOD_EXCESS = 80904;
     }
 
@@ -31,6 +36,7 @@ namespace GameServer
         public Dictionary<string, string> iap_orders = new Dictionary<string, string>();    // order number -> store product id
         public Dictionary<string, int> surprise_bought = new Dictionary<string, int>();     // surprise id -> times bought
         public Dictionary<string, int> cube_bought = new Dictionary<string, int>();          // cube store prod id -> times bought
+        public Dictionary<string, int> plus_bought = new Dictionary<string, int>();         // plus id -> times bought
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
     }
 
@@ -195,6 +201,89 @@ namespace GameServer
             if (type == "costume") a.costumes[stock] = Infinity;
             else Grant(a, type, stock, N(row, "stock_amount"));
             return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = type, ["id"] = stock, ["qty_days"] = type == "costume" ? 0 : N(row, "stock_amount") } } };
+        }
+
+        // ---- plus store ---------------------------------------------------------------------------
+
+        JsonData RunningPlus() { return TableRows("plusStoreList").FirstOrDefault(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt")); }
+
+        /// <summary>The running plus offer's window for the hot-time status (the lobby's plus button), or null.</summary>
+        Obj PlusWindow()
+        {
+            JsonData row = RunningPlus();
+            return row == null ? null : new Obj { ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt") };
+        }
+
+        static int PlusBought(Account a, string id) { int n; return a.plus_bought.TryGetValue(id, out n) ? n : 0; }
+        int PlusTotal(string id) { return Accounts.Sum(a => PlusBought(a, id)); }
+
+        /// <summary>The running offer (NetData.PlusStoreInfo); an empty answer when none runs.</summary>
+        [Tcp]
+        Obj get_plus_store_info(Call c)
+        {
+            JsonData row = RunningPlus();
+            if (row == null) return new Obj();
+            string id = S(row, "plus_id");
+            return new Obj
+            {
+                ["plus_id"] = id, ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt"), ["to_dt_with_maintain"] = S(row, "to_dt"),
+                ["my_buy_cnt"] = PlusBought(c.Acc, id), ["buy_max_cnt"] = N(row, "buy_max_cnt"), ["buy_cnt"] = PlusTotal(id),
+                ["pay_type"] = S(row, "pay_type"), ["pay_id"] = S(row, "pay_id"), ["pay_qty"] = N(row, "pay_qty"), ["store_prod_id"] = S(row, "store_prod_id"),
+            };
+        }
+
+        /// <summary>The running offer's basic product and a page (9 slots) of its reward slots; no
+        /// store_list when none runs.</summary>
+        [Tcp]
+        Obj get_plus_store_rewards(Call c)
+        {
+            JsonData row = RunningPlus();
+            if (row == null) return new Obj();
+            string id = S(row, "plus_id");
+            int page = Math.Max(1, c.Int("page"));
+            return new Obj
+            {
+                ["bp_type"] = S(row, "bp_type"), ["bp_id"] = S(row, "bp_id"), ["bp_qty"] = N(row, "bp_qty"),
+                ["store_list"] = TableRows("plusStoreRewardList").Where(r => S(r, "plus_id") == id).OrderBy(r => N(r, "psl_seq")).Skip((page - 1) * 9).Take(9).Select(r => new Obj
+                {
+                    ["gift_type"] = S(r, "gift_type"), ["psl_seq"] = N(r, "psl_seq"), ["buy_fr"] = N(r, "buy_fr"), ["buy_to"] = N(r, "buy_to"),
+                    ["rewards"] = new[] { new Obj { ["psr_seq"] = 1, ["prod_type"] = S(r, "prod_type"), ["prod_id"] = S(r, "prod_id"), ["prod_qty"] = N(r, "prod_qty") } },
+                }).ToList(),
+            };
+        }
+
+        /// <summary>Buys the running offer in game currency: the sent basic product and price must be the
+        /// row's; grants the basic product and the slot holding the new total count.</summary>
+        [Tcp]
+        Obj set_plus_store_purchase(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("plus_id");
+            JsonData row = TableRows("plusStoreList").FirstOrDefault(r => S(r, "plus_id") == id);
+            if (row == null || S(row, "store_prod_id") != "" || c.Str("prod_type") != S(row, "bp_type") || c.Str("prod_id") != S(row, "bp_id")
+                || c.Int("prod_qty") != N(row, "bp_qty") || c.Str("buy_type") != S(row, "pay_type") || c.Str("buy_id") != S(row, "pay_id")
+                || c.Int("buy_qty") != N(row, "pay_qty")) throw new Fail(StoreErr.PLUS_NOT_FIND);
+            if (row != RunningPlus()) throw new Fail(StoreErr.PLUS_PERIOD);
+            if (PlusBought(a, id) >= N(row, "buy_max_cnt")) throw new Fail(StoreErr.PLUS_COUNT);
+            string pay = S(row, "pay_id");
+            if (Money(a, pay) < N(row, "pay_qty")) throw new Fail(StoreErr.PLUS_SHORTAGE);
+            a.money[pay] = Money(a, pay) - N(row, "pay_qty");
+            a.plus_bought[id] = PlusBought(a, id) + 1;
+            if (S(row, "bp_type") != "") Grant(a, S(row, "bp_type"), S(row, "bp_id"), N(row, "bp_qty"));
+            int total = PlusTotal(id);
+            foreach (JsonData r in TableRows("plusStoreRewardList").Where(r => S(r, "plus_id") == id && N(r, "buy_fr") <= total && total <= N(r, "buy_to")))
+                Grant(a, S(r, "prod_type"), S(r, "prod_id"), N(r, "prod_qty"));
+            return null;
+        }
+
+        /// <summary>An order for a real-money offer: the offer's store product, then as set_iap_ready.</summary>
+        [Tcp]
+        Obj set_plus_store_iap_ready(Call c)
+        {
+            string id = c.Need("plus_id");
+            JsonData row = TableRows("plusStoreList").FirstOrDefault(r => S(r, "plus_id") == id);
+            if (row == null || S(row, "store_prod_id") == "" || S(row, "store_prod_id") != c.Str("store_prod_id")) throw new Fail(StoreErr.PLUS_IAP_NOT_FIND);
+            return set_iap_ready(c);
         }
 
         // ---- lucky box ----------------------------------------------------------------------------

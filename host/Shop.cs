@@ -18,6 +18,7 @@ public static partial class Scenes
         });
         EngineHost.RegisterBlank<UIPacakgeProduct>(PackageProduct);
         EngineHost.RegisterBlank<UIPackage>(store => store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5)));   // the page index marks
+        EngineHost.RegisterBlank<ItemPlusProduct>(PlusSlot);
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row =>
@@ -25,6 +26,21 @@ public static partial class Scenes
             row.referICO = new Sprite[System.Enum.GetValues(typeof(UIHelper.Money)).Length];
             row.txtDesc = BonusText(row);
         });
+    }
+
+    // A plus store reward slot: its two layouts (alone, beside a basic product), each with its buy-count
+    // text, blocking overlay and one reward with its info button.
+    private static void PlusSlot(ItemPlusProduct slot)
+    {
+        slot.objPanels = Objects(slot.transform, true, "panelDefault", "panelSmall");
+        slot.txtBuyCounts = System.Array.ConvertAll(slot.objPanels, o => Child<Text>(o.transform, "txtBuyCount"));
+        slot.objPrevents = System.Array.ConvertAll(slot.objPanels, o => Objects(o.transform, false, "objPrevent")[0]);
+        slot.rectTrans = System.Array.ConvertAll(slot.objPanels, o => (RectTransform)o.transform);
+        slot.thisRectTrans = (RectTransform)slot.transform;
+        slot.defaultRewardBases = new[] { Child<RewardBase>(slot.objPanels[0].transform, "reward0") };
+        slot.smallRewardBases = new[] { Child<RewardBase>(slot.objPanels[1].transform, "reward0") };
+        slot.defaultBtnInfos = new[] { Child<Button>(slot.objPanels[0].transform, "btnInfo0") };
+        slot.smallBtnInfos = new[] { Child<Button>(slot.objPanels[1].transform, "btnInfo0") };
     }
 
     // The buy pop-up: three period slots (period, price, currency icon, buy and gift buttons) and

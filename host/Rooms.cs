@@ -46,6 +46,42 @@ public static partial class Scenes
             pop.referSprBtn = new Sprite[4];    // normal, disabled, category on, freshman
             pop.referSprBG = new Sprite[10];
         });
+
+        // The room settings pop-up: a tab (ButtonFx of the tab group) per panel that shows its panel,
+        // the settings panel's observer toggles and mode discs as on the room-making pop-up, and the
+        // music panel's random tempo toggles (tg<band>, PVPRoomHelper.MUSIC_RNDS order).
+        EngineHost.RegisterPrefab("UI/Pop/PopPvpRoomConfig", root =>
+        {
+            var pop = root.AddComponent<PopPvpRoomConfig>();
+            pop.btnGroup = root.AddComponent<ButtonGroup>();
+            pop.configRoom = Child<PVPConfigRoom>(root.transform, "configRoom");
+            pop.configCrew = Child<PVPConfigCrew>(root.transform, "configCrew");
+            pop.configMusic = Child<PVPConfigMusic>(root.transform, "configMusic");
+            pop.configPhase = Child<PVPConfigPhase>(root.transform, "configPhase");
+            pop.configStage = Child<PVPConfigStage>(root.transform, "configStage");
+            Component[] panels = { pop.configRoom, pop.configCrew, pop.configMusic, pop.configPhase, pop.configStage };
+            ButtonFx[] tabs = Row<ButtonFx>(pop, Names<PopPvpRoomConfig.Tab>("tab"));
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                tabs[i].buttonGroup = pop.btnGroup;
+                tabs[i].activeObjects = new[] { panels[i].gameObject };
+                tabs[i].deactiveObjects = new GameObject[0];
+            }
+            pop.btnTabs = tabs;
+            SetField(pop.btnGroup, "group", tabs);
+            var cates = pop.configRoom.gameObject.AddComponent<ButtonGroup>();
+            ButtonFx[] cateTabs = Row<ButtonFx>(pop.configRoom, Numbered("tgCate", 6));
+            foreach (ButtonFx t in cateTabs) { t.buttonGroup = cates; t.activeObjects = t.deactiveObjects = new GameObject[0]; Child<Text>(t.transform, "Text"); }
+            SetField(cates, "group", cateTabs);
+            SetField(pop.configRoom, "TabGroup", cates);
+            string[] observers = Names<PVPLobby_NetHandler.PVPDataRoom.ObserverMode>("tg");
+            SetField(pop.configRoom, "tgObservers", Row<Toggle>(pop.configRoom, observers));
+            SetField(pop.configRoom, "showModeList", new System.Collections.Generic.List<Image>(Images(pop.configRoom.transform, "disc", 5)));
+            SetField(pop.configRoom, "referSprDisc", new Sprite[12]);
+            SetField(pop.configRoom, "referSprBG", new Sprite[10]);
+            SetField(pop.configMusic, "toggleRands", Row<CustomToggle>(pop.configMusic, System.Array.ConvertAll(PVPRoomHelper.MUSIC_RNDS, b => "tg" + b)));
+            SetField(pop.configMusic, "objFinds", Objects(pop.configMusic.transform, true, "objFind", "objFound"));
+        });
     }
 
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the

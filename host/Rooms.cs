@@ -1,3 +1,4 @@
+using GameLib;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -45,6 +46,18 @@ public static partial class Scenes
             pop.referSprDisc = new Sprite[12];
             pop.referSprBtn = new Sprite[4];    // normal, disabled, category on, freshman
             pop.referSprBG = new Sprite[10];
+        });
+
+        // The quick-join pop-up: a toggle per quiet-room setting (UIHelper.PvpRoomQuiteMode), each drawn by
+        // its image (on, off sprites) with its highlight.
+        EngineHost.RegisterPrefab("UI/Pop/PopPvpInstantJoinOption", root =>
+        {
+            var pop = root.AddComponent<PopPvpInstantJoinOption>();
+            string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
+            pop.tgEnterSetting = Row<Toggle>(pop, quiet);
+            foreach (Toggle t in pop.tgEnterSetting) t.image = t.gameObject.AddComponent<Image>();
+            pop.objEnterSetHighlight = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+            pop.sprActiveAndNon = new Sprite[2];
         });
 
         // The room settings pop-up: a tab (ButtonFx of the tab group) per panel that shows its panel,

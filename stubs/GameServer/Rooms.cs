@@ -14,7 +14,9 @@ namespace GameServer
         public const int Size = 6;
         public int Seq;
         public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Master = 1, CrewGroup, Crew;
-        public string Title = "", Pass = "", Music = "", Stage = "";
+        // A new room's stage is the random one (the client's PVPRoomHelper.STAGE_RND), which the master's
+        // begin turns into a stage of the data; the room-making request sends none.
+        public string Title = "", Pass = "", Music = "", Stage = "stage_00_0";
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
@@ -196,12 +198,12 @@ namespace GameServer
             Join(m.Peer, r, m.Str());
         }
 
-        /// <summary>qJoinQuick(mode, bpm, quiet) → sJoinRoom into the first open room of the mode, or "none found".</summary>
+        /// <summary>qJoinQuick(mode, bpm, quiet) → sJoinRoom into the first open room of the mode (0: any mode), or "none found".</summary>
         [Udp]
         void qJoinQuick(UdpMsg m)
         {
             byte mode = m.U8(), bpm = m.U8(), quiet = m.U8();
-            Room r = Rooms.Values.FirstOrDefault(x => x.Mode == mode && (bpm == 0 || x.Phase == bpm) && (quiet == 2 || x.Quiet == quiet)
+            Room r = Rooms.Values.FirstOrDefault(x => (mode == 0 || x.Mode == mode) && (bpm == 0 || x.Phase == bpm) && (quiet == 2 || x.Quiet == quiet)
                 && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer));
             if (r == null) Send(m.Peer, 0, "sJoinRoom", RoomData(new Room(), RoomResult.NoneFound));
             else Join(m.Peer, r, "");

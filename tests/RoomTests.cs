@@ -236,6 +236,45 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void DateMatchingThenACoupleProposalTheOtherAccepts()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // The other waits for a date; Mina's request matches them and both enter the date room.
+            other.Send("qDateMatching", (byte)1, (byte)1);
+            other.Recv("sDateWaiting");
+            h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1 });
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateSuccess"), 0));
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
+            DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
+            Run(() => room.somethingUserSeq == other.Acc.seq);
+
+            // Mina proposes: the other gets the proposal and a couple request, says yes, and both are a couple.
+            h.Net.RequestDateCouple();
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateCouple"), 0));
+            lock (h.S.Server.Sync) Assert.Contains(h.S.Me.seq, other.Acc.couple_reqs);
+            other.Send("qDateCoupleRes", h.S.Me.seq, (byte)1);
+            Assert.Equal(0, other.Recv("sDateCoupleRes")[0]);
+            Run(() => NetManager.user.couple_seq == other.Acc.seq);
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, new[] { h.S.Me.couple_seq, other.Acc.couple_seq });
+                Assert.Empty(other.Acc.couple_reqs);
+                h.S.Me.couple_seq = 0;
+            }
+            NetManager.user.couple_seq = 0;
+            Dismiss();
+            Run(() => room.backable);
+            room.OnPrevLeave(null);
+            other.Recv("bQuit");     // the date ends for both
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_06"));
+            Dismiss();
+            h.Settle();
+        }
+    }
+
+    [Fact]
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {
         using (Peer2 other = h.Other())

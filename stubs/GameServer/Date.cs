@@ -94,6 +94,16 @@ namespace GameServer
             foreach (Peer p in DatePartner(m.Peer, from.seq)) Send(p, me.seq, "bDateCoupleRes", (byte)(yes ? 1 : 0));
         }
 
+        /// <summary>Leaving a date ends it: both get bQuit (slot, team, beginner, master, next slot and team) and leaves too.</summary>
+        void LeaveDate(Peer me)
+        {
+            long seq;
+            if (!datePartner.TryGetValue(me.Acc.seq, out seq)) return;
+            foreach (Peer p in DatePartner(me, seq).Concat(new[] { me })) Send(p, me.Acc.seq, "bQuit", (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0);
+            datePartner.Remove(me.Acc.seq);
+            datePartner.Remove(seq);
+        }
+
         /// <summary>qDateMsgPhoto(partner, picture path, text, colour) → bDateMsgPhoto(sender, path, text, colour) to the partner.</summary>
         [Udp]
         void qDateMsgPhoto(UdpMsg m)

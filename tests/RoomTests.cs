@@ -275,6 +275,23 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void InviteAFriendWhoTakesInvitations()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
+            other.Send("qInvitedOn");
+            Create("Invite");
+            h.Net.RequestHideInvitePeer(other.Acc.seq, 3u);
+            byte[] got = other.Recv("sInvite");
+            Assert.Equal("Mina", Encoding.UTF8.GetString(got, 1, got[0]));
+            Assert.Equal(MyRoom().Seq, BitConverter.ToInt32(got, 1 + got[0]));
+            Assert.Equal(3, got[got.Length - 1]);
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {
         using (Peer2 other = h.Other())

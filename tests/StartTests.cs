@@ -117,6 +117,7 @@ public class StartTests
     static string ClosablePopup()
     {
         GameLib.UIBasePopup popup = PopupManager.Instance.GetCurrentPopup<GameLib.UIBasePopup>();
+        if (Active("PACK_STORE/btnExit")) return "PACK_STORE/btnExit";   // the plus store opens after the surprise store
         return popup != null && Active(Commands.PathOf(popup.transform) + "/btnClose") ? Commands.PathOf(popup.transform) + "/btnClose" : null;
     }
 

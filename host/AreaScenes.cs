@@ -34,10 +34,11 @@ public static partial class Scenes
         StoryStageObjects(out music);
     }
 
-    private static StoryStage StoryStageObjects(out MusicStation music)
+    private static StoryStage StoryStageObjects(out MusicStation music, Action<Animation> cameraClips = null)
     {
         music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
+        if (cameraClips != null) cameraClips(world.GetComponent<Animation>());
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
         return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
     }
@@ -261,10 +262,17 @@ public static partial class Scenes
     private static void TutorialScene()
     {
         MusicStation music;
-        StoryStage stage = StoryStageObjects(out music);
+        // The camera's intro shot lasts a second: the tutorial's first step waits for it.
+        var intro = new AnimationClip();
+        JsonUtility.FromJsonOverwrite("{\"m_Length\": 1}", intro);
+        StoryStage stage = StoryStageObjects(out music, camera => camera.AddClip(intro, "cam_start"));
         Root<TutorialStory>("TutorialStory", tuto =>
         {
-            tuto.gameObject.AddComponent<Tutorial_UI>();   // TutorialSupport's own object carries the tutorial's UI
+            var ui = tuto.gameObject.AddComponent<Tutorial_UI>();   // TutorialSupport's own object carries the tutorial's UI
+            ui.hole = Parts<Image>(ui.transform, "hole", 2);   // the focus holes and their borders; sprites: circle, rect, hexagon
+            ui.border = Parts<Image>(ui.transform, "border", 2);
+            ui.sprHole = new Sprite[3];
+            ui.sprBorder = new Sprite[3];
             tuto.gameObject.AddComponent<TutorialSupport>();
             tuto.storyStage = stage;
             tuto.storyIngameObjects = new[] { stage.gameObject, music.gameObject };

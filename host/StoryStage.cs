@@ -76,7 +76,7 @@ public static partial class Scenes
     // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum.
     static readonly string[] NoteKeys = { "1", "2", "3", "4" };
 
-    // The note skins (normal, half-and-half): one sprite set per note key.
+    // The note skins (normal, half-and-half): one sprite set per note key, 1 to 9 (the tutorial's notes are key 6).
     static NoteSkinAsset[] NoteSkins()
     {
         return Array.ConvertAll(new[] { "normal", "half" }, name =>
@@ -85,7 +85,7 @@ public static partial class Scenes
             skin.name = name;
             skin.noteSkin = new GameLib.ScriptableData.MusicStation_NoteSkin
             {
-                skinInfos = Array.ConvertAll(NoteKeys, key => new GameLib.ScriptableData.MusicStation_NoteSkin.SkinInfo { key = key })
+                skinInfos = Array.ConvertAll("123456789".ToCharArray(), key => new GameLib.ScriptableData.MusicStation_NoteSkin.SkinInfo { key = key.ToString() })
             };
             return skin;
         });
@@ -127,8 +127,8 @@ public static partial class Scenes
         board.noteProps = new System.Collections.Generic.List<MusicStation_Prop_Note>();
         board.keynoteSrc = Child<MusicStation_Prop_Note>(board.transform, "keynote").gameObject;
         music.standard_NoteBoard = board;
-        // The beat bar: a press on it judges the madi.
-        MusicStation_Prop_TouchTempo tempo = Child<MusicStation_Prop_TouchTempo>(music.transform, "touchTempo");
+        // The beat bar (TempoBar, as the tutorial finds it): a press on it judges the madi.
+        MusicStation_Prop_TouchTempo tempo = Child<MusicStation_Prop_TouchTempo>(music.transform, "TempoBar");
         tempo.eventTrigger = tempo.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
         var press = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown };
         press.callback.AddListener(data => tempo.Touch());

@@ -363,9 +363,8 @@ public class TutorialStory : ControllerBase<TUTORIAL_STORYMODE>
                             SetState(TUTORIAL_STORYMODE.PLAY_KEYNOTE);
                         }));
 
-                        // This wait only ends once the state leaves INIT. The PLAY_KEYNOTE state
-                        // is started by the TutoPlay callback, not by this loop.
-                        while (currentState == TUTORIAL_STORYMODE.INIT)
+                        // The PLAY_KEYNOTE state is started by the TutoPlay callback, not by this loop.
+                        while (currentState == TUTORIAL_STORYMODE.PLAY_INTRO)
                             yield return WaitSecond.EndOfFrame;
                         break;
                     }

@@ -105,7 +105,8 @@ public class StoryPlayTests
     }
 
     // Tutorial_1th, entered as the story page's tutorial button enters it: its prologue (the scenario
-    // text senario_0_1) talks, and the next button moves on to its stage, whose music starts.
+    // text senario_0_1) talks, and the next button moves on to its stage, whose music starts; its guided
+    // steps are tapped through and its first step is sent to the server (set_tutorial_status).
     [Fact]
     public void TutorialTalksItsPrologueThenPlaysItsStage()
     {
@@ -117,6 +118,17 @@ public class StoryPlayTests
             Assert.True(Until(() => (talk = UnityEngine.Object.FindObjectOfType<SenarioPlayer>()) != null && talk.txtDialogue.text == "Welcome to the street. Let's warm up first."));
             Commands.Tap("SenarioPlayer/btnNext");
             Assert.True(Until(() => { var m = UnityEngine.Object.FindObjectOfType<MusicStation>(); return m != null && m.isPlaying; }));
+
+            // Its guided steps (the A1 rows of tutorialParam, one per state): each step's touch area is
+            // tapped up to the player's free try.
+            var tuto = UnityEngine.Object.FindObjectOfType<TutorialStory>();
+            Assert.True(Until(() =>
+            {
+                UnityEngine.UI.Button touch = tuto.tutoSupport.uiCtrl.touchArea;
+                if (touch.interactable) touch.onClick.Invoke();
+                return tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT;
+            }));
+            lock (s.Server.Sync) Assert.Equal('y', s.Me.tutorial[0]);
         }
     }
 

@@ -58,10 +58,6 @@ public class RoomStageTests
     {
         using (var s = new Session("Mina"))
         {
-            // The handlers send to the play port of the current server; the session's own entry is put back after.
-            Connecter.GameServer home = DynamicEnvironment.RemotServer;
-            DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
-                host = home.server.host, character = home.server.character, play = s.Server.UdpPort.ToString() } };
             Account b = s.SignUp("Joe", "m");
             PVPStages_NetHandler ha = Player(s, s.Me), hb = Player(s, b);
             Seen sa = ha.GetComponent<Seen>(), sb = hb.GetComponent<Seen>();
@@ -115,7 +111,6 @@ public class RoomStageTests
                 Assert.Equal(1, r.State[1]);        // back to waiting, not ready
             }
             foreach (var h in new[] { ha, hb }) UnityEngine.Object.Destroy(h.gameObject);
-            DynamicEnvironment.RemotServer = home;
         }
     }
 }

@@ -23,7 +23,7 @@ public sealed class Session : IDisposable
         Server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(Dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null });
         UnityEngine.EngineHost.DataPath = Directory.CreateDirectory(Path.Combine(Dir, "client")).FullName;
         DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
-            host = "127.0.0.1", character = Server.TcpPort.ToString() } };
+            host = "127.0.0.1", character = Server.TcpPort.ToString(), play = Server.UdpPort.ToString() } };
         NetManager.Clear();
         Me = SignUp(nick, sex);
     }

@@ -309,10 +309,6 @@ public class TournamentTests
     {
         using (var s = new Session("Host"))
         {
-            // The probes send to the play port of the current server; the session's own entry is put back after.
-            Connecter.GameServer home = DynamicEnvironment.RemotServer;
-            DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
-                host = home.server.host, character = home.server.character, play = s.Server.UdpPort.ToString() } };
             Account host = s.Me, b = s.SignUp("Guest"), c = s.SignUp("Late");
             Tourn t;
             lock (s.Server.Sync)
@@ -365,7 +361,6 @@ public class TournamentTests
                 Assert.Null(s.Server.TournRoomOf(b.seq));
             }
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
-            DynamicEnvironment.RemotServer = home;
         }
     }
 
@@ -374,9 +369,6 @@ public class TournamentTests
     {
         using (var s = new Session("Host"))
         {
-            Connecter.GameServer home = DynamicEnvironment.RemotServer;
-            DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
-                host = home.server.host, character = home.server.character, play = s.Server.UdpPort.ToString() } };
             Account host = s.Me, b = s.SignUp("Guest"), c = s.SignUp("Other");
             lock (s.Server.Sync)
             {
@@ -403,7 +395,6 @@ public class TournamentTests
             Assert.DoesNotContain(pc.Got, g => g.StartsWith("bUtournBanish"));
             lock (s.Server.Sync) Assert.Equal(new[] { host.seq }, s.Server.Tourns.Single().entries.Select(e => e.seq));
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
-            DynamicEnvironment.RemotServer = home;
         }
     }
 }

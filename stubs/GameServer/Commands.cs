@@ -149,7 +149,8 @@ namespace GameServer
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me.</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me,
+        /// period quests ready to be rewarded.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -164,6 +165,7 @@ namespace GameServer
             o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             o["fashion_enter"] = Fashion(c.Acc).fashion_costumes.Count > 0 ? 0 : 1;
             o["fashion_cnt"] = c.Acc.fashion_vote_cnt;
+            o["achiev_dur"] = DurReady(c.Acc).Count;
             return o;
         }
 

@@ -1,5 +1,7 @@
 // Stand-in for the game's servers: quests. A permanent quest is a row group of the data's questRewardList
 // (one row per step arch_no, the step's target); the account keeps the last step it was rewarded for.
+// A period quest is a server-only questDurList row; the account keeps the period it was last rewarded in.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -72,14 +74,69 @@ namespace GameServer
                 ["qty_days"] = (int)row["reward_qty"] } } };
         }
 
-        /// <summary>Period (daily, weekly, limited) quests: the data holds none, so the list is empty.</summary>
-        [Tcp] Obj get_achiev_dur_status(Call c) { return new Obj { ["achiev_dur_status"] = new object[0] }; }
+        public const int ACHIEVEMENT_TERM_SHORTFALL = 50501, ACHIEVEMENT_TERM_ALREADY_GET = 50502;
+
+        /// <summary>The period a quest of dur d (day), w (week from Monday) or m (month) is in now, as a number.</summary>
+        int PeriodNo(string dur) { return dur == "d" ? (Now.Date - DateTime.MinValue).Days : dur == "w" ? (WeekStart - DateTime.MinValue).Days / 7 : Now.Year * 12 + Now.Month; }
+
+        /// <summary>What a period quest counts (its row's count): story stages cleared today, the best
+        /// score-battle score this week.</summary>
+        long DurProgress(Account a, string count)
+        {
+            if (count == "story_clear") return a.story_records.Where(r => r.day == Now.Date).Sum(r => r.today_clear);
+            if (count == "score_best") return a.score_week == WeekStart ? a.score_best : 0;
+            return 0;
+        }
+
+        /// <summary>A period quest (a server-only questDurList row: achiev_id, dur, to_num, count), rewarded
+        /// once per period; complete while quest_done holds this period's number.</summary>
+        Obj DurStatus(Account a, JsonData r)
+        {
+            string id = S(r, "achiev_id");
+            long num = DurProgress(a, S(r, "count"));
+            int done;
+            bool complete = a.quest_done.TryGetValue(id, out done) && done == PeriodNo(S(r, "dur"));
+            return new Obj { ["achiev_id"] = id, ["dur"] = S(r, "dur"), ["to_num"] = N(r, "to_num"), ["achiev_num"] = num,
+                ["success"] = num >= N(r, "to_num") ? "y" : "n", ["complete"] = complete ? "y" : "n" };
+        }
+
+        /// <summary>Period quests, all or those of one id / dur (cond1 or dur: d, w, m).</summary>
+        [Tcp]
+        Obj get_achiev_dur_status(Call c)
+        {
+            string id = c.Str("achiev_id"), dur = string.IsNullOrEmpty(c.Str("cond1")) ? c.Str("dur") : c.Str("cond1");
+            return new Obj { ["achiev_dur_status"] = TableRows("questDurList")
+                .Where(r => (string.IsNullOrEmpty(id) || S(r, "achiev_id") == id) && (string.IsNullOrEmpty(dur) || S(r, "dur") == dur))
+                .Select(r => DurStatus(c.Acc, r)).ToList() };
+        }
+
+        /// <summary>Rewards a period quest reached in this period with its questRewardList row of arch_no 1.</summary>
+        [Tcp]
+        Obj set_achiev_dur_complete(Call c)
+        {
+            string id = c.Need("achiev_id");
+            JsonData quest = TableRows("questDurList").FirstOrDefault(r => S(r, "achiev_id") == id) ?? throw new Fail(Err.FIELD_MISSING);
+            JsonData row = TableRows("questRewardList").FirstOrDefault(r => S(r, "arch_id") == id && N(r, "arch_no") == 1) ?? throw new Fail(Err.FIELD_MISSING);
+            Obj status = DurStatus(c.Acc, quest);
+            if ((string)status["complete"] == "y") throw new Fail(ACHIEVEMENT_TERM_ALREADY_GET);
+            if ((string)status["success"] != "y") throw new Fail(ACHIEVEMENT_TERM_SHORTFALL);
+            Grant(c.Acc, S(row, "rewar_type"), S(row, "reward_id"), N(row, "reward_qty"));
+            c.Acc.quest_done[id] = PeriodNo(S(quest, "dur"));
+            return new Obj { ["obtain"] = new[] { new Obj { ["type"] = S(row, "rewar_type"), ["id"] = S(row, "reward_id"), ["qty_days"] = N(row, "reward_qty") } } };
+        }
+
+        /// <summary>Period quests ready to be rewarded.</summary>
+        List<Obj> DurReady(Account a)
+        {
+            return TableRows("questDurList").Select(r => DurStatus(a, r)).Where(s => (string)s["success"] == "y" && (string)s["complete"] == "n").ToList();
+        }
 
         /// <summary>Finished quests the lobby announces: the permanent steps ready to be rewarded.</summary>
         [Tcp]
         Obj get_achiev_success(Call c)
         {
-            return new Obj { ["achiev_dur_success"] = new object[0], ["achiev_success"] = QuestSteps()
+            return new Obj { ["achiev_dur_success"] = DurReady(c.Acc).Select(s => new Obj { ["achiev_id"] = s["achiev_id"], ["dur"] = s["dur"] }).ToList(),
+                ["achiev_success"] = QuestSteps()
                 .Select(q => QuestStatus(c.Acc, q.Key, q.Value)).Where(s => (string)s["success"] == "y" && (string)s["complete"] == "n")
                 .Select(s => new Obj { ["achiev_id"] = s["achiev_id"], ["achiev_no"] = s["achiev_no"] }).ToList() };
         }

@@ -201,6 +201,12 @@ public class CoupleTests
             Session.Ok(cb => NetManager.ReqCoupleBreakResest(e => cb((int)e)));
             Assert.Equal(0, NetManager.monetary.rb);
             lock (s.Server.Sync) { Assert.Equal(0, other.ex_seq); Assert.Equal(other.seq, s.Me.ex_seq); }
+            // The partner who did not break up is told once, with who did.
+            Func<bool> notice = () => { bool told = false; Session.Ok(cb => NetManager.ReqCoupleBreakNotice((e, b) => { told = b; cb((int)e); })); return told; };
+            Assert.False(notice());
+            FriendTests.As(s.Me);
+            Assert.True(notice());
+            Assert.False(notice());
         }
     }
 }

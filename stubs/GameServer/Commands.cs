@@ -229,9 +229,6 @@ namespace GameServer
             };
         }
 
-        /// <summary>A pending couple break: never, as no couples are kept.</summary>
-        [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
-
         // Shop events (accumulated-payment event): none are running here, so the answer carries
         // no event (the surprise and plus stores are in Store.cs).
         [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }

@@ -18,6 +18,7 @@ namespace GameServer
         public int couple_lvl = 1, couple_exp;                                         // 1 dating, 2 and up married grades
         public DateTime wedding_dt, break_dt;
         public long ex_seq;                                                            // partner of the last break-up
+        public long break_by;                                                          // partner who broke up, until told
         public int wedding_cnt;
         public string couple_nickname = "";                                           // the couple's name
     }
@@ -223,6 +224,15 @@ namespace GameServer
             return new Obj { ["ex_couple"] = new Obj { ["ex_seq"] = ex != null ? ex.seq : 0, ["ex_nick"] = ex != null ? ex.nick : "",
                 ["ex_user_lvl"] = ex != null ? ex.lvl : 0, ["couple_cnt"] = c.Acc.couple_cnt, ["wedding_cnt"] = c.Acc.wedding_cnt,
                 ["couple_dt"] = c.Acc.couple_dt, ["wedding_dt"] = c.Acc.wedding_dt, ["break_dt"] = c.Acc.break_dt } };
+        }
+
+        /// <summary>The partner who broke the couple up while this one was not asked (connect_user), told once.</summary>
+        [Tcp]
+        Obj get_couple_break_notice(Call c)
+        {
+            Account by = c.Acc.break_by > 0 ? FindBySeq(c.Acc.break_by) : null;
+            c.Acc.break_by = 0;
+            return by == null ? new Obj() : new Obj { ["connect_user"] = Profile(by, c.Acc) };
         }
 
         /// <summary>Clears the record of the last break-up for CoupleExResetRb rubies.</summary>

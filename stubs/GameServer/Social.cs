@@ -263,7 +263,7 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>Ends the couple for both.</summary>
+        /// <summary>Ends the couple for both; the partner is told who did (get_couple_break_notice).</summary>
         [Tcp]
         Obj set_couple_break(Call c)
         {
@@ -275,6 +275,7 @@ namespace GameServer
                 a.break_dt = Now;
                 a.couple_seq = 0;
             }
+            partner.break_by = c.Acc.seq;
             return null;
         }
 

@@ -40,4 +40,21 @@ public class RankingTests
             Assert.Equal(NetManager.ErrorCode.ERROR_RANK_NOT_SCORE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.week, UIHelper.RankType.sp, (e, r) => cb((int)e))));
         }
     }
+
+    // The loading screens' winners: the first of each ranking, the first couple as a pair.
+    [Fact]
+    public void WinnersAreTheFirstOfEachRanking()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = s.SignUp("Other", "m");
+            lock (s.Server.Sync) { s.Me.exp = 50; other.rank_pt["sp"] = 7; s.Me.couple_seq = other.seq; other.couple_seq = s.Me.seq; s.Me.rank_pt["cp"] = 3; }
+            FriendTests.As(s.Me);
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal("Other", NetManager.GetSyncWinner("story", false).Single().nickname);
+            Assert.Equal("Mina", NetManager.GetSyncWinner("level", false).Single().nickname);
+            Assert.Empty(NetManager.GetSyncWinner("battle", false));
+            Assert.Equal(new[] { "Mina", "Other" }, NetManager.GetSyncWinner("couple", true).Select(w => w.nickname));
+        }
+    }
 }

@@ -179,8 +179,29 @@ namespace GameServer
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 
-        /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>
-        [Tcp] Obj get_winners(Call c) { return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = new object[0] }; }
+        /// <summary>The winners the loading screens show: the first of the story (sp), level (exp) and battle (bp)
+        /// rankings, the first couple, the first family's members, and the winner of the last finished tournament
+        /// of each team kind (with the partner for couples); the list is good until the end of today.</summary>
+        [Tcp]
+        Obj get_winners(Call c)
+        {
+            var winners = new List<Obj>();
+            Action<string, IEnumerable<Account>, Tourn> add = (type, list, t) => winners.AddRange(list.Select(a => {
+                Obj o = Profile(a, c.Acc); Family f = FamilyOf(a);
+                o["winners_type"] = type; o["fam_lvl"] = f != null ? f.lvl : 0; o["tourn_type"] = t != null ? t.type : ""; o["tourn_num"] = t != null ? t.id : 0;
+                return o; }));
+            add("story", Ranked("sp", c.Acc, true).Take(1), null);
+            add("level", Ranked("exp", c.Acc, true).Take(1), null);
+            add("battle", Ranked("bp", c.Acc, true).Take(1), null);
+            add("couple", RankedCouples(c.Acc, true).Take(1).SelectMany(p => p), null);
+            add("fam", RankedFamilies().Take(1).SelectMany(Members), null);
+            foreach (Tourn t in Tourns.Where(t => t.Winner(Now) != null).GroupBy(t => t.team).Select(g => g.OrderBy(t => t.end).Last()))
+            {
+                Account w = FindBySeq(t.Winner(Now).seq), partner = t.team == "c" && w != null ? FindBySeq(w.couple_seq) : null;
+                add("tourn_" + (t.team == "s" ? "solo" : t.team == "t" ? "team" : t.team == "c" ? "couple" : "fam"), new[] { w, partner }.Where(a => a != null), t);
+            }
+            return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = winners };
+        }
 
         [Tcp] Obj get_fashion_sale(Call c) { return new Obj { ["remain_sec"] = 0, ["fashion_sale"] = 0 }; }
 

@@ -5,7 +5,7 @@ using GameLib;
 using GameServer;
 using Xunit;
 
-// Lobby (jobs_main §1): profile comment, nickname change, attendance, settings, VIP options, coupons, profile photo.
+// Lobby (jobs_main §1): profile comment, nickname change, attendance, content marks, settings, VIP options, coupons, profile photo.
 public class LobbyTests
 {
     [Fact]
@@ -66,6 +66,25 @@ public class LobbyTests
                 Assert.Equal(50, s.Server.Money(s.Me, "dn"));
                 Assert.Equal(5, s.Server.Money(s.Me, "rb"));
             }
+        }
+    }
+
+    // Content marks: the running server-only contentsMarkList rows, shown on the buttons of their newmarkList group.
+    [Fact]
+    public void ContentMarks()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            var go = new UnityEngine.GameObject();
+            go.SetActive(false);
+            var mark = go.AddComponent<ElementContentsMark>();
+            mark.newMark = new UnityEngine.GameObject();
+            mark.eventMark = new UnityEngine.GameObject();
+            mark.imgNew = null;
+            mark.RefreshMarks("Dancing_WorldTournament");
+            Assert.Equal(new[] { true, false }, new[] { mark.eventMark.activeSelf, mark.newMark.activeSelf });
         }
     }
 

@@ -143,8 +143,16 @@ namespace GameServer
             return new Obj { ["status"] = status };
         }
 
+        /// <summary>The content marks running now: the server-only contentsMarkList rows (cmark_group: the client's
+        /// newmarkList mark_num; badge n, h, e or prob_N) whose fr_dt..to_dt holds now.</summary>
+        [Tcp]
+        Obj get_contents_mark_info(Call c)
+        {
+            return new Obj { ["mark_list"] = TableRows("contentsMarkList").Where(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt"))
+                .Select(r => new Obj { ["cmark_group"] = N(r, "cmark_group"), ["badge"] = S(r, "badge") }).ToList() };
+        }
+
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
         [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
         // ---- lobby -----------------------------------------------------------------------------

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +18,23 @@ public static partial class Scenes
             pop.tgEvent = Toggles(pop, Names<PopOption.PushSetting>("tgEvent_"));
             pop.tgNight = Toggles(pop, Names<PopOption.PushSetting>("tgNight_"));
             pop.tgEnergy = Toggles(pop, Names<PopOption.PushSetting>("tgEnergy_"));
+        });
+        // The new character's attendance: six day boxes, the last day's box in each of its two frames, the two
+        // lines, and the day stamp with its animation and effect.
+        // A box takes its own reward display (blank, it would share the first box's).
+        Func<Transform, string, AttendReward> day = (parent, name) =>
+        {
+            AttendReward box = Child<AttendReward>(parent, name);
+            if (box.rewardBase.transform.parent != box.transform) box.rewardBase = Child<RewardBase>(box.transform, "rewardBase");
+            return box;
+        };
+        EngineHost.RegisterBlank<PopBonusAttendReward>(pop =>
+        {
+            pop.rewardList = new List<AttendReward>(Array.ConvertAll(new[] { "day0", "day1", "day2", "day3", "day4", "day5" }, name => day(pop.transform, name)));
+            pop.lastReward = Array.ConvertAll(Objects(pop.transform, true, "last0", "last1"), o => day(o.transform, "day"));
+            pop.rectLine = Row<RectTransform>(pop, "line0", "line1");
+            pop.rectCheck.gameObject.AddComponent<Animation>();
+            Child<ParticleSystem>(pop.rectCheck, "effect");
         });
         RegisterProfilePhoto();
     }

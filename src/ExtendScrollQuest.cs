@@ -19,9 +19,9 @@ public class ExtendScrollQuest : ScrollLimitedController
 	
 	//쿼리에 의한 조건 리스트
 	private List<AchievePeriod>		periodList		= null;		//기간 업적 : 주간, 일일
-	private List<AchievePeriod>		nowPeriodList;
+	private List<AchievePeriod>		nowPeriodList		= new List<AchievePeriod>();
 	private List<AchievePermanent>	permanentList	= null;		//영구 업적
-	private List<AchievePermanent>	nowPermanenetList;
+	private List<AchievePermanent>	nowPermanenetList	= new List<AchievePermanent>();
 	
 	public enum Page : int
 	{
@@ -53,10 +53,8 @@ public class ExtendScrollQuest : ScrollLimitedController
 	/// </summary>
 	public void SetCondition(PeriodQuestCondition pCondition)
 	{
-		// nowPermanenetList is only created by the permanent overload, so this throws if no
-		// permanent tab was ever shown.
 		nowPermanenetList.Clear();
-		permanentList.Clear();
+		permanentList?.Clear();
 		
 		setPeriodCondition	= pCondition;
 		showPage			= Page.Period;
@@ -98,10 +96,8 @@ public class ExtendScrollQuest : ScrollLimitedController
 	
 	public void SetCondition(PermanentQuestCondition pCondition)
 	{
-		// nowPeriodList has no initializer here, so this throws unless it was assigned before this
-		// call.
 		nowPeriodList.Clear();
-		periodList.Clear();
+		periodList?.Clear();
 		
 		setPermanentCondition	= pCondition;
 		showPage				= Page.Permanent;

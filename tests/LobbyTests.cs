@@ -69,6 +69,27 @@ public class LobbyTests
         }
     }
 
+    // A new character's attendance (type 2 rows): one day a day, through the row's days.
+    [Fact]
+    public void NewCharacterAttendance()
+    {
+        using (var s = new Session("Mina"))
+        {
+            NetData.AttendObj attend = null;
+            Session.Ok(cb => NetManager.AttendRefresh((e, a) => { attend = a; cb((int)e); }));
+            Assert.Equal("y", attend.new_attend);
+            Func<NetData.NewAttendObj> day = () => { NetData.NewAttendObj got = null; Session.Ok(cb => NetManager.NewAttendRefresh((e, a) => { got = a; cb((int)e); })); return got; };
+            NetData.NewAttendObj first = day();
+            Assert.Equal(new object[] { "y", 2, 1 }, new object[] { first.this_time, first.new_attend_type, first.attend });
+            Assert.Equal("n", day().this_time);
+            lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
+            Assert.Equal(2, day().attend);
+            lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
+            Assert.Equal("n", day().this_time);
+            lock (s.Server.Sync) Assert.Equal(new[] { 100 + 50, 10 + 5 }, new[] { s.Server.Money(s.Me, "dn"), s.Server.Money(s.Me, "rb") });
+        }
+    }
+
     // Content marks: the running server-only contentsMarkList rows, shown on the buttons of their newmarkList group.
     [Fact]
     public void ContentMarks()

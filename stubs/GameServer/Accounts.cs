@@ -23,6 +23,8 @@ namespace GameServer
         public DateTime energy_at;        // when `energy` was last set; it refills from there
         public DateTime attend_at;        // last attendance
         public int attend, attend_every;  // days reached in the periodic and the every-day rows
+        public int attend_new;            // days reached in the new-user row (type 2)
+        public DateTime attend_new_at;    // the last day it counted
         public long rcmd_seq;             // who recommended this character
         public string block_reason;
         public DateTime block_fr, block_to;  // blocked while now is inside

@@ -214,7 +214,8 @@ namespace GameServer
         [Tcp] Obj get_fashion_sale(Call c) { return new Obj { ["remain_sec"] = 0, ["fashion_sale"] = 0 }; }
 
         /// <summary>Attendance: the first call of a day counts the day in the periodic row (type 1) and in
-        /// the every-day row (type 4) of the data's attendParamList and grants that day's rewards.</summary>
+        /// the every-day row (type 4) of the data's attendParamList and grants that day's rewards; new_attend
+        /// tells whether a new character's day is still to count (set_new_attend).</summary>
         [Tcp]
         Obj set_attend(Call c)
         {
@@ -228,7 +229,7 @@ namespace GameServer
             }
             return new Obj
             {
-                ["this_time"] = first ? "y" : "n", ["cont_att_this_time"] = first ? "y" : "n", ["new_attend"] = "n",
+                ["this_time"] = first ? "y" : "n", ["cont_att_this_time"] = first ? "y" : "n", ["new_attend"] = NewAttendDue(a) ? "y" : "n",
                 ["attend"] = a.attend, ["attend_type"] = 1, ["cont_att_days"] = a.attend_every,
             };
         }
@@ -243,8 +244,25 @@ namespace GameServer
             return day;
         }
 
-        /// <summary>The second attendance model: no such attendance event runs here.</summary>
-        [Tcp] Obj set_new_attend(Call c) { return new Obj { ["this_time"] = "n", ["new_attend_type"] = 0, ["attend"] = 0 }; }
+        /// <summary>A new character's attendance (the second model, type 2): its first days of attendance count,
+        /// one a day, through the days of the type 2 row of attendParamList.</summary>
+        bool NewAttendDue(Account a)
+        {
+            return a.attend_new_at.Date != Now.Date && a.attend_new < TableRows("attendParamList").Count(r => r["attend_type"].ToString() == "2");
+        }
+
+        [Tcp]
+        Obj set_new_attend(Call c)
+        {
+            Account a = c.Acc;
+            bool due = NewAttendDue(a);
+            if (due)
+            {
+                a.attend_new = AttendDay(a, 2, a.attend_new);
+                a.attend_new_at = Now;
+            }
+            return new Obj { ["this_time"] = due ? "y" : "n", ["new_attend_type"] = 2, ["attend"] = a.attend_new };
+        }
 
         /// <summary>Beginner quests (none kept) and the characters that named this one as recommender.</summary>
         [Tcp]

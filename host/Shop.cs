@@ -19,6 +19,7 @@ public static partial class Scenes
         EngineHost.RegisterBlank<UIPacakgeProduct>(PackageProduct);
         EngineHost.RegisterBlank<UIPackage>(store => store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5)));   // the page index marks
         EngineHost.RegisterBlank<ItemPlusProduct>(PlusSlot);
+        EngineHost.RegisterBlank<UIPayEventDatas>(PayEventPage);
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row =>
@@ -131,6 +132,14 @@ public static partial class Scenes
         {
             STORE_ID = prefab.name.Replace("(Clone)", ""), PRICE = 4.99f, STORE = BuildConfiguration.StoreType.Google, btnAction = buy,
         } };
+    }
+
+    // A pay event page (the payevent bundle's blank prefabs, PayEvent_NNNN): a sign per reward tier
+    // (acc_cnt 1..3) and a button to the ruby store.
+    private static void PayEventPage(UIPayEventDatas page)
+    {
+        SetField(page, "objGetRewardSigns", Objects(page.transform, false, Numbered("reward", 3)));
+        page.payEventBtns = new[] { new UIPayEventDatas.PAY_EVENT_BUTTON { btnAction = Buttons(page, "btnRuby")[0] } };
     }
 
     // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value.

@@ -49,7 +49,7 @@ public class UIEventRoulette : MonoBehaviour
 
     ROULETTE_TYPES.ACTION actionType;
     int resultIndex;
-    List<GameLib.NetData.ObtainObj> obtainObj;
+    List<GameLib.NetData.ObtainObj> obtainObj = new List<GameLib.NetData.ObtainObj>();
 
     UIPackage package;
     GameLib.NetData.EventRouletteInfo rouletteInfo;
@@ -104,8 +104,7 @@ public class UIEventRoulette : MonoBehaviour
         {
             if (pErrorCode == ErrorCode.SUCCESS)
             {
-                // Clear runs before the list is replaced, so obtainObj must be non-null here; the
-                // cleared list is then dropped for pObtain.
+                // The cleared list is dropped for pObtain.
                 obtainObj.Clear();
                 obtainObj = pObtain;
                 resultIndex = pProductId;

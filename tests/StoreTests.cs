@@ -7,7 +7,8 @@ using Xunit;
 
 // The stores opened from the lobby: the currency exchange (set_exchange, the data's exchangeParamList),
 // the surprise store (get_surprise_list, set_surprise_purchase), real-money products through the
-// billing stand-in (get_iap_list, set_iap_ready, set_iap_done) and the lucky box (set_gacha_exec).
+// billing stand-in (get_iap_list, set_iap_ready, set_iap_done), the pay event (get_iap_acc_event) and
+// the lucky box (set_gacha_exec).
 public class StoreTests
 {
     static void Run(Func<bool> until)
@@ -63,6 +64,34 @@ public class StoreTests
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_COUNT_EXCESS, BuySurprise("sp1"));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_NOT_FIND, BuySurprise("sp9"));
             lock (s.Server.Sync) Assert.Equal(1, s.Me.surprise_bought["sp1"]);
+        }
+    }
+
+    static NetData.PayEventStatus PayEvent()
+    {
+        NetData.PayEventStatus status = null;
+        Session.Ok(cb => NetManager.ReqInqueryPayEvent(BuildConfiguration.BUILD_TARGET_STORE, (e, p) => { status = p; cb((int)e); }));
+        return status;
+    }
+
+    [Fact]
+    public void ThePayEventPaysEachTierThePaymentReachesOnce()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal(new DateTime(2027, 12, 31, 23, 59, 59), NetManager.hotTimeStatus.iap_acc_event.to_dt);
+            NetData.PayEventStatus ev = PayEvent();
+            Assert.Equal(1, ev.event_id);
+            Assert.Equal(0, ev.acc);
+            Assert.Equal(new[] { 0, 0, 0 }, ev.rewards.Select(r => r.receipt));
+            int rb;
+            lock (s.Server.Sync) { rb = s.Server.Money(s.Me, "rb"); s.Me.pay_acc["1"] = 30; }   // tiers 1 (10) and 2 (30) reached
+            ev = PayEvent();
+            Assert.Equal(30, ev.acc);
+            Assert.Equal(new[] { 1, 1, 0 }, ev.rewards.Select(r => r.receipt));
+            PayEvent();
+            lock (s.Server.Sync) Assert.Equal(rb + 50 + 200, s.Me.money["rb"]);
         }
     }
 

@@ -172,7 +172,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["iap_acc_event"] = PayEventWindow(), ["roulette"] = RunningRoulettes().Any() ? "y" : "n", ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
@@ -229,10 +229,6 @@ namespace GameServer
 
         /// <summary>A pending couple break: never, as no couples are kept.</summary>
         [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
-
-        // Shop events (accumulated-payment event): none are running here, so the answer carries
-        // no event (the surprise and plus stores are in Store.cs).
-        [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
 
         // A new player's decorations: none worn, no rank marks.
         static Obj Deco()

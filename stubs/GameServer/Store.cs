@@ -11,6 +11,10 @@
 //   in game currency (pay_*) for its basic product (bp_*) and the plusStoreRewardList slot whose
 //   buy_fr..buy_to holds the offer's total purchase count (buy_cnt, all characters; my_buy_cnt is
 //   this character's). An offer with a store_prod_id is real money: only an order is issued.
+// - The pay event (get_iap_acc_event) is the server-only payEventList row that is running; its
+//   payEventRewardList tiers (acc_cnt) are paid once each when the character's accumulated payment for
+//   the event (pay_acc, which only an operator raises: no real-money purchase is granted here) reaches
+//   the tier's acc.
 // - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
 //   a quality with a cooltime gives one free draw per cooltime.
 using System;
@@ -37,6 +41,8 @@ namespace GameServer
         public Dictionary<string, int> surprise_bought = new Dictionary<string, int>();     // surprise id -> times bought
         public Dictionary<string, int> cube_bought = new Dictionary<string, int>();          // cube store prod id -> times bought
         public Dictionary<string, int> plus_bought = new Dictionary<string, int>();         // plus id -> times bought
+        public Dictionary<string, int> pay_acc = new Dictionary<string, int>();             // pay event id -> accumulated payment
+        public List<string> pay_tiers = new List<string>();                                 // pay event tiers paid ("event:acc_cnt")
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
     }
 
@@ -284,6 +290,42 @@ namespace GameServer
             JsonData row = TableRows("plusStoreList").FirstOrDefault(r => S(r, "plus_id") == id);
             if (row == null || S(row, "store_prod_id") == "" || S(row, "store_prod_id") != c.Str("store_prod_id")) throw new Fail(StoreErr.PLUS_IAP_NOT_FIND);
             return set_iap_ready(c);
+        }
+
+        // ---- pay event ----------------------------------------------------------------------------
+
+        JsonData RunningPayEvent() { return TableRows("payEventList").FirstOrDefault(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt")); }
+
+        /// <summary>The running pay event's window for the hot-time status (the lobby's pay event button), or null.</summary>
+        Obj PayEventWindow()
+        {
+            JsonData row = RunningPayEvent();
+            return row == null ? null : new Obj { ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt") };
+        }
+
+        /// <summary>The running pay event (NetData.PayEventStatus) with this character's accumulated payment;
+        /// tiers reached and not yet paid are paid now (receipt 1). An empty answer when none runs.</summary>
+        [Tcp]
+        Obj get_iap_acc_event(Call c)
+        {
+            JsonData row = RunningPayEvent();
+            if (row == null) return new Obj();
+            Account a = c.Acc;
+            string id = S(row, "event_id");
+            int acc;
+            a.pay_acc.TryGetValue(id, out acc);
+            var tiers = new List<Obj>();
+            foreach (JsonData r in TableRows("payEventRewardList").Where(r => S(r, "event_id") == id).OrderBy(r => N(r, "acc_cnt")))
+            {
+                string tier = id + ":" + N(r, "acc_cnt");
+                if (acc >= N(r, "acc") && !a.pay_tiers.Contains(tier))
+                {
+                    a.pay_tiers.Add(tier);
+                    Grant(a, S(r, "type"), S(r, "id"), N(r, "qty"));
+                }
+                tiers.Add(new Obj { ["acc_cnt"] = N(r, "acc_cnt"), ["type"] = S(r, "type"), ["id"] = S(r, "id"), ["qty"] = N(r, "qty"), ["receipt"] = a.pay_tiers.Contains(tier) ? 1 : 0 });
+            }
+            return new Obj { ["event_id"] = N(row, "event_id"), ["acc"] = acc, ["rewards"] = tiers, ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt") };
         }
 
         // ---- lucky box ----------------------------------------------------------------------------

@@ -20,6 +20,7 @@ public static partial class Scenes
         EngineHost.RegisterBlank<UIPackage>(store => store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5)));   // the page index marks
         EngineHost.RegisterBlank<ItemPlusProduct>(PlusSlot);
         EngineHost.RegisterBlank<UIPayEventDatas>(PayEventPage);
+        EngineHost.RegisterBlank<UIEventRoulette>(EventRoulette);
         EngineHost.RegisterBlank<PropsManager>(props => PropsParts(props, null));   // the viewer's props (its camera is found by tag)
         // The currency exchange rows: one price icon per UIHelper.Money.
         EngineHost.RegisterBlank<ItemExchangePayment>(row =>
@@ -140,6 +141,27 @@ public static partial class Scenes
     {
         SetField(page, "objGetRewardSigns", Objects(page.transform, false, Numbered("reward", 3)));
         page.payEventBtns = new[] { new UIPayEventDatas.PAY_EVENT_BUTTON { btnAction = Buttons(page, "btnRuby")[0] } };
+    }
+
+    // An event roulette (the eventrouletteprefab bundle's blank prefab), shown at any level and VIP: its
+    // wheel (type 1) and board (types 2, 3) layouts, each with its start button; the wheel's eight
+    // prize slots, five reward tiers (each drawn by an Image of its own) and a spin clip; the ticket and progress panel the wheel shares.
+    private static void EventRoulette(UIEventRoulette roulette)
+    {
+        roulette.maxLevel = roulette.maxVipLevel = int.MaxValue;
+        roulette.type = Objects(roulette.transform, false, "wheel", "board");
+        roulette.btnStart = System.Array.ConvertAll(roulette.type, t => Child<Image>(t.transform, "btnStart").gameObject.AddComponent<Button>());
+        var wheel = Child<UIRouletteRotate>(roulette.type[0].transform, "script");
+        roulette.script = new UIRoulette[] { wheel, Child<UIRouletteRect>(roulette.type[1].transform, "script") };
+        wheel.rotateAnim.clip = new AnimationClip();
+        Row<itemRoulette>(wheel.board, Numbered("slot", 8));
+        foreach (GameObject tier in Objects(wheel.rewardParent, true, Numbered("reward", 5)))
+        {
+            tier.AddComponent<AccumulateRewardItem>();   // its icon, hat and background of its own
+            tier.AddComponent<Image>();
+        }
+        roulette.accumulateReward.slProgress = Row<Slider>(roulette.accumulateReward, Numbered("progress", 3));
+        wheel.accumulateReward = roulette.accumulateReward;
     }
 
     // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value.

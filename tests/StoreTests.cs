@@ -7,7 +7,7 @@ using Xunit;
 
 // The stores opened from the lobby: the currency exchange (set_exchange, the data's exchangeParamList),
 // the surprise store (get_surprise_list, set_surprise_purchase), real-money products through the
-// billing stand-in (get_iap_list, set_iap_ready, set_iap_done), the pay event (get_iap_acc_event) and
+// billing stand-in (get_iap_list, set_iap_ready, set_iap_done), the pay event (get_iap_acc_event), the event roulette and
 // the lucky box (set_gacha_exec).
 public class StoreTests
 {
@@ -92,6 +92,36 @@ public class StoreTests
             Assert.Equal(new[] { 1, 1, 0 }, ev.rewards.Select(r => r.receipt));
             PayEvent();
             lock (s.Server.Sync) Assert.Equal(rb + 50 + 200, s.Me.money["rb"]);
+        }
+    }
+
+    [Fact]
+    public void TheRouletteSpinsForTicketsAndEachReachedTierIsTakenOnce()
+    {
+        using (var s = new Session("Mina"))
+        {
+            var net = new GameObject("store").AddComponent<NetStoreManager>();
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal("y", NetManager.hotTimeStatus.roulette);
+            System.Collections.Generic.List<NetData.EventRouletteInfo> list = null;
+            Session.Ok(cb => net.LOAD_EVENT_ROULETTE((e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(new[] { 1, 2 }, list.Single().prod_list.Select(p => p.id));
+            Func<int> spin = () => Session.Call(cb => net.REQ_ROULETTE_RESULT("rl1", (e, got, prod, cur) => cb((int)e)));
+            Func<int, int> take = no => Session.Call(cb => net.REQ_ROULETTE_ACCU_REWARD("rl1", no, (e, got) => cb((int)e)));
+
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ROULETTE_02, spin());   // no tickets
+            lock (s.Server.Sync) s.Me.money["to"] = 3;
+            Assert.Equal(0, spin());
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ROULETTE_06, take(1));   // 1 spin of 2
+            Assert.Equal(0, spin());
+            Assert.Equal(1, NetManager.monetary.to);
+            Assert.Equal(0, take(1));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ROULETTE_07, take(1));
+            Session.Ok(cb => net.LOAD_EVENT_ROULETTE((e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(2, list[0].curr_num);
+            Assert.Equal(2, list[0].prod_list.Sum(p => p.curr_num));
+            Assert.Equal(new[] { "y", "n" }, list[0].reward_status.Select(r => r.complete));
+            lock (s.Server.Sync) Assert.Equal(2, s.Me.roulette_spins["rl1"]);
         }
     }
 

@@ -145,7 +145,6 @@ namespace GameServer
 
         // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
         [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
-        [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
 
         // ---- lobby -----------------------------------------------------------------------------
 

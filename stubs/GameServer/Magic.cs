@@ -1,6 +1,8 @@
 // Stand-in for the game's servers: the magic card draw (set_magic_gacha_exec). The running draws and
 // their unit prices are the data's magicGachaList rows (type, unit_price, fr_dt, to_dt); the cards
-// are drawn from the magicCardObtainList rows of that type for the receiver's gender.
+// are drawn from the magicCardObtainList rows of that type for the receiver's gender. Every paid draw
+// (a pack counts 10) adds to the drawer's count; each max_cnt of it (the server-only magicGachaAccList
+// row) pays the row's reward once it is taken (set_magic_gacha_acc_rewards).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,9 +11,14 @@ using LitJson;
 
 namespace GameServer
 {
+    public sealed partial class Account
+    {
+        public int magic_acc;   // paid magic draws not yet taken as rewards
+    }
+
     public sealed partial class Server
     {
-        const int MagicCnt = 12301, MagicExpired = 12302, MagicRuby = 12303;
+        const int MagicCnt = 12301, MagicExpired = 12302, MagicRuby = 12303, MagicAccShort = 12304;
         readonly Random magicRnd = new Random();
 
         /// <summary>The draws for the hot-time status, by type (1, 2, ...), as NetData.MagicGacha.</summary>
@@ -41,6 +48,7 @@ namespace GameServer
             int price = cnt * N(row, "unit_price");
             if (Money(a, "rb") < price) throw new Fail(MagicRuby);
             a.money["rb"] = Money(a, "rb") - price;
+            a.magic_acc += cnt;
             var got = new List<Obj>();
             for (int i = 0; i < (cnt == 1 ? 1 : 6); i++)
             {
@@ -49,6 +57,25 @@ namespace GameServer
                 got.Add(new Obj { ["type"] = "costume", ["id"] = id, ["qty_days"] = 0 });
             }
             return new Obj { ["obtain_list"] = got };
+        }
+
+        [Tcp]
+        Obj get_magic_gacha_acc_rewards(Call c)
+        {
+            return new Obj { ["max_cnt"] = N(TableRows("magicGachaAccList").FirstOrDefault(), "max_cnt"), ["cnt"] = c.Acc.magic_acc };
+        }
+
+        /// <summary>Pays the reward once for each whole max_cnt of the count; the rest stays counted.</summary>
+        [Tcp]
+        Obj set_magic_gacha_acc_rewards(Call c)
+        {
+            Account a = c.Acc;
+            JsonData row = TableRows("magicGachaAccList").FirstOrDefault();
+            int max = N(row, "max_cnt"), times = max > 0 ? a.magic_acc / max : 0;
+            if (times == 0) throw new Fail(MagicAccShort);
+            a.magic_acc -= times * max;
+            Grant(a, S(row, "reward_type"), S(row, "reward_id"), times * N(row, "reward_qty"));
+            return new Obj { ["cnt"] = a.magic_acc, ["receive_cnt"] = times };
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using GameLib;
 using Xunit;
 
-// Decoration shop (get_deco_product_list, set_deco_change) through NetManager.ReqDecoProductList and
+// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change) through NetManager.ReqDecoProductList and
 // ReqSetDecoBuy, priced by the data's decoShopList.
 public class DecoTests
 {
@@ -20,8 +20,11 @@ public class DecoTests
         using (Tables.Loader())
         {
             List<NetData.DecoItemProduct> list = null;
-            Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { list = l; cb(0); }));
+            NetData.DecoScoreMarkRank marks = null;
+            lock (s.Server.Sync) { s.Me.score_week = s.Server.Now.Date.AddDays(-(((int)s.Server.Now.DayOfWeek + 6) % 7)); s.Me.score_best = 9000; }
+            Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { list = l; marks = m; cb(0); }));
             Assert.Equal(new[] { "ni0001", "sb0001" }, list.Select(p => p.deco_id));
+            Assert.Equal(1, marks.n);   // first of the week's score battle
             DecoShopParam nick = NetTable.decoShopList.First(r => r.deco_id == "ni0001"), skin = NetTable.decoShopList.First(r => r.deco_id == "sb0001");
             lock (s.Server.Sync) { s.Me.money["rb"] = 350; s.Me.money["dn"] = 100; }
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_DIFFERENT_2, Buy(nick, 100, 0));

@@ -42,8 +42,19 @@ namespace GameServer
                 .Select(r => new Obj { ["deco_id"] = S(r, "deco_id"), ["badge"] = "x", ["sale"] = 0 }).ToList() };
         }
 
+        // Marks earned by a finished likes season (season:place): none, as seasons do not end here.
         [Tcp] Obj get_deco_special(Call c) { return new Obj { ["nice_ranks"] = new string[0] }; }
-        [Tcp] Obj get_deco_score_my_rank(Call c) { return new Obj { ["score_rank"] = new Obj { ["h"] = 0, ["n"] = 0, ["e"] = 0, ["couple_m"] = "", ["couple_r"] = 0 } }; }
+        /// <summary>The score marks: this character's place in the week's score battle ranking (as get_score_info
+        /// orders it; 0 without a score), as the normal mode's, the stand-in keeping one ranking of no
+        /// difficulty; no couple ranking is kept.</summary>
+        [Tcp]
+        Obj get_deco_score_my_rank(Call c)
+        {
+            Account a = c.Acc;
+            int place = a.score_week == WeekStart && a.score_best > 0
+                ? 1 + Accounts.Count(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > a.score_best) : 0;
+            return new Obj { ["score_rank"] = new Obj { ["h"] = 0, ["n"] = place, ["e"] = 0, ["couple_m"] = "", ["couple_r"] = 0 } };
+        }
 
         /// <summary>Buys and wears a decoration: the row's part must be the one sent, a couple background
         /// needs a couple, the price sent must be the row's (none for the one already worn), and the

@@ -152,9 +152,6 @@ namespace GameServer
                 .Select(r => new Obj { ["cmark_group"] = N(r, "cmark_group"), ["badge"] = S(r, "badge") }).ToList() };
         }
 
-        // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
-
         // ---- lobby -----------------------------------------------------------------------------
 
         /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me,
@@ -182,7 +179,7 @@ namespace GameServer
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["iap_acc_event"] = PayEventWindow(), ["roulette"] = RunningRoulettes().Any() ? "y" : "n", ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
@@ -276,9 +273,6 @@ namespace GameServer
             };
         }
 
-        // Shop events (accumulated-payment event): none are running here, so the answer carries
-        // no event (the surprise and plus stores are in Store.cs).
-        [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
 
         // A new player's decorations: none worn, no rank marks.
         static Obj Deco()

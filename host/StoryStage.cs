@@ -73,8 +73,9 @@ public static partial class Scenes
         return Objects(parent, false, name)[0].AddComponent<T>();
     }
 
-    // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum.
-    static readonly string[] NoteKeys = { "1", "2", "3", "4" };
+    // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum, the number
+    // pad's directions as the bubble notes name them (4, 6, 7, 9); the tutorial's key 6 is Btn_Note_R1.
+    static readonly string[] NoteKeys = { "4", "6", "7", "9" };
 
     // The note skins (normal, half-and-half): one sprite set per note key, 1 to 9 (the tutorial's notes are key 6).
     static NoteSkinAsset[] NoteSkins()
@@ -141,7 +142,9 @@ public static partial class Scenes
         {
             foreach (string name in new[] { "Judge_light_musicstation", "B_Judge_light_musicstation", "Judge_beads_on_0", "Judge_beads_on_1",
                 "TouchKey_Judge_Beat_0", "TouchKey_Judge_Beat_1", "frontCover_0", "frontCover_1", "backCover_0", "backCover_1" })
-                Child<Image>(bar, name);
+                Child<Image>(bar, name).rectTransform.anchoredPosition = new Vector2(name.EndsWith("Judge_light_musicstation") ? 117.3f : 0f, 0f);
+            // The judge light sits where the bead is as a madi begins (x 125.5, less the bar's 8.2): the
+            // madi after a pattern opens on the light, as the tutorial's own tap at a madi's start expects.
         });
         // Two keys on each side (L/R), sorted by the last letter of their name: key i presses note i+1.
         music.inputSkin = Skin(prefabs, UIHelper.SkinDetailType.INPUT_MUSICSTATION, input =>

@@ -10,7 +10,7 @@ using Xunit;
 
 // A story stage played in 03.StoryStage: entered as MainUISenarioBegin enters it (StageHelper.reqStoryGameBegin
 // with two helpers), played to its end, and its result sent to the server (set_story_done); and the tutorial
-// (99.Tutorial_1th) up to its stage.
+// (99.Tutorial_1th) to its end.
 public class StoryPlayTests
 {
     // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
@@ -55,7 +55,7 @@ public class StoryPlayTests
                     for (int i = 0; i < board.totalNoteCount; i++)
                     {
                         string key = board.noteProps[i].key;
-                        if (wrong.Contains(m.currentCHABO)) key = key == "1" ? "2" : "1";
+                        if (wrong.Contains(m.currentCHABO)) key = key == "4" ? "6" : "4";
                         Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == key).gameObject);
                     }
                 }
@@ -92,6 +92,8 @@ public class StoryPlayTests
         EngineHost.RegisterScene("Blank", () => { });
         UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
         EngineHost.Step(1 / 60f);
+        // A stage left paused (the music station's pause stops the engine's clock) would keep it stopped.
+        Time.timeScale = 1;
         if (UISceneController.Instance == null)
         {
             typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -105,10 +107,11 @@ public class StoryPlayTests
     }
 
     // Tutorial_1th, entered as the story page's tutorial button enters it: its prologue (the scenario
-    // text senario_0_1) talks, and the next button moves on to its stage, whose music starts; its guided
-    // steps are tapped through and its first step is sent to the server (set_tutorial_status).
+    // text senario_0_1) talks, and the next button moves on to its stage (music 2), whose guided steps are
+    // tapped through, the free try played on the beat, the song played out; the epilogue talks and the
+    // tutorial leaves for the lobby, its first step sent to the server (set_tutorial_status).
     [Fact]
-    public void TutorialTalksItsPrologueThenPlaysItsStage()
+    public void TutorialPlaysToItsEndAndLeavesForTheLobby()
     {
         using (var s = new Session("Tuto"))
         {
@@ -128,6 +131,45 @@ public class StoryPlayTests
                 if (touch.interactable) touch.onClick.Invoke();
                 return tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT;
             }));
+            // The free try: the pattern's key (6) and the beat bar on the light; then the fever, score and
+            // showtime steps are tapped through to the song's end.
+            int pressed = -1, shown = 0;
+            bool tapped = false;
+            Assert.True(Until(() =>
+            {
+                MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (m == null) return true;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                {
+                    pressed = m.currentCHABO;
+                    shown = m.currentMadi;
+                    foreach (MusicStation_Prop_Note note in board.noteProps.Take(board.totalNoteCount))
+                        Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == note.key).gameObject);
+                }
+                if (tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && !tapped && m.currentMadi > shown && shown > 0 && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = true;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                }
+                UnityEngine.UI.Button touch = tuto.tutoSupport.uiCtrl.touchArea;
+                if (touch.interactable) touch.onClick.Invoke();
+                return false;
+            }));
+            Assert.Equal(TUTORIAL_STORYMODE.PLAY_FINISH, tuto.currentState);
+
+            // The epilogue (senario_0_2) talks, and its last line ends the tutorial for the lobby.
+            bool epilogue = false;
+            Assert.True(Until(() =>
+            {
+                SenarioPlayer player = UnityEngine.Object.FindObjectOfType<SenarioPlayer>();
+                epilogue |= player != null && player.txtDialogue.text == "Nice moves! You're ready for the street.";
+                if (Commands.Find("SenarioPlayer/btnNext") != null) Commands.Tap("SenarioPlayer/btnNext");
+                return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == UISceneController.GetSceneName(UISceneController.Scene.Main);
+            }, true));
+            Assert.True(epilogue);
+            Assert.True(tuto == null);
             lock (s.Server.Sync) Assert.Equal('y', s.Me.tutorial[0]);
         }
     }

@@ -107,7 +107,8 @@ public class StageTests
     }
 
     // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
-    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused.
+    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the week's ranking;
+    // recharges of the tries.
     [Fact]
     public void ScoreBattleReadyAndDonePayTheReachedStep()
     {
@@ -128,12 +129,28 @@ public class StageTests
             Assert.Equal("g1", done.obtain_list.Single().id);
             Assert.Equal(400, NetManager.monetary.dn);
             lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+            // The week's ranking: my page (0) holds my best score at its place.
+            NetData.ScoreBattleRankers mine = null;
+            Session.Ok(cb => NetManager.ReqScoreBattleTopRankers("n", 0, "2", (e, r) => { mine = r; cb((int)e); }));
+            Assert.Equal(new[] { 1, 1, 16000 }, new[] { mine.page, mine.list.Single().rank, mine.list.Single().score });
 
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_MUSIC,
                 Session.Call(cb => NetManager.ReqScoreBattleReady("2", "n", false, (e, r) => cb((int)e))));
             lock (s.Server.Sync) s.Me.score_used = Server.ScoreBattleTries;
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_NOT_AVAILABLE,
                 Session.Call(cb => NetManager.ReqScoreBattleReady("1", "n", false, (e, r) => cb((int)e))));
+
+            // A recharge (10 rubies, 10 a day) fills the tries again; too few rubies or full tries are refused.
+            NetData.ScoreBattleChargeStatus charge = null;
+            Session.Ok(cb => NetManager.ReqInqueryScoreBattleChargeCnt((e, r) => { charge = r; cb((int)e); }));
+            Assert.Equal(new[] { 10, 10 }, new[] { charge.charge_cnt, charge.price });
+            lock (s.Server.Sync) s.Me.money["rb"] = 9;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_CHARGE_RB_LACK, Session.Call(cb => NetManager.ReqScoreBattleCharge(10, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["rb"] = 10;
+            Session.Ok(cb => NetManager.ReqScoreBattleCharge(10, e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Equal(new[] { 0, 1 }, new[] { s.Me.score_used, s.Me.score_charges });
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ALREADY_CHARGE_FULL, Session.Call(cb => NetManager.ReqScoreBattleCharge(9, e => cb((int)e))));
         }
     }
 

@@ -168,11 +168,11 @@ namespace GameServer
         }
 
         /// <summary>Running boosts and timed sales: none are scheduled on this server. The BM mission button
-        /// shows while the data lists BM missions.</summary>
+        /// shows while the data lists BM missions; the event stories of the data's rows are open.</summary>
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = TableRows("eventStoryList").Select(r => I(r, "episode")).Distinct().ToList(), ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }

@@ -31,6 +31,7 @@ namespace GameServer
         public List<StagePlay> plays = new List<StagePlay>();
         public List<StoryRecord> story_records = new List<StoryRecord>();
         public int score_used, score_best;         // score-battle tries used on score_day, best score this week
+        public int score_charges;                  // score-battle recharges bought on score_day
         public DateTime score_day, score_week;
         public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
     }
@@ -38,6 +39,7 @@ namespace GameServer
     public static class StageErr
     {
         public const int NOT_SCORE_BATTLE_TIME = 140401, DIFFRENT_MUSIC = 140402, NOT_AVAILABLE = 140405;
+        public const int NOT_AVAILABLE_CHARGE = 140701, ALREADY_CHARGE_FULL = 140704, CHARGE_RB_LACK = 140705;
         public const int FREEPASS_LACK = 40901;
         public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
     }
@@ -228,7 +230,7 @@ namespace GameServer
 
         int ScoreTriesLeft(Account a)
         {
-            if (a.score_day != Now.Date) { a.score_day = Now.Date; a.score_used = 0; }
+            if (a.score_day != Now.Date) { a.score_day = Now.Date; a.score_used = 0; a.score_charges = 0; }
             return ScoreBattleTries - a.score_used;
         }
 
@@ -247,6 +249,48 @@ namespace GameServer
             var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
                 .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing }).ToList();
             return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
+        }
+
+        /// <summary>Recharges of the day's tries: at most 10 a day (the client's own figure), 10 rubies each (the data
+        /// has no price row for them).</summary>
+        public const int ScoreCharges = 10, ScoreChargePrice = 10;
+
+        [Tcp]
+        Obj get_score_charge(Call c)
+        {
+            ScoreTriesLeft(c.Acc);
+            return new Obj { ["charge_cnt"] = ScoreCharges - c.Acc.score_charges, ["price"] = ScoreChargePrice };
+        }
+
+        /// <summary>A recharge fills the day's tries again; the count sent is the one the client was shown.</summary>
+        [Tcp]
+        Obj set_score_charge(Call c)
+        {
+            Account a = c.Acc;
+            if (ScoreTriesLeft(a) == ScoreBattleTries) throw new Fail(StageErr.ALREADY_CHARGE_FULL);
+            if (a.score_charges >= ScoreCharges || c.Int("charge_cnt") != ScoreCharges - a.score_charges) throw new Fail(StageErr.NOT_AVAILABLE_CHARGE);
+            if (Money(a, "rb") < ScoreChargePrice) throw new Fail(StageErr.CHARGE_RB_LACK);
+            a.money["rb"] = Money(a, "rb") - ScoreChargePrice;
+            a.score_charges++;
+            a.score_used = 0;
+            return new Obj();
+        }
+
+        /// <summary>Rows of a ranking page: the stand-in's constant (the client pages until a page comes back empty).</summary>
+        public const int ScoreRankPage = 10;
+
+        /// <summary>The week's score ranking (best score of the week): flag 1 all, 3 friends and me, 2 mine; page 0
+        /// is the page holding my row, pages from 1 run from the top.</summary>
+        [Tcp]
+        Obj get_score_list(Call c)
+        {
+            var ranked = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0)
+                .Where(x => c.Str("flag") != "3" || x == c.Acc || Friends(c.Acc).Contains(x)).OrderByDescending(x => x.score_best).ToList();
+            int page = c.Int("page");
+            if (page == 0) page = ranked.IndexOf(c.Acc) / ScoreRankPage + 1;
+            var list = ranked.Select((x, i) => new Obj { ["rank"] = i + 1, ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best })
+                .Skip((page - 1) * ScoreRankPage).Take(c.Str("flag") == "1" ? Math.Max(0, ScoreRankPage - (page - 1) * ScoreRankPage) : ScoreRankPage).ToList();
+            return new Obj { ["page"] = page, ["list"] = list };
         }
 
         /// <summary>Starts today's battle: a try is spent and a boss (hero 0..3) drawn.</summary>

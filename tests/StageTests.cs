@@ -107,8 +107,8 @@ public class StageTests
     }
 
     // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
-    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the week's ranking;
-    // recharges of the tries.
+    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the weekly rewards
+    // and ranking; recharges of the tries.
     [Fact]
     public void ScoreBattleReadyAndDonePayTheReachedStep()
     {
@@ -129,6 +129,14 @@ public class StageTests
             Assert.Equal("g1", done.obtain_list.Single().id);
             Assert.Equal(400, NetManager.monetary.dn);
             lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+            // The weekly rewards: one battle reaches the first row (300 den), taken once; the second needs five.
+            NetData.ScoreBattleRewardStatus week = null;
+            Session.Ok(cb => NetManager.ReqScoreBattleRewardStatus("n", (e, r) => { week = r; cb((int)e); }));
+            Assert.Equal(new[] { "y", "n" }, week.reward_status.Select(r => r.success));
+            Session.Ok(cb => NetManager.ReqScoreBattleGetReward("n", 1, null, (e, r) => cb((int)e)));
+            Assert.Equal(700, NetManager.monetary.dn);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_REWARD, Session.Call(cb => NetManager.ReqScoreBattleGetReward("n", 1, null, (e, r) => cb((int)e))));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_NOT_PLAYED_SCORE_BATTLE, Session.Call(cb => NetManager.ReqScoreBattleGetReward("n", 2, null, (e, r) => cb((int)e))));
             // The week's ranking: my page (0) holds my best score at its place.
             NetData.ScoreBattleRankers mine = null;
             Session.Ok(cb => NetManager.ReqScoreBattleTopRankers("n", 0, "2", (e, r) => { mine = r; cb((int)e); }));

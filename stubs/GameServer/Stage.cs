@@ -32,6 +32,8 @@ namespace GameServer
         public List<StoryRecord> story_records = new List<StoryRecord>();
         public int score_used, score_best;         // score-battle tries used on score_day, best score this week
         public int score_charges;                  // score-battle recharges bought on score_day
+        public int score_week_num;                 // score battles finished in score_week
+        public List<int> score_week_taken = new List<int>();   // weekly rewards (reward_no) taken in score_week
         public DateTime score_day, score_week;
         public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
     }
@@ -39,7 +41,8 @@ namespace GameServer
     public static class StageErr
     {
         public const int NOT_SCORE_BATTLE_TIME = 140401, DIFFRENT_MUSIC = 140402, NOT_AVAILABLE = 140405;
-        public const int NOT_AVAILABLE_CHARGE = 140701, ALREADY_CHARGE_FULL = 140704, CHARGE_RB_LACK = 140705;
+        public const int NOT_AVAILABLE_CHARGE = 140701, CHARGE_LIMITED = 140702, CHARGE_COUNT_DIFF = 140703, ALREADY_CHARGE_FULL = 140704, CHARGE_RB_LACK = 140705;
+        public const int DIFFRENT_REWARD = 140403, NOT_PLAYED_SCORE_BATTLE = 140601;
         public const int FREEPASS_LACK = 40901;
         public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
     }
@@ -267,13 +270,45 @@ namespace GameServer
         Obj set_score_charge(Call c)
         {
             Account a = c.Acc;
+            if (TodayScoreRow() == null) throw new Fail(StageErr.NOT_AVAILABLE_CHARGE);
             if (ScoreTriesLeft(a) == ScoreBattleTries) throw new Fail(StageErr.ALREADY_CHARGE_FULL);
-            if (a.score_charges >= ScoreCharges || c.Int("charge_cnt") != ScoreCharges - a.score_charges) throw new Fail(StageErr.NOT_AVAILABLE_CHARGE);
+            if (a.score_charges >= ScoreCharges) throw new Fail(StageErr.CHARGE_LIMITED);
+            if (c.Int("charge_cnt") != ScoreCharges - a.score_charges) throw new Fail(StageErr.CHARGE_COUNT_DIFF);
             if (Money(a, "rb") < ScoreChargePrice) throw new Fail(StageErr.CHARGE_RB_LACK);
             a.money["rb"] = Money(a, "rb") - ScoreChargePrice;
             a.score_charges++;
             a.score_used = 0;
             return new Obj();
+        }
+
+        void ScoreWeek(Account a)
+        {
+            if (a.score_week != WeekStart) { a.score_week = WeekStart; a.score_best = 0; a.score_week_num = 0; a.score_week_taken.Clear(); }
+        }
+
+        /// <summary>The weekly rewards (server-only scoreWeekRewardList rows): each row's reward_num battles finished this week
+        /// reach it (every mode counts: a battle's ready and done carry no mode); each is taken once a week.</summary>
+        [Tcp]
+        Obj get_score_week_reward(Call c)
+        {
+            Account a = c.Acc;
+            ScoreWeek(a);
+            return new Obj { ["curr_num"] = a.score_week_num, ["reward_status"] = TableRows("scoreWeekRewardList").Select(r => new Obj {
+                ["reward_no"] = I(r, "reward_no"), ["reward_num"] = I(r, "reward_num"), ["reward_type"] = S(r, "reward_type"), ["reward_id"] = S(r, "reward_id"),
+                ["reward_qty"] = I(r, "reward_qty"), ["success"] = a.score_week_num >= I(r, "reward_num") ? "y" : "n",
+                ["complete"] = a.score_week_taken.Contains(I(r, "reward_no")) ? "y" : "n" }).ToList() };
+        }
+
+        [Tcp]
+        Obj set_score_week_reward(Call c)
+        {
+            Account a = c.Acc;
+            ScoreWeek(a);
+            JsonData row = TableRows("scoreWeekRewardList").FirstOrDefault(r => I(r, "reward_no") == c.Int("reward_no"));
+            if (row == null || a.score_week_taken.Contains(I(row, "reward_no"))) throw new Fail(StageErr.DIFFRENT_REWARD);
+            if (a.score_week_num < I(row, "reward_num")) throw new Fail(StageErr.NOT_PLAYED_SCORE_BATTLE);
+            a.score_week_taken.Add(I(row, "reward_no"));
+            return GrantRow(a, row);
         }
 
         /// <summary>Rows of a ranking page: the stand-in's constant (the client pages until a page comes back empty).</summary>
@@ -332,8 +367,9 @@ namespace GameServer
                     obtain.Add(new Obj { ["type"] = "gem", ["id"] = gem, ["qty_days"] = 0 });
                 }
             }
-            if (a.score_week != WeekStart) { a.score_week = WeekStart; a.score_best = 0; }
+            ScoreWeek(a);
             a.score_best = Math.Max(a.score_best, score);
+            a.score_week_num++;
             return new Obj { ["before"] = before, ["after"] = Level(a), ["base_reward"] = new Obj { ["exp"] = 0, ["den"] = den },
                 ["plus_reward"] = new Obj { ["exp"] = 0, ["den"] = 0 }, ["obtain_list"] = obtain };
         }

@@ -20,7 +20,7 @@ public class EventStorySubPageFriend : UIBaseState
     private OnRegisterAvatar onRegisterCallback;
     public delegate void UnRegiserAvatar(int position);
     private UnRegiserAvatar onUnRegisterCallback;
-    public List<long?>   SelectFriendIndexList;
+    public List<long?>   SelectFriendIndexList = new List<long?>(new long?[2]);   // two helper slots, empty (never made; the engine keeps no nullable list)
     private FriendTab currentFriendList;
     public Image[] imgTabs;
     public Button[] btnTabs;

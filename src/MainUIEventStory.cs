@@ -67,7 +67,7 @@ public class MainUIEventStory : UIBaseState
     private static readonly Vector3 AVATAR_POS = new Vector3(0, -150, 0);
     private DateTime origin;
     private bool isPrevModeClear;
-    private Color[] colPodium;
+    private Color[] colPodium = { Color.white, Color.gray };   // open, closed (never given: neither set nor serialized)
     private UIHelper.Scenario selectMode;
 #endregion
 #region Private Methods
@@ -106,8 +106,9 @@ public class MainUIEventStory : UIBaseState
             btnStage[i].onClick.RemoveAllListeners();
             btnStage[i].onClick.AddListener(()=>OnClickNpc(idx));
         }
-        DestoryAllAvatars();
-        InitializeAvatar();
+        // The mode's open state is worked out from the records just come (the tab chosen on entry ran
+        // before them), then the avatars are built.
+        SetMode();
     }
 
     private IEnumerator RemainTimer()
@@ -343,6 +344,8 @@ public class MainUIEventStory : UIBaseState
         txtTitle.text = NetTable.GetUITxt("episode_" + currentHero.ToLower());
         gameObject.SetActive(true);
         objOverlap.SetActive(true);
+        // The seated avatars' slots and controllers were never made.
+        if (avatar == null) { avatar = new GameObject[avatarParents.Length]; controller = new List<AvatarController>(); }
         Init();
         SetInteraction();
         // The guide for tutorial 11 appears only until it is marked complete, and it is marked on

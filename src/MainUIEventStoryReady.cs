@@ -59,11 +59,11 @@ public class MainUIEventStoryReady : MainUIBaseAuto {
     int[] attackDefenceCount = { 0, 0, 0, 0, 0, 0, 0 };
     float[] bombAttackPercentage = { 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f };
 
-    int?[] friendGrades;
-    int[] friendFamNpcBuff;
+    int?[] friendGrades = new int?[2];   // two helpers, as the story begin page makes them
+    int[] friendFamNpcBuff = new int[2];
 
     string currentHero;
-    List<EventStoryParam> currentParam;
+    List<EventStoryParam> currentParam = new List<EventStoryParam>();   // never made elsewhere
 
     private int resetCost;
 

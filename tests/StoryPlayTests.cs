@@ -110,8 +110,12 @@ public class StoryPlayTests
     // text senario_0_1) talks, and the next button moves on to its stage (music 2), whose guided steps are
     // tapped through, the free try played on the beat, the song played out; the epilogue talks and the
     // tutorial leaves for the lobby, its first step sent to the server (set_tutorial_status).
-    [Fact]
-    public void TutorialPlaysToItsEndAndLeavesForTheLobby()
+    // A player who misses every free try gets the try made for them after the fifth miss (each miss moves
+    // the try two madis on); the song is long enough for that way too.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TutorialPlaysToItsEndAndLeavesForTheLobby(bool onBeat)
     {
         using (var s = new Session("Tuto"))
         {
@@ -140,7 +144,7 @@ public class StoryPlayTests
                 MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 if (m == null) return true;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
-                if (tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                if (onBeat && tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
                 {
                     pressed = m.currentCHABO;
                     shown = m.currentMadi;

@@ -14,7 +14,7 @@ public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManag
     public GameObject prevent;
     [SerializeField] private UIBasePopup currentState = null;
     [SerializeField] private UIBasePopup childState = null;
-    private List<Type> waitPopupList = null;
+    private List<Type> waitPopupList = new List<Type>();
 
     private Dictionary<Type, string> prefabNameDic = null;
     private Dictionary<Type, string> prefabNameDic_PvP = null;

@@ -208,6 +208,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         Run(() => UISceneController.Instance.compAlert.STATEPOP == AlertBox.State.IDLE);
     }
 
+    /// <summary>Says yes to the selectable alert, a moment after it opened.</summary>
+    static void Yes()
+    {
+        int frames = 0;
+        Run(() => ++frames > 40 && Alert() != null);
+        Commands.Tap("UISceneController/compAlert/btnSelectOK");
+    }
+
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
     [Fact]
@@ -232,6 +240,81 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.Slot == 2));
             h.BackToLobby();
             Assert.True(h.InRoom(other.Acc.seq));
+        }
+    }
+
+    /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
+    DateRoom Date(Peer2 other)
+    {
+        other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
+        other.Recv("sDateWaiting");
+        h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1, (byte)1, (byte)1, (byte)1, (byte)1 });
+        other.Recv("bDateJoinRoom");
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
+        DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
+        Run(() => room.somethingUserSeq == other.Acc.seq);
+        return room;
+    }
+
+    [Fact]
+    public void DateProfileGiftsAndPhotos()
+    {
+        using (Peer2 other = h.Other())
+        {
+            DateRoom room = Date(other);
+            lock (h.S.Server.Sync) h.S.Me.money["rb"] = 105;
+            NetManager.monetary.rb = 105;
+            const string ui = "Canvas/MainPvp/DateRoom/room_UI/";
+
+            // Gifts wait for the partner's profile, which costs 100 rubies.
+            Commands.Tap(ui + "btnGift");
+            Run(() => Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_05_00"));
+            Dismiss();
+            Commands.Tap(ui + "btnOpen");
+            Yes();
+            Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+
+            // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
+            Commands.Tap(ui + "btnGift");
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));
+            Dismiss();
+            lock (h.S.Server.Sync) { Assert.Empty(other.Acc.gifts); h.S.Me.money["rb"] = 50; }
+
+            // With enough: the partner gets it in the mail box and is shown it.
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => NetManager.monetary.rb == 40);
+            Assert.Equal("money", Encoding.UTF8.GetString(other.Recv("bDateGiftPopUp"), 1, 5));
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { "dn", 1000, "Mina" }, other.Acc.gifts.Select(g => new object[] { g.gift_id, g.gift_qty, g.source1 }).Single());
+            Dismiss();
+            PopupManager.Instance.ClosePopup();
+
+            // The other's gift to Mina opens her gift pop-up.
+            lock (h.S.Server.Sync) { other.Acc.token = "t-" + other.Acc.nick; other.Acc.money["rb"] = 10; }
+            h.S.Server.Handle("{\"token\":\"" + other.Acc.token + "\",\"cmd_list\":[{\"cmd\":\"set_date_store_purchase\",\"to_user_seq\":" + h.S.Me.seq + ",\"prod_id\":\"date_1\"}]}");
+            other.Send("qDateGiftPopUp", h.S.Me.seq, "money", "dn", 1000);
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftReceve>() != null);
+            PopupManager.Instance.ClosePopup();
+
+            // Photos: Mina's picture is served at the url both get; the other's is filed as the partner's.
+            var photos = (System.Collections.IList)typeof(DateRoom_UI).GetField("photoMessageList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<DateRoom_UI>());
+            NetManager.SendDatePhoto(2, "hi", new Texture2D(4, 4));
+            Run(() => photos.Count == 1);
+            byte[] got = other.Recv("bDateMsgPhoto");
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(got, 0));
+            string url = Encoding.UTF8.GetString(got, 9, got[8]);
+            Assert.StartsWith(h.S.Server.BaseUrl + "photo/date_", url);
+            other.Send("qDateMsgPhoto", h.S.Me.seq, url, "yours", (byte)1);
+            Run(() => photos.Count == 2);
+            Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, photos.Cast<NetData.GlobalBoardObj>().Select(p => p.user_seq));
+            room.OnPrevLeave(null);
+            other.Recv("bQuit");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() != null);
+            Dismiss();
+            h.Settle();
         }
     }
 

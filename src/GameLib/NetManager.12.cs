@@ -46,6 +46,7 @@ namespace GameLib
                 tPackage,
                 (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
                 {
+                    UISceneController.Instance.TCPLoader(false);
                     object tFriendObj = string.Empty;
                     bool tIsMe = false;
                     if (pErCode == ErrorCode.CLEAR)
@@ -74,22 +75,20 @@ namespace GameLib
                 tPackage,
                 (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
                 {
-                    // Response blocks are indexed one past the request order: the ruby command
-                    // lands in block 1 and the store list in block 2, so block 0 is taken to be
-                    // something the holder adds itself. Reordering the two commands above means
-                    // swapping these indices.
+                    UISceneController.Instance.TCPLoader(false);
+                    // Blocks answer in request order: the ruby command first, then the store list.
                     pCallback.Invoke
                     (
-                        (int)pCmdList[1]["ruby"],
-                        (int)pCmdList[2]["free_cnt"],
-                        pCmdList[2].ConvertToInData<List<DateStoreProduct>>("item_list")
+                        (int)pCmdList[0]["ruby"],
+                        (int)pCmdList[1]["free_cnt"],
+                        pCmdList[1].ConvertToInData<List<DateStoreProduct>>("item_list")
                     );
                 });
         }
 
         /// <summary>
         /// The purchase is sent together with a monetary refresh and a ruby read, so balances are
-        /// updated within the same round trip. The callback runs whatever the error code is.
+        /// updated within the same round trip. The callback runs only when the purchase went through.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BuyDateStorePurchase(long pToSeq, string pItemID, List<SelectSbox> pList, Action pCallback)
@@ -104,13 +103,19 @@ namespace GameLib
                 tPackage,
                 (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
                 {
+                    UISceneController.Instance.TCPLoader(false);
+                    if (pErCode != ErrorCode.CLEAR)
+                    {
+                        UISceneController.Instance.ErrorAlertBox(pErCode, PreventLoader.Type.None);
+                        return;
+                    }
                     pCallback.Invoke();
                 });
         }
 
         /// <summary>
-        /// pColorIdx and pMessage are not sent; only the texture goes into the request, and the
-        /// response is ignored.
+        /// Only the texture goes into the request; the answered url goes to the date partner with
+        /// pColorIdx and pMessage, as GetDateStoreBtn does.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SendDatePhoto(int pColorIdx, string pMessage, Texture2D pTex)
@@ -123,7 +128,12 @@ namespace GameLib
                 post,
                 (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
                 {
-
+                    UISceneController.Instance.TCPLoader(false);
+                    DateRoom room = UISceneController.Instance.current as DateRoom;
+                    if (pErCode != ErrorCode.CLEAR || room == null) return;
+                    string url = pCmdList[0].ConvertToInData<string>("url");
+                    room.SendPhotoMessage(pColorIdx, pMessage, url);
+                    SimpleSingletonWithMono<NetImagePool>.Instance.RegistTexture(url, pTex);
                 });
         }
 
@@ -313,6 +323,7 @@ namespace GameLib
                 tPackage,
                 (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList) =>
                 {
+                    UISceneController.Instance.TCPLoader(false);
                     object tFriendObj = string.Empty;
                     bool tExist = false;
                     if (pErCode == ErrorCode.CLEAR)

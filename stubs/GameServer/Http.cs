@@ -119,7 +119,7 @@ namespace GameServer
                 return Text(Json.Write(new Obj { ["aos"] = Options.BundleVersion, ["ios"] = Options.BundleVersion }));
             if (path == assetBase + BundleListFile)
                 return Text(Json.Write(bundles));
-            byte[] photo = path.StartsWith("/photo/") ? PhotoFile(path) : null;
+            byte[] photo = path.StartsWith("/photo/") ? DatePhoto(path) ?? PhotoFile(path) : null;
             if (photo != null) { type = "image/jpeg"; return photo; }
             Bundle bundle = bundles.FirstOrDefault(b => path == assetBase + "file/Android/" + b.path);
             if (bundle != null) { type = "application/octet-stream"; return bundle.Bytes; }

@@ -438,6 +438,40 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void ObserverWatchesTheMatchAndLeaves()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // A room that shuts out observers refuses with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Closed", (byte)0, "", (byte)1, (byte)1, (byte)0, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => Alert() == NetTable.GetSystemTxt("NOT_AVAILABLE_OBSERVER"));
+            Dismiss();
+
+            // Open to all: Mina watches, on the room page, listed as its observer.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Open", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq));
+            byte[] entered = other.Recv("bEntWch");
+            Assert.Equal("Mina", Encoding.UTF8.GetString(entered, 2, entered[1]));
+            lock (h.S.Server.Sync) Assert.Equal(new[] { h.S.Me.seq }, h.S.Server.Rooms[seq].Watchers.Select(p => p.Acc.seq));
+            h.Settle();
+
+            // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
+            PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
+            Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            stage.observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+            lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);
+        }
+    }
+
+    [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())

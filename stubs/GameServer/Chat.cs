@@ -10,7 +10,7 @@ namespace GameServer
         void qLeave(UdpMsg m)
         {
             LeaveDate(m.Peer);
-            if (RoomOf(m.Peer) != null) Leave(m.Peer);
+            if (RoomOf(m.Peer) != null || WatchedRoom(m.Peer) != null) Leave(m.Peer);
             else m.Peer.Channel = 0;
         }
     }

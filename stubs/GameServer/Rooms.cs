@@ -19,6 +19,7 @@ namespace GameServer
         public string Title = "", Pass = "", Music = "", Stage = "stage_00_0";
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
+        public readonly List<Peer> Watchers = new List<Peer>();                           // observers, newest last
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
         public readonly Dictionary<byte, string> Data = new Dictionary<byte, string>();   // Net_PVP_Set_Data slots
         public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
@@ -40,7 +41,8 @@ namespace GameServer
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
-    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, NoRoom = 14 }
+    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, Observer = 10,
+        NoObservers = 11, ObserversFull = 12, NoRoom = 14 }
 
     public sealed partial class Server
     {
@@ -49,9 +51,13 @@ namespace GameServer
 
         public Room RoomOf(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Slots.Contains(p)); }
 
+        /// <summary>The room the peer watches as an observer.</summary>
+        public Room WatchedRoom(Peer p) { return Rooms.Values.FirstOrDefault(r => r.Watchers.Contains(p)); }
+
+        /// <summary>To the room's players and its observers.</summary>
         void ToRoom(Room r, long sender, string cmd, params object[] args)
         {
-            foreach (Peer p in r.Members.ToList()) Send(p, sender, cmd, args);
+            foreach (Peer p in r.Members.Concat(r.Watchers).ToList()) Send(p, sender, cmd, args);
         }
 
         static byte TeamMode(byte mode)
@@ -109,6 +115,13 @@ namespace GameServer
         /// slot, master slot, vip, colours and grade-off, as PVPUINetController.OnReciveExitRoom takes them.</summary>
         void Leave(Peer p)
         {
+            Room w = WatchedRoom(p);
+            if (w != null)
+            {
+                // An observer leaves as slot 255 (PVPRoom.OnReciveExitUser).
+                w.Watchers.Remove(p);
+                ToRoom(w, p.Acc.seq, "bQuit", (byte)255, w.Master, (byte)0, w.Bg, w.Txt, w.GradeOff);
+            }
             Room r = RoomOf(p);
             if (r == null) return;
             if (!Rooms.ContainsValue(r)) { LeaveTournRooms(p.Acc.seq); return; }   // a tournament match room
@@ -131,7 +144,7 @@ namespace GameServer
         [Udp]
         void qAmIRoom(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
             Send(m.Peer, 0, "sYouAreRoom", (byte)(r != null ? 2 : 0), r != null ? r.Seq : 0);
         }
 
@@ -209,6 +222,64 @@ namespace GameServer
             else Join(m.Peer, r, "");
         }
 
+        // ---- observers ---------------------------------------------------------------------------
+
+        public const int MaxWatchers = 10;   // observers a room takes (the data has no figure)
+
+        /// <summary>qWatchRoom(room, password) → sJoinRoom(result 10 "observer") and bEntWch(0, nick, grade) from
+        /// the observer to the room, itself included; a room that shuts out observers (observer mode 0, or 2
+        /// and not of the master's family) answers 11, a full list 12. A room at play may be watched.</summary>
+        [Udp]
+        void qWatchRoom(UdpMsg m)
+        {
+            Room r;
+            Rooms.TryGetValue(m.I32(), out r);
+            string pass = m.Str();
+            Account master = r == null || r.Slots[r.Master - 1] == null ? null : r.Slots[r.Master - 1].Acc;
+            RoomResult res = r == null ? RoomResult.NoRoom
+                : r.Observer == 0 || r.Observer == 2 && (m.Peer.Acc.fam_seq == 0 || master == null || master.fam_seq != m.Peer.Acc.fam_seq) ? RoomResult.NoObservers
+                : r.Watchers.Count >= MaxWatchers ? RoomResult.ObserversFull : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Observer;
+            if (res != RoomResult.Observer) { Send(m.Peer, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
+            Leave(m.Peer);
+            r.Watchers.Add(m.Peer);
+            Send(m.Peer, 0, "sJoinRoom", RoomData(r, RoomResult.Observer));
+            BtInfo(m.Peer, r);
+            ToRoom(r, m.Peer.Acc.seq, "bEntWch", (byte)0, m.Peer.Acc.nick ?? "", "");
+        }
+
+        /// <summary>qWatchers(order: 0 arrival, 1 name) → sWatchers(page 0, order, n, n × (seq, nick, grade)).</summary>
+        [Udp]
+        void qWatchers(UdpMsg m)
+        {
+            byte order = m.U8();
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
+            if (r == null) return;
+            var list = order == 1 ? r.Watchers.OrderBy(p => p.Acc.nick).ToList() : r.Watchers.ToList();
+            var a = new List<object> { (byte)0, order, (byte)list.Count };
+            foreach (Peer p in list) a.AddRange(new object[] { p.Acc.seq, p.Acc.nick ?? "", "" });
+            Send(m.Peer, 0, "sWatchers", a.ToArray());
+        }
+
+        /// <summary>qPlayInfo by an observer → sPlayInfo(1 at play / 0 not, music, stage): it joins the match being played.</summary>
+        [Udp]
+        void qPlayInfo(UdpMsg m)
+        {
+            Room r = WatchedRoom(m.Peer);
+            if (r != null) Send(m.Peer, 0, "sPlayInfo", (byte)(r.Playing ? 1 : 0), r.Music, r.Stage);
+        }
+
+        /// <summary>qBanWch(observer) by the master → bBanWch(0, observer) to the room, the banished included, who leaves.</summary>
+        [Udp]
+        void qBanWch(UdpMsg m)
+        {
+            long seq = m.I64();
+            Room r = RoomOf(m.Peer);
+            Peer w = r == null || r.SlotOf(m.Peer) != r.Master ? null : r.Watchers.FirstOrDefault(p => p.Acc.seq == seq);
+            if (w == null) return;
+            ToRoom(r, m.Peer.Acc.seq, "bBanWch", (byte)0, seq);
+            r.Watchers.Remove(w);
+        }
+
         // ---- in the room -----------------------------------------------------------------------
 
         /// <summary>sBtInfo(result 0, crew group, crew, clear count): the room's battle-party crew, sent on
@@ -225,9 +296,10 @@ namespace GameServer
         [Udp]
         void qRoomInfo(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer), w = WatchedRoom(m.Peer);
             TournRoom t = TournRoomOf(m.Peer.Acc.seq);
             if (r != null) Send(m.Peer, 0, "sRoomInfo", t != null ? RoomSnapshot(t, RoomClear) : RoomData(r, RoomResult.Clear));
+            else if (w != null) Send(m.Peer, 0, "sRoomInfo", RoomData(w, RoomResult.Observer));
         }
 
         /// <summary>qReady(2 ready / 1 not) → bReady(slot, state) to the room; the master stays master.</summary>
@@ -378,7 +450,7 @@ namespace GameServer
         [Udp]
         void Net_PVP_Get_Data(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
             string data;
             if (r != null) Send(m.Peer, 0, m.Cmd, r.Data.TryGetValue(m.U8(), out data) ? data : "");
         }
@@ -491,8 +563,8 @@ namespace GameServer
         /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>
         IEnumerable<Peer> ChatTargets(Peer from)
         {
-            Room r = RoomOf(from);
-            return r != null ? r.Members : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
+            Room r = RoomOf(from) ?? WatchedRoom(from);
+            return r != null ? r.Members.Concat(r.Watchers) : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
         }
 
         /// <summary>qMacro(motion, text) → bMacro(0, nick, motion, text, nick colour, 0), to whom qChat goes.</summary>

@@ -89,7 +89,7 @@ public static partial class Scenes
     private static void PvpCombineStageScene()
     {
         var cam = StageCamera();
-        var props = Root<PropsManager>("PropsManager", null);
+        var props = Root<PropsManager>("PropsManager", p => PropsParts(p, cam.GetComponent<Camera>()));
         cam.gameObject.SetActive(false);
         props.gameObject.SetActive(false);
         StagePositions();

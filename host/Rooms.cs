@@ -29,10 +29,28 @@ public static partial class Scenes
 
 public static partial class Scenes
 {
-    // The room-making pop-up: six category toggles, a toggle per observer mode with its highlight, the
-    // five discs of the mode carousel and a disc sprite per mode (UIHelper.PvpMode 0..11).
     private static void RegisterRooms()
     {
+        // Parts the stage and the room use by index or as a sprite sheet: a couple score board follows its
+        // two partners, a music row's tag sprites (tags 0 and 1), the result's score titles, the beat-up
+        // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
+        EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
+        EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
+        EngineHost.RegisterBlank<PVPStage_Result>(result =>
+        {
+            result.scoreTitleEx1 = Images(result.transform, "scoreTitleEx1_", 2);   // standard, bubble
+            result.resultRank = System.Array.ConvertAll(Numbered("rank", 6), n => ResultRow(Child<PVPStage_Result_Rank>(result.transform, n)));   // a row per player
+        });
+        EngineHost.RegisterBlank<MusicStation_Prop_BeatupTouchTempo>(tempo =>
+            tempo.eventTrigger = System.Array.ConvertAll(Numbered("trigger", 6), n => Child<UnityEngine.EventSystems.EventTrigger>(tempo.transform, n)));   // the six beat-up keys
+        EngineHost.RegisterBlank<AnimSpriteSheet>(sheet =>
+        {
+            sheet.uvX = sheet.uvY = 1;
+            if (sheet.GetComponent<Renderer>() == null) sheet.gameObject.AddComponent<MeshRenderer>();
+        });
+
+        // The room-making pop-up: six category toggles, a toggle per observer mode with its highlight, the
+        // five discs of the mode carousel and a disc sprite per mode (UIHelper.PvpMode 0..11).
         EngineHost.RegisterPrefab("UI/Pop/PopPvpRoomSpwanOption", root =>
         {
             var pop = root.AddComponent<PopPvpRoomSpwanOption>();
@@ -97,6 +115,18 @@ public static partial class Scenes
         });
     }
 
+    // A result row: a mark per place (the first with its crown child), the two highlight bars, the
+    // friend button's sprite per request state, a chance level sprite per level.
+    private static PVPStage_Result_Rank ResultRow(PVPStage_Result_Rank row)
+    {
+        row.rankMark = Images(row.transform, "rankMark", 6);
+        Child<Transform>(row.rankMark[0].transform, "crown");
+        row.rankBarHighlight = Images(row.transform, "rankBarHighlight", 2);
+        row.sprRequestFriend = new Sprite[System.Enum.GetValues(typeof(PVPStage_Result_Rank.REQUEST_FRIEND_STATE)).Length];
+        row.sprChanceLevel = new Sprite[10];
+        return row;
+    }
+
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
     // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups.
     private static void StagePositions()
@@ -117,6 +147,10 @@ public static partial class Scenes
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
         room.backable = true;   // the back key returns to the lobby page the room sets as its previous one
+        // The costume-change curtain the room clones: a prefab (inactive) whose sprite sheet is set up before it first shows.
+        room.pref_Curtain = new GameObject("pref_Curtain");
+        room.pref_Curtain.SetActive(false);
+        room.pref_Curtain.AddComponent<Curtain>();
         room.Status_UI = Child<PVPRoom_Status_UI>(room.transform, "Status_UI");
         ScrollGrid grid = Child<ScrollGrid>(Child<ScrollRectFlip>(room.Status_UI.transform, "observerScroll").transform, "observerGrid");
         grid.columRowAmount = grid.columColAmount = 1;

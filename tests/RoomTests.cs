@@ -249,7 +249,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
         other.Recv("sDateWaiting");
         h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1, (byte)1, (byte)1, (byte)1, (byte)1 });
-        other.Recv("bDateJoinRoom");
+        Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
         Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
         DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
         Run(() => room.somethingUserSeq == other.Acc.seq);
@@ -324,14 +324,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         using (Peer2 other = h.Other())
         {
             // The other waits for a date; Mina's request matches them and both enter the date room.
-            other.Send("qDateMatching", (byte)1, (byte)1);
-            other.Recv("sDateWaiting");
-            h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1 });
-            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateSuccess"), 0));
-            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
-            DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
-            Run(() => room.somethingUserSeq == other.Acc.seq);
+            DateRoom room = Date(other);
+            Assert.Contains("bDateSuccess", other.Got);
 
             // Mina proposes: the other gets the proposal and a couple request, says yes, and both are a couple.
             h.Net.RequestDateCouple();

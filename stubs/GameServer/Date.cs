@@ -144,15 +144,16 @@ namespace GameServer
         byte[] DatePhoto(string path) { byte[] b; return datePhotos.TryGetValue(path, out b) ? b : null; }
 
         /// <summary>get_date_user_info(date_user_seq): the date partner's matching choices (NetData.DateUserInfo),
-        /// for DateInfoPrice rubies.</summary>
+        /// for DateInfoPrice rubies unless the two are a couple.</summary>
         [Tcp]
         Obj get_date_user_info(Call c)
         {
             long seq = c.Long("date_user_seq"), partner;
             byte[] info;
             if (!datePartner.TryGetValue(c.Acc.seq, out partner) || partner != seq || !dateInfo.TryGetValue(seq, out info)) throw new Fail(Err.FIELD_MISSING);
-            if (Money(c.Acc, "rb") < DateInfoPrice) throw new Fail(StoreErr.GOODS_SHORTAGE);
-            c.Acc.money["rb"] = Money(c.Acc, "rb") - DateInfoPrice;
+            int price = c.Acc.couple_seq == seq ? 0 : DateInfoPrice;   // a couple made on the date sees it free (PVPUINetController.SuccessCouple)
+            if (Money(c.Acc, "rb") < price) throw new Fail(StoreErr.GOODS_SHORTAGE);
+            c.Acc.money["rb"] = Money(c.Acc, "rb") - price;
             var o = new Obj { ["is_me"] = false };
             string[] keys = { "age", "blood", "region", "interest", "play", "connection" };
             for (int i = 0; i < keys.Length; i++) o[keys[i]] = i < info.Length ? info[i] : 0;

@@ -208,6 +208,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         Run(() => UISceneController.Instance.compAlert.STATEPOP == AlertBox.State.IDLE);
     }
 
+    /// <summary>Says yes to the selectable alert, a moment after it opened.</summary>
+    static void Yes()
+    {
+        int frames = 0;
+        Run(() => ++frames > 40 && Alert() != null);
+        Commands.Tap("UISceneController/compAlert/btnSelectOK");
+    }
+
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
     [Fact]
@@ -235,20 +243,89 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
+    DateRoom Date(Peer2 other)
+    {
+        other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
+        other.Recv("sDateWaiting");
+        h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1, (byte)1, (byte)1, (byte)1, (byte)1 });
+        Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
+        DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
+        Run(() => room.somethingUserSeq == other.Acc.seq);
+        return room;
+    }
+
+    [Fact]
+    public void DateProfileGiftsAndPhotos()
+    {
+        using (Peer2 other = h.Other())
+        {
+            DateRoom room = Date(other);
+            lock (h.S.Server.Sync) h.S.Me.money["rb"] = 105;
+            NetManager.monetary.rb = 105;
+            const string ui = "Canvas/MainPvp/DateRoom/room_UI/";
+
+            // Gifts wait for the partner's profile, which costs 100 rubies.
+            Commands.Tap(ui + "btnGift");
+            Run(() => Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_05_00"));
+            Dismiss();
+            Commands.Tap(ui + "btnOpen");
+            Yes();
+            Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+
+            // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
+            Commands.Tap(ui + "btnGift");
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));
+            Dismiss();
+            lock (h.S.Server.Sync) { Assert.Empty(other.Acc.gifts); h.S.Me.money["rb"] = 50; }
+
+            // With enough: the partner gets it in the mail box and is shown it.
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => NetManager.monetary.rb == 40);
+            Assert.Equal("money", Encoding.UTF8.GetString(other.Recv("bDateGiftPopUp"), 1, 5));
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { "dn", 1000, "Mina" }, other.Acc.gifts.Select(g => new object[] { g.gift_id, g.gift_qty, g.source1 }).Single());
+            Dismiss();
+            PopupManager.Instance.ClosePopup();
+
+            // The other's gift to Mina opens her gift pop-up.
+            lock (h.S.Server.Sync) { other.Acc.token = "t-" + other.Acc.nick; other.Acc.money["rb"] = 10; }
+            h.S.Server.Handle("{\"token\":\"" + other.Acc.token + "\",\"cmd_list\":[{\"cmd\":\"set_date_store_purchase\",\"to_user_seq\":" + h.S.Me.seq + ",\"prod_id\":\"date_1\"}]}");
+            other.Send("qDateGiftPopUp", h.S.Me.seq, "money", "dn", 1000);
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftReceve>() != null);
+            PopupManager.Instance.ClosePopup();
+
+            // Photos: Mina's picture is served at the url both get; the other's is filed as the partner's.
+            var photos = (System.Collections.IList)typeof(DateRoom_UI).GetField("photoMessageList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<DateRoom_UI>());
+            NetManager.SendDatePhoto(2, "hi", new Texture2D(4, 4));
+            Run(() => photos.Count == 1);
+            byte[] got = other.Recv("bDateMsgPhoto");
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(got, 0));
+            string url = Encoding.UTF8.GetString(got, 9, got[8]);
+            Assert.StartsWith(h.S.Server.BaseUrl + "photo/date_", url);
+            other.Send("qDateMsgPhoto", h.S.Me.seq, url, "yours", (byte)1);
+            Run(() => photos.Count == 2);
+            Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, photos.Cast<NetData.GlobalBoardObj>().Select(p => p.user_seq));
+            room.OnPrevLeave(null);
+            other.Recv("bQuit");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() != null);
+            Dismiss();
+            h.Settle();
+        }
+    }
+
     [Fact]
     public void DateMatchingThenACoupleProposalTheOtherAccepts()
     {
         using (Peer2 other = h.Other())
         {
             // The other waits for a date; Mina's request matches them and both enter the date room.
-            other.Send("qDateMatching", (byte)1, (byte)1);
-            other.Recv("sDateWaiting");
-            h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1 });
-            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateSuccess"), 0));
-            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
-            DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
-            Run(() => room.somethingUserSeq == other.Acc.seq);
+            DateRoom room = Date(other);
+            Assert.Contains("bDateSuccess", other.Got);
 
             // Mina proposes: the other gets the proposal and a couple request, says yes, and both are a couple.
             h.Net.RequestDateCouple();
@@ -351,6 +428,40 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
             }
             h.BackToLobby();
+        }
+    }
+
+    [Fact]
+    public void ObserverWatchesTheMatchAndLeaves()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // A room that shuts out observers refuses with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Closed", (byte)0, "", (byte)1, (byte)1, (byte)0, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => Alert() == NetTable.GetSystemTxt("NOT_AVAILABLE_OBSERVER"));
+            Dismiss();
+
+            // Open to all: Mina watches, on the room page, listed as its observer.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Open", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq));
+            byte[] entered = other.Recv("bEntWch");
+            Assert.Equal("Mina", Encoding.UTF8.GetString(entered, 2, entered[1]));
+            lock (h.S.Server.Sync) Assert.Equal(new[] { h.S.Me.seq }, h.S.Server.Rooms[seq].Watchers.Select(p => p.Acc.seq));
+            h.Settle();
+
+            // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
+            PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
+            Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            stage.observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+            lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);
         }
     }
 

@@ -151,6 +151,8 @@ public class BattlePartyStage : MultiStageBase
 		// the music anyway once it has passed.
 		LAST_TIMEOUT_PT = Time.realtimeSinceStartup + 40f;
 		yield return StartCoroutine(base.STATE_INIT());
+		// The party's size, as the room's start check counts it (was never set, so every party force-exited).
+		playerCnt = BaseStageForm<NetStageForm>.EnterTo.stageMode == NetStageForm.STAGE_MODE.COUPLE_BATTLE_PARTY ? 2 : 4;
 		uiCtrl.Ready(this);
 		avatarCtrl.Ready(this);
 		scoreCal.Ready(this);

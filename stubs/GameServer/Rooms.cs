@@ -24,7 +24,9 @@ namespace GameServer
         public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
         public readonly Dictionary<long, StageEnd> Ends = new Dictionary<long, StageEnd>();  // Net_PVP_PlayEnd by player
         public readonly Dictionary<long, object[]> Results = new Dictionary<long, object[]>();  // the answers sent
-        public System.DateTime FirstEnd;
+        public System.DateTime FirstEnd, FirstVoteAsk;
+        public readonly Dictionary<long, long> Votes = new Dictionary<long, long>();        // club: voter -> favourite
+        public readonly Dictionary<long, long[]> Partners = new Dictionary<long, long[]>(); // club: lady -> (couple number, man)
 
         public IEnumerable<Peer> Members { get { return Slots.Where(p => p != null); } }
         public int SlotOf(Peer p) { return System.Array.IndexOf(Slots, p) + 1; }
@@ -37,6 +39,8 @@ namespace GameServer
         public short[] Counts;
         public readonly Dictionary<long, int> Scores = new Dictionary<long, int>();
         public byte Chance;
+        public int Boss;        // battle party: the boss's score
+        public short[] Party;   // battle party: fantastic, grand, sync
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
@@ -181,6 +185,8 @@ namespace GameServer
             r.Pass = m.Str();
             r.Bg = m.U8(); r.Txt = m.U8(); r.Observer = m.U8(); r.Quiet = m.U8();
             r.Music = m.Str(); r.Phase = m.U8();
+            JsonData crew = TeamMode(r.Mode) == 3 ? TableRows(BtList(r.Mode)).FirstOrDefault() : null;   // a party's first crew of its list
+            if (crew != null) { r.CrewGroup = (byte)I(crew, "crew_group"); r.Crew = (byte)I(crew, "crew"); }
             Leave(m.Peer);
             r.Seq = nextRoom++;
             Rooms[r.Seq] = r;
@@ -210,17 +216,6 @@ namespace GameServer
         }
 
         // ---- in the room -----------------------------------------------------------------------
-
-        /// <summary>sBtInfo(result 0, crew group, crew, clear count): the room's battle-party crew, sent on
-        /// entering and on qBtInfo (the room keeps it for its settings page).</summary>
-        void BtInfo(Peer p, Room r) { Send(p, 0, "sBtInfo", (byte)0, r.CrewGroup, r.Crew, 0); }
-
-        [Udp]
-        void qBtInfo(UdpMsg m)
-        {
-            Room r = RoomOf(m.Peer);
-            if (r != null) BtInfo(m.Peer, r);
-        }
 
         [Udp]
         void qRoomInfo(UdpMsg m)
@@ -334,7 +329,7 @@ namespace GameServer
             bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
             if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
             r.Music = music; r.Stage = stage; r.Playing = true;
-            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear();
+            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear(); r.Votes.Clear(); r.Partners.Clear(); r.FirstVoteAsk = default(System.DateTime);
             ToRoom(r, m.Peer.Acc.seq, cmd, new object[] { (byte)1, music, stage }.Concat(keys).ToArray());
         }
 
@@ -385,7 +380,7 @@ namespace GameServer
 
         /// <summary>Net_EnterPlayer(state, rank points), resent each second while loading → Net_EnterPlayer
         /// to the room: n × (seq, address, port, state), loading complete (all seated have reported),
-        /// the n who left while loading and their seqs, three reserved bytes (MultiStage_NetHandler.Net_EnterPlayer).</summary>
+        /// the n who left while loading and their seqs, the room's crew group and crew, a reserved byte (MultiStage_NetHandler.Net_EnterPlayer).</summary>
         [Udp]
         void Net_EnterPlayer(UdpMsg m)
         {
@@ -404,7 +399,7 @@ namespace GameServer
             a.Add((byte)(members.All(p => r.Entered.ContainsKey(p.Acc.seq)) ? 1 : 0));
             a.Add((byte)gone.Count);
             a.AddRange(gone);
-            a.AddRange(new object[] { (byte)0, (byte)0, (byte)0 });
+            a.AddRange(new object[] { r.CrewGroup, r.Crew, (byte)0 });   // the battle party's crew (BattlePary_NetHandler), unread by the others
             ToRoom(r, 0, m.Cmd, a.ToArray());
         }
 
@@ -431,30 +426,14 @@ namespace GameServer
         void Net_PVP_PlayEnd(UdpMsg m)
         {
             Room r = RoomOf(m.Peer);
-            long me = m.Peer.Acc.seq;
-            object[] sent;
-            if (r == null) return;
-            if (r.Results.TryGetValue(me, out sent)) { Send(m.Peer, 0, m.Cmd, sent); return; }
+            if (r == null || Resend(r, m.Peer, m.Cmd)) return;
             var end = new StageEnd { Counts = Enumerable.Range(0, 7).Select(i => m.I16()).ToArray() };
             for (int n = m.U8(); n > 0; n--) end.Scores[m.I64()] = m.I32();
             end.Chance = m.U8();
-            if (r.Ends.Count == 0) r.FirstEnd = Now;
-            r.Ends[me] = end;
-            var players = r.Members.Where(p => !r.Entered.TryGetValue(p.Acc.seq, out byte st) || st != 3).ToList();
-            if (players.Any(p => !r.Ends.ContainsKey(p.Acc.seq)) && (Now - r.FirstEnd).TotalSeconds < 5) return;
+            List<Peer> players = Ended(r, m.Peer, end);
+            if (players == null) return;
 
-            System.Func<long, int> score = s => r.Ends.ContainsKey(s) && r.Ends[s].Scores.ContainsKey(s) ? r.Ends[s].Scores[s]
-                : r.Ends.Values.Select(e => e.Scores.TryGetValue(s, out int v) ? v : 0).DefaultIfEmpty(0).Max();
-            List<long> ranking = r.Ends.Values.SelectMany(e => e.Scores.Keys).Distinct().OrderByDescending(score).ToList();
-            var users = new List<object> { (byte)ranking.Count };
-            foreach (long s in ranking)
-            {
-                StageEnd e;
-                r.Ends.TryGetValue(s, out e);
-                users.AddRange(new object[] { s, score(s) });
-                users.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
-                users.Add(e == null ? (byte)0 : e.Chance);
-            }
+            List<long> ranking = Ranking(r);
             TournRoom t = TournRooms.FirstOrDefault(x => x.Room == r);
             List<long> byPlace = new List<long>();
             int[] tp = new int[0];
@@ -466,23 +445,72 @@ namespace GameServer
             }
             foreach (Peer p in players)
             {
-                Account a = p.Acc;
-                JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(a.seq) + 1);
-                int den = I(row, "den"), exp = I(row, "exp");
-                var before = new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
-                GainExp(a, exp);
-                Grant(a, "money", "dn", den);
-                var res = new List<object> { den, 0, exp, 0 };
-                res.AddRange(before);
-                res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 });
-                res.AddRange(users);
-                int at = byPlace.IndexOf(a.seq);
-                res.AddRange(new object[] { (short)(at < 0 ? 0 : tp[at]), (short)0, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp (tournament points), cp, pet, dj box, kiss, sync perfect
-                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)(i == 5 && t != null ? t.tourn.buff - 100 : 0)));   // bonus cp, five buffs (bp: the tournament's), bonus bp
-                res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
-                r.Results[a.seq] = res.ToArray();
-                Send(p, 0, m.Cmd, r.Results[a.seq]);
+                JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(p.Acc.seq) + 1);
+                int at = byPlace.IndexOf(p.Acc.seq);
+                Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), at < 0 ? 0 : tp[at], 0, t != null ? t.tourn.buff - 100 : 0));
             }
+            Reopen(r);
+        }
+
+        /// <summary>A player who resends its end after its answer gets the same answer again.</summary>
+        bool Resend(Room r, Peer p, string cmd)
+        {
+            object[] sent;
+            if (!r.Results.TryGetValue(p.Acc.seq, out sent)) return false;
+            Send(p, 0, cmd, sent);
+            return true;
+        }
+
+        /// <summary>Keeps one player's end; returns the players to answer once every player still in has
+        /// ended (or 5 s after the first end), else null.</summary>
+        List<Peer> Ended(Room r, Peer p, StageEnd end)
+        {
+            if (r.Ends.Count == 0) r.FirstEnd = Now;
+            r.Ends[p.Acc.seq] = end;
+            var players = r.Members.Where(x => !r.Entered.TryGetValue(x.Acc.seq, out byte st) || st != 3).ToList();
+            return players.Any(x => !r.Ends.ContainsKey(x.Acc.seq)) && (Now - r.FirstEnd).TotalSeconds < 5 ? null : players;
+        }
+
+        /// <summary>A player's score: its own report, else the best anyone saw of it.</summary>
+        static int Score(Room r, long s)
+        {
+            return r.Ends.ContainsKey(s) && r.Ends[s].Scores.ContainsKey(s) ? r.Ends[s].Scores[s]
+                : r.Ends.Values.Select(e => e.Scores.TryGetValue(s, out int v) ? v : 0).DefaultIfEmpty(0).Max();
+        }
+
+        static List<long> Ranking(Room r) { return r.Ends.Values.SelectMany(e => e.Scores.Keys).Distinct().OrderByDescending(s => Score(r, s)).ToList(); }
+
+        /// <summary>One player's MultiStageResult: pays den and exp, then levels before and after, everyone's
+        /// score and judge counts in the ranking's order, battle and couple points, the bp buff, roulette tickets.</summary>
+        List<object> Result(Room r, Account a, List<long> ranking, int den, int exp, int bp, int cp, int buffBp)
+        {
+            var res = new List<object> { den, 0, exp, 0, (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0, (byte)ranking.Count });
+            foreach (long s in ranking)
+            {
+                StageEnd e;
+                r.Ends.TryGetValue(s, out e);
+                res.AddRange(new object[] { s, Score(r, s) });
+                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
+                res.Add(e == null ? (byte)0 : e.Chance);
+            }
+            res.AddRange(new object[] { (short)bp, (short)cp, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp, cp, pet, dj box, kiss, sync perfect
+            res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)(i == 5 ? buffBp : 0)));    // bonus cp, five buffs (bp last), bonus bp
+            res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
+            return res;
+        }
+
+        void Answer(Room r, Peer p, string cmd, List<object> res)
+        {
+            r.Results[p.Acc.seq] = res.ToArray();
+            Send(p, 0, cmd, r.Results[p.Acc.seq]);
+        }
+
+        /// <summary>After a match: the state saved, the room open again, the ready players waiting.</summary>
+        void Reopen(Room r)
+        {
             SaveState();
             r.Playing = r.Prevent = false;
             for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System;
 using GameLib;
 using UnityEngine;
@@ -119,7 +120,7 @@ public static partial class Scenes
             case STAGE_MODE.BATTLE_PARTY:
             case STAGE_MODE.FAM_BATTLE_PARTY:
             case STAGE_MODE.COUPLE_BATTLE_PARTY:
-                return StagePrefab<BattlePartyStage>();
+                return StagePrefab<BattlePartyStage>(typeof(BattleParyAvatarMgr), typeof(BattlePartyUI));
             case STAGE_MODE.WEDDING:
             case STAGE_MODE.LOVE_PARTY:
                 return StagePrefab<WeddingStage>();
@@ -138,7 +139,7 @@ public static partial class Scenes
             T comp = root.AddComponent<T>();
             if (comp is MusicStation) MusicStationParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
-            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI) SlotArrays(helper);   // per-seat parts
+            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
@@ -146,7 +147,9 @@ public static partial class Scenes
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
-            if (comp is PVPStages) ((PVPStages)(object)comp).sfxClips = new AudioClip[Enum.GetValues(typeof(PVPStages.STAGE_SFX)).Length];
+            Type sfx = typeof(T).GetNestedType("STAGE_SFX");   // a clip per sound of the stage
+            FieldInfo clips = typeof(T).GetField("sfxClips");
+            if (sfx != null && clips != null) clips.SetValue(comp, new AudioClip[Enum.GetValues(sfx).Length]);
         });
         return Resources.Load<GameObject>(path);
     }

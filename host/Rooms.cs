@@ -98,10 +98,10 @@ public static partial class Scenes
     }
 
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
-    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups.
+    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss).
     private static void StagePositions()
     {
-        for (int count = 1; count <= 6; count++)
+        for (int count = 0; count <= 6; count++)
             for (int n = 1; n <= 6; n++)
             {
                 if (n <= count) new GameObject("position 0_" + count + "_" + n);
@@ -135,7 +135,7 @@ public static partial class Scenes
         foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
         {
             System.Type e = f.FieldType.GetElementType();
-            if (!f.FieldType.IsArray || (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e))) continue;
+            if (!f.FieldType.IsArray || f.FieldType.GetArrayRank() != 1 || (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e))) continue;
             var items = System.Array.CreateInstance(e, 6);
             for (int i = 0; i < 6; i++)
             {

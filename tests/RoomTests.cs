@@ -402,4 +402,46 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             }
         }
     }
+
+    [Fact]
+    public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            Assert.Equal(new[] { 1, 1 }, new int[] { r.CrewGroup, r.Crew });    // the first crew of battlePartyCoupleList
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+
+            // The party stage: the boss of the room's crew joins the two; the song plays to its end.
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<BattlePartyStage>(); return st != null && st.bossNPC != null; });
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("Net_PVP_PlayEndBt", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)2,
+                h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+
+            // Won: the crew's base_reward 80 times 7 for a first clear, shown and kept.
+            var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + 560);
+            Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 560, h.S.Me.money["dn"]);
+                Assert.Equal(1, h.S.Me.bt_clears["11_1_1"]);
+            }
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
 }

@@ -37,7 +37,7 @@ namespace GameLib
 		public int latestJudge;
 		public int combo;
 		public int chancelevel;
-		public int[] judgeResults;
+		public int[] judgeResults = new int[256];   // by chabo, which the stages share as a byte
 		public int missCombo;
 		
 		string Nick;

@@ -123,7 +123,7 @@ public static partial class Scenes
                 return StagePrefab<BattlePartyStage>(typeof(BattleParyAvatarMgr), typeof(BattlePartyUI));
             case STAGE_MODE.WEDDING:
             case STAGE_MODE.LOVE_PARTY:
-                return StagePrefab<WeddingStage>();
+                return StagePrefab<WeddingStage>(typeof(WeddingAvatarMgr), typeof(WeddingUI));
             default:
                 return null;
         }
@@ -139,7 +139,7 @@ public static partial class Scenes
             T comp = root.AddComponent<T>();
             if (comp is MusicStation) MusicStationParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
-            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
+            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");

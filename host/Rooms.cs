@@ -98,7 +98,7 @@ public static partial class Scenes
     }
 
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
-    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss).
+    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss), and the wedding's.
     private static void StagePositions()
     {
         for (int count = 0; count <= 6; count++)
@@ -107,6 +107,9 @@ public static partial class Scenes
                 if (n <= count) new GameObject("position 0_" + count + "_" + n);
                 new GameObject("position 1_" + count + "_" + n);
             }
+        // The wedding's: the couple's spots by gender, on the photo too, and the guests' rows.
+        foreach (string g in new[] { "m", "f" }) { new GameObject("position_" + g); new GameObject("position_0_" + g); }
+        for (int row = 0; row < 5; row++) { new GameObject("position_1_" + row); new GameObject("position_2_" + row); }
     }
 
     // The game room's status panel with its observer list (in its scroll view): the list's grid lays

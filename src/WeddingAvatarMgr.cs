@@ -22,8 +22,8 @@ public class WeddingAvatarMgr : MonoBehaviour {
 	public Avatar_Judge_Effect avatar_eff_judge;
 	public GameLib.CoupleGradeParam coupleParam;
 	
-	List<GameLib.AvatarController> guestAvatarList;
-	List<string> weddingResultAnis;
+	List<GameLib.AvatarController> guestAvatarList = new List<GameLib.AvatarController>();
+	List<string> weddingResultAnis = new List<string>();
 	WeddingStage weddingStage;
 	int _syncCnt = 0;
 

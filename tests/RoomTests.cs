@@ -355,6 +355,49 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void PlayAWeddingWithTheMastersTicketToItsClear()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.WEDDING, UIHelper.PvpCategory.ALL, "Wedding", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+
+            // Without a wedding ticket the master can't begin: the code's own message.
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_weddingparty_not_tiket"));
+            Dismiss();
+            h.Room.OneGameStartSetting = false;
+            lock (h.S.Server.Sync) h.S.Me.items["p0001"] = DateTime.MaxValue.Date;
+            Session.Ok(cb => NetManager.CostumeItemRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsableWedding);
+
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+
+            // Cleared: the ticket used; back in the lobby the bag no longer holds it.
+            var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearWp);
+            lock (h.S.Server.Sync) Assert.False(h.S.Me.items.ContainsKey("p0001"));
+            Run(() => stage.uiCtrl.objResultSuccess.activeSelf);
+            stage.uiCtrl.btnSuccessExit.onClick.Invoke();   // the photo's exit
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+            Run(() => !NetManager.IsableWedding);
+        }
+    }
+
+    [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())

@@ -139,7 +139,7 @@ public static partial class Scenes
             T comp = root.AddComponent<T>();
             if (comp is MusicStation) MusicStationParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
-            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
+            foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI || helper is ClubAvatarMgr || helper is ClubUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
@@ -147,6 +147,7 @@ public static partial class Scenes
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
+            if (comp is ClubStage) ((ClubStage)(object)comp).currentState = CLUB_STATE.INIT;
             Type sfx = typeof(T).GetNestedType("STAGE_SFX");   // a clip per sound of the stage
             FieldInfo clips = typeof(T).GetField("sfxClips");
             if (sfx != null && clips != null) clips.SetValue(comp, new AudioClip[Enum.GetValues(sfx).Length]);

@@ -98,7 +98,7 @@ public static partial class Scenes
     }
 
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
-    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss), and the wedding's.
+    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss), the wedding's and the club's.
     private static void StagePositions()
     {
         for (int count = 0; count <= 6; count++)
@@ -110,6 +110,11 @@ public static partial class Scenes
         // The wedding's: the couple's spots by gender, on the photo too, and the guests' rows.
         foreach (string g in new[] { "m", "f" }) { new GameObject("position_" + g); new GameObject("position_0_" + g); }
         for (int row = 0; row < 5; row++) { new GameObject("position_1_" + row); new GameObject("position_2_" + row); }
+        // The club's: by step (ClubAvatarMgr.POSITION), group and seat.
+        for (int step = 0; step <= 7; step++)
+            for (int group = 0; group <= 3; group++)
+                for (int n = 0; n <= 6; n++)
+                    if (GameObject.Find("position " + step + "_" + group + "_" + n) == null) new GameObject("position " + step + "_" + group + "_" + n);
     }
 
     // The game room's status panel with its observer list (in its scroll view): the list's grid lays

@@ -53,14 +53,14 @@ public partial class ClubAvatarMgr : MonoBehaviour
   public Avatar_Judge_Effect avatar_eff_judge;
 
   private ClubStage club;
-  private PVPStage_Prop_CoupleScore[] coupleScores;
-  private List<UnityEngine.GameObject> _lightPins;
-  private List<UnityEngine.GameObject> _touchObjects;
+  private PVPStage_Prop_CoupleScore[] coupleScores = new PVPStage_Prop_CoupleScore[4];   // by player (these lists were never made)
+  private List<UnityEngine.GameObject> _lightPins = new List<UnityEngine.GameObject>();
+  private List<UnityEngine.GameObject> _touchObjects = new List<UnityEngine.GameObject>();
   private UnityEngine.GameObject _ladyTouchObject;
-  private List<DashTouch> _dashManTouch;
-  private int[] lastCollaboIdx;
-  private bool[] doCollaboDance;
-  private int[] teamSyncroAmount;
+  private List<DashTouch> _dashManTouch = new List<DashTouch>();
+  private int[] lastCollaboIdx = { -1, -1, -1, -1 };   // by DANCE_MODE, -1: pick a motion
+  private bool[] doCollaboDance = new bool[4];
+  private int[] teamSyncroAmount = new int[2];   // teams A and B
   private DANCE_MODE _prevMode;
 
 	public void Ready (ClubStage pStage)

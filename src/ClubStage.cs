@@ -193,15 +193,16 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
     {
         // Absolute deadline 40s after init, checked in STATE_READY when no begin signal arrived.
         LAST_TIMEOUT_PT = Time.realtimeSinceStartup + 40f;
-        
-        while (this.currentState == CLUB_STATE.INIT)
-            yield return WaitSecond.EndOfFrame;
 
         this.uiCtrl.Ready(this);
         this.avatarMgr.Ready(this);
         this.clubRuler.Ready(this);
 
+        // The ready step takes the shared seed, which leaves INIT (it waited for INIT to end first, so never began).
         yield return StartCoroutine(this.prepare.Ready(this));
+
+        while (this.currentState == CLUB_STATE.INIT)
+            yield return WaitSecond.EndOfFrame;
     }
 
     protected IEnumerator STATE_WAIT()

@@ -447,6 +447,46 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void PlayAClubMatchOfFourToItsRankedResult()
+    {
+        using (Peer2 joe = h.Other())
+        using (Peer2 ann = h.Other())
+        using (Peer2 bob = h.Other())
+        {
+            lock (h.S.Server.Sync) ann.Acc.sex = "f";
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.CLUB, UIHelper.PvpCategory.ALL, "Club", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            var others = new[] { joe, ann, bob };
+            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
+            Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
+            h.Net.RequestGameBegin("1", "1");
+            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            // The others vote and Ann takes Bob; the song plays to its end.
+            joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
+            ann.Send("qPartner", (byte)2, bob.Acc.seq);
+            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
+            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Partners[ann.Acc.seq][1]);
+            int score = 9000;
+            foreach (Peer2 o in others)
+                o.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, score -= 1000, (byte)0, (short)0);
+
+            // Last of the four: pvpRewardList rank 4, shown and kept.
+            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 100);
+            lock (h.S.Server.Sync) Assert.Equal(den + 100, h.S.Me.money["dn"]);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
     public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
     {
         using (Peer2 other = h.Other())

@@ -128,15 +128,23 @@ public static partial class Scenes
     }
 
     // 05.PVPCombineStage's stand points the stage puts avatars on: "position 0_<players>_<n>" for the
-    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups.
+    // versus modes, "position 1_<pairs>_<n>" for the team and couple line-ups ("position 1_0_5": a battle party's boss), the wedding's and the club's.
     private static void StagePositions()
     {
-        for (int count = 1; count <= 6; count++)
+        for (int count = 0; count <= 6; count++)
             for (int n = 1; n <= 6; n++)
             {
                 if (n <= count) new GameObject("position 0_" + count + "_" + n);
                 new GameObject("position 1_" + count + "_" + n);
             }
+        // The wedding's: the couple's spots by gender, on the photo too, and the guests' rows.
+        foreach (string g in new[] { "m", "f" }) { new GameObject("position_" + g); new GameObject("position_0_" + g); }
+        for (int row = 0; row < 5; row++) { new GameObject("position_1_" + row); new GameObject("position_2_" + row); }
+        // The club's: by step (ClubAvatarMgr.POSITION), group and seat.
+        for (int step = 0; step <= 7; step++)
+            for (int group = 0; group <= 3; group++)
+                for (int n = 0; n <= 6; n++)
+                    if (GameObject.Find("position " + step + "_" + group + "_" + n) == null) new GameObject("position " + step + "_" + group + "_" + n);
     }
 
     // The game room's status panel with its observer list (in its scroll view): the list's grid lays
@@ -169,7 +177,7 @@ public static partial class Scenes
         foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
         {
             System.Type e = f.FieldType.GetElementType();
-            if (!f.FieldType.IsArray || (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e))) continue;
+            if (!f.FieldType.IsArray || f.FieldType.GetArrayRank() != 1 || (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e))) continue;
             var items = System.Array.CreateInstance(e, 6);
             for (int i = 0; i < 6; i++)
             {

@@ -466,6 +466,49 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void PlayAWeddingWithTheMastersTicketToItsClear()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.WEDDING, UIHelper.PvpCategory.ALL, "Wedding", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+
+            // Without a wedding ticket the master can't begin: the code's own message.
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_weddingparty_not_tiket"));
+            Dismiss();
+            h.Room.OneGameStartSetting = false;
+            lock (h.S.Server.Sync) h.S.Me.items["p0001"] = DateTime.MaxValue.Date;
+            Session.Ok(cb => NetManager.CostumeItemRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsableWedding);
+
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+
+            // Cleared: the ticket used; back in the lobby the bag no longer holds it.
+            var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearWp);
+            lock (h.S.Server.Sync) Assert.False(h.S.Me.items.ContainsKey("p0001"));
+            Run(() => stage.uiCtrl.objResultSuccess.activeSelf);
+            stage.uiCtrl.btnSuccessExit.onClick.Invoke();   // the photo's exit
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+            Run(() => !NetManager.IsableWedding);
+        }
+    }
+
+    [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())
@@ -511,6 +554,88 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 200, h.S.Me.money["dn"]);
                 Assert.False(r.Playing);
             }
+        }
+    }
+
+    [Fact]
+    public void PlayAClubMatchOfFourToItsRankedResult()
+    {
+        using (Peer2 joe = h.Other())
+        using (Peer2 ann = h.Other())
+        using (Peer2 bob = h.Other())
+        {
+            lock (h.S.Server.Sync) ann.Acc.sex = "f";
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.CLUB, UIHelper.PvpCategory.ALL, "Club", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            var others = new[] { joe, ann, bob };
+            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
+            Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
+            h.Net.RequestGameBegin("1", "1");
+            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            // The others vote and Ann takes Bob; the song plays to its end.
+            joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
+            ann.Send("qPartner", (byte)2, bob.Acc.seq);
+            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
+            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Partners[ann.Acc.seq][1]);
+            int score = 9000;
+            foreach (Peer2 o in others)
+                o.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, score -= 1000, (byte)0, (short)0);
+
+            // Last of the four: pvpRewardList rank 4, shown and kept.
+            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 100);
+            lock (h.S.Server.Sync) Assert.Equal(den + 100, h.S.Me.money["dn"]);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
+    public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            Assert.Equal(new[] { 1, 1 }, new int[] { r.CrewGroup, r.Crew });    // the first crew of battlePartyCoupleList
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+
+            // The party stage: the boss of the room's crew joins the two; the song plays to its end.
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<BattlePartyStage>(); return st != null && st.bossNPC != null; });
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("Net_PVP_PlayEndBt", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)2,
+                h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+
+            // Won: the crew's base_reward 80 times 7 for a first clear, shown and kept.
+            var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + 560);
+            Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 560, h.S.Me.money["dn"]);
+                Assert.Equal(1, h.S.Me.bt_clears["11_1_1"]);
+            }
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
         }
     }
 }

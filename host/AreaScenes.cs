@@ -161,9 +161,8 @@ public static partial class Scenes
         new GameObject("position 0_0_1");
         Root<FamStage>("FamStage", stage =>
         {
-            stage.gameObject.AddComponent<FamUI>();
+            FamStageParts(stage);
             stage.gameObject.AddComponent<FamInit>();
-            stage.gameObject.AddComponent<FamAvatars>();
             EngineHost.KeepNull(stage, "musicStation", "ownAvatar");
         });
     }

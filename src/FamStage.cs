@@ -64,13 +64,13 @@ public class FamStage : GameLib.ControllerBase<FAM_STATE>
 
     public class SCORE_INFO
     {
-        public ShieldInt score;
-        public ShieldInt xPefect;
-        public ShieldInt Perfect;
-        public ShieldInt Great;
-        public ShieldInt Cool;
-        public ShieldInt Bad;
-        public ShieldInt Miss;
+        public ShieldInt score = new ShieldInt();
+        public ShieldInt xPefect = new ShieldInt();
+        public ShieldInt Perfect = new ShieldInt();
+        public ShieldInt Great = new ShieldInt();
+        public ShieldInt Cool = new ShieldInt();
+        public ShieldInt Bad = new ShieldInt();
+        public ShieldInt Miss = new ShieldInt();
     }
 
     /// <summary>랜덤 인덱서</summary>

@@ -81,6 +81,74 @@ public class StoryPlayTests
         }
     }
 
+    // The family battle's stage (06.FamStage), entered as the battle ready page enters it (set_fam_battle_ready,
+    // then FamStageForm): each judged chabo scores the fam formula (level score x judge x correct notes; a fam
+    // buff may double it) and deals it as damage; the first NPC's bar (5000) falls, the next one steps in, and
+    // the result page sends the score and the cleared NPCs (set_fam_battle_done), whose reward the server pays.
+    [Fact]
+    public void FamStagePlayedDealsItsScoreAndSendsItsResult()
+    {
+        using (var s = new Session("Fam"))
+        {
+            lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
+            Account other = s.SignUp("Other");
+            lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
+            StartClient(s);
+
+            FamStageParam camp = NetTable.GetFamStageParam(1);
+            Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, "1", FamHelper.SupportType.b, (e, seq, buffs) =>
+            {
+                FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = "1", modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
+                FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
+                cb((int)e);
+            }));
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
+
+            int tapped = -1, score = 0;
+            FamStage stage = null;
+            var clock = Stopwatch.StartNew();
+            MusicStation m = null;
+            for (long frame = 0, real = 0; frame < 60 * 90; frame++)
+            {
+                lock (s.Server.Sync) if (other.fbattle_seq == 0) break;
+                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+                else Session.Frame(clock, real++);
+                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                stage = UnityEngine.Object.FindObjectOfType<FamStage>();
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                    for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+                if (tapped != m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = m.currentCHABO;
+                    int before = stage.resultInfo.score.RawValue;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    int one = (int)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * 4 * (1 + stage.ownAvatar.avatarBase.PERFECT_INC * 0.01f));
+                    int dealt = stage.resultInfo.score.RawValue - before;
+                    Assert.True(dealt == one || dealt == 2 * one, dealt + " for " + one);
+                    score += dealt;
+                }
+            }
+            Assert.Equal(4, tapped);
+            Assert.Equal(score, stage.resultInfo.score.RawValue);
+            Assert.True(stage.uiMgr.IsWinGame());
+            Assert.Equal(1, stage.uiMgr.nowEnIdx);
+            // The won page shows the server's reward: den, family coins, family exp.
+            Assert.True(Until(() => stage.successUI.btnOK.enabled, true));
+            Assert.Equal(string.Format("<color='#FFFFFF'>{0:###,###,##0}</color>", Server.FamBattleDn), stage.successUI.objRewardTxt[0].text);
+            Assert.Equal(Server.FamBattleDn, NetManager.monetary.dn);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(score, s.Server.Families.Single(f => f.name == "Moons").camps[0]);
+                Assert.Equal(Server.FamBattleDn, other.money["dn"]);
+            }
+        }
+    }
+
     // The client as the program has it in the lobby: the persistent root, the shipped bundles, the game
     // table and the signed-in user's tutorial steps.
     static void StartClient(Session s)

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 //   drag PATH X,Y X,Y  drags on the object at that path from one screen point to the other
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
 //   screen           prints the active objects with their Text
+//   wait N | PATH    takes the next line after N frames, or once an active object is at PATH (a stage's beat)
 //   quit             ends the program
 public static class Commands
 {
@@ -24,11 +25,24 @@ public static class Commands
             case "type": Type(part[1], part.Length > 2 ? part[2] : string.Empty); break;
             case "key": Key(part[1]); break;
             case "drag": Drag(part[1], part.Length > 2 ? part[2] : string.Empty); break;
+            case "wait": if (!int.TryParse(part[1], out waitFrames)) waitPath = part[1]; break;
             case "screen": Console.Out.Write(Screen()); Console.Out.Flush(); break;
             case "quit": EngineHost.RequestQuit(); break;
             case "": break;
             default: Console.Error.WriteLine("unknown command: " + line); break;
         }
+    }
+
+    static int waitFrames;
+    static string waitPath;
+
+    /// <summary>Whether the next line may run this frame (asked once a frame, then once after each line).</summary>
+    public static bool Ready()
+    {
+        if (waitFrames > 0) { waitFrames--; return false; }
+        if (waitPath != null && Find(waitPath) == null) return false;
+        waitPath = null;
+        return true;
     }
 
     public static void Tap(string path)

@@ -130,9 +130,7 @@ public static partial class Scenes
         // The beat bar (TempoBar, as the tutorial finds it): a press on it judges the madi.
         MusicStation_Prop_TouchTempo tempo = Child<MusicStation_Prop_TouchTempo>(music.transform, "TempoBar");
         tempo.eventTrigger = tempo.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-        var press = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown };
-        press.callback.AddListener(data => tempo.Touch());
-        tempo.eventTrigger.triggers.Add(press);
+        tempo.gameObject.AddComponent<OnPress>();
         music.prop_TouchTempo = tempo;
 
         music.noteBgSkin = Skin(prefabs, UIHelper.SkinDetailType.KEYNOTE_BG_MUSICSTATION, bg =>
@@ -159,6 +157,7 @@ public static partial class Scenes
         music.judgeEffSkin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
         for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
             music.judgeEffSkin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type, targetObj = Objects(prefabs, true, type.ToString())[0] });
+        BubbleParts(music);
     }
 
     // A deco skin asset holding one prefab of the given type, built under the holder.

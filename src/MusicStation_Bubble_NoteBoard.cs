@@ -220,6 +220,8 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
         // The pattern index for this measure comes from the table filled by SetRandomSuffle.
         // currentCHABO must be below 150.
         int _noteIndex = notePatternIndexs[pMusicStation.currentCHABO];
+        // A layout holds as many bubbles as its row has spots: the first row on from the drawn one that holds the pattern.
+        while (notePosList[_noteIndex].Length < _noteArray.Length) _noteIndex = (_noteIndex + 1) % notePosList.Length;
         
         CanvasScaler _mainCs = GetComponentInParent<CanvasScaler>();
 

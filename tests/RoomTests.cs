@@ -192,9 +192,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
 
-    void Create(string title)
+    void Create(string title, UIHelper.PvpMode mode = UIHelper.PvpMode.MOTION)
     {
-        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, mode, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
         Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
         h.Settle();
     }
@@ -352,6 +352,89 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             }
             h.BackToLobby();
         }
+    }
+
+    // The bubble mode (a room of mode 3): each chabo's notes come as bubbles, popped into the board's
+    // sockets in order (the last-pang bubble last, into the last-pang socket), then the beat bar judges
+    // the chabo. A judged chabo scores the versus formula (level score x judge x bubbles popped x the
+    // avatar's judge bonus x the chance bonus) plus the board's (300 a combo bubble; a last pang 2000 and
+    // 500 a combo bubble).
+    [Fact]
+    public void PlayABubbleMatchPoppingItsBubblesOnTheBeat()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Bubble", UIHelper.PvpMode.BUBBLE);
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BUBBLE);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            int popped = -1, judged = -1, score = 0, den = NetManager.monetary.dn;
+            PVPStages stage = null;
+            Run(() =>
+            {
+                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
+                if (m == null || !m.isPlaying || m.isFinish || m.currentCHABO < 1) return false;
+                MusicStation_Bubble_NoteBoard board = m.bubble_NoteBoard;
+                int count = m.keynoteParams[m.currentCHABO - 1].note.Length;
+                if (popped != m.currentCHABO && board.isActiveAndEnabled && board.totalNoteCount == count)
+                {
+                    popped = m.currentCHABO;
+                    var notes = board.bubbleNotes.Take(count).ToList();
+                    foreach (var note in notes.Where(n => !n.isLastPang).Concat(notes.Where(n => n.isLastPang))) Press(note.gameObject);
+                }
+                if (judged != m.currentCHABO && popped == m.currentCHABO && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    judged = m.currentCHABO;
+                    int before = stage.myPlayer.score.RawValue;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    Assert.Equal(1, board.lastPangCount);
+                    float play = (float)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Mathf.Clamp(m.comboPerfect, 1, 6)]
+                        * count * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f) * (1f + m.ChanceRank * 0.1f * m.countNoteChance));
+                    int bonus = board.totalComboCount * 300 + board.lastPangCount * (2000 + 500 * board.totalComboCount);
+                    Assert.Equal((int)(play + bonus), stage.myPlayer.score.RawValue - before);
+                    score = stage.myPlayer.score.RawValue;
+                }
+                return false;
+            }, 90);
+            Assert.True(judged >= 3);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(score, r.Ends[h.S.Me.seq].Scores[h.S.Me.seq]);
+                Assert.Equal(den + 300, h.S.Me.money["dn"]);
+            }
+
+            // Out of the result to the room, and back to the lobby.
+            stage.resultWindow.OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM);
+            h.BackToLobby();
+        }
+    }
+
+    static void Press(GameObject target)
+    {
+        UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+    }
+
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
+    {
+        RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
+        RectTransform light = parts.First(p => p.name.EndsWith("Judge_light_musicstation") && p.gameObject.activeSelf), bead = parts.First(p => p.name.StartsWith("Judge_beads_on_") && p.gameObject.activeSelf);
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
     }
 
     [Fact]

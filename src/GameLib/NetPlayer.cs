@@ -37,7 +37,7 @@ namespace GameLib
 		public int latestJudge;
 		public int combo;
 		public int chancelevel;
-		public int[] judgeResults;
+		public int[] judgeResults = new int[150];   // per chabo (a song has fewer than 150, as the bubble board's patterns)
 		public int missCombo;
 		
 		string Nick;

@@ -370,7 +370,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Recv("sJoinRoom");
             other.Send("qReady", (byte)2);
             Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Settle();
             h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
             Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BUBBLE);
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);

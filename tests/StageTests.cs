@@ -107,7 +107,8 @@ public class StageTests
     }
 
     // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
-    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused.
+    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the week's
+    // best scores rank.
     [Fact]
     public void ScoreBattleReadyAndDonePayTheReachedStep()
     {
@@ -128,6 +129,10 @@ public class StageTests
             Assert.Equal("g1", done.obtain_list.Single().id);
             Assert.Equal(400, NetManager.monetary.dn);
             lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+            // The week's ranking: the page holding me (asked as page 0) has me first with my best.
+            NetData.ScoreBattleRankers rankers = null;
+            Session.Ok(cb => NetManager.ReqScoreBattleTopRankers("n", 0, "2", (e, r) => { rankers = r; cb((int)e); }));
+            Assert.Equal(new[] { 1, 16000 }, new[] { rankers.list.Single().rank, rankers.list.Single().score });
 
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_MUSIC,
                 Session.Call(cb => NetManager.ReqScoreBattleReady("2", "n", false, (e, r) => cb((int)e))));

@@ -249,6 +249,21 @@ namespace GameServer
             return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
         }
 
+        /// <summary>The week's ranking by best score, 10 a page: flag 1 everyone, 3 the character and its friends,
+        /// 2 the page holding the character (asked as page 0).</summary>
+        [Tcp]
+        Obj get_score_list(Call c)
+        {
+            string flag = c.Str("flag");
+            int page = c.Int("page");
+            var ranked = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0
+                && (flag != "3" || x == c.Acc || Friends(c.Acc).Contains(x))).OrderByDescending(x => x.score_best).ToList();
+            if (page == 0) page = ranked.Contains(c.Acc) ? ranked.IndexOf(c.Acc) / 10 + 1 : 1;
+            var list = ranked.Skip((page - 1) * 10).Take(10).Select((x, i) => new Obj { ["rank"] = (page - 1) * 10 + i + 1, ["grade"] = 0, ["lvl"] = x.lvl,
+                ["score"] = x.score_best, ["user_seq"] = x.seq, ["sex"] = x.sex, ["nickname"] = x.nick }).ToList();
+            return new Obj { ["page"] = page, ["list"] = list };
+        }
+
         /// <summary>Starts today's battle: a try is spent and a boss (hero 0..3) drawn.</summary>
         [Tcp]
         Obj set_score_ready(Call c)

@@ -289,12 +289,13 @@ public class StoryPlayTests
         return false;
     }
 
-    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2), inside the PERFECT
+    // window (6.5): wider than half a frame's move (4.8), so a frame always finds it.
     static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
     {
         RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
         RectTransform light = parts.First(r => r.name == "Judge_light_musicstation"), bead = parts.First(r => r.name == "Judge_beads_on_0");
-        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 6f;
     }
 
     static void Press(GameObject target)

@@ -194,10 +194,16 @@ namespace GameServer
         Obj get_winners(Call c)
         {
             var winners = new List<Obj>();
-            Action<string, IEnumerable<Account>, Tourn> add = (type, list, t) => winners.AddRange(list.Select(a => {
-                Obj o = Profile(a, c.Acc); Family f = FamilyOf(a);
-                o["winners_type"] = type; o["fam_lvl"] = f != null ? f.lvl : 0; o["tourn_type"] = t != null ? t.type : ""; o["tourn_num"] = t != null ? t.id : 0;
-                return o; }));
+            Action<string, IEnumerable<Account>, Tourn> add = (type, list, t) => winners.AddRange(list.Select(a =>
+            {
+                Obj o = Profile(a, c.Acc);
+                Family f = FamilyOf(a);
+                o["winners_type"] = type;
+                o["fam_lvl"] = f != null ? f.lvl : 0;
+                o["tourn_type"] = t != null ? t.type : "";
+                o["tourn_num"] = t != null ? t.id : 0;
+                return o;
+            }));
             add("story", Ranked("sp", c.Acc, true).Take(1), null);
             add("level", Ranked("exp", c.Acc, true).Take(1), null);
             add("battle", Ranked("bp", c.Acc, true).Take(1), null);

@@ -58,7 +58,7 @@ public class MakeItemShop : MonoBehaviour, IItemShop
         bool bResult = pIdx < GetTypeCnt();
         if (bResult)
         {
-            pBtn.GetComponentInChildren<Text>().text = NetTable.GetUITxt(string.Format("{0}", prefixKey[pIdx]));
+            pBtn.GetComponentInChildren<Text>(true).text = NetTable.GetUITxt(string.Format("{0}", prefixKey[pIdx]));
             pBtn.onClick.AddListener(() =>
             {
                 // The captured index is cast straight to Tab, so button order must match the enum

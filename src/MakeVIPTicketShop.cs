@@ -54,7 +54,7 @@ public class MakeVIPTicketShop : MonoBehaviour, IItemShop
 
 		if ( bVis )
 		{
-			pBtn.GetComponentInChildren<Text>().text = GameLib.NetTable.GetUITxt( string.Format("{0}", prefixKey[pIdx]) );
+			pBtn.GetComponentInChildren<Text>(true).text = GameLib.NetTable.GetUITxt( string.Format("{0}", prefixKey[pIdx]) );
 			pBtn.onClick.AddListener( () => 
 			{
 				// pIdx is captured per button, so each listener switches to its own tab.

@@ -116,6 +116,7 @@ public static partial class Scenes
     private static void MainScene()
     {
         Popups();
+        new GameObject("WorldCamera") { tag = "WORLD_CAM" }.AddComponent<Camera>();   // the avatar viewers' props find it by tag
         Root<global::Main>("Main", main => main.stateGroup = MainPages(main));
     }
 

@@ -10,6 +10,12 @@ public static partial class Scenes
     {
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
+        EngineHost.RegisterBlank<ExtendAvatarCoordi>(CoordiSlots);
+        EngineHost.RegisterBlank<PopMyCoordi>(pop =>   // the wear and take-off buttons' labels
+        {
+            Child<Text>(pop.btnEquip.transform, "txtEquip");
+            Child<Text>(pop.btnRemove.transform, "txtRemove");
+        });
         EngineHost.RegisterBlank<UIStore>(PaymentStore);
         EngineHost.RegisterBlank<ItemIAPCash>(row =>
         {
@@ -121,6 +127,18 @@ public static partial class Scenes
         viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
         viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
         viewer.objEmptySlot = System.Array.ConvertAll(Numbered("empty", 11), n => Objects(viewer.transform, false, n)[0]);
+    }
+
+    // The outfit pop-up's viewer: its seven part slots, each a button frame with its icon and its
+    // not-owned, empty and change marks.
+    private static void CoordiSlots(ExtendAvatarCoordi viewer)
+    {
+        viewer.SlotBox = Images(viewer.transform, "slot", 7);
+        foreach (Image box in viewer.SlotBox) box.gameObject.AddComponent<Button>();
+        viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
+        viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
+        viewer.objEmptySlot = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "empty")[0]);
+        viewer.objChange = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "change")[0]);
     }
 
     // A package store product prefab (the packageproductprefab bundle's blank prefabs, named by their

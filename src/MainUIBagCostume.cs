@@ -37,7 +37,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
 
     public AvatarBackground avatarBg;
     public Main mainScript;
-    List<CostumeShopParam> myItemList; ///< 아이템 목록
+    List<CostumeShopParam> myItemList = new List<CostumeShopParam>(); ///< 아이템 목록
     PartsCostume nowTab; ///< 현재 탭
     ShopHelper.SortType nowSortType; ///< 현재 정렬 타입
 

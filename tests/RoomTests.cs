@@ -407,6 +407,41 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void MatchLeftEarlyByOnePlayer()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Early");
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); }, 40);   // the master's note seed: its stage is loading
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; });
+
+            // Mina puts the game in the background as the match begins: back, her stage gives up, announces
+            // its exit, and Mina is told and sent back to the hall.
+            EngineHost.SetPaused(true);
+            int frames = 0;
+            Run(() => ++frames > 30);
+            EngineHost.SetPaused(false);
+            Run(() => { lock (h.S.Server.Sync) return r.Entered.TryGetValue(h.S.Me.seq, out byte st) && st == 3; });
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_PVP_INGAME_NET_DISCONNECT"));
+            Dismiss();
+
+            // The one left ends the match alone: its result comes at once, first place, and Mina gets none.
+            int den = h.S.Me.money.TryGetValue("dn", out int d) ? d : 0;
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, other.Acc.seq, 5000, (byte)0, (short)0);
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));
+            h.BackToLobby();
+            lock (h.S.Server.Sync) { Assert.False(r.Playing); Assert.Equal(den, h.S.Me.money.TryGetValue("dn", out d) ? d : 0); }
+        }
+    }
+
+    [Fact]
     public void MasterConfiguresTheRoomAndTheReadyWaitAgain()
     {
         using (Peer2 other = h.Other())
@@ -514,3 +549,4 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 }
+

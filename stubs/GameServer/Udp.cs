@@ -34,6 +34,7 @@ namespace GameServer
         int pos;
 
         public UdpMsg(byte[] payload) { data = payload; }
+        public bool More { get { return pos < data.Length; } }
         public byte U8() { return data[pos++]; }
         public short I16() { pos += 2; return BitConverter.ToInt16(data, pos - 2); }
         public int I32() { pos += 4; return BitConverter.ToInt32(data, pos - 4); }
@@ -130,11 +131,11 @@ namespace GameServer
         // ---- presence --------------------------------------------------------------------------
 
         /// <summary>keepalive(ka) → keepalive(kick, duplicate, app version, bundle version). A key from an
-        /// older sign-in means the character signed in elsewhere since.</summary>
+        /// older sign-in means the character signed in elsewhere since; a stage's keepalive carries none.</summary>
         [Udp]
         void keepalive(UdpMsg m)
         {
-            m.Peer.Ka = m.Str();
+            if (m.More) m.Peer.Ka = m.Str();
             bool dupl = m.Peer.Ka != m.Peer.Acc.ka;
             Send(m.Peer, 0, "keepalive", (byte)(m.Peer.Kick ? 1 : 0), (byte)(dupl ? 1 : 0), Options.AppVersion, Options.BundleVersion);
         }

@@ -192,9 +192,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
 
-    void Create(string title)
+    void Create(string title, UIHelper.PvpMode mode = UIHelper.PvpMode.MOTION)
     {
-        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, mode, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
         Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
         h.Settle();
     }
@@ -466,6 +466,91 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The bubble mode (a room of mode 3): each chabo's notes come as bubbles, popped into the board's
+    // sockets in order (the last-pang bubble last, into the last-pang socket), then the beat bar judges
+    // the chabo. A judged chabo scores the versus formula (level score x judge x bubbles popped x the
+    // avatar's judge bonus x the chance bonus) plus the board's (300 a combo bubble; a last pang 2000 and
+    // 500 a combo bubble).
+    [Fact]
+    public void PlayABubbleMatchPoppingItsBubblesOnTheBeat()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Bubble", UIHelper.PvpMode.BUBBLE);
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Settle();
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BUBBLE);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            int popped = -1, judged = -1, score = 0, den = NetManager.monetary.dn;
+            PVPStages stage = null;
+            Run(() =>
+            {
+                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
+                if (m == null || !m.isPlaying || m.isFinish || m.currentCHABO < 1) return false;
+                MusicStation_Bubble_NoteBoard board = m.bubble_NoteBoard;
+                int count = m.keynoteParams[m.currentCHABO - 1].note.Length;
+                if (popped != m.currentCHABO && board.isActiveAndEnabled && board.totalNoteCount == count)
+                {
+                    popped = m.currentCHABO;
+                    var notes = board.bubbleNotes.Take(count).ToList();
+                    foreach (var note in notes.Where(n => !n.isLastPang).Concat(notes.Where(n => n.isLastPang))) Press(note.gameObject);
+                }
+                if (judged != m.currentCHABO && popped == m.currentCHABO && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    judged = m.currentCHABO;
+                    int before = stage.myPlayer.score.RawValue;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    Assert.Equal(1, board.lastPangCount);
+                    float play = (float)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Mathf.Clamp(m.comboPerfect, 1, 6)]
+                        * count * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f) * (1f + m.ChanceRank * 0.1f * m.countNoteChance));
+                    int bonus = board.totalComboCount * 300 + board.lastPangCount * (2000 + 500 * board.totalComboCount);
+                    Assert.Equal((int)(play + bonus), stage.myPlayer.score.RawValue - before);
+                    score = stage.myPlayer.score.RawValue;
+                }
+                return false;
+            }, 90);
+            Assert.True(judged >= 3);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(score, r.Ends[h.S.Me.seq].Scores[h.S.Me.seq]);
+                Assert.Equal(den + 300, h.S.Me.money["dn"]);
+            }
+
+            // Out of the result to the room, and back to the lobby.
+            stage.resultWindow.OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM);
+            h.BackToLobby();
+        }
+    }
+
+    static void Press(GameObject target)
+    {
+        UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+    }
+
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
+    {
+        RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
+        RectTransform light = parts.First(p => p.name.EndsWith("Judge_light_musicstation") && p.gameObject.activeSelf), bead = parts.First(p => p.name.StartsWith("Judge_beads_on_") && p.gameObject.activeSelf);
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+    }
+
     [Fact]
     public void ObserverWatchesTheMatchAndLeaves()
     {
@@ -497,6 +582,49 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             stage.observer.btnObserverExit.onClick.Invoke();
             h.BackToLobby();
             lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);
+        }
+    }
+
+    [Fact]
+    public void PlayAWeddingWithTheMastersTicketToItsClear()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.WEDDING, UIHelper.PvpCategory.ALL, "Wedding", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+
+            // Without a wedding ticket the master can't begin: the code's own message.
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_weddingparty_not_tiket"));
+            Dismiss();
+            h.Room.OneGameStartSetting = false;
+            lock (h.S.Server.Sync) h.S.Me.items["p0001"] = DateTime.MaxValue.Date;
+            Session.Ok(cb => NetManager.CostumeItemRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsableWedding);
+
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+
+            // Cleared: the ticket used; back in the lobby the bag no longer holds it.
+            var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearWp);
+            lock (h.S.Server.Sync) Assert.False(h.S.Me.items.ContainsKey("p0001"));
+            Run(() => stage.uiCtrl.objResultSuccess.activeSelf);
+            stage.uiCtrl.btnSuccessExit.onClick.Invoke();   // the photo's exit
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+            Run(() => !NetManager.IsableWedding);
         }
     }
 
@@ -546,6 +674,88 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 200, h.S.Me.money["dn"]);
                 Assert.False(r.Playing);
             }
+        }
+    }
+
+    [Fact]
+    public void PlayAClubMatchOfFourToItsRankedResult()
+    {
+        using (Peer2 joe = h.Other())
+        using (Peer2 ann = h.Other())
+        using (Peer2 bob = h.Other())
+        {
+            lock (h.S.Server.Sync) ann.Acc.sex = "f";
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.CLUB, UIHelper.PvpCategory.ALL, "Club", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            var others = new[] { joe, ann, bob };
+            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
+            Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
+            h.Net.RequestGameBegin("1", "1");
+            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            // The others vote and Ann takes Bob; the song plays to its end.
+            joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
+            ann.Send("qPartner", (byte)2, bob.Acc.seq);
+            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
+            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Partners[ann.Acc.seq][1]);
+            int score = 9000;
+            foreach (Peer2 o in others)
+                o.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, score -= 1000, (byte)0, (short)0);
+
+            // Last of the four: pvpRewardList rank 4, shown and kept.
+            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 100);
+            lock (h.S.Server.Sync) Assert.Equal(den + 100, h.S.Me.money["dn"]);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
+    public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            Assert.Equal(new[] { 1, 1 }, new int[] { r.CrewGroup, r.Crew });    // the first crew of battlePartyCoupleList
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+
+            // The party stage: the boss of the room's crew joins the two; the song plays to its end.
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<BattlePartyStage>(); return st != null && st.bossNPC != null; });
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("Net_PVP_PlayEndBt", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)2,
+                h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+
+            // Won: the crew's base_reward 80 times 7 for a first clear, shown and kept.
+            var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + 560);
+            Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 560, h.S.Me.money["dn"]);
+                Assert.Equal(1, h.S.Me.bt_clears["11_1_1"]);
+            }
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
         }
     }
 }

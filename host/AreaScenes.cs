@@ -77,7 +77,7 @@ public static partial class Scenes
                 });
             });
             var room = AddPage<PVPRoom>(main, Page.MAIN_PAGE_GAMEROOM, page => { page.pvpUILobby = lobby; RoomParts(page); });
-            var date = AddPage<DateRoom>(main, Page.MAIN_PAGE_DATE);
+            var date = AddPage<DateRoom>(main, Page.MAIN_PAGE_DATE, page => page.doPrevOnLeave = true);   // the back key leaves the date through its own leave
             net.UILobby = lobby;
             net.UIRoom = room;
             net.dateRoom = date;

@@ -100,6 +100,10 @@ public class ShopTests
             Assert.Equal((int)NetManager.ErrorCode.ERROR_PRICE_DIFFERENT_0, Buy("fw0101", UIHelper.Period.w, 1, 0));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_DIFFERENT_GENDER, Buy("mw0101", UIHelper.Period.w, 20, 0));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_NOT_BUY, Buy("fw0000", UIHelper.Period.w, 0, 0));
+            // The gift page first asks my rubies (PopCostumeGift).
+            int real = -1;
+            Session.Ok(cb => NetManager.RubyInformation((e, r, f) => { real = r; cb((int)e); }));
+            Assert.Equal(50, real);
             // A gift goes to the friend's wardrobe and is paid from mine.
             Assert.Equal(0, Buy("mw0101", UIHelper.Period.w, 20, 0, friend.seq));
             lock (s.Server.Sync)

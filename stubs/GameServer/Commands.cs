@@ -109,7 +109,7 @@ namespace GameServer
             return o;
         }
 
-        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["ruby"] = Money(c.Acc, "rb"), ["ruby_free"] = 0 }; }
+        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["real"] = Money(c.Acc, "rb"), ["free"] = 0 }; }
 
         [Tcp]
         Obj get_user_energy(Call c)

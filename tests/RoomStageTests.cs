@@ -163,15 +163,15 @@ public class RoomStageTests
             Room r = Seat(s, 5, party);
 
             // Loading: everyone learns the room's crew (group 1, crew 1) with the players.
-            foreach (var h in hs) h.EnterPlayer((int)NET_PLAYER_STATE.ENTER, 0);
+            foreach (var h in hs) h.EnterPlayer((int)NET_PLAYER_STATE.ENTER, h == hs[1] ? 0 : 1);     // Joe plays without energy
             Until(() => hs[0].GetComponent<Seen>().Got.Contains("crew 1.1"));
             hs[1].BroadCastScore(2000, true, 1, 3, 0, 1, false);
             Until(() => hs[0].GetComponent<Seen>().Got.Contains("score " + party[1].seq + " 2000"));
 
-            // The players' 5700 beat the boss's 5000: a win, the crew's base_reward (100) times 7 for a first clear.
+            // The players' 5700 beat the boss's 5000: a win, the crew's base_reward (100) times 7 for a first clear (a third without energy).
             var res = EndParty(r, s, hs, party.Select(a => a.seq).ToArray(), new[] { 1000, 2000, 1500, 1200 }, 5000);
             Assert.Equal(new[] { 1, 5000, 5700, 1, 2, 3 }, new[] { res[0].isWinState, res[0].BossScore, res[0].SumOfUserScore, res[0].FantaCnt, res[0].GrandCnt, res[0].SyncCnt });
-            Assert.Equal(700, res[0].den);
+            Assert.Equal(new[] { 700, 233 }, new[] { res[0].den, res[1].den });
             Assert.Equal(party[1].seq, res[0].userSeqs[0]);    // the best score first
             lock (s.Server.Sync)
             {
@@ -193,6 +193,8 @@ public class RoomStageTests
             lock (s.Server.Sync) { s.Me.couple_seq = b.seq; b.couple_seq = s.Me.seq; }
             Room r = Seat(s, 11, s.Me, b);      // a couple battle party: battlePartyCoupleList
             var seqs = new[] { s.Me.seq, b.seq };
+            foreach (var h in hs) h.EnterPlayer((int)NET_PLAYER_STATE.ENTER, 1);
+            Until(() => { lock (s.Server.Sync) return r.RankPt.Count == 2; });
 
             var lost = EndParty(r, s, hs, seqs, new[] { 100, 200 }, 5000);
             Assert.Equal(new[] { 0, 0, 0 }, new[] { lost[0].isWinState, lost[0].den, lost[0].cp });

@@ -513,13 +513,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
 
-            // Won: the crew's base_reward 80 times 7 for a first clear, shown and kept.
+            // Won: the crew's base_reward 80 times 7 for a first clear (a third without energy), shown and kept.
             var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
-            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + 560);
+            int won = BaseStageForm<NetStageForm>.EnterTo.rankPT == 1 ? 560 : 560 / 3;
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + won);
             Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));
             lock (h.S.Server.Sync)
             {
-                Assert.Equal(den + 560, h.S.Me.money["dn"]);
+                Assert.Equal(den + won, h.S.Me.money["dn"]);
                 Assert.Equal(1, h.S.Me.bt_clears["11_1_1"]);
             }
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();

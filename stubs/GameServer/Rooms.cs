@@ -22,6 +22,7 @@ namespace GameServer
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
         public readonly Dictionary<byte, string> Data = new Dictionary<byte, string>();   // Net_PVP_Set_Data slots
         public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
+        public readonly Dictionary<long, byte> RankPt = new Dictionary<long, byte>();     // Net_EnterPlayer rank points: 1 when the player spends energy
         public readonly Dictionary<long, StageEnd> Ends = new Dictionary<long, StageEnd>();  // Net_PVP_PlayEnd by player
         public readonly Dictionary<long, object[]> Results = new Dictionary<long, object[]>();  // the answers sent
         public System.DateTime FirstEnd, FirstVoteAsk;
@@ -329,7 +330,7 @@ namespace GameServer
             bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
             if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
             r.Music = music; r.Stage = stage; r.Playing = true;
-            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear(); r.Votes.Clear(); r.Partners.Clear(); r.FirstVoteAsk = default(System.DateTime);
+            r.Data.Clear(); r.Entered.Clear(); r.RankPt.Clear(); r.Ends.Clear(); r.Results.Clear(); r.Votes.Clear(); r.Partners.Clear(); r.FirstVoteAsk = default(System.DateTime);
             ToRoom(r, m.Peer.Acc.seq, cmd, new object[] { (byte)1, music, stage }.Concat(keys).ToArray());
         }
 
@@ -387,6 +388,7 @@ namespace GameServer
             Room r = RoomOf(m.Peer);
             if (r == null) return;
             r.Entered[m.Peer.Acc.seq] = m.U8();
+            r.RankPt[m.Peer.Acc.seq] = m.U8();
             var members = r.Members.ToList();
             var a = new List<object> { (byte)members.Count };
             foreach (Peer p in members)

@@ -90,7 +90,7 @@ public static partial class Scenes
     private static void PvpCombineStageScene()
     {
         var cam = StageCamera();
-        var props = Root<PropsManager>("PropsManager", null);
+        var props = Root<PropsManager>("PropsManager", p => PropsParts(p, cam.GetComponent<Camera>()));
         cam.gameObject.SetActive(false);
         props.gameObject.SetActive(false);
         StagePositions();
@@ -165,9 +165,8 @@ public static partial class Scenes
         new GameObject("position 0_0_1");
         Root<FamStage>("FamStage", stage =>
         {
-            stage.gameObject.AddComponent<FamUI>();
+            FamStageParts(stage);
             stage.gameObject.AddComponent<FamInit>();
-            stage.gameObject.AddComponent<FamAvatars>();
             EngineHost.KeepNull(stage, "musicStation", "ownAvatar");
         });
     }

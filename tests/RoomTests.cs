@@ -192,9 +192,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
 
-    void Create(string title)
+    void Create(string title, UIHelper.PvpMode mode = UIHelper.PvpMode.MOTION)
     {
-        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, mode, UIHelper.PvpCategory.ALL, title, "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
         Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
         h.Settle();
     }
@@ -206,6 +206,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         Run(() => ++frames > 40);
         Commands.Tap("UISceneController/compAlert/btnConfirm");
         Run(() => UISceneController.Instance.compAlert.STATEPOP == AlertBox.State.IDLE);
+    }
+
+    /// <summary>Says yes to the selectable alert, a moment after it opened.</summary>
+    static void Yes()
+    {
+        int frames = 0;
+        Run(() => ++frames > 40 && Alert() != null);
+        Commands.Tap("UISceneController/compAlert/btnSelectOK");
     }
 
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
@@ -235,20 +243,89 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
+    DateRoom Date(Peer2 other)
+    {
+        other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
+        other.Recv("sDateWaiting");
+        h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1, (byte)1, (byte)1, (byte)1, (byte)1 });
+        Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
+        DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
+        Run(() => room.somethingUserSeq == other.Acc.seq);
+        return room;
+    }
+
+    [Fact]
+    public void DateProfileGiftsAndPhotos()
+    {
+        using (Peer2 other = h.Other())
+        {
+            DateRoom room = Date(other);
+            lock (h.S.Server.Sync) h.S.Me.money["rb"] = 105;
+            NetManager.monetary.rb = 105;
+            const string ui = "Canvas/MainPvp/DateRoom/room_UI/";
+
+            // Gifts wait for the partner's profile, which costs 100 rubies.
+            Commands.Tap(ui + "btnGift");
+            Run(() => Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_05_00"));
+            Dismiss();
+            Commands.Tap(ui + "btnOpen");
+            Yes();
+            Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+
+            // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
+            Commands.Tap(ui + "btnGift");
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));
+            Dismiss();
+            lock (h.S.Server.Sync) { Assert.Empty(other.Acc.gifts); h.S.Me.money["rb"] = 50; }
+
+            // With enough: the partner gets it in the mail box and is shown it.
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => NetManager.monetary.rb == 40);
+            Assert.Equal("money", Encoding.UTF8.GetString(other.Recv("bDateGiftPopUp"), 1, 5));
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { "dn", 1000, "Mina" }, other.Acc.gifts.Select(g => new object[] { g.gift_id, g.gift_qty, g.source1 }).Single());
+            Dismiss();
+            PopupManager.Instance.ClosePopup();
+
+            // The other's gift to Mina opens her gift pop-up.
+            lock (h.S.Server.Sync) { other.Acc.token = "t-" + other.Acc.nick; other.Acc.money["rb"] = 10; }
+            h.S.Server.Handle("{\"token\":\"" + other.Acc.token + "\",\"cmd_list\":[{\"cmd\":\"set_date_store_purchase\",\"to_user_seq\":" + h.S.Me.seq + ",\"prod_id\":\"date_1\"}]}");
+            other.Send("qDateGiftPopUp", h.S.Me.seq, "money", "dn", 1000);
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftReceve>() != null);
+            PopupManager.Instance.ClosePopup();
+
+            // Photos: Mina's picture is served at the url both get; the other's is filed as the partner's.
+            var photos = (System.Collections.IList)typeof(DateRoom_UI).GetField("photoMessageList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<DateRoom_UI>());
+            NetManager.SendDatePhoto(2, "hi", new Texture2D(4, 4));
+            Run(() => photos.Count == 1);
+            byte[] got = other.Recv("bDateMsgPhoto");
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(got, 0));
+            string url = Encoding.UTF8.GetString(got, 9, got[8]);
+            Assert.StartsWith(h.S.Server.BaseUrl + "photo/date_", url);
+            other.Send("qDateMsgPhoto", h.S.Me.seq, url, "yours", (byte)1);
+            Run(() => photos.Count == 2);
+            Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, photos.Cast<NetData.GlobalBoardObj>().Select(p => p.user_seq));
+            room.OnPrevLeave(null);
+            other.Recv("bQuit");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() != null);
+            Dismiss();
+            h.Settle();
+        }
+    }
+
     [Fact]
     public void DateMatchingThenACoupleProposalTheOtherAccepts()
     {
         using (Peer2 other = h.Other())
         {
             // The other waits for a date; Mina's request matches them and both enter the date room.
-            other.Send("qDateMatching", (byte)1, (byte)1);
-            other.Recv("sDateWaiting");
-            h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1 });
-            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateSuccess"), 0));
-            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
-            DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
-            Run(() => room.somethingUserSeq == other.Acc.seq);
+            DateRoom room = Date(other);
+            Assert.Contains("bDateSuccess", other.Got);
 
             // Mina proposes: the other gets the proposal and a couple request, says yes, and both are a couple.
             h.Net.RequestDateCouple();
@@ -351,6 +428,125 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
             }
             h.BackToLobby();
+        }
+    }
+
+    // The bubble mode (a room of mode 3): each chabo's notes come as bubbles, popped into the board's
+    // sockets in order (the last-pang bubble last, into the last-pang socket), then the beat bar judges
+    // the chabo. A judged chabo scores the versus formula (level score x judge x bubbles popped x the
+    // avatar's judge bonus x the chance bonus) plus the board's (300 a combo bubble; a last pang 2000 and
+    // 500 a combo bubble).
+    [Fact]
+    public void PlayABubbleMatchPoppingItsBubblesOnTheBeat()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Bubble", UIHelper.PvpMode.BUBBLE);
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Settle();
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BUBBLE);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            int popped = -1, judged = -1, score = 0, den = NetManager.monetary.dn;
+            PVPStages stage = null;
+            Run(() =>
+            {
+                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
+                if (m == null || !m.isPlaying || m.isFinish || m.currentCHABO < 1) return false;
+                MusicStation_Bubble_NoteBoard board = m.bubble_NoteBoard;
+                int count = m.keynoteParams[m.currentCHABO - 1].note.Length;
+                if (popped != m.currentCHABO && board.isActiveAndEnabled && board.totalNoteCount == count)
+                {
+                    popped = m.currentCHABO;
+                    var notes = board.bubbleNotes.Take(count).ToList();
+                    foreach (var note in notes.Where(n => !n.isLastPang).Concat(notes.Where(n => n.isLastPang))) Press(note.gameObject);
+                }
+                if (judged != m.currentCHABO && popped == m.currentCHABO && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    judged = m.currentCHABO;
+                    int before = stage.myPlayer.score.RawValue;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    Assert.Equal(1, board.lastPangCount);
+                    float play = (float)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Mathf.Clamp(m.comboPerfect, 1, 6)]
+                        * count * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f) * (1f + m.ChanceRank * 0.1f * m.countNoteChance));
+                    int bonus = board.totalComboCount * 300 + board.lastPangCount * (2000 + 500 * board.totalComboCount);
+                    Assert.Equal((int)(play + bonus), stage.myPlayer.score.RawValue - before);
+                    score = stage.myPlayer.score.RawValue;
+                }
+                return false;
+            }, 90);
+            Assert.True(judged >= 3);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(score, r.Ends[h.S.Me.seq].Scores[h.S.Me.seq]);
+                Assert.Equal(den + 300, h.S.Me.money["dn"]);
+            }
+
+            // Out of the result to the room, and back to the lobby.
+            stage.resultWindow.OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM);
+            h.BackToLobby();
+        }
+    }
+
+    static void Press(GameObject target)
+    {
+        UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+    }
+
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
+    {
+        RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
+        RectTransform light = parts.First(p => p.name.EndsWith("Judge_light_musicstation") && p.gameObject.activeSelf), bead = parts.First(p => p.name.StartsWith("Judge_beads_on_") && p.gameObject.activeSelf);
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+    }
+
+    [Fact]
+    public void ObserverWatchesTheMatchAndLeaves()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // A room that shuts out observers refuses with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Closed", (byte)0, "", (byte)1, (byte)1, (byte)0, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => Alert() == NetTable.GetSystemTxt("NOT_AVAILABLE_OBSERVER"));
+            Dismiss();
+
+            // Open to all: Mina watches, on the room page, listed as its observer.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Open", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq));
+            byte[] entered = other.Recv("bEntWch");
+            Assert.Equal("Mina", Encoding.UTF8.GetString(entered, 2, entered[1]));
+            lock (h.S.Server.Sync) Assert.Equal(new[] { h.S.Me.seq }, h.S.Server.Rooms[seq].Watchers.Select(p => p.Acc.seq));
+            h.Settle();
+
+            // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
+            PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
+            Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            stage.observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+            lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);
         }
     }
 

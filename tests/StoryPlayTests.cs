@@ -10,7 +10,7 @@ using Xunit;
 
 // A story stage played in 03.StoryStage: entered as MainUISenarioBegin enters it (StageHelper.reqStoryGameBegin
 // with two helpers), played to its end, and its result sent to the server (set_story_done); and the tutorial
-// (99.Tutorial_1th) up to its stage.
+// (99.Tutorial_1th) to its end.
 public class StoryPlayTests
 {
     // Music 1 (GameTable): 5 chabos of 4 notes (levels 1, 1, 2, 2, 3); the song ends on madi 10,
@@ -55,7 +55,7 @@ public class StoryPlayTests
                     for (int i = 0; i < board.totalNoteCount; i++)
                     {
                         string key = board.noteProps[i].key;
-                        if (wrong.Contains(m.currentCHABO)) key = key == "1" ? "2" : "1";
+                        if (wrong.Contains(m.currentCHABO)) key = key == "4" ? "6" : "4";
                         Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == key).gameObject);
                     }
                 }
@@ -81,6 +81,74 @@ public class StoryPlayTests
         }
     }
 
+    // The family battle's stage (06.FamStage), entered as the battle ready page enters it (set_fam_battle_ready,
+    // then FamStageForm): each judged chabo scores the fam formula (level score x judge x correct notes; a fam
+    // buff may double it) and deals it as damage; the first NPC's bar (5000) falls, the next one steps in, and
+    // the result page sends the score and the cleared NPCs (set_fam_battle_done), whose reward the server pays.
+    [Fact]
+    public void FamStagePlayedDealsItsScoreAndSendsItsResult()
+    {
+        using (var s = new Session("Fam"))
+        {
+            lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
+            Account other = s.SignUp("Other");
+            lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
+            StartClient(s);
+
+            FamStageParam camp = NetTable.GetFamStageParam(1);
+            Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, "1", FamHelper.SupportType.b, (e, seq, buffs) =>
+            {
+                FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = "1", modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
+                FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
+                cb((int)e);
+            }));
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
+
+            int tapped = -1, score = 0;
+            FamStage stage = null;
+            var clock = Stopwatch.StartNew();
+            MusicStation m = null;
+            for (long frame = 0, real = 0; frame < 60 * 90; frame++)
+            {
+                lock (s.Server.Sync) if (other.fbattle_seq == 0) break;
+                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+                else Session.Frame(clock, real++);
+                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                stage = UnityEngine.Object.FindObjectOfType<FamStage>();
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                    for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+                if (tapped != m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = m.currentCHABO;
+                    int before = stage.resultInfo.score.RawValue;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    int one = (int)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * 4 * (1 + stage.ownAvatar.avatarBase.PERFECT_INC * 0.01f));
+                    int dealt = stage.resultInfo.score.RawValue - before;
+                    Assert.True(dealt == one || dealt == 2 * one, dealt + " for " + one);
+                    score += dealt;
+                }
+            }
+            Assert.Equal(4, tapped);
+            Assert.Equal(score, stage.resultInfo.score.RawValue);
+            Assert.True(stage.uiMgr.IsWinGame());
+            Assert.Equal(1, stage.uiMgr.nowEnIdx);
+            // The won page shows the server's reward: den, family coins, family exp.
+            Assert.True(Until(() => stage.successUI.btnOK.enabled, true));
+            Assert.Equal(string.Format("<color='#FFFFFF'>{0:###,###,##0}</color>", Server.FamBattleDn), stage.successUI.objRewardTxt[0].text);
+            Assert.Equal(Server.FamBattleDn, NetManager.monetary.dn);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(score, s.Server.Families.Single(f => f.name == "Moons").camps[0]);
+                Assert.Equal(Server.FamBattleDn, other.money["dn"]);
+            }
+        }
+    }
+
     // The client as the program has it in the lobby: the persistent root, the shipped bundles, the game
     // table and the signed-in user's tutorial steps.
     static void StartClient(Session s)
@@ -92,6 +160,8 @@ public class StoryPlayTests
         EngineHost.RegisterScene("Blank", () => { });
         UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
         EngineHost.Step(1 / 60f);
+        // A stage left paused (the music station's pause stops the engine's clock) would keep it stopped.
+        Time.timeScale = 1;
         if (UISceneController.Instance == null)
         {
             typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -105,10 +175,15 @@ public class StoryPlayTests
     }
 
     // Tutorial_1th, entered as the story page's tutorial button enters it: its prologue (the scenario
-    // text senario_0_1) talks, and the next button moves on to its stage, whose music starts; its guided
-    // steps are tapped through and its first step is sent to the server (set_tutorial_status).
-    [Fact]
-    public void TutorialTalksItsPrologueThenPlaysItsStage()
+    // text senario_0_1) talks, and the next button moves on to its stage (music 2), whose guided steps are
+    // tapped through, the free try played on the beat, the song played out; the epilogue talks and the
+    // tutorial leaves for the lobby, its first step sent to the server (set_tutorial_status).
+    // A player who misses every free try gets the try made for them after the fifth miss (each miss moves
+    // the try two madis on); the song is long enough for that way too.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TutorialPlaysToItsEndAndLeavesForTheLobby(bool onBeat)
     {
         using (var s = new Session("Tuto"))
         {
@@ -128,6 +203,45 @@ public class StoryPlayTests
                 if (touch.interactable) touch.onClick.Invoke();
                 return tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT;
             }));
+            // The free try: the pattern's key (6) and the beat bar on the light; then the fever, score and
+            // showtime steps are tapped through to the song's end.
+            int pressed = -1, shown = 0;
+            bool tapped = false;
+            Assert.True(Until(() =>
+            {
+                MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (m == null) return true;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (onBeat && tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                {
+                    pressed = m.currentCHABO;
+                    shown = m.currentMadi;
+                    foreach (MusicStation_Prop_Note note in board.noteProps.Take(board.totalNoteCount))
+                        Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == note.key).gameObject);
+                }
+                if (tuto.currentState == TUTORIAL_STORYMODE.PLAY_FREE_INPUT && !tapped && m.currentMadi > shown && shown > 0 && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = true;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                }
+                UnityEngine.UI.Button touch = tuto.tutoSupport.uiCtrl.touchArea;
+                if (touch.interactable) touch.onClick.Invoke();
+                return false;
+            }));
+            Assert.Equal(TUTORIAL_STORYMODE.PLAY_FINISH, tuto.currentState);
+
+            // The epilogue (senario_0_2) talks, and its last line ends the tutorial for the lobby.
+            bool epilogue = false;
+            Assert.True(Until(() =>
+            {
+                SenarioPlayer player = UnityEngine.Object.FindObjectOfType<SenarioPlayer>();
+                epilogue |= player != null && player.txtDialogue.text == "Nice moves! You're ready for the street.";
+                if (Commands.Find("SenarioPlayer/btnNext") != null) Commands.Tap("SenarioPlayer/btnNext");
+                return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == UISceneController.GetSceneName(UISceneController.Scene.Main);
+            }, true));
+            Assert.True(epilogue);
+            Assert.True(tuto == null);
             lock (s.Server.Sync) Assert.Equal('y', s.Me.tutorial[0]);
         }
     }
@@ -175,12 +289,13 @@ public class StoryPlayTests
         return false;
     }
 
-    // The moving bead is over the judge light (the bar's own measure: light x + 8.2).
+    // The moving bead is over the judge light (the bar's own measure: light x + 8.2), inside the PERFECT
+    // window (6.5): wider than half a frame's move (4.8), so a frame always finds it.
     static bool OnTheLight(MusicStation_Prop_TouchTempo tempo)
     {
         RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
         RectTransform light = parts.First(r => r.name == "Judge_light_musicstation"), bead = parts.First(r => r.name == "Judge_beads_on_0");
-        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+        return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 6f;
     }
 
     static void Press(GameObject target)

@@ -143,13 +143,19 @@ namespace GameServer
             return new Obj { ["status"] = status };
         }
 
-        // Inventories this store keeps none of yet (nothing here adds to them): their lists are empty.
-        [Tcp] Obj get_contents_mark_info(Call c) { return new Obj { ["mark_list"] = new object[0] }; }
-        [Tcp] Obj get_magic_gacha_acc_rewards(Call c) { return new Obj { ["max_cnt"] = 0, ["cnt"] = 0 }; }
+        /// <summary>The content marks running now: the server-only contentsMarkList rows (cmark_group: the client's
+        /// newmarkList mark_num; badge n, h, e or prob_N) whose fr_dt..to_dt holds now.</summary>
+        [Tcp]
+        Obj get_contents_mark_info(Call c)
+        {
+            return new Obj { ["mark_list"] = TableRows("contentsMarkList").Where(r => Date(r, "fr_dt") <= Now && Now < Date(r, "to_dt"))
+                .Select(r => new Obj { ["cmark_group"] = N(r, "cmark_group"), ["badge"] = S(r, "badge") }).ToList() };
+        }
 
         // ---- lobby -----------------------------------------------------------------------------
 
-        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me.</summary>
+        /// <summary>New-item counters: gifts and unread notes in the mail box, friend requests waiting for me,
+        /// period quests ready to be rewarded.</summary>
         [Tcp]
         Obj get_badges(Call c)
         {
@@ -164,26 +170,55 @@ namespace GameServer
             o["friend"] = Characters.Count(a => Friendship(c.Acc, a) == "s");
             o["fashion_enter"] = Fashion(c.Acc).fashion_costumes.Count > 0 ? 0 : 1;
             o["fashion_cnt"] = c.Acc.fashion_vote_cnt;
+            o["achiev_dur"] = DurReady(c.Acc).Count;
             return o;
         }
 
         /// <summary>Running boosts and timed sales: none are scheduled on this server. The BM mission button
-        /// shows while the data lists BM missions.</summary>
+        /// shows while the data lists BM missions; the event stories of the data's rows are open.</summary>
         [Tcp]
         Obj get_hottime(Call c)
         {
-            return new Obj { ["estory_episodes"] = new object[0], ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["user_tournament_no"] = UserTournamentNo(c.Acc),
+            return new Obj { ["estory_episodes"] = TableRows("eventStoryList").Select(r => I(r, "episode")).Distinct().ToList(), ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["iap_acc_event"] = PayEventWindow(), ["roulette"] = RunningRoulettes().Any() ? "y" : "n", ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
                 ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
         }
 
-        /// <summary>Past contest winners: none yet; the list is good until the end of today.</summary>
-        [Tcp] Obj get_winners(Call c) { return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = new object[0] }; }
+        /// <summary>The winners the loading screens show: the first of the story (sp), level (exp) and battle (bp)
+        /// rankings, the first couple, the first family's members, and the winner of the last finished tournament
+        /// of each team kind (with the partner for couples); the list is good until the end of today.</summary>
+        [Tcp]
+        Obj get_winners(Call c)
+        {
+            var winners = new List<Obj>();
+            Action<string, IEnumerable<Account>, Tourn> add = (type, list, t) => winners.AddRange(list.Select(a =>
+            {
+                Obj o = Profile(a, c.Acc);
+                Family f = FamilyOf(a);
+                o["winners_type"] = type;
+                o["fam_lvl"] = f != null ? f.lvl : 0;
+                o["tourn_type"] = t != null ? t.type : "";
+                o["tourn_num"] = t != null ? t.id : 0;
+                return o;
+            }));
+            add("story", Ranked("sp", c.Acc, true).Take(1), null);
+            add("level", Ranked("exp", c.Acc, true).Take(1), null);
+            add("battle", Ranked("bp", c.Acc, true).Take(1), null);
+            add("couple", RankedCouples(c.Acc, true).Take(1).SelectMany(p => p), null);
+            add("fam", RankedFamilies().Take(1).SelectMany(Members), null);
+            foreach (Tourn t in Tourns.Where(t => t.Winner(Now) != null).GroupBy(t => t.team).Select(g => g.OrderBy(t => t.end).Last()))
+            {
+                Account w = FindBySeq(t.Winner(Now).seq), partner = t.team == "c" && w != null ? FindBySeq(w.couple_seq) : null;
+                add("tourn_" + (t.team == "s" ? "solo" : t.team == "t" ? "team" : t.team == "c" ? "couple" : "fam"), new[] { w, partner }.Where(a => a != null), t);
+            }
+            return new Obj { ["expire_date"] = Now.Date.AddDays(1), ["winners"] = winners };
+        }
 
         [Tcp] Obj get_fashion_sale(Call c) { return new Obj { ["remain_sec"] = 0, ["fashion_sale"] = 0 }; }
 
         /// <summary>Attendance: the first call of a day counts the day in the periodic row (type 1) and in
-        /// the every-day row (type 4) of the data's attendParamList and grants that day's rewards.</summary>
+        /// the every-day row (type 4) of the data's attendParamList and grants that day's rewards; new_attend
+        /// tells whether a new character's day is still to count (set_new_attend).</summary>
         [Tcp]
         Obj set_attend(Call c)
         {
@@ -197,7 +232,7 @@ namespace GameServer
             }
             return new Obj
             {
-                ["this_time"] = first ? "y" : "n", ["cont_att_this_time"] = first ? "y" : "n", ["new_attend"] = "n",
+                ["this_time"] = first ? "y" : "n", ["cont_att_this_time"] = first ? "y" : "n", ["new_attend"] = NewAttendDue(a) ? "y" : "n",
                 ["attend"] = a.attend, ["attend_type"] = 1, ["cont_att_days"] = a.attend_every,
             };
         }
@@ -212,8 +247,25 @@ namespace GameServer
             return day;
         }
 
-        /// <summary>The second attendance model: no such attendance event runs here.</summary>
-        [Tcp] Obj set_new_attend(Call c) { return new Obj { ["this_time"] = "n", ["new_attend_type"] = 0, ["attend"] = 0 }; }
+        /// <summary>A new character's attendance (the second model, type 2): its first days of attendance count,
+        /// one a day, through the days of the type 2 row of attendParamList.</summary>
+        bool NewAttendDue(Account a)
+        {
+            return a.attend_new_at.Date != Now.Date && a.attend_new < TableRows("attendParamList").Count(r => r["attend_type"].ToString() == "2");
+        }
+
+        [Tcp]
+        Obj set_new_attend(Call c)
+        {
+            Account a = c.Acc;
+            bool due = NewAttendDue(a);
+            if (due)
+            {
+                a.attend_new = AttendDay(a, 2, a.attend_new);
+                a.attend_new_at = Now;
+            }
+            return new Obj { ["this_time"] = due ? "y" : "n", ["new_attend_type"] = 2, ["attend"] = a.attend_new };
+        }
 
         /// <summary>Beginner quests (none kept) and the characters that named this one as recommender.</summary>
         [Tcp]
@@ -227,12 +279,6 @@ namespace GameServer
             };
         }
 
-        /// <summary>A pending couple break: never, as no couples are kept.</summary>
-        [Tcp] Obj get_couple_break_notice(Call c) { return new Obj { ["break"] = false }; }
-
-        // Shop events (accumulated-payment event): none are running here, so the answer carries
-        // no event (the surprise and plus stores are in Store.cs).
-        [Tcp] Obj get_iap_acc_event(Call c) { return new Obj(); }
 
         // A new player's decorations: none worn, no rank marks.
         static Obj Deco()

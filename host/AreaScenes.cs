@@ -170,13 +170,18 @@ public static partial class Scenes
     // 07.ScoreBattleStage: ScoreBattleStage with its UI, init and avatar helpers on its object.
     private static void ScoreBattleStageScene()
     {
-        Root<MusicStationScoreBattle>("MusicStation", null);
+        Root<MusicStationScoreBattle>("MusicStation", MusicStationParts);
         StageCamera();
+        // The stage model's spots (the shipped model is blank): face-off, dance, attack, won pose, the boss's.
+        foreach (string spot in new[] { "position 0_0_1", "position 0_0_2", "position 1_0_1", "position 1_0_2", "position 2_0_1", "position 3_0_1", "bossPosition" }) new GameObject(spot);
         Root<ScoreBattleStage>("ScoreBattleStage", stage =>
         {
             EngineHost.KeepNull(stage.gameObject.AddComponent<ScoreBattleUI>(), "stageCamera");
             stage.gameObject.AddComponent<ScoreBattleInit>();
-            stage.gameObject.AddComponent<ScoreBattleAvatarMgr>();
+            stage.gameObject.AddComponent<ScoreBattleAvatarMgr>().underCircle = Objects(stage.transform, false, "underCircle0");
+            stage.sfxClips = new AudioClip[Enum.GetValues(typeof(ScoreBattleStage.STAGE_SFX)).Length];
+            stage.resultUI = Objects(stage.transform, false, "resultUI")[0].AddComponent<ScoreBattleResult>();
+            stage.resultUI.txtJudgeResult = Parts<Text>(stage.resultUI.transform, "judge", 6);
             EngineHost.KeepNull(stage, "musicStation", "ownAvatar", "enemyAvatar", "bossAvatar");
         });
     }

@@ -12,13 +12,13 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 {
 	public class SCORE_INFO
 	{
-		public ShieldInt score;
-		public ShieldInt xPefect;
-		public ShieldInt Perfect;
-		public ShieldInt Great;
-		public ShieldInt Cool;
-		public ShieldInt Bad;
-		public ShieldInt Miss;
+		public ShieldInt score = new ShieldInt();
+		public ShieldInt xPefect = new ShieldInt();
+		public ShieldInt Perfect = new ShieldInt();
+		public ShieldInt Great = new ShieldInt();
+		public ShieldInt Cool = new ShieldInt();
+		public ShieldInt Bad = new ShieldInt();
+		public ShieldInt Miss = new ShieldInt();
 	}
 
 	public enum STAGE_SFX 
@@ -51,7 +51,7 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 	public ScoreBattleResult resultUI = null;
 	public Story_Result_Popup storyResultPopup = null;
 
-	public RandomIndexGenerator randomIndexer = null;
+	public RandomIndexGenerator randomIndexer = new RandomIndexGenerator();
 
 	public List<string> finishDanceAnis = new List<string> ();	// 마지막 코러스 춤
 	public List<string> normalDanceAnis	= new List<string> ();	// 마지막 코러스 이외 춤

@@ -149,6 +149,69 @@ public class StoryPlayTests
         }
     }
 
+    // The score battle's stage (07.ScoreBattleStage), entered as the score battle page enters it (set_score_ready,
+    // the day's scoreBattleList row, the boss the server draws): each chabo judged on the beat scores level score
+    // x judge x correct notes (grade off: no avatar bonus); the result page sends the total (set_score_done),
+    // paid by the row's steps.
+    [Fact]
+    public void ScoreBattleStagePlayedScoresTheFormulaAndSendsItsResult()
+    {
+        using (var s = new Session("Score"))
+        {
+            StartClient(s);
+            NetData.TodayScoreBattle today = null;
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { today = t; cb((int)e); }));
+            ScoreBattleParam row = NetTable.GetScoreBattleParam(today.played);
+            Session.Ok(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, ready) =>
+            {
+                var form = BaseStageForm<ScoreBattleStageForm>.EnterTo = new ScoreBattleStageForm();
+                form.ownPlayer = NetManager.MyAvatar;
+                form.enemyAvatar = AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("npc340")));
+                form.bossAvatar = AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam(((MainUIScoreBattle.NpcKey)ready.hero).ToString())));
+                form.play_seq = (int)ready.play_seq;
+                form.stageKey = row.map;
+                form.modeLevel = row.difficulty;
+                form.BossIdx = ready.hero;
+                form.bonusKeynote = new[] { "cam", "fear", "extend", "rush" }[ready.hero];
+                form.musicID = today.played;
+                form.rewardGem = today.gem;
+                cb((int)e);
+            }));
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.ScoreBattleStage, true);
+
+            int tapped = -1, expected = 0;
+            ScoreBattleStage stage = null;
+            var clock = Stopwatch.StartNew();
+            MusicStation m = null;
+            for (long frame = 0, real = 0; frame < 60 * 90; frame++)
+            {
+                lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
+                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+                else Session.Frame(clock, real++);
+                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                stage = UnityEngine.Object.FindObjectOfType<ScoreBattleStage>();
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+                    for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+                if (tapped != m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                {
+                    tapped = m.currentCHABO;
+                    Press(m.prop_TouchTempo.gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                    expected += (int)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * 4);
+                    Assert.Equal(expected, stage.resultInfo.score.RawValue);
+                }
+            }
+            Assert.Equal(4, tapped);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal("won", s.Me.plays.Single().state);
+                Assert.Equal(expected, s.Me.score_best);
+            }
+        }
+    }
+
     // The client as the program has it in the lobby: the persistent root, the shipped bundles, the game
     // table and the signed-in user's tutorial steps.
     static void StartClient(Session s)

@@ -208,6 +208,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         Run(() => UISceneController.Instance.compAlert.STATEPOP == AlertBox.State.IDLE);
     }
 
+    /// <summary>Says yes to the selectable alert, a moment after it opened.</summary>
+    static void Yes()
+    {
+        int frames = 0;
+        Run(() => ++frames > 40 && Alert() != null);
+        Commands.Tap("UISceneController/compAlert/btnSelectOK");
+    }
+
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
     [Fact]
@@ -235,20 +243,89 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
+    DateRoom Date(Peer2 other)
+    {
+        other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
+        other.Recv("sDateWaiting");
+        h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1, (byte)1, (byte)1, (byte)1, (byte)1 });
+        Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
+        DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
+        Run(() => room.somethingUserSeq == other.Acc.seq);
+        return room;
+    }
+
+    [Fact]
+    public void DateProfileGiftsAndPhotos()
+    {
+        using (Peer2 other = h.Other())
+        {
+            DateRoom room = Date(other);
+            lock (h.S.Server.Sync) h.S.Me.money["rb"] = 105;
+            NetManager.monetary.rb = 105;
+            const string ui = "Canvas/MainPvp/DateRoom/room_UI/";
+
+            // Gifts wait for the partner's profile, which costs 100 rubies.
+            Commands.Tap(ui + "btnGift");
+            Run(() => Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_05_00"));
+            Dismiss();
+            Commands.Tap(ui + "btnOpen");
+            Yes();
+            Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+
+            // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
+            Commands.Tap(ui + "btnGift");
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));
+            Dismiss();
+            lock (h.S.Server.Sync) { Assert.Empty(other.Acc.gifts); h.S.Me.money["rb"] = 50; }
+
+            // With enough: the partner gets it in the mail box and is shown it.
+            Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
+            Yes();
+            Run(() => NetManager.monetary.rb == 40);
+            Assert.Equal("money", Encoding.UTF8.GetString(other.Recv("bDateGiftPopUp"), 1, 5));
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { "dn", 1000, "Mina" }, other.Acc.gifts.Select(g => new object[] { g.gift_id, g.gift_qty, g.source1 }).Single());
+            Dismiss();
+            PopupManager.Instance.ClosePopup();
+
+            // The other's gift to Mina opens her gift pop-up.
+            lock (h.S.Server.Sync) { other.Acc.token = "t-" + other.Acc.nick; other.Acc.money["rb"] = 10; }
+            h.S.Server.Handle("{\"token\":\"" + other.Acc.token + "\",\"cmd_list\":[{\"cmd\":\"set_date_store_purchase\",\"to_user_seq\":" + h.S.Me.seq + ",\"prod_id\":\"date_1\"}]}");
+            other.Send("qDateGiftPopUp", h.S.Me.seq, "money", "dn", 1000);
+            Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftReceve>() != null);
+            PopupManager.Instance.ClosePopup();
+
+            // Photos: Mina's picture is served at the url both get; the other's is filed as the partner's.
+            var photos = (System.Collections.IList)typeof(DateRoom_UI).GetField("photoMessageList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<DateRoom_UI>());
+            NetManager.SendDatePhoto(2, "hi", new Texture2D(4, 4));
+            Run(() => photos.Count == 1);
+            byte[] got = other.Recv("bDateMsgPhoto");
+            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(got, 0));
+            string url = Encoding.UTF8.GetString(got, 9, got[8]);
+            Assert.StartsWith(h.S.Server.BaseUrl + "photo/date_", url);
+            other.Send("qDateMsgPhoto", h.S.Me.seq, url, "yours", (byte)1);
+            Run(() => photos.Count == 2);
+            Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, photos.Cast<NetData.GlobalBoardObj>().Select(p => p.user_seq));
+            room.OnPrevLeave(null);
+            other.Recv("bQuit");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() != null);
+            Dismiss();
+            h.Settle();
+        }
+    }
+
     [Fact]
     public void DateMatchingThenACoupleProposalTheOtherAccepts()
     {
         using (Peer2 other = h.Other())
         {
             // The other waits for a date; Mina's request matches them and both enter the date room.
-            other.Send("qDateMatching", (byte)1, (byte)1);
-            other.Recv("sDateWaiting");
-            h.Net.RequestDateMatching(new object[] { (byte)1, (byte)1 });
-            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("bDateSuccess"), 0));
-            Assert.Equal(other.Acc.seq, BitConverter.ToInt64(other.Recv("bDateJoinRoom"), 5));   // the male first
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_DATE);
-            DateRoom room = UISceneController.Instance.GetUIPageBase<DateRoom>(Page.MAIN_PAGE_DATE);
-            Run(() => room.somethingUserSeq == other.Acc.seq);
+            DateRoom room = Date(other);
+            Assert.Contains("bDateSuccess", other.Got);
 
             // Mina proposes: the other gets the proposal and a couple request, says yes, and both are a couple.
             h.Net.RequestDateCouple();
@@ -440,6 +517,83 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     [Fact]
+    public void ObserverWatchesTheMatchAndLeaves()
+    {
+        using (Peer2 other = h.Other())
+        {
+            // A room that shuts out observers refuses with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Closed", (byte)0, "", (byte)1, (byte)1, (byte)0, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => Alert() == NetTable.GetSystemTxt("NOT_AVAILABLE_OBSERVER"));
+            Dismiss();
+
+            // Open to all: Mina watches, on the room page, listed as its observer.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Open", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq));
+            byte[] entered = other.Recv("bEntWch");
+            Assert.Equal("Mina", Encoding.UTF8.GetString(entered, 2, entered[1]));
+            lock (h.S.Server.Sync) Assert.Equal(new[] { h.S.Me.seq }, h.S.Server.Rooms[seq].Watchers.Select(p => p.Acc.seq));
+            h.Settle();
+
+            // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
+            PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
+            Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            stage.observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+            lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);
+        }
+    }
+
+    [Fact]
+    public void PlayAWeddingWithTheMastersTicketToItsClear()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.WEDDING, UIHelper.PvpCategory.ALL, "Wedding", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+
+            // Without a wedding ticket the master can't begin: the code's own message.
+            h.Net.RequestGameBegin("1", "1");
+            Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_weddingparty_not_tiket"));
+            Dismiss();
+            h.Room.OneGameStartSetting = false;
+            lock (h.S.Server.Sync) h.S.Me.items["p0001"] = DateTime.MaxValue.Date;
+            Session.Ok(cb => NetManager.CostumeItemRefresh(e => cb((int)e)));
+            Assert.True(NetManager.IsableWedding);
+
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+
+            // Cleared: the ticket used; back in the lobby the bag no longer holds it.
+            var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearWp);
+            lock (h.S.Server.Sync) Assert.False(h.S.Me.items.ContainsKey("p0001"));
+            Run(() => stage.uiCtrl.objResultSuccess.activeSelf);
+            stage.uiCtrl.btnSuccessExit.onClick.Invoke();   // the photo's exit
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+            Run(() => !NetManager.IsableWedding);
+        }
+    }
+
+    [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
         using (Peer2 other = h.Other())
@@ -485,6 +639,88 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 200, h.S.Me.money["dn"]);
                 Assert.False(r.Playing);
             }
+        }
+    }
+
+    [Fact]
+    public void PlayAClubMatchOfFourToItsRankedResult()
+    {
+        using (Peer2 joe = h.Other())
+        using (Peer2 ann = h.Other())
+        using (Peer2 bob = h.Other())
+        {
+            lock (h.S.Server.Sync) ann.Acc.sex = "f";
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.CLUB, UIHelper.PvpCategory.ALL, "Club", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            var others = new[] { joe, ann, bob };
+            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
+            Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
+            h.Net.RequestGameBegin("1", "1");
+            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            // The others vote and Ann takes Bob; the song plays to its end.
+            joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
+            ann.Send("qPartner", (byte)2, bob.Acc.seq);
+            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
+            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Partners[ann.Acc.seq][1]);
+            int score = 9000;
+            foreach (Peer2 o in others)
+                o.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, score -= 1000, (byte)0, (short)0);
+
+            // Last of the four: pvpRewardList rank 4, shown and kept.
+            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 100);
+            lock (h.S.Server.Sync) Assert.Equal(den + 100, h.S.Me.money["dn"]);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
+
+    [Fact]
+    public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            Assert.Equal(new[] { 1, 1 }, new int[] { r.CrewGroup, r.Crew });    // the first crew of battlePartyCoupleList
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+
+            // The party stage: the boss of the room's crew joins the two; the song plays to its end.
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<BattlePartyStage>(); return st != null && st.bossNPC != null; });
+            int den = NetManager.monetary.dn;
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            other.Send("Net_PVP_PlayEndBt", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)2,
+                h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+
+            // Won: the crew's base_reward 80 times 7 for a first clear, shown and kept.
+            var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + 560);
+            Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 560, h.S.Me.money["dn"]);
+                Assert.Equal(1, h.S.Me.bt_clears["11_1_1"]);
+            }
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
         }
     }
 }

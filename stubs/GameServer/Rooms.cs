@@ -19,12 +19,15 @@ namespace GameServer
         public string Title = "", Pass = "", Music = "", Stage = "stage_00_0";
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
+        public readonly List<Peer> Watchers = new List<Peer>();                           // observers, newest last
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
         public readonly Dictionary<byte, string> Data = new Dictionary<byte, string>();   // Net_PVP_Set_Data slots
         public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
         public readonly Dictionary<long, StageEnd> Ends = new Dictionary<long, StageEnd>();  // Net_PVP_PlayEnd by player
         public readonly Dictionary<long, object[]> Results = new Dictionary<long, object[]>();  // the answers sent
-        public System.DateTime FirstEnd;
+        public System.DateTime FirstEnd, FirstVoteAsk;
+        public readonly Dictionary<long, long> Votes = new Dictionary<long, long>();        // club: voter -> favourite
+        public readonly Dictionary<long, long[]> Partners = new Dictionary<long, long[]>(); // club: lady -> (couple number, man)
 
         public IEnumerable<Peer> Members { get { return Slots.Where(p => p != null); } }
         public int SlotOf(Peer p) { return System.Array.IndexOf(Slots, p) + 1; }
@@ -37,10 +40,13 @@ namespace GameServer
         public short[] Counts;
         public readonly Dictionary<long, int> Scores = new Dictionary<long, int>();
         public byte Chance;
+        public int Boss;        // battle party: the boss's score
+        public short[] Party;   // battle party: fantastic, grand, sync
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
-    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, NoRoom = 14 }
+    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, Observer = 10,
+        NoObservers = 11, ObserversFull = 12, NoRoom = 14 }
 
     public sealed partial class Server
     {
@@ -49,9 +55,13 @@ namespace GameServer
 
         public Room RoomOf(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Slots.Contains(p)); }
 
+        /// <summary>The room the peer watches as an observer.</summary>
+        public Room WatchedRoom(Peer p) { return Rooms.Values.FirstOrDefault(r => r.Watchers.Contains(p)); }
+
+        /// <summary>To the room's players and its observers.</summary>
         void ToRoom(Room r, long sender, string cmd, params object[] args)
         {
-            foreach (Peer p in r.Members.ToList()) Send(p, sender, cmd, args);
+            foreach (Peer p in r.Members.Concat(r.Watchers).ToList()) Send(p, sender, cmd, args);
         }
 
         static byte TeamMode(byte mode)
@@ -109,6 +119,13 @@ namespace GameServer
         /// slot, master slot, vip, colours and grade-off, as PVPUINetController.OnReciveExitRoom takes them.</summary>
         void Leave(Peer p)
         {
+            Room w = WatchedRoom(p);
+            if (w != null)
+            {
+                // An observer leaves as slot 255 (PVPRoom.OnReciveExitUser).
+                w.Watchers.Remove(p);
+                ToRoom(w, p.Acc.seq, "bQuit", (byte)255, w.Master, (byte)0, w.Bg, w.Txt, w.GradeOff);
+            }
             Room r = RoomOf(p);
             if (r == null) return;
             if (!Rooms.ContainsValue(r)) { LeaveTournRooms(p.Acc.seq); return; }   // a tournament match room
@@ -131,7 +148,7 @@ namespace GameServer
         [Udp]
         void qAmIRoom(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
             Send(m.Peer, 0, "sYouAreRoom", (byte)(r != null ? 2 : 0), r != null ? r.Seq : 0);
         }
 
@@ -181,6 +198,8 @@ namespace GameServer
             r.Pass = m.Str();
             r.Bg = m.U8(); r.Txt = m.U8(); r.Observer = m.U8(); r.Quiet = m.U8();
             r.Music = m.Str(); r.Phase = m.U8();
+            JsonData crew = TeamMode(r.Mode) == 3 ? TableRows(BtList(r.Mode)).FirstOrDefault() : null;   // a party's first crew of its list
+            if (crew != null) { r.CrewGroup = (byte)I(crew, "crew_group"); r.Crew = (byte)I(crew, "crew"); }
             Leave(m.Peer);
             r.Seq = nextRoom++;
             Rooms[r.Seq] = r;
@@ -209,25 +228,73 @@ namespace GameServer
             else Join(m.Peer, r, "");
         }
 
-        // ---- in the room -----------------------------------------------------------------------
+        // ---- observers ---------------------------------------------------------------------------
 
-        /// <summary>sBtInfo(result 0, crew group, crew, clear count): the room's battle-party crew, sent on
-        /// entering and on qBtInfo (the room keeps it for its settings page).</summary>
-        void BtInfo(Peer p, Room r) { Send(p, 0, "sBtInfo", (byte)0, r.CrewGroup, r.Crew, 0); }
+        public const int MaxWatchers = 10;   // observers a room takes (the data has no figure)
 
+        /// <summary>qWatchRoom(room, password) → sJoinRoom(result 10 "observer") and bEntWch(0, nick, grade) from
+        /// the observer to the room, itself included; a room that shuts out observers (observer mode 0, or 2
+        /// and not of the master's family) answers 11, a full list 12. A room at play may be watched.</summary>
         [Udp]
-        void qBtInfo(UdpMsg m)
+        void qWatchRoom(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
-            if (r != null) BtInfo(m.Peer, r);
+            Room r;
+            Rooms.TryGetValue(m.I32(), out r);
+            string pass = m.Str();
+            Account master = r == null || r.Slots[r.Master - 1] == null ? null : r.Slots[r.Master - 1].Acc;
+            RoomResult res = r == null ? RoomResult.NoRoom
+                : r.Observer == 0 || r.Observer == 2 && (m.Peer.Acc.fam_seq == 0 || master == null || master.fam_seq != m.Peer.Acc.fam_seq) ? RoomResult.NoObservers
+                : r.Watchers.Count >= MaxWatchers ? RoomResult.ObserversFull : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Observer;
+            if (res != RoomResult.Observer) { Send(m.Peer, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
+            Leave(m.Peer);
+            r.Watchers.Add(m.Peer);
+            Send(m.Peer, 0, "sJoinRoom", RoomData(r, RoomResult.Observer));
+            BtInfo(m.Peer, r);
+            ToRoom(r, m.Peer.Acc.seq, "bEntWch", (byte)0, m.Peer.Acc.nick ?? "", "");
         }
+
+        /// <summary>qWatchers(order: 0 arrival, 1 name) → sWatchers(page 0, order, n, n × (seq, nick, grade)).</summary>
+        [Udp]
+        void qWatchers(UdpMsg m)
+        {
+            byte order = m.U8();
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
+            if (r == null) return;
+            var list = order == 1 ? r.Watchers.OrderBy(p => p.Acc.nick).ToList() : r.Watchers.ToList();
+            var a = new List<object> { (byte)0, order, (byte)list.Count };
+            foreach (Peer p in list) a.AddRange(new object[] { p.Acc.seq, p.Acc.nick ?? "", "" });
+            Send(m.Peer, 0, "sWatchers", a.ToArray());
+        }
+
+        /// <summary>qPlayInfo by an observer → sPlayInfo(1 at play / 0 not, music, stage): it joins the match being played.</summary>
+        [Udp]
+        void qPlayInfo(UdpMsg m)
+        {
+            Room r = WatchedRoom(m.Peer);
+            if (r != null) Send(m.Peer, 0, "sPlayInfo", (byte)(r.Playing ? 1 : 0), r.Music, r.Stage);
+        }
+
+        /// <summary>qBanWch(observer) by the master → bBanWch(0, observer) to the room, the banished included, who leaves.</summary>
+        [Udp]
+        void qBanWch(UdpMsg m)
+        {
+            long seq = m.I64();
+            Room r = RoomOf(m.Peer);
+            Peer w = r == null || r.SlotOf(m.Peer) != r.Master ? null : r.Watchers.FirstOrDefault(p => p.Acc.seq == seq);
+            if (w == null) return;
+            ToRoom(r, m.Peer.Acc.seq, "bBanWch", (byte)0, seq);
+            r.Watchers.Remove(w);
+        }
+
+        // ---- in the room -----------------------------------------------------------------------
 
         [Udp]
         void qRoomInfo(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer), w = WatchedRoom(m.Peer);
             TournRoom t = TournRoomOf(m.Peer.Acc.seq);
             if (r != null) Send(m.Peer, 0, "sRoomInfo", t != null ? RoomSnapshot(t, RoomClear) : RoomData(r, RoomResult.Clear));
+            else if (w != null) Send(m.Peer, 0, "sRoomInfo", RoomData(w, RoomResult.Observer));
         }
 
         /// <summary>qReady(2 ready / 1 not) → bReady(slot, state) to the room; the master stays master.</summary>
@@ -334,7 +401,7 @@ namespace GameServer
             bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
             if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
             r.Music = music; r.Stage = stage; r.Playing = true;
-            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear();
+            r.Data.Clear(); r.Entered.Clear(); r.Ends.Clear(); r.Results.Clear(); r.Votes.Clear(); r.Partners.Clear(); r.FirstVoteAsk = default(System.DateTime);
             ToRoom(r, m.Peer.Acc.seq, cmd, new object[] { (byte)1, music, stage }.Concat(keys).ToArray());
         }
 
@@ -378,14 +445,14 @@ namespace GameServer
         [Udp]
         void Net_PVP_Get_Data(UdpMsg m)
         {
-            Room r = RoomOf(m.Peer);
+            Room r = RoomOf(m.Peer) ?? WatchedRoom(m.Peer);
             string data;
             if (r != null) Send(m.Peer, 0, m.Cmd, r.Data.TryGetValue(m.U8(), out data) ? data : "");
         }
 
         /// <summary>Net_EnterPlayer(state, rank points), resent each second while loading → Net_EnterPlayer
         /// to the room: n × (seq, address, port, state), loading complete (all seated have reported),
-        /// the n who left while loading and their seqs, three reserved bytes (MultiStage_NetHandler.Net_EnterPlayer).</summary>
+        /// the n who left while loading and their seqs, the room's crew group and crew, a reserved byte (MultiStage_NetHandler.Net_EnterPlayer).</summary>
         [Udp]
         void Net_EnterPlayer(UdpMsg m)
         {
@@ -404,7 +471,7 @@ namespace GameServer
             a.Add((byte)(members.All(p => r.Entered.ContainsKey(p.Acc.seq)) ? 1 : 0));
             a.Add((byte)gone.Count);
             a.AddRange(gone);
-            a.AddRange(new object[] { (byte)0, (byte)0, (byte)0 });
+            a.AddRange(new object[] { r.CrewGroup, r.Crew, (byte)0 });   // the battle party's crew (BattlePary_NetHandler), unread by the others
             ToRoom(r, 0, m.Cmd, a.ToArray());
         }
 
@@ -431,30 +498,14 @@ namespace GameServer
         void Net_PVP_PlayEnd(UdpMsg m)
         {
             Room r = RoomOf(m.Peer);
-            long me = m.Peer.Acc.seq;
-            object[] sent;
-            if (r == null) return;
-            if (r.Results.TryGetValue(me, out sent)) { Send(m.Peer, 0, m.Cmd, sent); return; }
+            if (r == null || Resend(r, m.Peer, m.Cmd)) return;
             var end = new StageEnd { Counts = Enumerable.Range(0, 7).Select(i => m.I16()).ToArray() };
             for (int n = m.U8(); n > 0; n--) end.Scores[m.I64()] = m.I32();
             end.Chance = m.U8();
-            if (r.Ends.Count == 0) r.FirstEnd = Now;
-            r.Ends[me] = end;
-            var players = r.Members.Where(p => !r.Entered.TryGetValue(p.Acc.seq, out byte st) || st != 3).ToList();
-            if (players.Any(p => !r.Ends.ContainsKey(p.Acc.seq)) && (Now - r.FirstEnd).TotalSeconds < 5) return;
+            List<Peer> players = Ended(r, m.Peer, end);
+            if (players == null) return;
 
-            System.Func<long, int> score = s => r.Ends.ContainsKey(s) && r.Ends[s].Scores.ContainsKey(s) ? r.Ends[s].Scores[s]
-                : r.Ends.Values.Select(e => e.Scores.TryGetValue(s, out int v) ? v : 0).DefaultIfEmpty(0).Max();
-            List<long> ranking = r.Ends.Values.SelectMany(e => e.Scores.Keys).Distinct().OrderByDescending(score).ToList();
-            var users = new List<object> { (byte)ranking.Count };
-            foreach (long s in ranking)
-            {
-                StageEnd e;
-                r.Ends.TryGetValue(s, out e);
-                users.AddRange(new object[] { s, score(s) });
-                users.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
-                users.Add(e == null ? (byte)0 : e.Chance);
-            }
+            List<long> ranking = Ranking(r);
             TournRoom t = TournRooms.FirstOrDefault(x => x.Room == r);
             List<long> byPlace = new List<long>();
             int[] tp = new int[0];
@@ -466,23 +517,72 @@ namespace GameServer
             }
             foreach (Peer p in players)
             {
-                Account a = p.Acc;
-                JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(a.seq) + 1);
-                int den = I(row, "den"), exp = I(row, "exp");
-                var before = new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
-                GainExp(a, exp);
-                Grant(a, "money", "dn", den);
-                var res = new List<object> { den, 0, exp, 0 };
-                res.AddRange(before);
-                res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 });
-                res.AddRange(users);
-                int at = byPlace.IndexOf(a.seq);
-                res.AddRange(new object[] { (short)(at < 0 ? 0 : tp[at]), (short)0, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp (tournament points), cp, pet, dj box, kiss, sync perfect
-                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)(i == 5 && t != null ? t.tourn.buff - 100 : 0)));   // bonus cp, five buffs (bp: the tournament's), bonus bp
-                res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
-                r.Results[a.seq] = res.ToArray();
-                Send(p, 0, m.Cmd, r.Results[a.seq]);
+                JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(p.Acc.seq) + 1);
+                int at = byPlace.IndexOf(p.Acc.seq);
+                Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), at < 0 ? 0 : tp[at], 0, t != null ? t.tourn.buff - 100 : 0));
             }
+            Reopen(r);
+        }
+
+        /// <summary>A player who resends its end after its answer gets the same answer again.</summary>
+        bool Resend(Room r, Peer p, string cmd)
+        {
+            object[] sent;
+            if (!r.Results.TryGetValue(p.Acc.seq, out sent)) return false;
+            Send(p, 0, cmd, sent);
+            return true;
+        }
+
+        /// <summary>Keeps one player's end; returns the players to answer once every player still in has
+        /// ended (or 5 s after the first end), else null.</summary>
+        List<Peer> Ended(Room r, Peer p, StageEnd end)
+        {
+            if (r.Ends.Count == 0) r.FirstEnd = Now;
+            r.Ends[p.Acc.seq] = end;
+            var players = r.Members.Where(x => !r.Entered.TryGetValue(x.Acc.seq, out byte st) || st != 3).ToList();
+            return players.Any(x => !r.Ends.ContainsKey(x.Acc.seq)) && (Now - r.FirstEnd).TotalSeconds < 5 ? null : players;
+        }
+
+        /// <summary>A player's score: its own report, else the best anyone saw of it.</summary>
+        static int Score(Room r, long s)
+        {
+            return r.Ends.ContainsKey(s) && r.Ends[s].Scores.ContainsKey(s) ? r.Ends[s].Scores[s]
+                : r.Ends.Values.Select(e => e.Scores.TryGetValue(s, out int v) ? v : 0).DefaultIfEmpty(0).Max();
+        }
+
+        static List<long> Ranking(Room r) { return r.Ends.Values.SelectMany(e => e.Scores.Keys).Distinct().OrderByDescending(s => Score(r, s)).ToList(); }
+
+        /// <summary>One player's MultiStageResult: pays den and exp, then levels before and after, everyone's
+        /// score and judge counts in the ranking's order, battle and couple points, the bp buff, roulette tickets.</summary>
+        List<object> Result(Room r, Account a, List<long> ranking, int den, int exp, int bp, int cp, int buffBp)
+        {
+            var res = new List<object> { den, 0, exp, 0, (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0 };
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            res.AddRange(new object[] { (byte)a.lvl, a.exp, MaxExp(a.lvl), (byte)0, (byte)ranking.Count });
+            foreach (long s in ranking)
+            {
+                StageEnd e;
+                r.Ends.TryGetValue(s, out e);
+                res.AddRange(new object[] { s, Score(r, s) });
+                res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(e == null ? (short)0 : e.Counts[i])));
+                res.Add(e == null ? (byte)0 : e.Chance);
+            }
+            res.AddRange(new object[] { (short)bp, (short)cp, (byte)0, (byte)0, (byte)0, (byte)0 });   // bp, cp, pet, dj box, kiss, sync perfect
+            res.AddRange(Enumerable.Range(0, 7).Select(i => (object)(short)(i == 5 ? buffBp : 0)));    // bonus cp, five buffs (bp last), bonus bp
+            res.AddRange(new object[] { (byte)0, (short)Money(a, "to") });                              // vip, roulette tickets
+            return res;
+        }
+
+        void Answer(Room r, Peer p, string cmd, List<object> res)
+        {
+            r.Results[p.Acc.seq] = res.ToArray();
+            Send(p, 0, cmd, r.Results[p.Acc.seq]);
+        }
+
+        /// <summary>After a match: the state saved, the room open again, the ready players waiting.</summary>
+        void Reopen(Room r)
+        {
             SaveState();
             r.Playing = r.Prevent = false;
             for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;
@@ -491,8 +591,8 @@ namespace GameServer
         /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>
         IEnumerable<Peer> ChatTargets(Peer from)
         {
-            Room r = RoomOf(from);
-            return r != null ? r.Members : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
+            Room r = RoomOf(from) ?? WatchedRoom(from);
+            return r != null ? r.Members.Concat(r.Watchers) : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
         }
 
         /// <summary>qMacro(motion, text) → bMacro(0, nick, motion, text, nick colour, 0), to whom qChat goes.</summary>

@@ -329,7 +329,12 @@ public class TournamentTests
             ph.Until(() => ph.Got.Contains("sJoinRoom"));
             Assert.Equal(PVPLobby_NetHandler.PVPResult.CLEAR, ph.Result);
             pb.Call("qJoinUtourn", new object[] { 7 }, new[] { pb.server });
-            pb.Until(() => pb.Got.Contains("bPlay 1 1 1") && ph.Got.Contains("bPlay 1 1 1"));   // music and stage of the data
+            pb.Until(() => pb.Got.Any(g => g.StartsWith("bPlay")) && ph.Got.Any(g => g.StartsWith("bPlay")));
+            string music;                                                  // a song of the data's musicList, picked at random
+            lock (s.Server.Sync) music = s.Server.TournRoomOf(b.seq).Room.Music;
+            Assert.Contains(music, s.Server.TableRows("musicList").Select(r => r["id"].ToString()));
+            Assert.Contains("bPlay 1 " + music + " 1", pb.Got);                // on the data's one stage
+            Assert.Contains("bPlay 1 " + music + " 1", ph.Got);
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal(new[] { host.seq, b.seq }, pb.Room.UserSeq.Take(2));
             Assert.Contains("sRoomInfo", ph.Got);

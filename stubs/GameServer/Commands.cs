@@ -109,7 +109,9 @@ namespace GameServer
             return o;
         }
 
-        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["real"] = Money(c.Acc, "rb"), ["free"] = 0 }; }
+        // The client reads the balance under two names: "real"/"free" (NetStoreManager, RubyInformation) and
+        // "ruby" (the date gift store).
+        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["real"] = Money(c.Acc, "rb"), ["free"] = 0, ["ruby"] = Money(c.Acc, "rb") }; }
 
         [Tcp]
         Obj get_user_energy(Call c)

@@ -13,7 +13,7 @@ namespace GameServer
     {
         public const int Size = 6;
         public int Seq;
-        public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Master = 1, CrewGroup, Crew;
+        public byte Mode, Cate, Bg, Txt, Observer, Quiet, GradeOff, Phase, Bpm, Master = 1, CrewGroup, Crew;   // Bpm: the band's MUSIC_RNDS place + 1; Phase: key type × 10 + level, 0 unset (the stage plays 22)
         // A new room's stage is the random one (the client's PVPRoomHelper.STAGE_RND), which the master's
         // begin turns into a stage of the data; the room-making request sends none.
         public string Title = "", Pass = "", Music = "", Stage = "stage_00_0";
@@ -159,7 +159,7 @@ namespace GameServer
             bool locked = m.U8() == 1;
             byte mode = m.U8(), cate = m.U8(), quiet = m.U8(), bpm = m.U8();
             var found = Rooms.Values.Where(r => (locked || r.Pass.Length == 0) && (mode == 0 || r.Mode == mode) && (cate == 0 || r.Cate == cate)
-                && (quiet == 2 || r.Quiet == quiet) && (bpm == 0 || r.Phase == bpm)).Take(255).Select(r => (object)r.Seq).ToList();
+                && (quiet == 2 || r.Quiet == quiet) && (bpm == 0 || r.Bpm == bpm)).Take(255).Select(r => (object)r.Seq).ToList();
             Send(m.Peer, 0, "sRoomIdList", new object[] { (byte)found.Count }.Concat(found).ToArray());
         }
 
@@ -189,7 +189,7 @@ namespace GameServer
         }
 
         /// <summary>qMakeRoom(mode, category, title, locked, password, bg, text colour, observer mode,
-        /// quiet, music, bpm) → sJoinRoom with the maker in slot 1 as master.</summary>
+        /// quiet, music, bpm) → sJoinRoom with the maker in slot 1 as master; it sends no phase (0: the stage plays 22).</summary>
         [Udp]
         void qMakeRoom(UdpMsg m)
         {
@@ -197,7 +197,7 @@ namespace GameServer
             m.U8();
             r.Pass = m.Str();
             r.Bg = m.U8(); r.Txt = m.U8(); r.Observer = m.U8(); r.Quiet = m.U8();
-            r.Music = m.Str(); r.Phase = m.U8();
+            r.Music = m.Str(); r.Bpm = m.U8();
             JsonData crew = TeamMode(r.Mode) == 3 ? TableRows(BtList(r.Mode)).FirstOrDefault() : null;   // a party's first crew of its list
             if (crew != null) { r.CrewGroup = (byte)I(crew, "crew_group"); r.Crew = (byte)I(crew, "crew"); }
             Leave(m.Peer);
@@ -222,7 +222,7 @@ namespace GameServer
         void qJoinQuick(UdpMsg m)
         {
             byte mode = m.U8(), bpm = m.U8(), quiet = m.U8();
-            Room r = Rooms.Values.FirstOrDefault(x => (mode == 0 || x.Mode == mode) && (bpm == 0 || x.Phase == bpm) && (quiet == 2 || x.Quiet == quiet)
+            Room r = Rooms.Values.FirstOrDefault(x => (mode == 0 || x.Mode == mode) && (bpm == 0 || x.Bpm == bpm) && (quiet == 2 || x.Quiet == quiet)
                 && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer));
             if (r == null) Send(m.Peer, 0, "sJoinRoom", RoomData(new Room(), RoomResult.NoneFound));
             else Join(m.Peer, r, "");
@@ -336,13 +336,12 @@ namespace GameServer
             string pass = m.Str();
             byte bg = m.U8(), txt = m.U8(), observer = m.U8(), quiet = m.U8();
             string stage = m.Str(), music = m.Str();
-            m.U8();
-            byte phase = m.U8();
+            byte bpm = m.U8(), phase = m.U8();
             m.U8();
             byte crewGroup = m.U8(), crew = m.U8();
             if (r == null || r.SlotOf(m.Peer) != r.Master) return;
             r.Mode = mode; r.Cate = cate; r.Title = title; r.Pass = locked ? pass : "";
-            r.Bg = bg; r.Txt = txt; r.Observer = observer; r.Quiet = quiet; r.Stage = stage; r.Music = music; r.Phase = phase;
+            r.Bg = bg; r.Txt = txt; r.Observer = observer; r.Quiet = quiet; r.Stage = stage; r.Music = music; r.Bpm = bpm; r.Phase = phase;
             r.CrewGroup = crewGroup; r.Crew = crew;
             for (int i = 0; i < Room.Size; i++)
             {

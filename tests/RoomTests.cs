@@ -635,6 +635,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Start");
             GameServer.Room r = MyRoom();
+            Assert.Equal(new byte[] { 0, 3 }, new[] { r.Phase, r.Bpm });   // the tempo byte is not the phase (0: the stage plays 22)
             other.Send("qJoinRoom", r.Seq, "");
             other.Recv("sJoinRoom");
 

@@ -17,6 +17,8 @@ public static partial class Scenes
             foreach (FieldInfo f in typeof(SprRefer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                 if (f.FieldType == typeof(Sprite[])) f.SetValue(refer, new Sprite[Math.Max(32, Enum.GetValues(typeof(SprRefer.CONTENT_MARK)).Length)]);
         });
+        // A stage model's colour: one normal colour per level, and the stages set only level 1.
+        EngineHost.RegisterBlank<State_Stage_Color>(color => color.normalColor = new[] { Color.white });
     }
 
     // The story map page: one episode map per episode of the data (the prefab each episode loads),

@@ -18,7 +18,7 @@ public static partial class Scenes
     static void StoryStageParts(StoryStage stage)
     {
         Transform t = stage.transform;
-        stage.hpBar = Parts<RectTransform>(t, "hpBar", 2);
+        stage.hpBar = Array.ConvertAll(Parts<Image>(t, "hpBar", 2), bar => bar.rectTransform);   // images: the fever highlight tints them
         stage.feverBar = Parts<Image>(t, "feverBar", 3);
         stage.stepScore = new int[3];
         stage.stepScoreImages = Parts<Image>(t, "stepScore", 3);
@@ -135,7 +135,10 @@ public static partial class Scenes
         music.prop_TouchTempo = tempo;
 
         music.noteBgSkin = Skin(prefabs, UIHelper.SkinDetailType.KEYNOTE_BG_MUSICSTATION, bg =>
-            Objects(bg, true, "Keynote_Board_BG_normal", "Keynote_Board_BG_fever", "Keynote_Board_BG_show", "Keynote_Board_BG_highlight"));
+        {
+            GameObject highlight = Objects(bg, true, "Keynote_Board_BG_normal", "Keynote_Board_BG_fever", "Keynote_Board_BG_show", "Keynote_Board_BG_highlight")[3];
+            Objects(highlight.transform, false, "Keynote_Board_Highlight")[0].AddComponent<Image>();   // shown in fever
+        });
         music.judgeBarSkin = Skin(prefabs, UIHelper.SkinDetailType.JUDGEBAR_MUSICSTATION, bar =>
         {
             foreach (string name in new[] { "Judge_light_musicstation", "B_Judge_light_musicstation", "Judge_beads_on_0", "Judge_beads_on_1",

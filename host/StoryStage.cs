@@ -52,6 +52,11 @@ public static partial class Scenes
         preview.attackChaboPreviewBoard = Parts<Story_ChaboPreviewBoard>(preview.transform, "board", 4);
         stage.chaboPreview = preview;
 
+        // The boss banner waits inactive for the boss entry; its one clip plays, then it holds two seconds.
+        stage.displayBossUI = Inactive<Story_Prop_Display_Boss>(t, "displayBossUI");
+        stage.displayBossUI.bossNickname = Child<Text>(stage.displayBossUI.transform, "bossNickname");
+        stage.displayBossUI.gameObject.AddComponent<Animation>().clip = new AnimationClip();
+
         // The pause panel and the result pages wait inactive until the stage opens them.
         stage.displayPauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
         stage.resultSuccessUI = Inactive<Story_Result_Success_UI>(t, "resultSuccessUI");

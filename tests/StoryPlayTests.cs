@@ -157,16 +157,18 @@ public class StoryPlayTests
             "--server", s.Server.BaseUrl, "--cert", s.Server.CertPath }).Apply();
         Scenes.RegisterAll();
         // A run starts in no scene (the last test's stage scene would keep ChangeScene from entering it again).
-        EngineHost.RegisterScene("Blank", () => { });
+        // The first run builds the persistent root as the splash scene has it (UISceneController.Instance
+        // would make a bare one, its empty fields filled with blanks).
+        EngineHost.RegisterScene("Blank", () =>
+        {
+            if (UISceneController.Isable()) return;
+            typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
+        });
         UnityEngine.SceneManagement.SceneManager.LoadScene("Blank");
         EngineHost.Step(1 / 60f);
         // A stage left paused (the music station's pause stops the engine's clock) would keep it stopped.
         Time.timeScale = 1;
-        if (UISceneController.Instance == null)
-        {
-            typeof(Scenes).GetMethod("Splash", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            UnityEngine.Object.DestroyImmediate(GameObject.Find("Splash"));
-        }
         UISceneController.Instance.IsCompleteNet = true;
         Bundles("gametable", "stage");
         Assert.True(NetTable.Init());

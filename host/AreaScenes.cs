@@ -138,6 +138,7 @@ public static partial class Scenes
         {
             T comp = root.AddComponent<T>();
             if (comp is MusicStation) MusicStationParts((MusicStation)(object)comp);
+            if (comp is MusicStationPVP) BeatupParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
             foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI || helper is ClubAvatarMgr || helper is ClubUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
             if (comp is ClubStage)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BubbleSkin = GameLib.ScriptableData.MusicStation_BubbleSkin;
+using BeatupSkin = GameLib.ScriptableData.MusicStation_BeatupSkin;
 
 // The music station's bubble board (the rooms' bubble mode): the templates of slot 0 its Init clones
 // (note, socket, combo, last-pang effect with its two fires), the note group and the level text.
@@ -57,9 +58,75 @@ public static partial class Scenes
         string[] keys = { "1", "2", "3", "4", "5", "6", "7", "8", "9", "FIN" };
         return new BubbleSkin { skinInfos = System.Array.ConvertAll(keys, k => new BubbleSkin.SkinInfo { key = k }), noteInputObject = pop };
     }
+
+    // The PVP music station's beat-up parts (rooms of mode 10): the lanes' holder with its six keys
+    // (pairs under one parent each) and their judge areas, the board with its note template (a start and
+    // a target point per lane: notes run from x 600 to 0, the judge areas stand at x 100), the note pool's
+    // parent, the lane boxes, the gauge and combo, the board background, and the skins' beat-up sprites.
+    static void BeatupParts(MusicStation music)
+    {
+        music.isPvp = true;
+        Transform holder = Child<RectTransform>(music.transform, "beatup");
+        var tempo = Child<MusicStation_Prop_BeatupTouchTempo>(holder, "BeatupTempo");
+        tempo.danceGaugeOffset = 1f;
+        tempo.dgFillRate = new[] { 3f, 2f, 1f, 0.5f };     // perfect, great, cool, bad
+        tempo.judge_area = new Image[6];
+        tempo.eventTrigger = new UnityEngine.EventSystems.EventTrigger[6];
+        music.prop_BeatupTouchNoteKeys = new MusicStation_Prop_Beatup_TouchNote[6];
+        for (int i = 0; i < 6; i++)
+        {
+            Transform pair = i % 2 == 0 ? Child<RectTransform>(tempo.transform, "keys" + i / 2) : music.prop_BeatupTouchNoteKeys[i - 1].transform.parent;
+            var key = Child<MusicStation_Prop_Beatup_TouchNote>(pair, "key" + i);
+            key.objButton = Child<Image>(key.transform, "button").gameObject;
+            key.imgBtn = Child<Image>(key.transform, "imgBtn");
+            key.imgBg = Child<Image>(key.transform, "imgBg");
+            key.bg = key.imgBg.gameObject;
+            key.objEffect = Objects(key.transform, false, "effect")[0];
+            key.parent = pair.gameObject;
+            key.sprBg = new Sprite[2];     // normal, fail
+            tempo.eventTrigger[i] = key.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            key.gameObject.AddComponent<OnPress>();
+            music.prop_BeatupTouchNoteKeys[i] = key;
+            tempo.judge_area[i] = Child<Image>(tempo.transform, "judge" + i);
+            tempo.judge_area[i].rectTransform.anchoredPosition = new Vector2(100f, -60f * i);
+        }
+        music.prop_BeatupTempo = tempo;
+        music.objBeatupButton = Objects(holder, true, Numbered("button", 6));
+        music.trBeatupBG = Child<RectTransform>(holder, "bg");
+
+        var board = Child<MusicStation_Beatup_NoteBoard>(music.transform, "beatupNoteBoard");
+        Transform t = board.transform;
+        board.trParent = Child<RectTransform>(t, "notes");
+        board.trKey = new RectTransform[6];
+        for (int i = 0; i < 6; i++) (board.trKey[i] = Child<RectTransform>(t, "lane" + i)).sizeDelta = new Vector2(200f, 60f);
+        var note = Child<MusicStation_Beatup_Note>(Objects(t, false, "prefabs")[0].transform, "keynote");
+        note.gameObject.AddComponent<RectTransform>();
+        note.noteBG = Child<Image>(note.transform, "noteBG");
+        note.startTransform = new Transform[6];
+        note.targetTransform = new Transform[6];
+        for (int i = 0; i < 6; i++)
+        {
+            (note.startTransform[i] = Child<RectTransform>(t, "start" + i)).position = new Vector3(600f, -60f * i, 0f);
+            (note.targetTransform[i] = Child<RectTransform>(t, "target" + i)).position = new Vector3(0f, -60f * i, 0f);
+        }
+        board.keynoteSrc = note.gameObject;
+        board.beatupBg = Child<Image>(t, "beatupBg");
+        board.beatupBarBgs = Images(t, "barBg", 3);
+        board.baseNoteBoard = Objects(t, false, "baseNoteBoard")[0];
+        board.baseNoteBoardButton = Objects(t, false, "baseNoteBoardButton")[0];
+        board.comboText = Objects(t, false, "combo")[0];
+        board.txtComboCount = Child<Text>(board.comboText.transform, "txtComboCount");
+        board.beatUpGause = Child<Slider>(t, "gauge");
+        music.beatup_NoteBoard = board;
+
+        foreach (NoteSkinAsset skin in music.noteSkins)
+            skin.beatupSkin = new BeatupSkin { skinInfos = System.Array.ConvertAll(new[] { "1", "2", "3" }, k => new BeatupSkin.SkinInfo { key = k }) };
+        foreach (var type in new[] { GameLib.UIHelper.SkinDetailType.BEATUP_BG, GameLib.UIHelper.SkinDetailType.BEATUP_KEYBOX })
+            music.noteBgSkin.decoSkin.skinSprites.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite { type = type });
+    }
 }
 
-// The press a stage's EventTrigger entry passes on (the beat bar's judgement, a bubble's pop), kept as a
+// The press a stage's EventTrigger entry passes on (the beat bar's judgement, a bubble's pop, a beat-up lane key), kept as a
 // component: a copy of a prefab (Instantiate) keeps it, where it drops listeners added from code.
 public class OnPress : MonoBehaviour, UnityEngine.EventSystems.IPointerDownHandler
 {
@@ -71,5 +138,7 @@ public class OnPress : MonoBehaviour, UnityEngine.EventSystems.IPointerDownHandl
         if (tempo != null) tempo.Touch();
         var note = GetComponent<MusicStation_Bubble_Note>();
         if (note != null) note.Touch();
+        var lanes = GetComponentInParent<MusicStation_Prop_BeatupTouchTempo>();
+        if (lanes != null) lanes.Touch(System.Array.IndexOf(lanes.eventTrigger, trigger));
     }
 }

@@ -38,11 +38,11 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
 
     private float TEMPO_JUDGE_MISS;
 
-    private ActiveBeatupNote curNote;
+    private ActiveBeatupNote curNote = new ActiveBeatupNote();
 
-    private readonly float TEMPO_NORMAL;
+    private readonly float TEMPO_NORMAL = 4f;    // beats in a madi: the lead of level 2
 
-    private readonly float TEMPO_HARD;
+    private readonly float TEMPO_HARD = 2f;      // the other levels' shorter lead
 
     public MUSICSTATION_TOUCH_TEMPO_JUDGE preLatestJudge;
 

@@ -538,6 +538,68 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The beat-up mode (a room of mode 10): the song's authored notes (beatupNoteList) run along the lanes
+    // of the six keys the server deals (bBeatPlay); a lane's key pressed while its note is over the lane's
+    // judge area judges it. A note scores the beat-up formula: 200/150/120/100 by judge x the notes the
+    // board counts (1 outside tournaments) x the avatar's judge bonus, doubled past a 300 combo.
+    [Fact]
+    public void PlayABeatupMatchHittingItsNotesOnTheBeat()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Beatup", UIHelper.PvpMode.BEATUP);
+            GameServer.Room r = MyRoom();
+            other.Send("qJoinRoom", r.Seq, "");
+            other.Recv("sJoinRoom");
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            h.Settle();
+            h.Net.RequestBeatupGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bBeatPlay")[0]);
+            Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BEATUP);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, BaseStageForm<NetStageForm>.EnterTo.beatupKey);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            int hits = 0, score = 0, den = NetManager.monetary.dn;
+            PVPStages stage = null;
+            Run(() =>
+            {
+                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
+                if (m == null || !m.isPlaying || m.isFinish) return false;
+                MusicStation_Prop_BeatupTouchTempo lanes = m.prop_BeatupTempo;
+                float perfect = m.beatup_NoteBoard.trKey[0].sizeDelta.x * 0.045f;
+                foreach (MusicStation_Beatup_Note note in m.beatup_NoteBoard.trParent.GetComponentsInChildren<MusicStation_Beatup_Note>())
+                {
+                    int lane = note.key - 1;
+                    if (!lanes.eventTrigger[lane].enabled || Math.Abs(lanes.judge_area[lane].rectTransform.anchoredPosition.x - ((RectTransform)note.transform).anchoredPosition.x) >= perfect) continue;
+                    int before = stage.myPlayer.score.RawValue;
+                    Press(m.prop_BeatupTouchNoteKeys[lane].gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, lanes.latestJudge);
+                    Assert.Equal(++hits, m.comboPerfect);
+                    Assert.Equal((int)(200f * (int)m.prop_NoteBoard.GetTotalCorrectCount() * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f)), stage.myPlayer.score.RawValue - before);
+                    score = stage.myPlayer.score.RawValue;
+                }
+                return false;
+            }, 90);
+            Assert.Equal(6, hits);     // every note of the song's row
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(score, r.Ends[h.S.Me.seq].Scores[h.S.Me.seq]);
+                Assert.Equal(den + 300, h.S.Me.money["dn"]);
+            }
+            stage.resultWindow.OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM);
+            h.BackToLobby();
+        }
+    }
+
     static void Press(GameObject target)
     {
         UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);

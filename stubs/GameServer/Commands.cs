@@ -109,7 +109,7 @@ namespace GameServer
             return o;
         }
 
-        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["real"] = Money(c.Acc, "rb"), ["free"] = 0 }; }
+        [Tcp] Obj get_user_ruby(Call c) { return new Obj { ["real"] = Money(c.Acc, "rb"), ["free"] = 0, ["ruby"] = Money(c.Acc, "rb") }; }   // "ruby": the date gift store's count (NetManager.12)
 
         [Tcp]
         Obj get_user_energy(Call c)

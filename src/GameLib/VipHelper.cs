@@ -61,8 +61,9 @@ namespace GameLib
     public static int MaxVipLv()
     {
       // Cached on first call, so the level count is fixed by the table as it was then loaded.
+      // Levels start at vip_0, so the top one is the count less one.
       if (maxVipLv == -1)
-        maxVipLv = NetTable.vipCondition.Count;
+        maxVipLv = NetTable.vipCondition.Count - 1;
 
       return maxVipLv;
     }

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 // The lines a person or a script types to the host:
-//   tap PATH         presses the Button, Toggle or touch area (EventTrigger) at that object path
+//   tap PATH         presses the Button, Toggle, touch area (EventTrigger) or clickable part (a list row) at that object path
 //   type PATH TEXT   fills an InputField
 //   drag PATH X,Y X,Y  drags on the object at that path from one screen point to the other
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
@@ -49,7 +49,7 @@ public static class Commands
     {
         GameObject go = Find(path);
         bool touch = go != null && Has<EventTrigger>(go);
-        if (go == null || (!Has<Button>(go) && !Has<Toggle>(go) && !touch))
+        if (go == null || (!Has<Button>(go) && !Has<Toggle>(go) && !touch && go.GetComponent<IPointerClickHandler>() == null))
         {
             Console.Error.WriteLine("no button, toggle or touch area at " + path);
             return;

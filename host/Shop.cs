@@ -17,9 +17,6 @@ public static partial class Scenes
             Child<Text>(pop.btnRemove.transform, "txtRemove");
             // The tab row follows PopMyCoordi.Tab; each of the three lists sits in its own frame.
             pop.btnTabs = Buttons(pop, Names<PopMyCoordi.Tab>("tab"));
-            pop.objGridCoordi = Objects(pop.transform, true, "objGridCoordi")[0];
-            pop.objGridCostume = Objects(pop.transform, false, "objGridCostume")[0];
-            pop.objGridWishList = Objects(pop.transform, false, "objGridWishList")[0];
             pop.gridCoordi = List<ExtendScrollMyCoordi>(pop.objGridCoordi.transform, "grid", true);
             pop.gridCostume = List<ExtendScrollCoordiCostume>(pop.objGridCostume.transform, "grid", true);
             pop.gridWishList = List<ExtendScrollWishList>(pop.objGridWishList.transform, "grid", true);

@@ -82,8 +82,8 @@ public class StoryPlayTests
     }
 
     // The family battle's stage (06.FamStage), entered as the battle ready page enters it (set_fam_battle_ready,
-    // then FamStageForm): each judged chabo scores the fam formula (level score x judge x correct notes; a fam
-    // buff may double it) and deals it as damage; the first NPC's bar (5000) falls, the next one steps in, and
+    // then FamStageForm): each judged chabo scores the fam formula (level score x judge x correct notes; the fam
+    // buff's double roll is pinned off) and deals it as damage; the first NPC's bar (5000) falls, the next one steps in, and
     // the result page sends the score and the cleared NPCs (set_fam_battle_done), whose reward the server pays.
     [Fact]
     public void FamStagePlayedDealsItsScoreAndSendsItsResult()
@@ -117,6 +117,10 @@ public class StoryPlayTests
                 else Session.Frame(clock, real++);
                 m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 stage = UnityEngine.Object.FindObjectOfType<FamStage>();
+                // The buff's double roll (UnityEngine.Random) pinned to never: a doubled chabo fells the first NPC a
+                // chabo early, and the swap's cut scene (UI hidden, the song running on) then swallows chabo 4.
+                if (stage != null && stage.buffJudgement != null)
+                    foreach (FamHelper.BuffType type in stage.buffJudgement.Keys.ToList()) stage.buffJudgement[type] = 0;
                 if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
                 if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
@@ -129,7 +133,7 @@ public class StoryPlayTests
                     Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
                     int one = (int)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * 4 * (1 + stage.ownAvatar.avatarBase.PERFECT_INC * 0.01f));
                     int dealt = stage.resultInfo.score.RawValue - before;
-                    Assert.True(dealt == one || dealt == 2 * one, dealt + " for " + one);
+                    Assert.Equal(one, dealt);
                     score += dealt;
                 }
             }

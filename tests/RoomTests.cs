@@ -216,6 +216,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         Commands.Tap("UISceneController/compAlert/btnSelectOK");
     }
 
+    // The other joins my room and readies; its avatar is up on my room page.
+    void JoinReady(Peer2 other, GameServer.Room r)
+    {
+        other.Send("qJoinRoom", r.Seq, "");
+        other.Recv("sJoinRoom");
+        other.Send("qReady", (byte)2);
+        Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+    }
+
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
     [Fact]
@@ -413,10 +422,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Early");
             GameServer.Room r = MyRoom();
-            other.Send("qJoinRoom", r.Seq, "");
-            other.Recv("sJoinRoom");
-            other.Send("qReady", (byte)2);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            JoinReady(other, r);
             h.Net.RequestGameBegin("1", "1");
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); }, 40);   // the master's note seed: its stage is loading
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
@@ -478,10 +484,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Bubble", UIHelper.PvpMode.BUBBLE);
             GameServer.Room r = MyRoom();
-            other.Send("qJoinRoom", r.Seq, "");
-            other.Recv("sJoinRoom");
-            other.Send("qReady", (byte)2);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            JoinReady(other, r);
             h.Settle();
             h.Net.RequestGameBegin("1", "1");
             Assert.Equal(1, other.Recv("bPlay")[0]);
@@ -549,10 +552,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Beatup", UIHelper.PvpMode.BEATUP);
             GameServer.Room r = MyRoom();
-            other.Send("qJoinRoom", r.Seq, "");
-            other.Recv("sJoinRoom");
-            other.Send("qReady", (byte)2);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            JoinReady(other, r);
             h.Settle();
             h.Net.RequestBeatupGameBegin("1", "1");
             Assert.Equal(1, other.Recv("bBeatPlay")[0]);
@@ -656,10 +656,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
             h.Settle();
             GameServer.Room r = MyRoom();
-            other.Send("qJoinRoom", r.Seq, "");
-            other.Recv("sJoinRoom");
-            other.Send("qReady", (byte)2);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            JoinReady(other, r);
 
             // Without a wedding ticket the master can't begin: the code's own message.
             h.Net.RequestGameBegin("1", "1");
@@ -790,10 +787,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Settle();
             GameServer.Room r = MyRoom();
             Assert.Equal(new[] { 1, 1 }, new int[] { r.CrewGroup, r.Crew });    // the first crew of battlePartyCoupleList
-            other.Send("qJoinRoom", r.Seq, "");
-            other.Recv("sJoinRoom");
-            other.Send("qReady", (byte)2);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            JoinReady(other, r);
             h.Net.RequestGameBegin("1", "1");
             Assert.Equal(1, other.Recv("bPlay")[0]);
 

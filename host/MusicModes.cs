@@ -25,6 +25,7 @@ public static partial class Scenes
         // A finger on a bubble pops it into the next socket.
         note.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
         note.gameObject.AddComponent<OnPress>();
+        note.gameObject.AddComponent<BubbleName>();
         board.bubbleNotes = new MusicStation_Bubble_Note[MusicStation_Bubble_NoteBoard.NOTE_MAX_COUNT];
         board.bubbleNotes[0] = note;
 
@@ -140,5 +141,16 @@ public class OnPress : MonoBehaviour, UnityEngine.EventSystems.IPointerDownHandl
         if (note != null) note.Touch();
         var lanes = GetComponentInParent<MusicStation_Prop_BeatupTouchTempo>();
         if (lanes != null) lanes.Touch(System.Array.IndexOf(lanes.eventTrigger, trigger));
+    }
+}
+
+// A shown bubble is named by its slot ("bubble0".."bubble8"), the last-pang bubble "bubbleLast", so a line can pop each.
+public class BubbleName : MonoBehaviour
+{
+    void OnEnable()
+    {
+        var note = GetComponent<MusicStation_Bubble_Note>();
+        var board = GetComponentInParent<MusicStation_Bubble_NoteBoard>();
+        if (board != null) name = note.isLastPang ? "bubbleLast" : "bubble" + System.Array.IndexOf(board.bubbleNotes, note);
     }
 }

@@ -40,6 +40,7 @@ public static partial class Scenes
         {
             result.scoreTitleEx1 = Images(result.transform, "scoreTitleEx1_", 2);   // standard, bubble
             result.resultRank = System.Array.ConvertAll(Numbered("rank", 6), n => ResultRow(Child<PVPStage_Result_Rank>(result.transform, n)));   // a row per player
+            Child<ResultExit>(result.transform, "btnExit");   // the page's exit (OnExit, wired in the scene)
         });
         EngineHost.RegisterBlank<MusicStation_Prop_BeatupTouchTempo>(tempo =>
             tempo.eventTrigger = System.Array.ConvertAll(Numbered("trigger", 6), n => Child<UnityEngine.EventSystems.EventTrigger>(tempo.transform, n)));   // the six beat-up keys
@@ -195,4 +196,10 @@ public static partial class Scenes
         foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
             if (f.FieldType == typeof(Sprite[]) && f.GetValue(panel) == null) f.SetValue(panel, new Sprite[10]);
     }
+}
+
+// The result page's exit press: back to the room (PVPStage_Result.OnExit, which the scene wires to its button).
+public class ResultExit : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
+{
+    public void OnPointerClick(UnityEngine.EventSystems.PointerEventData data) { GetComponentInParent<PVPStage_Result>().OnExit(); }
 }

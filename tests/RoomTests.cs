@@ -600,6 +600,104 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The tournament beat-up mode (a user tournament of mode 40): the host starts it from its page and
+    // enters the match; the server seats the entrants in a match room, counts down and deals the lanes
+    // (bBeatPlay) with a song of beatupNoteList. The tournament plays grade off (apply_grade n): a note
+    // scores 200 x the board's count (1 plus the crowns' tournament bonuses) with no avatar bonus; the
+    // server scores the match's places in tournament points, and the result leads back to the page.
+    [Fact]
+    public void PlayATournamentBeatupMatchFromItsPageToItsPoints()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) { h.S.Me.money["dn"] = 3000; h.S.Server.TournCountdown = 3; }
+            int id = 0;
+            Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_1", "dn", 3000, (e, m, t) => { id = t; cb((int)e); }));
+            Tourn tourn;
+            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Add(new TournEntry { seq = other.Acc.seq });
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
+            DynamicEnvironment.UserTournamentId = id;
+            DynamicEnvironment.UserTournamentPassword = "";
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            ViaMain(Page.MAIN_PAGE_TOURNAMENT);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find("Canvas/MainTournament/TournamentUIReady/btnEnter") != null);
+            h.Settle();
+            Commands.Tap("Canvas/MainTournament/TournamentUIReady/btnEnter");     // the host starts it now
+            Yes();
+            Run(() => { lock (h.S.Server.Sync) return tourn.State(h.S.Server.Now) == 1; });
+            h.Settle();
+            Commands.Tap("Canvas/MainTournament/TournamentUIReady/btnEnter");     // and enters the match
+            Run(() => { lock (h.S.Server.Sync) return UISceneController.Instance.CurPage == Page.MAIN_PAGE_MATCHINGROOM && h.S.Server.TournRoomOf(h.S.Me.seq) != null; });
+            other.Send("qJoinUtourn", id);
+            Run(() => ((TournamentRoom)h.Net.UIRoom).Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.GetAvatar() != null));
+            Assert.Equal(1, other.Recv("bBeatPlay")[0]);
+            GameServer.Room r;
+            lock (h.S.Server.Sync) r = h.S.Server.TournRoomOf(other.Acc.seq).Room;
+            Assert.Equal("1", r.Music);                                            // the one song with beat-up notes
+            Run(() => BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BEATUP);
+            NetStageForm form = BaseStageForm<NetStageForm>.EnterTo;
+            Assert.True(form.isTournamentMode && form.isGradeOff);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, form.beatupKey);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+
+            int hits = 0, score = 0, den = NetManager.monetary.dn;
+            PVPStages stage = null;
+            Run(() =>
+            {
+                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
+                if (m == null || !m.isPlaying || m.isFinish) return false;
+                MusicStation_Prop_BeatupTouchTempo lanes = m.prop_BeatupTempo;
+                float perfect = m.beatup_NoteBoard.trKey[0].sizeDelta.x * 0.045f;
+                foreach (MusicStation_Beatup_Note note in m.beatup_NoteBoard.trParent.GetComponentsInChildren<MusicStation_Beatup_Note>())
+                {
+                    int lane = note.key - 1;
+                    if (!lanes.eventTrigger[lane].enabled || Math.Abs(lanes.judge_area[lane].rectTransform.anchoredPosition.x - ((RectTransform)note.transform).anchoredPosition.x) >= perfect) continue;
+                    int before = stage.myPlayer.score.RawValue;
+                    Press(m.prop_BeatupTouchNoteKeys[lane].gameObject);
+                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, lanes.latestJudge);
+                    Assert.Equal(++hits, m.comboPerfect);
+                    Assert.Equal(200 * (int)m.prop_NoteBoard.GetTotalCorrectCount(), stage.myPlayer.score.RawValue - before);
+                    score = stage.myPlayer.score.RawValue;
+                }
+                return false;
+            }, 90);
+            Assert.Equal(6, hits);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1 (buff_per 100)
+            lock (h.S.Server.Sync)
+            {
+                Assert.Equal(den + 300, h.S.Me.money["dn"]);
+                Assert.Equal(new[] { 2, 1 }, new[] { tourn.Entry(h.S.Me.seq).score, tourn.Entry(other.Acc.seq).score });   // places 1 and 2 of two
+                Assert.Equal(1, tourn.Entry(h.S.Me.seq).wins);
+            }
+
+            // The result leads back to the tournament page, which ranks the match's points; then to the hall.
+            stage.resultWindow.OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT);
+            h.Settle();
+            NetData.TournamentRank rank = null;
+            Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
+            Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(x => x.score));
+            Assert.Equal(1, rank.my_rank);
+            ViaMain(Page.MAIN_PAGE_LOBBY);
+            h.BackToLobby();
+        }
+    }
+
+    // To a page of another scene the way the game goes there: through the main scene, whose UDP state
+    // the next scene's controller leaves again (its PVP lobby handler is made anew for that scene).
+    static void ViaMain(Page page)
+    {
+        NetUDPController.Instance.SetTransition(NET_UDP_CONTROLLER_TRANSITION.MAIN);
+        Run(() => NetUDPController.Instance.currentState == NET_UDP_CONTROLLER_STATE.MAIN);
+        UISceneController.Instance.ChangePage(page);
+    }
+
     static void Press(GameObject target)
     {
         UnityEngine.EventSystems.ExecuteEvents.Execute(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);

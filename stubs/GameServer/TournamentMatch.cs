@@ -88,13 +88,21 @@ namespace GameServer
                 if (room.countdown-- > 0) return;
                 room.playing = true;
                 room.timer?.Dispose();
-                // A song of the data's musicList on a stage of its stageList, as the hall master's qPlay names them.
-                var songs = TableRows("musicList").ToList();
+                // A song of the data's musicList on a stage of its stageList, as the hall master's qPlay names them;
+                // the beat-up mode (40) plays a song of beatupNoteList and deals the six lane keys (bBeatPlay).
+                bool beat = room.tourn.mode == 40;
+                var songs = beat ? TableRows("beatupNoteList").Select(r => r["music_key"].ToString()).ToList() : TableRows("musicList").Select(r => r["id"].ToString()).ToList();
                 var stages = TableRows("stageList").Where(r => r["use"].ToString() != "0").ToList();
-                room.Room.Music = songs.Count > 0 ? songs[tournRnd.Next(songs.Count)]["id"].ToString() : "";
+                room.Room.Music = songs.Count > 0 ? songs[tournRnd.Next(songs.Count)] : "";
                 room.Room.Stage = stages.Count > 0 ? stages[tournRnd.Next(stages.Count)]["stage_key"].ToString() : "";
                 room.Room.Playing = true;
-                foreach (Peer p in RoomPeers(room)) Send(p, 0, "bPlay", (byte)1, room.Room.Music, room.Room.Stage);
+                var keys = beat ? new object[] { (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 } : new object[0];
+                foreach (Peer p in RoomPeers(room))
+                {
+                    // Every seated player plays: ready (the master as master), the states TournamentRoom takes into the match.
+                    for (int i = 0; i < Room.Size; i++) if (room.Room.Slots[i] != null) Send(p, 0, "bReady", (byte)(i + 1), (byte)(i + 1 == room.Room.Master ? 9 : 2));
+                    Send(p, 0, beat ? "bBeatPlay" : "bPlay", new object[] { (byte)1, room.Room.Music, room.Room.Stage }.Concat(keys).ToArray());
+                }
                 Log("tournament room {0} plays: {1}", room.seq, string.Join(",", room.Players));
             }
         }
@@ -119,7 +127,7 @@ namespace GameServer
         object[] RoomSnapshot(TournRoom r, byte result)
         {
             Tourn t = r.tourn;
-            var a = new List<object> { r.seq, result, (byte)t.mode, (byte)0, t.name ?? "", (byte)(r.playing ? 1 : 0), "", "", (byte)0 };
+            var a = new List<object> { r.seq, result, (byte)t.mode, (byte)0, t.name ?? "", (byte)(r.playing ? 1 : 0), "", "", (byte)r.Room.Master };  // the master leads the stage (note seed, begin)
             for (int i = 0; i < 4; i++) a.Add(r.slots[i]);
             a.Add((byte)4);
             for (int i = 0; i < 4; i++) a.Add((byte)0);           // slot status: open

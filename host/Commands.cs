@@ -21,7 +21,7 @@ public static class Commands
         string[] part = line.Trim().Split(new[] { ' ' }, 3);
         switch (part[0])
         {
-            case "tap": Tap(part[1]); break;
+            case "tap": Tap(line.Trim().Substring(4)); break;   // the rest of the line: a path may hold spaces (a dropdown's "Dropdown List/Item 3")
             case "type": Type(part[1], part.Length > 2 ? part[2] : string.Empty); break;
             case "key": Key(part[1]); break;
             case "drag": Drag(part[1], part.Length > 2 ? part[2] : string.Empty); break;

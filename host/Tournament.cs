@@ -16,6 +16,10 @@ public static partial class Scenes
         });
         // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family).
         EngineHost.RegisterBlank<ItemTournamentRanking>(item => item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info")));
+        // The spawn pop-up's team dropdown is its own (blank, it would share the mode dropdown, the one of its kind made first).
+        EngineHost.RegisterBlank<PopTournamentSpwanOption>(pop => pop.dropdownTeamType = Child<DropdownControllable>(pop.transform, "dropdownTeamType"));
+        // The match result's exit (its listener is the prefab's): back to the room, or to the tournament page.
+        EngineHost.RegisterBlank<PVPStage_Result>(result => Child<ResultExit>(result.transform, "btnExit"));
     }
 
     // The ranking page: its backgrounds by UIHelper.CheckPage (the tournament and world tournament
@@ -46,4 +50,10 @@ public static partial class Scenes
         room.Status_UI.objObtainPointSlots = Objects(room.Status_UI.transform, false, Numbered("obtainPoint", 6));
         room.Status_UI.txtObtainPointSlots = Array.ConvertAll(room.Status_UI.objObtainPointSlots, o => Child<UnityEngine.UI.Text>(o.transform, "txtPoint"));
     }
+}
+
+// The match result's exit as a component: a copy of the stage prefab keeps it, where it drops listeners added from code.
+public class ResultExit : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
+{
+    public void OnPointerClick(UnityEngine.EventSystems.PointerEventData data) { GetComponentInParent<PVPStage_Result>().OnExit(); }
 }

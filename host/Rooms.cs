@@ -198,7 +198,7 @@ public static partial class Scenes
     }
 }
 
-// The result page's exit press: back to the room (PVPStage_Result.OnExit, which the scene wires to its button).
+// The result page's exit press (PVPStage_Result.OnExit, which the scene wires to its button): back to the room or the tournament page.
 public class ResultExit : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
 {
     public void OnPointerClick(UnityEngine.EventSystems.PointerEventData data) { GetComponentInParent<PVPStage_Result>().OnExit(); }

@@ -19,6 +19,22 @@ public static partial class Scenes
         });
         // A stage model's colour: one normal colour per level, and the stages set only level 1.
         EngineHost.RegisterBlank<State_Stage_Color>(color => color.normalColor = new[] { Color.white });
+        // The story auto play's panel (StageHelper.DoCountDownAuto loads it): the countdown's three numbers,
+        // the play count texts, the exit button and the input blocker.
+        EngineHost.RegisterPrefab("UI/AutoPanel", root =>
+        {
+            Story_AutoPanel panel = root.AddComponent<Story_AutoPanel>();
+            panel.canvas = root.AddComponent<Canvas>();
+            panel.root = Objects(root.transform, false, "root")[0];
+            panel.btnExit = Child<Button>(panel.root.transform, "btnExit");
+            panel.numberCnt = Child<Image>(panel.root.transform, "numberCnt");
+            panel.numbers = new Sprite[3];
+            panel.objCommon = Objects(panel.root.transform, true, "objCommon")[0];
+            panel.txtPlayCnt = Child<Text>(panel.objCommon.transform, "txtPlayCnt");
+            panel.objCrown = Objects(panel.root.transform, false, "objCrown")[0];
+            panel.txtCrownCnt = Child<Text>(panel.objCrown.transform, "txtCrownCnt");
+            panel.objPrevent = Objects(panel.root.transform, false, "objPrevent")[0];
+        });
     }
 
     // The story map page: one episode map per episode of the data (the prefab each episode loads),

@@ -348,8 +348,16 @@ public static class StageHelper
         StageForm.EnterTo.crown_auto = pIsCrownAuto;
         StageForm.EnterTo.play_seq = pPlaySeq;
 
+        // Set EnterTo: the stage reads all four, on every way in (an auto rerun starts from a released form).
+        StageForm.EnterTo.difficulty_mode = DynamicEnvironment.SenarioMode;
+        StageForm.EnterTo.isBossStage = DynamicEnvironment.IsBoss;
+        StageForm.EnterTo.episodeIndex = DynamicEnvironment.EpisodeIndex;
+        StageForm.EnterTo.stageIndex = DynamicEnvironment.StageIndex;
+
         if (pIsAuto)
         {
+            // Auto runs play the stage itself, as the event story's do (no scenario talk).
+            toScene = UISceneController.Scene.StoryStage;
             NPCParam jessyNpcParam = NetTable.GetNPCParam(Jessy_KEY);
             NPCParam jacksonNpcParam = NetTable.GetNPCParam(Jackson_KEY);
 
@@ -378,12 +386,6 @@ public static class StageHelper
             // otherwise the story stage opens.
             SenarioMap senarioMap = DynamicEnvironment.SenarioMode == UIHelper.ConvertScenario(UIHelper.ScenarioShort.n.ToString()) ? NetTable.GetSenarioMap(DynamicEnvironment.EpisodeIndex.ToString(), DynamicEnvironment.StageIndex) : null;
 
-            // Set EnterTo: the stage reads all four, also when the scenario scene comes first.
-            StageForm.EnterTo.difficulty_mode = DynamicEnvironment.SenarioMode;
-            StageForm.EnterTo.isBossStage = DynamicEnvironment.IsBoss;
-            StageForm.EnterTo.episodeIndex = DynamicEnvironment.EpisodeIndex;
-            StageForm.EnterTo.stageIndex = DynamicEnvironment.StageIndex;
-
             // Enter
             toScene = senarioMap != null ? UISceneController.Scene.Senario : UISceneController.Scene.StoryStage;
         }
@@ -403,7 +405,7 @@ public static class StageHelper
                 object cSearch = GameObject.FindObjectOfType<SenarioPlayer>();
                 (cSearch as SenarioPlayer).Init(UISenario.CalledScene.STORY);
             }
-        });
+        }, pIsAuto);   // an auto rerun starts from the stage scene itself
     }
     #endregion
     #region Event Story Game Begin Success - Object 초기화

@@ -81,6 +81,83 @@ public class StoryPlayTests
         }
     }
 
+    // Auto play, as the story ready page's auto toggle starts it (StageHelper.OnAutoPlay): below three stars
+    // it is refused with the code's message and the toggle goes off. With three stars and its confirm, the
+    // auto panel counts down and the stage plays by itself (auto team, no keys pressed) to the score the
+    // code gives it (stepScore[0] + 100, a win), sent to the server; the panel replays while the energy
+    // lasts (two runs of 2 here), then stops with the energy message.
+    [Fact]
+    public void StoryAutoPlayRunsTheStageByItselfWhileTheEnergyLasts()
+    {
+        using (var s = new Session("Auto"))
+        {
+            StartClient(s);
+            // A rebuilt root's splash goes on to the intro scene; the run starts once it is there (a stage
+            // change started while the intro starts was lost, its sync scene reading a blank target).
+            Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "01.Intro", true);
+            DynamicEnvironment.SetSelectSenarioIndex(UIHelper.Scenario.NORMAL, 1, 1);
+            StoryParam row = DynamicEnvironment.GetStoryParam();
+            var toggle = new GameObject("toggleAuto").AddComponent<UnityEngine.UI.Toggle>();
+            toggle.isOn = true;
+            StageHelper.OnAutoPlay(row, null, toggle);
+            Says("auto_notenough_star");
+            Assert.False(toggle.isOn || DynamicEnvironment.IsStoryAuto);
+            Answer("btnConfirm");
+
+            lock (s.Server.Sync)
+            {
+                s.Me.story_records.Add(new StoryRecord { episode = 1, stage = 1, mode = "n", score = row.resultscore3, rating = 3, day = DateTime.Now.Date });
+                s.Me.energy = 2 * row.energy + 1;
+                s.Me.energy_at = DateTime.Now;
+            }
+            Session.Ok(cb => NetManager.StoryRecordRefresh("n", 1, 1, e => cb((int)e)));
+            Session.Ok(cb => NetManager.EnergyRefresh(e => cb((int)e)));
+            StageHelper.OnAutoPlay(row, NetManager.GetSenarioRecord(1, 1, "n"), toggle);
+            Says("auto_ready");
+            Answer("btnSelectOK");
+
+            int score = 0;
+            var clock = Stopwatch.StartNew();
+            for (long frame = 0, real = 0; frame < 60 * 120 && Alert() != NetTable.GetUITxt("auto_notenough_eg"); frame++)
+            {
+                MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+                else Session.Frame(clock, real++);
+                StoryStage stage = UnityEngine.Object.FindObjectOfType<StoryStage>();
+                if (stage != null && stage.resultSuccessUI.gameObject.activeSelf) score = stage.totalScore.RawValue;
+            }
+            Says("auto_notenough_eg");
+            Assert.Equal(row.resultscore1 + 100, score);
+            Assert.False(DynamicEnvironment.IsStoryAuto);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Story_AutoPanel>());
+            Assert.Equal(1, NetManager.energyStatus.energy);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(2, s.Me.story_records.Single().today_clear);
+                Assert.Equal("won", s.Me.plays.Single().state);
+                Assert.Equal(1, s.Me.energy);
+            }
+        }
+    }
+
+    // An alert's button, pressed a moment after it opened (as a player would), and the alert closed.
+    static void Answer(string button)
+    {
+        int frames = 0;
+        Until(() => ++frames > 40);
+        Commands.Tap("UISceneController/compAlert/" + button);
+        Assert.True(Until(() => Alert() == null));
+    }
+
+    // The alert shows the code's text of that key.
+    static void Says(string key)
+    {
+        Until(() => Alert() == NetTable.GetUITxt(key));
+        Assert.Equal(NetTable.GetUITxt(key), Alert());
+    }
+
+    static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
+
     // The family battle's stage (06.FamStage), entered as the battle ready page enters it (set_fam_battle_ready,
     // then FamStageForm): each judged chabo scores the fam formula (level score x judge x correct notes; the fam
     // buff's double roll is pinned off) and deals it as damage; the first NPC's bar (5000) falls, the next one steps in, and

@@ -209,16 +209,17 @@ public static partial class Scenes
     // 09.EventStoryStage: EventStoryStage with the music station and props it finds.
     private static void EventStoryStageScene()
     {
-        Root<MusicStationEventStory>("MusicStation", null);
-        StageCamera();
-        Root<PropsManager>("PropsManager", null);
+        Root<MusicStationEventStory>("MusicStation", MusicStationParts);
+        Camera world = StageCamera().GetComponent<Camera>();
+        Root<PropsManager>("PropsManager", props => PropsParts(props, world));
         Root<EventStoryStage>("EventStoryStage", stage =>
         {
             stage.gameObject.AddComponent<EventStoryInit>();
             stage.gameObject.AddComponent<EventStoryUI>();
             stage.gameObject.AddComponent<EventStoryAvatarMgr>();
             stage.gameObject.AddComponent<EventStoryScoreCalcurator>();
-            EngineHost.KeepNull(stage, "musicStation", "propManager", "ownAvatar", "enemyAvatar");
+            EngineHost.KeepNull(stage, "musicStation", "propManager", "ownAvatar", "enemyAvatar", "autoPanel");
+            EventStoryStageParts(stage);
         });
     }
 

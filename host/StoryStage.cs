@@ -116,6 +116,8 @@ public static partial class Scenes
         props.mSpeechBubbleSrc[0] = Child<Props_Speech_Bubble>(props.transform, "speechBubble");
         props.mSpeechEmoticonSrc = new Props_Speech_Emoticon[4];
         props.mSpeechEmoticonSrc[0] = Child<Props_Speech_Emoticon>(props.transform, "speechEmoticon");
+        EngineHost.KeepNull(props.mSpeechBubbleSrc[0], "avatarController");   // the speaker, given when one speaks
+        EngineHost.KeepNull(props.mSpeechEmoticonSrc[0], "avatarController");
     }
 
     // The music station's parts: the standard note board with its note, the skins (note keys, note

@@ -45,12 +45,6 @@ public class EventStoryInit : ControllerBase<EVENT_STORY_INIT>
             yield return null;
 
         SetState(EVENT_STORY_INIT.CHECK);
-        // Keeps this coroutine alive after requesting the next state so it does not finish on its
-        // own.
-        while (true)
-        {
-            yield return null;
-        }
     }
 
     IEnumerator STATE_CHECK()

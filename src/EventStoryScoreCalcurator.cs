@@ -10,7 +10,10 @@ public class EventStoryScoreCalcurator: MonoBehaviour
 {
     private  static readonly int JUDGE_MAX_RATIO = 10000;
     private Dictionary<int, int> finishLevelDic;
-    private Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int> pointDic;    
+    // Attack-gauge points per judge (never filled before), as the story stage's fever points: 3 for PERFECT down to 0.
+    private Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int> pointDic = new Dictionary<MUSICSTATION_TOUCH_TEMPO_JUDGE, int> {
+        { MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, 3 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.GREAT, 2 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.COOL, 1 },
+        { MUSICSTATION_TOUCH_TEMPO_JUDGE.BAD, 0 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS, 0 }, { MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE, 0 } };
     public delegate void OnCompleteCalculateSocre(int pScore, int pAttackBombScore, bool pIsSuccess, int pLastestJudge, int pCombo, int pPetState , int pCurrentChabo, bool pisBomb);  //pPetState 0: 공격실패, 1: 공격성공, 2: 펫폭탄공격, 3: 일격
     public OnCompleteCalculateSocre onResultCalUserScore;
     public OnCompleteCalculateSocre onResultCalEnemyScore;
@@ -216,9 +219,8 @@ public class EventStoryScoreCalcurator: MonoBehaviour
     /// </summary>
     /// <returns></returns>
     private float GetJudgeEnemyRatio(MUSICSTATION_TOUCH_TEMPO_JUDGE pJudge){
-        // MISS and any other rating leave the key empty, so the lookup needs an entry under "" or
-        // it throws.
-        var strJudgement = "";
+        // MISS and any other rating look up their own name.
+        var strJudgement = pJudge.ToString();
         if(pJudge == MUSICSTATION_TOUCH_TEMPO_JUDGE.GREAT || pJudge == MUSICSTATION_TOUCH_TEMPO_JUDGE.COOL || pJudge == MUSICSTATION_TOUCH_TEMPO_JUDGE.BAD)
             strJudgement = pJudge.ToString();
         else if(pJudge == MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT)

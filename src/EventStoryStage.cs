@@ -29,7 +29,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
     public EventStoryResult_SuccessUI resultSuccessUI;
     public EventStoryResult_FailUI resultFailUI;
     public InGamePause_UI pauseUI;
-    public RandomIndexGenerator randomIndexer;
+    public RandomIndexGenerator randomIndexer = new RandomIndexGenerator();
 
     public List<string> finishDanceAnis;
     public List<string> normalDanceAnis;

@@ -31,7 +31,7 @@ public class EventStoryUI : MonoBehaviour
 
     public GameObject objChaboCount;
 
-    private Sprite[] poolThumb, poolMyteamHair, poolMyteamThumb;
+    private Sprite[] poolThumb = new Sprite[3], poolMyteamHair = new Sprite[3], poolMyteamThumb = new Sprite[3];
 
     private EventStoryStage stage = null;
     public int aceIdx = 0;

@@ -19,7 +19,10 @@ public class MusicStationEventStory : MusicStation {
     
     List<EventStoryStage.PLAY_MODE> playModeList;
     EventStoryStage.PLAY_MODE playMode;
-    Dictionary<EventStoryStage.PLAY_MODE, int[]> checkMadiDic;
+    // Madis of a mode's normal chabo and of its finish chabo (never filled before): 2 and 5, as InsertDisc lays them.
+    Dictionary<EventStoryStage.PLAY_MODE, int[]> checkMadiDic = new Dictionary<EventStoryStage.PLAY_MODE, int[]> {
+        { EventStoryStage.PLAY_MODE.KEY2, new[] { 2, 5 } }, { EventStoryStage.PLAY_MODE.KEY4, new[] { 2, 5 } },
+        { EventStoryStage.PLAY_MODE.KEY2_FEVER, new[] { 2, 5 } }, { EventStoryStage.PLAY_MODE.KEY4_FEVER, new[] { 2, 5 } } };
     public Dictionary<EventStoryStage.PLAY_MODE, ChaboAndMadi> modeChaboAndMadiDic;
     Dictionary<EventStoryStage.PLAY_MODE, KeynoteParam[]> modekeyNoteDic;
     

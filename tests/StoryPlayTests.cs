@@ -216,6 +216,99 @@ public class StoryPlayTests
         }
     }
 
+    // The event story stage (09.EventStoryStage), entered as the event ready page enters it with two helpers
+    // picked (StageHelper.reqEventStoryGameBegin: set_estory_ready, music 1 by the row's bpm): the intro, the
+    // ace pick, the first, second and ace battles (a PLAY_MODE drawn, then one picked at each player change:
+    // KEY2, KEY4, KEY4_FEVER), the result page and set_estory_done. Played with no key, every chabo is missed:
+    // the NPCs take the points, the fail page sends the loss and its retry (set_estory_retry, the row's
+    // energy again) replays the stage. Played on the beat, each chabo scores the event formula (level score x
+    // judge x correct notes x the dancer's bonuses, x 1.3 in fever) and outscores the NPC's: the team takes
+    // its point (2 in the ace battle), and the won page sends the points, paid by the row's exp and den.
+    [Fact]
+    public void EventStoryStagePlayedLostRetriedAndWon()
+    {
+        using (var s = new Session("Event"))
+        {
+            lock (s.Server.Sync)
+                foreach (int seq in new[] { 900, 901 })
+                    ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper" + seq, seq = seq, nick = "Helper" + seq, sex = "m" });
+            StartClient(s);
+            DynamicEnvironment.EventStoryHero = "h1";
+            DynamicEnvironment.storyMode = DynamicEnvironment.StoryMode.Event;
+            DynamicEnvironment.EventStoryParam = NetTable.GetEventStoryParam("h1", "n", 1, 1);
+            EventStoryForm.EnterTo = new EventStoryForm { heroine = "h1", stageIndex = 1, difficulty_mode = "n",
+                eventParams = NetTable.GetEventStoryList().Where(r => r.heroine == "h1" && r.stage == 1 && r.mode == "n").ToList() };
+            EventStoryForm.EnterTo.myTeam.EnterTo(NetManager.MyAvatar, 0);
+            EventStoryForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_female")), true), 1);
+            EventStoryForm.EnterTo.myTeam.EnterTo(AvatarFactory.CreateAvatar(new AvatarBase(NetTable.GetNPCParam("default_male")), true), 2);
+            StageHelper.reqEventStoryGameBegin(900, 901);
+
+            EventStoryStage stage = PlayEventStory(s, false, "lost");
+            Assert.True(stage.uiMgr.enemyTeamScore > stage.uiMgr.myTeamScore);
+            Assert.True(Until(() => stage.resultFailUI.btnRetry.interactable, true));
+            stage.resultFailUI.btnRetry.onClick.Invoke();
+            Assert.True(Until(() => { lock (s.Server.Sync) return s.Me.plays.Single().state == "open"; }, true));
+
+            stage = PlayEventStory(s, true, "won");
+            Assert.Equal(EventStoryForm.EnterTo.myMemberScores.Sum(), stage.uiMgr.myTeamScore);
+            Assert.Equal(0, stage.uiMgr.enemyTeamScore);
+            Assert.True(Until(() => stage.resultSuccessUI.btnMain.enabled, true));
+            Assert.Equal("<color='#FFFFFF'>200</color>", stage.resultSuccessUI.txtDen.text);
+            Assert.Equal(200, NetManager.monetary.dn);
+            lock (s.Server.Sync)
+            {
+                Assert.Equal(4, s.Me.energy);
+                Assert.Equal(80, s.Me.exp);
+                Assert.Equal(1, s.Me.estory_records.Single().today_clear);
+            }
+        }
+    }
+
+    // Plays the event stage to its result (the server's play closed): the leader picked as ace, the first
+    // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
+    static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
+    {
+        int pressed = -1, tapped = -1, chabos = 0;
+        EventStoryStage stage = null;
+        var clock = Stopwatch.StartNew();
+        MusicStation m = null;
+        for (long frame = 0, real = 0; frame < 60 * 100; frame++)
+        {
+            lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
+            if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+            else Session.Frame(clock, real++);
+            m = UnityEngine.Object.FindObjectOfType<MusicStation>();
+            stage = UnityEngine.Object.FindObjectOfType<EventStoryStage>();
+            if (stage == null || m == null) continue;
+            EventStoryUI ui = stage.uiMgr;
+            if (onBeat && ui.panelAce.gameObject.activeSelf && ui.aceIdx == -1) ui.btnAceChoice[0].onClick.Invoke();
+            if (onBeat && ui.panelMode.gameObject.activeSelf && ui.modeIdx == -1)
+                ui.btnModeChoice.First(b => b.transform.parent.gameObject.activeSelf && b.enabled).onClick.Invoke();
+            if (!onBeat || !m.isPlaying || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+            MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+            if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+            {
+                pressed = m.currentCHABO;
+                for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+            }
+            if (tapped != m.currentCHABO && pressed == m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+            {
+                tapped = m.currentCHABO;
+                chabos++;
+                Press(m.prop_TouchTempo.gameObject);
+                Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, m.prop_TouchTempo.latestJudge);
+                KeynoteParam row = m.keynoteParams[m.currentCHABO - 1];
+                AvatarBase dancer = stage.ownAvatar.avatarBase;
+                int one = (int)(AvatarTeamBase.LEVEL_SCORES[row.level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * row.note.Length
+                    * (1 + dancer.NPC_SCORE_INC * 0.01f) * (1 + dancer.PERFECT_INC * 0.01f) * (MusicStation.isFever ? 1.3f : 1f));
+                Assert.Equal(one.ToString(), stage.uiMgr.txtScore[0].text);
+            }
+        }
+        lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
+        Assert.True(!onBeat || chabos >= 3);
+        return stage;
+    }
+
     // The client as the program has it in the lobby: the persistent root, the shipped bundles, the game
     // table and the signed-in user's tutorial steps.
     static void StartClient(Session s)
@@ -237,7 +330,7 @@ public class StoryPlayTests
         // A stage left paused (the music station's pause stops the engine's clock) would keep it stopped.
         Time.timeScale = 1;
         UISceneController.Instance.IsCompleteNet = true;
-        Bundles("gametable", "stage");
+        Bundles("gametable", "stage", "trainereffect");
         Assert.True(NetTable.Init());
         if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");
         GameConfiguration.Instance.SetTutoProgress(s.Me.tutorial);

@@ -70,7 +70,7 @@ public static partial class Scenes
         sub.listItem = Array.ConvertAll(Numbered("friend", 10), name =>
         {
             var item = Child<ItemEventStoryFriend>(sub.transform, name);
-            item.btnSelect = Child<Button>(item.transform, "btnSelect");
+            item.btnSelect = Child<Image>(item.transform, "btnSelect").gameObject.AddComponent<Button>();   // drawn by its image: selected or not
             item.txtNickname = Child<Text>(item.transform, "txtNickname");
             item.gradationNickName = item.txtNickname.gameObject.AddComponent<Gradation>();
             item.gradationNickName.text = item.txtNickname;

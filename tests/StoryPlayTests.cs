@@ -222,8 +222,8 @@ public class StoryPlayTests
     // KEY2, KEY4, KEY4_FEVER), the result page and set_estory_done. Played with no key, every chabo is missed:
     // the NPCs take the points, the fail page sends the loss and its retry (set_estory_retry, the row's
     // energy again) replays the stage. Played on the beat, each chabo scores the event formula (level score x
-    // judge x correct notes x the dancer's bonuses, x 1.3 in fever) and outscores the NPC's: the team takes
-    // its point (2 in the ace battle), and the won page sends the points, paid by the row's exp and den.
+    // judge x correct notes x the dancer's bonuses, x 1.3 in fever); the higher of it and the NPC's takes the
+    // chabo's point (2 in the ace battle), and the won page sends the points, paid by the row's exp and den.
     [Fact]
     public void EventStoryStagePlayedLostRetriedAndWon()
     {
@@ -251,7 +251,8 @@ public class StoryPlayTests
 
             stage = PlayEventStory(s, true, "won");
             Assert.Equal(EventStoryForm.EnterTo.myMemberScores.Sum(), stage.uiMgr.myTeamScore);
-            Assert.Equal(0, stage.uiMgr.enemyTeamScore);
+            Assert.Equal(EventStoryForm.EnterTo.enemyMemberScores.Sum(), stage.uiMgr.enemyTeamScore);
+            Assert.True(stage.uiMgr.myTeamScore > stage.uiMgr.enemyTeamScore);
             Assert.True(Until(() => stage.resultSuccessUI.btnMain.enabled, true));
             Assert.Equal("<color='#FFFFFF'>200</color>", stage.resultSuccessUI.txtDen.text);
             Assert.Equal(200, NetManager.monetary.dn);
@@ -286,10 +287,11 @@ public class StoryPlayTests
                 ui.btnModeChoice.First(b => b.transform.parent.gameObject.activeSelf && b.enabled).onClick.Invoke();
             if (!onBeat || !m.isPlaying || !m.standard_NoteBoard.gameObject.activeSelf) continue;
             MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
-            if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
+            if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
             {
+                // The next key of the pattern, a frame each (a key the board does not take yet is pressed again).
                 pressed = m.currentCHABO;
-                for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+                Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[board.currentNoteIdx].key).gameObject);
             }
             if (tapped != m.currentCHABO && pressed == m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
             {

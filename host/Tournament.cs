@@ -16,6 +16,8 @@ public static partial class Scenes
         });
         // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family).
         EngineHost.RegisterBlank<ItemTournamentRanking>(item => item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info")));
+        // The spawn pop-up's team dropdown is its own (blank, it would share the mode dropdown, the one of its kind made first).
+        EngineHost.RegisterBlank<PopTournamentSpwanOption>(pop => pop.dropdownTeamType = Child<DropdownControllable>(pop.transform, "dropdownTeamType"));
     }
 
     // The ranking page: its backgrounds by UIHelper.CheckPage (the tournament and world tournament

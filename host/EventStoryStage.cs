@@ -21,6 +21,7 @@ public static partial class Scenes
         avatars.aniEffAttack = Array.ConvertAll(Objects(t, false, "attack0", "attack1", "attack2"), o => { var a = o.AddComponent<Animation>(); a.clip = new AnimationClip(); return a; });
         avatars.aniEffDefense = Array.ConvertAll(Objects(t, false, "defense0", "defense1"), o => o.AddComponent<Avatar_Follow_Object>());
         avatars.underCircles = Objects(t, false, "underCircle0");
+        stage.gameObject.AddComponent<EventStoryHeads>();
         // The judge mark over an NPC's head: one title per JUDGE_INDEX, drawn with the music station's judge skin.
         avatars.avatar_eff_judge = Inactive<Avatar_Judge_Effect>(t, "avatar_eff_judge");
         avatars.avatar_eff_judge.judgeTitles = Array.ConvertAll(Enum.GetNames(typeof(Avatar_Judge_Effect.JUDGE_INDEX)), name => Child<MeshRenderer>(avatars.avatar_eff_judge.transform, name).gameObject);
@@ -77,5 +78,17 @@ public static partial class Scenes
             item.crown = Child<Image>(Objects(item.transform, true, "crownFrame")[0].transform, "crown").gameObject;
             return item;
         });
+    }
+}
+
+// The stage's avatars' head bone, where an NPC's judge mark hangs (Avatar_Judge_Effect.Set): the shipped
+// skeleton has one, the host's blank avatar does not.
+public class EventStoryHeads : MonoBehaviour
+{
+    void Update()
+    {
+        foreach (GameLib.AvatarController avatar in FindObjectsOfType<GameLib.AvatarController>())
+            foreach (Transform bone in avatar.avatarAnimator.aniRootbones)
+                if (bone.Find("Bip01 Head") == null) Scenes.Objects(bone, true, "Bip01 Head");
     }
 }

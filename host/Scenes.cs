@@ -79,7 +79,6 @@ public static partial class Scenes
         AvatarAnimator animator = Child<AvatarAnimator>(root.transform, "Animator");
         animator.aniRootbones = Array.ConvertAll(Objects(animator.transform, false, "Bip01_male", "Bip01_female"), go => go.transform);
         animator.ani = animator.gameObject.AddComponent<Animation>();
-        foreach (Transform bone in animator.aniRootbones) Objects(bone, true, "Bip01 Head");   // where judge marks hang
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
         // The nickname text carries its gradation (left to the filler, it took another scene's one).

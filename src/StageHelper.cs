@@ -448,7 +448,7 @@ public static class StageHelper
                 object cSearch = GameObject.FindObjectOfType<SenarioPlayer>();
                 (cSearch as SenarioPlayer).Init(UISenario.CalledScene.EVENT_STORY);
             }
-        });
+        }, pIsAuto);   // an auto rerun starts from the stage scene itself
     }
     #endregion
 }

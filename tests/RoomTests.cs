@@ -561,29 +561,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
 
-            int hits = 0, score = 0, den = NetManager.monetary.dn;
+            int den = NetManager.monetary.dn;
             PVPStages stage = null;
-            Run(() =>
-            {
-                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
-                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
-                if (m == null || !m.isPlaying || m.isFinish) return false;
-                MusicStation_Prop_BeatupTouchTempo lanes = m.prop_BeatupTempo;
-                float perfect = m.beatup_NoteBoard.trKey[0].sizeDelta.x * 0.045f;
-                foreach (MusicStation_Beatup_Note note in m.beatup_NoteBoard.trParent.GetComponentsInChildren<MusicStation_Beatup_Note>())
-                {
-                    int lane = note.key - 1;
-                    if (!lanes.eventTrigger[lane].enabled || Math.Abs(lanes.judge_area[lane].rectTransform.anchoredPosition.x - ((RectTransform)note.transform).anchoredPosition.x) >= perfect) continue;
-                    int before = stage.myPlayer.score.RawValue;
-                    Press(m.prop_BeatupTouchNoteKeys[lane].gameObject);
-                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, lanes.latestJudge);
-                    Assert.Equal(++hits, m.comboPerfect);
-                    Assert.Equal((int)(200f * (int)m.prop_NoteBoard.GetTotalCorrectCount() * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f)), stage.myPlayer.score.RawValue - before);
-                    score = stage.myPlayer.score.RawValue;
-                }
-                return false;
-            }, 90);
-            Assert.Equal(6, hits);     // every note of the song's row
+            int score = HitBeatupNotes(r, () => stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>(),
+                m => 200f * (int)m.prop_NoteBoard.GetTotalCorrectCount() * (1f + stage.myPlayer.avatarController.avatarBase.PERFECT_INC * 0.01f));
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
                 (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
             Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("Net_PVP_PlayEnd"), 37));   // first of the ranking
@@ -641,29 +622,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
 
-            int hits = 0, score = 0, den = NetManager.monetary.dn;
+            int den = NetManager.monetary.dn;
             PVPStages stage = null;
-            Run(() =>
-            {
-                lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
-                MusicStation m = (stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>())?.musicStation;
-                if (m == null || !m.isPlaying || m.isFinish) return false;
-                MusicStation_Prop_BeatupTouchTempo lanes = m.prop_BeatupTempo;
-                float perfect = m.beatup_NoteBoard.trKey[0].sizeDelta.x * 0.045f;
-                foreach (MusicStation_Beatup_Note note in m.beatup_NoteBoard.trParent.GetComponentsInChildren<MusicStation_Beatup_Note>())
-                {
-                    int lane = note.key - 1;
-                    if (!lanes.eventTrigger[lane].enabled || Math.Abs(lanes.judge_area[lane].rectTransform.anchoredPosition.x - ((RectTransform)note.transform).anchoredPosition.x) >= perfect) continue;
-                    int before = stage.myPlayer.score.RawValue;
-                    Press(m.prop_BeatupTouchNoteKeys[lane].gameObject);
-                    Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, lanes.latestJudge);
-                    Assert.Equal(++hits, m.comboPerfect);
-                    Assert.Equal(200 * (int)m.prop_NoteBoard.GetTotalCorrectCount(), stage.myPlayer.score.RawValue - before);
-                    score = stage.myPlayer.score.RawValue;
-                }
-                return false;
-            }, 90);
-            Assert.Equal(6, hits);
+            int score = HitBeatupNotes(r, () => stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>(),
+                m => 200 * (int)m.prop_NoteBoard.GetTotalCorrectCount());
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
                 (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
@@ -687,6 +649,36 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();
         }
+    }
+
+    // Presses a lane's key while its note is over the lane's judge area, until the server has the match's end:
+    // each press must judge PERFECT, count in the combo and add one note's score; all six notes of the song's
+    // row are hit. Gives the player's score.
+    int HitBeatupNotes(GameServer.Room r, Func<PVPStages> stage, Func<MusicStation, float> noteScore)
+    {
+        int hits = 0, score = 0;
+        Run(() =>
+        {
+            lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+            MusicStation m = stage()?.musicStation;
+            if (m == null || !m.isPlaying || m.isFinish) return false;
+            MusicStation_Prop_BeatupTouchTempo lanes = m.prop_BeatupTempo;
+            float perfect = m.beatup_NoteBoard.trKey[0].sizeDelta.x * 0.045f;
+            foreach (MusicStation_Beatup_Note note in m.beatup_NoteBoard.trParent.GetComponentsInChildren<MusicStation_Beatup_Note>())
+            {
+                int lane = note.key - 1;
+                if (!lanes.eventTrigger[lane].enabled || Math.Abs(lanes.judge_area[lane].rectTransform.anchoredPosition.x - ((RectTransform)note.transform).anchoredPosition.x) >= perfect) continue;
+                int before = stage().myPlayer.score.RawValue;
+                Press(m.prop_BeatupTouchNoteKeys[lane].gameObject);
+                Assert.Equal(MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT, lanes.latestJudge);
+                Assert.Equal(++hits, m.comboPerfect);
+                Assert.Equal((int)noteScore(m), stage().myPlayer.score.RawValue - before);
+                score = stage().myPlayer.score.RawValue;
+            }
+            return false;
+        }, 90);
+        Assert.Equal(6, hits);
+        return score;
     }
 
     // To a page of another scene the way the game goes there: through the main scene, whose UDP state

@@ -39,15 +39,9 @@ public class StoryPlayTests
             // need not wait for the clock; the rest (loading, the server's replies) keeps real time.
             int pressed = -1, tapped = -1, combo = 0, expected = 0;
             StoryStage stage = null;
-            var clock = Stopwatch.StartNew();
-            MusicStation m = null;
-            for (long frame = 0, real = 0; frame < 60 * 60; frame++)
+            PlayFrames(60, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
             {
-                lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
-                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
-                else Session.Frame(clock, real++);
-                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
-                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) return;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
                 if (pressed != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
                 {
@@ -70,7 +64,7 @@ public class StoryPlayTests
                     expected += (int)StageForm.EnterTo.myTeam.GetStoryNormalScore(m.keynoteParams[m.currentCHABO - 1].level, 4, miss ? "MISS" : "PERFECT" + combo);
                     stage = UnityEngine.Object.FindObjectOfType<StoryStage>();
                 }
-            }
+            });
             Assert.Equal(4, tapped);
             Assert.Equal(expected, stage.totalScore.RawValue);
             lock (s.Server.Sync)
@@ -117,15 +111,11 @@ public class StoryPlayTests
             Answer("btnSelectOK");
 
             int score = 0;
-            var clock = Stopwatch.StartNew();
-            for (long frame = 0, real = 0; frame < 60 * 120 && Alert() != NetTable.GetUITxt("auto_notenough_eg"); frame++)
+            PlayFrames(120, () => Alert() == NetTable.GetUITxt("auto_notenough_eg"), m =>
             {
-                MusicStation m = UnityEngine.Object.FindObjectOfType<MusicStation>();
-                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
-                else Session.Frame(clock, real++);
                 StoryStage stage = UnityEngine.Object.FindObjectOfType<StoryStage>();
                 if (stage != null && stage.resultSuccessUI.gameObject.activeSelf) score = stage.totalScore.RawValue;
-            }
+            });
             Says("auto_notenough_eg");
             Assert.Equal(row.resultscore1 + 100, score);
             Assert.False(DynamicEnvironment.IsStoryAuto);
@@ -185,20 +175,14 @@ public class StoryPlayTests
 
             int tapped = -1, score = 0;
             FamStage stage = null;
-            var clock = Stopwatch.StartNew();
-            MusicStation m = null;
-            for (long frame = 0, real = 0; frame < 60 * 90; frame++)
+            PlayFrames(90, () => { lock (s.Server.Sync) return other.fbattle_seq == 0; }, m =>
             {
-                lock (s.Server.Sync) if (other.fbattle_seq == 0) break;
-                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
-                else Session.Frame(clock, real++);
-                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 stage = UnityEngine.Object.FindObjectOfType<FamStage>();
                 // The buff's double roll (UnityEngine.Random) pinned to never: a doubled chabo fells the first NPC a
                 // chabo early, and the swap's cut scene (UI hidden, the song running on) then swallows chabo 4.
                 if (stage != null && stage.buffJudgement != null)
                     foreach (FamHelper.BuffType type in stage.buffJudgement.Keys.ToList()) stage.buffJudgement[type] = 0;
-                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) return;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
                 if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
                     for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
@@ -213,7 +197,7 @@ public class StoryPlayTests
                     Assert.Equal(one, dealt);
                     score += dealt;
                 }
-            }
+            });
             Assert.Equal(4, tapped);
             Assert.Equal(score, stage.resultInfo.score.RawValue);
             Assert.True(stage.uiMgr.IsWinGame());
@@ -262,16 +246,10 @@ public class StoryPlayTests
 
             int tapped = -1, expected = 0;
             ScoreBattleStage stage = null;
-            var clock = Stopwatch.StartNew();
-            MusicStation m = null;
-            for (long frame = 0, real = 0; frame < 60 * 90; frame++)
+            PlayFrames(90, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
             {
-                lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
-                if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
-                else Session.Frame(clock, real++);
-                m = UnityEngine.Object.FindObjectOfType<MusicStation>();
                 stage = UnityEngine.Object.FindObjectOfType<ScoreBattleStage>();
-                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+                if (m == null || !m.isPlaying || m.standard_NoteBoard == null || !m.standard_NoteBoard.gameObject.activeSelf) return;
                 MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
                 if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
                     for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
@@ -283,7 +261,7 @@ public class StoryPlayTests
                     expected += (int)(AvatarTeamBase.LEVEL_SCORES[m.keynoteParams[m.currentCHABO - 1].level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * 4);
                     Assert.Equal(expected, stage.resultInfo.score.RawValue);
                 }
-            }
+            });
             Assert.Equal(4, tapped);
             lock (s.Server.Sync)
             {
@@ -348,21 +326,15 @@ public class StoryPlayTests
     {
         int pressed = -1, tapped = -1, chabos = 0;
         EventStoryStage stage = null;
-        var clock = Stopwatch.StartNew();
-        MusicStation m = null;
-        for (long frame = 0, real = 0; frame < 60 * 100; frame++)
+        PlayFrames(100, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
         {
-            lock (s.Server.Sync) if (s.Me.plays.Any(p => p.state != "open")) break;
-            if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
-            else Session.Frame(clock, real++);
-            m = UnityEngine.Object.FindObjectOfType<MusicStation>();
             stage = UnityEngine.Object.FindObjectOfType<EventStoryStage>();
-            if (stage == null || m == null) continue;
+            if (stage == null || m == null) return;
             EventStoryUI ui = stage.uiMgr;
             if (onBeat && ui.panelAce.gameObject.activeSelf && ui.aceIdx == -1) ui.btnAceChoice[0].onClick.Invoke();
             if (onBeat && ui.panelMode.gameObject.activeSelf && ui.modeIdx == -1)
                 ui.btnModeChoice.First(b => b.transform.parent.gameObject.activeSelf && b.enabled).onClick.Invoke();
-            if (!onBeat || !m.isPlaying || !m.standard_NoteBoard.gameObject.activeSelf) continue;
+            if (!onBeat || !m.isPlaying || !m.standard_NoteBoard.gameObject.activeSelf) return;
             MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
             if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
             {
@@ -382,7 +354,7 @@ public class StoryPlayTests
                     * (1 + dancer.NPC_SCORE_INC * 0.01f) * (1 + dancer.PERFECT_INC * 0.01f) * (MusicStation.isFever ? 1.3f : 1f));
                 Assert.Equal(one.ToString(), stage.uiMgr.txtScore[0].text);
             }
-        }
+        });
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
         Assert.True(!onBeat || chabos >= 3);
         return stage;
@@ -514,6 +486,20 @@ public class StoryPlayTests
             }, true));
             Assert.Equal(2, StageForm.EnterTo.stageIndex);
             Assert.Equal(5000, UnityEngine.Object.FindObjectOfType<StoryStage>().stepScore[0]);
+        }
+    }
+
+    // The stage's frames until `over`: the song's as fast as they go (its madis run on frame time), the rest
+    // (loading, the server's replies) in real time; `step` sees each frame's station (null until it is there).
+    static void PlayFrames(int seconds, Func<bool> over, Action<MusicStation> step)
+    {
+        var clock = Stopwatch.StartNew();
+        MusicStation m = null;
+        for (long frame = 0, real = 0; frame < 60 * seconds && !over(); frame++)
+        {
+            if (m != null && m.isPlaying) { UnityEngine.EngineHost.Step(1 / 60f); clock.Restart(); real = 0; }
+            else Session.Frame(clock, real++);
+            step(m = UnityEngine.Object.FindObjectOfType<MusicStation>());
         }
     }
 

@@ -389,6 +389,9 @@ namespace GameServer
         [Udp]
         void qBeatPlay(UdpMsg m) { Play(m, true); }
 
+        /// <summary>The six lane keys a beat-up start deals, in lane order.</summary>
+        static readonly object[] BeatupLanes = { (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 };
+
         /// <summary>qPlay(music, stage) by the master: everyone else seated must be ready →
         /// bPlay(1, music, stage) to the room (bBeatPlay adds the six lane keys); else bPlay(0) to the master.</summary>
         void Play(UdpMsg m, bool beat)
@@ -397,7 +400,7 @@ namespace GameServer
             Room r = RoomOf(m.Peer);
             if (r == null || r.SlotOf(m.Peer) != r.Master) return;
             string cmd = beat ? "bBeatPlay" : "bPlay";
-            var keys = beat ? new object[] { (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 } : new object[0];
+            var keys = beat ? BeatupLanes : new object[0];
             bool ready = r.Members.All(p => r.SlotOf(p) == r.Master || r.State[r.SlotOf(p) - 1] == 2);
             if (!ready) { Send(m.Peer, 0, cmd, new object[] { (byte)0, music, stage }.Concat(keys).ToArray()); return; }
             r.Music = music; r.Stage = stage; r.Playing = true;

@@ -96,7 +96,7 @@ namespace GameServer
                 room.Room.Music = songs.Count > 0 ? songs[tournRnd.Next(songs.Count)] : "";
                 room.Room.Stage = stages.Count > 0 ? stages[tournRnd.Next(stages.Count)]["stage_key"].ToString() : "";
                 room.Room.Playing = true;
-                var keys = beat ? new object[] { (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 } : new object[0];
+                var keys = beat ? BeatupLanes : new object[0];
                 foreach (Peer p in RoomPeers(room))
                 {
                     // Every seated player plays: ready (the master as master), the states TournamentRoom takes into the match.

@@ -20,7 +20,8 @@ public sealed class Session : IDisposable
 
     public Session(string nick = "Player", string sex = "f")
     {
-        Server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(Dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null });
+        Server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(Dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null,
+            EnergySeconds = 3600 });   // no energy refills within a test's counts, however slow the machine
         UnityEngine.EngineHost.DataPath = Directory.CreateDirectory(Path.Combine(Dir, "client")).FullName;
         DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
             host = "127.0.0.1", character = Server.TcpPort.ToString(), play = Server.UdpPort.ToString() } };

@@ -8,10 +8,10 @@ using UnityEngine.UI;
 
 // The lines a person or a script types to the host:
 //   tap PATH         presses the Button, Toggle, touch area (EventTrigger) or clickable part (a list row) at that object path
-//   type PATH TEXT   fills an InputField
+//   type PATH TEXT   fills an InputField; one the game reads from the device keyboard also gets the text typed there
 //   drag PATH X,Y X,Y  drags on the object at that path from one screen point to the other
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
-//   screen           prints the active objects with their Text
+//   screen           prints the active objects with their Text (or text mesh)
 //   wait N | PATH    takes the next line after N frames, or once an active object is at PATH (a stage's beat)
 //   quit             ends the program
 public static class Commands
@@ -54,6 +54,13 @@ public static class Commands
             Console.Error.WriteLine("no button, toggle or touch area at " + path);
             return;
         }
+        // A touch on a control that is switched off or not interactable reaches nothing.
+        Selectable control = Has<Selectable>(go) ? go.GetComponent<Selectable>() : null;
+        if (control != null && (!control.isActiveAndEnabled || !control.IsInteractable()))
+        {
+            Console.Error.WriteLine("not interactable: " + path);
+            return;
+        }
         // A touch area (the stage's keys and beat bar) reads the finger going down and up.
         if (touch) ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
         if (touch) ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
@@ -92,6 +99,15 @@ public static class Commands
         if (field == null) { Console.Error.WriteLine("no input field at " + path); return; }
         field.text = text;
         field.onEndEdit.Invoke(text);
+        // A field the game opens the device keyboard for (NInputFieldCtrl) gets the text from the keyboard: the
+        // touch opens it, the text is typed and done is pressed; the next line waits for its answer.
+        Transform owner = field.transform.parent;
+        NInputFieldCtrl keyboardField = owner != null && Has<NInputFieldCtrl>(owner.gameObject) ? owner.GetComponent<NInputFieldCtrl>() : null;
+        if (keyboardField == null || keyboardField.inputText != field) return;
+        ExecuteEvents.Execute(keyboardField.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        if (!NKeyboard.IsOpen) return;
+        NKeyboard.Feed(text);
+        waitFrames = 1;
     }
 
     public static string Screen()
@@ -99,8 +115,9 @@ public static class Commands
         var sb = new StringBuilder();
         foreach (Transform t in Active().OrderBy(PathOf, StringComparer.Ordinal))
         {
-            Text text = Has<Text>(t.gameObject) ? t.GetComponent<Text>() : null;
-            if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(PathOf(t)).Append(": ").AppendLine(text.text.Replace('\n', ' '));
+            // A Text, or a text mesh (the chat log).
+            string text = Has<Text>(t.gameObject) ? t.GetComponent<Text>().text : Has<TextMesh>(t.gameObject) ? t.GetComponent<TextMesh>().text : null;
+            if (!string.IsNullOrEmpty(text)) sb.Append(PathOf(t)).Append(": ").AppendLine(text.Replace('\n', ' '));
             else if (Has<Button>(t.gameObject) || Has<Toggle>(t.gameObject)) sb.Append(PathOf(t)).AppendLine(" [button]");
         }
         return sb.ToString();

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using GameLib;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,6 +18,32 @@ public static partial class Scenes
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
+        // The big window's tabs follow CHAT_TYPE up to the family tab; its three buttons take a sprite each for
+        // normal and quiet mode.
+        chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.chatOrigin.sprEmotAndNot = new Sprite[2];
+        chat.chatOrigin.sprMacroAndNot = new Sprite[2];
+        chat.chatOrigin.sprChatInputAndNot = new Sprite[2];
+        // Each chat pop-up is an object of its own under the pop-up layer, hidden until opened; a pop-up comes
+        // before those derived from it (the search for one takes the first that is one).
+        chat.canvasPop = Child<RectTransform>(chat.transform, "canvasPop");
+        foreach (Type pop in typeof(ChatPopBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ChatPopBase)) && !t.IsAbstract).OrderBy(t => t.BaseType != typeof(ChatPopBase)))
+            Objects(chat.canvasPop, false, pop.Name)[0].AddComponent(pop);
+        // The block list's tabs follow its GridTab, each with its highlight and the active and inactive sprites.
+        ChatCutoff cutoff = chat.canvasPop.GetComponentInChildren<ChatCutoff>(true);
+        cutoff.btnTab = Buttons(cutoff, Names<ChatCutoff.GridTab>("tab"));
+        cutoff.imgTabHighlight = Array.ConvertAll(cutoff.btnTab, tab => Child<Image>(tab.transform, "highlight"));
+        cutoff.sprActiveAndNot = new Sprite[2];
+        // The macro list numbers its 15 phrase slots with a sprite each.
+        EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
+        // Each window's log area fills the window, so the log shows as many lines as the window holds.
+        foreach (ChatWindowBase window in new ChatWindowBase[] { chat.chatSmall, chat.chatOrigin })
+        {
+            window.logRect = Child<RectTransform>(window.transform, "logRect");
+            window.logRect.anchorMin = Vector2.zero;
+            window.logRect.anchorMax = Vector2.one;
+        }
     }
 
     // A chat log text mesh: its renderer draws the font's material and the emoticon material.

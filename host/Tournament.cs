@@ -31,6 +31,7 @@ public static partial class Scenes
         page.txtWinCnts = Row<UnityEngine.UI.Text>(page, Numbered("txtWinCnt", 4));
         page.objFamChairs = Objects(page.transform, false, Numbered("famChair", 4));
         page.sprObjEmptys = new Sprite[5];
+        RankingPlaces(page);
     }
 
     // The matching room's panels, laid out as the dancing-hall room's: one object per seat in each

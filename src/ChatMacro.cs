@@ -9,9 +9,10 @@ using System.Collections.Generic;
 public class ChatMacro : ChatPopBase
 {
     /// <summary>
-    /// Only assigned by serialization or code outside this file; UpdateData indexes macroList by
-    /// its length, so it must hold no more than fifteen keys.
+    /// Set in the scene; UpdateData indexes macroList by its length, so it must hold no more than
+    /// fifteen keys.
     /// </summary>
+    [SerializeField]
     private string[] DefaultMacroKey;
 
     public GameObject panelMotion;

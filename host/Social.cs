@@ -1,0 +1,62 @@
+using System;
+using GameLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Rankings, profiles and fashionistas: the rows their code indexes.
+public static partial class Scenes
+{
+    private static void RegisterSocial()
+    {
+        // Another player's profile: the couple heart whole and broken, the friend request button's two sprites
+        // (already friends, not yet), and one costume slot per part w, x, y, z, f, a, b, v (its icon, its frame, its
+        // empty mark).
+        EngineHost.RegisterBlank<PopPeerDetail>(pop =>
+        {
+            pop.sprHeartAndBroken = new Sprite[2];
+            pop.sprReferBtn = new Sprite[2];
+            pop.imgSlots = Row<Image>(pop, Numbered("slot", 8));
+            pop.imgThumbs = Array.ConvertAll(pop.imgSlots, slot => Child<Image>(slot.transform, "icon"));
+            pop.objParts = Array.ConvertAll(pop.imgSlots, slot => Objects(slot.transform, true, "empty")[0]);
+        });
+        // My rank and its rewards: a tab per UIHelper.RankType (its reward icon, its bottom bar, its alert) and a
+        // reward button per kind week, season, daily (as UIHelper.RankSeason begins).
+        EngineHost.RegisterBlank<PopMyRank>(pop =>
+        {
+            pop.btnTabs = Buttons(pop, Names<UIHelper.RankType>("tab"));
+            pop.imgTabRewards = Array.ConvertAll(pop.btnTabs, tab => Child<Image>(tab.transform, "reward"));
+            pop.imgTabBtms = Array.ConvertAll(pop.btnTabs, tab => Child<Image>(tab.transform, "bottom"));
+            pop.objTabAlerts = Array.ConvertAll(pop.btnTabs, tab => Objects(tab.transform, false, "alert")[0]);
+            pop.btnRewards = Buttons(pop, "btnWeek", "btnSeason", "btnDaily");
+            pop.objRewardAlerts = Array.ConvertAll(pop.btnRewards, btn => Objects(btn.transform, false, "alert")[0]);
+        });
+    }
+
+    // The ranking page's tabs (up to five: the tournament ranking's kinds) with their labels and highlights, and its
+    // four places: each with its avatar spot, win bar, badge, three family chairs and its "show list" button.
+    private static void RankingPlaces(MainUIRanking page)
+    {
+        page.btnTabs = Buttons(page, Numbered("tab", 5));
+        Labels(page.btnTabs);
+        page.objHighLight = Objects(page.transform, false, Numbered("hl", 5));
+        RectTransform[] places = Row<RectTransform>(page, Numbered("place", 4));
+        page.avatarParents = Array.ConvertAll(places, place => (Transform)Child<RectTransform>(place, "avatar"));
+        page.famChairParents = Array.ConvertAll(Numbered("chair", 12), name => (Transform)Child<RectTransform>(places[int.Parse(name.Substring(5)) / 3], name));
+        page.objWinBars = Array.ConvertAll(places, place => Objects(place, false, "winBar")[0]);
+        page.objOverlabBadges = Array.ConvertAll(places, place => Objects(place, false, "badge")[0]);
+        page.btnShowList = Array.ConvertAll(places, place => Buttons(place, "btnShowList")[0]);
+    }
+
+    // The fashionistas tab: five ranker places (avatar spot, stand-in avatar, votes and the profile button),
+    // three past themes and the shown theme after them (txtThemes and txtPeriods hold one more than btnLastThemes).
+    private static void Fashionistas(ElementFashionFashionista tab)
+    {
+        tab.btnRankers = Buttons(tab, Numbered("ranker", 5));
+        tab.avatarParents = Array.ConvertAll(tab.btnRankers, r => (Transform)Child<RectTransform>(r.transform, "avatar"));
+        tab.dummyAvatars = Array.ConvertAll(tab.btnRankers, r => Objects(r.transform, true, "dummy")[0]);
+        tab.txtVoteCnts = Labels(tab.btnRankers);
+        tab.btnLastThemes = Buttons(tab, Numbered("theme", 3));
+        tab.txtThemes = Array.ConvertAll(Numbered("txtTheme", 4), n => Child<Text>(tab.transform, n));
+        tab.txtPeriods = Array.ConvertAll(Numbered("txtPeriod", 4), n => Child<Text>(tab.transform, n));
+    }
+}

@@ -13,6 +13,7 @@ public static partial class Scenes
     private static void ChatParts(ChatRefer chat)
     {
         chat.baseLog = Child<ChatLogBase>(chat.transform, "baseLog");
+        chat.maxLogCount = 50;   // lines the log keeps (the scene's value; the code has none)
         chat.baseLog.logTextMesh = LogMesh(chat.baseLog, "logText");
         chat.baseLog.emotTextMesh = LogMesh(chat.baseLog, "emotText");
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");

@@ -40,14 +40,14 @@ public class ElementFashionFashionista : BaseElementFashion
     public GameObject objOverlap;
 
     // Ranker datas
-    private List<AvatarController> rankers;
+    private List<AvatarController> rankers = new List<AvatarController>();
     private List<User> rankerList;
     private List<Fashionistas.Rank> rankInfoList;
     /// <summary>
     /// One user seq per rank slot, read by the ranker buttons. A value of 0 or less leaves the
     /// button inert.
     /// </summary>
-    private long[] rankerSeqs;
+    private long[] rankerSeqs = new long[MAX_RANKER_CNT];
 
     public void SetDetailListener(MainUIFashionRank.OnDetailCallback callback)
     {

@@ -69,6 +69,23 @@ public class StartTests
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
             Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
                 && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
+
+            // The big chat window: a line typed on the device keyboard is sent and comes back to the log; the macro
+            // pop-up opens its own object and lists its phrase slots.
+            TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
+            Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
+            Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
+            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
+            Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
+
+            // The level ranking's full list opens from its place, and a ranker's profile from the list.
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
+            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnClose");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
+            TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
+            TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
+            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail");
+            Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
         }
         finally
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 // Mail box, quests and missions: the reward pop-up they open.
 public static partial class Scenes
 {
-    // The reward pop-up (PopGetItem) lays out a page of six reward slots.
+    // The reward pop-up (PopGetItem) lays out a page of six reward slots, with page arrows (0 disabled, 1 enabled).
     private static void RegisterRewardPopup()
     {
         EngineHost.RegisterBlank<PopGetItem>(pop =>
@@ -12,6 +12,7 @@ public static partial class Scenes
             pop.rtItems = System.Array.ConvertAll(slots, o => o.GetComponent<RectTransform>());
             pop.objJackpot = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "jackpot")[0]);
             pop.objNotObtains = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "notObtain")[0]);
+            pop.sprArrow = new Sprite[2];
             SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
         });
     }

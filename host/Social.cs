@@ -30,6 +30,37 @@ public static partial class Scenes
             pop.btnRewards = Buttons(pop, "btnWeek", "btnSeason", "btnDaily");
             pop.objRewardAlerts = Array.ConvertAll(pop.btnRewards, btn => Objects(btn.transform, false, "alert")[0]);
         });
+        // The couple ranking's row shows both partners (thumb, level, nickname with its gradation, grade); the family
+        // ranking's row a mark part per FamHelper.MarkType.
+        EngineHost.RegisterBlank<ItemRankingCoupleSlot>(row =>
+        {
+            row.avatarThumb = Row<AvatarThumb>(row, "thumb0", "thumb1");
+            row.txtLevel = Row<Text>(row, "level0", "level1");
+            row.txtNickName = Row<Text>(row, "nick0", "nick1");
+            row.gradationNickName = Array.ConvertAll(row.txtNickName, nick => nick.gameObject.AddComponent<Gradation>());
+            Array.ForEach(row.gradationNickName, g => g.text = g.GetComponent<Text>());
+            row.imgGrade = Row<Image>(row, "grade0", "grade1");
+        });
+        EngineHost.RegisterBlank<ItemRankingFamSlot>(row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
+        RegisterSocialPopups();
+    }
+
+    // Pop-ups a ranker's or a fashionista's row opens: the couple profile's grade marks (the married grades, couple levels
+    // 2 and up), the vote's two sides (vote button and count, avatar spot, its background, its blocker and the spot of
+    // the like effect).
+    private static void RegisterSocialPopups()
+    {
+        EngineHost.RegisterBlank<PopCoupleInformation>(pop => pop.sprGradeMark = new Sprite[3]);
+        EngineHost.RegisterBlank<PopFashionVote>(pop =>
+        {
+            pop.btnUserVote = Buttons(pop, "vote0", "vote1");
+            pop.txtUserVote = Labels(pop.btnUserVote);
+            pop.avatarParent = Objects(pop.transform, true, "avatar0", "avatar1");
+            pop.objAvatarPrevent = Objects(pop.transform, false, "prevent0", "prevent1");
+            pop.niceParent = Array.ConvertAll(Row<RectTransform>(pop, "nice0", "nice1"), t => (Transform)t);
+            pop.imgAvatarBg = Row<Image>(pop, "bg0", "bg1");
+            pop.avatarBackgrounds = Row<AvatarBackground>(pop, "background0", "background1");
+        });
     }
 
     // The ranking page's tabs (up to five: the tournament ranking's kinds) with their labels and highlights, and its

@@ -86,6 +86,18 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
             TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail");
             Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
+
+            // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.
+            TapWhen(() => true, "PopupManager/PopPeerDetail/btnExit");
+            for (int back = 0; !Active("Canvas/Main/MainUIDefault/RB/btnIdolStar"); back++)
+            {
+                Assert.True(back < 5, "the lobby is not reached");
+                TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            }
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnIdolStar");
+            TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
+            TapWhen(() => Active("Canvas/Main/MainUIFashionRank/btnFashionista"), "Canvas/Main/MainUIFashionRank/btnFashionista");
+            Run(() => Text("Canvas/Main/MainUIFashionRank/Fashionista/ranker4/Text") == "0");
         }
         finally
         {

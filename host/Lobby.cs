@@ -36,6 +36,20 @@ public static partial class Scenes
             pop.rectCheck.gameObject.AddComponent<Animation>();
             Child<ParticleSystem>(pop.rectCheck, "effect");
         });
+        // The daily attendance: the type 1 row's two day boxes, the every-day row's one box, the two rows' check
+        // frames and the two day stamps with their animation and effect.
+        EngineHost.RegisterBlank<PopAttendReward>(pop =>
+        {
+            pop.rewardList = new List<AttendReward>(Array.ConvertAll(new[] { "day0", "day1" }, name => day(pop.transform, name)));
+            pop.everyRewardList = new List<AttendReward> { day(pop.transform, "every0") };
+            pop.checkParents = Objects(pop.transform, true, "check0", "check1");
+            pop.checkRect = Row<RectTransform>(pop, "stamp0", "stamp1");
+            foreach (RectTransform stamp in pop.checkRect)
+            {
+                stamp.gameObject.AddComponent<Animation>();
+                Child<ParticleSystem>(stamp, "effect");
+            }
+        });
         RegisterProfilePhoto();
     }
 

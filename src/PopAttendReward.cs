@@ -47,8 +47,7 @@ public class PopAttendReward : UIBasePopup
 
     private bool bShowEft;
     /// <summary>
-    /// Must be as long as checkRect. It is never allocated in this class, so it has to be assigned
-    /// before OnEnter.
+    /// As long as checkRect; allocated in OnEnter.
     /// </summary>
     private bool[] bActiveAttendMarks;
 
@@ -60,6 +59,7 @@ public class PopAttendReward : UIBasePopup
     public override void OnEnter()
     {
         bShowEft = false;
+        bActiveAttendMarks = new bool[checkRect.Length];
 
         // Resets the marks, animation and particles that ShowAnimation or UpdateActiveCheckMark
         // may have changed during an earlier opening.

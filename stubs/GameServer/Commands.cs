@@ -239,13 +239,14 @@ namespace GameServer
             };
         }
 
-        /// <summary>Next day of one attendance row (wrapping at its length), granting that day's rewards.</summary>
+        /// <summary>Next day of one attendance row (wrapping at its length), sending that day's rewards to the mail box
+        /// (source "atr", a new character's "natr", as the mail box names them; source2 the attend type).</summary>
         int AttendDay(Account a, int type, int reached)
         {
             var rows = TableRows("attendParamList").Where(r => r["attend_type"].ToString() == type.ToString()).ToList();
             int day = rows.Count == 0 ? reached + 1 : reached % rows.Count + 1;
             foreach (var r in rows.Where(r => r["days"].ToString() == day.ToString()))
-                Grant(a, r["reward_type"].ToString(), r["reward_id"].ToString(), int.Parse(r["reward_qty"].ToString()));
+                Give(a, r["reward_type"].ToString(), r["reward_id"].ToString(), int.Parse(r["reward_qty"].ToString()), type == 2 ? "natr" : "atr").source2 = type.ToString();
             return day;
         }
 

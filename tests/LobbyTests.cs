@@ -61,10 +61,11 @@ public class LobbyTests
             Assert.Equal("y", first.this_time);
             Assert.Equal("n", again.this_time);
             Assert.Equal(1, again.attend);
+            // The day's rewards wait in the mail box as attendance gifts (type 1 and the every-day row).
             lock (s.Server.Sync)
             {
-                Assert.Equal(50, s.Server.Money(s.Me, "dn"));
-                Assert.Equal(5, s.Server.Money(s.Me, "rb"));
+                Assert.Equal(new[] { "1 50", "4 5" }, s.Me.gifts.Where(g => g.source1 == "atr").Select(g => g.source2 + " " + g.gift_qty));
+                Assert.Equal(0, s.Server.Money(s.Me, "dn"));
             }
         }
     }
@@ -86,7 +87,7 @@ public class LobbyTests
             Assert.Equal(2, day().attend);
             lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
             Assert.Equal("n", day().this_time);
-            lock (s.Server.Sync) Assert.Equal(new[] { 100 + 50, 10 + 5 }, new[] { s.Server.Money(s.Me, "dn"), s.Server.Money(s.Me, "rb") });
+            lock (s.Server.Sync) Assert.Equal(new[] { 100, 10 }, s.Me.gifts.Where(g => g.source1 == "natr").Select(g => g.gift_qty));
         }
     }
 

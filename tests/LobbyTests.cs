@@ -130,13 +130,14 @@ public class LobbyTests
     {
         using (var s = new Session("Mina"))
         {
+            Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
             Session.Ok(cb => NetManager.UpdateUserMarkVIP(true, e => cb((int)e)));
+            Assert.Equal("y", NetManager.vipStatus.vip_title);   // the saved title, without a refresh
             // vipCondition opens the nickname colours from VIP 1.
             Assert.Equal(Err.FIELD_MISSING, Session.Call(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e))));
+            Assert.NotEqual(2, NetManager.vipStatus.nick_color);
             lock (s.Server.Sync) s.Me.vip = 1;
             Session.Ok(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e)));
-            Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
-            Assert.Equal("y", NetManager.vipStatus.vip_title);
             Assert.Equal(2, NetManager.vipStatus.nick_color);
             lock (s.Server.Sync) Assert.Equal(2, s.Me.nick_color);
         }

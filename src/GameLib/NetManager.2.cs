@@ -453,7 +453,11 @@ namespace GameLib {
                 pCallback(nErrorCode, recv);
             });
 #else
-            BeginNResultApply(tMsg, pCallback);
+            BeginNResultApply(tMsg, (ErrorCode pErCode) =>
+            {
+                if (pErCode == ErrorCode.OK) CustomApplyReciveUserMarkVIP(pShow);
+                pCallback(pErCode);
+            });
 #endif
         }
 
@@ -472,7 +476,11 @@ namespace GameLib {
                 pCallback(nErrorCode, recv);
             });
 #else
-            BeginNResultApply(tMsg, pCallback);
+            BeginNResultApply(tMsg, (ErrorCode pErCode) =>
+            {
+                if (pErCode == ErrorCode.OK) CustomApplyReciveUserNickColor(pColorIdx);
+                pCallback(pErCode);
+            });
 #endif
         }
 

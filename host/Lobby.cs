@@ -50,6 +50,8 @@ public static partial class Scenes
                 Child<ParticleSystem>(stamp, "effect");
             }
         });
+        // A guide quest row takes its own reward display (blank, it would share the first row's).
+        EngineHost.RegisterBlank<ItemBonusQuestSlot>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));
         RegisterProfilePhoto();
     }
 

@@ -177,13 +177,16 @@ namespace GameServer
         }
 
         /// <summary>Running boosts and timed sales: none are scheduled on this server. The BM mission button
-        /// shows while the data lists BM missions; the event stories of the data's rows are open.</summary>
+        /// shows while the data lists BM missions; the event stories of the data's rows are open; the mission and
+        /// couple-mission events run this week; the guide quest button shows while a guide quest is unpaid.</summary>
         [Tcp]
         Obj get_hottime(Call c)
         {
             return new Obj { ["estory_episodes"] = TableRows("eventStoryList").Select(r => I(r, "episode")).Distinct().ToList(), ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["iap_acc_event"] = PayEventWindow(), ["roulette"] = RunningRoulettes().Any() ? "y" : "n", ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
-                ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
+                ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n", ["mission_event"] = EventWindow("missionEventList", "mission_id"),
+                ["couple_mission"] = EventWindow("coupleMissionList", "group_id"),
+                ["quest"] = GuideQuests(c.Acc).Any(q => (string)q["complete"] == "n") ? new Obj { ["quest_type"] = 0, ["quest"] = 1 } : null };
         }
 
         /// <summary>The winners the loading screens show: the first of the story (sp), level (exp) and battle (bp)
@@ -270,13 +273,13 @@ namespace GameServer
             return new Obj { ["this_time"] = due ? "y" : "n", ["new_attend_type"] = 2, ["attend"] = a.attend_new };
         }
 
-        /// <summary>Beginner quests (none kept) and the characters that named this one as recommender.</summary>
+        /// <summary>Guide (beginner) quests and the characters that named this one as recommender.</summary>
         [Tcp]
         Obj get_quest_status(Call c)
         {
             return new Obj
             {
-                ["quest_status"] = new object[0],
+                ["quest_status"] = GuideQuests(c.Acc),
                 ["rcmd"] = Accounts.Where(x => x.HasCharacter && x.rcmd_seq == c.Acc.seq)
                     .Select(x => new Obj { ["user_seq"] = x.seq, ["lvl"] = x.lvl, ["nickname"] = x.nick, ["deco_n"] = "" }).ToList(),
             };

@@ -80,6 +80,7 @@ namespace GameServer
             {
                 Grant(c.Acc, g.gift_type, g.gift_id, g.gift_qty);
                 c.Acc.gifts.Remove(g);
+                Did(c.Acc, "gift_get");
                 obtained.Add(new Obj { ["type"] = g.gift_type, ["id"] = g.gift_id, ["qty_days"] = g.gift_qty });
             }
             return new Obj { ["obtain_list"] = obtained };

@@ -21,6 +21,51 @@ namespace GameServer
 
         long MissionCount(Account a, string key) { long n; return a.mission_count.TryGetValue(key, out n) ? n : 0; }
 
+        /// <summary>Counts one thing the player did, named as the mission rows name it (story_win: a story stage won,
+        /// gift_get: a gift collected), for the guide quests, the BM missions and each event or couple group that
+        /// has a row for it.</summary>
+        public void Did(Account a, string what)
+        {
+            var keys = new List<string> { what, "bm/" + what };
+            keys.AddRange(TableRows("missionEventList").Concat(TableRows("coupleMissionList")).Where(r => S(r, "mission_id") == what).Select(r => S(r, "group_id") + "/" + what));
+            foreach (string key in keys.Distinct()) a.mission_count[key] = MissionCount(a, key) + 1;
+        }
+
+        /// <summary>The data's guideMissionList has no target column: a guide quest is done at GuideTarget.</summary>
+        public const int GuideTarget = 1;
+
+        /// <summary>The guide (bonus) quests of the data's guideMissionList, type 0, numbered by num.</summary>
+        List<Obj> GuideQuests(Account a)
+        {
+            return TableRows("guideMissionList").Select(r =>
+            {
+                string id = S(r, "mission_id"); long num = Math.Min(MissionCount(a, id), GuideTarget);
+                return new Obj { ["quest_type"] = 0, ["quest_no"] = N(r, "num"), ["to_num"] = GuideTarget, ["num"] = num, ["quest_id"] = id,
+                    ["success"] = num >= GuideTarget ? "y" : "n", ["complete"] = a.mission_done.Contains("guide/" + id) ? "y" : "n" };
+            }).ToList();
+        }
+
+        /// <summary>Pays a guide quest's row once its target is reached.</summary>
+        [Tcp]
+        Obj set_quest_complete(Call c)
+        {
+            string id = c.Need("quest_id");
+            JsonData row = TableRows("guideMissionList").FirstOrDefault(r => S(r, "mission_id") == id) ?? throw new Fail(MISSIONEVENT_NOTFOUND);
+            if (c.Acc.mission_done.Contains("guide/" + id)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
+            if (MissionCount(c.Acc, id) < GuideTarget) throw new Fail(ACHIEVEMENT_SHORTFALL);
+            c.Acc.mission_done.Add("guide/" + id);
+            return GrantRow(c.Acc, row);
+        }
+
+        /// <summary>The data has no event dates: the first group of missionEventList and of coupleMissionList runs
+        /// through the current week (Monday 00:00 to the next).</summary>
+        Obj EventWindow(string list, string key)
+        {
+            JsonData first = TableRows(list).FirstOrDefault();
+            return first == null ? null : new Obj { [key] = S(first, "group_id"), ["attend_type"] = 0, ["badge"] = 0, ["clear"] = 0,
+                ["fr_dt"] = WeekStart, ["to_dt"] = WeekStart.AddDays(7) };
+        }
+
         /// <summary>Grants a row's '|' separated rewards and lists them as the client's obtain_list.</summary>
         Obj GrantRow(Account a, JsonData row)
         {

@@ -50,8 +50,8 @@ public class PopFashionVote : GameLib.UIBasePopup
     public AvatarBackground[]   avatarBackgrounds;
 
     private FashionVoteInfo     voteInfo;
-    private List<User>          userList;
-    private List<AvatarController>  avatarList;
+    private List<User>          userList = new List<User>();
+    private List<AvatarController>  avatarList = new List<AvatarController>();
 
     private bool                bStarting;
     private bool                bVoting;

@@ -60,10 +60,14 @@ public class FriendTests
         {
             Account other = s.SignUp("Other", "m");
             List<NetData.Friend> rec = null;
-            Session.Ok(cb => NetManager.FriendsSearchByOption(true, "w", false, (e, list) => { rec = list; cb((int)e); }));
+            Session.Ok(cb => NetManager.FriendsSearchByOption(true, "f", false, (e, list) => { rec = list; cb((int)e); }));
             Assert.Equal(s.Me.seq, rec.Single().user_seq);
             Session.Ok(cb => NetManager.FriendsSearchByOption(true, "m", false, (e, list) => { rec = list; cb((int)e); }));
             Assert.Empty(rec);
+            As(s.Me);   // the default filter "a" lists both sexes
+            Session.Ok(cb => NetManager.FriendsSearchByOption(true, "a", false, (e, list) => { rec = list; cb((int)e); }));
+            Assert.Equal(other.seq, rec.Single().user_seq);
+            As(other);
 
             Session.Ok(cb => NetManager.RequestFriendShip(false, s.Me.seq, e => cb((int)e)));
             Assert.Equal(NetManager.ErrorCode.ERROR_FRIEND_NOT_FRIEND, (NetManager.ErrorCode)Session.Call(cb => NetManager.FriendSendSC(s.Me.seq, (e, got) => cb((int)e))));

@@ -41,6 +41,21 @@ public class RankingTests
         }
     }
 
+    // Story points are the scores of won story stages, ranked in each term.
+    [Fact]
+    public void StoryWinAddsStoryPoints()
+    {
+        using (var s = new Session("Mina"))
+        {
+            StageTests.Finish(StageTests.BeginOk(), 9000, false);
+            NetData.InQueryRank week = null;
+            NetData.InQueryOwnRank own = null;
+            Session.Ok(cb => NetManager.InQueryRank(UIHelper.RankSeason.week, UIHelper.RankType.sp, true, 1, (e, r, cp, fp) => { week = r; cb((int)e); }, true, (e, o) => own = o));
+            Assert.Equal(9000, week.ranking.Single().pt);
+            Assert.Equal(9000, own.GetMyRank("sp").season.pt);
+        }
+    }
+
     // The loading screens' winners: the first of each ranking, the first couple as a pair.
     [Fact]
     public void WinnersAreTheFirstOfEachRanking()

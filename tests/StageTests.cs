@@ -20,14 +20,14 @@ public class StageTests
         return code;
     }
 
-    static int BeginOk()
+    internal static int BeginOk()
     {
         int seq;
         Assert.Equal(0, Begin("n", 1, 1, out seq));
         return seq;
     }
 
-    static NetData.GameResult Finish(int seq, int score, bool mission)
+    internal static NetData.GameResult Finish(int seq, int score, bool mission)
     {
         NetData.GameResult result = null;
         if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");   // as UISceneController does after sign-in

@@ -74,6 +74,7 @@ namespace GameServer
             }
             int cp = Math.Min(a.kisspt + 1, 5) + a.couple_lvl - 1;
             Both(a, b, x => x.couple_exp += cp);
+            AddRankPt(a, "cp", cp);
             var grades = TableRows("coupleGradeList").OrderBy(r => S(r, "id"), StringComparer.Ordinal).ToList();
             while (a.couple_lvl < grades.Count && a.couple_exp >= int.Parse(S(grades[a.couple_lvl - 1], "gradeup_cp_exp")))
                 Both(a, b, x => x.couple_lvl++);

@@ -139,14 +139,15 @@ namespace GameServer
         [Tcp] Obj get_fashion_id(Call c) { return new Obj { ["weeks_ago_1"] = WeekOf(Now.AddDays(-7)), ["weeks_ago_2"] = WeekOf(Now.AddDays(-14)), ["weeks_ago_3"] = WeekOf(Now.AddDays(-7)) }; }
 
         /// <summary>An entrant's outfit (to_user_seq; ReqInqueryJoinedFashion) - without it, this week's dress code
-        /// (ReqDressCode): the client sends both under this one command. No dress code is kept here.</summary>
+        /// (ReqDressCode): the client sends both under this one command. The dress code is the costume ids of the
+        /// server-only fashionDressCodeList.</summary>
         [Tcp]
         Obj get_fashion_dress(Call c)
         {
             Account a = c.Str("to_user_seq") == null ? null : FindBySeq(c.Long("to_user_seq"));
             if (a != null && Fashion(a).fashion_costumes.Count == 0) throw new Fail(FASHIONISTA_NOT_FIND);
             return new Obj { ["user"] = a != null ? new[] { Entry(a) } : new Obj[0], ["fashion"] = a != null ? a.fashion_votes : 0,
-                ["costume_id"] = "", ["remain_sec"] = WeekLeft.ToString() };
+                ["costume_id"] = string.Join(",", TableRows("fashionDressCodeList").Select(r => S(r, "costume_id"))), ["remain_sec"] = WeekLeft.ToString() };
         }
 
         /// <summary>This week's leaders (rank_info/rank_list, ReqInqueryFashionistas) and their outfits' pieces

@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: rankings. Points per kind: exp is the character's experience,
-// sp/bp/cp are points other jobs add to Account.rank_pt ("cp" of a couple is the sum of both),
+// sp/bp/cp are points other jobs add to Account.rank_pt ("cp" of a couple is the sum of both): sp the
+// scores of won story stages, bp the dancing hall's match points, cp the couple points;
 // fp is the family's experience. This server runs no seasons: week, season and honor rank the same
 // points, and each term's reward can be claimed once.
 using System;
@@ -25,6 +26,8 @@ namespace GameServer
             int v;
             return kind == "exp" ? a.exp : a.rank_pt.TryGetValue(kind, out v) ? v : 0;
         }
+
+        void AddRankPt(Account a, string kind, int pt) { a.rank_pt[kind] = Points(a, kind) + pt; }
 
         /// <summary>Ranked characters of a personal kind (with points, or everyone for exp), best first.</summary>
         List<Account> Ranked(string kind, Account me, bool all)

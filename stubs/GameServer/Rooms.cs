@@ -492,11 +492,14 @@ namespace GameServer
         [Udp] void Net_WEDDING_BEGIN(UdpMsg m) { Relay(m); }
         [Udp] void Net_WEDDING_PlayScore(UdpMsg m) { Relay(m); }
 
+        public const int RoomBp = 10;   // battle points per player placed below (the data has no column)
+
         /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
         /// chance level, chance count), resent by each player every 0.5 s (PVPStages_NetHandler.SetGameResult).
         /// Once every player still in has sent it (or 5 s after the first), each gets its result
-        /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, everyone's
-        /// score (each player's own report first) and judge counts; the room opens again. A tournament
+        /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, RoomBp battle
+        /// points for each player placed below (the data has no column), everyone's score (each player's own
+        /// report first) and judge counts; the room opens again. A tournament
         /// room's match is scored by rank first: the points go in bp, the buff above 100 % in buff_bp.</summary>
         [Udp]
         void Net_PVP_PlayEnd(UdpMsg m)
@@ -522,8 +525,10 @@ namespace GameServer
             foreach (Peer p in players)
             {
                 JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(p.Acc.seq) + 1);
-                int at = byPlace.IndexOf(p.Acc.seq);
-                Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), at < 0 ? 0 : tp[at], 0, t != null ? t.tourn.buff - 100 : 0));
+                int at = byPlace.IndexOf(p.Acc.seq), place = ranking.IndexOf(p.Acc.seq);
+                int bp = t != null ? (at < 0 ? 0 : tp[at]) : place < 0 ? 0 : RoomBp * (ranking.Count - 1 - place);
+                if (t == null) AddRankPt(p.Acc, "bp", bp);
+                Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), bp, 0, t != null ? t.tourn.buff - 100 : 0));
             }
             Reopen(r);
         }

@@ -100,7 +100,7 @@ namespace GameServer
                 && Friendship(c.Acc, a) != "f"), c.Acc) };
         }
 
-        /// <summary>Characters not yet asked: of the given sex (m/w), singles only when asked, at my grade or
+        /// <summary>Characters not yet asked: of the given sex (m/f, a: all), singles only when asked, at my grade or
         /// above unless all grades are asked.</summary>
         [Tcp]
         Obj get_friend_recommand_list(Call c)
@@ -108,7 +108,7 @@ namespace GameServer
             string sex = c.Str("sex") ?? "";
             bool single = c.Str("single_only") == "Y", all = c.Str("grade_all") != "N";
             var list = Characters.Where(a => a != c.Acc && Friendship(c.Acc, a) == "n"
-                && (sex == "" || (sex == "m" ? a.sex == "m" : a.sex == "f")) && (!single || a.couple_seq == 0) && (all || a.grade >= c.Acc.grade));
+                && (sex == "" || sex == "a" || a.sex == sex) && (!single || a.couple_seq == 0) && (all || a.grade >= c.Acc.grade));
             return new Obj { ["friend_list"] = Profiles(list.Take(20), c.Acc) };
         }
 

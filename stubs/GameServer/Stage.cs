@@ -159,6 +159,7 @@ namespace GameServer
                 den = I(row, "den");
                 GainExp(a, exp);
                 Grant(a, "money", "dn", den);
+                AddRankPt(a, "sp", score);
                 JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == p.mission);
                 if (mission != null && c.Str("mission_success") == "y")
                 {

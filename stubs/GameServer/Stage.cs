@@ -160,6 +160,7 @@ namespace GameServer
                 GainExp(a, exp);
                 Grant(a, "money", "dn", den);
                 Did(a, "story_win");
+                AddRankPt(a, "sp", score);
                 JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == p.mission);
                 if (mission != null && c.Str("mission_success") == "y")
                 {

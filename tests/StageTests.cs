@@ -56,6 +56,7 @@ public class StageTests
             Assert.Equal("dn", r.mission_reward.Single().type);
             Assert.Equal(1, r.before.lvl);
             Assert.Equal(60, r.after.exp);
+            Assert.Equal(60, NetManager.user.exp);   // the lobby shows the result's level and exp
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(8, NetManager.energyStatus.energy);
             NetData.SenarioRecord rec = NetManager.GetSenarioRecordList().Single();

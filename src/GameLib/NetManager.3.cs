@@ -251,6 +251,12 @@ namespace GameLib
             BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> CheckHashTable) =>
             {
                 NetData.GameResult tResult = pErCode == ErrorCode.CLEAR ? CheckHashTable[0].Convert<NetData.GameResult>() : null;
+                if (null != tResult)
+                {
+                    user.lvl = tResult.after.lvl;
+                    user.exp = tResult.after.exp;
+                    user.max_exp = tResult.after.max_exp;
+                }
                 if (null != pCallback)
                     pCallback(pErCode, tResult);
             });

@@ -35,7 +35,7 @@ public class StageTests
         return result;
     }
 
-    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 3000/8000/15000;
+    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 2000/4000/6000;
     // mission story_mission_1 rewards 50 dn.
     [Fact]
     public void StoryStageWonGivesTheRowsRewardAndRecord()
@@ -45,11 +45,12 @@ public class StageTests
             lock (s.Server.Sync) ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" });
             System.Collections.Generic.List<NetData.Friend> helpers = null;
             Session.Ok(cb => NetManager.StoryRndUsersRefresh((e, list) => { helpers = list; cb((int)e); }));
-            Assert.Equal(900, helpers.Single().user_seq);
+            // The begin page takes two helpers: fewer other characters are filled with the data's NPC helpers.
+            Assert.Equal(new object[] { 900L, -1L, "npc001" }, new object[] { helpers[0].user_seq, helpers[1].user_seq, helpers[1].nickname });
 
             int seq;
             Assert.Equal(0, Begin("n", 1, 1, out seq));
-            NetData.GameResult r = Finish(seq, 9000, true);
+            NetData.GameResult r = Finish(seq, 5000, true);
 
             Assert.Equal(60, r.base_reward.exp);
             Assert.Equal(150, r.base_reward.den);
@@ -60,7 +61,7 @@ public class StageTests
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(8, NetManager.energyStatus.energy);
             NetData.SenarioRecord rec = NetManager.GetSenarioRecordList().Single();
-            Assert.Equal(new[] { 9000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
+            Assert.Equal(new[] { 5000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
             lock (s.Server.Sync)
             {
                 Assert.Equal(200, s.Me.money["dn"]);
@@ -70,7 +71,7 @@ public class StageTests
             // Clear tickets clear only a three-star stage; with 4 energy (2 a run) two of three runs are made.
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND,
                 Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
-            Finish(BeginOk(), 15000, false);
+            Finish(BeginOk(), 6000, false);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00,
                 Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
             lock (s.Server.Sync) { s.Me.money["ts"] = 5; s.Me.energy = 4; }

@@ -71,6 +71,7 @@ public class StoryPlayTests
             {
                 Assert.Equal(state, s.Me.plays.Single().state);
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
+                Assert.Equal(state == "won" ? 3 : 0, s.Me.story_records.Sum(r => r.rating));   // a run on the beat earns 3 stars
             }
         }
     }
@@ -460,7 +461,7 @@ public class StoryPlayTests
     }
 
     // Stage 2 has a scenario (senarioMap): the begin goes through the scenario scene (senario_1_2), whose
-    // last line moves on to the story stage of stage 2 (its row's steps 5000/12000/20000).
+    // last line moves on to the story stage of stage 2 (its row's steps 2500/4500/6000).
     [Fact]
     public void StoryStageWithAScenarioTalksFirst()
     {

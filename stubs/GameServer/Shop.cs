@@ -78,6 +78,8 @@ namespace GameServer
         {
             var o = new Obj();
             foreach (string p in WornParts) { string id; o[p] = a.wearing.TryGetValue(p, out id) && id != null ? id : ""; }
+            // No emoticon worn: the data's first emoticon (the story begin page draws every helper's).
+            if ((string)o["e"] == "") o["e"] = TableRows("emoticonList").Select(r => S(r, "key")).FirstOrDefault() ?? "";
             return o;
         }
 

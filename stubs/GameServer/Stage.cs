@@ -108,8 +108,16 @@ namespace GameServer
 
         // ---- story -----------------------------------------------------------------------------
 
-        /// <summary>The helpers the story begin page offers: the other characters.</summary>
-        [Tcp] Obj get_story_team_recommand(Call c) { return new Obj { ["friend_list"] = Others(c.Acc).Select(HelperObj).ToList() }; }
+        /// <summary>The helpers the story begin page offers: the other characters, filled up to the page's two
+        /// with the data's NPC helpers npc001/npc002 (negative seq and the NPC's key as nickname, as the page takes them).</summary>
+        [Tcp]
+        Obj get_story_team_recommand(Call c)
+        {
+            List<Obj> list = Others(c.Acc).Select(HelperObj).ToList();
+            for (int i = 1; list.Count < 2; i++)
+                list.Add(HelperObj(new Account { seq = -i, nick = "npc00" + i, sex = S(TableRows("npcList").First(r => S(r, "key") == "npc00" + i), "gender") }));
+            return new Obj { ["friend_list"] = list };
+        }
 
         [Tcp]
         Obj get_story_record_list(Call c)

@@ -35,6 +35,9 @@ public static partial class Scenes
             panel.txtCrownCnt = Child<Text>(panel.objCrown.transform, "txtCrownCnt");
             panel.objPrevent = Objects(panel.root.transform, false, "objPrevent")[0];
         });
+        // The whole-episode clear: a stage slot per stage of the data's first episode, in the slot group.
+        EngineHost.RegisterBlank<PopUseClearTicket>(pop => pop.stageInfoSlot = Enumerable.Range(0, GameLib.NetTable.GetStoryList()
+            .Count(r => r.episode == 1 && r.storytype == "n")).Select(i => Child<ItemStageInfo>(pop.objSlotGroup.transform, "slot" + i)).ToArray());
     }
 
     // The story map page: one episode map per episode of the data (the prefab each episode loads),

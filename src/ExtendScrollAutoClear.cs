@@ -16,8 +16,8 @@ public class ExtendScrollAutoClear : ScrollLimitedController
     List<ImmediateGameResult.StoryHistory> resultList;
     int showIdx;
     bool isComplete;
-    List<int> viewEftLv;
-    List<int> viewEftEpi;
+    List<int> viewEftLv = new List<int>();
+    List<int> viewEftEpi = new List<int>();
 
     int bonusDn;
     int bonusExp;

@@ -11,7 +11,7 @@ public class PopClearTicketBuy : GameLib.UIBasePopup
 	public delegate void OnCompleteCallback();
 
 	private PopClearTicketBuy.OnCompleteCallback onCompleteCallback;
-	private readonly int BUY_PER_ONCE;
+	private readonly int BUY_PER_ONCE = 1;	// never given: one ticket a purchase (the data's ex_ts_1 row)
 
 	public Image imgTicket;
 	public Image imgMoney;

@@ -22,9 +22,9 @@ public class PopClearTicketResult : GameLib.UIBasePopup
 	public Slider expGage;
 
 	private GameLib.NetData.ImmediateAllGameResult data;
-	private List<string> itemIdList;
-	private List<string> checkStrs;
-	private List<GameLib.UIHelper.Ticket> checkTickets;
+	private List<string> itemIdList = new List<string>();
+	private List<string> checkStrs = new List<string>();
+	private List<GameLib.UIHelper.Ticket> checkTickets = new List<GameLib.UIHelper.Ticket>();
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public override void OnEnter()

@@ -189,6 +189,27 @@ public class StageTests
                 Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
         }
     }
+    // Clear tickets bought for rubies (the exchangeParamList ts row, TsDailyMax a day), then spent on a whole-episode
+    // clear of the three-star stages; too few tickets are refused with the code the clear pop-up shows.
+    [Fact]
+    public void ClearTicketsBoughtAndSpentOnTheEpisode()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) { s.Me.money["rb"] = 10; s.Me.story_records.Add(new StoryRecord { episode = 1, stage = 1, mode = "n", rating = 3, day = System.DateTime.Now.Date }); }
+            System.Collections.Generic.List<NetData.TS_Product> offer = null;
+            Session.Ok(cb => NetManager.ReqTsPrice((e, l) => { offer = l; cb((int)e); }));
+            Assert.Equal(new object[] { "ex_ts_1", 10, 0, Server.TsDailyMax }, new object[] { offer[0].prod_id, offer[0].price, offer[0].cnt, offer[0].max });
+            Session.Ok(cb => NetManager.ReqExchangePayment(offer[0].prod_id, e => cb((int)e)));
+            var runs = new System.Collections.Generic.List<GameLib.NetMsg.Request.ParamStageCnt> { new GameLib.NetMsg.Request.ParamStageCnt(1, 2) };
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00, Session.Call(cb => NetManager.AllStoryImmediatlyClear(1, runs, "n", 2, 4, (e, r) => cb((int)e))));
+            runs[0].cnt = 1;
+            NetData.ImmediateAllGameResult clear = null;
+            Session.Ok(cb => NetManager.AllStoryImmediatlyClear(1, runs, "n", 1, 2, (e, r) => { clear = r; cb((int)e); }));
+            Assert.Equal(new[] { 60, 150, 0, 1 }, new[] { clear.base_reward.exp, clear.base_reward.den, NetManager.monetary.ts, NetManager.GetSenarioRecordList().Single().today_clear });
+        }
+    }
+
     // Story star rewards: the status counts the mode's stars against its next sr01 row; a row is taken
     // once, when the stars reach it.
     [Fact]

@@ -227,6 +227,42 @@ namespace GameServer
             return new Obj { ["buff"] = new Obj(), ["plusReward"] = new Obj(), ["story_histories"] = runs };
         }
 
+        /// <summary>Clears several three-star stages of one episode with clear tickets (stage_cnt: stage, cnt), each run
+        /// as set_story_immediately's; the tickets and energy of all runs are checked first.</summary>
+        [Tcp]
+        Obj set_story_immediately_bulk(Call c)
+        {
+            Account a = c.Acc;
+            string mode = c.Need("mode");
+            var runs = new List<KeyValuePair<StoryRecord, JsonData>>();
+            JsonData list = c.Req.ContainsKey("stage_cnt") ? c.Req["stage_cnt"] : null;
+            for (int i = 0; list != null && list.IsArray && i < list.Count; i++)
+            {
+                JsonData row = StoryRow(mode, c.Int("episode"), I(list[i], "stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+                StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == I(row, "episode") && r.stage == I(row, "stage") && r.mode == mode);
+                if (rec == null || rec.rating < 3) throw new Fail(StageErr.RECORD_NOTFOUND);
+                for (int n = 0; n < I(list[i], "cnt"); n++) runs.Add(new KeyValuePair<StoryRecord, JsonData>(rec, row));
+            }
+            if (runs.Count == 0 || Money(a, "ts") < runs.Count) throw new Fail(StageErr.FREEPASS_LACK);
+            RefillEnergy(a);
+            if (a.energy < runs.Sum(r => I(r.Value, "energy"))) throw new Fail(StageErr.SHORTAGE_ENERGY);
+            Obj before = Level(a);
+            int exp = 0, den = 0;
+            foreach (var run in runs)
+            {
+                SpendEnergy(a, I(run.Value, "energy"));
+                a.money["ts"] = Money(a, "ts") - 1;
+                exp += I(run.Value, "exp");
+                den += I(run.Value, "den");
+                if (run.Key.day != Now.Date) { run.Key.day = Now.Date; run.Key.today_clear = 0; }
+                run.Key.today_clear++;
+            }
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            return new Obj { ["plus_energy"] = 0, ["buff"] = new Obj(), ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den },
+                ["plus_reward"] = new Obj(), ["ex_reward"] = new object[0], ["before"] = before, ["after"] = Level(a) };
+        }
+
         // ---- score battle ----------------------------------------------------------------------
 
         /// <summary>Daily tries: the data table has no row for them, so the stand-in gives 3 a day.</summary>

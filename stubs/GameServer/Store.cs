@@ -44,6 +44,7 @@ namespace GameServer
         public Dictionary<string, int> pay_acc = new Dictionary<string, int>();             // pay event id -> accumulated payment
         public List<string> pay_tiers = new List<string>();                                 // pay event tiers paid ("event:acc_cnt")
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
+        public int ts_bought; public DateTime ts_day;                                       // clear tickets bought that day
     }
 
     public sealed partial class Server
@@ -122,10 +123,31 @@ namespace GameServer
             string pay = S(row, "prod_type");
             int price = (int)Price(row, "price"), qty = N(row, "amount") + N(row, "amount_bonus");
             if (Money(c.Acc, pay) < price) throw new Fail(StoreErr.INAPP_RUBY_LACK);
+            if (S(row, "goods") == "ts" && TsBoughtToday(c.Acc) >= TsDailyMax) throw new Fail(StoreErr.INAPP_NOT_FIND);
+            if (S(row, "goods") == "ts") c.Acc.ts_bought++;
             c.Acc.money[pay] = Money(c.Acc, pay) - price;
             if (S(row, "goods") == "en") Grant(c.Acc, "energy", "", qty);
             else Grant(c.Acc, "money", S(row, "goods"), qty);
             return null;
+        }
+
+        /// <summary>Clear tickets a character may buy a day: the data has no column for it, so the stand-in's constant.</summary>
+        public const int TsDailyMax = 10;
+
+        int TsBoughtToday(Account a)
+        {
+            if (a.ts_day != Now.Date) { a.ts_day = Now.Date; a.ts_bought = 0; }
+            return a.ts_bought;
+        }
+
+        /// <summary>The clear-ticket offer (the exchangeParamList rows of goods ts) with today's purchases; none
+        /// once the day's purchases reach TsDailyMax.</summary>
+        [Tcp]
+        Obj get_ts_price(Call c)
+        {
+            int bought = TsBoughtToday(c.Acc);
+            return new Obj { ["prod_list"] = TableRows("exchangeParamList").Where(r => S(r, "goods") == "ts" && bought < TsDailyMax)
+                .Select(r => new Obj { ["prod_id"] = S(r, "prod_id"), ["price"] = (int)Price(r, "price"), ["monetary"] = S(r, "prod_type"), ["cnt"] = bought, ["max"] = TsDailyMax }).ToList() };
         }
 
         // ---- surprise store -----------------------------------------------------------------------

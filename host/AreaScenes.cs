@@ -37,11 +37,12 @@ public static partial class Scenes
 
     private static StoryStage StoryStageObjects(out MusicStation music, Action<Animation> cameraClips = null)
     {
-        music = Root<MusicStation>("MusicStation", MusicStationParts);
+        MusicStation station = music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
         if (cameraClips != null) cameraClips(world.GetComponent<Animation>());
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
-        return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
+        // The scene holds the stage's music station (its Update reads it from the first frame, loading or not).
+        return Root<StoryStage>("StoryStage", stage => { stage.musicStation = station; EngineHost.KeepNull(stage, "stageCamera", "propManager", "autoPanel"); StoryStageParts(stage); });
     }
 
     // The stage camera the stage scripts find: its Camera and the Animation it plays.

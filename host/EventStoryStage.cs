@@ -11,7 +11,7 @@ public static partial class Scenes
     {
         Transform t = stage.transform;
         stage.sfxClips = new AudioClip[Enum.GetValues(typeof(EventStoryStage.STAGE_SFX)).Length];
-        stage.pauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
+        stage.pauseUI = PausePanel(t);
         foreach (string side in new[] { "l", "r" })
             for (int i = 1; i <= 3; i++)
                 foreach (string spot in new[] { "position {0}_{1}", "position {0}_{1}_{1}", "position {0}_{1}_{1}_{1}" }) new GameObject(string.Format(spot, side, i));

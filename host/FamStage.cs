@@ -9,7 +9,7 @@ public static partial class Scenes
     {
         Transform t = stage.transform;
         stage.sfxClips = new AudioClip[Enum.GetValues(typeof(FamStage.STAGE_SFX)).Length];
-        stage.pauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
+        stage.pauseUI = PausePanel(t);
 
         // The HP panel: the four waiting NPCs' portraits and death marks, the bar sprites by tier
         // (none, 1-4, 5-8, 9-12, 13+ bars left) and the bar count that pops on a change.

@@ -58,7 +58,7 @@ public static partial class Scenes
         stage.displayBossUI.gameObject.AddComponent<Animation>().clip = new AnimationClip();
 
         // The pause panel and the result pages wait inactive until the stage opens them.
-        stage.displayPauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
+        stage.displayPauseUI = PausePanel(t);
         stage.resultSuccessUI = Inactive<Story_Result_Success_UI>(t, "resultSuccessUI");
         Transform success = stage.resultSuccessUI.transform;
         stage.resultSuccessUI.sprBtnRefer = new Sprite[2];   // next stage open, closed
@@ -84,6 +84,18 @@ public static partial class Scenes
     static T Inactive<T>(Transform parent, string name) where T : Component
     {
         return Objects(parent, false, name)[0].AddComponent<T>();
+    }
+
+    // A stage's pause panel: its resume countdown's looping animation (one clip) and numbers 0..3, hidden until shown.
+    static InGamePause_UI PausePanel(Transform parent)
+    {
+        InGamePause_UI pause = Inactive<InGamePause_UI>(parent, "pauseUI");
+        pause.continueUI = Objects(pause.transform, false, "continueUI")[0];
+        pause.aniContinue = Inactive<Animation>(pause.continueUI.transform, "aniContinue");
+        pause.aniContinue.clip = new AnimationClip();
+        pause.continueIMG = Parts<Image>(pause.continueUI.transform, "number", 4);
+        foreach (Image number in pause.continueIMG) number.gameObject.SetActive(false);
+        return pause;
     }
 
     // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum, the number

@@ -73,6 +73,15 @@ public class StoryPlayTests
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
                 Assert.Equal(state == "won" ? 3 : 0, s.Me.story_records.Sum(r => r.rating));   // a run on the beat earns 3 stars
             }
+            if (state == "lost")
+            {
+                // The fail page's retry (open: no auto panel) replays the play once the loss is recorded.
+                int f = 0;
+                Until(() => ++f > 120, true);
+                Assert.True(stage.resultFailUI.btnRetry.interactable);
+                stage.resultFailUI.btnRetry.onClick.Invoke();
+                Assert.True(Until(() => { lock (s.Server.Sync) return s.Me.plays.Single().state == "open"; }, true));
+            }
         }
     }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using GameLib;
 using Xunit;
 
-// The bag: dancer grade promotion (set_dancer_upgrade) and selling gems (set_gem_sell).
+// The bag: dancer grade promotion (set_dancer_upgrade), selling gems (set_gem_sell) and tickets (set_ticket_sell).
 public class BagTests
 {
     [Fact]
@@ -41,6 +41,20 @@ public class BagTests
             Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_LACK_0,
                 Session.Call(cb => NetManager.SellGem(new List<NetMsg.Request.ParamGem> { new NetMsg.Request.ParamGem("a1", 2) }, e => cb((int)e))));
             lock (s.Server.Sync) { Assert.Equal(150, s.Me.money["dn"]); Assert.Equal(1, s.Me.money["a1"]); }
+        }
+    }
+
+    [Fact]
+    public void SellingTicketsAnswersTheTicketsLeftAndTheDen()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            lock (s.Server.Sync) s.Me.money["ta"] = 3;
+            Session.Ok(cb => NetManager.SellTicket("ta", 2, () => cb(0)));
+            Assert.Equal(1, NetManager.monetary["ta"]);
+            Assert.Equal(160, NetManager.monetary.dn);
+            lock (s.Server.Sync) { Assert.Equal(160, s.Me.money["dn"]); Assert.Equal(1, s.Me.money["ta"]); }
         }
     }
 }

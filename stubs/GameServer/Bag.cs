@@ -52,7 +52,7 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>Sells tickets for den at the ticketParamList revalue each.</summary>
+        /// <summary>Sells tickets for den at the ticketParamList revalue each; answers the tickets left and the den.</summary>
         [Tcp]
         Obj set_ticket_sell(Call c)
         {
@@ -63,7 +63,7 @@ namespace GameServer
             if (row == null || ea <= 0 || Money(a, key) < ea) throw new Fail(BagErr.GOODS_SHORTAGE);
             a.money[key] -= ea;
             a.money["dn"] = Money(a, "dn") + N(row, "revalue") * ea;
-            return null;
+            return new Obj { ["ea"] = Money(a, key), ["dn"] = Money(a, "dn") };
         }
     }
 }

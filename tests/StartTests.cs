@@ -69,6 +69,13 @@ public class StartTests
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
             Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
                 && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
+
+            // The lucky box's free den draw: its result page names the prize once the card's reveal
+            // clip sends its event (FxGachaReceiver.SendShowText).
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
+            Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
         }
         finally
         {

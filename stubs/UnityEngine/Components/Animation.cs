@@ -2,7 +2,9 @@
 // posed: states keep their clip, speed, wrap mode and time. A playing state's time moves on each
 // frame by Time.deltaTime * speed; a Once (or Default, or Clamp) state stops at the clip's end and
 // rewinds, Loop and PingPong play on, ClampForever stays at the end; queued states start when the
-// others have finished. Blank clips last 0 seconds, so they finish on the next frame.
+// others have finished. A clip's events are sent to the object's scripts as the time passes them;
+// the default clip plays when the object goes live (playAutomatically). Blank clips last 0
+// seconds, so they finish on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,6 +65,15 @@ namespace UnityEngine
         [NonSerialized] private bool ticking;
 
         public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        [NonSerialized] private bool live;
+
+        // As the engine does on enabling: the default clip plays each time the object goes live.
+        internal void SyncLive()
+        {
+            if (isActiveAndEnabled && !live && playAutomatically) Play();
+            live = isActiveAndEnabled;
+        }
 
         public AnimationState this[string name]
         {
@@ -222,7 +233,12 @@ namespace UnityEngine
             {
                 if (!s.playing) continue;
                 s.owner = this;
+                float from = s.time;
                 s.time += dt * s.speed;
+                if (s.clip != null)
+                    foreach (AnimationEvent e in s.clip.events)
+                        if ((e.time > from || (from == 0f && e.time == 0f)) && e.time <= s.time && s.playing)
+                            gameObject.SendMessage(e.functionName, null, SendMessageOptions.RequireReceiver);
                 bool once = s.wrapMode == WrapMode.Once || s.wrapMode == WrapMode.Default;
                 if (once && (s.time >= s.length || s.time < 0f))
                 {

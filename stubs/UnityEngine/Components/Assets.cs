@@ -1,6 +1,6 @@
 // Stand-in for the game engine: small assets that only hold data: Sprite (a rectangle of a
-// texture), Font, AudioClip and AnimationClip. Blank ones (as Resources.Load gives for a missing
-// file) have no texture and a length of 0.
+// texture), Font, AudioClip and AnimationClip (with its events). Blank ones (as Resources.Load
+// gives for a missing file) have no texture and a length of 0.
 using System;
 
 namespace UnityEngine
@@ -57,10 +57,34 @@ namespace UnityEngine
         // Seconds the clip lasts; 0 for a blank clip.
         public float length { get { return m_Length; } }
 
+        // Messages sent to the playing object's scripts as the clip's time passes each event's time.
+        [SerializeField] private AnimationEvent[] m_Events = new AnimationEvent[0];
+
+        public AnimationEvent[] events
+        {
+            get { return m_Events != null ? (AnimationEvent[])m_Events.Clone() : new AnimationEvent[0]; }
+            set { m_Events = value != null ? (AnimationEvent[])value.Clone() : new AnimationEvent[0]; }
+        }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            AnimationEvent[] all = events;
+            Array.Resize(ref all, all.Length + 1);
+            all[all.Length - 1] = evt;
+            m_Events = all;
+        }
+
         // Would pose the object's hierarchy at the given time; with no curves there is nothing to pose.
         public void SampleAnimation(GameObject go, float time)
         {
             if (go == null) throw new ArgumentNullException("go");
         }
+    }
+
+    [Serializable]
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
     }
 }

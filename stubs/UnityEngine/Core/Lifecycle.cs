@@ -179,6 +179,7 @@ namespace UnityEngine
             {
                 var mb = c as MonoBehaviour;
                 if (mb != null) SyncComponent(mb);
+                else if (c is Animation) ((Animation)c).SyncLive();
             }
             foreach (var ch in go.m_Transform.m_Children.ToArray()) SyncTree(ch.m_GameObject);
         }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using GameLib;
 using Xunit;
 
-// The bag: dancer grade promotion (set_dancer_upgrade), selling gems (set_gem_sell) and tickets (set_ticket_sell).
+// The bag: dancer grade promotion (set_dancer_upgrade), selling gems (set_gem_sell) and tickets (set_ticket_sell),
+// exchanging gems (set_gem_exchange).
 public class BagTests
 {
     [Fact]
@@ -55,6 +56,21 @@ public class BagTests
             Assert.Equal(1, NetManager.monetary["ta"]);
             Assert.Equal(160, NetManager.monetary.dn);
             lock (s.Server.Sync) { Assert.Equal(160, s.Me.money["dn"]); Assert.Equal(1, s.Me.money["ta"]); }
+        }
+    }
+
+    [Fact]
+    public void ExchangingGemsTakesFiveOfTheGradeBelowAndTheDen()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) { s.Me.money["a1"] = 12; s.Me.money["dn"] = 10; }
+            Session.Ok(cb => NetManager.ExchangeGem("a2", 2, e => cb((int)e)));
+            Assert.Equal(2, NetManager.monetary.a1);
+            Assert.Equal(2, NetManager.monetary.a2);
+            Assert.Equal(4, NetManager.monetary.dn);
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_LACK_1, Session.Call(cb => NetManager.ExchangeGem("a2", 1, e => cb((int)e))));
+            lock (s.Server.Sync) { Assert.Equal(2, s.Me.money["a1"]); Assert.Equal(2, s.Me.money["a2"]); }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the bag (dancer grade promotion with gems, selling gems and
-// tickets). Costs and values come from the shipped data table.
+// tickets, exchanging gems for the next grade). Costs and values come from the shipped data table.
 using System.Linq;
 using LitJson;
 
@@ -7,11 +7,14 @@ namespace GameServer
 {
     public static class BagErr
     {
-        public const int GEM_LACK_0 = 11601, GEM_GRADE_MAX_0 = 11701, DEN_LACK_0 = 11901, GEM_LACK_2 = 11902, GOODS_SHORTAGE = 12102;
+        public const int GEM_LACK_0 = 11601, GEM_GRADE_MAX_0 = 11701, GEM_LACK_1 = 11702, DEN_LACK_2 = 11703, DEN_LACK_0 = 11901, GEM_LACK_2 = 11902, GOODS_SHORTAGE = 12102;
     }
 
     public sealed partial class Server
     {
+        /// <summary>Gems of one grade a gem of the next grade takes in the exchange (the client's PopGemManage step; the data has no column).</summary>
+        public const int GemExchangeStep = 5;
+
         /// <summary>Promotes the dancer one grade: the next gradeParamList row's den price and gems
         /// (require_jewel "gem:qty,...") are taken.</summary>
         [Tcp]
@@ -64,6 +67,27 @@ namespace GameServer
             a.money[key] -= ea;
             a.money["dn"] = Money(a, "dn") + N(row, "revalue") * ea;
             return new Obj { ["ea"] = Money(a, key), ["dn"] = Money(a, "dn") };
+        }
+
+        /// <summary>Exchanges gems for qty of the next grade's gem: GemExchangeStep of the grade below (the gemParamList
+        /// key before it in its family, as the client's GetNextLevelGem orders them) and the target row's up_value den each.</summary>
+        [Tcp]
+        Obj set_gem_exchange(Call c)
+        {
+            Account a = c.Acc;
+            string key = c.Need("gem");
+            int qty = c.Int("qty");
+            var family = TableRows("gemParamList").Where(r => S(r, "gem_key")[0] == key[0]).OrderBy(r => S(r, "gem_key"), System.StringComparer.Ordinal).ToList();
+            int at = family.FindIndex(r => S(r, "gem_key") == key);
+            if (at < 1 || qty <= 0) throw new Fail(BagErr.GEM_GRADE_MAX_0);
+            string from = S(family[at - 1], "gem_key");
+            int price = N(family[at], "up_value") * qty;
+            if (Money(a, from) < GemExchangeStep * qty) throw new Fail(BagErr.GEM_LACK_1);
+            if (Money(a, "dn") < price) throw new Fail(BagErr.DEN_LACK_2);
+            a.money[from] -= GemExchangeStep * qty;
+            a.money["dn"] = Money(a, "dn") - price;
+            a.money[key] = Money(a, key) + qty;
+            return null;
         }
     }
 }

@@ -13,17 +13,17 @@ public class MagicTests
     }
 
     [Fact]
-    public void APackDrawsSixCardsOfTheTypeForTenTimesThePrice()
+    public void APackDrawsSixCardsOfTheTypeForFiveTimesThePrice()
     {
         using (var s = new Session("Mina"))
         using (Tables.Loader())
         {
             Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
             Assert.Equal(30, NetManager.hotTimeStatus.magic_gacha_list[0].unit_price);
-            lock (s.Server.Sync) s.Me.money["rb"] = 310;
-            Assert.Equal((int)NetManager.ErrorCode.ERROR_MAGICGACHA_CNT, Draw(1, 3));
+            lock (s.Server.Sync) s.Me.money["rb"] = 160;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_MAGICGACHA_CNT, Draw(1, 10));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_MAGICGACHA_EXPIRATION, Draw(2, 1));
-            Assert.Equal(0, Draw(1, 10));
+            Assert.Equal(0, Draw(1, 5));
             Assert.Equal(10, NetManager.monetary.rb);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_MAGICGACHA_RUBY, Draw(1, 1));
             lock (s.Server.Sync) Assert.True(s.Me.costumes.Keys.All(id => id == "fw0101" || id == "fx0101") && s.Me.costumes.Count > 0);
@@ -37,7 +37,8 @@ public class MagicTests
         using (Tables.Loader())
         {
             lock (s.Server.Sync) s.Me.money["rb"] = 330;
-            Assert.Equal(0, Draw(1, 10));
+            Assert.Equal(0, Draw(1, 5));
+            Assert.Equal(0, Draw(1, 5));
             Assert.Equal(0, Draw(1, 1));
             Session.Ok(cb => NetManager.MagicGachaRewardRefresh(e => cb((int)e)));
             Assert.Equal(10, NetManager.magicGachaRewardInfo.max_cnt);

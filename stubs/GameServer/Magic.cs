@@ -1,7 +1,7 @@
 // Stand-in for the game's servers: the magic card draw (set_magic_gacha_exec). The running draws and
 // their unit prices are the data's magicGachaList rows (type, unit_price, fr_dt, to_dt); the cards
 // are drawn from the magicCardObtainList rows of that type for the receiver's gender. Every paid draw
-// (a pack counts 10) adds to the drawer's count; each max_cnt of it (the server-only magicGachaAccList
+// (a pack counts MagicPack) adds to the drawer's count; each max_cnt of it (the server-only magicGachaAccList
 // row) pays the row's reward once it is taken (set_magic_gacha_acc_rewards).
 using System;
 using System.Collections.Generic;
@@ -19,6 +19,8 @@ namespace GameServer
     public sealed partial class Server
     {
         const int MagicCnt = 12301, MagicExpired = 12302, MagicRuby = 12303, MagicAccShort = 12304;
+        /// <summary>Draws a pack counts and is paid for: the client's pack button sends 5 (MainUIMagicCard, price 5 x unit); the data has no column.</summary>
+        const int MagicPack = 5;
         readonly Random magicRnd = new Random();
 
         /// <summary>The draws for the hot-time status, by type (1, 2, ...), as NetData.MagicGacha.</summary>
@@ -36,7 +38,7 @@ namespace GameServer
             Account a = c.Acc, to = a;
             int type = c.Int("type"), cnt = c.Int("cnt");
             if (c.Long("friend_seq") > 0) to = FindBySeq(c.Long("friend_seq")) ?? throw new Fail(Err.ACCOUNT_MISSING);
-            if (cnt != 1 && cnt != 10) throw new Fail(MagicCnt);
+            if (cnt != 1 && cnt != MagicPack) throw new Fail(MagicCnt);
             JsonData row = TableRows("magicGachaList").FirstOrDefault(r => N(r, "type") == type);
             DateTime fr, until;
             if (row == null || !DateTime.TryParse(S(row, "fr_dt"), CultureInfo.InvariantCulture, DateTimeStyles.None, out fr)

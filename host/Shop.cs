@@ -21,6 +21,14 @@ public static partial class Scenes
             pop.gridCostume = List<ExtendScrollCoordiCostume>(pop.objGridCostume.transform, "grid", true);
             pop.gridWishList = List<ExtendScrollWishList>(pop.objGridWishList.transform, "grid", true);
         });
+        EngineHost.RegisterBlank<GemExchangeEffect>(fx =>   // the bag's gem exchange: one gem, and its clip (the code waits to 4.1 s of it)
+        {
+            fx.objGems = new[] { Child<MeshRenderer>(fx.transform, "gem") };
+            var clip = new AnimationClip { name = fx.gemAni.name };
+            JsonUtility.FromJsonOverwrite("{\"m_Length\": 4.2}", clip);
+            fx.gemAni.AddClip(clip, clip.name);
+            fx.gemAni.clip = clip;
+        });
         EngineHost.RegisterBlank<UIStore>(PaymentStore);
         EngineHost.RegisterBlank<ItemIAPCash>(row =>
         {

@@ -789,7 +789,7 @@ public partial class MainUIDecoShop : UIBaseState
                 }
                 else
                 {
-                    UISceneController.Instance.ErrorAlertBox(pErrCode);
+                    UISceneController.Instance.ErrorAlertBox(pErrCode, PreventLoader.Type.TCP);
                 }
             });
         });

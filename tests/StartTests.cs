@@ -76,6 +76,18 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
             Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
+
+            // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
+            // in its error branch; a loader left on restarts the app 20 s later.
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/togNick"), "Canvas/Main/MainUIDecoShop/togNick");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/scrollNick/0/button"), "Canvas/Main/MainUIDecoShop/scrollNick/0/button");
+            TapWhen(() => true, "Canvas/Main/MainUIDecoShop/btnBuy");
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
+            Run(() => AlertSays("rubies"));
+            Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
         }
         finally
         {

@@ -3,8 +3,8 @@ using System.Linq;
 using GameLib;
 using Xunit;
 
-// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change) through NetManager.ReqDecoProductList and
-// ReqSetDecoBuy, priced by the data's decoShopList.
+// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change, set_deco_pack_change) through
+// NetManager.ReqDecoProductList, ReqSetDecoBuy and ReqSetDecoPackBuy, priced by the data's decoShopList.
 public class DecoTests
 {
     static int Buy(DecoShopParam row, int rb, int dn, string owns = "")
@@ -23,7 +23,7 @@ public class DecoTests
             NetData.DecoScoreMarkRank marks = null;
             lock (s.Server.Sync) { s.Me.score_week = s.Server.Now.Date.AddDays(-(((int)s.Server.Now.DayOfWeek + 6) % 7)); s.Me.score_best = 9000; }
             Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { list = l; marks = m; cb(0); }));
-            Assert.Equal(new[] { "ni0001", "sb0001" }, list.Select(p => p.deco_id));
+            Assert.Equal(new[] { "ni0001", "sb0001", "kn0001" }, list.Select(p => p.deco_id));
             Assert.Equal(1, marks.n);   // first of the week's score battle
             DecoShopParam nick = NetTable.decoShopList.First(r => r.deco_id == "ni0001"), skin = NetTable.decoShopList.First(r => r.deco_id == "sb0001");
             lock (s.Server.Sync) { s.Me.money["rb"] = 350; s.Me.money["dn"] = 100; }
@@ -34,6 +34,24 @@ public class DecoTests
             Assert.Equal(50, NetManager.monetary.rb);
             Assert.Equal(0, Buy(nick, 0, 0));                 // worn already: no charge
             lock (s.Server.Sync) { Assert.Equal("ni0001", s.Me.deco["n"]); Assert.Equal(50, s.Me.money["rb"]); Assert.Equal(100, s.Me.money["dn"]); }
+        }
+    }
+
+    [Fact]
+    public void BuyingABodySkinPackTakesTheRowsPriceAndWearsThem()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            var parts = new List<UIHelper.PartsCostume> { UIHelper.PartsCostume.k };
+            var ids = new List<string> { "kn0001" };
+            NetData.Deco worn = null;
+            lock (s.Server.Sync) s.Me.money["rb"] = 250;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_DIFFERENT_2, Session.Call(cb => NetManager.ReqSetDecoPackBuy(100, 0, parts, ids, new List<int> { 0 }, (e, d) => cb((int)e))));
+            Session.Ok(cb => NetManager.ReqSetDecoPackBuy(200, 0, parts, ids, new List<int> { 0 }, (e, d) => { worn = d; cb((int)e); }));
+            Assert.Equal("kn0001", worn.k);
+            Assert.Equal(50, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Equal("kn0001", s.Me.deco["k"]);
         }
     }
 }

@@ -77,5 +77,31 @@ namespace GameServer
             a.deco[part] = id;
             return new Obj { ["deco"] = Deco(a) };
         }
+
+        /// <summary>Buys and wears body skins (parts with their deco ids side by side): each id must be its
+        /// part's row, the prices sent the rows' sums by currency (none for those worn), and the balances must cover them.</summary>
+        [Tcp]
+        Obj set_deco_pack_change(Call c)
+        {
+            Account a = c.Acc;
+            JsonData parts = c.Req.ContainsKey("parts") ? c.Req["parts"] : null, ids = c.Req.ContainsKey("deco_ids") ? c.Req["deco_ids"] : null;
+            if (parts == null || ids == null || !parts.IsArray || !ids.IsArray || parts.Count != ids.Count || parts.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            int rb = 0, dn = 0;
+            for (int i = 0; i < ids.Count; i++)
+            {
+                string id = ids[i].ToString(), part = DecoPart(parts[i].ToString()), worn;
+                JsonData row = TableRows("decoShopList").FirstOrDefault(r => S(r, "deco_id") == id);
+                if (row == null || DecoPart(S(row, "parts")) != part) throw new Fail(DecoErr.NOT_FIND);
+                int price = a.deco.TryGetValue(part, out worn) && worn == id ? 0 : N(row, "revalue");
+                if (S(row, "revalue_type") == "dn") dn += price; else rb += price;
+            }
+            if (c.Int("price_r") != rb || c.Int("price_d") != dn) throw new Fail(DecoErr.PRICE_DIFFERENT);
+            if (Money(a, "rb") < rb) throw new Fail(DecoErr.RUBY_LACK);
+            if (Money(a, "dn") < dn) throw new Fail(DecoErr.DEN_LACK);
+            a.money["rb"] = Money(a, "rb") - rb;
+            a.money["dn"] = Money(a, "dn") - dn;
+            for (int i = 0; i < ids.Count; i++) a.deco[DecoPart(parts[i].ToString())] = ids[i].ToString();
+            return new Obj { ["deco"] = Deco(a) };
+        }
     }
 }

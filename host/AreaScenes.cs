@@ -66,7 +66,11 @@ public static partial class Scenes
             EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
             var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
             {
-                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade"));
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub =>
+                {
+                    sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
+                    sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
+                });
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {
                     // Tabs WithUser and Record, each with its scroll and empty notice.

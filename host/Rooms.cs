@@ -79,6 +79,17 @@ public static partial class Scenes
             pop.sprActiveAndNon = new Sprite[2];
         });
 
+        // The room-list filter pop-up: its quiet-room toggles as on the quick-join pop-up.
+        EngineHost.RegisterPrefab("UI/Pop/PopPvpFindRoomsOption", root =>
+        {
+            var pop = root.AddComponent<PopPvpFindRoomsOption>();
+            string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
+            pop.tgEnterSetting = Row<Toggle>(pop, quiet);
+            foreach (Toggle t in pop.tgEnterSetting) t.image = t.gameObject.AddComponent<Image>();
+            pop.objEnterSetHighlight = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+            pop.sprActiveAndNon = new Sprite[2];
+        });
+
         // The room settings pop-up: a tab (ButtonFx of the tab group) per panel that shows its panel,
         // the settings panel's observer toggles and mode discs as on the room-making pop-up, and the
         // music panel's random tempo toggles (tg<band>, PVPRoomHelper.MUSIC_RNDS order).
@@ -114,6 +125,20 @@ public static partial class Scenes
             SetField(pop.configMusic, "toggleRands", Row<CustomToggle>(pop.configMusic, System.Array.ConvertAll(PVPRoomHelper.MUSIC_RNDS, b => "tg" + b)));
             SetField(pop.configMusic, "objFinds", Objects(pop.configMusic.transform, true, "objFind", "objFound"));
         });
+    }
+
+    // A row of the hall's room list: a seat mark per seat, drawn by its layout element, and its sprite sets
+    // (backgrounds by colour, seat kinds empty/man/woman, room states, category badges, mode discs).
+    private static ItemPvpRoom RoomRow(ItemPvpRoom row)
+    {
+        row.gameObject.AddComponent<LayoutElement>();
+        row.sprMan = Images(row.transform, "sprMan", 6);
+        row.referBG = new Sprite[6];
+        row.referSprManKind = new Sprite[3];
+        row.referRoomStatus = new Sprite[4];
+        row.referSprCateBadge = new Sprite[8];
+        row.referSprModeDisc = new Sprite[12];
+        return row;
     }
 
     // A result row: a mark per place (the first with its crown child), the two highlight bars, the

@@ -252,6 +252,30 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The hall's list shows the other's room in a row; the filter pop-up's mode leaves it out.
+    [Fact]
+    public void TheListShowsTheOthersRoomInARowUnlessTheFilterLeavesItsModeOut()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            const string list = "Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/";
+            Func<string, bool> filter = mode =>
+            {
+                Commands.Tap(list + "btnFindSetting");
+                h.Settle();
+                Commands.Find("PopupManager/PopPvpFindRoomsOption/dropGameMode").GetComponent<UnityEngine.UI.Dropdown>().value = (int)Enum.Parse(typeof(UIHelper.PvpMode), mode);
+                Commands.Tap("PopupManager/PopPvpFindRoomsOption/btnConfirm");
+                int frames = 0;
+                Run(() => ++frames > 240);   // the rows ask their rooms' status after 3 s
+                return Commands.Find(list + "room0/txtTitle")?.GetComponent<UnityEngine.UI.Text>().text == "Listed";
+            };
+            Assert.False(filter("MOTION"));
+            Assert.True(filter("ALL"));
+        }
+    }
+
     /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
     DateRoom Date(Peer2 other)
     {

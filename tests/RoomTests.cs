@@ -392,11 +392,17 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
             other.Send("qInvitedOn");
             Create("Invite");
-            h.Net.RequestHideInvitePeer(other.Acc.seq, 3u);
+            // The friend's row on the room's invite pop-up, its player button and the yes.
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnInvite");
+            Run(() => Commands.Find("PopupManager/PopPvpInvite/grid/0/btnPlayer") != null);
+            Commands.Tap("PopupManager/PopPvpInvite/grid/0/btnPlayer");
+            Yes();
+            h.Settle();
             byte[] got = other.Recv("sInvite");
             Assert.Equal("Mina", Encoding.UTF8.GetString(got, 1, got[0]));
             Assert.Equal(MyRoom().Seq, BitConverter.ToInt32(got, 1 + got[0]));
-            Assert.Equal(3, got[got.Length - 1]);
+            Assert.Equal(1, got[got.Length - 1]);
+            Commands.Tap("PopupManager/PopPvpInvite/btnExit");
             h.BackToLobby();
         }
     }

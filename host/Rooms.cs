@@ -119,13 +119,43 @@ public static partial class Scenes
             SetField(cates, "group", cateTabs);
             SetField(pop.configRoom, "TabGroup", cates);
             string[] observers = Names<PVPLobby_NetHandler.PVPDataRoom.ObserverMode>("tg");
-            SetField(pop.configRoom, "tgObservers", Row<Toggle>(pop.configRoom, observers));
+            Toggle[] watch = Row<Toggle>(pop.configRoom, observers);
+            foreach (Toggle t in watch) t.graphic = Child<Image>(t.transform, "Checkmark");   // the check the panel shows on the chosen one
+            SetField(pop.configRoom, "tgObservers", watch);
             SetField(pop.configRoom, "showModeList", new System.Collections.Generic.List<Image>(Images(pop.configRoom.transform, "disc", 5)));
             SetField(pop.configRoom, "referSprDisc", new Sprite[12]);
             SetField(pop.configRoom, "referSprBG", new Sprite[10]);
             SetField(pop.configMusic, "toggleRands", Row<CustomToggle>(pop.configMusic, System.Array.ConvertAll(PVPRoomHelper.MUSIC_RNDS, b => "tg" + b)));
             SetField(pop.configMusic, "objFinds", Objects(pop.configMusic.transform, true, "objFind", "objFound"));
+            // The phase panel: its six stage buttons (each its own slot) and the team buttons (solo, team,
+            // club, party), each group of its own.
+            ButtonFx[] stages = Row<ButtonFx>(pop.configPhase, Numbered("phase", 6));
+            SetField(pop.configPhase, "phasesGroup", Group(pop.configPhase, "phases", stages));
+            SetField(pop.configPhase, "slotPhases", System.Array.ConvertAll(stages, b =>
+            {
+                var slot = b.gameObject.AddComponent<PVPConfigPhaseSlot>();
+                SetField(slot, "objPhase", b.gameObject);
+                SetField(slot, "referSprKey", new Sprite[3]);      // two, four, six keys
+                SetField(slot, "referSprBubble", new Sprite[3]);
+                return slot;
+            }));
+            ButtonFx[] teams = Row<ButtonFx>(pop.configPhase, "btnSetSolo", "btnSetTeam", "btnSetClub", "btnSetParty");
+            SetField(pop.configPhase, "teamGroup", Group(pop.configPhase, "teams", teams));
+            SetField(pop.configPhase, "btnSetSolo", teams[0]);
+            SetField(pop.configPhase, "btnSetTeam", teams[1]);
+            SetField(pop.configPhase, "objSetSolo", teams[0].gameObject);
+            SetField(pop.configPhase, "objSetTeam", teams[1].gameObject);
+            SetField(pop.configPhase, "objSetClub", teams[2].gameObject);
         });
+    }
+
+    // A ButtonGroup on a new child of owner over the given buttons, which show nothing of their own.
+    private static ButtonGroup Group(Component owner, string name, ButtonFx[] buttons)
+    {
+        var group = Child<ButtonGroup>(owner.transform, name);
+        foreach (ButtonFx b in buttons) { b.buttonGroup = group; b.activeObjects = b.deactiveObjects = new GameObject[0]; }
+        SetField(group, "group", buttons);
+        return group;
     }
 
     // A row of the hall's room list: a seat mark per seat, drawn by its layout element, and its sprite sets

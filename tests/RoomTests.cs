@@ -254,7 +254,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     // The hall's list shows the other's room in a row; the filter pop-up's mode leaves it out.
     [Fact]
-    public void TheListShowsTheOthersRoomInARowUnlessTheFilterLeavesItsModeOut()
+    public void HallListShowsTheOthersRoomInARowUnlessTheFilterLeavesItsModeOut()
     {
         using (Peer2 other = h.Other())
         {
@@ -498,6 +498,38 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             {
                 Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
             }
+            // Sent again with the lock kept on and the field empty (the page never shows the old one): the password stays.
+            h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Renamed", 1, "", 1, 1, 0, 0, "", "RND_3", 3, 3, 0, 0, 0);
+            other.Recv("bConfigRoom");
+            lock (h.S.Server.Sync) Assert.Equal("77", r.Pass);
+            h.BackToLobby();
+        }
+    }
+
+    // The settings page's phase panel turns the room to teams: the server seats the two on red and blue,
+    // and a one-a-side team match can't begin (teams of two at least).
+    [Fact]
+    public void MasterSetsTeamsOnTheSettingsPhasePanel()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Teams");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            foreach (string tap in new[] { "Canvas/MainPvp/PVPRoom/Status_UI/btnConfig", "PopupManager/PopPvpRoomConfig/tabPhase",
+                "PopupManager/PopPvpRoomConfig/configPhase/btnSetTeam", "PopupManager/PopPvpRoomConfig/btnOK" })
+            {
+                Commands.Tap(tap);
+                h.Settle();   // a tab's press plays out first
+            }
+            other.Recv("bConfigRoom");
+            lock (h.S.Server.Sync) Assert.Equal(new byte[] { 1, 2 }, r.Team.Take(2));
+            Run(() => h.Room.Status_UI.GetRoomInfo().teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM);
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnBegin");
+            Run(() => Alert() == NetTable.GetUITxt("pvproom_not_ready_all"));
+            Dismiss();
             h.BackToLobby();
         }
     }
@@ -854,6 +886,16 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 200, h.S.Me.money["dn"]);
                 Assert.False(r.Playing);
             }
+
+            // Back in the room after the match, the settings page opens and sends its settings.
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.Settle();
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnConfig");
+            h.Settle();
+            Commands.Tap("PopupManager/PopPvpRoomConfig/btnOK");
+            h.Settle();
+            Assert.Contains("Start", Encoding.UTF8.GetString(other.Recv("bConfigRoom")));
         }
     }
 

@@ -17,6 +17,7 @@ namespace GameServer
         // A new room's stage is the random one (the client's PVPRoomHelper.STAGE_RND), which the master's
         // begin turns into a stage of the data; the room-making request sends none.
         public string Title = "", Pass = "", Music = "", Stage = "stage_00_0";
+        public int Teams = -1;   // the team mode the master set on the settings page (qConfigRoom); -1: the mode's own
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
         public readonly List<Peer> Watchers = new List<Peer>();                           // observers, newest last
@@ -65,6 +66,8 @@ namespace GameServer
             foreach (Peer p in r.Members.Concat(r.Watchers).ToList()) Send(p, sender, cmd, args);
         }
 
+        static byte TeamMode(Room r) { return r.Teams >= 0 ? (byte)r.Teams : TeamMode(r.Mode); }
+
         static byte TeamMode(byte mode)
         {
             switch (mode)
@@ -84,7 +87,7 @@ namespace GameServer
             for (int i = 0; i < 4; i++) a.Add(seq(i));
             a.Add((byte)Room.Size);
             for (int i = 0; i < 4; i++) a.Add(r.State[i]);
-            a.Add(TeamMode(r.Mode));
+            a.Add(TeamMode(r));
             for (int i = 0; i < 4; i++) a.Add(r.Team[i]);
             a.AddRange(new object[] { (byte)(r.Prevent ? 1 : 0), (byte)0, r.Observer, r.Bg, r.Txt, r.Quiet, r.GradeOff,
                 seq(4), seq(5), r.State[4], r.State[5], r.Team[4], r.Team[5],
@@ -97,7 +100,7 @@ namespace GameServer
         {
             r.Slots[slot - 1] = p;
             r.State[slot - 1] = (byte)(slot == r.Master ? 9 : 1);
-            r.Team[slot - 1] = (byte)(TeamMode(r.Mode) == 1 ? (slot % 2 == 1 ? 1 : 2) : 0);
+            r.Team[slot - 1] = (byte)(TeamMode(r) == 1 ? (slot % 2 == 1 ? 1 : 2) : 0);
         }
 
         /// <summary>Puts the peer in the room and tells it (sJoinRoom) and the others (bEnter: slot, team,
@@ -294,7 +297,7 @@ namespace GameServer
         {
             Room r = RoomOf(m.Peer), w = WatchedRoom(m.Peer);
             TournRoom t = TournRoomOf(m.Peer.Acc.seq);
-            if (r != null) Send(m.Peer, 0, "sRoomInfo", t != null ? RoomSnapshot(t, RoomClear) : RoomData(r, RoomResult.Clear));
+            if (r != null) { Send(m.Peer, 0, "sRoomInfo", t != null ? RoomSnapshot(t, RoomClear) : RoomData(r, RoomResult.Clear)); BtInfo(m.Peer, r); }   // entering again (back from a match)
             else if (w != null) Send(m.Peer, 0, "sRoomInfo", RoomData(w, RoomResult.Observer));
         }
 
@@ -337,19 +340,19 @@ namespace GameServer
             string pass = m.Str();
             byte bg = m.U8(), txt = m.U8(), observer = m.U8(), quiet = m.U8();
             string stage = m.Str(), music = m.Str();
-            byte bpm = m.U8(), phase = m.U8();
-            m.U8();
+            byte bpm = m.U8(), phase = m.U8(), teams = m.U8();
             byte crewGroup = m.U8(), crew = m.U8();
             if (r == null || r.SlotOf(m.Peer) != r.Master) return;
-            r.Mode = mode; r.Cate = cate; r.Title = title; r.Pass = locked ? pass : "";
+            r.Mode = mode; r.Cate = cate; r.Title = title; r.Teams = teams;
+            r.Pass = !locked ? "" : pass.Length > 0 ? pass : r.Pass;   // a lock kept on with an empty field keeps the old password
             r.Bg = bg; r.Txt = txt; r.Observer = observer; r.Quiet = quiet; r.Stage = stage; r.Music = music; r.Bpm = bpm; r.Phase = phase;
             r.CrewGroup = crewGroup; r.Crew = crew;
             for (int i = 0; i < Room.Size; i++)
             {
                 if (r.State[i] == 2) r.State[i] = 1;
-                if (r.Slots[i] != null) r.Team[i] = (byte)(TeamMode(mode) == 1 ? (i % 2 == 0 ? 1 : 2) : 0);
+                if (r.Slots[i] != null) r.Team[i] = (byte)(TeamMode(r) == 1 ? (i % 2 == 0 ? 1 : 2) : 0);
             }
-            var a = new List<object> { (byte)0, mode, cate, title, (byte)(r.Prevent ? 0 : 1), bg, txt, observer, quiet, stage, music, phase, TeamMode(mode) };
+            var a = new List<object> { (byte)0, mode, cate, title, (byte)(r.Prevent ? 0 : 1), bg, txt, observer, quiet, stage, music, phase, TeamMode(r) };
             a.AddRange(r.Team.Select(t => (object)t));
             a.AddRange(new object[] { (byte)(locked ? 1 : 0), crewGroup, crew });
             ToRoom(r, m.Peer.Acc.seq, "bConfigRoom", a.ToArray());

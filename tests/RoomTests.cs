@@ -506,6 +506,19 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The room's macro pop-up opens on a new player's phrases: fifteen rows.
+    [Fact]
+    public void MacroPopupOpensOnTheDefaultPhrases()
+    {
+        Create("Macro");
+        Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnMacro");
+        h.Settle();
+        var rows = (List<string>)typeof(ChatMacro).GetField("macroList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<ChatMacro>());
+        Assert.Equal(15, rows?.Count);
+        Commands.Tap("UISceneController/ChatRefer/canvasPop/btnOK");
+        h.BackToLobby();
+    }
+
     // The settings page's phase panel turns the room to teams: the server seats the two on red and blue,
     // and a one-a-side team match can't begin (teams of two at least).
     [Fact]

@@ -116,7 +116,7 @@ namespace GameLib
 
 		// 멘트 매크로
 		static readonly int macroSize = 15;
-		string[] macroMsgs;
+		string[] macroMsgs = new string[0];
 		string[] macroMotions = new string[0];
 		public string[] MacroMsgs {
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -124,7 +124,6 @@ namespace GameLib
 			{
 				// Stored arrays shorter than macroSize are padded with null up to 15 entries and
 				// saved, so callers can index 0 to 14. Longer arrays are returned unchanged.
-				// macroMsgs must be non-null here.
 				if(macroMsgs.Length < macroSize)
 				{
 					string[] arr = new string[macroSize];

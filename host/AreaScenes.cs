@@ -232,7 +232,8 @@ public static partial class Scenes
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
             EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
-            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT);
+            // The list's rows, a fixed set the page fills from the top (ten, a guess).
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page => page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10)));
             var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
             {
                 // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).

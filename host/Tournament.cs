@@ -14,8 +14,13 @@ public static partial class Scenes
             grid.sprScores = new Sprite[Enum.GetValues(typeof(TournamentHelper.TmType)).Length];
             grid.sprRanks = new Sprite[3];
         });
-        // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family).
-        EngineHost.RegisterBlank<ItemTournamentRanking>(item => item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info")));
+        // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family),
+        // and its rank change arrows, one Image per RankChangeState.
+        EngineHost.RegisterBlank<ItemTournamentRanking>(item =>
+        {
+            item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info"));
+            item.objChangeRank = Array.ConvertAll(Row<UnityEngine.UI.Image>(item, Names<ExtendScrollTournamentRanking.RankChangeState>("changeRank")), i => i.gameObject);
+        });
         // The spawn pop-up's team dropdown is its own (blank, it would share the mode dropdown, the one of its kind made first).
         EngineHost.RegisterBlank<PopTournamentSpwanOption>(pop => pop.dropdownTeamType = Child<DropdownControllable>(pop.transform, "dropdownTeamType"));
     }

@@ -595,12 +595,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             int id = 0;
             Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_1", "dn", 3000, (e, m, t) => { id = t; cb((int)e); }));
             Tourn tourn;
-            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Add(new TournEntry { seq = other.Acc.seq });
+            // The other entrant is placed first, so the match changes the order.
+            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
             DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
-            DynamicEnvironment.UserTournamentId = id;
-            DynamicEnvironment.UserTournamentPassword = "";
-            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
-            ViaMain(Page.MAIN_PAGE_TOURNAMENT);
+            Session.Ok(cb => NetManager.ReqUserTournamentList((e, info) => { NetManager.UserTournamentInfo = info; cb((int)e); }));
+            GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);   // the list page asks it, as after sign-in
+            ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
+            Run(() => Commands.Find("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter") != null);
+            Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");   // entered from the list's row
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find("Canvas/MainTournament/TournamentUIReady/btnEnter") != null);
             h.Settle();
             Commands.Tap("Canvas/MainTournament/TournamentUIReady/btnEnter");     // the host starts it now
@@ -638,10 +640,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(1, tourn.Entry(h.S.Me.seq).wins);
             }
 
-            // The result leads back to the tournament page, which ranks the match's points; then to the hall.
+            // The result leads back to the tournament page, which ranks the match's points (both rows, the
+            // order changed); then to the hall.
             stage.resultWindow.OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT);
             h.Settle();
+            Assert.Equal(new[] { h.S.Me.nick, other.Acc.nick }, new[] { 0, 1 }.Select(i => Commands.Find("Canvas/MainTournament/TournamentUIReady/grid/" + i + "/txtNick").GetComponent<UnityEngine.UI.Text>().text));
             NetData.TournamentRank rank = null;
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
             Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(x => x.score));

@@ -78,6 +78,7 @@ public class GardenTests
             Assert.Equal(9, planted.Count);
             Assert.Equal(9, NetManager.gardenInfo.product_list.Count(p => p.type == 1 && p.lvl == 0 && p.status == 100));
             Assert.Equal(10, Dn(s));
+            Assert.Equal(10, NetManager.monetary.dn);   // the answer carries the balance
             lock (s.Server.Sync) Assert.Equal(9, s.Me.garden.Count);
             Assert.Equal((int)ErrorCode.ERROR_GARDEN_SEED_FIELD_LACK, Session.Call(cb => NetManager.ReqGardenPlantAll((e, l) => cb((int)e))));
         }
@@ -114,6 +115,7 @@ public class GardenTests
             for (int i = 0; i < 4; i++) { Wait(s, s.Me, seq); Assert.Equal(0, Water(s, seq)); }
             Assert.Equal(0, harvest());
             Assert.Equal("flower", got.Single().type);
+            Assert.Equal(1, got[0].qty_days);   // the pop-up's count
             lock (s.Server.Sync)
             {
                 Assert.DoesNotContain(s.Me.garden, p => p.product_seq == seq);
@@ -136,9 +138,11 @@ public class GardenTests
             Session.Ok(cb => NetManager.ReqInqueryGardenFlowerBox((e, f, a) => { flowers = f; cb((int)e); }));
             string id = flowers.Single().acc_id;
             Assert.Equal((int)ErrorCode.ERROR_GARDEN_FLOWER_LACK_01, Session.Call(cb => NetManager.ReqGardenFlowerSell(id, 2, (e, o) => cb((int)e))));
-            Session.Ok(cb => NetManager.ReqGardenFlowerSell(id, 1, (e, o) => cb((int)e)));
+            List<NetData.ObtainObj> got = null;
+            Session.Ok(cb => NetManager.ReqGardenFlowerSell(id, 1, (e, o) => { got = o; cb((int)e); }));
             int price = id == "flower_001" ? 30 : 50;
             Assert.Equal(price, NetManager.monetary.dn);
+            Assert.Equal(price, got.Single().qty_days);   // the pop-up's count
             lock (s.Server.Sync) Assert.Empty(s.Me.garden_flowers);
         }
     }

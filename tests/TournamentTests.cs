@@ -159,6 +159,7 @@ public class TournamentTests
             Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
             Assert.Equal("y", NetManager.TournamentInfo.exist_reward);
             Session.Ok(cb => NetManager.ReqGetTournamentReward(e => cb((int)e)));
+            Assert.Equal(5000, NetManager.monetary.dn);   // the answer carries the balance
             Assert.Equal((int)Code.ERROR_USER_TOURNAMENT_19, Session.Call(cb => NetManager.ReqGetTournamentReward(e => cb((int)e))));
             lock (s.Server.Sync)
             {

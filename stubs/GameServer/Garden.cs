@@ -193,6 +193,7 @@ namespace GameServer
             List<JsonData> flowers = TableRows("gardenItemList").Where(r => S(r, "item_id").StartsWith("flower_")).ToList();
             if (flowers.Count == 0) throw new Fail(GardenErr.ACC_NOTFOUND);
             Pay(a, S(seed, "revalue_type"), I(seed, "revalue") * empty.Count, GardenErr.RUBY_LACK, GardenErr.DEN_LACK);
+            c.Balance = true;
             var planted = new List<GardenProduct>();
             foreach (int k in empty)
             {
@@ -229,6 +230,7 @@ namespace GameServer
                 crops.Add(p);
             }
             Pay(a, S(row, "revalue_type"), I(row, "revalue") * crops.Count, GardenErr.RUBY_LACK, GardenErr.DEN_LACK);
+            c.Balance = true;
             foreach (GardenProduct p in crops)
             {
                 if (kind == 1)
@@ -256,7 +258,7 @@ namespace GameServer
             string id = string.Format("flower_{0:D3}", p.flower);
             a.garden.Remove(p);
             Add(a.garden_flowers, id, 1);
-            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "flower", ["id"] = id, ["qty_days"] = 0 } } };
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "flower", ["id"] = id, ["qty_days"] = 1 } } };
         }
 
         /// <summary>Tonic 1 (the first tonic row) grows an unripe crop one level at once; tonic 2 brings a
@@ -342,7 +344,7 @@ namespace GameServer
             Add(box, id, -amount);
             string currency = S(row, "sell_revalue_type");
             a.money[currency] = Money(a, currency) + price * amount;
-            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "money", ["id"] = currency, ["qty_days"] = 0 } } };
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "money", ["id"] = currency, ["qty_days"] = price * amount } } };
         }
 
         /// <summary>Buys a decoration from the shop and places it; the price sent must be the row's.</summary>

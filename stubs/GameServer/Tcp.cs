@@ -34,6 +34,9 @@ namespace GameServer
         /// <summary>The signed-in account (by token); a sign-in handler sets it for the blocks after it.</summary>
         public Account Acc;
         public DateTime Now;
+        /// <summary>Set by a handler that changes the balance where the client's request does not ask it: the
+        /// answer then carries a get_user_monetary block too, which the client applies from any answer.</summary>
+        public bool Balance;
 
         public string Str(string key)
         {
@@ -101,6 +104,8 @@ namespace GameServer
                     if (code != 0) topError = code;
                     Log("tcp {0} -> {1}", call.Cmd, code);
                     results.Add(block);
+                    if (call.Balance && code == 0) { call.Cmd = "get_user_monetary"; results.Add(Run(call)); }
+                    call.Balance = false;
                 }
                 SaveState();
             }

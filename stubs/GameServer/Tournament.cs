@@ -222,6 +222,7 @@ namespace GameServer
         Obj set_tourn_reward(Call c)
         {
             GiveReward(Gm, c.Acc, TournErr.GM_REWARD_NONE, TournErr.GM_REWARD_TAKEN, TournErr.GM_REWARD_EARLY);
+            c.Balance = true;
             return null;
         }
 
@@ -342,6 +343,7 @@ namespace GameServer
             Tourn t = UserTourn(c, false);
             GiveReward(t, c.Acc, TournErr.REWARD_NONE, TournErr.REWARD_TAKEN, TournErr.REWARD_EARLY);
             c.Acc.utourn_win++;
+            c.Balance = true;
             return null;
         }
     

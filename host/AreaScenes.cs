@@ -37,11 +37,12 @@ public static partial class Scenes
 
     private static StoryStage StoryStageObjects(out MusicStation music, Action<Animation> cameraClips = null)
     {
-        music = Root<MusicStation>("MusicStation", MusicStationParts);
+        MusicStation station = music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
         if (cameraClips != null) cameraClips(world.GetComponent<Animation>());
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
-        return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
+        // The scene holds the stage's music station (its Update reads it from the first frame, loading or not).
+        return Root<StoryStage>("StoryStage", stage => { stage.musicStation = station; EngineHost.KeepNull(stage, "stageCamera", "propManager", "autoPanel"); StoryStageParts(stage); });
     }
 
     // The stage camera the stage scripts find: its Camera and the Animation it plays.
@@ -66,7 +67,11 @@ public static partial class Scenes
             EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
             var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
             {
-                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade"));
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub =>
+                {
+                    sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
+                    sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
+                });
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {
                     // Tabs WithUser and Record, each with its scroll and empty notice.
@@ -232,7 +237,8 @@ public static partial class Scenes
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
             EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
-            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT);
+            // The list's rows, a fixed set the page fills from the top (ten, a guess).
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page => page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10)));
             var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
             {
                 // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).

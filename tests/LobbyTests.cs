@@ -61,10 +61,11 @@ public class LobbyTests
             Assert.Equal("y", first.this_time);
             Assert.Equal("n", again.this_time);
             Assert.Equal(1, again.attend);
+            // The day's rewards wait in the mail box as attendance gifts (type 1 and the every-day row).
             lock (s.Server.Sync)
             {
-                Assert.Equal(50, s.Server.Money(s.Me, "dn"));
-                Assert.Equal(5, s.Server.Money(s.Me, "rb"));
+                Assert.Equal(new[] { "1 50", "4 5" }, s.Me.gifts.Where(g => g.source1 == "atr").Select(g => g.source2 + " " + g.gift_qty));
+                Assert.Equal(0, s.Server.Money(s.Me, "dn"));
             }
         }
     }
@@ -86,7 +87,7 @@ public class LobbyTests
             Assert.Equal(2, day().attend);
             lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
             Assert.Equal("n", day().this_time);
-            lock (s.Server.Sync) Assert.Equal(new[] { 100 + 50, 10 + 5 }, new[] { s.Server.Money(s.Me, "dn"), s.Server.Money(s.Me, "rb") });
+            lock (s.Server.Sync) Assert.Equal(new[] { 100, 10 }, s.Me.gifts.Where(g => g.source1 == "natr").Select(g => g.gift_qty));
         }
     }
 
@@ -129,13 +130,14 @@ public class LobbyTests
     {
         using (var s = new Session("Mina"))
         {
+            Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
             Session.Ok(cb => NetManager.UpdateUserMarkVIP(true, e => cb((int)e)));
+            Assert.Equal("y", NetManager.vipStatus.vip_title);   // the saved title, without a refresh
             // vipCondition opens the nickname colours from VIP 1.
             Assert.Equal(Err.FIELD_MISSING, Session.Call(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e))));
+            Assert.NotEqual(2, NetManager.vipStatus.nick_color);
             lock (s.Server.Sync) s.Me.vip = 1;
             Session.Ok(cb => NetManager.UpdateUserNickColor(2, e => cb((int)e)));
-            Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
-            Assert.Equal("y", NetManager.vipStatus.vip_title);
             Assert.Equal(2, NetManager.vipStatus.nick_color);
             lock (s.Server.Sync) Assert.Equal(2, s.Me.nick_color);
         }

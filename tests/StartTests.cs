@@ -89,21 +89,46 @@ public class StartTests
 
             // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.
             TapWhen(() => true, "PopupManager/PopPeerDetail/btnExit");
-            for (int back = 0; !Active("Canvas/Main/MainUIDefault/RB/btnIdolStar"); back++)
-            {
-                Assert.True(back < 5, "the lobby is not reached");
-                TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
-            }
+            BackToLobby();
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnIdolStar");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
             TapWhen(() => Active("Canvas/Main/MainUIFashionRank/btnFashionista"), "Canvas/Main/MainUIFashionRank/btnFashionista");
             Run(() => Text("Canvas/Main/MainUIFashionRank/Fashionista/ranker4/Text") == "0");
+            BackToLobby();
+
+            // The lucky box's free den draw: its result page names the prize once the card's reveal
+            // clip sends its event (FxGachaReceiver.SendShowText).
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
+            Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
+
+            // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
+            // in its error branch; a loader left on restarts the app 20 s later.
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/togNick"), "Canvas/Main/MainUIDecoShop/togNick");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/scrollNick/0/button"), "Canvas/Main/MainUIDecoShop/scrollNick/0/button");
+            TapWhen(() => true, "Canvas/Main/MainUIDecoShop/btnBuy");
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
+            Run(() => AlertSays("rubies"));
+            Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
         }
         finally
         {
             Session.ClearObjects();
             server.Stop();
             Directory.Delete(dir, true);
+        }
+    }
+
+    static void BackToLobby()
+    {
+        for (int back = 0; !Active("Canvas/Main/MainUIDefault/RB/btnIdolStar"); back++)
+        {
+            Assert.True(back < 5, "the lobby is not reached");
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
         }
     }
 

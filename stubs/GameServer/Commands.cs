@@ -177,13 +177,16 @@ namespace GameServer
         }
 
         /// <summary>Running boosts and timed sales: none are scheduled on this server. The BM mission button
-        /// shows while the data lists BM missions; the event stories of the data's rows are open.</summary>
+        /// shows while the data lists BM missions; the event stories of the data's rows are open; the mission and
+        /// couple-mission events run this week; the guide quest button shows while a guide quest is unpaid.</summary>
         [Tcp]
         Obj get_hottime(Call c)
         {
             return new Obj { ["estory_episodes"] = TableRows("eventStoryList").Select(r => I(r, "episode")).Distinct().ToList(), ["hottime"] = new object[0], ["magic_gacha_list"] = MagicGachas(), ["surprise_store"] = SurpriseWindow(), ["plus_store"] = PlusWindow(), ["iap_acc_event"] = PayEventWindow(), ["roulette"] = RunningRoulettes().Any() ? "y" : "n", ["user_tournament_no"] = UserTournamentNo(c.Acc),
                 ["gm_tournament"] = GmOpen(c.Acc), ["wg_tournament"] = GmOpen(c.Acc),
-                ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n" };
+                ["bm_mission"] = TableRows("bmQuestList").Any() ? "y" : "n", ["mission_event"] = EventWindow("missionEventList", "mission_id"),
+                ["couple_mission"] = EventWindow("coupleMissionList", "group_id"),
+                ["quest"] = GuideQuests(c.Acc).Any(q => (string)q["complete"] == "n") ? new Obj { ["quest_type"] = 0, ["quest"] = 1 } : null };
         }
 
         /// <summary>The winners the loading screens show: the first of the story (sp), level (exp) and battle (bp)
@@ -239,13 +242,14 @@ namespace GameServer
             };
         }
 
-        /// <summary>Next day of one attendance row (wrapping at its length), granting that day's rewards.</summary>
+        /// <summary>Next day of one attendance row (wrapping at its length), sending that day's rewards to the mail box
+        /// (source "atr", a new character's "natr", as the mail box names them; source2 the attend type).</summary>
         int AttendDay(Account a, int type, int reached)
         {
             var rows = TableRows("attendParamList").Where(r => r["attend_type"].ToString() == type.ToString()).ToList();
             int day = rows.Count == 0 ? reached + 1 : reached % rows.Count + 1;
             foreach (var r in rows.Where(r => r["days"].ToString() == day.ToString()))
-                Grant(a, r["reward_type"].ToString(), r["reward_id"].ToString(), int.Parse(r["reward_qty"].ToString()));
+                Give(a, r["reward_type"].ToString(), r["reward_id"].ToString(), int.Parse(r["reward_qty"].ToString()), type == 2 ? "natr" : "atr").source2 = type.ToString();
             return day;
         }
 
@@ -269,13 +273,13 @@ namespace GameServer
             return new Obj { ["this_time"] = due ? "y" : "n", ["new_attend_type"] = 2, ["attend"] = a.attend_new };
         }
 
-        /// <summary>Beginner quests (none kept) and the characters that named this one as recommender.</summary>
+        /// <summary>Guide (beginner) quests and the characters that named this one as recommender.</summary>
         [Tcp]
         Obj get_quest_status(Call c)
         {
             return new Obj
             {
-                ["quest_status"] = new object[0],
+                ["quest_status"] = GuideQuests(c.Acc),
                 ["rcmd"] = Accounts.Where(x => x.HasCharacter && x.rcmd_seq == c.Acc.seq)
                     .Select(x => new Obj { ["user_seq"] = x.seq, ["lvl"] = x.lvl, ["nickname"] = x.nick, ["deco_n"] = "" }).ToList(),
             };

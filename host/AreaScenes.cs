@@ -188,6 +188,10 @@ public static partial class Scenes
             stage.sfxClips = new AudioClip[Enum.GetValues(typeof(ScoreBattleStage.STAGE_SFX)).Length];
             stage.resultUI = Objects(stage.transform, false, "resultUI")[0].AddComponent<ScoreBattleResult>();
             stage.resultUI.txtJudgeResult = Parts<Text>(stage.resultUI.transform, "judge", 6);
+            stage.noteEffectManager = NoteEffect(stage.transform);
+            // The won animation's one clip (sampled for 2.2 s).
+            stage.resultUI.resultAnimation = Inactive<Animation>(stage.resultUI.transform, "resultAnimation");
+            stage.resultUI.resultAnimation.clip = new AnimationClip();
             EngineHost.KeepNull(stage, "musicStation", "ownAvatar", "enemyAvatar", "bossAvatar");
         });
     }

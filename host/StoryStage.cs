@@ -34,18 +34,7 @@ public static partial class Scenes
         // The formation points the teams stand on: three players, then the enemies.
         foreach (string name in new[] { "Formation1", "Formation2", "Formation3", "Formation4", "Formation5", "Formation6" }) new GameObject(name);
 
-        Story_Prop_NoteEffect effect = Child<Story_Prop_NoteEffect>(t, "noteEffect");
-        effect.normalAttackDmg = new Text[9];
-        effect.normalAttackDmg[0] = Child<Text>(effect.transform, "normalAttackDmg");
-        effect.criticalAttackDmg = new Text[9];
-        effect.criticalAttackDmg[0] = Child<Text>(effect.transform, "criticalAttackDmg");
-        effect.dodgeAttackDmg = new Image[9];
-        effect.dodgeAttackDmg[0] = Child<Image>(effect.transform, "dodgeAttackDmg");
-        effect.bonusScoreDmg = new Image[9];
-        effect.bonusScoreDmg[0] = Child<Image>(effect.transform, "bonusScoreDmg");
-        effect.effectFeverCoin = new GameObject[18];
-        effect.effectFeverCoin[0] = Objects(effect.transform, false, "effectFeverCoin")[0];
-        stage.noteEffectManager = effect;
+        stage.noteEffectManager = NoteEffect(t);
 
         Story_ChaboPreview preview = Child<Story_ChaboPreview>(t, "chaboPreview");
         preview.noteSkins = NoteSkins();
@@ -79,6 +68,23 @@ public static partial class Scenes
         Child<Button>(stage.resultFailUI.transform, "btnExit").onClick.AddListener(stage.resultFailUI.ExitBattle);
         stage.resultFailUI.btnRetry = Child<Button>(stage.resultFailUI.transform, "btnRetry");
         stage.resultFailUI.btnRetry.onClick.AddListener(stage.resultFailUI.RetryBattle);
+    }
+
+    // The note effects: each pool's template (Start copies it to the pool's size).
+    static Story_Prop_NoteEffect NoteEffect(Transform t)
+    {
+        Story_Prop_NoteEffect effect = Child<Story_Prop_NoteEffect>(t, "noteEffect");
+        effect.normalAttackDmg = new Text[9];
+        effect.normalAttackDmg[0] = Child<Text>(effect.transform, "normalAttackDmg");
+        effect.criticalAttackDmg = new Text[9];
+        effect.criticalAttackDmg[0] = Child<Text>(effect.transform, "criticalAttackDmg");
+        effect.dodgeAttackDmg = new Image[9];
+        effect.dodgeAttackDmg[0] = Child<Image>(effect.transform, "dodgeAttackDmg");
+        effect.bonusScoreDmg = new Image[9];
+        effect.bonusScoreDmg[0] = Child<Image>(effect.transform, "bonusScoreDmg");
+        effect.effectFeverCoin = new GameObject[18];
+        effect.effectFeverCoin[0] = Objects(effect.transform, false, "effectFeverCoin")[0];
+        return effect;
     }
 
     static T Inactive<T>(Transform parent, string name) where T : Component

@@ -139,6 +139,9 @@ public class StageTests
             Assert.Equal(700, NetManager.monetary.dn);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_DIFFRENT_REWARD, Session.Call(cb => NetManager.ReqScoreBattleGetReward("n", 1, null, (e, r) => cb((int)e))));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_NOT_PLAYED_SCORE_BATTLE, Session.Call(cb => NetManager.ReqScoreBattleGetReward("n", 2, null, (e, r) => cb((int)e))));
+            // The next battle's rival is the week's top ranker, with the decoration its avatar reads.
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { today = t; cb((int)e); }));
+            Assert.NotNull(today.ranker.Single().deco);
             // The week's ranking: my page (0) holds my best score at its place.
             NetData.ScoreBattleRankers mine = null;
             Session.Ok(cb => NetManager.ReqScoreBattleTopRankers("n", 0, "2", (e, r) => { mine = r; cb((int)e); }));

@@ -294,7 +294,7 @@ namespace GameServer
         {
             JsonData row = TodayScoreRow();
             var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
-                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing }).ToList();
+                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing, ["deco"] = Deco(x) }).ToList();
             return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
         }
 

@@ -167,8 +167,9 @@ public class StageTests
         }
     }
 
-    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200. Played to the end with the team
-    // above the NPCs wins; an error now reaches the begin path's callback (energy shortage).
+    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200. Played to the end with the team's
+    // round points at least the NPCs' wins (a 1:1 tie here, as the client counts it); an error now reaches
+    // the begin path's callback (energy shortage).
     [Fact]
     public void EventStoryReadyAndDone()
     {
@@ -178,7 +179,7 @@ public class StageTests
             Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => { ready = r; cb((int)e); }));
             Assert.NotEqual(ready.hero1, ready.hero2);
             NetData.EventStoryDone done = null;
-            Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 3000, 2000, 1000, 2000, 2000, 1000, (e, r) => { done = r; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 1, 0, 0, 0, 1, 0, (e, r) => { done = r; cb((int)e); }));
             Assert.Equal(80, done.after.exp);
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(7, NetManager.energyStatus.energy);
@@ -190,6 +191,19 @@ public class StageTests
             lock (s.Server.Sync) s.Me.energy = 2;
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_ENERGY,
                 Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
+
+            // Helpers: friends, then the NPC helpers (named by the object texts); no other character.
+            System.Collections.Generic.List<NetData.EstoryFriend> helpers = null;
+            Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; cb((int)e); }));
+            Assert.Equal(new[] { "npc001", "npc002" }, helpers.Select(h => h.nickname));
+
+            // The event store (server-only estoryStoreList): 1000 den for 10 da; too few da is refused.
+            System.Collections.Generic.List<NetData.EventStoryStoreProduct> store = null;
+            Session.Ok(cb => NetManager.ReqEventStoryStoreProduct(1, (e, l) => { store = l; cb((int)e); }));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GOODS_SHORTAGE, Session.Call(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["da"] = 10;
+            Session.Ok(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e)));
+            Assert.Equal(new[] { 1200, 0 }, new[] { NetManager.monetary.dn, NetManager.monetary.da });
         }
     }
     // Clear tickets bought for rubies (the exchangeParamList ts row, TsDailyMax a day), then spent on a whole-episode

@@ -36,6 +36,7 @@ namespace GameServer
         public List<int> score_week_taken = new List<int>();   // weekly rewards (reward_no) taken in score_week
         public DateTime score_day, score_week;
         public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
+        public Dictionary<string, int> estory_bought = new Dictionary<string, int>();   // event store prod id -> times bought
     }
 
     public static class StageErr
@@ -114,9 +115,14 @@ namespace GameServer
         Obj get_story_team_recommand(Call c)
         {
             List<Obj> list = Others(c.Acc).Select(HelperObj).ToList();
-            for (int i = 1; list.Count < 2; i++)
-                list.Add(HelperObj(new Account { seq = -i, nick = "npc00" + i, sex = S(TableRows("npcList").First(r => S(r, "key") == "npc00" + i), "gender") }));
+            for (int i = 1; list.Count < 2; i++) list.Add(NpcHelper(i));
             return new Obj { ["friend_list"] = list };
+        }
+
+        /// <summary>The data's NPC helper npc00i as the helper lists take one: negative seq, the NPC's key as nickname.</summary>
+        Obj NpcHelper(int i)
+        {
+            return HelperObj(new Account { seq = -i, nick = "npc00" + i, sex = S(TableRows("npcList").First(r => S(r, "key") == "npc00" + i), "gender") });
         }
 
         [Tcp]
@@ -431,12 +437,13 @@ namespace GameServer
                 ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
         }
 
-        /// <summary>The helpers the event ready page offers: the other characters (no hire cooldown is kept).</summary>
+        /// <summary>The helpers the event ready page offers (no hire cooldown is kept).</summary>
         [Tcp]
         Obj get_estory_friends(Call c)
         {
-            return new Obj { ["friend_list"] = Others(c.Acc).Select(x => { Obj o = HelperObj(x); o["estory_hire_sec"] = 0; return o; }).ToList(),
-                ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
+            // Friends, then the NPC helpers npc001/npc002 (the page names any other helper by the object texts).
+            return new Obj { ["friend_list"] = Friends(c.Acc).Select(x => Profile(x, c.Acc)).Concat(new[] { NpcHelper(1), NpcHelper(2) })
+                .Select(o => { o["estory_hire_sec"] = 0; return o; }).ToList(), ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
         }
 
         JsonData EventRow(int episode, int stage, string mode)
@@ -456,8 +463,8 @@ namespace GameServer
             return new Obj { ["play_seq"] = p.seq, ["hero1"] = p.hero, ["hero2"] = (p.hero + 1 + rnd.Next(2)) % 3 };
         }
 
-        /// <summary>Ends an event-story play: played to the end with the team's sum above the NPCs' wins
-        /// the row's exp and den.</summary>
+        /// <summary>Ends an event-story play: played to the end with the team's round points at least the NPCs' (and
+        /// above 0, the client's EventStoryUI.GetWin) wins the row's exp and den.</summary>
         [Tcp]
         Obj set_estory_done(Call c)
         {
@@ -466,7 +473,7 @@ namespace GameServer
             if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
             JsonData row = EventRow(p.episode, p.stage, p.mode);
             Func<string, int> sum = k => c.Int(k + "1_s") + c.Int(k + "2_s") + c.Int(k + "3_s");
-            bool won = c.Str("is_done") == "y" && sum("user") > sum("npc");
+            bool won = c.Str("is_done") == "y" && sum("user") >= sum("npc") && sum("user") > 0;
             p.state = won ? "won" : "lost";
             Obj before = Level(a);
             int exp = won ? I(row, "exp") : 0, den = won ? I(row, "den") : 0;
@@ -490,6 +497,37 @@ namespace GameServer
             if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
             SpendEnergy(c.Acc, I(EventRow(p.episode, p.stage, p.mode), "energy"));
             p.state = "open";
+            return null;
+        }
+
+        // ---- event story store: the server-only estoryStoreList rows of the episode, stock_max per character when stock_cond is set ----
+
+        int EstoryBought(Account a, string id) { int n; return a.estory_bought.TryGetValue(id, out n) ? n : 0; }
+
+        [Tcp]
+        Obj get_estory_store_list(Call c)
+        {
+            return new Obj { ["prod_list"] = TableRows("estoryStoreList").Where(r => I(r, "episode") == c.Int("episode")).Select(r => new Obj
+            {
+                ["prod_id"] = S(r, "prod_id"), ["stock_type"] = S(r, "stock_type"), ["stock_id"] = S(r, "stock_id"), ["monetary"] = S(r, "monetary"),
+                ["stock_qty"] = I(r, "stock_qty"), ["stock_cond"] = I(r, "stock_cond"), ["stock_max"] = I(r, "stock_max"), ["price"] = I(r, "price"),
+                ["cond_buy_cnt"] = EstoryBought(c.Acc, S(r, "prod_id")),
+            }).ToList() };
+        }
+
+        /// <summary>Buys a row: its price in its monetary (da or ds) for stock_qty of the stock.</summary>
+        [Tcp]
+        Obj set_estory_store_purchase(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("prod_id");
+            JsonData row = TableRows("estoryStoreList").FirstOrDefault(r => S(r, "prod_id") == id && I(r, "episode") == c.Int("episode")) ?? throw new Fail(StoreErr.CUBE_SHOP_NOT_FIND);
+            if (I(row, "stock_cond") != 0 && EstoryBought(a, id) >= I(row, "stock_max")) throw new Fail(StoreErr.CUBE_SHOP_COUNT_EXCESS);
+            string pay = S(row, "monetary");
+            if (Money(a, pay) < I(row, "price")) throw new Fail(StoreErr.GOODS_SHORTAGE);
+            a.money[pay] = Money(a, pay) - I(row, "price");
+            a.estory_bought[id] = EstoryBought(a, id) + 1;
+            Grant(a, S(row, "stock_type"), S(row, "stock_id"), I(row, "stock_qty"));
             return null;
         }
     }

@@ -67,7 +67,11 @@ public static partial class Scenes
             EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
             var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
             {
-                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade"));
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub =>
+                {
+                    sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
+                    sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
+                });
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {
                     // Tabs WithUser and Record, each with its scroll and empty notice.
@@ -237,7 +241,8 @@ public static partial class Scenes
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
             EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
-            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT);
+            // The list's rows, a fixed set the page fills from the top (ten, a guess).
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page => page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10)));
             var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
             {
                 // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).

@@ -252,6 +252,30 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The hall's list shows the other's room in a row; the filter pop-up's mode leaves it out.
+    [Fact]
+    public void HallListShowsTheOthersRoomInARowUnlessTheFilterLeavesItsModeOut()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            const string list = "Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/";
+            Func<string, bool> filter = mode =>
+            {
+                Commands.Tap(list + "btnFindSetting");
+                h.Settle();
+                Commands.Find("PopupManager/PopPvpFindRoomsOption/dropGameMode").GetComponent<UnityEngine.UI.Dropdown>().value = (int)Enum.Parse(typeof(UIHelper.PvpMode), mode);
+                Commands.Tap("PopupManager/PopPvpFindRoomsOption/btnConfirm");
+                int frames = 0;
+                Run(() => ++frames > 240);   // the rows ask their rooms' status after 3 s
+                return Commands.Find(list + "room0/txtTitle")?.GetComponent<UnityEngine.UI.Text>().text == "Listed";
+            };
+            Assert.False(filter("MOTION"));
+            Assert.True(filter("ALL"));
+        }
+    }
+
     /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
     DateRoom Date(Peer2 other)
     {
@@ -368,11 +392,17 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
             other.Send("qInvitedOn");
             Create("Invite");
-            h.Net.RequestHideInvitePeer(other.Acc.seq, 3u);
+            // The friend's row on the room's invite pop-up, its player button and the yes.
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnInvite");
+            Run(() => Commands.Find("PopupManager/PopPvpInvite/grid/0/btnPlayer") != null);
+            Commands.Tap("PopupManager/PopPvpInvite/grid/0/btnPlayer");
+            Yes();
+            h.Settle();
             byte[] got = other.Recv("sInvite");
             Assert.Equal("Mina", Encoding.UTF8.GetString(got, 1, got[0]));
             Assert.Equal(MyRoom().Seq, BitConverter.ToInt32(got, 1 + got[0]));
-            Assert.Equal(3, got[got.Length - 1]);
+            Assert.Equal(1, got[got.Length - 1]);
+            Commands.Tap("PopupManager/PopPvpInvite/btnExit");
             h.BackToLobby();
         }
     }
@@ -468,6 +498,51 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             {
                 Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
             }
+            // Sent again with the lock kept on and the field empty (the page never shows the old one): the password stays.
+            h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Renamed", 1, "", 1, 1, 0, 0, "", "RND_3", 3, 3, 0, 0, 0);
+            other.Recv("bConfigRoom");
+            lock (h.S.Server.Sync) Assert.Equal("77", r.Pass);
+            h.BackToLobby();
+        }
+    }
+
+    // The room's macro pop-up opens on a new player's phrases: fifteen rows.
+    [Fact]
+    public void MacroPopupOpensOnTheDefaultPhrases()
+    {
+        Create("Macro");
+        Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnMacro");
+        h.Settle();
+        var rows = (List<string>)typeof(ChatMacro).GetField("macroList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<ChatMacro>());
+        Assert.Equal(15, rows?.Count);
+        Commands.Tap("UISceneController/ChatRefer/canvasPop/btnOK");
+        h.BackToLobby();
+    }
+
+    // The settings page's phase panel turns the room to teams: the server seats the two on red and blue,
+    // and a one-a-side team match can't begin (teams of two at least).
+    [Fact]
+    public void MasterSetsTeamsOnTheSettingsPhasePanel()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Teams");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            foreach (string tap in new[] { "Canvas/MainPvp/PVPRoom/Status_UI/btnConfig", "PopupManager/PopPvpRoomConfig/tabPhase",
+                "PopupManager/PopPvpRoomConfig/configPhase/btnSetTeam", "PopupManager/PopPvpRoomConfig/btnOK" })
+            {
+                Commands.Tap(tap);
+                h.Settle();   // a tab's press plays out first
+            }
+            other.Recv("bConfigRoom");
+            lock (h.S.Server.Sync) Assert.Equal(new byte[] { 1, 2 }, r.Team.Take(2));
+            Run(() => h.Room.Status_UI.GetRoomInfo().teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM);
+            other.Send("qReady", (byte)2);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.READY));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnBegin");
+            Run(() => Alert() == NetTable.GetUITxt("pvproom_not_ready_all"));
+            Dismiss();
             h.BackToLobby();
         }
     }
@@ -595,12 +670,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             int id = 0;
             Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_1", "dn", 3000, (e, m, t) => { id = t; cb((int)e); }));
             Tourn tourn;
-            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Add(new TournEntry { seq = other.Acc.seq });
+            // The other entrant is placed first, so the match changes the order.
+            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
             DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
-            DynamicEnvironment.UserTournamentId = id;
-            DynamicEnvironment.UserTournamentPassword = "";
-            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
-            ViaMain(Page.MAIN_PAGE_TOURNAMENT);
+            Session.Ok(cb => NetManager.ReqUserTournamentList((e, info) => { NetManager.UserTournamentInfo = info; cb((int)e); }));
+            GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);   // the list page asks it, as after sign-in
+            ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
+            Run(() => Commands.Find("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter") != null);
+            Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");   // entered from the list's row
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find("Canvas/MainTournament/TournamentUIReady/btnEnter") != null);
             h.Settle();
             Commands.Tap("Canvas/MainTournament/TournamentUIReady/btnEnter");     // the host starts it now
@@ -638,10 +715,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(1, tourn.Entry(h.S.Me.seq).wins);
             }
 
-            // The result leads back to the tournament page, which ranks the match's points; then to the hall.
+            // The result leads back to the tournament page, which ranks the match's points (both rows, the
+            // order changed); then to the hall.
             stage.resultWindow.OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT);
             h.Settle();
+            Assert.Equal(new[] { h.S.Me.nick, other.Acc.nick }, new[] { 0, 1 }.Select(i => Commands.Find("Canvas/MainTournament/TournamentUIReady/grid/" + i + "/txtNick").GetComponent<UnityEngine.UI.Text>().text));
             NetData.TournamentRank rank = null;
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
             Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(x => x.score));
@@ -824,6 +903,16 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 200, h.S.Me.money["dn"]);
                 Assert.False(r.Playing);
             }
+
+            // Back in the room after the match, the settings page opens and sends its settings.
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.Settle();
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnConfig");
+            h.Settle();
+            Commands.Tap("PopupManager/PopPvpRoomConfig/btnOK");
+            h.Settle();
+            Assert.Contains("Start", Encoding.UTF8.GetString(other.Recv("bConfigRoom")));
         }
     }
 

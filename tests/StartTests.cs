@@ -69,6 +69,25 @@ public class StartTests
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
             Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
                 && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
+
+            // The lucky box's free den draw: its result page names the prize once the card's reveal
+            // clip sends its event (FxGachaReceiver.SendShowText).
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
+            Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
+
+            // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
+            // in its error branch; a loader left on restarts the app 20 s later.
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/togNick"), "Canvas/Main/MainUIDecoShop/togNick");
+            TapWhen(() => Active("Canvas/Main/MainUIDecoShop/scrollNick/0/button"), "Canvas/Main/MainUIDecoShop/scrollNick/0/button");
+            TapWhen(() => true, "Canvas/Main/MainUIDecoShop/btnBuy");
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
+            Run(() => AlertSays("rubies"));
+            Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
         }
         finally
         {

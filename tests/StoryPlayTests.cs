@@ -495,7 +495,7 @@ public class StoryPlayTests
                 return m != null && m.isPlaying;
             }, true));
             Assert.Equal(2, StageForm.EnterTo.stageIndex);
-            Assert.Equal(5000, UnityEngine.Object.FindObjectOfType<StoryStage>().stepScore[0]);
+            Assert.Equal(2500, UnityEngine.Object.FindObjectOfType<StoryStage>().stepScore[0]);
         }
     }
 

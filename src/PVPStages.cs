@@ -808,7 +808,9 @@ public class PVPStages : MultiStageBase
 	
 	public override void OnReciveEnterPlayer (long[] user_seqs, System.Net.IPEndPoint[] ipEndPoints, int[] states, bool pLoadingComplete, int pFailCnt, long[] pFailUser)
 	{
-		if(BaseStageForm<NetStageForm>.EnterTo.isTournamentMode && BaseStageForm<NetStageForm>.EnterTo.isObserverMode)
+		// An observer moves on through its own flow (ObserverMode.REQ_PLAYER_INFO, started in WAIT once the
+		// stage is laid out), never on the players' loading notice, which can come before its WAIT ran.
+		if(BaseStageForm<NetStageForm>.EnterTo.isObserverMode)
 		{
 			return;
 		}

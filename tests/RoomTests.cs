@@ -802,10 +802,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
             // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
             other.Send("qPlay", "1", "1");
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);   // the player's loading done before the observer's stage waits
             other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
             Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
             PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
             Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            Assert.NotNull(typeof(IngameHelper).GetField("stageBackground", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(stage.ingameHelper));   // laid out in WAIT first
             stage.observer.btnObserverExit.onClick.Invoke();
             h.BackToLobby();
             lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);

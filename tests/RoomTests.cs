@@ -306,10 +306,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Commands.Tap(ui + "btnOpen");
             Yes();
             Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+            Run(() => Commands.Find("Canvas/MainPvp/panelAsset/txtCash").GetComponent<UnityEngine.UI.Text>().text == "5");   // the panel follows
 
             // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
             Commands.Tap(ui + "btnGift");
             Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Assert.Contains("PopDateGiftStore/grid/0/rewardBase/txtRewardCount: 1,000 ", Commands.Screen());   // row 0's own reward (date_1)
             Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
             Yes();
             Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));

@@ -59,6 +59,7 @@ namespace GameLib
                     }
                     // The callback is invoked even when the error code is not CLEAR, and it reads
                     // block 0 either way; tIsMe is computed but not passed on.
+                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
                     pCallback.Invoke(pCmdList[0].Convert<DateUserInfo>());
                 });
         }
@@ -109,6 +110,7 @@ namespace GameLib
                         UISceneController.Instance.ErrorAlertBox(pErCode, PreventLoader.Type.None);
                         return;
                     }
+                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
                     pCallback.Invoke();
                 });
         }

@@ -241,9 +241,10 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
             null,
             null);
 
-        // couple_seq is set before the server refresh, so the local user shows the new partner
-        // even while that request is in flight.
+        // couple_seq and the grade are set before the server refresh, so the local user shows the new
+        // partner even while that request is in flight.
         NetManager.user.couple_seq = dateRoom.SomethingUserinfo.user_seq;
+        NetManager.user.couple_lvl = 1;   // a new couple's grade: couple modes open at once (isCouple)
         dateRoom.SuccessCouple();
         UISceneController.Instance.RequestCoupleOnData(false
             , ( errCode , pResult ) =>

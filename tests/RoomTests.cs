@@ -369,13 +369,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Send("qDateCoupleRes", h.S.Me.seq, (byte)1);
             Assert.Equal(0, other.Recv("sDateCoupleRes")[0]);
             Run(() => NetManager.user.couple_seq == other.Acc.seq);
+            Assert.True(NetManager.user.isCouple);   // the couple modes open now, not at the next login
             lock (h.S.Server.Sync)
             {
                 Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, new[] { h.S.Me.couple_seq, other.Acc.couple_seq });
                 Assert.Empty(other.Acc.couple_reqs);
                 h.S.Me.couple_seq = 0;
             }
-            NetManager.user.couple_seq = 0;
+            NetManager.user.couple_seq = NetManager.user.couple_lvl = 0;
             Dismiss();
             Run(() => room.backable);
             room.OnPrevLeave(null);

@@ -269,7 +269,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Commands.Tap("PopupManager/PopPvpFindRoomsOption/btnConfirm");
                 int frames = 0;
                 Run(() => ++frames > 240);   // the rows ask their rooms' status after 3 s
-                return Commands.Find(list + "room0/txtTitle")?.GetComponent<UnityEngine.UI.Text>().text == "Listed";
+                return Commands.Screen().Split('\n').Any(l => l.StartsWith(list + "room") && l.TrimEnd().EndsWith("/txtTitle: Listed"));
             };
             Assert.False(filter("MOTION"));
             Assert.True(filter("ALL"));

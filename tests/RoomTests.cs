@@ -258,7 +258,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     {
         using (Peer2 other = h.Other())
         {
-            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             other.Recv("sJoinRoom");
             const string list = "Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/";
             Func<string, bool> filter = mode =>
@@ -273,6 +273,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             };
             Assert.False(filter("MOTION"));
             Assert.True(filter("ALL"));
+            other.Send("qLeave");
         }
     }
 

@@ -37,11 +37,12 @@ public static partial class Scenes
 
     private static StoryStage StoryStageObjects(out MusicStation music, Action<Animation> cameraClips = null)
     {
-        music = Root<MusicStation>("MusicStation", MusicStationParts);
+        MusicStation station = music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
         if (cameraClips != null) cameraClips(world.GetComponent<Animation>());
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
-        return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
+        // The scene holds the stage's music station (its Update reads it from the first frame, loading or not).
+        return Root<StoryStage>("StoryStage", stage => { stage.musicStation = station; EngineHost.KeepNull(stage, "stageCamera", "propManager", "autoPanel"); StoryStageParts(stage); });
     }
 
     // The stage camera the stage scripts find: its Camera and the Animation it plays.
@@ -236,7 +237,8 @@ public static partial class Scenes
         {
             var net = main.gameObject.AddComponent<PVPUINetController>();
             EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
-            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT);
+            // The list's rows, a fixed set the page fills from the top (ten, a guess).
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page => page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10)));
             var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
             {
                 // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).

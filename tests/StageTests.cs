@@ -20,14 +20,14 @@ public class StageTests
         return code;
     }
 
-    static int BeginOk()
+    internal static int BeginOk()
     {
         int seq;
         Assert.Equal(0, Begin("n", 1, 1, out seq));
         return seq;
     }
 
-    static NetData.GameResult Finish(int seq, int score, bool mission)
+    internal static NetData.GameResult Finish(int seq, int score, bool mission)
     {
         NetData.GameResult result = null;
         if (GameConfiguration.Instance == null) GameConfiguration.Create("stage");   // as UISceneController does after sign-in
@@ -35,7 +35,7 @@ public class StageTests
         return result;
     }
 
-    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 3000/8000/15000;
+    // Stage 1 of episode 1 (normal) in the data: energy 2, exp 60, den 150, scores 2000/4000/6000;
     // mission story_mission_1 rewards 50 dn.
     [Fact]
     public void StoryStageWonGivesTheRowsRewardAndRecord()
@@ -45,21 +45,23 @@ public class StageTests
             lock (s.Server.Sync) ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" });
             System.Collections.Generic.List<NetData.Friend> helpers = null;
             Session.Ok(cb => NetManager.StoryRndUsersRefresh((e, list) => { helpers = list; cb((int)e); }));
-            Assert.Equal(900, helpers.Single().user_seq);
+            // The begin page takes two helpers: fewer other characters are filled with the data's NPC helpers.
+            Assert.Equal(new object[] { 900L, -1L, "npc001" }, new object[] { helpers[0].user_seq, helpers[1].user_seq, helpers[1].nickname });
 
             int seq;
             Assert.Equal(0, Begin("n", 1, 1, out seq));
-            NetData.GameResult r = Finish(seq, 9000, true);
+            NetData.GameResult r = Finish(seq, 5000, true);
 
             Assert.Equal(60, r.base_reward.exp);
             Assert.Equal(150, r.base_reward.den);
             Assert.Equal("dn", r.mission_reward.Single().type);
             Assert.Equal(1, r.before.lvl);
             Assert.Equal(60, r.after.exp);
+            Assert.Equal(60, NetManager.user.exp);   // the lobby shows the result's level and exp
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(8, NetManager.energyStatus.energy);
             NetData.SenarioRecord rec = NetManager.GetSenarioRecordList().Single();
-            Assert.Equal(new[] { 9000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
+            Assert.Equal(new[] { 5000, 2, 1 }, new[] { rec.score, rec.rating, rec.today_clear });
             lock (s.Server.Sync)
             {
                 Assert.Equal(200, s.Me.money["dn"]);
@@ -69,7 +71,7 @@ public class StageTests
             // Clear tickets clear only a three-star stage; with 4 energy (2 a run) two of three runs are made.
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_RECORD_NOTFOUND,
                 Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
-            Finish(BeginOk(), 15000, false);
+            Finish(BeginOk(), 6000, false);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00,
                 Session.Call(cb => NetManager.StoryImmediatlyClear("n", 1, 1, 1, (e, x) => cb((int)e))));
             lock (s.Server.Sync) { s.Me.money["ts"] = 5; s.Me.energy = 4; }
@@ -187,6 +189,27 @@ public class StageTests
                 Session.Call(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", 0, 0, false, (e, r) => cb((int)e))));
         }
     }
+    // Clear tickets bought for rubies (the exchangeParamList ts row, TsDailyMax a day), then spent on a whole-episode
+    // clear of the three-star stages; too few tickets are refused with the code the clear pop-up shows.
+    [Fact]
+    public void ClearTicketsBoughtAndSpentOnTheEpisode()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) { s.Me.money["rb"] = 10; s.Me.story_records.Add(new StoryRecord { episode = 1, stage = 1, mode = "n", rating = 3, day = System.DateTime.Now.Date }); }
+            System.Collections.Generic.List<NetData.TS_Product> offer = null;
+            Session.Ok(cb => NetManager.ReqTsPrice((e, l) => { offer = l; cb((int)e); }));
+            Assert.Equal(new object[] { "ex_ts_1", 10, 0, Server.TsDailyMax }, new object[] { offer[0].prod_id, offer[0].price, offer[0].cnt, offer[0].max });
+            Session.Ok(cb => NetManager.ReqExchangePayment(offer[0].prod_id, e => cb((int)e)));
+            var runs = new System.Collections.Generic.List<GameLib.NetMsg.Request.ParamStageCnt> { new GameLib.NetMsg.Request.ParamStageCnt(1, 2) };
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_FREEPASS_LACK_00, Session.Call(cb => NetManager.AllStoryImmediatlyClear(1, runs, "n", 2, 4, (e, r) => cb((int)e))));
+            runs[0].cnt = 1;
+            NetData.ImmediateAllGameResult clear = null;
+            Session.Ok(cb => NetManager.AllStoryImmediatlyClear(1, runs, "n", 1, 2, (e, r) => { clear = r; cb((int)e); }));
+            Assert.Equal(new[] { 60, 150, 0, 1 }, new[] { clear.base_reward.exp, clear.base_reward.den, NetManager.monetary.ts, NetManager.GetSenarioRecordList().Single().today_clear });
+        }
+    }
+
     // Story star rewards: the status counts the mode's stars against its next sr01 row; a row is taken
     // once, when the stars reach it.
     [Fact]

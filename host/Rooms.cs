@@ -65,7 +65,12 @@ public static partial class Scenes
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
-        EngineHost.RegisterBlank<ItemPvpInvite>(row => { row.sprReferBtn = new Sprite[3]; row.sprReferOnAir = new Sprite[2]; });   // an invite row's button (on, off, observer) and on-air sprites
+        EngineHost.RegisterBlank<ItemPvpInvite>(row =>
+        {
+            row.sprReferBtn = new Sprite[3];     // an invite row's button (on, off, observer) and on-air sprites
+            row.sprReferOnAir = new Sprite[2];
+            row.textureEmoticon.texture = new Texture2D(1, 1);   // the emoticon picture the row compares before it swaps
+        });
         EngineHost.RegisterBlank<PVPStage_Result>(result =>
         {
             result.scoreTitleEx1 = Images(result.transform, "scoreTitleEx1_", 2);   // standard, bubble

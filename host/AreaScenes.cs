@@ -141,6 +141,7 @@ public static partial class Scenes
             if (comp is MusicStationPVP) BeatupParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
             foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI || helper is ClubAvatarMgr || helper is ClubUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
+            foreach (Component helper in root.GetComponents<Component>()) helper.GetType().GetField("avatar_eff_judge")?.SetValue(helper, JudgeEffect(root.transform));   // the avatar helper's judge mark
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");

@@ -7,6 +7,19 @@ using UnityEngine.UI;
 // pages index, and the stage model's spots its avatars walk to (the shipped model is blank).
 public static partial class Scenes
 {
+    // The judge mark over another dancer's head (its avatar's head bone): one title per JUDGE_INDEX, drawn with
+    // the music station's judge skin.
+    static Avatar_Judge_Effect JudgeEffect(Transform t)
+    {
+        var effect = Inactive<Avatar_Judge_Effect>(t, "avatar_eff_judge");
+        effect.judgeTitles = Array.ConvertAll(Enum.GetNames(typeof(Avatar_Judge_Effect.JUDGE_INDEX)), name => Child<MeshRenderer>(effect.transform, name).gameObject);
+        var skin = effect.judgeEffSkin = ScriptableObject.CreateInstance<DecoSkinAsset>();
+        skin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
+        for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
+            skin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type });
+        return effect;
+    }
+
     static void EventStoryStageParts(EventStoryStage stage)
     {
         Transform t = stage.transform;
@@ -21,14 +34,7 @@ public static partial class Scenes
         avatars.aniEffAttack = Array.ConvertAll(Objects(t, false, "attack0", "attack1", "attack2"), o => { var a = o.AddComponent<Animation>(); a.clip = new AnimationClip(); return a; });
         avatars.aniEffDefense = Array.ConvertAll(Objects(t, false, "defense0", "defense1"), o => o.AddComponent<Avatar_Follow_Object>());
         avatars.underCircles = Objects(t, false, "underCircle0");
-        stage.gameObject.AddComponent<EventStoryHeads>();
-        // The judge mark over an NPC's head: one title per JUDGE_INDEX, drawn with the music station's judge skin.
-        avatars.avatar_eff_judge = Inactive<Avatar_Judge_Effect>(t, "avatar_eff_judge");
-        avatars.avatar_eff_judge.judgeTitles = Array.ConvertAll(Enum.GetNames(typeof(Avatar_Judge_Effect.JUDGE_INDEX)), name => Child<MeshRenderer>(avatars.avatar_eff_judge.transform, name).gameObject);
-        var skin = avatars.avatar_eff_judge.judgeEffSkin = ScriptableObject.CreateInstance<DecoSkinAsset>();
-        skin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
-        for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
-            skin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type });
+        avatars.avatar_eff_judge = JudgeEffect(t);
 
         // The battle UI: team gauges and scores (mine, the enemy's), the attack gauge and its fever
         // highlights, the three ace buttons over the team, the mode buttons by PLAY_MODE's last digit
@@ -78,17 +84,5 @@ public static partial class Scenes
             item.crown = Child<Image>(Objects(item.transform, true, "crownFrame")[0].transform, "crown").gameObject;
             return item;
         });
-    }
-}
-
-// The stage's avatars' head bone, where an NPC's judge mark hangs (Avatar_Judge_Effect.Set): the shipped
-// skeleton has one, the host's blank avatar does not.
-public class EventStoryHeads : MonoBehaviour
-{
-    void Update()
-    {
-        foreach (GameLib.AvatarController avatar in FindObjectsOfType<GameLib.AvatarController>())
-            foreach (Transform bone in avatar.avatarAnimator.aniRootbones)
-                if (bone.Find("Bip01 Head") == null) Scenes.Objects(bone, true, "Bip01 Head");
     }
 }

@@ -20,8 +20,15 @@ public static partial class Scenes
         RegisterAreaScenes();
         RegisterStages();
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
-        // A list that no prefab lays out is one item per line.
-        EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
+        // A list that no prefab lays out is one item per line, in a view ten rows high that does not move: it
+        // shows every row it holds (the grid keeps two rows more than its view).
+        EngineHost.RegisterBlank<ScrollGrid>(grid =>
+        {
+            grid.columRowAmount = 1; grid.columColAmount = 1;
+            grid.instatiateTrs.sizeDelta = new Vector2(100f, 100f);
+            grid.scRect.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 1000f);
+            grid.scRect.enabled = false;
+        });
         // A pop-up is the part of its own prefab only: the manager's search through the pop-ups it holds finds no other.
         EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name;
         RegisterShops();
@@ -79,6 +86,7 @@ public static partial class Scenes
         AvatarAnimator animator = Child<AvatarAnimator>(root.transform, "Animator");
         animator.aniRootbones = Array.ConvertAll(Objects(animator.transform, false, "Bip01_male", "Bip01_female"), go => go.transform);
         animator.ani = animator.gameObject.AddComponent<Animation>();
+        foreach (Transform bone in animator.aniRootbones) Objects(bone, true, "Bip01 Head");   // where judge marks hang
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);
         // The nickname text carries its gradation (left to the filler, it took another scene's one).

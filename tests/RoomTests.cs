@@ -628,6 +628,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             PVPStages stage = null;
             int score = HitBeatupNotes(r, () => stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>(),
                 m => 200 * (int)m.prop_NoteBoard.GetTotalCorrectCount());
+            Avatar_Judge_Effect mark = stage.avatar_eff_judge_dic.Single(kv => !kv.Key.isMyAvatar).Value;
+            mark.Show(Avatar_Judge_Effect.JUDGE_INDEX.PERFECT, false);   // the other dancer's judge, over its head
+            Assert.True(mark.gameObject.activeSelf);
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
                 (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");

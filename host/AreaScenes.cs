@@ -37,11 +37,12 @@ public static partial class Scenes
 
     private static StoryStage StoryStageObjects(out MusicStation music, Action<Animation> cameraClips = null)
     {
-        music = Root<MusicStation>("MusicStation", MusicStationParts);
+        MusicStation station = music = Root<MusicStation>("MusicStation", MusicStationParts);
         Camera world = StageCamera().GetComponent<Camera>();
         if (cameraClips != null) cameraClips(world.GetComponent<Animation>());
         Root<PropsManager>("PropsManager", props => PropsParts(props, world));
-        return Root<StoryStage>("StoryStage", stage => { EngineHost.KeepNull(stage, "musicStation", "stageCamera", "propManager"); StoryStageParts(stage); });
+        // The scene holds the stage's music station (its Update reads it from the first frame, loading or not).
+        return Root<StoryStage>("StoryStage", stage => { stage.musicStation = station; EngineHost.KeepNull(stage, "stageCamera", "propManager", "autoPanel"); StoryStageParts(stage); });
     }
 
     // The stage camera the stage scripts find: its Camera and the Animation it plays.
@@ -66,7 +67,11 @@ public static partial class Scenes
             EngineHost.KeepNull(net, "netHandler", "UITournLobby", "UITournReady");
             var lobby = AddPage<PVPUILobby>(main, Page.MAIN_PAGE_LOBBY, page =>
             {
-                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub => sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade"));
+                page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub =>
+                {
+                    sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
+                    sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
+                });
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {
                     // Tabs WithUser and Record, each with its scroll and empty notice.
@@ -188,6 +193,10 @@ public static partial class Scenes
             stage.sfxClips = new AudioClip[Enum.GetValues(typeof(ScoreBattleStage.STAGE_SFX)).Length];
             stage.resultUI = Objects(stage.transform, false, "resultUI")[0].AddComponent<ScoreBattleResult>();
             stage.resultUI.txtJudgeResult = Parts<Text>(stage.resultUI.transform, "judge", 6);
+            stage.noteEffectManager = NoteEffect(stage.transform);
+            // The won animation's one clip (sampled for 2.2 s).
+            stage.resultUI.resultAnimation = Inactive<Animation>(stage.resultUI.transform, "resultAnimation");
+            stage.resultUI.resultAnimation.clip = new AnimationClip();
             EngineHost.KeepNull(stage, "musicStation", "ownAvatar", "enemyAvatar", "bossAvatar");
         });
     }

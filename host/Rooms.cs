@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using GameLib;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,6 +18,32 @@ public static partial class Scenes
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
+        // The big window's tabs follow CHAT_TYPE up to the family tab; its three buttons take a sprite each for
+        // normal and quiet mode.
+        chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.chatOrigin.sprEmotAndNot = new Sprite[2];
+        chat.chatOrigin.sprMacroAndNot = new Sprite[2];
+        chat.chatOrigin.sprChatInputAndNot = new Sprite[2];
+        // Each chat pop-up is an object of its own under the pop-up layer, hidden until opened; a pop-up comes
+        // before those derived from it (the search for one takes the first that is one).
+        chat.canvasPop = Child<RectTransform>(chat.transform, "canvasPop");
+        foreach (Type pop in typeof(ChatPopBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ChatPopBase)) && !t.IsAbstract).OrderBy(t => t.BaseType != typeof(ChatPopBase)))
+            Objects(chat.canvasPop, false, pop.Name)[0].AddComponent(pop);
+        // The block list's tabs follow its GridTab, each with its highlight and the active and inactive sprites.
+        ChatCutoff cutoff = chat.canvasPop.GetComponentInChildren<ChatCutoff>(true);
+        cutoff.btnTab = Buttons(cutoff, Names<ChatCutoff.GridTab>("tab"));
+        cutoff.imgTabHighlight = Array.ConvertAll(cutoff.btnTab, tab => Child<Image>(tab.transform, "highlight"));
+        cutoff.sprActiveAndNot = new Sprite[2];
+        // The macro list numbers its 15 phrase slots with a sprite each.
+        EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
+        // Each window's log area fills the window, so the log shows as many lines as the window holds.
+        foreach (ChatWindowBase window in new ChatWindowBase[] { chat.chatSmall, chat.chatOrigin })
+        {
+            window.logRect = Child<RectTransform>(window.transform, "logRect");
+            window.logRect.anchorMin = Vector2.zero;
+            window.logRect.anchorMax = Vector2.one;
+        }
     }
 
     // A chat log text mesh: its renderer draws the font's material and the emoticon material.
@@ -36,6 +64,7 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
+        EngineHost.RegisterBlank<ItemPvpInvite>(row => { row.sprReferBtn = new Sprite[3]; row.sprReferOnAir = new Sprite[2]; });   // an invite row's button (on, off, observer) and on-air sprites
         EngineHost.RegisterBlank<PVPStage_Result>(result =>
         {
             result.scoreTitleEx1 = Images(result.transform, "scoreTitleEx1_", 2);   // standard, bubble
@@ -79,6 +108,17 @@ public static partial class Scenes
             pop.sprActiveAndNon = new Sprite[2];
         });
 
+        // The room-list filter pop-up: its quiet-room toggles as on the quick-join pop-up.
+        EngineHost.RegisterPrefab("UI/Pop/PopPvpFindRoomsOption", root =>
+        {
+            var pop = root.AddComponent<PopPvpFindRoomsOption>();
+            string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
+            pop.tgEnterSetting = Row<Toggle>(pop, quiet);
+            foreach (Toggle t in pop.tgEnterSetting) t.image = t.gameObject.AddComponent<Image>();
+            pop.objEnterSetHighlight = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+            pop.sprActiveAndNon = new Sprite[2];
+        });
+
         // The room settings pop-up: a tab (ButtonFx of the tab group) per panel that shows its panel,
         // the settings panel's observer toggles and mode discs as on the room-making pop-up, and the
         // music panel's random tempo toggles (tg<band>, PVPRoomHelper.MUSIC_RNDS order).
@@ -107,13 +147,57 @@ public static partial class Scenes
             SetField(cates, "group", cateTabs);
             SetField(pop.configRoom, "TabGroup", cates);
             string[] observers = Names<PVPLobby_NetHandler.PVPDataRoom.ObserverMode>("tg");
-            SetField(pop.configRoom, "tgObservers", Row<Toggle>(pop.configRoom, observers));
+            Toggle[] watch = Row<Toggle>(pop.configRoom, observers);
+            foreach (Toggle t in watch) t.graphic = Child<Image>(t.transform, "Checkmark");   // the check the panel shows on the chosen one
+            SetField(pop.configRoom, "tgObservers", watch);
             SetField(pop.configRoom, "showModeList", new System.Collections.Generic.List<Image>(Images(pop.configRoom.transform, "disc", 5)));
             SetField(pop.configRoom, "referSprDisc", new Sprite[12]);
             SetField(pop.configRoom, "referSprBG", new Sprite[10]);
             SetField(pop.configMusic, "toggleRands", Row<CustomToggle>(pop.configMusic, System.Array.ConvertAll(PVPRoomHelper.MUSIC_RNDS, b => "tg" + b)));
             SetField(pop.configMusic, "objFinds", Objects(pop.configMusic.transform, true, "objFind", "objFound"));
+            // The phase panel: its six stage buttons (each its own slot) and the team buttons (solo, team,
+            // club, party), each group of its own.
+            ButtonFx[] stages = Row<ButtonFx>(pop.configPhase, Numbered("phase", 6));
+            SetField(pop.configPhase, "phasesGroup", Group(pop.configPhase, "phases", stages));
+            SetField(pop.configPhase, "slotPhases", System.Array.ConvertAll(stages, b =>
+            {
+                var slot = b.gameObject.AddComponent<PVPConfigPhaseSlot>();
+                SetField(slot, "objPhase", b.gameObject);
+                SetField(slot, "referSprKey", new Sprite[3]);      // two, four, six keys
+                SetField(slot, "referSprBubble", new Sprite[3]);
+                return slot;
+            }));
+            ButtonFx[] teams = Row<ButtonFx>(pop.configPhase, "btnSetSolo", "btnSetTeam", "btnSetClub", "btnSetParty");
+            SetField(pop.configPhase, "teamGroup", Group(pop.configPhase, "teams", teams));
+            SetField(pop.configPhase, "btnSetSolo", teams[0]);
+            SetField(pop.configPhase, "btnSetTeam", teams[1]);
+            SetField(pop.configPhase, "objSetSolo", teams[0].gameObject);
+            SetField(pop.configPhase, "objSetTeam", teams[1].gameObject);
+            SetField(pop.configPhase, "objSetClub", teams[2].gameObject);
         });
+    }
+
+    // A ButtonGroup on a new child of owner over the given buttons, which show nothing of their own.
+    private static ButtonGroup Group(Component owner, string name, ButtonFx[] buttons)
+    {
+        var group = Child<ButtonGroup>(owner.transform, name);
+        foreach (ButtonFx b in buttons) { b.buttonGroup = group; b.activeObjects = b.deactiveObjects = new GameObject[0]; }
+        SetField(group, "group", buttons);
+        return group;
+    }
+
+    // A row of the hall's room list: a seat mark per seat, drawn by its layout element, and its sprite sets
+    // (backgrounds by colour, seat kinds empty/man/woman, room states, category badges, mode discs).
+    private static ItemPvpRoom RoomRow(ItemPvpRoom row)
+    {
+        row.gameObject.AddComponent<LayoutElement>();
+        row.sprMan = Images(row.transform, "sprMan", 6);
+        row.referBG = new Sprite[6];
+        row.referSprManKind = new Sprite[3];
+        row.referRoomStatus = new Sprite[4];
+        row.referSprCateBadge = new Sprite[8];
+        row.referSprModeDisc = new Sprite[12];
+        return row;
     }
 
     // A result row: a mark per place (the first with its crown child), the two highlight bars, the

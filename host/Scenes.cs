@@ -29,12 +29,14 @@ public static partial class Scenes
             grid.scRect.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 1000f);
             grid.scRect.enabled = false;
         });
-        // A pop-up is the part of its own prefab only: the manager's search through the pop-ups it holds finds no other.
-        EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name;
+        // A pop-up (also a chat pop-up) is the part of its own prefab only: the manager's search through the pop-ups it
+        // holds finds no other.
+        EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) && !typeof(ChatPopBase).IsAssignableFrom(type) || go.name == type.Name;
         RegisterShops();
         RegisterFamily();
         RegisterLobbyPopups();
         RegisterRewardPopup();
+        RegisterSocial();
         RegisterTournaments();
         RegisterRooms();
         foreach (UISceneController.Scene scene in Enum.GetValues(typeof(UISceneController.Scene)))

@@ -34,18 +34,7 @@ public static partial class Scenes
         // The formation points the teams stand on: three players, then the enemies.
         foreach (string name in new[] { "Formation1", "Formation2", "Formation3", "Formation4", "Formation5", "Formation6" }) new GameObject(name);
 
-        Story_Prop_NoteEffect effect = Child<Story_Prop_NoteEffect>(t, "noteEffect");
-        effect.normalAttackDmg = new Text[9];
-        effect.normalAttackDmg[0] = Child<Text>(effect.transform, "normalAttackDmg");
-        effect.criticalAttackDmg = new Text[9];
-        effect.criticalAttackDmg[0] = Child<Text>(effect.transform, "criticalAttackDmg");
-        effect.dodgeAttackDmg = new Image[9];
-        effect.dodgeAttackDmg[0] = Child<Image>(effect.transform, "dodgeAttackDmg");
-        effect.bonusScoreDmg = new Image[9];
-        effect.bonusScoreDmg[0] = Child<Image>(effect.transform, "bonusScoreDmg");
-        effect.effectFeverCoin = new GameObject[18];
-        effect.effectFeverCoin[0] = Objects(effect.transform, false, "effectFeverCoin")[0];
-        stage.noteEffectManager = effect;
+        stage.noteEffectManager = NoteEffect(t);
 
         Story_ChaboPreview preview = Child<Story_ChaboPreview>(t, "chaboPreview");
         preview.noteSkins = NoteSkins();
@@ -58,7 +47,7 @@ public static partial class Scenes
         stage.displayBossUI.gameObject.AddComponent<Animation>().clip = new AnimationClip();
 
         // The pause panel and the result pages wait inactive until the stage opens them.
-        stage.displayPauseUI = Inactive<InGamePause_UI>(t, "pauseUI");
+        stage.displayPauseUI = PausePanel(t);
         stage.resultSuccessUI = Inactive<Story_Result_Success_UI>(t, "resultSuccessUI");
         Transform success = stage.resultSuccessUI.transform;
         stage.resultSuccessUI.sprBtnRefer = new Sprite[2];   // next stage open, closed
@@ -81,9 +70,38 @@ public static partial class Scenes
         stage.resultFailUI.btnRetry.onClick.AddListener(stage.resultFailUI.RetryBattle);
     }
 
+    // The note effects: each pool's template (Start copies it to the pool's size).
+    static Story_Prop_NoteEffect NoteEffect(Transform t)
+    {
+        Story_Prop_NoteEffect effect = Child<Story_Prop_NoteEffect>(t, "noteEffect");
+        effect.normalAttackDmg = new Text[9];
+        effect.normalAttackDmg[0] = Child<Text>(effect.transform, "normalAttackDmg");
+        effect.criticalAttackDmg = new Text[9];
+        effect.criticalAttackDmg[0] = Child<Text>(effect.transform, "criticalAttackDmg");
+        effect.dodgeAttackDmg = new Image[9];
+        effect.dodgeAttackDmg[0] = Child<Image>(effect.transform, "dodgeAttackDmg");
+        effect.bonusScoreDmg = new Image[9];
+        effect.bonusScoreDmg[0] = Child<Image>(effect.transform, "bonusScoreDmg");
+        effect.effectFeverCoin = new GameObject[18];
+        effect.effectFeverCoin[0] = Objects(effect.transform, false, "effectFeverCoin")[0];
+        return effect;
+    }
+
     static T Inactive<T>(Transform parent, string name) where T : Component
     {
         return Objects(parent, false, name)[0].AddComponent<T>();
+    }
+
+    // A stage's pause panel: its resume countdown's looping animation (one clip) and numbers 0..3, hidden until shown.
+    static InGamePause_UI PausePanel(Transform parent)
+    {
+        InGamePause_UI pause = Inactive<InGamePause_UI>(parent, "pauseUI");
+        pause.continueUI = Objects(pause.transform, false, "continueUI")[0];
+        pause.aniContinue = Inactive<Animation>(pause.continueUI.transform, "aniContinue");
+        pause.aniContinue.clip = new AnimationClip();
+        pause.continueIMG = Parts<Image>(pause.continueUI.transform, "number", 4);
+        foreach (Image number in pause.continueIMG) number.gameObject.SetActive(false);
+        return pause;
     }
 
     // The note keys of the keynote rows (GameTable keynoteList): the touch keys' inputKeyNum, the number

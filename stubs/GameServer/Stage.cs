@@ -36,6 +36,7 @@ namespace GameServer
         public List<int> score_week_taken = new List<int>();   // weekly rewards (reward_no) taken in score_week
         public DateTime score_day, score_week;
         public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
+        public Dictionary<string, int> estory_bought = new Dictionary<string, int>();   // event store prod id -> times bought
     }
 
     public static class StageErr
@@ -108,8 +109,21 @@ namespace GameServer
 
         // ---- story -----------------------------------------------------------------------------
 
-        /// <summary>The helpers the story begin page offers: the other characters.</summary>
-        [Tcp] Obj get_story_team_recommand(Call c) { return new Obj { ["friend_list"] = Others(c.Acc).Select(HelperObj).ToList() }; }
+        /// <summary>The helpers the story begin page offers: the other characters, filled up to the page's two
+        /// with the data's NPC helpers npc001/npc002 (negative seq and the NPC's key as nickname, as the page takes them).</summary>
+        [Tcp]
+        Obj get_story_team_recommand(Call c)
+        {
+            List<Obj> list = Others(c.Acc).Select(HelperObj).ToList();
+            for (int i = 1; list.Count < 2; i++) list.Add(NpcHelper(i));
+            return new Obj { ["friend_list"] = list };
+        }
+
+        /// <summary>The data's NPC helper npc00i as the helper lists take one: negative seq, the NPC's key as nickname.</summary>
+        Obj NpcHelper(int i)
+        {
+            return HelperObj(new Account { seq = -i, nick = "npc00" + i, sex = S(TableRows("npcList").First(r => S(r, "key") == "npc00" + i), "gender") });
+        }
 
         [Tcp]
         Obj get_story_record_list(Call c)
@@ -159,6 +173,8 @@ namespace GameServer
                 den = I(row, "den");
                 GainExp(a, exp);
                 Grant(a, "money", "dn", den);
+                Did(a, "story_win");
+                AddRankPt(a, "sp", score);
                 JsonData mission = TableRows("storyMissionList").FirstOrDefault(r => S(r, "id") == p.mission);
                 if (mission != null && c.Str("mission_success") == "y")
                 {
@@ -219,6 +235,42 @@ namespace GameServer
             return new Obj { ["buff"] = new Obj(), ["plusReward"] = new Obj(), ["story_histories"] = runs };
         }
 
+        /// <summary>Clears several three-star stages of one episode with clear tickets (stage_cnt: stage, cnt), each run
+        /// as set_story_immediately's; the tickets and energy of all runs are checked first.</summary>
+        [Tcp]
+        Obj set_story_immediately_bulk(Call c)
+        {
+            Account a = c.Acc;
+            string mode = c.Need("mode");
+            var runs = new List<KeyValuePair<StoryRecord, JsonData>>();
+            JsonData list = c.Req.ContainsKey("stage_cnt") ? c.Req["stage_cnt"] : null;
+            for (int i = 0; list != null && list.IsArray && i < list.Count; i++)
+            {
+                JsonData row = StoryRow(mode, c.Int("episode"), I(list[i], "stage")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
+                StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == I(row, "episode") && r.stage == I(row, "stage") && r.mode == mode);
+                if (rec == null || rec.rating < 3) throw new Fail(StageErr.RECORD_NOTFOUND);
+                for (int n = 0; n < I(list[i], "cnt"); n++) runs.Add(new KeyValuePair<StoryRecord, JsonData>(rec, row));
+            }
+            if (runs.Count == 0 || Money(a, "ts") < runs.Count) throw new Fail(StageErr.FREEPASS_LACK);
+            RefillEnergy(a);
+            if (a.energy < runs.Sum(r => I(r.Value, "energy"))) throw new Fail(StageErr.SHORTAGE_ENERGY);
+            Obj before = Level(a);
+            int exp = 0, den = 0;
+            foreach (var run in runs)
+            {
+                SpendEnergy(a, I(run.Value, "energy"));
+                a.money["ts"] = Money(a, "ts") - 1;
+                exp += I(run.Value, "exp");
+                den += I(run.Value, "den");
+                if (run.Key.day != Now.Date) { run.Key.day = Now.Date; run.Key.today_clear = 0; }
+                run.Key.today_clear++;
+            }
+            GainExp(a, exp);
+            Grant(a, "money", "dn", den);
+            return new Obj { ["plus_energy"] = 0, ["buff"] = new Obj(), ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den },
+                ["plus_reward"] = new Obj(), ["ex_reward"] = new object[0], ["before"] = before, ["after"] = Level(a) };
+        }
+
         // ---- score battle ----------------------------------------------------------------------
 
         /// <summary>Daily tries: the data table has no row for them, so the stand-in gives 3 a day.</summary>
@@ -250,7 +302,7 @@ namespace GameServer
         {
             JsonData row = TodayScoreRow();
             var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
-                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing }).ToList();
+                .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing, ["deco"] = Deco(x) }).ToList();
             return new Obj { ["ranker"] = rankers, ["grade_yn"] = row != null && I(row, "grade") > 0 ? "y" : "n", ["played"] = row != null ? S(row, "music") : "", ["gem"] = "n" };
         }
 
@@ -387,12 +439,13 @@ namespace GameServer
                 ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
         }
 
-        /// <summary>The helpers the event ready page offers: the other characters (no hire cooldown is kept).</summary>
+        /// <summary>The helpers the event ready page offers (no hire cooldown is kept).</summary>
         [Tcp]
         Obj get_estory_friends(Call c)
         {
-            return new Obj { ["friend_list"] = Others(c.Acc).Select(x => { Obj o = HelperObj(x); o["estory_hire_sec"] = 0; return o; }).ToList(),
-                ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
+            // Friends, then the NPC helpers npc001/npc002 (the page names any other helper by the object texts).
+            return new Obj { ["friend_list"] = Friends(c.Acc).Select(x => Profile(x, c.Acc)).Concat(new[] { NpcHelper(1), NpcHelper(2) })
+                .Select(o => { o["estory_hire_sec"] = 0; return o; }).ToList(), ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
         }
 
         JsonData EventRow(int episode, int stage, string mode)
@@ -412,8 +465,8 @@ namespace GameServer
             return new Obj { ["play_seq"] = p.seq, ["hero1"] = p.hero, ["hero2"] = (p.hero + 1 + rnd.Next(2)) % 3 };
         }
 
-        /// <summary>Ends an event-story play: played to the end with the team's sum above the NPCs' wins
-        /// the row's exp and den.</summary>
+        /// <summary>Ends an event-story play: played to the end with the team's round points at least the NPCs' (and
+        /// above 0, the client's EventStoryUI.GetWin) wins the row's exp and den.</summary>
         [Tcp]
         Obj set_estory_done(Call c)
         {
@@ -422,7 +475,7 @@ namespace GameServer
             if (p.state != "open") throw new Fail(StageErr.ALREADY_COMPLETE);
             JsonData row = EventRow(p.episode, p.stage, p.mode);
             Func<string, int> sum = k => c.Int(k + "1_s") + c.Int(k + "2_s") + c.Int(k + "3_s");
-            bool won = c.Str("is_done") == "y" && sum("user") > sum("npc");
+            bool won = c.Str("is_done") == "y" && sum("user") >= sum("npc") && sum("user") > 0;
             p.state = won ? "won" : "lost";
             Obj before = Level(a);
             int exp = won ? I(row, "exp") : 0, den = won ? I(row, "den") : 0;
@@ -446,6 +499,37 @@ namespace GameServer
             if (p.state != "lost") throw new Fail(StageErr.NOTFAIL);
             SpendEnergy(c.Acc, I(EventRow(p.episode, p.stage, p.mode), "energy"));
             p.state = "open";
+            return null;
+        }
+
+        // ---- event story store: the server-only estoryStoreList rows of the episode, stock_max per character when stock_cond is set ----
+
+        int EstoryBought(Account a, string id) { int n; return a.estory_bought.TryGetValue(id, out n) ? n : 0; }
+
+        [Tcp]
+        Obj get_estory_store_list(Call c)
+        {
+            return new Obj { ["prod_list"] = TableRows("estoryStoreList").Where(r => I(r, "episode") == c.Int("episode")).Select(r => new Obj
+            {
+                ["prod_id"] = S(r, "prod_id"), ["stock_type"] = S(r, "stock_type"), ["stock_id"] = S(r, "stock_id"), ["monetary"] = S(r, "monetary"),
+                ["stock_qty"] = I(r, "stock_qty"), ["stock_cond"] = I(r, "stock_cond"), ["stock_max"] = I(r, "stock_max"), ["price"] = I(r, "price"),
+                ["cond_buy_cnt"] = EstoryBought(c.Acc, S(r, "prod_id")),
+            }).ToList() };
+        }
+
+        /// <summary>Buys a row: its price in its monetary (da or ds) for stock_qty of the stock.</summary>
+        [Tcp]
+        Obj set_estory_store_purchase(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("prod_id");
+            JsonData row = TableRows("estoryStoreList").FirstOrDefault(r => S(r, "prod_id") == id && I(r, "episode") == c.Int("episode")) ?? throw new Fail(StoreErr.CUBE_SHOP_NOT_FIND);
+            if (I(row, "stock_cond") != 0 && EstoryBought(a, id) >= I(row, "stock_max")) throw new Fail(StoreErr.CUBE_SHOP_COUNT_EXCESS);
+            string pay = S(row, "monetary");
+            if (Money(a, pay) < I(row, "price")) throw new Fail(StoreErr.GOODS_SHORTAGE);
+            a.money[pay] = Money(a, pay) - I(row, "price");
+            a.estory_bought[id] = EstoryBought(a, id) + 1;
+            Grant(a, S(row, "stock_type"), S(row, "stock_id"), I(row, "stock_qty"));
             return null;
         }
     }

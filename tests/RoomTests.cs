@@ -258,7 +258,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     {
         using (Peer2 other = h.Other())
         {
-            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             other.Recv("sJoinRoom");
             const string list = "Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/";
             Func<string, bool> filter = mode =>
@@ -269,10 +269,11 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Commands.Tap("PopupManager/PopPvpFindRoomsOption/btnConfirm");
                 int frames = 0;
                 Run(() => ++frames > 240);   // the rows ask their rooms' status after 3 s
-                return Commands.Find(list + "room0/txtTitle")?.GetComponent<UnityEngine.UI.Text>().text == "Listed";
+                return Commands.Screen().Split('\n').Any(l => l.StartsWith(list + "room") && l.TrimEnd().EndsWith("/txtTitle: Listed"));
             };
             Assert.False(filter("MOTION"));
             Assert.True(filter("ALL"));
+            other.Send("qLeave");
         }
     }
 
@@ -306,10 +307,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Commands.Tap(ui + "btnOpen");
             Yes();
             Run(() => DateHelper.isOpenUserData && NetManager.monetary.rb == 5);
+            Run(() => Commands.Find("Canvas/MainPvp/panelAsset/txtCash").GetComponent<UnityEngine.UI.Text>().text == "5");   // the panel follows
 
             // Mina buys the 10-ruby gift with 5: refused by the server, nothing sent.
             Commands.Tap(ui + "btnGift");
             Run(() => PopupManager.Instance.GetCurrentPopup<PopDateGiftStore>() != null);
+            Assert.Contains("PopDateGiftStore/grid/0/rewardBase/txtRewardCount: 1,000 ", Commands.Screen());   // row 0's own reward (date_1)
             Commands.Tap("PopupManager/PopDateGiftStore/grid/0/btnBuy");
             Yes();
             Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GOODS_SHORTAGE"));
@@ -367,13 +370,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Send("qDateCoupleRes", h.S.Me.seq, (byte)1);
             Assert.Equal(0, other.Recv("sDateCoupleRes")[0]);
             Run(() => NetManager.user.couple_seq == other.Acc.seq);
+            Assert.True(NetManager.user.isCouple);   // the couple modes open now, not at the next login
             lock (h.S.Server.Sync)
             {
                 Assert.Equal(new[] { other.Acc.seq, h.S.Me.seq }, new[] { h.S.Me.couple_seq, other.Acc.couple_seq });
                 Assert.Empty(other.Acc.couple_reqs);
                 h.S.Me.couple_seq = 0;
             }
-            NetManager.user.couple_seq = 0;
+            NetManager.user.couple_seq = NetManager.user.couple_lvl = 0;
             Dismiss();
             Run(() => room.backable);
             room.OnPrevLeave(null);
@@ -703,6 +707,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             PVPStages stage = null;
             int score = HitBeatupNotes(r, () => stage = stage ?? UnityEngine.Object.FindObjectOfType<PVPStages>(),
                 m => 200 * (int)m.prop_NoteBoard.GetTotalCorrectCount());
+            Avatar_Judge_Effect mark = stage.avatar_eff_judge_dic.Single(kv => !kv.Key.isMyAvatar).Value;
+            mark.Show(Avatar_Judge_Effect.JUDGE_INDEX.PERFECT, false);   // the other dancer's judge, over its head
+            Assert.True(mark.gameObject.activeSelf);
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
                 (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
@@ -806,10 +813,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
             // The master starts alone: Mina goes to the stage as its observer, then leaves it for the hall.
             other.Send("qPlay", "1", "1");
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);   // the player's loading done before the observer's stage waits
             other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");   // the master's player info (ObserverMode.SET_PLAYER_INFO)
             Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; }, 40);
             PVPStages stage = UnityEngine.Object.FindObjectOfType<PVPStages>();
             Assert.True(stage.myPlayer.isObserver && BaseStageForm<NetStageForm>.EnterTo.isObserverMode);
+            Assert.NotNull(typeof(IngameHelper).GetField("stageBackground", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(stage.ingameHelper));   // laid out in WAIT first
             stage.observer.btnObserverExit.onClick.Invoke();
             h.BackToLobby();
             lock (h.S.Server.Sync) Assert.Empty(h.S.Server.Rooms[seq].Watchers);

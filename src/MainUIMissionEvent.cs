@@ -12,8 +12,8 @@ public class MainUIMissionEvent : UIBaseState
 {
     public delegate void OnRecvRewardCallBack(int pNum, List<SelectSbox> pSboxList);
 
-    private readonly string thumbPrefixKey;
-    private readonly string topPrefixKey;
+    private readonly string thumbPrefixKey = "missionevent_thumb{0}";
+    private readonly string topPrefixKey = "missionevent_top{0}";
 
     public ItemMissionEventBtn[] itemBtnTab;
     public ToggleGroup togGroup;

@@ -18,14 +18,14 @@ public class MissionTests
             lock (s.Server.Sync) s.Me.mission_count["bm/mission_txt_1"] = 5;
             List<NetData.SpecialInQuery> list = null;
             Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
-            Assert.Equal(new[] { "y", "y" }, list.Select(m => m.success));
+            Assert.Equal(new[] { "y", "y", "n" }, list.Select(m => m.success));
             Assert.Equal(5, list[1].to_num);
             List<NetData.ObtainObj> got = null;
             Session.Ok(cb => NetManager.SpecialAchieveReward("mission_txt_1", 5, NoBox, (e, o) => { got = o; cb((int)e); }));
             Assert.Equal(new[] { 500, 5 }, got.Select(o => o.qty_days));
             Assert.Equal(500, NetManager.monetary.dn);
             Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
-            Assert.Equal(new[] { "n", "y" }, list.Select(m => m.complete));
+            Assert.Equal(new[] { "n", "y", "n" }, list.Select(m => m.complete));
             lock (s.Server.Sync)
             {
                 Assert.Contains("bm/mission_txt_1/5", s.Me.mission_done);
@@ -43,7 +43,7 @@ public class MissionTests
             List<NetData.MissionEvtStatus> list = null;
             NetData.MissionEvtClearStatus clear = null;
             Session.Ok(cb => NetManager.MissionEventAllStatus("ev01", (e, l, c) => { list = l; clear = c; cb((int)e); }));
-            Assert.Equal(new[] { "y", "n" }, list.Select(m => m.success));
+            Assert.Equal(new[] { "y", "n", "n" }, list.Select(m => m.success));
             Assert.Equal(1, clear.clear_cnt);
             Assert.Equal("y", clear.GetMissionEvtClear(1).success);
             Session.Ok(cb => NetManager.MissionEventReward("ev01", 2, NoBox, (e, o) => cb((int)e)));
@@ -82,6 +82,46 @@ public class MissionTests
                 Assert.Equal(10, s.Server.Money(s.Me, "rb"));
                 Assert.Empty(partner.mission_done);
             }
+        }
+    }
+
+    // What the player does counts for the missions that name it: two gifts collected reach the BM row gift_get 2
+    // and the event's mission 1; the hot time runs the event and the couple missions this week.
+    [Fact]
+    public void MissionsFollowWhatThePlayerDid()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Gift first;
+            lock (s.Server.Sync) { first = s.Server.Give(s.Me, "money", "dn", 10, "op"); s.Server.Give(s.Me, "money", "dn", 10, "op"); }
+            Assert.Equal(Server.BM_MISSION_SHORTFALL, Session.Call(cb => NetManager.SpecialAchieveReward("gift_get", 2, NoBox, (e, o) => cb((int)e))));
+            Session.Ok(cb => NetManager.ObtainGiftMail(first.gift_seq, 2, false, "a", NoBox, -1, (e, l) => cb((int)e)));
+            Session.Ok(cb => NetManager.SpecialAchieveReward("gift_get", 2, NoBox, (e, o) => cb((int)e)));
+            Session.Ok(cb => NetManager.MissionEventReward("ev01", 1, NoBox, (e, o) => cb((int)e)));
+            Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
+            Assert.Equal("ev01", NetManager.hotTimeStatus.mission_event.mission_id);
+            Assert.Equal("cm01", NetManager.hotTimeStatus.couple_mission.group_id);
+            Assert.True(NetManager.hotTimeStatus.mission_event.to_dt > NetManager.ServerTime);
+            lock (s.Server.Sync) Assert.Equal(20 + 200 + 100, s.Server.Money(s.Me, "dn"));
+        }
+    }
+
+    // The guide (bonus) quests: a row reached by what the player did is paid once.
+    [Fact]
+    public void GuideQuestPaidOnce()
+    {
+        using (var s = new Session("Mina"))
+        {
+            List<NetData.NewbieQuestInfo> quests = null;
+            NetManager.OnResultNewbieQuest got = (e, l, r) => { quests = l; };
+            Session.Ok(cb => NetManager.ReqInqueryNewbieQuestStaus((e, l, r) => { got(e, l, r); cb((int)e); }));
+            Assert.Equal(new[] { "gift_get n", "story_win n" }, quests.Select(q => q.quest_id + " " + q.success));
+            Assert.Equal(Server.ACHIEVEMENT_SHORTFALL, Session.Call(cb => NetManager.RequestNewbieQuestComplete("gift_get", (e, l, r) => cb((int)e))));
+            lock (s.Server.Sync) s.Server.Did(s.Me, "gift_get");
+            Session.Ok(cb => NetManager.RequestNewbieQuestComplete("gift_get", (e, l, r) => { got(e, l, r); cb((int)e); }));
+            Assert.Equal("y", quests[0].complete);
+            Assert.Equal(Server.ACHIEVEMENT_ALREADY_GET, Session.Call(cb => NetManager.RequestNewbieQuestComplete("gift_get", (e, l, r) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
         }
     }
 

@@ -174,8 +174,8 @@ public partial class ChatRefer : UIBehaviour {
         {
             yield return WaitSecond.EndOfFrame;
 
-            // Polls every frame until the main connection is back; each frame while it is down the
-            // logs, new-message flags and window are reset again.
+            // With the main connection up the chat is only made ready; with it down (logout, restart)
+            // the logs, new-message flags and window are reset once.
             if (NetUDPController.Instance.isMainEnabled)
             {
                 netController.currentState = ChatState.READY;
@@ -202,6 +202,9 @@ public partial class ChatRefer : UIBehaviour {
 
                 if (emoticonDictionary != null)
                     emoticonDictionary.Clear();
+
+                netController.currentState = ChatState.READY;
+                yield break;
             }
         }
     }

@@ -69,6 +69,15 @@ public class StartTests
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/MainPvp/LTBack");
             Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
                 && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
+
+            // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
+            TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");
+            TapWhen(() => Active("UISceneController/compAlert/btnSelectOK"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
+            TapWhen(() => AlertSays("guest"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroLogin/touchArea"), "IntroMain/IntroLogin/touchArea");
+            Run(() => Active("IntroMain/IntroMakeCharacter/btnFemale"));
         }
         finally
         {

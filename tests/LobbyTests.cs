@@ -144,6 +144,16 @@ public class LobbyTests
     }
 
     [Fact]
+    public void WithdrawalReserved()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Session.Ok(cb => NetManager.AvatarDelReserve(e => cb((int)e)));
+            lock (s.Server.Sync) Assert.True(s.Me.secede_at > DateTime.Now.AddMinutes(-1));
+        }
+    }
+
+    [Fact]
     public void CouponCodeOncePerAccount()
     {
         using (var s = new Session("Mina"))

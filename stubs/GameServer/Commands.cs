@@ -65,6 +65,7 @@ namespace GameServer
             Account a = Authorized(c);
             if (!a.HasCharacter) throw new Fail(Err.ACCOUNT_MISSING);
             if (Blocked(a)) throw new Fail(Err.ACCOUNT_BANNED);
+            a.secede_at = default(DateTime);
             return SignIn(c, a);
         }
 

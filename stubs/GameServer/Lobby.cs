@@ -18,6 +18,7 @@ namespace GameServer
     {
         public Dictionary<string, string> config = new Dictionary<string, string>();
         public string vip_title = "n";
+        public DateTime secede_at;   // when the withdrawal was reserved (set_secede_reserve); a sign-in cancels it
         public int nick_color, next_coupon = 1;
         public List<string> coupon_codes = new List<string>();   // codes this account has used
         public List<Coupon> coupons = new List<Coupon>();
@@ -178,6 +179,15 @@ namespace GameServer
             string[] key = path.Substring("/photo/".Length).Replace(".jpg", "").Split('_');
             Account a = key.Length == 2 ? Accounts.FirstOrDefault(x => x.HasCharacter && x.seq.ToString() == key[0]) : null;
             return a != null && a.photo_use == "y" && a.photo_no.ToString() == key[1] ? Convert.FromBase64String(a.photo) : null;
+        }
+
+        /// <summary>Reserves the account's withdrawal; as the client tells (out_warning2), the account is kept and a
+        /// sign-in in that time cancels it.</summary>
+        [Tcp]
+        Obj set_secede_reserve(Call c)
+        {
+            c.Acc.secede_at = Now;
+            return new Obj();
         }
     }
 }

@@ -114,6 +114,15 @@ public class StartTests
             TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
             Run(() => AlertSays("rubies"));
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+
+            // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
+            TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");
+            TapWhen(() => Active("UISceneController/compAlert/btnSelectOK"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
+            TapWhen(() => AlertSays("guest"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("IntroMain/IntroLogin/touchArea"), "IntroMain/IntroLogin/touchArea");
+            Run(() => Active("IntroMain/IntroMakeCharacter/btnFemale"));
         }
         finally
         {

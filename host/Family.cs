@@ -16,6 +16,16 @@ public static partial class Scenes
             pop.toggleCates = Row<Toggle>(pop, Names<FamHelper.FamCategories>("tog"));
             pop.imgToggles = Each<Image>(pop.toggleCates);
         });
+        // The message board's three notices: a modify and a cancel button, a label and an input each.
+        EngineHost.RegisterBlank<PopFamMessageBoard>(pop =>
+        {
+            pop.btnModifys = Buttons(pop, Numbered("btnModify", 3));
+            pop.btnCancels = Buttons(pop, Numbered("btnCancel", 3));
+            pop.txtModifys = Labels(pop.btnModifys);
+            pop.inputNotices = Row<NInputFieldCtrl>(pop, Numbered("inputNotice", 3));
+        });
+        // The history list's icons, one per LookFamHistory.HistoryIconType.
+        EngineHost.RegisterBlank<ExtendScrollFamHistory>(grid => grid.sprIcons = new Sprite[Names<LookFamHistory.HistoryIconType>("").Length]);
         // The effect buff pop-up: a button and a rate text per buff (exp, den, npc).
         EngineHost.RegisterPrefab("UI/Pop/PopFamEffectBuff", root =>
         {

@@ -228,6 +228,7 @@ public class FamilyTests
             Session.Ok(cb => NetManager.ReqInqueryHistoryFam((e, h) => { history = h; cb((int)e); }));
             Assert.Equal(new[] { (int)FamHelper.HistoryType.MasterSet, (int)FamHelper.HistoryType.ManagerSet, (int)FamHelper.HistoryType.FamJoin,
                 (int)FamHelper.HistoryType.FamCreate }, history.Select(h => h.type));
+            Assert.Equal(System.DateTime.Now.Date, history[0].dt.Date);   // the page shows each entry's date
             lock (s.Server.Sync)
             {
                 Family f = s.Server.Families.Single();

@@ -95,7 +95,7 @@ namespace GameServer
 
         void History(Family f, int type, string name, string id = "", int qty = 0)
         {
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["reg_dt"] = Now });
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["dt"] = Now });
         }
 
         [Tcp]

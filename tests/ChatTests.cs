@@ -91,6 +91,27 @@ public class ChatTests
     }
 
     [Fact]
+    public void FamilyChatReachesTheFamilyOnly()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            FamilyTests.Found(s, s.Server.FindByNick("Bob"), "Stars", "n");   // the signed-in client is Bob's
+            bob.Net.Request_SendFamMsg(true, "hi family");
+            Until(() => Global(bob) == 1);
+            Assert.Equal(0, Global(mina));
+        }
+    }
+
+    static int Global(Client c)
+    {
+        return ((Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController)
+            .GetField("globalMessageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c.Ui)).Count;
+    }
+
+    [Fact]
     public void WhisperAndItsResult()
     {
         Client mina, bob;

@@ -340,6 +340,18 @@ namespace GameServer
             return new Obj { ["yesterday"] = yesterday, ["this_time"] = first ? "y" : "n" };
         }
 
+        /// <summary>qFamChat(emoticon, text, server) → bFamChat(nick, emoticon, text, nick colour) to the family's
+        /// members online, the sender too.</summary>
+        [Udp]
+        void qFamChat(UdpMsg m)
+        {
+            string emot = m.Str(), text = m.Str();
+            Family f = FamilyOf(m.Peer.Acc);
+            if (f == null) return;
+            foreach (Peer p in LivePeers.Where(p => p.Acc.fam_seq == f.seq).ToList())
+                Send(p, m.Peer.Acc.seq, "bFamChat", m.Peer.Acc.nick, emot, text, NickColor(m.Peer.Acc));
+        }
+
         // ---- board and donations ---------------------------------------------------------------
 
         [Tcp]

@@ -19,6 +19,12 @@ public static partial class Scenes
             pop.imgThumbs = Array.ConvertAll(pop.imgSlots, slot => Child<Image>(slot.transform, "icon"));
             pop.objParts = Array.ConvertAll(pop.imgSlots, slot => Objects(slot.transform, true, "empty")[0]);
         });
+        // A likes ranking or fan row: its slot size and info position for the ranking (0) and the fan (1) layout.
+        EngineHost.RegisterBlank<ItemNiceUser>(row =>
+        {
+            SetField(row, "slotSize", new Vector2[2]);
+            SetField(row, "baseInfoPos", new Vector2[2]);
+        });
         // My rank and its rewards: a tab per UIHelper.RankType (its reward icon, its bottom bar, its alert) and a
         // reward button per kind week, season, daily (as UIHelper.RankSeason begins).
         EngineHost.RegisterBlank<PopMyRank>(pop =>

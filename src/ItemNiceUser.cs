@@ -15,8 +15,8 @@ public class ItemNiceUser : ScrollItem
     /// Indexed 0 for ranking layout and 1 for fan layout; both arrays need at least two entries
     /// before any update runs.
     /// </summary>
-    private Vector2[] slotSize;
-    private Vector2[] baseInfoPos;
+    [SerializeField] private Vector2[] slotSize;
+    [SerializeField] private Vector2[] baseInfoPos;
 
     public Button btnGift;
     public Button btnUserInfo;

@@ -95,7 +95,7 @@ namespace GameServer
 
         void History(Family f, int type, string name, string id = "", int qty = 0)
         {
-            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["reg_dt"] = Now });
+            f.history.Insert(0, new Obj { ["fam_seq"] = f.seq, ["type"] = type, ["qty"] = qty, ["name"] = name, ["id"] = id, ["dt"] = Now });
         }
 
         [Tcp]
@@ -338,6 +338,18 @@ namespace GameServer
                 if (row != null) Grant(c.Acc, row["reward_type"].ToString(), row["reward_id"].ToString(), int.Parse(row["reward_qty"].ToString()));
             }
             return new Obj { ["yesterday"] = yesterday, ["this_time"] = first ? "y" : "n" };
+        }
+
+        /// <summary>qFamChat(emoticon, text, server) → bFamChat(nick, emoticon, text, nick colour) to the family's
+        /// members online, the sender too.</summary>
+        [Udp]
+        void qFamChat(UdpMsg m)
+        {
+            string emot = m.Str(), text = m.Str();
+            Family f = FamilyOf(m.Peer.Acc);
+            if (f == null) return;
+            foreach (Peer p in LivePeers.Where(p => p.Acc.fam_seq == f.seq).ToList())
+                Send(p, m.Peer.Acc.seq, "bFamChat", m.Peer.Acc.nick, emot, text, NickColor(m.Peer.Acc));
         }
 
         // ---- board and donations ---------------------------------------------------------------

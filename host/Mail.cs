@@ -13,6 +13,7 @@ public static partial class Scenes
             pop.objJackpot = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "jackpot")[0]);
             pop.objNotObtains = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "notObtain")[0]);
             SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
+            pop.sprArrow = new Sprite[2];   // the page arrows: disabled, enabled
         });
     }
 }

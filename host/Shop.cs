@@ -29,7 +29,7 @@ public static partial class Scenes
             fx.gemAni.AddClip(clip, clip.name);
             fx.gemAni.clip = clip;
         });
-        EngineHost.RegisterBlank<UIStore>(PaymentStore);
+        EngineHost.RegisterPrefab("UI/STORE_PAYMENT", root => PaymentStore(root.AddComponent<UIStore>()));   // its tabs are there before OnEnable wires them
         EngineHost.RegisterBlank<ItemIAPCash>(row =>
         {
             row.sprBorder = new Sprite[2];   // paid, free

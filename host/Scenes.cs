@@ -22,8 +22,9 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Base/Avatar", Avatar);
         // A list that no prefab lays out is one item per line.
         EngineHost.RegisterBlank<ScrollGrid>(grid => { grid.columRowAmount = 1; grid.columColAmount = 1; });
-        // A pop-up is the part of its own prefab only: the manager's search through the pop-ups it holds finds no other.
-        EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name;
+        // A pop-up is the part of its own prefab (or a copy of it, as a store opens its pop-ups) only: the manager's search
+        // through the pop-ups it holds finds no other.
+        EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) || go.name == type.Name || go.name == type.Name + "(Clone)";
         RegisterShops();
         RegisterFamily();
         RegisterLobbyPopups();

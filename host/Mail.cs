@@ -14,6 +14,7 @@ public static partial class Scenes
             pop.objNotObtains = System.Array.ConvertAll(slots, o => Objects(o.transform, false, "notObtain")[0]);
             pop.sprArrow = new Sprite[2];
             SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
+            pop.sprArrow = new Sprite[2];   // the page arrows: disabled, enabled
         });
     }
 }

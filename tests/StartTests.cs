@@ -115,6 +115,7 @@ public class StartTests
             Run(() => AlertSays("rubies"));
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
 
+            BackToLobby();
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
             TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");

@@ -519,7 +519,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         h.Settle();
         var rows = (List<string>)typeof(ChatMacro).GetField("macroList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<ChatMacro>());
         Assert.Equal(15, rows?.Count);
-        Commands.Tap("UISceneController/ChatRefer/canvasPop/btnOK");
+        Commands.Tap("UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
         h.BackToLobby();
     }
 

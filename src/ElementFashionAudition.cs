@@ -95,6 +95,7 @@ public class ElementFashionAudition : BaseElementFashion
 		base.gameObject.SetActive(true);
 		objOverlap.SetActive(true);
 		SetInteraction();
+		ExtendScrollFashionDressCode.initDressCodeList();
 	}
 
 	public override void OnLeave()

@@ -114,6 +114,8 @@ public class StartTests
             TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
             Run(() => AlertSays("rubies"));
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            BackToLobby();
 
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");

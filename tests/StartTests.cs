@@ -116,8 +116,6 @@ public class StartTests
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
             BackToLobby();
-
-            BackToLobby();
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
             TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");

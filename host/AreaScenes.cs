@@ -146,12 +146,14 @@ public static partial class Scenes
             if (comp is MusicStationPVP) BeatupParts((MusicStation)(object)comp);
             foreach (Type helper in helpers) root.AddComponent(helper);
             foreach (Component helper in root.GetComponents<Component>()) if (helper is PVPStagesAvatarMgr || helper is PVPStagesUI || helper is BattleParyAvatarMgr || helper is BattlePartyUI || helper is WeddingAvatarMgr || helper is WeddingUI || helper is ClubAvatarMgr || helper is ClubUI) { SlotArrays(helper); SpriteArrays(helper); }   // per-seat parts, sprite sets
+            foreach (Component helper in root.GetComponents<Component>()) helper.GetType().GetField("avatar_eff_judge")?.SetValue(helper, JudgeEffect(root.transform));   // the avatar managers' judge mark
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
                 EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
+            if (comp is WeddingStage) EngineHost.KeepNull(root.GetComponent<WeddingUI>(), "stageCamera");   // found on the scene, as the club's
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
             if (comp is ClubStage) ((ClubStage)(object)comp).currentState = CLUB_STATE.INIT;
             Type sfx = typeof(T).GetNestedType("STAGE_SFX");   // a clip per sound of the stage

@@ -7,6 +7,18 @@ using UnityEngine.UI;
 // pages index, and the stage model's spots its avatars walk to (the shipped model is blank).
 public static partial class Scenes
 {
+    // The judge mark over an avatar's head: one title per JUDGE_INDEX, drawn with the music station's judge skin.
+    internal static Avatar_Judge_Effect JudgeEffect(Transform t)
+    {
+        var judge = Inactive<Avatar_Judge_Effect>(t, "avatar_eff_judge");
+        judge.judgeTitles = Array.ConvertAll(Enum.GetNames(typeof(Avatar_Judge_Effect.JUDGE_INDEX)), name => Child<MeshRenderer>(judge.transform, name).gameObject);
+        var skin = judge.judgeEffSkin = ScriptableObject.CreateInstance<DecoSkinAsset>();
+        skin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
+        for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
+            skin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type });
+        return judge;
+    }
+
     static void EventStoryStageParts(EventStoryStage stage)
     {
         Transform t = stage.transform;
@@ -22,13 +34,7 @@ public static partial class Scenes
         avatars.aniEffDefense = Array.ConvertAll(Objects(t, false, "defense0", "defense1"), o => o.AddComponent<Avatar_Follow_Object>());
         avatars.underCircles = Objects(t, false, "underCircle0");
         stage.gameObject.AddComponent<EventStoryHeads>();
-        // The judge mark over an NPC's head: one title per JUDGE_INDEX, drawn with the music station's judge skin.
-        avatars.avatar_eff_judge = Inactive<Avatar_Judge_Effect>(t, "avatar_eff_judge");
-        avatars.avatar_eff_judge.judgeTitles = Array.ConvertAll(Enum.GetNames(typeof(Avatar_Judge_Effect.JUDGE_INDEX)), name => Child<MeshRenderer>(avatars.avatar_eff_judge.transform, name).gameObject);
-        var skin = avatars.avatar_eff_judge.judgeEffSkin = ScriptableObject.CreateInstance<DecoSkinAsset>();
-        skin.decoSkin = new GameLib.ScriptableData.MusicStation_DecoSkin { skinSprites = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinSprite>(), skinPrefabs = new System.Collections.Generic.List<GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab>() };
-        for (var type = UIHelper.SkinDetailType.JUDGE_PERFECT; type <= UIHelper.SkinDetailType.JUDGE_MISS; type++)
-            skin.decoSkin.skinPrefabs.Add(new GameLib.ScriptableData.MusicStation_DecoSkin.SkinPrefab { type = type });
+        avatars.avatar_eff_judge = JudgeEffect(t);
 
         // The battle UI: team gauges and scores (mine, the enemy's), the attack gauge and its fever
         // highlights, the three ace buttons over the team, the mode buttons by PLAY_MODE's last digit

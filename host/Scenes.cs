@@ -79,7 +79,8 @@ public static partial class Scenes
     private static void Avatar(GameObject root)
     {
         AvatarAnimator animator = Child<AvatarAnimator>(root.transform, "Animator");
-        animator.aniRootbones = Array.ConvertAll(Objects(animator.transform, false, "Bip01_male", "Bip01_female"), go => go.transform);
+        // Each skeleton with its head bone, where a judge mark hangs (Avatar_Judge_Effect.Set).
+        animator.aniRootbones = Array.ConvertAll(Objects(animator.transform, false, "Bip01_male", "Bip01_female"), go => { Objects(go.transform, true, "Bip01 Head"); return go.transform; });
         animator.ani = animator.gameObject.AddComponent<Animation>();
         AvatarCanvas canvas = Child<AvatarCanvas>(root.transform, "AvatarCanvas");
         canvas.imgAttributes = Images(canvas.transform, "attribute", 3);

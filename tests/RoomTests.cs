@@ -833,17 +833,21 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameServer.Room r = MyRoom();
             JoinReady(other, r);
 
+            // The room's song is the random 121-140 bpm band's (PVPRoom.BeginGameSync).
             // Without a wedding ticket the master can't begin: the code's own message.
-            h.Net.RequestGameBegin("1", "1");
+            string song = PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM);
+            h.Net.RequestGameBegin(song, "1");
             Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_weddingparty_not_tiket"));
             Dismiss();
             h.Room.OneGameStartSetting = false;
-            lock (h.S.Server.Sync) h.S.Me.items["p0001"] = DateTime.MaxValue.Date;
-            Session.Ok(cb => NetManager.CostumeItemRefresh(e => cb((int)e)));
+            // The ticket from the item shop (its itemStoreList row), for den.
+            lock (h.S.Server.Sync) h.S.Me.money["dn"] = 1000;
+            Session.Ok(cb => NetManager.CostumeItemPurchase("", "p0001", (int)PopItemBuy.PurchaseType.ItemInf, 0, 1000, -1, (e, list) => cb((int)e)));
             Assert.True(NetManager.IsableWedding);
 
-            h.Net.RequestGameBegin("1", "1");
+            h.Net.RequestGameBegin(song, "1");
             Assert.Equal(1, other.Recv("bPlay")[0]);
+            lock (h.S.Server.Sync) Assert.Equal("3", r.Music);
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
             Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);

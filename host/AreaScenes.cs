@@ -151,7 +151,6 @@ public static partial class Scenes
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
                 EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
-                root.GetComponent<ClubAvatarMgr>().votePrefab = VotePrefab();
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is WeddingStage) EngineHost.KeepNull(root.GetComponent<WeddingUI>(), "stageCamera");   // found on the scene, as the club's
@@ -162,17 +161,6 @@ public static partial class Scenes
             if (sfx != null && clips != null) clips.SetValue(comp, new AudioClip[Enum.GetValues(sfx).Length]);
         });
         return Resources.Load<GameObject>(path);
-    }
-
-    // The club's vote (and partner) touch over an avatar: its button, and the scale tween it begins with.
-    private static GameObject VotePrefab()
-    {
-        EngineHost.RegisterPrefab("Host/PVPCombineStage/Vote", root =>
-        {
-            Child<Button>(root.transform, "btnVote");
-            root.AddComponent<TweenObjScale>().rects = new[] { Child<RectTransform>(root.transform, "scale") };
-        });
-        return Resources.Load<GameObject>("Host/PVPCombineStage/Vote");
     }
 
     // 06.FamStage: FamStage with its UI, init and avatar helpers on its object.

@@ -127,4 +127,26 @@ public class ChatTests
             Assert.Equal(new[] { "Mina" }, bob.Whispers);
         }
     }
+
+    [Fact]
+    public void SignboardPostIsPaidShownToAllAndReportedOnce()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            // The signed-in client is Bob's: his post costs its rubies and reaches every client at once.
+            Account me;
+            lock (s.Server.Sync) { me = s.Server.FindByNick("Bob"); me.money["rb"] = Server.SignboardPrice; me.lvl = 10; }
+            Session.Ok(cb => NetManager.BoardRegister("Dance tonight", 1, null, (e, order) => cb((int)e)));
+            Until(() => Global(mina) == 1 && Global(bob) == 1);
+            Assert.Equal(Server.BCBOARD_CASH_SHORTAGE, Session.Call(cb => NetManager.BoardRegister("Again", 1, null, (e, order) => cb((int)e))));
+            List<NetData.GlobalBoardObj> hist = null;
+            Session.Ok(cb => NetManager.BoardHistoryRefresh((e, l) => { hist = l; cb((int)e); }));
+            Assert.Equal("Dance tonight", hist.Single().message);
+            Session.Ok(cb => NetManager.BoardReport(hist[0].sb_seq, 1, e => cb((int)e)));
+            Assert.Equal(Server.BILLBOARD_REPORT_AGAIN, Session.Call(cb => NetManager.BoardReport(hist[0].sb_seq, 1, e => cb((int)e))));
+        }
+    }
 }

@@ -1308,6 +1308,7 @@ public partial class ChatRefer : UIBehaviour {
 			ShowChatWindow( ChatRefer.WINDOW_TYPE.MAIN_SMALL, ChatWindowBase.AnchorAndPivot.LeftBottom, new Vector2(11f, 34f), new Vector2(418f, 181f) ); 
 			break;
 		case UISceneController.Page.MAIN_DEFAULT:
+			expandWindowType = WINDOW_TYPE.MAIN_EXPEND;
 			ShowChatWindow( ChatRefer.WINDOW_TYPE.MAIN_SMALL, ChatWindowBase.AnchorAndPivot.LeftBottom, Vector2.zero, new Vector2(426f, 181f) ); 
 			break;
 		default : HideChatWindow(); break;

@@ -61,6 +61,15 @@ public class StartTests
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
 
+            // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
+            // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
+            TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
+            Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
+            Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
+            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
+            Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
+            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnClose");
             // One exit: the dancing menu's dancing hall loads PVPLobby, whose main object enters its
             // lobby page; the back button there returns to the Main scene's lobby.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnDancing");
@@ -70,17 +79,7 @@ public class StartTests
             Run(() => Active("Canvas/Main/MainUIDefault") && Main.Instance.IsInit && UnityEngine.Object.FindObjectOfType<MainPvp>() == null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT
                 && GameLib.NetUDPController.Instance.currentState == GameLib.NET_UDP_CONTROLLER_STATE.MAIN && !GameLib.NetUDPController.Instance.isStateChanged);
 
-            // The big chat window: a line typed on the device keyboard is sent and comes back to the log; the macro
-            // pop-up opens its own object and lists its phrase slots.
-            TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
-            Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
-            Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
-            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
-            Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
-
             // The level ranking's full list opens from its place, and a ranker's profile from the list.
-            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
-            TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnClose");
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
             TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");

@@ -16,5 +16,11 @@ public static partial class Scenes
             SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
             pop.sprArrow = new Sprite[2];   // the page arrows: disabled, enabled
         });
+        // The note pop-up's addressee and text: a keyboard field each (else both are the scene's one such field).
+        EngineHost.RegisterBlank<PopMail>(pop =>
+        {
+            pop.targetInput = Child<NInputFieldCtrl>(pop.transform, "targetInput");
+            pop.contentsInput = Child<NInputFieldCtrl>(pop.transform, "contentsInput");
+        });
     }
 }

@@ -29,6 +29,12 @@ public static partial class Scenes
             grid.scRect.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 1000f);
             grid.scRect.enabled = false;
         });
+        // The bag's gem/ticket cell carries its slot with a reward display of its own.
+        EngineHost.RegisterBlank<ExtendScrollBag>(bag =>
+        {
+            BagGemSlot slot = bag.GetComponent<ScrollGrid>().instatiateTrs.gameObject.AddComponent<BagGemSlot>();
+            SetField(slot, "rewardBase", Child<RewardBase>(slot.transform, "rewardBase"));
+        });
         // A pop-up (also a chat pop-up) is the part of its own prefab (or a copy of it, as a store opens its pop-ups) only:
         // the manager's search through the pop-ups it holds finds no other.
         EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) && !typeof(ChatPopBase).IsAssignableFrom(type)

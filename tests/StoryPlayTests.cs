@@ -224,6 +224,34 @@ public class StoryPlayTests
         }
     }
 
+    // The ready page draws either shipped song: song 2 (26 madis) picks four distinct patterns at a level, so
+    // its fam stage begins only with four keynote rows a level (one each, InsertDisc threw before the play).
+    [Fact]
+    public void FamStageOnTheLongerSongBegins()
+    {
+        using (var s = new Session("Fam2"))
+        {
+            lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
+            Account other = s.SignUp("Other");
+            lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
+            Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
+            StartClient(s);
+            FamStageParam camp = NetTable.GetFamStageParam(1);
+            Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, "2", FamHelper.SupportType.b, (e, seq, buffs) =>
+            {
+                FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = "2", modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
+                FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
+                cb((int)e);
+            }));
+            UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
+            MusicStation played = null;
+            PlayFrames(30, () => played != null, m => { if (m != null && m.isPlaying) played = m; });
+            Assert.NotNull(played);
+            Assert.Equal(13, played.keynoteParams.Count);
+        }
+    }
+
     // The score battle's stage (07.ScoreBattleStage), entered as the score battle page enters it (set_score_ready,
     // the day's scoreBattleList row, the boss the server draws): each chabo judged on the beat scores level score
     // x judge x correct notes (grade off: no avatar bonus); the result page sends the total (set_score_done),

@@ -108,10 +108,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopPvpInstantJoinOption", root =>
         {
             var pop = root.AddComponent<PopPvpInstantJoinOption>();
-            string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
-            pop.tgEnterSetting = Row<Toggle>(pop, quiet);
-            foreach (Toggle t in pop.tgEnterSetting) t.image = t.gameObject.AddComponent<Image>();
-            pop.objEnterSetHighlight = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+            pop.tgEnterSetting = QuietToggles(pop, out pop.objEnterSetHighlight);
             pop.sprActiveAndNon = new Sprite[2];
         });
 
@@ -119,10 +116,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopPvpFindRoomsOption", root =>
         {
             var pop = root.AddComponent<PopPvpFindRoomsOption>();
-            string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
-            pop.tgEnterSetting = Row<Toggle>(pop, quiet);
-            foreach (Toggle t in pop.tgEnterSetting) t.image = t.gameObject.AddComponent<Image>();
-            pop.objEnterSetHighlight = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+            pop.tgEnterSetting = QuietToggles(pop, out pop.objEnterSetHighlight);
             pop.sprActiveAndNon = new Sprite[2];
         });
 
@@ -286,6 +280,16 @@ public static partial class Scenes
     {
         foreach (var f in panel.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
             if (f.FieldType == typeof(Sprite[]) && f.GetValue(panel) == null) f.SetValue(panel, new Sprite[10]);
+    }
+
+    // A toggle per quiet-room setting (UIHelper.PvpRoomQuiteMode), each drawn by its image, with its highlight.
+    static Toggle[] QuietToggles(Component pop, out GameObject[] highlights)
+    {
+        string[] quiet = Names<UIHelper.PvpRoomQuiteMode>("tg");
+        Toggle[] toggles = Row<Toggle>(pop, quiet);
+        foreach (Toggle t in toggles) t.image = t.gameObject.AddComponent<Image>();
+        highlights = Objects(pop.transform, false, System.Array.ConvertAll(quiet, q => q + "Hl"));
+        return toggles;
     }
 }
 

@@ -167,21 +167,8 @@ public class StoryPlayTests
     {
         using (var s = new Session("Fam"))
         {
-            lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
-            Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
-            Account other = s.SignUp("Other");
-            lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
-            Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
-            StartClient(s);
+            Account other = EnterFamStage(s, "1");
 
-            FamStageParam camp = NetTable.GetFamStageParam(1);
-            Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, "1", FamHelper.SupportType.b, (e, seq, buffs) =>
-            {
-                FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = "1", modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
-                FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
-                cb((int)e);
-            }));
-            UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
 
             int tapped = -1, score = 0;
             FamStage stage = null;
@@ -231,25 +218,33 @@ public class StoryPlayTests
     {
         using (var s = new Session("Fam2"))
         {
-            lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
-            Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
-            Account other = s.SignUp("Other");
-            lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
-            Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
-            StartClient(s);
-            FamStageParam camp = NetTable.GetFamStageParam(1);
-            Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, "2", FamHelper.SupportType.b, (e, seq, buffs) =>
-            {
-                FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = "2", modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
-                FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
-                cb((int)e);
-            }));
-            UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
+            EnterFamStage(s, "2");
             MusicStation played = null;
             PlayFrames(30, () => played != null, m => { if (m != null && m.isPlaying) played = m; });
             Assert.NotNull(played);
             Assert.Equal(13, played.keynoteParams.Count);
         }
+    }
+
+    /// <summary>Two families (the other's camp to fight), then the fam stage on the song, entered as the battle ready page
+    /// enters it (set_fam_battle_ready, then FamStageForm); returns the other family's master.</summary>
+    static Account EnterFamStage(Session s, string music)
+    {
+        lock (s.Server.Sync) s.Me.money["dn"] = Server.FamCreateFee;
+        Session.Ok(cb => NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => cb((int)e)));
+        Account other = s.SignUp("Other");
+        lock (s.Server.Sync) other.money["dn"] = Server.FamCreateFee;
+        Session.Ok(cb => NetManager.ReqCreateFAM("Moons", "n", new[] { 2 }, e => cb((int)e)));
+        StartClient(s);
+        FamStageParam camp = NetTable.GetFamStageParam(1);
+        Session.Ok(cb => NetManager.ReqFamBattleReady(camp.stage, music, FamHelper.SupportType.b, (e, seq, buffs) =>
+        {
+            FamStageForm.EnterTo = new FamStageForm { stageKey = camp.map, musicID = music, modeLevel = camp.mode, campIndex = camp.stage, playSeq = seq, buffLev = buffs[0].lvl, isBlueCamp = true };
+            FamStageForm.EnterTo.ownPlayer = NetManager.MyAvatar;
+            cb((int)e);
+        }));
+        UISceneController.Instance.ChangeScene(UISceneController.Scene.FamStage, true);
+        return other;
     }
 
     // The score battle's stage (07.ScoreBattleStage), entered as the score battle page enters it (set_score_ready,

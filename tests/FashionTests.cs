@@ -76,11 +76,15 @@ public class FashionTests
             Assert.Equal("ww0001", pieces.Single());
 
             Assert.Equal(NetManager.ErrorCode.ERROR_FASHIONISTA_VOTE_REWARD_NUM, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqGetFashionReward(10, (e, n) => cb((int)e))));
-            lock (s.Server.Sync) s.Me.fashion_cast = 10;
+            lock (s.Server.Sync) { s.Me.fashion_cast = 10; s.Me.fashion_vote_cnt = 0; s.Me.fashion_costumes.Add("ww0001"); }
+            NetData.FashionInfo info = null;
+            Session.Ok(cb => NetManager.FashionEnterRequest("m", 0, true, (e, i, r, u) => { info = i; cb((int)e); }));
+            Assert.Equal("y", info.vote_yn);   // the vote pop-up (and its reward) opens with no votes left
             int next = 0;
             Session.Ok(cb => NetManager.ReqGetFashionReward(10, (e, n) => { next = n; cb((int)e); }));
             Assert.Equal(30, next);
             lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
+            Assert.Equal(100, NetManager.monetary.dn);
         }
     }
 }

@@ -69,7 +69,8 @@ namespace GameServer
         Obj get_fashion_info(Call c)
         {
             Fashion(c.Acc);
-            return new Obj { ["enter_yn"] = c.Acc.fashion_costumes.Count > 0 ? "y" : "n", ["vote_yn"] = c.Acc.fashion_vote_cnt > 0 ? "y" : "s",
+            // The vote pop-up opens with no votes left too: it shows their recharge and the vote reward.
+            return new Obj { ["enter_yn"] = c.Acc.fashion_costumes.Count > 0 ? "y" : "n", ["vote_yn"] = "y",
                 ["last_week_id"] = WeekOf(Now.AddDays(-7)) };
         }
 
@@ -133,6 +134,7 @@ namespace GameServer
             if (row == null || no != NextVoteNo(a) || a.fashion_cast < no) throw new Fail(FASHIONISTA_VOTE_REWARD_NUM);
             Grant(a, S(row, "rewar_type"), S(row, "reward_id"), N(row, "reward_qty"));
             a.fashion_claimed = no;
+            c.Balance = true;
             return new Obj { ["next_vote_no"] = NextVoteNo(a) };
         }
 

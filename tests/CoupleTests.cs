@@ -74,6 +74,11 @@ public class CoupleTests
             Session.Ok(cb => NetManager.ReqInqueryCoupleRingList(0, (e, r, i) => { rings = r; info = i; cb((int)e); }));
             Assert.Equal("ring_g01", rings.Single().ring_id);
             Assert.Equal("ring_g01", info.Single().ring_id);
+            // A grade ring's enchant is paid in money alone: the client opens it with no couple storage list.
+            lock (s.Server.Sync) other.money["dn"] = 500;
+            Session.Ok(cb => NetManager.ReqEnchantCoupleRing("ring_g01", "grade", 0, false, (e, ok, n) => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal(1, other.rings["grade/ring_g01"]);
+            Assert.Equal(0, NetManager.monetary.dn);
             Session.Ok(cb => NetManager.ReqUnequipCoupleRing(e => cb((int)e)));
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_NONEXISTENT_03, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUnequipCoupleRing(e => cb((int)e))));
             lock (s.Server.Sync) Assert.Equal("", other.ring_id);

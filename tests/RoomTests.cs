@@ -456,8 +456,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Early");
             GameServer.Room r = MyRoom();
+            // Two keys easy on song 2 (25 madis): the stage draws four patterns at level 3.
+            h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Early", 0, "", 1, 1, 0, 0, "", "2", 3, (byte)UIHelper.Phase.TWO_EASY, 0, 0, 0);
             JoinReady(other, r);
-            h.Net.RequestGameBegin("1", "1");
+            h.Net.RequestGameBegin("2", "1");
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); }, 40);   // the master's note seed: its stage is loading
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
             Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; });

@@ -154,6 +154,7 @@ public static partial class Scenes
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
+            typeof(T).GetField("storyResultPopup")?.SetValue(comp, ResultPopup(root.transform));   // the level-up pop-up of the result
             if (comp is ClubStage) ((ClubStage)(object)comp).currentState = CLUB_STATE.INIT;
             Type sfx = typeof(T).GetNestedType("STAGE_SFX");   // a clip per sound of the stage
             FieldInfo clips = typeof(T).GetField("sfxClips");

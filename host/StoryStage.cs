@@ -14,6 +14,16 @@ public static partial class Scenes
         return parts;
     }
 
+    // The result pop-up's effects (level up, new episode, new mode), each with its number, shown a second each.
+    static Story_Result_Popup ResultPopup(Transform parent)
+    {
+        Story_Result_Popup popup = Child<Story_Result_Popup>(parent, "storyResultPopup");
+        popup.eff_Obj = Objects(popup.transform, false, "levelUp", "newEpisode", "newMode");
+        foreach (GameObject eff in popup.eff_Obj) Child<Text>(eff.transform, "value");
+        popup.eff_duration = new[] { 1f, 1f, 1f };
+        return popup;
+    }
+
     // The stage's own UI: score steps, bars, marks, the effects and the chabo preview.
     static void StoryStageParts(StoryStage stage)
     {
@@ -55,14 +65,10 @@ public static partial class Scenes
         stage.resultSuccessUI.txtJudgeResult = Parts<Text>(success, "judge", 6);
         stage.resultSuccessUI.objBuffIcons = Objects(success, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in stage.resultSuccessUI.objBuffIcons) Child<Text>(icon.transform, "value");
-        // The won animation's one clip (sampled for 2.2 s) and the result pop-up's effects (level up, new
-        // episode, new mode), each with its number, shown a second each.
+        // The won animation's one clip (sampled for 2.2 s) and the result pop-up.
         stage.resultSuccessUI.resultAnimation = Inactive<Animation>(success, "resultAnimation");
         stage.resultSuccessUI.resultAnimation.clip = new AnimationClip();
-        Story_Result_Popup popup = stage.resultSuccessUI.storyResultPopup = Child<Story_Result_Popup>(success, "storyResultPopup");
-        popup.eff_Obj = Objects(popup.transform, false, "levelUp", "newEpisode", "newMode");
-        foreach (GameObject eff in popup.eff_Obj) Child<Text>(eff.transform, "value");
-        popup.eff_duration = new[] { 1f, 1f, 1f };
+        stage.resultSuccessUI.storyResultPopup = ResultPopup(success);
         stage.resultFailUI = Inactive<Story_Result_Fail_UI>(t, "resultFailUI");
         // The fail page's buttons call it from the inspector.
         Child<Button>(stage.resultFailUI.transform, "btnExit").onClick.AddListener(stage.resultFailUI.ExitBattle);

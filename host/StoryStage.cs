@@ -166,6 +166,10 @@ public static partial class Scenes
         tempo.eventTrigger = tempo.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
         tempo.gameObject.AddComponent<OnPress>();
         music.prop_TouchTempo = tempo;
+        // The ready display (madi 1, before the count-down) loops its animation's clip.
+        music.display_musicReady = Child<MusicStation_Prop_Display_MusicReady>(music.transform, "display_musicReady");
+        music.display_musicReady.aniReady = Child<Animation>(music.display_musicReady.transform, "aniReady");
+        music.display_musicReady.aniReady.clip = new AnimationClip();
 
         music.noteBgSkin = Skin(prefabs, UIHelper.SkinDetailType.KEYNOTE_BG_MUSICSTATION, bg =>
         {

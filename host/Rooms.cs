@@ -65,6 +65,7 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
+        EngineHost.RegisterBlank<TweenObjScale>(tween => tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") });   // the club's vote touch grows its own rect
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
         EngineHost.RegisterBlank<ItemPvpInvite>(row =>
         {

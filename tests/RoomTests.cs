@@ -952,6 +952,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             // The others vote and Ann takes Bob; the song plays to its end.
             joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
             ann.Send("qPartner", (byte)2, bob.Acc.seq);
+            // Mina votes with the touch over one of the other sex (ClubAvatarMgr's vote button); nothing throws on it.
+            var thrown = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + trace); };
+            Application.logMessageReceivedThreaded += log;
+            Run(() => Commands.Find("ClubStage(Clone)/root/votePrefab(Clone)") != null, 30);
+            Commands.Tap("ClubStage(Clone)/root/votePrefab(Clone)");
+            Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] != h.S.Me.seq; });
+            Application.logMessageReceivedThreaded -= log;
+            lock (thrown) Assert.Empty(thrown);
             var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
             int den = NetManager.monetary.dn;
             Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);

@@ -415,6 +415,7 @@ public class ObserverMode : MonoBehaviour
                 // positionOrder is filled in the same order as multiStageForm.players. The
                 // receiver relies on this to rebuild the rank order.
                 int _positionIndex = 0;
+                _bpState.positionOrder = new int[_bpStage.multiStageForm.players.Count];
                 for (int i = 0; i < _bpStage.multiStageForm.players.Count; ++i)
                 {
                     _bpState.positionOrder[_positionIndex] = _bpStage.multiStageForm.players[i].slot;

@@ -190,6 +190,16 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    /// <summary>The exceptions the engine logs while body runs (a page must throw nothing).</summary>
+    static List<string> Thrown(Action body)
+    {
+        var thrown = new List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + trace); };
+        Application.logMessageReceivedThreaded += log;
+        try { body(); } finally { Application.logMessageReceivedThreaded -= log; }
+        return thrown;
+    }
+
     static string Alert() { AlertBox box = UISceneController.Instance.compAlert; return box.STATEPOP == AlertBox.State.IDLE ? null : box.textContents.text; }
 
     void Create(string title, UIHelper.PvpMode mode = UIHelper.PvpMode.MOTION)
@@ -953,14 +963,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
             ann.Send("qPartner", (byte)2, bob.Acc.seq);
             // Mina votes with the touch over one of the other sex (ClubAvatarMgr's vote button); nothing throws on it.
-            var thrown = new List<string>();
-            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + trace); };
-            Application.logMessageReceivedThreaded += log;
-            Run(() => Commands.Find("ClubStage(Clone)/root/votePrefab(Clone)") != null, 30);
-            Commands.Tap("ClubStage(Clone)/root/votePrefab(Clone)");
-            Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] != h.S.Me.seq; });
-            Application.logMessageReceivedThreaded -= log;
-            lock (thrown) Assert.Empty(thrown);
+            Assert.Empty(Thrown(() =>
+            {
+                Run(() => Commands.Find("ClubStage(Clone)/root/votePrefab(Clone)") != null, 30);
+                Commands.Tap("ClubStage(Clone)/root/votePrefab(Clone)");
+                Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] != h.S.Me.seq; });
+            }));
             var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
             int den = NetManager.monetary.dn;
             Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
@@ -997,7 +1005,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
             Run(() => { var st = UnityEngine.Object.FindObjectOfType<BattlePartyStage>(); return st != null && st.bossNPC != null; });
             int den = NetManager.monetary.dn;
-            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            // The song plays to its end; the ace turns (drawn a madi before ACE_BATTLE) throw nothing.
+            Assert.Empty(Thrown(() => Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90)));
             other.Send("Net_PVP_PlayEndBt", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)2,
                 h.S.Me.seq, 0, other.Acc.seq, 900000, 1000, 900000, (short)0, (short)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");

@@ -66,6 +66,9 @@ public class StartTests
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
             Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
             Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
+            // Another character's line, relayed by the server, reaches the log too (it passes the block filter).
+            lock (server.Sync) foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bChat", (byte)0, "Taken", "", "Hi Mina", (byte)0, (byte)0);
+            Run(() => Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Taken</color> : Hi Mina"));
             TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
             Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
             TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");

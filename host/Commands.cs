@@ -8,7 +8,8 @@ using UnityEngine.UI;
 
 // The lines a person or a script types to the host:
 //   tap PATH         presses the Button, Toggle, touch area (EventTrigger) or clickable part (a list row) at that object path
-//   type PATH TEXT   fills an InputField; one the game reads from the device keyboard also gets the text typed there
+//   type PATH TEXT   fills an InputField; one the game reads from the device keyboard also gets the text typed there;
+//                    at NPluginController (the device keyboard, when open) it types there and presses done
 //   drag PATH X,Y X,Y  drags on the object at that path from one screen point to the other
 //   key NAME         presses and releases that key (a KeyCode name, e.g. Escape) through Input
 //   screen           prints the active objects with their Text (or text mesh)
@@ -95,6 +96,8 @@ public static class Commands
     public static void Type(string path, string text)
     {
         GameObject go = Find(path);
+        // The device keyboard itself, opened by the game without a field (the room's hot chat): the text is typed there.
+        if (go != null && Has<NKeyboard>(go) && NKeyboard.IsOpen) { NKeyboard.Feed(text); waitFrames = 1; return; }
         InputField field = go == null || !Has<InputField>(go) ? null : go.GetComponent<InputField>();
         if (field == null) { Console.Error.WriteLine("no input field at " + path); return; }
         field.text = text;

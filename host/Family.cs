@@ -15,6 +15,7 @@ public static partial class Scenes
             var pop = root.AddComponent<PopFamCreate>();
             pop.toggleCates = Row<Toggle>(pop, Names<FamHelper.FamCategories>("tog"));
             pop.imgToggles = Each<Image>(pop.toggleCates);
+            pop.inputName = Child<NInputFieldCtrl>(pop.transform, "inputName");   // its own (else the scene's one such field)
         });
         // The message board's three notices: a modify and a cancel button, a label and an input each.
         EngineHost.RegisterBlank<PopFamMessageBoard>(pop =>

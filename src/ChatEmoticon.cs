@@ -129,7 +129,7 @@ public class ChatEmoticon : ChatPopBase
             //채팅방에서 사용한 이모티콘인 경우 최근에 시간라인 최신화 
             GameConfiguration.Instance.AddEmotTimeLine(new GameConfiguration.EmotTimeLine { value = key, time = NetManager.ServerTime.ToString() });
 
-            if (chatRefer.GetChatType() == ChatRefer.CHAT_TYPE.ALL)
+            if (chatRefer.GetChatType() == ChatRefer.CHAT_TYPE.ALL || chatRefer.GetChatType() == ChatRefer.CHAT_TYPE.COMMON)
             {
 				chatRefer.SendChatToServer(false, key);
             }

@@ -62,6 +62,21 @@ public class ShopTests
             new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e)));
     }
 
+    // An owned emoticon and motion come back in the costume list as their parts (e, m), so the chat's
+    // emoticon pop-up and the macro's motion list show them.
+    [Fact]
+    public void OwnedEmoticonAndMotionAreListedAsTheirParts()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            lock (s.Server.Sync) { s.Me.costumes["emoticon_01"] = "infinity"; s.Me.costumes["m0014"] = "infinity"; }
+            Session.Ok(cb => NetManager.CostumeRefresh(e => cb((int)e)));
+            Assert.True(NetManager.invenCostume.GetEmoticonIndexID("emoticon_01") >= 0);
+            Assert.True(NetManager.invenCostume.MotionExistsID("m0014"));
+        }
+    }
+
     [Fact]
     public void BuyingACostumeTakesTheDataPriceAndAddsItToTheWardrobe()
     {

@@ -85,7 +85,8 @@ namespace GameServer
 
         Obj CostumeObj(string id, string exp)
         {
-            JsonData row = CostumeRow(id);
+            // An emoticon or a motion is kept with the costumes; its row gives its part (e, m).
+            JsonData row = CostumeRow(id) ?? TableRows("emoticonList").FirstOrDefault(r => S(r, "key") == id) ?? TableRows("motionList").FirstOrDefault(r => S(r, "motion_id") == id);
             return new Obj { ["costume_id"] = id, ["parts"] = row != null ? Part(row) : "w", ["expire_dt"] = exp };
         }
 

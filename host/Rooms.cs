@@ -23,6 +23,7 @@ public static partial class Scenes
         // normal and quiet mode.
         chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
         chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.vipLvIcons = new Sprite[1];   // a VIP mark per VIP level from 1 (the data's vipCondition goes to vip_1)
         chat.chatOrigin.sprEmotAndNot = new Sprite[2];
         chat.chatOrigin.sprMacroAndNot = new Sprite[2];
         chat.chatOrigin.sprChatInputAndNot = new Sprite[2];

@@ -51,6 +51,9 @@ namespace GameServer
             o.Remove("ka");
             o["friendship"] = Friendship(me, a);
             o["enable_gift"] = GiftsToday(me).Contains(a.seq) ? "n" : "y";
+            var places = new Obj();
+            foreach (string kind in RankKinds) { int pt; places[kind] = MyRank(a, kind, out pt); }
+            o["rank"] = places;   // the profile's places per ranking kind (0: not ranked)
             return o;
         }
 

@@ -13,9 +13,12 @@ public class RankingTests
             Account other = s.SignUp("Other");
             lock (s.Server.Sync) { s.Me.exp = 50; other.exp = 100; }
             FriendTests.As(s.Me);
+            FamilyTests.Found(s, s.Me, "Stars", "n");
+            lock (s.Server.Sync) s.Server.FamilyOf(s.Me).exp = 10;
             NetData.InQueryRankingInfo season = null;
             Session.Ok(cb => NetManager.InQueryTopRanker((e, w, se, h) => { season = se; cb((int)e); }));
             Assert.Equal("Other", season.top_rankers.Single(t => t.rank_type == "exp").ranker_info.Single().nickname);
+            Assert.Equal(new[] { "sp", "bp", "exp", "cp" }, season.top_rankers.Select(t => t.rank_type));   // the page's four places
 
             NetData.InQueryRank all = null, friends = null;
             NetData.InQueryOwnRank own = null;

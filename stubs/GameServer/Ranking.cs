@@ -80,11 +80,10 @@ namespace GameServer
         Obj get_top_rank(Call c)
         {
             var tops = new List<Obj>();
-            foreach (string kind in RankKinds)
+            foreach (string kind in RankKinds.Where(k => k != "fp"))   // the ranking page's four places: sp, bp, exp, cp
             {
-                List<Account> first = kind == "cp" ? RankedCouples(c.Acc, true).Take(1).SelectMany(p => p).ToList()
-                    : kind == "fp" ? RankedFamilies().Take(1).SelectMany(f => Members(f).Take(1)).ToList() : Ranked(kind, c.Acc, true).Take(1).ToList();
-                int pt = kind == "fp" ? RankedFamilies().Select(f => f.exp).FirstOrDefault() : first.Sum(a => Points(a, kind));
+                List<Account> first = kind == "cp" ? RankedCouples(c.Acc, true).Take(1).SelectMany(p => p).ToList() : Ranked(kind, c.Acc, true).Take(1).ToList();
+                int pt = first.Sum(a => Points(a, kind));
                 tops.Add(new Obj { ["rank_type"] = kind, ["pt"] = pt, ["ranker_info"] = Profiles(first, c.Acc) });
             }
             return new Obj { ["top_rankers"] = tops, ["curr_season"] = Now.ToString("yyyyMM") };

@@ -19,6 +19,7 @@ public class RankingTests
             Session.Ok(cb => NetManager.InQueryTopRanker((e, w, se, h) => { season = se; cb((int)e); }));
             Assert.Equal("Other", season.top_rankers.Single(t => t.rank_type == "exp").ranker_info.Single().nickname);
             Assert.Equal(new[] { "sp", "bp", "exp", "cp" }, season.top_rankers.Select(t => t.rank_type));   // the page's four places
+            Assert.Matches(@"^\d{4}_[1-6]$", season.curr_season);   // year_index of the two-month season (PopMyRank)
 
             NetData.InQueryRank all = null, friends = null;
             NetData.InQueryOwnRank own = null;

@@ -86,7 +86,7 @@ namespace GameServer
                 int pt = first.Sum(a => Points(a, kind));
                 tops.Add(new Obj { ["rank_type"] = kind, ["pt"] = pt, ["ranker_info"] = Profiles(first, c.Acc) });
             }
-            return new Obj { ["top_rankers"] = tops, ["curr_season"] = Now.ToString("yyyyMM") };
+            return new Obj { ["top_rankers"] = tops, ["curr_season"] = Now.Year + "_" + (Now.Month + 1) / 2 };   // "year_index": two-month seasons, as PopMyRank reads it
         }
 
         /// <summary>One page of a ranking (page 0: the page I am on); filter "n" keeps me and my friends.</summary>
@@ -124,7 +124,7 @@ namespace GameServer
                     ["enable_w"] = open("week"), ["enable_d"] = "n", ["enable_s"] = open("season"), ["r_rank_w"] = rank, ["r_rank_d"] = 0,
                     ["r_rank_s"] = rank, ["r_per_w"] = rank * 100f / count, ["r_per_d"] = 0 });
             }
-            return new Obj { ["my_rank"] = list, ["season_remain"] = (int)(new DateTime(Now.Year, Now.Month, 1).AddMonths(1) - Now).TotalSeconds };
+            return new Obj { ["my_rank"] = list, ["season_remain"] = (int)(new DateTime(Now.Year, (Now.Month + 1) / 2 * 2, 1).AddMonths(1) - Now).TotalSeconds };
         }
 
         /// <summary>The rankRewardParamList row of a kind covering a place.</summary>

@@ -240,7 +240,7 @@ namespace GameServer
             // A single gets no entry: the couple page takes any entry for a couple.
             if (partner == null) return new Obj { ["couple_info"] = new Obj[0] };
             return new Obj { ["couple_info"] = new[] { new Obj {
-                ["couple_lvl"] = a.couple_lvl, ["couple_exp"] = a.couple_exp, ["couple_rank"] = 0, ["kisspt"] = a.kisspt,
+                ["couple_lvl"] = a.couple_lvl, ["couple_exp"] = a.couple_exp, ["couple_rank"] = MyRank(a, "cp", out _), ["kisspt"] = a.kisspt,
                 ["kiss_send"] = a.kiss_at.Date == Now.Date ? 1 : 0, ["kiss_recv"] = partner != null && partner.kiss_at.Date == Now.Date ? 1 : 0, ["remain_sec"] = 0, ["enchant"] = a.ring_id != "" ? a.rings[a.ring_type + "/" + a.ring_id] : 0, ["couple_ment"] = a.couple_ment, ["couple_nickname"] = a.couple_nickname,
                 ["ring_id"] = a.ring_id, ["ring_type"] = a.ring_type, ["couple_dt"] = a.couple_dt, ["wedding_dt"] = a.wedding_dt } } };
         }

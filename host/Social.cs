@@ -36,18 +36,6 @@ public static partial class Scenes
             pop.btnRewards = Buttons(pop, "btnWeek", "btnSeason", "btnDaily");
             pop.objRewardAlerts = Array.ConvertAll(pop.btnRewards, btn => Objects(btn.transform, false, "alert")[0]);
         });
-        // The couple ranking's row shows both partners (thumb, level, nickname with its gradation, grade); the family
-        // ranking's row a mark part per FamHelper.MarkType.
-        EngineHost.RegisterBlank<ItemRankingCoupleSlot>(row =>
-        {
-            row.avatarThumb = Row<AvatarThumb>(row, "thumb0", "thumb1");
-            row.txtLevel = Row<Text>(row, "level0", "level1");
-            row.txtNickName = Row<Text>(row, "nick0", "nick1");
-            row.gradationNickName = Array.ConvertAll(row.txtNickName, nick => nick.gameObject.AddComponent<Gradation>());
-            Array.ForEach(row.gradationNickName, g => g.text = g.GetComponent<Text>());
-            row.imgGrade = Row<Image>(row, "grade0", "grade1");
-        });
-        EngineHost.RegisterBlank<ItemRankingFamSlot>(row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
         RegisterSocialPopups();
     }
 
@@ -82,6 +70,46 @@ public static partial class Scenes
         page.objWinBars = Array.ConvertAll(places, place => Objects(place, false, "winBar")[0]);
         page.objOverlabBadges = Array.ConvertAll(places, place => Objects(place, false, "badge")[0]);
         page.btnShowList = Array.ConvertAll(places, place => Buttons(place, "btnShowList")[0]);
+    }
+
+    // The full ranking's lists scroll in the page, its view ten rows high: a drag past either end of a list turns
+    // its page. Each grid sits in the area the page shows for its kind and lays out one row per line, 100 high, from
+    // its row template. The couple ranking's row shows both partners (thumb, level, nickname with its gradation,
+    // grade); the family ranking's row a mark part per FamHelper.MarkType.
+    private static void RankingLists(MainUIRankingList page)
+    {
+        ScrollRectFlip view = page.gameObject.AddComponent<ScrollRectFlip>();
+        ((RectTransform)page.transform).sizeDelta = new Vector2(1000f, 1000f);
+        page.normalGrid = RankingList<ExtendScrollRanking, ItemRankingSlot>(page, view, "normal", out page.objNormalRect, row => { });
+        page.coupleGrid = RankingList<ExtendScrollCoupleRanking, ItemRankingCoupleSlot>(page, view, "couple", out page.objCoupleRect, row =>
+        {
+            row.avatarThumb = Row<AvatarThumb>(row, "thumb0", "thumb1");
+            row.txtLevel = Row<Text>(row, "level0", "level1");
+            row.txtNickName = Row<Text>(row, "nick0", "nick1");
+            row.gradationNickName = Array.ConvertAll(row.txtNickName, nick => nick.gameObject.AddComponent<Gradation>());
+            Array.ForEach(row.gradationNickName, g => g.text = g.GetComponent<Text>());
+            row.imgGrade = Row<Image>(row, "grade0", "grade1");
+        });
+        page.famGrid = RankingList<ExtendScrollFamRanking, ItemRankingFamSlot>(page, view, "fam", out page.objFamRect,
+            row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
+    }
+
+    private static T RankingList<T, TRow>(Component page, ScrollRectFlip view, string kind, out GameObject area, Action<TRow> setRow)
+        where T : Component where TRow : Component
+    {
+        RectTransform rect = Child<RectTransform>(page.transform, kind + "Rect");
+        rect.sizeDelta = new Vector2(1000f, 1000f);   // the view's rect
+        area = rect.gameObject;
+        area.SetActive(false);
+        T list = Child<RectTransform>(area.transform, kind + "Grid").gameObject.AddComponent<T>();
+        ScrollGrid grid = list.GetComponent<ScrollGrid>();
+        grid.columRowAmount = grid.columColAmount = 1;
+        grid.isAlwaysDrag = true;   // a short page can still be dragged back
+        grid.scRect = view;
+        grid.instatiateTrs = Child<RectTransform>(list.transform, "row");
+        grid.instatiateTrs.sizeDelta = new Vector2(100f, 100f);
+        setRow(grid.instatiateTrs.gameObject.AddComponent<TRow>());
+        return list;
     }
 
     // The fashionistas tab: five ranker places (avatar spot, stand-in avatar, votes and the profile button),

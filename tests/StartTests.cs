@@ -83,7 +83,7 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
             TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
-            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail");
+            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail");
             Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
 
             // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.

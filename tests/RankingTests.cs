@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GameLib;
 using GameServer;
@@ -74,6 +75,9 @@ public class RankingTests
             Assert.Equal("Mina", NetManager.GetSyncWinner("level", false).Single().nickname);
             Assert.Empty(NetManager.GetSyncWinner("battle", false));
             Assert.Equal(new[] { "Mina", "Other" }, NetManager.GetSyncWinner("couple", true).Select(w => w.nickname));
+            List<NetData.CoupleInQuery> info = null;
+            Session.Ok(cb => NetManager.CoupleOnEnterRequest(other.seq, false, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal(1, info.Single().couple_rank);   // the couple profile's place
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GameLib;
 using GameServer;
@@ -13,9 +14,13 @@ public class RankingTests
             Account other = s.SignUp("Other");
             lock (s.Server.Sync) { s.Me.exp = 50; other.exp = 100; }
             FriendTests.As(s.Me);
+            FamilyTests.Found(s, s.Me, "Stars", "n");
+            lock (s.Server.Sync) s.Server.FamilyOf(s.Me).exp = 10;
             NetData.InQueryRankingInfo season = null;
             Session.Ok(cb => NetManager.InQueryTopRanker((e, w, se, h) => { season = se; cb((int)e); }));
             Assert.Equal("Other", season.top_rankers.Single(t => t.rank_type == "exp").ranker_info.Single().nickname);
+            Assert.Equal(new[] { "sp", "bp", "exp", "cp" }, season.top_rankers.Select(t => t.rank_type));   // the page's four places
+            Assert.Matches(@"^\d{4}_[1-6]$", season.curr_season);   // year_index of the two-month season (PopMyRank)
 
             NetData.InQueryRank all = null, friends = null;
             NetData.InQueryOwnRank own = null;
@@ -70,6 +75,9 @@ public class RankingTests
             Assert.Equal("Mina", NetManager.GetSyncWinner("level", false).Single().nickname);
             Assert.Empty(NetManager.GetSyncWinner("battle", false));
             Assert.Equal(new[] { "Mina", "Other" }, NetManager.GetSyncWinner("couple", true).Select(w => w.nickname));
+            List<NetData.CoupleInQuery> info = null;
+            Session.Ok(cb => NetManager.CoupleOnEnterRequest(other.seq, false, (e, i) => { info = i; cb((int)e); }));
+            Assert.Equal(1, info.Single().couple_rank);   // the couple profile's place
         }
     }
 }

@@ -3,6 +3,19 @@ using UnityEngine;
 // Mail box, quests and missions: the reward pop-up they open.
 public static partial class Scenes
 {
+    // The mail box's row: the row is its base item (ExtendScrollMailBox asks the row for it), which each tab's row
+    // script fills, with a reward and an avatar picture of its own (each row a copy; blank rows took the first one's).
+    private static void MailRow(ScrollGrid lines)
+    {
+        ItemMailBoxBase row = Child<ItemMailBoxBase>(lines.transform, "row");
+        row.rewardBase = Child<RewardBase>(row.transform, "rewardBase");
+        row.avatarThumb = Child<AvatarThumb>(row.transform, "avatarThumb");
+        row.gameObject.AddComponent<ItemMailBoxGift>().baseItem = row;
+        row.gameObject.AddComponent<ItemMailBoxReceive>().baseItem = row;
+        row.gameObject.AddComponent<ItemMailBoxSend>().baseItem = row;
+        lines.instatiateTrs = (RectTransform)row.transform;
+    }
+
     // The reward pop-up (PopGetItem) lays out a page of six reward slots, with page arrows (0 disabled, 1 enabled).
     private static void RegisterRewardPopup()
     {

@@ -90,12 +90,16 @@ public static partial class Scenes
         ((RectTransform)center.objPopup.transform).sizeDelta = new Vector2(800f, 100f);
     }
 
-    // A list of its own: the grid object with a one-per-line layout and the list script on it.
+    // A list of its own: the grid object with a one-per-line layout and the list script on it, in a still view
+    // ten rows high, as a blank list's (Scenes.RegisterAll).
     private static T List<T>(Transform parent, string name, bool active) where T : Component
     {
         GameObject go = Objects(parent, active, name)[0];
         ScrollGrid lines = go.AddComponent<ScrollGrid>();
         lines.columRowAmount = lines.columColAmount = 1;
+        lines.scRect = Child<ScrollRectFlip>(go.transform, "scRect");
+        ((RectTransform)lines.scRect.transform).sizeDelta = new Vector2(1000f, 1000f);
+        lines.scRect.enabled = false;
         return go.AddComponent<T>();
     }
 

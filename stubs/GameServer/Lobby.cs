@@ -124,7 +124,7 @@ namespace GameServer
             if (reward == null) throw new Fail(COUPON_EMPTY);
             if (c.Acc.coupon_codes.Contains(code)) throw new Fail(COUPON_ALREADY_USE);
             c.Acc.coupon_codes.Add(code);
-            Give(c.Acc, reward[0], reward[1], int.Parse(reward[2]), "coupon");
+            Give(c.Acc, reward[0], reward[1], int.Parse(reward[2]), "cpn");   // the client's source code for a coupon gift
             return null;
         }
 

@@ -4,11 +4,13 @@ using UnityEngine;
 public static partial class Scenes
 {
     // The mail box's row: the row is its base item (ExtendScrollMailBox asks the row for it), which each tab's row
-    // script fills, with a reward and an avatar picture of its own (each row a copy; blank rows took the first one's).
+    // script fills, with a gift's reward (in its item picture) and a note's avatar picture of its own (each row a copy;
+    // blank rows took the first one's).
     private static void MailRow(ScrollGrid lines)
     {
         ItemMailBoxBase row = Child<ItemMailBoxBase>(lines.transform, "row");
-        row.rewardBase = Child<RewardBase>(row.transform, "rewardBase");
+        row.objItemThumb = Objects(row.transform, true, "itemThumb")[0];
+        row.rewardBase = Child<RewardBase>(row.objItemThumb.transform, "rewardBase");
         row.avatarThumb = Child<AvatarThumb>(row.transform, "avatarThumb");
         row.gameObject.AddComponent<ItemMailBoxGift>().baseItem = row;
         row.gameObject.AddComponent<ItemMailBoxReceive>().baseItem = row;
@@ -29,11 +31,12 @@ public static partial class Scenes
             SetField(pop, "rewardBase", System.Array.ConvertAll(slots, o => Child<RewardBase>(o.transform, "rewardBase")));
             pop.sprArrow = new Sprite[2];   // the page arrows: disabled, enabled
         });
-        // The note pop-up's addressee and text: a keyboard field each (else both are the scene's one such field).
+        // The note pop-up's addressee and text: a keyboard field each (else both are the scene's one such field); a field
+        // the pop-up already made is kept (a second one of the same name was not the one `type` reached).
         EngineHost.RegisterBlank<PopMail>(pop =>
         {
-            pop.targetInput = Child<NInputFieldCtrl>(pop.transform, "targetInput");
-            pop.contentsInput = Child<NInputFieldCtrl>(pop.transform, "contentsInput");
+            if (pop.targetInput.transform.parent != pop.transform) pop.targetInput = Child<NInputFieldCtrl>(pop.transform, "targetInput");
+            if (pop.contentsInput.transform.parent != pop.transform) pop.contentsInput = Child<NInputFieldCtrl>(pop.transform, "contentsInput");
         });
     }
 }

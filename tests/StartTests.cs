@@ -61,6 +61,21 @@ public class StartTests
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
 
+            // The mail box lists each of the three attendance gifts in a row of its own. A note to an unknown
+            // nickname is refused; one to "Taken" reaches that account with the text typed.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnMailBox");
+            Run(() => Active("Canvas/Main/MainUIMailBox/gridMailBox/2/txtDesc"));
+            Assert.Equal(3, Enumerable.Range(0, 3).Select(i => Text("Canvas/Main/MainUIMailBox/gridMailBox/" + i + "/txtDesc")).Distinct().Count());
+            TapWhen(() => true, "Canvas/Main/MainUIMailBox/btnWrite");
+            Commands.Type("PopupManager/PopMail/targetInput/inputText", "Nobody"); Run(Wait(5));
+            Commands.Type("PopupManager/PopMail/contentsInput/inputText", "Dance tonight?"); Run(Wait(5));
+            TapWhen(() => true, "PopupManager/PopMail/btnSend");
+            Run(() => AlertSays("no character"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            Commands.Type("PopupManager/PopMail/targetInput/inputText", "Taken"); Run(Wait(5));
+            TapWhen(() => true, "PopupManager/PopMail/btnSend");
+            Run(() => { lock (server.Sync) return server.Accounts.Single(a => a.seq == 900).notes_in.Any(n => n.contents == "Dance tonight?"); });
+            BackToLobby();
             // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
             // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");

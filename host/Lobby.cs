@@ -55,6 +55,31 @@ public static partial class Scenes
         RegisterProfilePhoto();
     }
 
+    // The lobby's tip bubble (ElementMainTip, which the lobby scene holds: no script refers to it): the buttons it
+    // points at in its keys' order (the profile and the energy, den and ruby buttons of the bars, the quest
+    // button; the challenge button for the score and story keys, the crown for the treasure key), the bubble with
+    // its text, and the quest button group that hides it.
+    private static void MainTip(global::Main main, MainUIDefault page)
+    {
+        var user = Child<MainUIElementProfile>(main.transform, "panelUser");
+        var asset = Child<MainUIElemntPropertly>(main.transform, "panelAsset");
+        SetField(main, "panelUser", user);
+        SetField(main, "panelAsset", asset);
+        user.btnMyProfile = Buttons(user, "btnMyProfile")[0];
+        Button[] bar = Buttons(asset, "btnStamina", "btnDen", "btnCash");
+        asset.btnStamina = bar[0]; asset.btnDen = bar[1]; asset.btnCash = bar[2];
+        page.eleRB.popQuestBtn = Buttons(page.eleRB, "popQuestBtn")[0];
+        page.eleRB.popQuestBtns = Objects(page.eleRB.transform, false, "popQuestBtns")[0];
+        Button[] lc = page.eleLC.popupBtns, rc = page.eleRC.subPageBtns, center = page.eleCenter.mainBtns, rb = page.eleRB.subPageBtns;
+        var tip = Child<ElementMainTip>(page.transform, "eleTip");
+        tip.objOrigins = Array.ConvertAll(new[] { lc[0], lc[1], lc[2], lc[3], rc[1], rc[2], rc[3], user.btnMyProfile, bar[0], bar[1], bar[2],
+            center[1], center[1], center[0], center[3], center[4], center[2], rb[0], rb[1], page.eleRB.popQuestBtn, rb[4], rb[5], rb[8], rb[6], rb[7] }, b => b.gameObject);
+        tip.objTip = Child<Image>(tip.transform, "objTip").gameObject;
+        tip.objTip.SetActive(false);
+        tip.txtTip = Child<Text>(tip.objTip.transform, "txtTip");
+        tip.objQuestGroup = page.eleRB.popQuestBtns;
+    }
+
     // The profile's photo panel (shown by its photo button): avatar, camera and album buttons, and one toggle per
     // photo visibility (a, f, m).
     private static void RegisterProfilePhoto()

@@ -76,6 +76,11 @@ public class StartTests
             TapWhen(() => true, "PopupManager/PopMail/btnSend");
             Run(() => { lock (server.Sync) return server.Accounts.Single(a => a.seq == 900).notes_in.Any(n => n.contents == "Dance tonight?"); });
             BackToLobby();
+            // The lobby's tip bubble shows one of the data's tips.
+            ElementMainTip tip = UnityEngine.Object.FindObjectOfType<ElementMainTip>();
+            Run(() => tip.objTip.activeInHierarchy);
+            Assert.DoesNotContain("UnKnown", tip.txtTip.text);
+            Assert.NotEmpty(tip.txtTip.text);
             // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
             // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");

@@ -106,7 +106,7 @@ public class MissionTests
         }
     }
 
-    // The guide (bonus) quests: a row reached by what the player did is paid once.
+    // The guide (bonus) quests: a row reached by what the player did is paid once, to the mail box.
     [Fact]
     public void GuideQuestPaidOnce()
     {
@@ -121,7 +121,7 @@ public class MissionTests
             Session.Ok(cb => NetManager.RequestNewbieQuestComplete("gift_get", (e, l, r) => { got(e, l, r); cb((int)e); }));
             Assert.Equal("y", quests[0].complete);
             Assert.Equal(Server.ACHIEVEMENT_ALREADY_GET, Session.Call(cb => NetManager.RequestNewbieQuestComplete("gift_get", (e, l, r) => cb((int)e))));
-            lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
+            lock (s.Server.Sync) Assert.Equal("nqr dn 100", string.Join(",", s.Me.gifts.Select(g => g.source1 + " " + g.gift_id + " " + g.gift_qty)));
         }
     }
 

@@ -45,7 +45,7 @@ namespace GameServer
             }).ToList();
         }
 
-        /// <summary>Pays a guide quest's row once its target is reached.</summary>
+        /// <summary>Pays a guide quest's row once its target is reached, to the mail box (source "nqr", as the mail box names it).</summary>
         [Tcp]
         Obj set_quest_complete(Call c)
         {
@@ -54,7 +54,8 @@ namespace GameServer
             if (c.Acc.mission_done.Contains("guide/" + id)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
             if (MissionCount(c.Acc, id) < GuideTarget) throw new Fail(ACHIEVEMENT_SHORTFALL);
             c.Acc.mission_done.Add("guide/" + id);
-            return GrantRow(c.Acc, row);
+            Give(c.Acc, S(row, "reward_type"), S(row, "reward_id"), N(row, "reward_qty"), "nqr");
+            return new Obj();
         }
 
         /// <summary>The data has no event dates: the first group of missionEventList and of coupleMissionList runs

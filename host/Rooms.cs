@@ -17,6 +17,7 @@ public static partial class Scenes
         chat.baseLog.logTextMesh = LogMesh(chat.baseLog, "logText");
         chat.baseLog.emotTextMesh = LogMesh(chat.baseLog, "emotText");
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
+        chat.boardColorTagList = ChatRefer.SIGNBOARD_COLOR_TAG.ToList();   // the board's colours, as the colour picker lists them
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
         // The big window's tabs follow CHAT_TYPE up to the family tab; its three buttons take a sprite each for
@@ -38,6 +39,7 @@ public static partial class Scenes
         cutoff.sprActiveAndNot = new Sprite[2];
         // The macro list numbers its 15 phrase slots with a sprite each.
         EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
+        EngineHost.RegisterBlank<ItemChatBillBoard>(row => row.sprReportButton = new Sprite[2]);   // a board's report button: not reported, reported
         // Each window's log area fills the window, so the log shows as many lines as the window holds.
         foreach (ChatWindowBase window in new ChatWindowBase[] { chat.chatSmall, chat.chatOrigin })
         {

@@ -48,13 +48,13 @@ public class ChatSignBoardBase : UIBehaviour
 	private RectTransform maskRectTransform = null;
 
 	private bool bMoveBillBoard = false;
-	private float totalAnimateTime;
-	private float moveAnimationStartTime;
-	private float moveAnimationEndTime;
-	private float alpahAnimationTime;
+	private float totalAnimateTime = 8f;
+	private float moveAnimationStartTime = 2f;
+	private float moveAnimationEndTime = 6f;
+	private float alpahAnimationTime = 0.5f;
 
 	private float alphaInStartTime;
-	private float alphaOutStartTime;
+	private float alphaOutStartTime = 7f;
 	
 	private AnimationStat animStat = AnimationStat.NONE;
 

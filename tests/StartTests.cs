@@ -81,6 +81,20 @@ public class StartTests
             Run(() => tip.objTip.activeInHierarchy);
             Assert.DoesNotContain("UnKnown", tip.txtTip.text);
             Assert.NotEmpty(tip.txtTip.text);
+            // Another character's signboard post shows on the board and in its history, where a player under level 10
+            // cannot report it.
+            lock (server.Sync)
+            {
+                server.Accounts.Single(a => a.seq == 900).signboards.Add(new Signboard { sb_seq = 1, message = "Dance tonight", send_dt = DateTime.Now });
+                foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bSignboard", "Taken", "Dance tonight", (byte)1, (byte)0);
+            }
+            Run(() => Text("UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/txtBillBoard") == "Taken : Dance tonight");
+            TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/btnSignBoard");
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoard/btnReview");
+            TapWhen(() => Active("UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/0/btnDeclaration"), "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/0/btnDeclaration");
+            Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_CHATTING_BILLBOARD_REPORT_FAIL_02"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/btnClose");
             // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
             // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");

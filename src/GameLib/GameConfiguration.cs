@@ -944,7 +944,7 @@ namespace GameLib
 			set { _allowBanUser = value; Update(); }
 		}
 
-		List<string> _banUserList;
+		List<string> _banUserList = new List<string>();
 		public List<string> BanUserList
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -953,7 +953,7 @@ namespace GameLib
 			set { _banUserList = value; Update(); }
 		}
 
-		List<string> _banWordList;
+		List<string> _banWordList = new List<string>();
 		public List<string> BanWordList
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -24,6 +24,7 @@ public static partial class Scenes
         // normal and quiet mode.
         chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
         chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.vipLvIcons = new Sprite[1];   // a VIP mark per VIP level from 1 (the data's vipCondition goes to vip_1)
         chat.chatOrigin.sprEmotAndNot = new Sprite[2];
         chat.chatOrigin.sprMacroAndNot = new Sprite[2];
         chat.chatOrigin.sprChatInputAndNot = new Sprite[2];
@@ -67,6 +68,7 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
+        EngineHost.RegisterBlank<TweenObjScale>(tween => tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") });   // the club's vote touch grows its own rect
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
         EngineHost.RegisterBlank<ItemPvpInvite>(row =>
         {

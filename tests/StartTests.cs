@@ -100,6 +100,9 @@ public class StartTests
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
             Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
             Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
+            // Another character's line, relayed by the server, reaches the log too (it passes the block filter).
+            lock (server.Sync) foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bChat", (byte)0, "Taken", "", "Hi Mina", (byte)0, (byte)0);
+            Run(() => Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Taken</color> : Hi Mina"));
             TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
             Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
             TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
@@ -117,7 +120,7 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
             TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
-            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail");
+            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail");
             Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
 
             // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.

@@ -17,12 +17,14 @@ public static partial class Scenes
         chat.baseLog.logTextMesh = LogMesh(chat.baseLog, "logText");
         chat.baseLog.emotTextMesh = LogMesh(chat.baseLog, "emotText");
         chat.baseSignBoard = Child<ChatSignBoardBase>(chat.transform, "baseSignBoard");
+        chat.boardColorTagList = ChatRefer.SIGNBOARD_COLOR_TAG.ToList();   // the board's colours, as the colour picker lists them
         chat.chatSmall = Child<ChatSmall>(chat.transform, "chatSmall");
         chat.chatOrigin = Child<ChatOrigin>(chat.transform, "chatOrigin");
         // The big window's tabs follow CHAT_TYPE up to the family tab; its three buttons take a sprite each for
         // normal and quiet mode.
         chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
         chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
+        chat.vipLvIcons = new Sprite[1];   // a VIP mark per VIP level from 1 (the data's vipCondition goes to vip_1)
         chat.chatOrigin.sprEmotAndNot = new Sprite[2];
         chat.chatOrigin.sprMacroAndNot = new Sprite[2];
         chat.chatOrigin.sprChatInputAndNot = new Sprite[2];
@@ -38,6 +40,7 @@ public static partial class Scenes
         cutoff.sprActiveAndNot = new Sprite[2];
         // The macro list numbers its 15 phrase slots with a sprite each.
         EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
+        EngineHost.RegisterBlank<ItemChatBillBoard>(row => row.sprReportButton = new Sprite[2]);   // a board's report button: not reported, reported
         // Each window's log area fills the window, so the log shows as many lines as the window holds.
         foreach (ChatWindowBase window in new ChatWindowBase[] { chat.chatSmall, chat.chatOrigin })
         {
@@ -65,6 +68,7 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
+        EngineHost.RegisterBlank<TweenObjScale>(tween => tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") });   // the club's vote touch grows its own rect
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
         EngineHost.RegisterBlank<ItemPvpInvite>(row =>
         {

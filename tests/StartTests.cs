@@ -61,11 +61,48 @@ public class StartTests
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
 
+            // The mail box lists each of the three attendance gifts in a row of its own. A note to an unknown
+            // nickname is refused; one to "Taken" reaches that account with the text typed.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnMailBox");
+            Run(() => Active("Canvas/Main/MainUIMailBox/gridMailBox/2/txtDesc"));
+            Assert.Equal(3, Enumerable.Range(0, 3).Select(i => Text("Canvas/Main/MainUIMailBox/gridMailBox/" + i + "/txtDesc")).Distinct().Count());
+            TapWhen(() => true, "Canvas/Main/MainUIMailBox/btnWrite");
+            Commands.Type("PopupManager/PopMail/targetInput/inputText", "Nobody"); Run(Wait(5));
+            Commands.Type("PopupManager/PopMail/contentsInput/inputText", "Dance tonight?"); Run(Wait(5));
+            TapWhen(() => true, "PopupManager/PopMail/btnSend");
+            Run(() => AlertSays("no character"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            Commands.Type("PopupManager/PopMail/targetInput/inputText", "Taken"); Run(Wait(5));
+            TapWhen(() => true, "PopupManager/PopMail/btnSend");
+            Run(() => { lock (server.Sync) return server.Accounts.Single(a => a.seq == 900).notes_in.Any(n => n.contents == "Dance tonight?"); });
+            BackToLobby();
+            // The lobby's tip bubble shows one of the data's tips.
+            ElementMainTip tip = UnityEngine.Object.FindObjectOfType<ElementMainTip>();
+            Run(() => tip.objTip.activeInHierarchy);
+            Assert.DoesNotContain("UnKnown", tip.txtTip.text);
+            Assert.NotEmpty(tip.txtTip.text);
+            // Another character's signboard post shows on the board and in its history, where a player under level 10
+            // cannot report it.
+            lock (server.Sync)
+            {
+                server.Accounts.Single(a => a.seq == 900).signboards.Add(new Signboard { sb_seq = 1, message = "Dance tonight", send_dt = DateTime.Now });
+                foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bSignboard", "Taken", "Dance tonight", (byte)1, (byte)0);
+            }
+            Run(() => Text("UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/txtBillBoard") == "Taken : Dance tonight");
+            TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/btnSignBoard");
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoard/btnReview");
+            TapWhen(() => Active("UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/0/btnDeclaration"), "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/0/btnDeclaration");
+            Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_CHATTING_BILLBOARD_REPORT_FAIL_02"), Text("UISceneController/compAlert/textContents"));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/btnClose");
             // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
             // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");
             Commands.Type("UISceneController/ChatRefer/chatOrigin/chatInput/inputText", "Hello all");
             Run(() => Active("UISceneController/ChatRefer/chatOrigin/logRect/logText") && Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Mina</color> : Hello all"));
+            // Another character's line, relayed by the server, reaches the log too (it passes the block filter).
+            lock (server.Sync) foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bChat", (byte)0, "Taken", "", "Hi Mina", (byte)0, (byte)0);
+            Run(() => Commands.Find("UISceneController/ChatRefer/chatOrigin/logRect/logText").GetComponent<TextMesh>().text.Contains("Taken</color> : Hi Mina"));
             TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnMacro");
             Assert.True(Active("UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/0/btnSelect"));
             TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
@@ -83,7 +120,7 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
             TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
-            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalGrid/0/btnDetail");
+            TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail");
             Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
 
             // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.

@@ -153,6 +153,7 @@ public static partial class Scenes
                 EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
+            if (comp is WeddingStage) EngineHost.KeepNull(root.GetComponent<WeddingUI>(), "stageCamera");   // found on the scene, as the club's
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
             typeof(T).GetField("storyResultPopup")?.SetValue(comp, ResultPopup(root.transform));   // the level-up pop-up of the result
             if (comp is ClubStage) ((ClubStage)(object)comp).currentState = CLUB_STATE.INIT;

@@ -860,12 +860,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Session.Ok(cb => NetManager.CostumeItemPurchase("", "p0001", (int)PopItemBuy.PurchaseType.ItemInf, 0, 1000, -1, (e, list) => cb((int)e)));
             Assert.True(NetManager.IsableWedding);
 
-            h.Net.RequestGameBegin(song, "1");
-            Assert.Equal(1, other.Recv("bPlay")[0]);
-            lock (h.S.Server.Sync) Assert.Equal("3", r.Music);
-            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
-            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            Assert.Empty(Thrown(() =>
+            {
+                h.Net.RequestGameBegin(song, "1");
+                Assert.Equal(1, other.Recv("bPlay")[0]);
+                lock (h.S.Server.Sync) Assert.Equal("3", r.Music);
+                Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+                other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+                Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            }));
             other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
             Assert.Equal(1, other.Recv("bResultWpLp")[0]);
 

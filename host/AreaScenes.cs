@@ -154,6 +154,14 @@ public static partial class Scenes
             }
             else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
             if (comp is WeddingStage) EngineHost.KeepNull(root.GetComponent<WeddingUI>(), "stageCamera");   // found on the scene, as the club's
+            if (comp is PVPStages)
+            {
+                // The team match's score panel: a score and a mark per team (its totals are made on the first show).
+                var team = root.GetComponent<PVPStagesUI>().panel_TeamScore = Child<PVPStage_TeamScorePanel>(root.transform, "panel_TeamScore");
+                team.txtTeamScore = Parts<Text>(team.transform, "txtTeamScore", 3);
+                team.imgTeam = Parts<RectTransform>(team.transform, "imgTeam", 3);
+                EngineHost.KeepNull(team, "teamScore");
+            }
             if (comp is MultiStageBase) ((MultiStageBase)(object)comp).currentState = MultiStageBase.MULTI_STATE.INIT;   // the prefab's first state
             typeof(T).GetField("storyResultPopup")?.SetValue(comp, ResultPopup(root.transform));   // the level-up pop-up of the result
             if (comp is ClubStage) ((ClubStage)(object)comp).currentState = CLUB_STATE.INIT;

@@ -563,6 +563,42 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // Two a side: the team match plays its song through, its team score panel showing the two teams, and throws nothing.
+    [Fact]
+    public void PlayATeamMatchOfTwoASideWithItsTeamScores()
+    {
+        using (Peer2 joe = h.Other())
+        using (Peer2 ann = h.Other())
+        using (Peer2 bob = h.Other())
+        {
+            Create("Teams");
+            GameServer.Room r = MyRoom();
+            foreach (string tap in new[] { "Canvas/MainPvp/PVPRoom/Status_UI/btnConfig", "PopupManager/PopPvpRoomConfig/tabPhase",
+                "PopupManager/PopPvpRoomConfig/configPhase/btnSetTeam", "PopupManager/PopPvpRoomConfig/btnOK" })
+            {
+                Commands.Tap(tap);
+                h.Settle();
+            }
+            Run(() => h.Room.Status_UI.GetRoomInfo().teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM);
+            var others = new[] { joe, ann, bob };
+            byte team = 0;
+            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qTeam", team = (byte)(team == 0 ? 1 : 2)); o.Send("qReady", (byte)2); }
+            Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
+            h.Net.RequestGameBegin("1", "1");
+            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Assert.Empty(Thrown(() => Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90)));
+            Assert.Equal(2, Commands.Screen().Split('\n').Count(l => l.StartsWith("PVPStages(Clone)/panel_TeamScore/txtTeamScore")));
+            foreach (Peer2 o in others)
+                o.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, 5000, (byte)0, (short)0);
+            Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            h.BackToLobby();
+        }
+    }
+
     // The bubble mode (a room of mode 3): each chabo's notes come as bubbles, popped into the board's
     // sockets in order (the last-pang bubble last, into the last-pang socket), then the beat bar judges
     // the chabo. A judged chabo scores the versus formula (level score x judge x bubbles popped x the

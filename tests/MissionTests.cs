@@ -18,14 +18,14 @@ public class MissionTests
             lock (s.Server.Sync) s.Me.mission_count["bm/mission_txt_1"] = 5;
             List<NetData.SpecialInQuery> list = null;
             Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
-            Assert.Equal(new[] { "y", "y", "n" }, list.Select(m => m.success));
+            Assert.Equal(new[] { "y", "y", "n", "n" }, list.Select(m => m.success));
             Assert.Equal(5, list[1].to_num);
             List<NetData.ObtainObj> got = null;
             Session.Ok(cb => NetManager.SpecialAchieveReward("mission_txt_1", 5, NoBox, (e, o) => { got = o; cb((int)e); }));
             Assert.Equal(new[] { 500, 5 }, got.Select(o => o.qty_days));
             Assert.Equal(500, NetManager.monetary.dn);
             Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { list = l; cb((int)e); }));
-            Assert.Equal(new[] { "n", "y", "n" }, list.Select(m => m.complete));
+            Assert.Equal(new[] { "n", "y", "n", "n" }, list.Select(m => m.complete));
             lock (s.Server.Sync)
             {
                 Assert.Contains("bm/mission_txt_1/5", s.Me.mission_done);

@@ -73,6 +73,9 @@ public class StoryPlayTests
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
                 Assert.Equal(state == "won" ? 3 : 0, s.Me.story_records.Sum(r => r.rating));   // a run on the beat earns 3 stars
             }
+            System.Collections.Generic.List<NetData.SpecialInQuery> bm = null;   // a win counts for the BM row story_win
+            Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { bm = l; cb((int)e); }));
+            Assert.Equal(state == "won" ? "y" : "n", bm.Single(m => m.mission_id == "story_win").success);
             if (state == "lost")
             {
                 // The fail page's retry (open: no auto panel) replays the play once the loss is recorded.

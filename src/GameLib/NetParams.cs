@@ -35,9 +35,9 @@ namespace GameLib
         {
             get
             {
-                // Parts ordered at or below v take their title from the "costume_{ID}" text row;
-                // all later parts use the raw ID as the text key.
-                if(convertParts < UIHelper.PartsCostume.v || convertParts == UIHelper.PartsCostume.v) {
+                // Costume parts (below c, and v) take their title from the "costume_{ID}" text row;
+                // pets, DJ boxes, effects, emoticons, motions and later parts use the raw ID as the text key.
+                if(convertParts < UIHelper.PartsCostume.c || convertParts == UIHelper.PartsCostume.v) {
                     return NetTable.GetObjectTextParam(string.Format("costume_{0}", ID)).title;
                 }
                 return NetTable.GetObjTxtTitle(ID);

@@ -53,6 +53,9 @@ namespace GameServer
 
         JsonData CostumeRow(string id) { return TableRows("avatarCostumeList").FirstOrDefault(r => S(r, "costume_id") == id); }
 
+        /// <summary>A costume row, else an emoticon or motion row (these are sold and kept with the costumes).</summary>
+        JsonData ShopRow(string id) { return CostumeRow(id) ?? TableRows("emoticonList").FirstOrDefault(r => S(r, "key") == id) ?? TableRows("motionList").FirstOrDefault(r => S(r, "motion_id") == id); }
+
         static string Part(JsonData row) { int p = N(row, "parts"); return p >= 0 && p < PartLetters.Length ? PartLetters[p] : "w"; }
 
         /// <summary>Sold in the shop: view Sell (1), SellSet (3) or SellActEmot (7), with a price.</summary>
@@ -86,7 +89,7 @@ namespace GameServer
         Obj CostumeObj(string id, string exp)
         {
             // An emoticon or a motion is kept with the costumes; its row gives its part (e, m).
-            JsonData row = CostumeRow(id) ?? TableRows("emoticonList").FirstOrDefault(r => S(r, "key") == id) ?? TableRows("motionList").FirstOrDefault(r => S(r, "motion_id") == id);
+            JsonData row = ShopRow(id);
             return new Obj { ["costume_id"] = id, ["parts"] = row != null ? Part(row) : "w", ["expire_dt"] = exp };
         }
 
@@ -158,9 +161,10 @@ namespace GameServer
             int rb = 0, dn = 0;
             foreach (string id in ids)
             {
-                JsonData row = CostumeRow(id);
+                JsonData row = ShopRow(id);
                 if (row == null || !OnSale(row)) throw new Fail(ShopErr.COSTUME_NOT_BUY);
-                if (S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
+                // Emoticon and motion rows have no gender: anyone may buy them (PopItemBuy.bBuyable).
+                if (S(row, "gender") != "" && S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
                 int price = N(row, "revalue") * PeriodFactor(period, Part(row));
                 if (S(row, "revalue_type") == "dn") dn += price; else rb += price;
             }

@@ -62,18 +62,22 @@ public class ShopTests
             new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e)));
     }
 
-    // An owned emoticon and motion come back in the costume list as their parts (e, m), so the chat's
-    // emoticon pop-up and the macro's motion list show them.
+    // An emoticon and a motion are bought in the avatar shop (its e and m tabs) at their rows' price by either
+    // gender, and come back as their parts (e, m), so the chat's emoticon pop-up and the macro's motion list show them.
     [Fact]
-    public void OwnedEmoticonAndMotionAreListedAsTheirParts()
+    public void EmoticonAndMotionAreBoughtAndListedAsTheirParts()
     {
         using (var s = new Session("Mina"))
         using (Tables.Load())
         {
-            lock (s.Server.Sync) { s.Me.costumes["emoticon_01"] = "infinity"; s.Me.costumes["m0014"] = "infinity"; }
-            Session.Ok(cb => NetManager.CostumeRefresh(e => cb((int)e)));
+            lock (s.Server.Sync) s.Me.money["rb"] = 100;
+            // The buy pop-up's title (PopItemBuy.InitData) is the row's own text.
+            Assert.Equal("Smile", new ShopHelper.CostumeShopParam(NetTable.GetEmoticonList()[0]).itemName);
+            Assert.Equal(0, Buy("emoticon_01", UIHelper.Period.i, 60, 0));
+            Assert.Equal(0, Buy("m0014", UIHelper.Period.w, 20, 0));
             Assert.True(NetManager.invenCostume.GetEmoticonIndexID("emoticon_01") >= 0);
             Assert.True(NetManager.invenCostume.MotionExistsID("m0014"));
+            lock (s.Server.Sync) { Assert.Equal(20, s.Me.money["rb"]); Assert.Equal(2, s.Me.costumes.Count); }
         }
     }
 

@@ -438,7 +438,7 @@ public class Story_Result_Success_UI : MonoBehaviour
         {
             int tick = (int)buffType[i];
             objBuffIcons[tick].SetActive(BuffValues[tick] > 0);
-            objBuffIcons[tick].GetComponentInChildren<Text>().text = string.Format("+{0:d}%", BuffValues[tick]);
+            objBuffIcons[tick].GetComponentInChildren<Text>(true).text = string.Format("+{0:d}%", BuffValues[tick]);
             yield return WaitSecond.EndOfFrame;
         }
 

@@ -76,6 +76,8 @@ public class StoryPlayTests
             System.Collections.Generic.List<NetData.SpecialInQuery> bm = null;   // a win counts for the BM row story_win
             Session.Ok(cb => NetManager.SpecialAchieveInQuery((e, l) => { bm = l; cb((int)e); }));
             Assert.Equal(state == "won" ? "y" : "n", bm.Single(m => m.mission_id == "story_win").success);
+            if (state == "won")   // the result's stamps run through every buff icon, shown or not
+                Assert.True(Until(() => stage.resultSuccessUI.objBuffIcons[3].GetComponentInChildren<UnityEngine.UI.Text>(true).text == "+0%", true));
             if (state == "lost")
             {
                 // The fail page's retry (open: no auto panel) replays the play once the loss is recorded.

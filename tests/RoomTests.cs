@@ -563,6 +563,20 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A battle party's settings take its crew's phase (the crew row's mode): one the room page names.
+    [Fact]
+    public void BattlePartySettingsKeepTheCrewsPhase()
+    {
+        Create("Party", UIHelper.PvpMode.BATTLE_PARTY);
+        GameServer.Room r = MyRoom();
+        Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnConfig");
+        h.Settle();
+        Commands.Tap("PopupManager/PopPvpRoomConfig/btnOK");
+        Run(() => { lock (h.S.Server.Sync) return r.Phase == (byte)UIHelper.Phase.TWO_NORMAL; });
+        Run(() => Commands.Screen().Contains("Status_UI/txtPhase: " + NetTable.GetUITxt("pvp_gameroom_setting_notelevel_22")));
+        h.BackToLobby();
+    }
+
     // Two a side: the team match plays its song through, its team score panel showing the two teams, and throws nothing.
     [Fact]
     public void PlayATeamMatchOfTwoASideWithItsTeamScores()

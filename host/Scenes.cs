@@ -24,10 +24,8 @@ public static partial class Scenes
         // shows every row it holds (the grid keeps two rows more than its view).
         EngineHost.RegisterBlank<ScrollGrid>(grid =>
         {
-            grid.columRowAmount = 1; grid.columColAmount = 1;
+            StillView(grid);
             grid.instatiateTrs.sizeDelta = new Vector2(100f, 100f);
-            grid.scRect.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 1000f);
-            grid.scRect.enabled = false;
         });
         // The bag's gem/ticket cell carries its slot with a reward display of its own.
         EngineHost.RegisterBlank<ExtendScrollBag>(bag =>

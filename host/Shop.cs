@@ -90,17 +90,22 @@ public static partial class Scenes
         ((RectTransform)center.objPopup.transform).sizeDelta = new Vector2(800f, 100f);
     }
 
-    // A list of its own: the grid object with a one-per-line layout and the list script on it, in a still view
-    // ten rows high, as a blank list's (Scenes.RegisterAll).
+    // A list of its own: the grid object with the list script on it, in a still view as a blank list's.
     private static T List<T>(Transform parent, string name, bool active) where T : Component
     {
         GameObject go = Objects(parent, active, name)[0];
         ScrollGrid lines = go.AddComponent<ScrollGrid>();
-        lines.columRowAmount = lines.columColAmount = 1;
         lines.scRect = Child<ScrollRectFlip>(go.transform, "scRect");
-        ((RectTransform)lines.scRect.transform).sizeDelta = new Vector2(1000f, 1000f);
-        lines.scRect.enabled = false;
+        StillView(lines);
         return go.AddComponent<T>();
+    }
+
+    // One item per line, in a view ten rows high that does not move.
+    private static void StillView(ScrollGrid grid)
+    {
+        grid.columRowAmount = grid.columColAmount = 1;
+        ((RectTransform)grid.scRect.transform).sizeDelta = new Vector2(1000f, 1000f);
+        grid.scRect.enabled = false;
     }
 
     // The avatar shop: its sub-tab row follows ShopHelper.StoreSubTab; the item list sits in its

@@ -79,10 +79,12 @@ public class FashionTests
             lock (s.Server.Sync) { s.Me.fashion_cast = 10; s.Me.fashion_vote_cnt = 0; s.Me.fashion_costumes.Add("ww0001"); }
             NetData.FashionInfo info = null;
             Session.Ok(cb => NetManager.FashionEnterRequest("m", 0, true, (e, i, r, u) => { info = i; cb((int)e); }));
-            Assert.Equal("y", info.vote_yn);   // the vote pop-up (and its reward) opens with no votes left
+            Assert.Equal("y", info.vote_yn);   // with no votes left, the vote pop-up opens for a reward reached
             int next = 0;
             Session.Ok(cb => NetManager.ReqGetFashionReward(10, (e, n) => { next = n; cb((int)e); }));
             Assert.Equal(30, next);
+            Session.Ok(cb => NetManager.FashionEnterRequest("m", 0, true, (e, i, r, u) => { info = i; cb((int)e); }));
+            Assert.Equal("s", info.vote_yn);   // none left and no reward reached: already voted
             lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
             Assert.Equal(100, NetManager.monetary.dn);
         }

@@ -69,8 +69,10 @@ namespace GameServer
         Obj get_fashion_info(Call c)
         {
             Fashion(c.Acc);
-            // The vote pop-up opens with no votes left too: it shows their recharge and the vote reward.
-            return new Obj { ["enter_yn"] = c.Acc.fashion_costumes.Count > 0 ? "y" : "n", ["vote_yn"] = "y",
+            // No votes left: "s" (already voted), unless a vote reward waits, which the vote pop-up claims.
+            int next = NextVoteNo(c.Acc);
+            return new Obj { ["enter_yn"] = c.Acc.fashion_costumes.Count > 0 ? "y" : "n",
+                ["vote_yn"] = c.Acc.fashion_vote_cnt > 0 || next > 0 && c.Acc.fashion_cast >= next ? "y" : "s",
                 ["last_week_id"] = WeekOf(Now.AddDays(-7)) };
         }
 

@@ -52,7 +52,7 @@ namespace GameServer
             o["friendship"] = Friendship(me, a);
             o["enable_gift"] = GiftsToday(me).Contains(a.seq) ? "n" : "y";
             var places = new Obj();
-            foreach (string kind in RankKinds) { int pt; places[kind] = MyRank(a, kind, out pt); }
+            foreach (string kind in RankKinds) places[kind] = MyRank(a, kind, out _);
             o["rank"] = places;   // the profile's places per ranking kind (0: not ranked)
             return o;
         }

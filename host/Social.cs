@@ -26,9 +26,11 @@ public static partial class Scenes
             SetField(row, "baseInfoPos", new Vector2[2]);
         });
         // My rank and its rewards: a tab per UIHelper.RankType (its reward icon, its bottom bar, its alert) and a
-        // reward button per kind week, season, daily (as UIHelper.RankSeason begins).
+        // reward button per kind week, season, daily (as UIHelper.RankSeason begins), and the reward list in a view of
+        // its own (the season's reward hides that view).
         EngineHost.RegisterBlank<PopMyRank>(pop =>
         {
+            pop.grid = List<ExtendScrollRankingReward>(Objects(pop.transform, true, "view")[0].transform, "grid", true);
             pop.btnTabs = Buttons(pop, Names<UIHelper.RankType>("tab"));
             pop.imgTabRewards = Array.ConvertAll(pop.btnTabs, tab => Child<Image>(tab.transform, "reward"));
             pop.imgTabBtms = Array.ConvertAll(pop.btnTabs, tab => Child<Image>(tab.transform, "bottom"));

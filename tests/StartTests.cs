@@ -131,6 +131,14 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIFashionRank/btnFashionista"), "Canvas/Main/MainUIFashionRank/btnFashionista");
             Run(() => Text("Canvas/Main/MainUIFashionRank/Fashionista/ranker4/Text") == "0");
             BackToLobby();
+            // My rank's season rewards show in its pop-up, which stays open.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
+            TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
+            TapWhen(() => Active("Canvas/Main/MainUIRanking/btnMyRank") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/btnMyRank");
+            TapWhen(() => Active("PopupManager/PopMyRank/btnSeason"), "PopupManager/PopMyRank/btnSeason");
+            Assert.True(Active("PopupManager/PopMyRank/btnClose"));
+            TapWhen(() => true, "PopupManager/PopMyRank/btnClose");
+            BackToLobby();
 
             // The lucky box's free den draw: its result page names the prize once the card's reveal
             // clip sends its event (FxGachaReceiver.SendShowText).

@@ -109,7 +109,7 @@ public class MakeTournamentRanking : MonoBehaviour, IRanking
 			RankTournament pSeason = (RankTournament)pIdx;
 			// The enum name itself is the UI text key, so renaming a RankTournament member changes
 			// the label lookup.
-			pBtn.GetComponentInChildren<Text>().text = GameLib.NetTable.GetUITxt( string.Format("{0}", pSeason.ToString()) );
+			pBtn.GetComponentInChildren<Text>(true).text = GameLib.NetTable.GetUITxt( string.Format("{0}", pSeason.ToString()) );
 			pBtn.onClick.AddListener( () => 
 			{
 				UpdateTab( pSeason, pUpdateTabAction );

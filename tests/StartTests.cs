@@ -131,13 +131,17 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIFashionRank/btnFashionista"), "Canvas/Main/MainUIFashionRank/btnFashionista");
             Run(() => Text("Canvas/Main/MainUIFashionRank/Fashionista/ranker4/Text") == "0");
             BackToLobby();
-            // My rank's season rewards show in its pop-up, which stays open.
+            // My rank's season rewards show in its pop-up, which stays open; the tournament ranking opened after the
+            // personal one (three tabs) labels all five of its tabs.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnRank");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn0"), "Canvas/Main/MainUIIdolStar/btn0");
             TapWhen(() => Active("Canvas/Main/MainUIRanking/btnMyRank") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/btnMyRank");
             TapWhen(() => Active("PopupManager/PopMyRank/btnSeason"), "PopupManager/PopMyRank/btnSeason");
             Assert.True(Active("PopupManager/PopMyRank/btnClose"));
             TapWhen(() => true, "PopupManager/PopMyRank/btnClose");
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
+            Run(() => Text("Canvas/Main/MainUIRanking/tab4/Text") == GameLib.NetTable.GetUITxt("gm_fam"));
             BackToLobby();
 
             // The lucky box's free den draw: its result page names the prize once the card's reveal

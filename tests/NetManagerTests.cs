@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -101,5 +102,23 @@ public class NetManagerTests
         var empty = new NetManager.NetResult { resultCode = 0, data = "{\"payload\":7,\"err_cd\":0}" };
         Assert.Equal(-99999, NetManager.CheckValidMsgBlock(out blocks, empty));
         Assert.Empty(blocks);
+    }
+
+    // The alerts show NetTable.GetSystemTxt(code.ToString()): each code the server stand-in answers has its row,
+    // else the player reads "Error: ERROR_...".
+    [Fact]
+    public void EveryErrorCodeTheServerSendsHasASystemText()
+    {
+        UnityEngine.EngineHost.ResourcesPath = Path.Combine(Session.Repo, "Resources");
+        NetTable.LoadSystemTable();
+        var missing = new List<string>();
+        foreach (Type type in typeof(GameServer.Server).Assembly.GetTypes())
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (f.IsLiteral && f.FieldType == typeof(int) && (int)f.GetValue(null) != 0 && Enum.IsDefined(typeof(NetManager.ErrorCode), f.GetValue(null)))
+                {
+                    string key = ((NetManager.ErrorCode)(int)f.GetValue(null)).ToString();
+                    if (!NetTable.IsExistSystemText(key)) missing.Add(key);
+                }
+        Assert.Empty(missing);
     }
 }

@@ -138,10 +138,11 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
             Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
+            // Its OK leaves the page once the reveal is over (the hidden cards' clips stopped as they were hidden).
+            TapWhen(() => Text("Canvas/Main/MainUIGacha/txtConfirm") == GameLib.NetTable.GetUITxt("common_confirm"), "Canvas/Main/MainUIGacha/btnConfirm");
 
             // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
             // in its error branch; a loader left on restarts the app 20 s later.
-            TapWhen(() => true, "Canvas/Main/LTBack");
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIDecoShop/togNick"), "Canvas/Main/MainUIDecoShop/togNick");

@@ -3,7 +3,8 @@
 // frame by Time.deltaTime * speed; a Once (or Default, or Clamp) state stops at the clip's end and
 // rewinds, Loop and PingPong play on, ClampForever stays at the end; queued states start when the
 // others have finished. A clip's events are sent to the object's scripts as the time passes them;
-// the default clip plays when the object goes live (playAutomatically). Blank clips last 0
+// the default clip plays when the object goes live (playAutomatically), and all stop when it goes
+// out. Blank clips last 0
 // seconds, so they finish on the next frame.
 using System;
 using System.Collections;
@@ -68,10 +69,12 @@ namespace UnityEngine
         public bool playAutomatically { get; set; } = true;
         [NonSerialized] private bool live;
 
-        // As the engine does on enabling: the default clip plays each time the object goes live.
+        // As the engine does on enabling: the default clip plays each time the object goes live;
+        // on disabling its states stop.
         internal void SyncLive()
         {
             if (isActiveAndEnabled && !live && playAutomatically) Play();
+            else if (!isActiveAndEnabled && live) Stop();
             live = isActiveAndEnabled;
         }
 

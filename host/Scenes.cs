@@ -27,11 +27,15 @@ public static partial class Scenes
             StillView(grid);
             grid.instatiateTrs.sizeDelta = new Vector2(100f, 100f);
         });
-        // The bag's gem/ticket cell carries its slot with a reward display of its own.
+        // The bag's gem/ticket cell carries its slot with a reward display of its own, on the cell's button: the button
+        // is the filled part, so an emptied cell shows neither (the reward is made beside it, to keep its own info button).
         EngineHost.RegisterBlank<ExtendScrollBag>(bag =>
         {
             BagGemSlot slot = bag.GetComponent<ScrollGrid>().instatiateTrs.gameObject.AddComponent<BagGemSlot>();
-            SetField(slot, "rewardBase", Child<RewardBase>(slot.transform, "rewardBase"));
+            RewardBase reward = Child<RewardBase>(slot.transform, "rewardBase");
+            reward.transform.SetParent(slot.btnSelect.transform, false);
+            SetField(slot, "rewardBase", reward);
+            slot.objFillSlot = slot.btnSelect.gameObject;
         });
         // A pop-up (also a chat pop-up) is the part of its own prefab (or a copy of it, as a store opens its pop-ups) only:
         // the manager's search through the pop-ups it holds finds no other.

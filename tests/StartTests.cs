@@ -141,6 +141,12 @@ public class StartTests
             // Its OK leaves the page once the reveal is over (the hidden cards' clips stopped as they were hidden).
             TapWhen(() => Text("Canvas/Main/MainUIGacha/txtConfirm") == GameLib.NetTable.GetUITxt("common_confirm"), "Canvas/Main/MainUIGacha/btnConfirm");
 
+            // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
+            GameLib.NetManager.monetary.a1 = 3;
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
+            TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
+            Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
+            BackToLobby();
             // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
             // in its error branch; a loader left on restarts the app 20 s later.
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");

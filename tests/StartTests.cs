@@ -147,6 +147,12 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
             Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
             BackToLobby();
+            // The outfits button is the costume bag's: back on the dress room's hub it is gone.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
+            BackToLobby();
             // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
             // in its error branch; a loader left on restarts the app 20 s later.
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");

@@ -153,6 +153,23 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
             BackToLobby();
+            // A magic card: no second draw while the cards are shown (its result buttons wait for the last), and
+            // the skip shows the result at once, throwing nothing.
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["rb"] = 30;
+            var thrown = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + trace); };
+            Application.logMessageReceivedThreaded += log;
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnMagicCard");
+            TapWhen(() => Active("Canvas/Main/MainUIMagicCard/btnBuy_1"), "Canvas/Main/MainUIMagicCard/btnBuy_1");
+            TapWhen(() => AlertSays("rubies"), "UISceneController/compAlert/btnSelectOK");
+            Run(() => Active("Canvas/Main/MainUIMagicGacha/overlapMGacha/btnNext"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIMagicGacha>().overlapMGacha.btnOneMore.gameObject.activeInHierarchy);
+            TapWhen(() => true, "Canvas/Main/MainUIMagicGacha/overlapMGacha/btnSkip");
+            Application.logMessageReceivedThreaded -= log;
+            Assert.Empty(thrown);
+            TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
+            TapWhen(() => true, "Canvas/Main/MainUIMagicGacha/overlapMGacha/objResultUI/btnConfirm");
+
             // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
             // in its error branch; a loader left on restarts the app 20 s later.
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");

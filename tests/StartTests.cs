@@ -150,10 +150,40 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
             Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
+            // Its OK leaves the page once the reveal is over (the hidden cards' clips stopped as they were hidden).
+            TapWhen(() => Text("Canvas/Main/MainUIGacha/txtConfirm") == GameLib.NetTable.GetUITxt("common_confirm"), "Canvas/Main/MainUIGacha/btnConfirm");
+
+            // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
+            GameLib.NetManager.monetary.a1 = 3;
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
+            TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
+            Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
+            BackToLobby();
+            // The outfits button is the costume bag's: back on the dress room's hub it is gone.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
+            BackToLobby();
+            // A magic card: no second draw while the cards are shown (its result buttons wait for the last), and
+            // the skip shows the result at once, throwing nothing.
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["rb"] = 30;
+            var thrown = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) lock (thrown) thrown.Add(text + trace); };
+            Application.logMessageReceivedThreaded += log;
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnMagicCard");
+            TapWhen(() => Active("Canvas/Main/MainUIMagicCard/btnBuy_1"), "Canvas/Main/MainUIMagicCard/btnBuy_1");
+            TapWhen(() => AlertSays("rubies"), "UISceneController/compAlert/btnSelectOK");
+            Run(() => Active("Canvas/Main/MainUIMagicGacha/overlapMGacha/btnNext"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIMagicGacha>().overlapMGacha.btnOneMore.gameObject.activeInHierarchy);
+            TapWhen(() => true, "Canvas/Main/MainUIMagicGacha/overlapMGacha/btnSkip");
+            Application.logMessageReceivedThreaded -= log;
+            Assert.Empty(thrown);
+            TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
+            TapWhen(() => true, "Canvas/Main/MainUIMagicGacha/overlapMGacha/objResultUI/btnConfirm");
 
             // A refused decoration buy (5 rubies for a 300-ruby nickname) hides the request's loader
             // in its error branch; a loader left on restarts the app 20 s later.
-            TapWhen(() => true, "Canvas/Main/LTBack");
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/btnShopping"), "Canvas/Main/MainUIDefault/Center/btnShopping");
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIDecoShop/togNick"), "Canvas/Main/MainUIDecoShop/togNick");

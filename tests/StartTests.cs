@@ -152,6 +152,22 @@ public class StartTests
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
             BackToLobby();
+            // The crown at level 25 (an operator's edit, read as a sign-in does): no crown yet is one whole step;
+            // a refused step is told and a taken one shows the next level; either answer lowers the loader.
+            Account mina = server.Accounts.Single(a => a.nick == "Mina");
+            lock (server.Sync) mina.lvl = 25;
+            bool read = false;
+            GameLib.NetManager.AccountRefresh(e => read = true);
+            Run(() => read);
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCrown");
+            TapWhen(() => Text("Canvas/Main/MainUICrown/txtCurExp") == "Lv.0  0% (+100% a step)", "Canvas/Main/MainUICrown/btnReinforce");
+            Run(() => AlertSays("materials"));
+            Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+            TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
+            lock (server.Sync) { mina.money["a1"] = 5; mina.money["dn"] = 1000; }
+            TapWhen(() => true, "Canvas/Main/MainUICrown/btnReinforce");
+            Run(() => Text("Canvas/Main/MainUICrown/txtLvInfo") == "Lv.1 > Lv.2 bonuses" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+            BackToLobby();
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
             TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");

@@ -56,9 +56,15 @@ namespace GameLib {
             // never invoked here.
             pSuccessCallback ();
 #else
-            // The crown moves to the step the answer gives ("step"); a refused upgrade goes to pFailCallback.
+            // The crown moves to the step the answer gives ("step"); a refused upgrade is told and goes to
+            // pFailCallback. Either way the loader raised above comes down and the balances the Monetary
+            // refresh brought are shown.
+            UISceneController.Instance.TCPLoader (false);
             if (config.errorCode == ErrorCode.CLEAR)
                 user[pCrown_type] = config.cmdList[0].ConvertToInData<int> ("step");
+            else
+                UISceneController.Instance.ErrorAlertBox (config.errorCode);
+            CustomEventManager.DispatchEvent (CustomEvt.REFRESH_PROFILE);
             (config.errorCode == ErrorCode.CLEAR ? pSuccessCallback : pFailCallback) ();
 #endif
         }

@@ -29,4 +29,16 @@ public class CrownTests
             lock (s.Server.Sync) { Assert.Equal(101, s.Me.crown["s"]); Assert.Equal(0, s.Me.money["a1"]); }
         }
     }
+
+    // The account answer carries the steps reached (lss, ...), so a sign-in again shows the crown where it is.
+    [Fact]
+    public void TheAccountReadsTheCrownStepReached()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.crown["s"] = 101;
+            Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
+            Assert.Equal(101, NetManager.user[CrownHelper.CrownType.s]);
+        }
+    }
 }

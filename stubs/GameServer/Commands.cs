@@ -33,6 +33,7 @@ namespace GameServer
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
                 ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(a), ["photo"] = PhotoObj(a),
+                ["lss"] = CrownStep(a, "s"), ["lsd"] = CrownStep(a, "d"), ["lsb"] = CrownStep(a, "b"), ["lst"] = CrownStep(a, "t"),
             });
         }
 

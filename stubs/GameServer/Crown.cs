@@ -16,6 +16,14 @@ namespace GameServer
         static readonly string[] CrownTypes = { "s", "d", "b", "t", "f" };
         static readonly string[] ObtainTypes = { "energy", "money", "ticket", "gem" };
 
+        /// <summary>The step a crown has reached (0: none), as the account answer carries it (lss, lsd, lsb, lst).</summary>
+        static int CrownStep(Account a, string type)
+        {
+            int at;
+            a.crown.TryGetValue(type, out at);
+            return at;
+        }
+
         /// <summary>Moves a crown to its next step: the step must be the next row of its type, the
         /// character's level must reach the row's userlevel, and the row's costs are taken.</summary>
         [Tcp]

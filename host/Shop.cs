@@ -204,13 +204,26 @@ public static partial class Scenes
         wheel.accumulateReward = roulette.accumulateReward;
     }
 
-    // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value.
+    // The payment store (UI/STORE_PAYMENT): one tab and one content page per UIStore.IAP value, each page
+    // holding its tab's list; one store manager and one alert, which the purchase module shares.
     private static void PaymentStore(UIStore store)
     {
         string[] tabs = { "MONTHLY", "PACKAGE", "RUBY", "ENERGY", "DEN", "GROWTH", "hc" };
         store.tabBtns = Buttons(store, System.Array.ConvertAll(tabs, t => "tab" + t));
         store.tabImgs = Each<Image>(store.tabBtns);
         store.contents = Objects(store.transform, false, System.Array.ConvertAll(tabs, t => "content" + t));
+        store.grid_ma = List<ExtendScrollMonthlyAmount>(store.contents[(int)UIStore.IAP.MONTHLY].transform, "grid_ma", true);
+        store.grid_pk = List<ExtendScrollPackage>(store.contents[(int)UIStore.IAP.PACKAGE].transform, "grid_pk", true);
+        store.grid_rb = List<ExtendScrollIAP>(store.contents[(int)UIStore.IAP.RUBY].transform, "grid_rb", true);
+        store.grid_en = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.ENERGY].transform, "grid_en", true);
+        store.grid_dn = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.DEN].transform, "grid_dn", true);
+        store.grid_gr = List<ExtendScrollGrowth>(store.contents[(int)UIStore.IAP.GROWTH].transform, "grid_gr", true);
+        store.netStore = Child<NetStoreManager>(store.transform, "netStore");
+        store.alert = store.netStore.alert = Objects(store.netStore.transform, false, "alert")[0].AddComponent<AlertBox>();
+        store.alert.root = store.alert.gameObject;   // shown while open
+        store.iapModule = Child<NetInAppModule>(store.transform, "iapModule");
+        store.iapModule._net = store.netStore;
+        store.iapModule._alert = store.alert;
     }
 
     // A store row's bonus text sits in a panel of its own, which the row hides when there is no bonus.

@@ -168,6 +168,16 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUICrown/btnReinforce");
             Run(() => Text("Canvas/Main/MainUICrown/txtLvInfo") == "Lv.1 > Lv.2 bonuses" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             BackToLobby();
+            // The currency exchange confirms on the payment store's own alert, and OK exchanges; another tab
+            // shows its own rows alone.
+            lock (server.Sync) mina.money["rb"] = 10;
+            TapWhen(() => true, "Canvas/Main/panelAsset/btnDen");
+            TapWhen(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase"), "IAP_STORE/contentDEN/grid_dn/0/btnPurchase");
+            TapWhen(() => Active("IAP_STORE/netStore/alert/btnSelectOK"), "IAP_STORE/netStore/alert/btnSelectOK");
+            TapWhen(() => Text("IAP_STORE/netStore/alert/textContents") == GameLib.NetTable.GetSystemTxt("COMPLETE_SHOP_CHARGE"), "IAP_STORE/netStore/alert/btnConfirm");
+            TapWhen(() => true, "IAP_STORE/tabRUBY");
+            Run(() => Active("IAP_STORE/contentRUBY/grid_rb/0/btnPurchase") && !Active("IAP_STORE/contentDEN"));
+            TapWhen(() => true, "IAP_STORE/btnClose");
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
             TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");

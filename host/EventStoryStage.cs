@@ -56,7 +56,7 @@ public static partial class Scenes
         Transform grid = Child<GridLayoutGroup>(ui.panelMode, "grid").transform;
         ui.btnModeChoice = Array.ConvertAll(Numbered("mode", 4), name => Child<Image>(Objects(grid, true, name)[0].transform, "btnMode").gameObject.AddComponent<Button>());
 
-        // The won page: six judge counts, four buff marks with their values, the one clip it samples.
+        // The won page: six judge counts, four buff marks with their values, the one clip it samples, the result pop-up.
         stage.resultSuccessUI = Inactive<EventStoryResult_SuccessUI>(t, "resultSuccessUI");
         EventStoryResult_SuccessUI success = stage.resultSuccessUI;
         success.resultAnimation = Child<Animation>(success.transform, "resultAnimation");
@@ -64,6 +64,7 @@ public static partial class Scenes
         success.txtJudgeResult = Parts<Text>(success.transform, "judge", 6);
         success.objBuffIcons = Objects(success.transform, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in success.objBuffIcons) Child<Text>(icon.transform, "value");
+        success.storyResultPopup = ResultPopup(success.transform);
         foreach (string name in new[] { "btnRetry", "btnNextMap", "btnStageMap", "btnMain" })
             typeof(EventStoryResult_SuccessUI).GetField(name).SetValue(success, Child<Button>(success.transform, name));
         stage.resultFailUI = Inactive<EventStoryResult_FailUI>(t, "resultFailUI");

@@ -334,7 +334,7 @@ public class EventStoryResult_SuccessUI : MonoBehaviour {
 			objBuffIcons [pIdx].SetActive (bufInt[pIdx] > 0);
 
 			// The text is set even on hidden icons, so shown ones always match the current buff.
-			objBuffIcons[pIdx].GetComponentInChildren<Text>().text = string.Format("+{0:d}%", bufInt[pIdx]);
+			objBuffIcons[pIdx].GetComponentInChildren<Text>(true).text = string.Format("+{0:d}%", bufInt[pIdx]);
 
 			yield return WaitSecond.EndOfFrame;
 		}

@@ -316,15 +316,19 @@ public class StoryPlayTests
     // the NPCs take the points, the fail page sends the loss and its retry (set_estory_retry, the row's
     // energy again) replays the stage. Played on the beat, each chabo scores the event formula (level score x
     // judge x correct notes x the dancer's bonuses, x 1.3 in fever); the higher of it and the NPC's takes the
-    // chabo's point (2 in the ace battle), and the won page sends the points, paid by the row's exp and den.
+    // chabo's point (2 in the ace battle), and the won page sends the points, paid by the row's exp and den
+    // (a level-up here: its pop-up shows the new level), its stamps running through every buff icon, shown or not.
     [Fact]
     public void EventStoryStagePlayedLostRetriedAndWon()
     {
         using (var s = new Session("Event"))
         {
             lock (s.Server.Sync)
+            {
                 foreach (int seq in new[] { 900, 901 })
                     ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper" + seq, seq = seq, nick = "Helper" + seq, sex = "m" });
+                s.Me.exp = 80;
+            }
             StartClient(s);
             DynamicEnvironment.EventStoryHero = "h1";
             DynamicEnvironment.storyMode = DynamicEnvironment.StoryMode.Event;
@@ -349,10 +353,13 @@ public class StoryPlayTests
             Assert.True(Until(() => stage.resultSuccessUI.btnMain.enabled, true));
             Assert.Equal("<color='#FFFFFF'>200</color>", stage.resultSuccessUI.txtDen.text);
             Assert.Equal(200, NetManager.monetary.dn);
+            Assert.Equal("2", stage.resultSuccessUI.storyResultPopup.eff_Obj[0].GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            Assert.Equal("+0%", stage.resultSuccessUI.objBuffIcons[3].GetComponentInChildren<UnityEngine.UI.Text>(true).text);
             lock (s.Server.Sync)
             {
                 Assert.Equal(4, s.Me.energy);
-                Assert.Equal(80, s.Me.exp);
+                Assert.Equal(2, s.Me.lvl);
+                Assert.Equal(60, s.Me.exp);
                 Assert.Equal(1, s.Me.estory_records.Single().today_clear);
             }
         }

@@ -38,6 +38,8 @@ public static partial class Scenes
         cutoff.btnTab = Buttons(cutoff, Names<ChatCutoff.GridTab>("tab"));
         cutoff.imgTabHighlight = Array.ConvertAll(cutoff.btnTab, tab => Child<Image>(tab.transform, "highlight"));
         cutoff.sprActiveAndNot = new Sprite[2];
+        // The macro's default phrases, one for each slot a VIP level opens (vipCondition's macro_slot, up to 4).
+        SetField(chat.canvasPop.GetComponentInChildren<ChatMacro>(true), "DefaultMacroKey", Numbered("chatting_macro_default_", 4));
         // The macro list numbers its 15 phrase slots with a sprite each.
         EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
         EngineHost.RegisterBlank<ItemChatBillBoard>(row => row.sprReportButton = new Sprite[2]);   // a board's report button: not reported, reported

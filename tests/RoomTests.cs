@@ -522,7 +522,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
-    // The room's macro pop-up opens on a new player's phrases: fifteen rows.
+    // The room's macro pop-up opens on a new player's phrases: fifteen rows, the open ones on the default phrases
+    // (a row not edited sends its own).
     [Fact]
     public void MacroPopupOpensOnTheDefaultPhrases()
     {
@@ -531,6 +532,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         h.Settle();
         var rows = (List<string>)typeof(ChatMacro).GetField("macroList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<ChatMacro>());
         Assert.Equal(15, rows?.Count);
+        Assert.Equal(NetTable.GetUITxt("chatting_macro_default_0"), rows[0]);
         Commands.Tap("UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
         h.BackToLobby();
     }

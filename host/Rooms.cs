@@ -70,7 +70,11 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
-        EngineHost.RegisterBlank<TweenObjScale>(tween => tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") });   // the club's vote touch grows its own rect
+        EngineHost.RegisterBlank<TweenObjScale>(tween =>   // the club's vote touch grows its own rect, and is named by its player
+        {
+            tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") };
+            tween.gameObject.AddComponent<ClubVoteName>();
+        });
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
         EngineHost.RegisterBlank<ItemPvpInvite>(row =>
         {
@@ -303,4 +307,16 @@ public static partial class Scenes
 public class ResultExit : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
 {
     public void OnPointerClick(UnityEngine.EventSystems.PointerEventData data) { GetComponentInParent<PVPStage_Result>().OnExit(); }
+}
+
+// A club vote touch is named by the player it votes for ("voteTom"), as ClubAvatarMgr.ACTIVATE_VOTEBTN fills its
+// touches in the order of the stage's players: the clones of one prefab share its name, so a second one could not be tapped.
+public class ClubVoteName : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        ClubStage club = GetComponentInParent<ClubStage>();
+        int i = ((System.Collections.Generic.List<GameObject>)typeof(ClubAvatarMgr).GetField("_touchObjects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(club.avatarMgr)).IndexOf(gameObject);
+        if (i >= 0) gameObject.name = "vote" + club.inPlayers[i].GetNick;
+    }
 }

@@ -1019,13 +1019,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             // The others vote and Ann takes Bob; the song plays to its end.
             joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
             ann.Send("qPartner", (byte)2, bob.Acc.seq);
-            // Mina votes with the touch over one of the other sex (ClubAvatarMgr's vote button); nothing throws on it.
+            // Mina votes with the touch over one of the other sex (ClubAvatarMgr's vote buttons, each named by its
+            // player): Bob's, the second; nothing throws on it.
             Assert.Empty(Thrown(() =>
             {
-                Run(() => Commands.Find("ClubStage(Clone)/root/votePrefab(Clone)") != null, 30);
-                Commands.Tap("ClubStage(Clone)/root/votePrefab(Clone)");
-                Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] != h.S.Me.seq; });
+                Run(() => Commands.Find("ClubStage(Clone)/root/vote" + bob.Acc.nick) != null, 30);
+                Commands.Tap("ClubStage(Clone)/root/vote" + bob.Acc.nick);
+                Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] == bob.Acc.seq; });
             }));
+            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Votes[h.S.Me.seq]);
             var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
             int den = NetManager.monetary.dn;
             Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);

@@ -38,6 +38,8 @@ public static partial class Scenes
         cutoff.btnTab = Buttons(cutoff, Names<ChatCutoff.GridTab>("tab"));
         cutoff.imgTabHighlight = Array.ConvertAll(cutoff.btnTab, tab => Child<Image>(tab.transform, "highlight"));
         cutoff.sprActiveAndNot = new Sprite[2];
+        // The macro's default phrases, one for each slot a VIP level opens (vipCondition's macro_slot, up to 4).
+        SetField(chat.canvasPop.GetComponentInChildren<ChatMacro>(true), "DefaultMacroKey", Numbered("chatting_macro_default_", 4));
         // The macro list numbers its 15 phrase slots with a sprite each.
         EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);
         EngineHost.RegisterBlank<ItemChatBillBoard>(row => row.sprReportButton = new Sprite[2]);   // a board's report button: not reported, reported
@@ -68,7 +70,11 @@ public static partial class Scenes
         // keys, a sprite sheet of one cell drawn by its renderer (AnimSpriteSheet divides by its cell counts).
         EngineHost.RegisterBlank<PVPStage_Prop_CoupleScore>(board => board.parentAvatarControllers = new AvatarController[2]);
         EngineHost.RegisterBlank<ItemMusic>(row => row.referSprMusicTag = new Sprite[2]);
-        EngineHost.RegisterBlank<TweenObjScale>(tween => tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") });   // the club's vote touch grows its own rect
+        EngineHost.RegisterBlank<TweenObjScale>(tween =>   // the club's vote touch grows its own rect, and is named by its player
+        {
+            tween.rects = new[] { Child<RectTransform>(tween.transform, "scale") };
+            tween.gameObject.AddComponent<ClubVoteName>();
+        });
         EngineHost.RegisterBlank<ItemDateGiftStore>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));   // a gift row's own reward (blank, the rows share the first one's)
         EngineHost.RegisterBlank<ItemPvpInvite>(row =>
         {
@@ -301,4 +307,16 @@ public static partial class Scenes
 public class ResultExit : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHandler
 {
     public void OnPointerClick(UnityEngine.EventSystems.PointerEventData data) { GetComponentInParent<PVPStage_Result>().OnExit(); }
+}
+
+// A club vote touch is named by the player it votes for ("voteTom"), as ClubAvatarMgr.ACTIVATE_VOTEBTN fills its
+// touches in the order of the stage's players: the clones of one prefab share its name, so a second one could not be tapped.
+public class ClubVoteName : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        ClubStage club = GetComponentInParent<ClubStage>();
+        int i = ((System.Collections.Generic.List<GameObject>)typeof(ClubAvatarMgr).GetField("_touchObjects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(club.avatarMgr)).IndexOf(gameObject);
+        if (i >= 0) gameObject.name = "vote" + club.inPlayers[i].GetNick;
+    }
 }

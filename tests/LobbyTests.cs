@@ -22,6 +22,14 @@ public class LobbyTests
         }
     }
 
+    // The profile's experience bar: the signed-in user's record carries the level's max_exp from the first sign-in.
+    [Fact]
+    public void SignInCarriesTheLevelsMaxExp()
+    {
+        using (new Session("Mina"))
+            Assert.Equal(Server.MaxExp(1), NetManager.user.max_exp);
+    }
+
     [Fact]
     public void NicknameChange()
     {

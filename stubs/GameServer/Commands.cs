@@ -29,7 +29,7 @@ namespace GameServer
         {
             return SocialFields(a, new Obj
             {
-                ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp,
+                ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp, ["max_exp"] = MaxExp(a.lvl),
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
                 ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(a), ["photo"] = PhotoObj(a),

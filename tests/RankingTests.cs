@@ -41,8 +41,24 @@ public class RankingTests
             Session.Ok(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.all, UIHelper.RankType.exp, (e, r) => { got = r; cb((int)e); }));
             Assert.Equal("1", got.rank);
             lock (s.Server.Sync) Assert.Equal(1000, s.Server.Money(s.Me, "dn"));
+            Assert.Equal(1000, NetManager.monetary.dn);
             Assert.Equal(NetManager.ErrorCode.ERROR_RANK_ALREAD_GET, (NetManager.ErrorCode)Session.Call(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.week, UIHelper.RankType.exp, (e, r) => cb((int)e))));
             Assert.Equal(NetManager.ErrorCode.ERROR_RANK_NOT_SCORE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ObtainRankReward(UIHelper.RankSeason.week, UIHelper.RankType.sp, (e, r) => cb((int)e))));
+        }
+    }
+
+    // The level ranking goes by level, then by the experience inside it (the rows' points).
+    [Fact]
+    public void LevelRankingGoesByLevelFirst()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = s.SignUp("Rin");
+            lock (s.Server.Sync) { s.Me.lvl = 2; s.Me.exp = 20; other.exp = 60; }
+            NetData.InQueryRank all = null;
+            Session.Ok(cb => NetManager.InQueryRank(UIHelper.RankSeason.week, UIHelper.RankType.exp, true, 1, (e, r, cp, fp) => { all = r; cb((int)e); }));
+            Assert.Equal(new[] { "Mina", "Rin" }, all.ranking.Select(r => r.nickname));
+            Assert.Equal(new[] { 20, 60 }, all.ranking.Select(r => r.pt));
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: rankings. Points per kind: exp is the character's experience,
+// Stand-in for the game's servers: rankings. Points per kind: exp is the experience inside the level (ranked after the level),
 // sp/bp/cp are points other jobs add to Account.rank_pt ("cp" of a couple is the sum of both): sp the
 // scores of won story stages, bp the dancing hall's match points, cp the couple points;
 // fp is the family's experience. This server runs no seasons: week, season and honor rank the same
@@ -29,11 +29,11 @@ namespace GameServer
 
         void AddRankPt(Account a, string kind, int pt) { a.rank_pt[kind] = Points(a, kind) + pt; }
 
-        /// <summary>Ranked characters of a personal kind (with points, or everyone for exp), best first.</summary>
+        /// <summary>Ranked characters of a personal kind (with points, or everyone for exp), best first (exp: by level first).</summary>
         List<Account> Ranked(string kind, Account me, bool all)
         {
             return Characters.Where(a => (all || a == me || Friendship(me, a) == "f") && (kind == "exp" || Points(a, kind) > 0))
-                .OrderByDescending(a => Points(a, kind)).ThenByDescending(a => a.lvl).ThenBy(a => a.seq).ToList();
+                .OrderByDescending(a => kind == "exp" ? a.lvl : 0).ThenByDescending(a => Points(a, kind)).ThenByDescending(a => a.lvl).ThenBy(a => a.seq).ToList();
         }
 
         List<Account[]> RankedCouples(Account me, bool all)
@@ -149,6 +149,7 @@ namespace GameServer
                 c.Acc.rank_got.Add(t + ":" + kind);
                 Grant(c.Acc, row["reward_type"].ToString(), row["reward_id"].ToString(), int.Parse(row["reward_qty"].ToString()));
             }
+            c.Balance = true;
             return new Obj { ["rank"] = rank.ToString() };
         }
     }

@@ -84,6 +84,20 @@ public class FamilyTests
         }
     }
 
+    // The check-in's family coins reach the client, which donates what it holds.
+    [Fact]
+    public void CheckInCoinsAreDonated()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            Session.Ok(cb => NetManager.ReqSetAttend((e, a) => cb((int)e)));
+            Assert.Equal(10, NetManager.monetary.fc);
+            Session.Ok(cb => NetManager.ReqSetFamDonate(NetManager.monetary.fc, e => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal(10, s.Server.Families.Single().fc);
+        }
+    }
+
     [Fact]
     public void BoardPostsAndDonations()
     {

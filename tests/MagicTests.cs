@@ -47,6 +47,7 @@ public class MagicTests
             Session.Ok(cb => NetManager.GetMagicGachaReward((e, n, r) => { left = n; times = r; cb((int)e); }));
             Assert.Equal(1, left);
             Assert.Equal(1, times);
+            Assert.Equal(30, NetManager.monetary.rb);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_18_MAGICGACHA_00, Session.Call(cb => NetManager.GetMagicGachaReward((e, n, r) => cb((int)e))));
             lock (s.Server.Sync)
             {

@@ -82,6 +82,8 @@ public class MissionTests
                 Assert.Equal(10, s.Server.Money(s.Me, "rb"));
                 Assert.Empty(partner.mission_done);
             }
+            Assert.Equal(100, NetManager.monetary.dn);
+            Assert.Equal(10, NetManager.monetary.rb);
         }
     }
 

@@ -92,6 +92,7 @@ public class StoreTests
             Assert.Equal(new[] { 1, 1, 0 }, ev.rewards.Select(r => r.receipt));
             PayEvent();
             lock (s.Server.Sync) Assert.Equal(rb + 50 + 200, s.Me.money["rb"]);
+            Assert.Equal(rb + 50 + 200, NetManager.monetary.rb);
         }
     }
 

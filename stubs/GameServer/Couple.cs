@@ -157,7 +157,7 @@ namespace GameServer
                     ["reason1"] = id, ["reason2"] = "", ["reason3"] = "", ["reason4"] = "", ["reason5"] = "", ["reg_dt"] = Now, ["amount"] = amount };
                 Both(c.Acc, partner, x => x.couple_bank.Insert(0, line));
             }
-            else Grant(c.Acc, "money", money, amount);
+            else { Grant(c.Acc, "money", money, amount); c.Balance = true; }
             return new Obj { ["result_monetary"] = money, ["result_amount"] = amount };
         }
 

@@ -333,6 +333,7 @@ namespace GameServer
             if (first)
             {
                 c.Acc.fam_attend_at = Now;
+                c.Balance = true;
                 var row = TableRows("famAttendRewardParamList").Where(r => int.Parse(r["check_fr"].ToString()) <= yesterday)
                     .OrderByDescending(r => int.Parse(r["check_fr"].ToString())).FirstOrDefault();
                 if (row != null) Grant(c.Acc, row["reward_type"].ToString(), row["reward_id"].ToString(), int.Parse(row["reward_qty"].ToString()));

@@ -76,6 +76,7 @@ namespace GameServer
             int max = N(row, "max_cnt"), times = max > 0 ? a.magic_acc / max : 0;
             if (times == 0) throw new Fail(MagicAccShort);
             a.magic_acc -= times * max;
+            c.Balance = true;
             Grant(a, S(row, "reward_type"), S(row, "reward_id"), times * N(row, "reward_qty"));
             return new Obj { ["cnt"] = a.magic_acc, ["receive_cnt"] = times };
         }

@@ -205,6 +205,7 @@ namespace GameServer
             if (c.Acc.mission_done.Contains(group + "/" + id + "/" + no)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
             if (MissionCount(c.Acc, group + "/" + id) < no) throw new Fail(ACHIEVEMENT_SHORTFALL);
             c.Acc.mission_done.Add(group + "/" + id + "/" + no);
+            c.Balance = true;
             return GrantRow(c.Acc, row);
         }
 
@@ -218,6 +219,7 @@ namespace GameServer
             if (c.Acc.mission_done.Contains(group + "/clear/" + n)) throw new Fail(ACHIEVEMENT_ALREADY_GET);
             if (Math.Min(CoupleReached(c.Acc, group, rows), CoupleReached(partner, group, rows)) < n) throw new Fail(ACHIEVEMENT_SHORTFALL);
             c.Acc.mission_done.Add(group + "/clear/" + n);
+            c.Balance = true;
             return GrantRow(c.Acc, row);
         }
     }

@@ -343,6 +343,7 @@ namespace GameServer
                 if (acc >= N(r, "acc") && !a.pay_tiers.Contains(tier))
                 {
                     a.pay_tiers.Add(tier);
+                    c.Balance = true;
                     Grant(a, S(r, "type"), S(r, "id"), N(r, "qty"));
                 }
                 tiers.Add(new Obj { ["acc_cnt"] = N(r, "acc_cnt"), ["type"] = S(r, "type"), ["id"] = S(r, "id"), ["qty"] = N(r, "qty"), ["receipt"] = a.pay_tiers.Contains(tier) ? 1 : 0 });

@@ -35,7 +35,8 @@ namespace GameServer
         public Account Acc;
         public DateTime Now;
         /// <summary>Set by a handler that changes the balance where the client's request does not ask it: the
-        /// answer then carries a get_user_monetary block too, which the client applies from any answer.</summary>
+        /// answer then ends with a get_user_monetary block too (after the blocks the client reads by place),
+        /// which the client applies from any answer.</summary>
         public bool Balance;
 
         public string Str(string key)
@@ -91,6 +92,7 @@ namespace GameServer
             int payload = (int)call.Long("payload");
             var results = new List<Obj>();
             int topError = 0;
+            bool balance = false;
             lock (Sync)
             {
                 call.Acc = FindByToken(call.Str("token"));
@@ -104,9 +106,10 @@ namespace GameServer
                     if (code != 0) topError = code;
                     Log("tcp {0} -> {1}", call.Cmd, code);
                     results.Add(block);
-                    if (call.Balance && code == 0) { call.Cmd = "get_user_monetary"; results.Add(Run(call)); }
+                    balance |= call.Balance && code == 0;
                     call.Balance = false;
                 }
+                if (balance) { call.Cmd = "get_user_monetary"; results.Add(Run(call)); }
                 SaveState();
             }
             return Json.Write(new Obj { ["payload"] = payload, ["err_cd"] = topError, ["res_list"] = results });

@@ -238,7 +238,8 @@ public class TournamentTests
                 s.Server.Gm.entries.Add(new TournEntry { seq = s.Me.seq });
                 s.Server.TournamentMatch(s.Server.Gm, new[] { s.Me.seq, b.seq });
             }
-            DynamicEnvironment.RemotServer.wgServer = DynamicEnvironment.RemotServer.server;  // server.php names this server for both
+            DynamicEnvironment.RemotServer.wgServer = new Connecter.GameServer.GameServerInformation { host = "127.0.0.1",   // server.php's world server
+                character = s.Server.WgTcpPort.ToString(), play = s.Server.UdpPort.ToString() };
             Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
             Assert.True(NetManager.IsOpenWorldTournament());
 
@@ -252,6 +253,9 @@ public class TournamentTests
             Assert.Equal(new[] { "Player", "Guest" }, list.ranking.Select(r => r.nickname));
             Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankWorldTournament.gm_person, false, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
             Assert.Equal(new[] { "Guest" }, list.ranking.Select(r => r.nickname));  // friends only: the player has none yet
+            List<NetData.OwnTournamentRank> mine = null;                           // the world page's own block, by its tabs
+            Session.Ok(cb => NetManager.InQueryTournamentOwnRank((e, m) => { mine = m; cb((int)e); }));
+            Assert.Equal(1, mine[(int)UIHelper.RankWorldTournament.gm_person].pt);
 
             lock (s.Server.Sync) s.Server.Gm.end = s.Server.Now.AddSeconds(-1);    // the day's matches are over
             Assert.Equal((int)Code.ERROR_TOURNAMENT_FAIL_00, Session.Call(cb => NetManager.ReqWorldGameEnter(e => cb((int)e))));

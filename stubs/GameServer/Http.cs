@@ -212,7 +212,7 @@ namespace GameServer
             return new Obj
             {
                 ["code"] = InMaintenance() ? 2 : 0, ["close_fr"] = Options.CloseFrom, ["close_to"] = Options.CloseTo,
-                ["server"] = address, ["wgServer"] = address,
+                ["server"] = address, ["wgServer"] = new Obj { ["host"] = Options.Bind, ["character"] = WgTcpPort.ToString(), ["play"] = UdpPort.ToString() },
             };
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: command-line entry. Options are ServerOptions' fields, e.g.
 //   mono GameServer.exe --https-port 8443 --tcp-port 9001 --udp-port 9002 --data-dir Resources --cert-path server.cer
-// It prints "[server] ready https=.. tcp=.. udp=.. cert=.." and runs until killed.
+// It prints "[server] ready https=.. tcp=.. udp=.. wg=.. cert=.." and runs until killed.
 using System;
 using System.Reflection;
 using System.Threading;

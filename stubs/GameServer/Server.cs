@@ -16,6 +16,7 @@ namespace GameServer
     {
         public string Bind = "127.0.0.1";
         public int HttpsPort, TcpPort, UdpPort;             // 0: any free port
+        public int WgTcpPort;                               // the world server's commands (0: any free port)
         public string DataDir = "Resources";                // shipped data: Bundles/<name>/... and GameTable/
         public string CertPath = "server.cer";              // the server certificate (DER) is written here
         public string StatePath;                            // optional file keeping the account store between runs
@@ -51,6 +52,7 @@ namespace GameServer
         public int HttpsPort { get; private set; }
         public int TcpPort { get; private set; }
         public int UdpPort { get; private set; }
+        public int WgTcpPort { get; private set; }
         public string CertPath { get; private set; }
         public string BaseUrl { get { return "https://" + Options.Bind + ":" + HttpsPort + "/"; } }
 
@@ -63,7 +65,7 @@ namespace GameServer
         /// <summary>Guards all state; every handler runs under it.</summary>
         public readonly object Sync = new object();
         volatile bool running;
-        TcpListener httpsListener, tcpListener;
+        TcpListener httpsListener, tcpListener, wgListener;
         UdpClient udp;
         X509Certificate2 cert;
         readonly List<Thread> threads = new List<Thread>();
@@ -94,15 +96,19 @@ namespace GameServer
             httpsListener.Start();
             tcpListener = new TcpListener(bind, options.TcpPort);
             tcpListener.Start();
+            wgListener = new TcpListener(bind, options.WgTcpPort);
+            wgListener.Start();
             udp = new UdpClient(new IPEndPoint(bind, options.UdpPort));
             HttpsPort = ((IPEndPoint)httpsListener.LocalEndpoint).Port;
             TcpPort = ((IPEndPoint)tcpListener.LocalEndpoint).Port;
+            WgTcpPort = ((IPEndPoint)wgListener.LocalEndpoint).Port;
             UdpPort = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
             running = true;
             Spawn(() => AcceptLoop(httpsListener, ServeHttps));
-            Spawn(() => AcceptLoop(tcpListener, ServeTcp));
+            Spawn(() => AcceptLoop(tcpListener, client => ServeTcp(client)));
+            Spawn(() => AcceptLoop(wgListener, client => ServeTcp(client, true)));
             Spawn(UdpLoop);
-            Log("ready https={0} tcp={1} udp={2} cert={3}", HttpsPort, TcpPort, UdpPort, CertPath);
+            Log("ready https={0} tcp={1} udp={2} wg={3} cert={4}", HttpsPort, TcpPort, UdpPort, WgTcpPort, CertPath);
         }
 
         public void Stop()
@@ -111,6 +117,7 @@ namespace GameServer
             running = false;
             httpsListener.Stop();
             tcpListener.Stop();
+            wgListener.Stop();
             udp.Close();
             foreach (Thread t in threads) t.Join(2000);
             threads.Clear();

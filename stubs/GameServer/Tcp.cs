@@ -38,6 +38,8 @@ namespace GameServer
         /// answer then ends with a get_user_monetary block too (after the blocks the client reads by place),
         /// which the client applies from any answer.</summary>
         public bool Balance;
+        /// <summary>The request came to the world server's port (the world tournament's pages).</summary>
+        public bool World;
 
         public string Str(string key)
         {
@@ -62,7 +64,7 @@ namespace GameServer
 
     public sealed partial class Server
     {
-        void ServeTcp(TcpClient client)
+        void ServeTcp(TcpClient client, bool world = false)
         {
             NetworkStream stream = client.GetStream();
             byte[] head = ReadExactly(stream, 6);
@@ -71,7 +73,7 @@ namespace GameServer
             if (length <= 0 || length > 1 << 20) return;
             byte[] packet = ReadExactly(stream, length);
             if (packet == null) return;
-            string answer = Handle(Gunzip(packet));
+            string answer = Handle(Gunzip(packet), world);
             byte[] zipped = Gzip(answer);
             var frame = new byte[6 + zipped.Length];
             frame[0] = (byte)'N';
@@ -83,12 +85,12 @@ namespace GameServer
         }
 
         /// <summary>Answers one request (JSON text in, JSON text out).</summary>
-        public string Handle(string json)
+        public string Handle(string json, bool world = false)
         {
             JsonData req;
             try { req = JsonMapper.ToObject(json); }
             catch (Exception) { Log("tcp: unreadable request"); return Json.Write(new Obj { ["payload"] = 0, ["err_cd"] = Err.PARSING }); }
-            var call = new Call { Req = req, Now = Now };
+            var call = new Call { Req = req, Now = Now, World = world };
             int payload = (int)call.Long("payload");
             var results = new List<Obj>();
             int topError = 0;

@@ -383,12 +383,14 @@ namespace GameServer
             };
         }
 
+        /// <summary>My place in each ranking, in the page's tab order: UIHelper.RankTournament, or on the world
+        /// server (the world page) UIHelper.RankWorldTournament, the gm_* ones.</summary>
         [Tcp]
         Obj get_my_tourn_utourn_rank(Call c)
         {
             return new Obj
             {
-                ["my_rank"] = RankTypes.Select(type => new Obj
+                ["my_rank"] = RankTypes.Skip(c.World ? 2 : 0).Select(type => new Obj
                 {
                     ["rank_type"] = type, ["pt"] = RankPoints(c.Acc, type), ["rank"] = Ranked(type).IndexOf(c.Acc) + 1,
                 }).ToList(),
@@ -419,7 +421,7 @@ namespace GameServer
         }
 
         /// <summary>Entering the world server (sent without a token). This stand-in is the world server
-        /// too: the world tournament is the official one and its rankings are the gm_* ones. The
+        /// too, on its own command port (WgTcpPort): the world tournament is the official one and its rankings are the gm_* ones. The
         /// character named by user_seq enters while the tournament is open.</summary>
         [Tcp(NoToken = true)]
         Obj wg_enter(Call c)

@@ -67,9 +67,11 @@ public class StoryPlayTests
             });
             Assert.Equal(4, tapped);
             Assert.Equal(expected, stage.totalScore.RawValue);
+            Assert.Equal(state == "won", stage.isMissionComplete);   // the stage mission (3 perfects) is met by the third chabo on the beat
             lock (s.Server.Sync)
             {
                 Assert.Equal(state, s.Me.plays.Single().state);
+                Assert.Equal(state == "won" ? StageForm.EnterTo.param.den + StageForm.EnterTo.missionParam.reward_value : 0, s.Server.Money(s.Me, "dn"));
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
                 Assert.Equal(state == "won" ? 3 : 0, s.Me.story_records.Sum(r => r.rating));   // a run on the beat earns 3 stars
             }

@@ -105,6 +105,36 @@ public class ChatTests
         }
     }
 
+    // The emoticon pop-up's pick (ChatEmoticon → ChatRefer.SendChatToServer) by an owner of the motion m0014 goes
+    // out as the emoticon's key alone, as does a plain line (a motion joins only a line holding its word), and the
+    // log shows the emoticon as its row's code.
+    [Fact]
+    public void EmoticonLineShowsTheEmoticonAndCarriesNoMotion()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        using (Tables.Load())
+        {
+            lock (s.Server.Sync) { foreach (Peer p in s.Server.LivePeers) p.Channel = 3; s.Server.FindByNick("Bob").money["rb"] = 100; }   // the signed-in client is Bob's
+            Assert.Equal(0, ShopTests.Buy("emoticon_01", UIHelper.Period.i, 60, 0));
+            Assert.Equal(0, ShopTests.Buy("m0014", UIHelper.Period.w, 20, 0));
+            var chat = new GameObject("ChatRefer").AddComponent<ChatRefer>();
+            typeof(ChatRefer).GetField("netController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chat, bob.Ui);
+            typeof(ChatUINetController).GetField("netHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bob.Ui, bob.Net);
+            EngineHost.Step(1 / 60f);   // its start lists the motions by their words
+            chat.SendChatToServer(false, "emoticon_01");
+            chat.SendChatToServer(true, "hello");
+            Until(() => mina.Queued == 2);
+            var lines = (Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController).GetField("messageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mina.Ui);
+            Assert.Equal(new[] { "emoticon_01", "hello" }, lines.Select(l => l.showTxt));
+            chat.ReceiveChatFromServer(true, "Bob", "emoticon_01", 0);
+            Assert.Equal(NetTable.GetEmoticonList()[0].uvcode, chat.GetLogList().Last().message);
+            UnityEngine.Object.DestroyImmediate(chat.gameObject);
+        }
+    }
+
     static int Global(Client c)
     {
         return ((Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController)

@@ -364,7 +364,7 @@ public class StoryPlayTests
     // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
     static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
     {
-        int pressed = -1, tapped = -1, chabos = 0;
+        int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0;
         EventStoryStage stage = null;
         PlayFrames(100, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
         {
@@ -393,10 +393,12 @@ public class StoryPlayTests
                 int one = (int)(AvatarTeamBase.LEVEL_SCORES[row.level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * row.note.Length
                     * (1 + dancer.NPC_SCORE_INC * 0.01f) * (1 + dancer.PERFECT_INC * 0.01f) * (MusicStation.isFever ? 1.3f : 1f));
                 Assert.Equal(one.ToString(), stage.uiMgr.txtScore[0].text);
+                if (row.keytype == 4) fourKeys++;
             }
         });
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
         Assert.True(!onBeat || chabos >= 3);
+        Assert.True(!onBeat || fourKeys > 0);   // every run draws KEY4 for one battle: its four-key board comes and scores
         return stage;
     }
 

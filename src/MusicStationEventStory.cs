@@ -309,10 +309,10 @@ public class MusicStationEventStory : MusicStation {
             LogJudge();
             endCahboCallback(prop_TouchTempo.latestJudge, keynoteParams[Mathf.Clamp(currentCHABO, 1, keynoteParams.Count) - 1].level, currentCHABO, false);
             // After the last fever chart has been judged, normal play resumes and fever ends
-            // before the chart counter moves on.
+            // before the chart counter moves on; the chart count stays, so no chart follows.
             if (feverStep == FEVER_MADI_COUNT) {
                 normalStep = 0;
-                SetFeverStatus(false, 5);
+                SetFeverStatus(false, FEVER_MADI_COUNT);
                 stateCallback(MUSICSTATION_STATE.FEVER_END);
             }
             currentCHABO++;

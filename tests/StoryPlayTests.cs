@@ -362,10 +362,14 @@ public class StoryPlayTests
 
     // Plays the event stage to its result (the server's play closed): the leader picked as ace, the first
     // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
+    // The music station throws nothing (a fever battle drawn first ends on its last chart).
     static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
     {
         int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0;
         EventStoryStage stage = null;
+        var thrown = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception && trace.Contains("MusicStation")) thrown.Add(text + trace); };
+        Application.logMessageReceivedThreaded += log;
         PlayFrames(100, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
         {
             stage = UnityEngine.Object.FindObjectOfType<EventStoryStage>();
@@ -396,6 +400,8 @@ public class StoryPlayTests
                 if (row.keytype == 4) fourKeys++;
             }
         });
+        Application.logMessageReceivedThreaded -= log;
+        Assert.Empty(thrown);   // the fever battles end without reading past their charts
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
         Assert.True(!onBeat || chabos >= 3);
         Assert.True(!onBeat || fourKeys > 0);   // every run draws KEY4 for one battle: its four-key board comes and scores

@@ -67,9 +67,11 @@ public class StoryPlayTests
             });
             Assert.Equal(4, tapped);
             Assert.Equal(expected, stage.totalScore.RawValue);
+            Assert.Equal(state == "won", stage.isMissionComplete);   // the stage mission (3 perfects) is met by the third chabo on the beat
             lock (s.Server.Sync)
             {
                 Assert.Equal(state, s.Me.plays.Single().state);
+                Assert.Equal(state == "won" ? StageForm.EnterTo.param.den + StageForm.EnterTo.missionParam.reward_value : 0, s.Server.Money(s.Me, "dn"));
                 Assert.Equal(state == "won" ? expected : 0, s.Me.story_records.Sum(r => r.score));
                 Assert.Equal(state == "won" ? 3 : 0, s.Me.story_records.Sum(r => r.rating));   // a run on the beat earns 3 stars
             }
@@ -367,10 +369,14 @@ public class StoryPlayTests
 
     // Plays the event stage to its result (the server's play closed): the leader picked as ace, the first
     // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
+    // The music station throws nothing (a fever battle drawn first ends on its last chart).
     static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
     {
-        int pressed = -1, tapped = -1, chabos = 0;
+        int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0;
         EventStoryStage stage = null;
+        var thrown = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception && trace.Contains("MusicStation")) thrown.Add(text + trace); };
+        Application.logMessageReceivedThreaded += log;
         PlayFrames(100, () => { lock (s.Server.Sync) return s.Me.plays.Any(p => p.state != "open"); }, m =>
         {
             stage = UnityEngine.Object.FindObjectOfType<EventStoryStage>();
@@ -398,10 +404,14 @@ public class StoryPlayTests
                 int one = (int)(AvatarTeamBase.LEVEL_SCORES[row.level] * AvatarTeamBase.CHABO_JUDGE_COE["PERFECT" + Math.Min(6, m.comboPerfect)] * row.note.Length
                     * (1 + dancer.NPC_SCORE_INC * 0.01f) * (1 + dancer.PERFECT_INC * 0.01f) * (MusicStation.isFever ? 1.3f : 1f));
                 Assert.Equal(one.ToString(), stage.uiMgr.txtScore[0].text);
+                if (row.keytype == 4) fourKeys++;
             }
         });
+        Application.logMessageReceivedThreaded -= log;
+        Assert.Empty(thrown);   // the fever battles end without reading past their charts
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
         Assert.True(!onBeat || chabos >= 3);
+        Assert.True(!onBeat || fourKeys > 0);   // every run draws KEY4 for one battle: its four-key board comes and scores
         return stage;
     }
 

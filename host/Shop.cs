@@ -36,7 +36,7 @@ public static partial class Scenes
             row.txtDesc = BonusText(row);
         });
         EngineHost.RegisterBlank<UIPacakgeProduct>(PackageProduct);
-        EngineHost.RegisterBlank<UIPackage>(store => store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5)));   // the page index marks
+        EngineHost.RegisterPrefab("UI/STORE_PACKAGE", root => PackageStore(root.AddComponent<UIPackage>()));   // its alert is there before the filling
         EngineHost.RegisterBlank<ItemPlusProduct>(PlusSlot);
         EngineHost.RegisterBlank<UIPayEventDatas>(PayEventPage);
         EngineHost.RegisterBlank<UIEventRoulette>(EventRoulette);
@@ -221,6 +221,19 @@ public static partial class Scenes
         store.netStore = Child<NetStoreManager>(store.transform, "netStore");
         store.alert = store.netStore.alert = Objects(store.netStore.transform, false, "alert")[0].AddComponent<AlertBox>();
         store.alert.root = store.alert.gameObject;   // shown while open
+        store.iapModule = Child<NetInAppModule>(store.transform, "iapModule");
+        store.iapModule._net = store.netStore;
+        store.iapModule._alert = store.alert;
+    }
+
+    // The package and plus store (UI/STORE_PACKAGE): its page index marks, and one store manager with one alert, shown
+    // while open, which the store and its purchase module share (as the payment store's).
+    private static void PackageStore(UIPackage store)
+    {
+        store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5));
+        store.netStore = Child<NetStoreManager>(store.transform, "netStore");
+        store.alert = store.netStore.alert = Objects(store.netStore.transform, false, "alert")[0].AddComponent<AlertBox>();
+        store.alert.root = store.alert.gameObject;
         store.iapModule = Child<NetInAppModule>(store.transform, "iapModule");
         store.iapModule._net = store.netStore;
         store.iapModule._alert = store.alert;

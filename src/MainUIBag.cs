@@ -373,7 +373,7 @@ public class MainUIBag : UIBaseState
             _MsgKey = ShopHelper.GetItemNoticeKey(pItemID, out _AlertPos);
         }
 
-        if (string.IsNullOrEmpty(pItemID) == false)
+        if (string.IsNullOrEmpty(_MsgKey) == false)
         {
             UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, _AlertPos,
                                                 NetTable.GetUITxt(_MsgKey), 32, "message_btn_confirm",

@@ -211,6 +211,7 @@ public static partial class Scenes
         string[] tabs = { "MONTHLY", "PACKAGE", "RUBY", "ENERGY", "DEN", "GROWTH", "hc" };
         store.tabBtns = Buttons(store, System.Array.ConvertAll(tabs, t => "tab" + t));
         store.tabImgs = Each<Image>(store.tabBtns);
+        store.tabBtns[(int)UIStore.IAP.hc].gameObject.SetActive(false);   // Open has no page for the house coin tab: it would lock the tabs
         store.contents = Objects(store.transform, false, System.Array.ConvertAll(tabs, t => "content" + t));
         store.grid_ma = List<ExtendScrollMonthlyAmount>(store.contents[(int)UIStore.IAP.MONTHLY].transform, "grid_ma", true);
         store.grid_pk = List<ExtendScrollPackage>(store.contents[(int)UIStore.IAP.PACKAGE].transform, "grid_pk", true);

@@ -30,6 +30,9 @@ public class StartTests
                 "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
+            // The alert box is hidden until an alert opens (a second sign-in opens none).
+            Run(() => Active("UISceneController"));
+            Assert.False(UISceneController.Instance.IsShowAlert());
 
             TapWhen(() => AlertSays("download"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
@@ -58,6 +61,13 @@ public class StartTests
             {
                 Assert.True(popups < 10, "popups keep opening");
                 Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                if (Active("PACK_STORE/btnExit"))
+                {
+                    // The plus store's refused buy (no rubies) asks on the store's own alert, which Cancel hides, text and all.
+                    TapWhen(() => true, "PACK_STORE/rootChild/PlusStore(Clone)/btnBuy");
+                    TapWhen(() => Active("PACK_STORE/netStore/alert/textContents"), "PACK_STORE/netStore/alert/btnSelectCancle");
+                    Assert.False(Active("PACK_STORE/netStore/alert/textContents"));
+                }
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
 
@@ -158,6 +168,11 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
             TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
             Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
+            // The item tab: an item without a notice (the experience boost) opens no alert.
+            GameLib.NetManager.invenCostume.ItemsList.Insert(0, new GameLib.NetData.CostumeItem { item_id = "item_exp_up", expire_dt = DateTime.Now.AddDays(1) });
+            TapWhen(() => true, "Canvas/Main/MainUIBag/btnItem");
+            TapWhen(() => Active("Canvas/Main/MainUIBag/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/gridItem/0/btnSelect");
+            Assert.False(UISceneController.Instance.IsShowAlert());
             BackToLobby();
             // The outfits button is the costume bag's: back on the dress room's hub it is gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
@@ -219,6 +234,14 @@ public class StartTests
             TapWhen(() => Text("IAP_STORE/netStore/alert/textContents") == GameLib.NetTable.GetSystemTxt("COMPLETE_SHOP_CHARGE"), "IAP_STORE/netStore/alert/btnConfirm");
             TapWhen(() => true, "IAP_STORE/tabRUBY");
             Run(() => Active("IAP_STORE/contentRUBY/grid_rb/0/btnPurchase") && !Active("IAP_STORE/contentDEN"));
+            // No tab shown leaves the tabs stuck: after each, the den tab replaces the ruby tab's page.
+            foreach (Button tab in UnityEngine.Object.FindObjectOfType<UIStore>().tabBtns.Where(t => t.gameObject.activeInHierarchy && t.name != "tabRUBY" && t.name != "tabDEN").ToList())
+            {
+                Run(() => Active("IAP_STORE/contentRUBY/grid_rb/0/btnPurchase"));
+                TapWhen(() => true, "IAP_STORE/" + tab.name);
+                TapWhen(() => true, "IAP_STORE/tabDEN");
+                TapWhen(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase") && !Active("IAP_STORE/contentRUBY"), "IAP_STORE/tabRUBY");
+            }
             TapWhen(() => true, "IAP_STORE/btnClose");
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");

@@ -57,14 +57,12 @@ namespace GameLib {
             pSuccessCallback ();
 #else
             // The crown moves to the step the answer gives ("step"); a refused upgrade is told and goes to
-            // pFailCallback. Either way the loader raised above comes down and the balances the Monetary
-            // refresh brought are shown.
+            // pFailCallback. Either way the loader raised above comes down.
             UISceneController.Instance.TCPLoader (false);
             if (config.errorCode == ErrorCode.CLEAR)
                 user[pCrown_type] = config.cmdList[0].ConvertToInData<int> ("step");
             else
                 UISceneController.Instance.ErrorAlertBox (config.errorCode);
-            CustomEventManager.DispatchEvent (CustomEvt.REFRESH_PROFILE);
             (config.errorCode == ErrorCode.CLEAR ? pSuccessCallback : pFailCallback) ();
 #endif
         }

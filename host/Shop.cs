@@ -219,12 +219,7 @@ public static partial class Scenes
         store.grid_en = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.ENERGY].transform, "grid_en", true);
         store.grid_dn = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.DEN].transform, "grid_dn", true);
         store.grid_gr = List<ExtendScrollGrowth>(store.contents[(int)UIStore.IAP.GROWTH].transform, "grid_gr", true);
-        store.netStore = Child<NetStoreManager>(store.transform, "netStore");
-        store.alert = store.netStore.alert = Objects(store.netStore.transform, false, "alert")[0].AddComponent<AlertBox>();
-        store.alert.root = store.alert.gameObject;   // shown while open
-        store.iapModule = Child<NetInAppModule>(store.transform, "iapModule");
-        store.iapModule._net = store.netStore;
-        store.iapModule._alert = store.alert;
+        StoreParts(store, out store.netStore, out store.alert, out store.iapModule);
     }
 
     // The package and plus store (UI/STORE_PACKAGE): its page index marks, and one store manager with one alert, shown
@@ -232,12 +227,18 @@ public static partial class Scenes
     private static void PackageStore(UIPackage store)
     {
         store.btnMoveIdx = Row<Toggle>(store, Numbered("idx", 5));
-        store.netStore = Child<NetStoreManager>(store.transform, "netStore");
-        store.alert = store.netStore.alert = Objects(store.netStore.transform, false, "alert")[0].AddComponent<AlertBox>();
-        store.alert.root = store.alert.gameObject;
-        store.iapModule = Child<NetInAppModule>(store.transform, "iapModule");
-        store.iapModule._net = store.netStore;
-        store.iapModule._alert = store.alert;
+        StoreParts(store, out store.netStore, out store.alert, out store.iapModule);
+    }
+
+    // A store's one store manager and one alert, shown while open, which the store and its purchase module share.
+    private static void StoreParts(Component store, out NetStoreManager net, out AlertBox alert, out NetInAppModule module)
+    {
+        net = Child<NetStoreManager>(store.transform, "netStore");
+        alert = net.alert = Objects(net.transform, false, "alert")[0].AddComponent<AlertBox>();
+        alert.root = alert.gameObject;
+        module = Child<NetInAppModule>(store.transform, "iapModule");
+        module._net = net;
+        module._alert = alert;
     }
 
     // A store row's bonus text sits in a panel of its own, which the row hides when there is no bonus.

@@ -153,7 +153,7 @@ public class MusicStationEventStory : MusicStation {
     public void Set_FeverKeyNoteParams(EventStoryStage.PLAY_MODE pPlayMode) {
         // The fever chart length replaces this mode's planned count. Its old chart count is taken
         // out of totalChabo and the new one added, so the total stays the sum over all modes.
-        if (modeChaboAndMadiDic[pPlayMode].madiCnt != feverKeynoteParams.Length) {
+        if (modeChaboAndMadiDic[pPlayMode].chaboCnt != feverKeynoteParams.Length) {
             modeChaboAndMadiDic[pPlayMode].madiCnt = feverKeynoteParams.Length;
             musicInfo.totalChabo -= modeChaboAndMadiDic[pPlayMode].chaboCnt;
             musicInfo.totalChabo += (modeChaboAndMadiDic[pPlayMode].chaboCnt = feverKeynoteParams.Length);

@@ -369,7 +369,8 @@ public class StoryPlayTests
 
     // Plays the event stage to its result (the server's play closed): the leader picked as ace, the first
     // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
-    // The music station throws nothing (a fever battle drawn first ends on its last chart).
+    // The music station throws nothing (a fever battle drawn first ends on its last chart, counted as its
+    // chabos: the player change waits for it).
     static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
     {
         int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0;
@@ -410,7 +411,7 @@ public class StoryPlayTests
         Application.logMessageReceivedThreaded -= log;
         Assert.Empty(thrown);   // the fever battles end without reading past their charts
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
-        Assert.True(!onBeat || chabos >= 3);
+        Assert.True(!onBeat || (chabos >= 3 && chabos == tapped));   // every chabo shown is played: none falls in a player change
         Assert.True(!onBeat || fourKeys > 0);   // every run draws KEY4 for one battle: its four-key board comes and scores
         return stage;
     }

@@ -219,6 +219,8 @@ public static partial class Scenes
         store.grid_en = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.ENERGY].transform, "grid_en", true);
         store.grid_dn = List<ExtendScrollExChange>(store.contents[(int)UIStore.IAP.DEN].transform, "grid_dn", true);
         store.grid_gr = List<ExtendScrollGrowth>(store.contents[(int)UIStore.IAP.GROWTH].transform, "grid_gr", true);
+        store.btnGrowthBuy = Buttons(store.contents[(int)UIStore.IAP.GROWTH].transform, "btnGrowthBuy")[0];   // the growth page's buy button and price
+        store.growthPrice = Child<Text>(store.btnGrowthBuy.transform, "growthPrice");
         StoreParts(store, out store.netStore, out store.alert, out store.iapModule);
     }
 

@@ -35,6 +35,14 @@ public static partial class Scenes
             row.sprBorder = new Sprite[2];   // paid, free
             row.txtDesc = BonusText(row);
         });
+        EngineHost.RegisterBlank<ItemIAPPack>(row => row.sprButton = new Sprite[2]);   // can buy, sold out
+        EngineHost.RegisterBlank<ItemIAPMonthlyAmount>(row => { row.sprBorder = new Sprite[2]; row.sprButton = new Sprite[2]; });
+        EngineHost.RegisterBlank<ItemIAPGrowth>(row =>   // not reached, reached; its one reward
+        {
+            row.sprBorder = new Sprite[2];
+            row.sprBtn = new Sprite[2];
+            SetField(row, "rewardBases", Row<RewardBase>(row, "reward0"));
+        });
         EngineHost.RegisterBlank<UIPacakgeProduct>(PackageProduct);
         EngineHost.RegisterPrefab("UI/STORE_PACKAGE", root => PackageStore(root.AddComponent<UIPackage>()));   // its alert is there before the filling
         EngineHost.RegisterBlank<ItemPlusProduct>(PlusSlot);

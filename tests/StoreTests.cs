@@ -7,8 +7,8 @@ using Xunit;
 
 // The stores opened from the lobby: the currency exchange (set_exchange, the data's exchangeParamList),
 // the surprise store (get_surprise_list, set_surprise_purchase), real-money products through the
-// billing stand-in (get_iap_list, set_iap_ready, set_iap_done), the pay event (get_iap_acc_event), the event roulette and
-// the lucky box (set_gacha_exec).
+// billing stand-in (get_iap_list, set_iap_ready, set_iap_done), the pay event (get_iap_acc_event), the growth package
+// (get_upgrowth_package_status), the event roulette and the lucky box (set_gacha_exec).
 public class StoreTests
 {
     static void Run(Func<bool> until)
@@ -216,6 +216,27 @@ public class StoreTests
                 Assert.Single(s.Me.iap_orders);
                 Assert.Equal(0, s.Server.Money(s.Me, "rb"));
             }
+        }
+    }
+
+    static NetData.GrowthStatus Growth()
+    {
+        NetData.GrowthStatus status = null;
+        Session.Ok(cb => NetManager.ReqGrowthPackageStatus(UIStore.GROWTH_PACKAGE_ID, (e, g) => { status = g; cb((int)e); }));
+        return status;
+    }
+
+    [Fact]
+    public void TheGrowthPackageListsItsLevelsOnceOwnedReachedAtTheCharactersLevel()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Assert.Empty(Growth().status);
+            lock (s.Server.Sync) s.Me.growth_owned.Add(UIStore.GROWTH_PACKAGE_ID);   // an operator's: no purchase is granted
+            NetData.GrowthStatus.Status level = Growth().status.Single();
+            Assert.Equal(new object[] { 5, "n", "n" }, new object[] { level.require_lvl, level.success, level.complete });
+            lock (s.Server.Sync) s.Me.lvl = 5;
+            Assert.Equal("y", Growth().status.Single().success);
         }
     }
 

@@ -15,6 +15,9 @@
 //   payEventRewardList tiers (acc_cnt) are paid once each when the character's accumulated payment for
 //   the event (pay_acc, which only an operator raises: no real-money purchase is granted here) reaches
 //   the tier's acc.
+// - The growth package's levels (get_upgrowth_package_status) are its growthItemList rows, listed once the
+//   character owns the package (growth_owned, which only an operator sets: no real-money purchase is
+//   granted); a level is reached at the character's level.
 // - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
 //   a quality with a cooltime gives one free draw per cooltime.
 using System;
@@ -43,6 +46,7 @@ namespace GameServer
         public Dictionary<string, int> plus_bought = new Dictionary<string, int>();         // plus id -> times bought
         public Dictionary<string, int> pay_acc = new Dictionary<string, int>();             // pay event id -> accumulated payment
         public List<string> pay_tiers = new List<string>();                                 // pay event tiers paid ("event:acc_cnt")
+        public List<string> growth_owned = new List<string>();                              // growth packages owned (prod_id)
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
         public int ts_bought; public DateTime ts_day;                                       // clear tickets bought that day
     }
@@ -349,6 +353,22 @@ namespace GameServer
                 tiers.Add(new Obj { ["acc_cnt"] = N(r, "acc_cnt"), ["type"] = S(r, "type"), ["id"] = S(r, "id"), ["qty"] = N(r, "qty"), ["receipt"] = a.pay_tiers.Contains(tier) ? 1 : 0 });
             }
             return new Obj { ["event_id"] = N(row, "event_id"), ["acc"] = acc, ["rewards"] = tiers, ["fr_dt"] = S(row, "fr_dt"), ["to_dt"] = S(row, "to_dt") };
+        }
+
+        // ---- growth package -----------------------------------------------------------------------
+
+        /// <summary>The growth package's levels (NetData.GrowthStatus): none until the character owns it.</summary>
+        [Tcp]
+        Obj get_upgrowth_package_status(Call c)
+        {
+            string id = c.Need("prod_id");
+            return new Obj
+            {
+                ["status"] = TableRows("growthItemList").Where(r => S(r, "pakege_id") == id && c.Acc.growth_owned.Contains(id)).Select(r => new Obj
+                {
+                    ["require_lvl"] = N(r, "qualification"), ["success"] = c.Acc.lvl >= N(r, "qualification") ? "y" : "n", ["complete"] = "n",
+                }).ToList(),
+            };
         }
 
         // ---- lucky box ----------------------------------------------------------------------------

@@ -74,6 +74,7 @@ public static partial class Scenes
             ui.chatRefer = Child<ChatRefer>(ui.transform, "ChatRefer");
             ui.compAlert = Child<AlertBox>(ui.transform, "compAlert");
             ui.compAlert.root = ui.compAlert.gameObject;   // the box hides itself when closed
+            ui.compAlert.gameObject.SetActive(false);   // and is hidden until opened
             ui.chatRefer.gameObject.AddComponent<ChatUINetController>();
             ChatParts(ui.chatRefer);
             Child<FontManager>(ui.transform, "FontManager").fontsDummy = new[] { new Font(), new Font() };

@@ -30,6 +30,9 @@ public class StartTests
                 "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
+            // The alert box is hidden until an alert opens (a second sign-in opens none).
+            Run(() => Active("UISceneController"));
+            Assert.False(UISceneController.Instance.IsShowAlert());
 
             TapWhen(() => AlertSays("download"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");

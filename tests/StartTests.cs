@@ -130,8 +130,11 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail"), "Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail");
             Run(() => Text("PopupManager/PopPeerDetail/txtNiceCnt") == "0(0)");
 
-            // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.
+            // The list's back returns to its ranking page (the list's OnPrevLeave), as the world list's must to end the visit.
             TapWhen(() => true, "PopupManager/PopPeerDetail/btnExit");
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            Run(() => UISceneController.Instance.CurPage == UISceneController.Page.MAIN_PAGE_RANKING && Active("Canvas/Main/MainUIRanking/place2/btnShowList"));
+            // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.
             BackToLobby();
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnIdolStar");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");

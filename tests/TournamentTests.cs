@@ -225,6 +225,34 @@ public class TournamentTests
         }
     }
 
+    // A tie: the official tournament's page and its ranking list put the same player first (the lower
+    // character number), whoever registered first.
+    [Fact]
+    public void OfficialTieRanksTheSameOnTheTournamentPageAndTheRankingList()
+    {
+        using (var s = new Session("Host"))
+        {
+            Account b = s.SignUp("Guest");
+            Tourn gm = RunningGm(s);
+            lock (s.Server.Sync)
+            {
+                gm.entries.Add(new TournEntry { seq = b.seq });
+                gm.entries.Add(new TournEntry { seq = s.Me.seq });
+                s.Server.TournamentMatch(gm, new[] { b.seq, s.Me.seq });
+                s.Server.TournamentMatch(gm, new[] { s.Me.seq, b.seq });
+            }
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            NetData.TournamentRank page = null;
+            Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, r) => { page = r; cb((int)e); }));
+            NetData.InQueryRank list = null;
+            Session.Ok(cb => NetManager.InQueryTournamentRank(UIHelper.RankTournament.gm_person, true, 1, (e, r, cp, f) => { list = r; cb((int)e); }));
+            Assert.Equal(new[] { 3, 3 }, page.ranking.Select(r => r.score));
+            Assert.Equal(new[] { "Host", "Guest" }, page.ranking.Select(r => r.nickname));
+            Assert.Equal(new[] { "Host", "Guest" }, list.ranking.Select(r => r.nickname));
+        }
+    }
+
     [Fact]
     public void WorldTournamentEntersWhileTheOfficialOneRunsAndRanksItsPoints()
     {

@@ -42,8 +42,8 @@ namespace GameServer
 
         public TournEntry Entry(long seq) { return entries.FirstOrDefault(e => e.seq == seq); }
 
-        /// <summary>Entrants by points, then by who registered first.</summary>
-        public List<TournEntry> Ranked() { return entries.OrderByDescending(e => e.score).ThenBy(e => entries.IndexOf(e)).ToList(); }
+        /// <summary>Entrants by points, then by character number, as the tournament rankings order a tie.</summary>
+        public List<TournEntry> Ranked() { return entries.OrderByDescending(e => e.score).ThenBy(e => e.seq).ToList(); }
 
         /// <summary>The winner once the matches are over: the best entrant with points.</summary>
         public TournEntry Winner(DateTime now)

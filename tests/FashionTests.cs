@@ -33,6 +33,24 @@ public class FashionTests
         }
     }
 
+    // Tab m's empty view (ElementFashionAudition.UpdateGrid) shows to a player missing from the list while
+    // another has entered: its text says the player has not entered, not that no one has.
+    [Fact]
+    public void NotEnteredWhileAnotherHas()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            Enter(s.SignUp("Ann"), s);
+            FriendTests.As(s.Me);
+            NetData.FashionRanker ranker = null;
+            Session.Ok(cb => NetManager.FashionEnterRequest("m", 0, false, (e, i, r, u) => { ranker = r; cb((int)e); }));
+            Assert.Equal("Ann", ranker.list.Single().nickname);
+            Assert.True(ranker.IsEmptyRankerInfo(s.Me.seq));
+            Assert.Equal("You have not entered this audition yet.", NetTable.GetUITxt("fashionista_audition_notjoin"));
+        }
+    }
+
     [Fact]
     public void VoteOnAPair()
     {

@@ -69,7 +69,7 @@ public class MissionTests
             // A heart stamp needs both partners' missions.
             Assert.Equal(Server.ACHIEVEMENT_SHORTFALL, Session.Call(cb => NetManager.CoupleMissionGetClearReward("cm01", 1, NoBox, (e, o, x) => cb((int)e))));
             NetData.CoupleMissionStatus st = null;
-            Session.Ok(cb => NetManager.CoupleMissionGetReward("cm01", "mission_txt_1", 2, NoBox, (e, o, x) => { st = x; cb((int)e); }));
+            Session.Ok(cb => NetManager.CoupleMissionGetReward("cm01", "mission_txt_1", 1, NoBox, (e, o, x) => { st = x; cb((int)e); }));
             Assert.Equal("y", st.my_cm.Single().complete);
             Assert.Equal("n", st.couple_cm.Single().success);
             lock (s.Server.Sync) partner.mission_count["cm01/mission_txt_1"] = 2;

@@ -94,9 +94,10 @@ public class RoomStageTests
             hb.EnterPlayer((int)NET_PLAYER_STATE.ENTER, 0);
             Until(() => sa.Got.Contains("enter " + s.Me.seq + ":1," + b.seq + ":1 complete 1"));
 
-            // A judgement reaches the other player (and echoes to the sender).
+            // A judgement reaches the other player (and echoes to the sender); its combo counts for the combo missions.
             hb.BroadCastScore(4200, true, 1, 3, 0, 1, false, 0f);
             Until(() => sa.Got.Contains("score " + b.seq + " 4200") && sb.Got.Contains("score " + b.seq + " 4200"));
+            lock (s.Server.Sync) Assert.Equal(3, b.mission_count["cm01/mission_txt_1"]);
 
             // The end: one result waits for the other; then both are answered, ranked by score.
             var seqs = new[] { s.Me.seq, b.seq };

@@ -23,12 +23,12 @@ namespace GameServer
 
         /// <summary>Counts one thing the player did, named as the mission rows name it (story_win: a story stage won,
         /// gift_get: a gift collected), for the guide quests, the BM missions and each event or couple group that
-        /// has a row for it.</summary>
-        public void Did(Account a, string what)
+        /// has a row for it; given what was reached (mission_txt_1: a combo), keeps the best instead.</summary>
+        public void Did(Account a, string what, long reached = -1)
         {
             var keys = new List<string> { what, "bm/" + what };
             keys.AddRange(TableRows("missionEventList").Concat(TableRows("coupleMissionList")).Where(r => S(r, "mission_id") == what).Select(r => S(r, "group_id") + "/" + what));
-            foreach (string key in keys.Distinct()) a.mission_count[key] = MissionCount(a, key) + 1;
+            foreach (string key in keys.Distinct()) a.mission_count[key] = reached < 0 ? MissionCount(a, key) + 1 : Math.Max(MissionCount(a, key), reached);
         }
 
         /// <summary>The data's guideMissionList has no target column: a guide quest is done at GuideTarget.</summary>

@@ -485,15 +485,23 @@ namespace GameServer
         /// <summary>The begin signals and the judgements of each mode go as they are to the whole room
         /// (the sender's own echo refreshes its address on the stage).</summary>
         void Relay(UdpMsg m) { Relay(m, m.Bytes(int.MaxValue)); }
+        /// <summary>A score message (score, success, judge, combo: an int in versus, a byte in the others, ...) also
+        /// counts the sender's combo for the missions of mission_txt_1 ("Reach a combo of {0}").</summary>
+        void ScoreRelay(UdpMsg m, bool intCombo)
+        {
+            byte[] b = m.Bytes(int.MaxValue);
+            Did(m.Peer.Acc, "mission_txt_1", intCombo ? System.BitConverter.ToInt32(b, 6) : b[6]);
+            Relay(m, b);
+        }
         [Udp] void Net_PVPSTAGES_BEGIN(UdpMsg m) { Relay(m); }
-        [Udp] void Net_PVPSTAGES_PlayScore(UdpMsg m) { Relay(m); }
+        [Udp] void Net_PVPSTAGES_PlayScore(UdpMsg m) { ScoreRelay(m, true); }
         [Udp] void Net_BATTLEPARTY_BEGIN(UdpMsg m) { Relay(m); }
-        [Udp] void Net_BATTLE_PlayScore(UdpMsg m) { Relay(m); }
+        [Udp] void Net_BATTLE_PlayScore(UdpMsg m) { ScoreRelay(m, false); }
         [Udp] void Net_CLUB_BEGIN(UdpMsg m) { Relay(m); }
         [Udp] void Net_CLUB_DASH_LADY(UdpMsg m) { Relay(m); }
-        [Udp] void Net_CLUB_SCORE(UdpMsg m) { Relay(m); }
+        [Udp] void Net_CLUB_SCORE(UdpMsg m) { ScoreRelay(m, false); }
         [Udp] void Net_WEDDING_BEGIN(UdpMsg m) { Relay(m); }
-        [Udp] void Net_WEDDING_PlayScore(UdpMsg m) { Relay(m); }
+        [Udp] void Net_WEDDING_PlayScore(UdpMsg m) { ScoreRelay(m, false); }
 
         public const int RoomBp = 10;   // battle points per player placed below (the data has no column)
 

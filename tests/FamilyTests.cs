@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using GameLib;
 using GameServer;
@@ -36,6 +38,31 @@ public class FamilyTests
             Assert.Equal(0, members[0].auth);
             lock (s.Server.Sync) Assert.Equal(2, s.Server.Families.Single().history.Count);
         }
+    }
+
+    // Families live in memory: after a restart (the same state file) a family founded anew, numbered 1 again,
+    // has its founder alone, not the members of the family 1 lost with the restart.
+    [Fact]
+    public void ARestartLeavesNoOneInAFamilyTheyDidNotJoin()
+    {
+        string state = Path.Combine(Path.GetTempPath(), "fam-" + Guid.NewGuid().ToString("N") + ".json");
+        try
+        {
+            using (var s = new Session("Mina", state: state))
+            {
+                Found(s, s.Me, "Stars", "n");
+                s.SignUp("Other");
+                Session.Ok(cb => NetManager.ReqSendJoinFam(s.Me.fam_seq, (e, r) => cb((int)e)));
+            }
+            using (var s = new Session("Sora", state: state))
+            {
+                Found(s, s.Me, "Dancers", "n");
+                List<NetData.Friend> members = null;
+                Session.Ok(cb => NetManager.ReqFAM_MemberWithInfo(-1, true, (e, i, m, t) => { members = m; cb((int)e); }));
+                Assert.Equal(new[] { "Sora" }, members.Select(m => m.nickname));
+            }
+        }
+        finally { File.Delete(state); }
     }
 
     [Fact]

@@ -18,10 +18,10 @@ public sealed class Session : IDisposable
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "session-" + Guid.NewGuid().ToString("N"));
     public Account Me { get; private set; }
 
-    public Session(string nick = "Player", string sex = "f")
+    public Session(string nick = "Player", string sex = "f", string state = null)
     {
         Server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(Dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", Log = null,
-            EnergySeconds = 3600 });   // no energy refills within a test's counts, however slow the machine
+            EnergySeconds = 3600, StatePath = state });   // no energy refills within a test's counts, however slow the machine
         UnityEngine.EngineHost.DataPath = Directory.CreateDirectory(Path.Combine(Dir, "client")).FullName;
         DynamicEnvironment.RemotServer = new Connecter.GameServer { server = new Connecter.GameServer.GameServerInformation {
             host = "127.0.0.1", character = Server.TcpPort.ToString(), play = Server.UdpPort.ToString() } };

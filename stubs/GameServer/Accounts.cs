@@ -51,6 +51,8 @@ namespace GameServer
         {
             if (Options.StatePath != null && File.Exists(Options.StatePath))
                 state = JsonMapper.ToObject<StateFile>(File.ReadAllText(Options.StatePath));
+            // Families live in memory only (Family.cs): after a restart no character is in one or waits on one.
+            foreach (Account a in state.accounts) { a.fam_seq = 0; a.fam_wait.Clear(); }
         }
 
         /// <summary>Writes the store when a state file is set (called after each change, under Sync).</summary>

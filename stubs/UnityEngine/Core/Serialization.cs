@@ -144,6 +144,14 @@ namespace UnityEngine
             }
         }
 
+        // A blank object under a holder is the part made for one of its fields: neither another field nor the like
+        // field of another blank object (a row or pop-up of the same kind) takes it.
+        static bool PartOfOther(GameObject part, string name, GameObject owner)
+        {
+            Transform holder = part.m_Transform.m_Parent;
+            return part.m_Blank && holder != null && (part.m_Name != name || (holder.m_GameObject.m_Blank && holder != owner.m_Transform));
+        }
+
         static object Blank(Type ft, string name, GameObject owner, HashSet<Type> open)
         {
             if (ft == typeof(string)) return "";
@@ -157,11 +165,12 @@ namespace UnityEngine
                     for (Transform t = owner.m_Transform; t != null; t = t.m_Parent)
                         foreach (var c in t.m_GameObject.m_Components)
                             if (ft.IsInstanceOfType(c)) return c;
-                // A game script the scene holds once (a controller) is the one referenced.
+                // A game script the scene holds once (a controller) is the one referenced, but not another's part
+                // (a row's or pop-up's own field, the alert box's): each row and pop-up gets its own.
                 if (!SerialRules.IsEngineType(ft))
                 {
                     var found = new List<Object>(SceneRegistry.ActiveComponents(ft));
-                    if (found.Count == 1) return found[0];
+                    if (found.Count == 1 && !PartOfOther(((Component)found[0]).m_GameObject, name, owner)) return found[0];
                 }
                 var child = GameObject.MakeChild(name, owner.m_Transform, true);
                 if (ft == typeof(GameObject)) return child;

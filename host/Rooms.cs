@@ -24,7 +24,7 @@ public static partial class Scenes
         // normal and quiet mode.
         chat.chatOrigin.tabBtns = Buttons(chat.chatOrigin, Names<ChatRefer.CHAT_TYPE>("tab", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
         chat.chatOrigin.objHighlight = Objects(chat.chatOrigin.transform, false, Names<ChatRefer.CHAT_TYPE>("hl", ChatRefer.CHAT_TYPE.ALL, ChatRefer.CHAT_TYPE.OBSERVER));
-        chat.vipLvIcons = new Sprite[1];   // a VIP mark per VIP level from 1 (the data's vipCondition goes to vip_1)
+        chat.vipLvIcons = new Sprite[12];   // a VIP mark per VIP level from 1 (the data's vipCondition goes to vip_12)
         chat.chatOrigin.sprEmotAndNot = new Sprite[2];
         chat.chatOrigin.sprMacroAndNot = new Sprite[2];
         chat.chatOrigin.sprChatInputAndNot = new Sprite[2];
@@ -38,7 +38,7 @@ public static partial class Scenes
         cutoff.btnTab = Buttons(cutoff, Names<ChatCutoff.GridTab>("tab"));
         cutoff.imgTabHighlight = Array.ConvertAll(cutoff.btnTab, tab => Child<Image>(tab.transform, "highlight"));
         cutoff.sprActiveAndNot = new Sprite[2];
-        // The macro's default phrases, one for each slot a VIP level opens (vipCondition's macro_slot, up to 4).
+        // The macro's default phrases, one for each of the first four slots (the data has chatting_macro_default_0..3).
         SetField(chat.canvasPop.GetComponentInChildren<ChatMacro>(true), "DefaultMacroKey", Numbered("chatting_macro_default_", 4));
         // The macro list numbers its 15 phrase slots with a sprite each.
         EngineHost.RegisterBlank<ExtendScrollChatMacro>(grid => grid.sprMacroNum = new Sprite[15]);

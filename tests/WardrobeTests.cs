@@ -59,7 +59,7 @@ public class WardrobeTests
             Assert.Equal(0, Save(1, "Stage"));   // the same slot is overwritten
             Assert.Equal(0, Save(2, "Walk"));
             Assert.Equal(0, Save(3, "Rain"));
-            // vipCondition gives VIP 0 three outfit slots; the pop-up lists those of the top level (vip_1: four).
+            // vipCondition gives VIP 0 three outfit slots; the pop-up lists those of the top level (vip_12: four).
             Assert.Equal(4, VipHelper.MaxCoordiSlotCount());
             Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_CODY_LOT, Save(4, "More"));
             Assert.Equal(0, Session.Call(cb => NetManager.DeleteCody(2, e => cb((int)e))));

@@ -523,16 +523,22 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     // The room's macro pop-up opens on a new player's phrases: fifteen rows, the open ones on the default phrases
-    // (a row not edited sends its own).
+    // (a row not edited sends its own, from a field of its own even when the closed big chat windows leave the
+    // alert's the one field open), the locked ones on the VIP level that opens each.
     [Fact]
     public void MacroPopupOpensOnTheDefaultPhrases()
     {
+        foreach (ChatOrigin window in UnityEngine.Object.FindObjectsOfType<ChatOrigin>()) window.OnLeave();
+        Session.Ok(cb => NetManager.VipStatusRefresh(e => cb((int)e)));
         Create("Macro");
         Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnMacro");
         h.Settle();
         var rows = (List<string>)typeof(ChatMacro).GetField("macroList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<ChatMacro>());
         Assert.Equal(15, rows?.Count);
         Assert.Equal(NetTable.GetUITxt("chatting_macro_default_0"), rows[0]);
+        const string grid = "UISceneController/ChatRefer/canvasPop/ChatMacro/gridMacro/";
+        for (int i = 0; i < 3; i++) Assert.Equal(rows[i], Commands.Find(grid + i + "/inputCtrl").GetComponent<NInputFieldCtrl>().text);
+        for (int i = 3; i < 12; i++) Assert.EndsWith("VIP " + (i - 2), Commands.Find(grid + i + "/txtOpenVipLv").GetComponent<UnityEngine.UI.Text>().text);
         Commands.Tap("UISceneController/ChatRefer/canvasPop/ChatMacro/btnOK");
         h.BackToLobby();
     }

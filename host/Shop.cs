@@ -21,6 +21,8 @@ public static partial class Scenes
             pop.gridCostume = List<ExtendScrollCoordiCostume>(pop.objGridCostume.transform, "grid", true);
             pop.gridWishList = List<ExtendScrollWishList>(pop.objGridWishList.transform, "grid", true);
         });
+        // The surprise store's stock count sits in its holder, which the store hides when the offer counts no stock.
+        EngineHost.RegisterBlank<PopSurpriseStore>(pop => pop.txtRemainCnt.transform.SetParent(pop.objRemainCnt.transform, false));
         EngineHost.RegisterBlank<GemExchangeEffect>(fx =>   // the bag's gem exchange: one gem, and its clip (the code waits to 4.1 s of it)
         {
             fx.objGems = new[] { Child<MeshRenderer>(fx.transform, "gem") };

@@ -58,6 +58,9 @@ public class StartTests
             {
                 Assert.True(popups < 10, "popups keep opening");
                 Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                // The surprise store's offer counts no stock (-1): its count is hidden with its holder.
+                PopSurpriseStore surprise = UnityEngine.Object.FindObjectOfType<PopSurpriseStore>();
+                if (surprise != null) Assert.False(surprise.txtRemainCnt.gameObject.activeInHierarchy);
                 if (Active("PACK_STORE/btnExit"))
                 {
                     // The plus store's refused buy (no rubies) asks on the store's own alert, which Cancel hides, text and all.

@@ -23,6 +23,8 @@ public static partial class Scenes
         });
         // The surprise store's stock count sits in its holder, which the store hides when the offer counts no stock.
         EngineHost.RegisterBlank<PopSurpriseStore>(pop => pop.txtRemainCnt.transform.SetParent(pop.objRemainCnt.transform, false));
+        // A cube store row takes its own reward display, the one it was given or a new one (blank, the rows share the first one's).
+        EngineHost.RegisterBlank<ItemExchangeStore>(row => SetField(row, "rewardBase", row.transform.Find("rewardBase")?.GetComponent<RewardBase>() ?? Child<RewardBase>(row.transform, "rewardBase")));
         EngineHost.RegisterBlank<GemExchangeEffect>(fx =>   // the bag's gem exchange: one gem, and its clip (the code waits to 4.1 s of it)
         {
             fx.objGems = new[] { Child<MeshRenderer>(fx.transform, "gem") };

@@ -174,6 +174,14 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBag/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/gridItem/0/btnSelect");
             Assert.False(UISceneController.Instance.IsShowAlert());
             BackToLobby();
+            // The cube store's rows each draw their own reward: a costume, then den.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnSecretCube");
+            TapWhen(() => Active("Canvas/Main/MainUISecretCube/btnStore"), "Canvas/Main/MainUISecretCube/btnStore");
+            Run(() => !string.IsNullOrEmpty(Text("PopupManager/PopExchangeStore/grid/1/txtPrice")));
+            Assert.Equal("Pleated skirt", Text("PopupManager/PopExchangeStore/grid/0/rewardBase/txtRewardName"));
+            Assert.Equal("den", Text("PopupManager/PopExchangeStore/grid/1/rewardBase/txtRewardName"));
+            TapWhen(() => true, "PopupManager/PopExchangeStore/btnClose");
+            BackToLobby();
             // The outfits button is the costume bag's: back on the dress room's hub it is gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");

@@ -36,7 +36,10 @@ public static partial class Scenes
             reward.transform.SetParent(slot.btnSelect.transform, false);
             SetField(slot, "rewardBase", reward);
             slot.objFillSlot = slot.btnSelect.gameObject;
+            bag.transform.SetParent(bag.transform.parent.GetComponent<MainUIBag>().objGemGrid.transform, false);
         });
+        // Each of the bag's grids sits in the frame that its tabs switch (objGemGrid above, objItemGrid).
+        EngineHost.RegisterBlank<ExtendScrollBagItem>(grid => grid.transform.SetParent(grid.transform.parent.GetComponent<MainUIBag>().objItemGrid.transform, false));
         // A pop-up (also a chat pop-up) is the part of its own prefab (or a copy of it, as a store opens its pop-ups) only:
         // the manager's search through the pop-ups it holds finds no other.
         EngineHost.BlankTakes = (go, type) => !typeof(UIBasePopup).IsAssignableFrom(type) && !typeof(ChatPopBase).IsAssignableFrom(type)

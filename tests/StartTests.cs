@@ -166,13 +166,14 @@ public class StartTests
             // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
             GameLib.NetManager.monetary.a1 = 3;
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
-            TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
-            Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
-            // The item tab: an item without a notice (the experience boost) opens no alert.
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
+            Assert.False(Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"));
+            // The item tab, which hides the gem grid: an item without a notice (the experience boost) opens no alert.
             GameLib.NetManager.invenCostume.ItemsList.Insert(0, new GameLib.NetData.CostumeItem { item_id = "item_exp_up", expire_dt = DateTime.Now.AddDays(1) });
             TapWhen(() => true, "Canvas/Main/MainUIBag/btnItem");
-            TapWhen(() => Active("Canvas/Main/MainUIBag/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/gridItem/0/btnSelect");
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objItemGrid/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/objItemGrid/gridItem/0/btnSelect");
             Assert.False(UISceneController.Instance.IsShowAlert());
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBag>().gridGem.gameObject.activeInHierarchy);
             BackToLobby();
             // The cube store's rows each draw their own reward: a costume, then den.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnSecretCube");

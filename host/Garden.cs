@@ -18,11 +18,23 @@ public static partial class Scenes
         });
         // The friend popup's tabs follow PopGardenFriend.Tab (friends, family, helpers).
         // The shop's tabs follow PopGardenShop.Tab (decorations, functional items, flowers, storage).
+        // Its two lists sit in the frames it switches, in PopGardenShop.PopupType order (shop, storage).
         EngineHost.RegisterPrefab("UI/Pop/PopGardenShop", root =>
-            root.AddComponent<PopGardenShop>().btnTabs = Buttons(root.transform, Names<PopGardenShop.Tab>("btn")));
-        // The tool popup's slots: three fertilisers or two tonics.
+        {
+            PopGardenShop pop = root.AddComponent<PopGardenShop>();
+            pop.btnTabs = Buttons(root.transform, Names<PopGardenShop.Tab>("btn"));
+            pop.objGrids = Objects(root.transform, true, "objShop", "objStorage");
+            pop.gridShop = List<ExtendScrollGardenShop>(pop.objGrids[0].transform, "gridShop", true);
+            pop.gridStorage = List<ExtendScrollGardenStorage>(pop.objGrids[1].transform, "gridStorage", true);
+        });
+        // The tool popup's slots: three fertilisers or two tonics, each price in the holder a free tool hides.
         EngineHost.RegisterPrefab("UI/Pop/PopGardenItem", root =>
-            root.AddComponent<PopGardenItem>().toolItems = Row<GardenToolItem>(root.transform, Numbered("tool", 3)));
+        {
+            PopGardenItem pop = root.AddComponent<PopGardenItem>();
+            pop.toolItems = Row<GardenToolItem>(root.transform, Numbered("tool", 3));
+            foreach (GardenToolItem tool in pop.toolItems)
+                tool.txtRevalue = Child<Text>((tool.objBuy = Objects(tool.transform, true, "objBuy")[0]).transform, "txtRevalue");
+        });
         EngineHost.RegisterPrefab("UI/Pop/PopGardenFriend", root =>
             root.AddComponent<PopGardenFriend>().btnTabs = Buttons(root.transform, Names<PopGardenFriend.Tab>("btn")));
         page.gardenItemPrefab = Resources.Load<GameObject>("Host/Garden/GardenTileItem");

@@ -234,6 +234,19 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUICrown/btnReinforce");
             Run(() => Text("Canvas/Main/MainUICrown/txtLvInfo") == "Lv.1 > Lv.2 bonuses" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             BackToLobby();
+            // The garden's free fertiliser shows no price, and its shop lists no storage rows.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");
+            TapWhen(() => Active("Canvas/MainGarden/MainUIGarden/btnFERT"), "Canvas/MainGarden/MainUIGarden/btnFERT");
+            Run(() => Active("PopupManager/PopGardenItem/tool0/btnSelect"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<PopGardenItem>().toolItems[0].txtRevalue.gameObject.activeInHierarchy);
+            TapWhen(() => true, "PopupManager/PopGardenItem/btnClose");
+            TapWhen(() => true, "Canvas/MainGarden/MainUIGarden/btnDeselectTool");
+            TapWhen(() => true, "Canvas/MainGarden/MainUIGarden/btnLANDSCAPE");
+            Run(() => Active("PopupManager/PopGardenShop/objShop/gridShop/0/btnBuy"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<PopGardenShop>().gridStorage.gameObject.activeInHierarchy);
+            TapWhen(() => true, "PopupManager/PopGardenShop/btnClose");
+            TapWhen(() => true, "Canvas/MainGarden/LTBack");
+            Run(() => Active("Canvas/Main/MainUIDefault/RB/btnIdolStar"));
             // The currency exchange confirms on the payment store's own alert, and OK exchanges; another tab
             // shows its own rows alone.
             lock (server.Sync) mina.money["rb"] = 10;

@@ -61,6 +61,9 @@ public class StartTests
             {
                 Assert.True(popups < 10, "popups keep opening");
                 Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                // The surprise store's offer counts no stock (-1): its count is hidden with its holder.
+                PopSurpriseStore surprise = UnityEngine.Object.FindObjectOfType<PopSurpriseStore>();
+                if (surprise != null) Assert.False(surprise.txtRemainCnt.gameObject.activeInHierarchy);
                 if (Active("PACK_STORE/btnExit"))
                 {
                     // The plus store's refused buy (no rubies) asks on the store's own alert, which Cancel hides, text and all.
@@ -169,13 +172,22 @@ public class StartTests
             // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
             GameLib.NetManager.monetary.a1 = 3;
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
-            TapWhen(() => Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
-            Assert.False(Active("Canvas/Main/MainUIBag/gridGem/0/btnSelect"));
-            // The item tab: an item without a notice (the experience boost) opens no alert.
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
+            Assert.False(Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"));
+            // The item tab, which hides the gem grid: an item without a notice (the experience boost) opens no alert.
             GameLib.NetManager.invenCostume.ItemsList.Insert(0, new GameLib.NetData.CostumeItem { item_id = "item_exp_up", expire_dt = DateTime.Now.AddDays(1) });
             TapWhen(() => true, "Canvas/Main/MainUIBag/btnItem");
-            TapWhen(() => Active("Canvas/Main/MainUIBag/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/gridItem/0/btnSelect");
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objItemGrid/gridItem/0/btnSelect"), "Canvas/Main/MainUIBag/objItemGrid/gridItem/0/btnSelect");
             Assert.False(UISceneController.Instance.IsShowAlert());
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBag>().gridGem.gameObject.activeInHierarchy);
+            BackToLobby();
+            // The cube store's rows each draw their own reward: a costume, then den.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnSecretCube");
+            TapWhen(() => Active("Canvas/Main/MainUISecretCube/btnStore"), "Canvas/Main/MainUISecretCube/btnStore");
+            Run(() => !string.IsNullOrEmpty(Text("PopupManager/PopExchangeStore/grid/1/txtPrice")));
+            Assert.Equal("Pleated skirt", Text("PopupManager/PopExchangeStore/grid/0/rewardBase/txtRewardName"));
+            Assert.Equal("den", Text("PopupManager/PopExchangeStore/grid/1/rewardBase/txtRewardName"));
+            TapWhen(() => true, "PopupManager/PopExchangeStore/btnClose");
             BackToLobby();
             // The outfits button is the costume bag's: back on the dress room's hub it is gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
@@ -228,6 +240,19 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUICrown/btnReinforce");
             Run(() => Text("Canvas/Main/MainUICrown/txtLvInfo") == "Lv.1 > Lv.2 bonuses" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             BackToLobby();
+            // The garden's free fertiliser shows no price, and its shop lists no storage rows.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");
+            TapWhen(() => Active("Canvas/MainGarden/MainUIGarden/btnFERT"), "Canvas/MainGarden/MainUIGarden/btnFERT");
+            Run(() => Active("PopupManager/PopGardenItem/tool0/btnSelect"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<PopGardenItem>().toolItems[0].txtRevalue.gameObject.activeInHierarchy);
+            TapWhen(() => true, "PopupManager/PopGardenItem/btnClose");
+            TapWhen(() => true, "Canvas/MainGarden/MainUIGarden/btnDeselectTool");
+            TapWhen(() => true, "Canvas/MainGarden/MainUIGarden/btnLANDSCAPE");
+            Run(() => Active("PopupManager/PopGardenShop/objShop/gridShop/0/btnBuy"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<PopGardenShop>().gridStorage.gameObject.activeInHierarchy);
+            TapWhen(() => true, "PopupManager/PopGardenShop/btnClose");
+            TapWhen(() => true, "Canvas/MainGarden/LTBack");
+            Run(() => Active("Canvas/Main/MainUIDefault/RB/btnIdolStar"));
             // The currency exchange confirms on the payment store's own alert, and OK exchanges; another tab
             // shows its own rows alone.
             lock (server.Sync) mina.money["rb"] = 10;

@@ -936,6 +936,41 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // Mina plays with energy on (the code's alert): the match spends her game's energy (RoomEnergy), and the
+    // bar shows it back in the room; the other, without energy, keeps its own.
+    [Fact]
+    public void PlayAMatchWithEnergyOnSpendsItsEnergy()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Energy");
+            GameServer.Room r = MyRoom();
+            Session.Ok(cb => NetManager.EnergyRefresh(e => cb((int)e)));   // the bar's energy, as the lobby reads it
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnUseEn");
+            Run(() => Alert() == NetTable.GetUITxt("ranking_gameroom_bp"));
+            Dismiss();
+            int energy;
+            lock (h.S.Server.Sync) { h.S.Server.RefillEnergy(h.S.Me); energy = h.S.Me.energy; other.Acc.energy = 5; }
+            JoinReady(other, r);
+            h.Net.RequestGameBegin("1", "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 60);
+            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, h.S.Me.seq, 0, other.Acc.seq, 5000, (byte)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+            lock (h.S.Server.Sync) Assert.Equal(new[] { energy - GameServer.Server.RoomEnergy, 5 }, new[] { h.S.Me.energy, other.Acc.energy });
+
+            Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
+            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
+            string bar = string.Format(NetTable.GetUITxt("myinfo_energy"), energy - GameServer.Server.RoomEnergy, h.S.Server.Options.MaxEnergy);
+            Run(() => Commands.Find("Canvas/MainPvp/panelAsset/txtStamina")?.GetComponent<UnityEngine.UI.Text>().text == bar);
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnUseEn");   // off again, for the tests after
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {

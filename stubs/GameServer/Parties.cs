@@ -52,7 +52,7 @@ namespace GameServer
         /// sum, fantastic, grand, sync) → Net_PVP_PlayEnd (BattlePary_NetHandler.BattleResult) once all have
         /// ended: the common result, then won (the players' sum over the boss's score), boss score, sum, bonus
         /// and the three counts. A win pays the crew's base_reward (and the couple crew's base_cp to the couple) scaled by the
-        /// player's clears of that crew before (a third and no points to who played without energy), and counts one more clear.</summary>
+        /// player's clears of that crew before (a third and no points to who played without energy; with it, RoomEnergy is spent), and counts one more clear.</summary>
         [Udp]
         void Net_PVP_PlayEndBt(UdpMsg m)
         {
@@ -74,7 +74,7 @@ namespace GameServer
             {
                 Account a = p.Acc;
                 int at = System.Math.Min(BtClears(a, r.Mode, r.CrewGroup, r.Crew), BtDenRate.Length - 1);
-                bool energy = r.RankPt.TryGetValue(a.seq, out byte pt) && pt == 1;     // without energy: a third, no points (PVPRoom_Status_UI)
+                bool energy = SpendRoomEnergy(r, a);     // without energy: a third, no points (PVPRoom_Status_UI)
                 int den = won ? (int)System.Math.Floor(I(row, "base_reward") * BtDenRate[at]) / (energy ? 1 : 3) : 0;
                 int other = won && energy ? (int)System.Math.Floor(I(row, "base_cp") * BtOtherRate[at]) : 0;
                 if (won) a.bt_clears[r.Mode + "_" + r.CrewGroup + "_" + r.Crew] = BtClears(a, r.Mode, r.CrewGroup, r.Crew) + 1;

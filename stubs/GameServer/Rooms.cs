@@ -496,13 +496,24 @@ namespace GameServer
         [Udp] void Net_WEDDING_PlayScore(UdpMsg m) { Relay(m); }
 
         public const int RoomBp = 10;   // battle points per player placed below (the data has no column)
+        public const int RoomEnergy = 1;   // a room game's energy: the least the client lets switch it on (GameConfiguration.deduct*minimumENHaving; the data has no column)
+
+        /// <summary>Spends a room game's energy for a player who plays with it on (rank points 1); false when off or short.</summary>
+        bool SpendRoomEnergy(Room r, Account a)
+        {
+            if (!r.RankPt.TryGetValue(a.seq, out byte pt) || pt != 1) return false;
+            RefillEnergy(a);
+            if (a.energy < RoomEnergy) return false;
+            a.energy -= RoomEnergy;
+            return true;
+        }
 
         /// <summary>Net_PVP_PlayEnd(xp, perfect, great, cool, bad, miss, sync perfect, n, n × (seq, score),
         /// chance level, chance count), resent by each player every 0.5 s (PVPStages_NetHandler.SetGameResult).
         /// Once every player still in has sent it (or 5 s after the first), each gets its result
         /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, RoomBp battle
         /// points for each player placed below (the data has no column), everyone's score (each player's own
-        /// report first) and judge counts; the room opens again. A tournament
+        /// report first) and judge counts; a player with energy on spends RoomEnergy; the room opens again. A tournament
         /// room's match is scored by rank first: the points go in bp, the buff above 100 % in buff_bp.</summary>
         [Udp]
         void Net_PVP_PlayEnd(UdpMsg m)
@@ -531,6 +542,7 @@ namespace GameServer
                 int at = byPlace.IndexOf(p.Acc.seq), place = ranking.IndexOf(p.Acc.seq);
                 int bp = t != null ? (at < 0 ? 0 : tp[at]) : place < 0 ? 0 : RoomBp * (ranking.Count - 1 - place);
                 if (t == null) AddRankPt(p.Acc, "bp", bp);
+                SpendRoomEnergy(r, p.Acc);
                 Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), bp, 0, t != null ? t.tourn.buff - 100 : 0));
             }
             Reopen(r);

@@ -486,7 +486,7 @@ namespace GameServer
         /// (the sender's own echo refreshes its address on the stage).</summary>
         void Relay(UdpMsg m) { Relay(m, m.Bytes(int.MaxValue)); }
         /// <summary>A score message (score, success, judge, combo: an int in versus, a byte in the others, ...) also
-        /// counts the sender's combo for the missions of mission_txt_1 ("Reach a combo of {0}").</summary>
+        /// counts the sender's combo for the missions of mission_txt_1 (a combo goal).</summary>
         void ScoreRelay(UdpMsg m, bool intCombo)
         {
             byte[] b = m.Bytes(int.MaxValue);

@@ -233,6 +233,9 @@ public static partial class Scenes
         store.grid_gr = List<ExtendScrollGrowth>(store.contents[(int)UIStore.IAP.GROWTH].transform, "grid_gr", true);
         store.btnGrowthBuy = Buttons(store.contents[(int)UIStore.IAP.GROWTH].transform, "btnGrowthBuy")[0];   // the growth page's buy button and price
         store.growthPrice = Child<Text>(store.btnGrowthBuy.transform, "growthPrice");
+        store.btnLegalMonth = Buttons(store.contents[(int)UIStore.IAP.MONTHLY].transform, "btnLegalMonth")[0];   // each page's legal notice
+        store.btnLegalPack = Buttons(store.contents[(int)UIStore.IAP.PACKAGE].transform, "btnLegalPack")[0];
+        store.btnLegalGrowth = Buttons(store.contents[(int)UIStore.IAP.GROWTH].transform, "btnLegalGrowth")[0];
         StoreParts(store, out store.netStore, out store.alert, out store.iapModule);
     }
 

@@ -943,7 +943,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     // Mina plays with energy on (the code's alert): the match spends her game's energy (RoomEnergy), and the
-    // bar shows it back in the room; the other, without energy, keeps its own.
+    // bar shows it back in the room; the other, without energy, keeps its own and wins no ranking points.
     [Fact]
     public void PlayAMatchWithEnergyOnSpendsItsEnergy()
     {
@@ -955,8 +955,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnUseEn");
             Run(() => Alert() == NetTable.GetUITxt("ranking_gameroom_bp"));
             Dismiss();
-            int energy;
-            lock (h.S.Server.Sync) { h.S.Server.RefillEnergy(h.S.Me); energy = h.S.Me.energy; other.Acc.energy = 5; }
+            int energy, otherBp;
+            lock (h.S.Server.Sync) { h.S.Server.RefillEnergy(h.S.Me); energy = h.S.Me.energy; other.Acc.energy = 5; other.Acc.rank_pt.TryGetValue("bp", out otherBp); }
             JoinReady(other, r);
             h.Net.RequestGameBegin("1", "1");
             Assert.Equal(1, other.Recv("bPlay")[0]);
@@ -966,7 +966,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
                 (byte)2, h.S.Me.seq, 0, other.Acc.seq, 5000, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
-            lock (h.S.Server.Sync) Assert.Equal(new[] { energy - GameServer.Server.RoomEnergy, 5 }, new[] { h.S.Me.energy, other.Acc.energy });
+            lock (h.S.Server.Sync) Assert.Equal(new[] { energy - GameServer.Server.RoomEnergy, 5, otherBp }, new[] { h.S.Me.energy, other.Acc.energy, other.Acc.rank_pt["bp"] });   // the winner without energy earns no bp
 
             Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();

@@ -548,9 +548,9 @@ namespace GameServer
             {
                 JsonData row = TableRows("pvpRewardList").FirstOrDefault(x => I(x, "rank") == ranking.IndexOf(p.Acc.seq) + 1);
                 int at = byPlace.IndexOf(p.Acc.seq), place = ranking.IndexOf(p.Acc.seq);
-                int bp = t != null ? (at < 0 ? 0 : tp[at]) : place < 0 ? 0 : RoomBp * (ranking.Count - 1 - place);
+                bool ranked = SpendRoomEnergy(r, p.Acc);   // only a game played with energy on earns ranking points
+                int bp = t != null ? (at < 0 ? 0 : tp[at]) : place < 0 || !ranked ? 0 : RoomBp * (ranking.Count - 1 - place);
                 if (t == null) AddRankPt(p.Acc, "bp", bp);
-                SpendRoomEnergy(r, p.Acc);
                 Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), bp, 0, t != null ? t.tourn.buff - 100 : 0));
             }
             Reopen(r);

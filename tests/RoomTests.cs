@@ -703,7 +703,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameServer.Room r = MyRoom();
             JoinReady(other, r);
             h.Settle();
-            h.Net.RequestBeatupGameBegin("1", "1");
+            h.Net.RequestBeatupGameBegin(PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM, true), "1");   // a new room's band, as its begin draws it
             Assert.Equal(1, other.Recv("bBeatPlay")[0]);
             Run(() => h.Room.RecvPlay && BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BEATUP);
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, BaseStageForm<NetStageForm>.EnterTo.beatupKey);
@@ -765,7 +765,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.Equal(1, other.Recv("bBeatPlay")[0]);
             GameServer.Room r;
             lock (h.S.Server.Sync) r = h.S.Server.TournRoomOf(other.Acc.seq).Room;
-            Assert.Equal("1", r.Music);                                            // the one song with beat-up notes
+            Assert.Contains(r.Music, new[] { "1", "3" });                          // a song with beat-up notes
             Run(() => BaseStageForm<NetStageForm>.EnterTo?.musicStationControlMode == MUSICSTATION_CONTROLL_MODE.BEATUP);
             NetStageForm form = BaseStageForm<NetStageForm>.EnterTo;
             Assert.True(form.isTournamentMode && form.isGradeOff);

@@ -520,7 +520,7 @@ namespace GameServer
         /// chance level, chance count), resent by each player every 0.5 s (PVPStages_NetHandler.SetGameResult).
         /// Once every player still in has sent it (or 5 s after the first), each gets its result
         /// (MultiStage_NetHandler.MultiStageResult): the rank's den and exp from pvpRewardList, RoomBp battle
-        /// points for each player placed below (the data has no column), everyone's score (each player's own
+        /// points for each player placed below to a player with energy on (the data has no column), everyone's score (each player's own
         /// report first) and judge counts; a player with energy on spends RoomEnergy; the room opens again. A tournament
         /// room's match is scored by rank first: the points go in bp, the buff above 100 % in buff_bp.</summary>
         [Udp]

@@ -21,8 +21,13 @@ public static partial class Scenes
             pop.gridCostume = List<ExtendScrollCoordiCostume>(pop.objGridCostume.transform, "grid", true);
             pop.gridWishList = List<ExtendScrollWishList>(pop.objGridWishList.transform, "grid", true);
         });
-        // The surprise store's stock count sits in its holder, which the store hides when the offer counts no stock.
-        EngineHost.RegisterBlank<PopSurpriseStore>(pop => pop.txtRemainCnt.transform.SetParent(pop.objRemainCnt.transform, false));
+        // The surprise store's stock count sits in its holder, which the store hides when the offer counts no stock;
+        // the offer's product (one a row) is drawn in its reward slot.
+        EngineHost.RegisterBlank<PopSurpriseStore>(pop =>
+        {
+            pop.txtRemainCnt.transform.SetParent(pop.objRemainCnt.transform, false);
+            SetField(pop, "rewardBases", Row<RewardBase>(pop, "reward0"));
+        });
         // A cube store row takes its own reward display, the one it was given or a new one (blank, the rows share the first one's).
         EngineHost.RegisterBlank<ItemExchangeStore>(row => SetField(row, "rewardBase", row.transform.Find("rewardBase")?.GetComponent<RewardBase>() ?? Child<RewardBase>(row.transform, "rewardBase")));
         EngineHost.RegisterBlank<GemExchangeEffect>(fx =>   // the bag's gem exchange: one gem, and its clip (the code waits to 4.1 s of it)

@@ -53,14 +53,14 @@ public class StoreTests
             Assert.Equal("sp1", offer.surprise_id);
             Assert.Equal(0, offer.buy_cnt);
             Assert.Equal(1, offer.buy_max);
-            Assert.Equal("dn", offer.prod_list[0].prod_id);
+            Assert.Equal("tc", offer.prod_list[0].prod_id);
 
             lock (s.Server.Sync) s.Me.money["rb"] = 40;
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_SHORTAGE, BuySurprise("sp1"));
             lock (s.Server.Sync) s.Me.money["rb"] = 60;
             Assert.Equal(0, BuySurprise("sp1"));
             Assert.Equal(10, NetManager.monetary.rb);
-            Assert.Equal(5000, NetManager.monetary.dn);
+            Assert.Equal(3, NetManager.monetary.tc);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_COUNT_EXCESS, BuySurprise("sp1"));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISE_PROD_NOT_FIND, BuySurprise("sp9"));
             lock (s.Server.Sync) Assert.Equal(1, s.Me.surprise_bought["sp1"]);

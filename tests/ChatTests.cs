@@ -158,6 +158,51 @@ public class ChatTests
         }
     }
 
+    sealed class InviteLog : MonoBehaviour { public int Got; public void sInvite(NetMessage m) { Got++; } }
+
+    // Mina's receive options: a whisper, a note and a room invite from Bob get through with "a", with "f" from a
+    // friend only, with "x" never; Bob hears the whisper result and the note's error code.
+    [Fact]
+    public void ReceiveOptionsTurnAwayWhispersNotesAndInvites()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            Account me = s.Me, other;
+            lock (s.Server.Sync) other = s.Server.Accounts.Single(a => a.nick == "Bob");
+            var invites = mina.Net.gameObject.AddComponent<InviteLog>();
+            mina.Net.Call("qInvitedOn", new object[0], new[] { mina.Net.server });
+            bob.Net.Call("qMakeRoom", new object[] { (byte)0, (byte)0, "Hi", (byte)0, "", (byte)0, (byte)0, (byte)0, (byte)0, "1", (byte)0 }, new[] { bob.Net.server });
+            Until(() => { lock (s.Server.Sync) return s.Server.Rooms.Count == 1; });
+            int results = 0, delivered = 0;
+            foreach (bool friends in new[] { false, true })
+                foreach (string v in new[] { "a", "f", "x" })
+                {
+                    lock (s.Server.Sync)
+                    {
+                        me.config = new Dictionary<string, string> { ["whisp"] = v, ["note"] = v, ["invite"] = v };
+                        if (friends) { me.follows.Add(other.seq); other.follows.Add(me.seq); }
+                    }
+                    bool through = v == "a" || v == "f" && friends;
+                    if (through) delivered++;
+                    bob.Net.Call("qInvite", new object[] { me.seq, (byte)1 }, new[] { bob.Net.server });
+                    bob.Net.Request_SendWhisperMsg("Mina", true, v + friends);
+                    Until(() => Global(bob) == results + 1 && invites.Got == delivered);
+                    results++;
+                    var last = ((Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController)
+                        .GetField("globalMessageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bob.Ui)).Last();
+                    Assert.Equal(through ? ChatNetHandler.WhisperResult.CLEAR : v == "x" ? ChatNetHandler.WhisperResult.DENY_WHISPER
+                        : ChatNetHandler.WhisperResult.FRIEND_ONLY, last.param[0]);
+                    Assert.Equal(through ? 0 : v == "x" ? Server.LETTERBOX_BLOCK_MSG : Server.LETTERBOX_BLOCK_RECVONLYFRIEND,
+                        Session.Call(cb => NetManager.SendMail("Mina", "note " + v, "", (e, r) => cb((int)e))));
+                    Assert.Equal(delivered, invites.Got);
+                    lock (s.Server.Sync) Assert.Equal(delivered, me.notes_in.Count);
+                }
+        }
+    }
+
     [Fact]
     public void SignboardPostIsPaidShownToAllAndReportedOnce()
     {

@@ -29,7 +29,7 @@ namespace GameServer
         }
 
         /// <summary>qInvite(character, slot) from one in a room → sInvite(inviter's nick, room, password, slot)
-        /// to that character's clients that take invitations.</summary>
+        /// to that character's clients that take invitations, as its invite option lets (no answer to the inviter).</summary>
         [Udp]
         void qInvite(UdpMsg m)
         {
@@ -37,7 +37,7 @@ namespace GameServer
             byte slot = m.U8();
             Room r = RoomOf(m.Peer);
             if (r == null || !invitable.Contains(seq)) return;
-            foreach (Peer p in LivePeers.Where(p => p.Acc.seq == seq).ToList())
+            foreach (Peer p in LivePeers.Where(p => p.Acc.seq == seq && Refused(p.Acc, m.Peer.Acc, "invite") == null).ToList())
                 Send(p, m.Peer.Acc.seq, "sInvite", m.Peer.Acc.nick, r.Seq, r.Pass, slot);
         }
     }

@@ -67,6 +67,14 @@ namespace GameServer
         // Settings (NetData.GameConfig): receive options a/f/x, push options y/n (set_config sends them as Y/N).
         static readonly string[] RecvKeys = { "whisp", "note", "invite" }, PushKeys = { "notice", "night", "gift", "energy", "profile" };
 
+        /// <summary>The addressee's receive option ("whisp", "note" or "invite") when it turns the sender away:
+        /// "x" (no one) or "f" (friends only, and the sender is none); null when it lets the sender through.</summary>
+        string Refused(Account to, Account from, string key)
+        {
+            string v;
+            return !to.config.TryGetValue(key, out v) || v == "a" || v == "f" && Friendship(to, from) == "f" ? null : v;
+        }
+
         [Tcp]
         Obj get_config(Call c)
         {

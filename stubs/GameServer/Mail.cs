@@ -33,7 +33,8 @@ namespace GameServer
     public sealed partial class Server
     {
         const int MailPage = 20;
-        public const int LETTERBOX_NOTFOUND_USER = 70101, LETTERBOX_CANT_SELF = 70102, LETTERBOX_NOTFOUND_MSG = 70501,
+        public const int LETTERBOX_NOTFOUND_USER = 70101, LETTERBOX_CANT_SELF = 70102, LETTERBOX_BLOCK_MSG = 70103,
+            LETTERBOX_BLOCK_RECVONLYFRIEND = 70104, LETTERBOX_NOTFOUND_MSG = 70501,
             LETTERBOX_NOTFOUND_GIFT = 70701;
 
         /// <summary>Puts a gift in the account's mail box, good for `days` (0: a year).</summary>
@@ -113,12 +114,15 @@ namespace GameServer
             return new Obj { ["send_list"] = NotePage(c.Acc.notes_out, c.Int("last_seq")).Select(NoteObj).ToList(), ["cnt"] = c.Acc.notes_out.Count };
         }
 
-        /// <summary>A note to a character by nickname: a copy in its received list and one in the sender's sent list.</summary>
+        /// <summary>A note to a character by nickname, as its note option lets: a copy in its received list and one in the
+        /// sender's sent list.</summary>
         [Tcp]
         Obj set_send_note(Call c)
         {
             Account to = FindByNick(c.Need("to_nickname")) ?? throw new Fail(LETTERBOX_NOTFOUND_USER);
             if (to == c.Acc) throw new Fail(LETTERBOX_CANT_SELF);
+            string refused = Refused(to, c.Acc, "note");
+            if (refused != null) throw new Fail(refused == "x" ? LETTERBOX_BLOCK_MSG : LETTERBOX_BLOCK_RECVONLYFRIEND);
             string text = c.Need("contents"), costume = c.Str("costume_id") ?? "";
             to.notes_in.Add(new Note { note_seq = to.next_mail++, user_seq = c.Acc.seq, nickname = c.Acc.nick, sex = c.Acc.sex,
                 contents = text, costume_id = costume, send_dt = Now });

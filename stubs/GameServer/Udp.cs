@@ -216,14 +216,15 @@ namespace GameServer
         }
 
         /// <summary>qWhispTo(nick, emoticon, text) → sWhispFr to the addressee, sWhispTo(result, ...) to the
-        /// sender: 0 sent, 1 not connected, 2 no such nickname.</summary>
+        /// sender: 0 sent, 1 not connected, 2 no such nickname, 3 the addressee takes none, 4 only friends'.</summary>
         [Udp]
         void qWhispTo(UdpMsg m)
         {
             string nick = m.Str(), emot = m.Str(), text = m.Str();
             Account to = FindByNick(nick);
-            List<Peer> targets = to == null ? new List<Peer>() : LivePeers.Where(p => p.Acc == to).ToList();
-            byte result = to == null ? (byte)2 : targets.Count == 0 ? (byte)1 : (byte)0;
+            string refused = to == null ? null : Refused(to, m.Peer.Acc, "whisp");
+            List<Peer> targets = to == null || refused != null ? new List<Peer>() : LivePeers.Where(p => p.Acc == to).ToList();
+            byte result = to == null ? (byte)2 : refused == "x" ? (byte)3 : refused == "f" ? (byte)4 : targets.Count == 0 ? (byte)1 : (byte)0;
             foreach (Peer p in targets)
                 Send(p, m.Peer.Acc.seq, "sWhispFr", m.Peer.Acc.nick, emot, text, NickColor(m.Peer.Acc));
             Send(m.Peer, 0, "sWhispTo", result, nick, emot, text, NickColor(m.Peer.Acc));

@@ -168,7 +168,7 @@ namespace GameLib
 
 		// 마지막 에피소드
 		string lastScenarioMode = null;
-		int lastEpisoide;
+		int lastEpisoide = 1;
 		int lastStage;
 		int sfxViewEpisode;
 		public string LastScenerioMode { 

@@ -152,7 +152,14 @@ public static partial class Scenes
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
                 EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
             }
-            else if (comp is MultiStageBase) EngineHost.KeepNull(comp, "musicStation");
+            else if (comp is MultiStageBase)
+            {
+                EngineHost.KeepNull(comp, "musicStation");
+                // The observer's panel holds its text: ObserverMode shows and hides only the panel.
+                ObserverMode observer = ((MultiStageBase)(object)comp).observer = Child<ObserverMode>(root.transform, "observer");
+                observer.container = Objects(observer.transform, true, "container")[0];
+                observer.ment = Child<Text>(observer.container.transform, "ment");
+            }
             if (comp is WeddingStage) EngineHost.KeepNull(root.GetComponent<WeddingUI>(), "stageCamera");   // found on the scene, as the club's
             if (comp is PVPStages)
             {

@@ -325,7 +325,7 @@ public static partial class Scenes
         ui.border = Parts<Image>(ui.maskCanvas.transform, "border", 3);   // the third frames a hexagon
         ui.sprHole = new Sprite[3];
         ui.sprBorder = new Sprite[3];
-        ui.touchArea = Child<Button>(ui.maskCanvas.transform, "touchArea");
+        ui.touchArea = Objects(ui.maskCanvas.transform, false, "touchArea")[0].AddComponent<Button>();   // shown by a step
         ui.holder = Child<Image>(ui.dicCanvas.transform, "holder");
         ui.txt = Child<Text>(ui.holder.transform, "txt");
         ui.btSkip = Child<Button>(ui.skipCanvas.transform, "btSkip");

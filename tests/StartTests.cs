@@ -22,7 +22,7 @@ public class StartTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var server = new Server();
-        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyyyyyy", PackageHash = PackageHash, Log = null });
+        server.Start(new ServerOptions { DataDir = Path.Combine(Repo, "Resources"), CertPath = Path.Combine(dir, "server.cer"), NewTutorial = "yyyyyyyynyyy", PackageHash = PackageHash, Log = null });
         ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "other", seq = 900, nick = "Taken", sex = "m" });
         try
         {
@@ -57,10 +57,22 @@ public class StartTests
 
             // The lobby's first-entry popups (attendance, bonus quest, ...) are closed as a player
             // would, until the lobby counts as started.
+            const string touch = "TutorialMgr/maskCanvas/touchArea";
             for (int popups = 0; !Main.Instance.IsInit; popups++)
             {
                 Assert.True(popups < 10, "popups keep opening");
-                Run(() => Main.Instance.IsInit || ClosablePopup() != null);
+                Run(() => Main.Instance.IsInit || ClosablePopup() != null || Active(touch));
+                if (Active(touch))
+                {
+                    // The mail box tutorial (A9, not done on this server) through TutorialMgr: its focus opens the mail box,
+                    // its text tells of the gifts, its focus on the back button returns; the step is saved on the server.
+                    TapWhen(() => true, touch);
+                    TapWhen(() => Text("TutorialMgr/dicCanvas/holder/txt") == GameLib.NetTable.tutorialParam.Single(p => p.phase == 9 && p.order == 1).description, touch);
+                    TapWhen(() => Active("Canvas/Main/LTBack") && !Active("TutorialMgr/dicCanvas/holder"), touch);
+                    Run(() => !Active("TutorialMgr") && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT);
+                    lock (server.Sync) Assert.Equal("yyyyyyyyyyyy", server.Accounts.Single(a => a.nick == "Mina").tutorial);
+                    continue;
+                }
                 // The surprise store's offer counts no stock (-1): its count is hidden with its holder.
                 PopSurpriseStore surprise = UnityEngine.Object.FindObjectOfType<PopSurpriseStore>();
                 if (surprise != null) Assert.False(surprise.txtRemainCnt.gameObject.activeInHierarchy);

@@ -48,8 +48,7 @@ public class Tutorial_A9 : ControllerBase<A9>
 		
 		yield return coru;
 		
-		// This loop checks INIT, not INTRO, so it exits at once once TutoPlay returns.
-		while(currentState == A9.INIT)
+		while(currentState == A9.INTRO)
 		{
 			yield return WaitSecond.EndOfFrame;
 		}

@@ -9,7 +9,7 @@ hash=${PACKAGE_HASH:-00112233445566778899aabbccddeeff}   # the package hash the 
 mkdir -p data
 rm -f data/server.log
 mono stubs/GameServer/bin/Debug/net48/GameServer.exe --https-port 8443 --tcp-port 9001 --udp-port 9002 \
-  --cert-path data/server.cer --state-path data/state.json --new-tutorial yyyyyyyyyyyy --package-hash $hash > data/server.log 2>&1 &
+  --cert-path data/server.cer --state-path data/state.json --new-tutorial ${NEW_TUTORIAL:-yyyyyyyyyyyy} --package-hash $hash > data/server.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 until grep -q ready data/server.log 2>/dev/null; do sleep 0.2; done

@@ -162,7 +162,9 @@ namespace GameServer
             foreach (string id in ids)
             {
                 JsonData row = ShopRow(id);
-                if (row == null || !OnSale(row)) throw new Fail(ShopErr.COSTUME_NOT_BUY);
+                // The avatar shop's tutorial (A4, not done yet) gives a character with no costume its free piece (a row not sold, with no price).
+                bool tutorialGift = a.tutorial[3] == 'n' && a.costumes.Count == 0 && N(row, "view") == 0 && N(row, "revalue") == 0;
+                if (row == null || !OnSale(row) && !tutorialGift) throw new Fail(ShopErr.COSTUME_NOT_BUY);
                 // Emoticon and motion rows have no gender: anyone may buy them (PopItemBuy.bBuyable).
                 if (S(row, "gender") != "" && S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
                 int price = N(row, "revalue") * PeriodFactor(period, Part(row));

@@ -14,10 +14,10 @@ public class BagTests
             lock (s.Server.Sync) { s.Me.money["dn"] = 600; s.Me.money["a1"] = 3; s.Me.money["c1"] = 5; }
             Session.Ok(cb => NetManager.UpdateUserGrade(e => cb((int)e)));
 
-            Assert.Equal(1, NetManager.user.grade);
+            Assert.Equal(1102, NetManager.user.grade);
             Assert.Equal(100, NetManager.monetary.dn);
             Assert.Equal(3, NetManager.monetary.c1);
-            lock (s.Server.Sync) { Assert.Equal(1, s.Me.grade); Assert.Equal(0, s.Me.money["a1"]); }
+            lock (s.Server.Sync) { Assert.Equal(1102, s.Me.grade); Assert.Equal(0, s.Me.money["a1"]); }
 
             // Grade 2 needs 1500 den, then a2 and c2 gems; after the last row there is no grade.
             Assert.Equal((int)NetManager.ErrorCode.ERROR_DEN_LACK_0, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));
@@ -26,7 +26,7 @@ public class BagTests
             lock (s.Server.Sync) { s.Me.money["a2"] = 3; s.Me.money["c2"] = 2; }
             Session.Ok(cb => NetManager.UpdateUserGrade(e => cb((int)e)));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_GRADE_MAX_0, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));
-            Assert.Equal(2, NetManager.user.grade);
+            Assert.Equal(1103, NetManager.user.grade);
         }
     }
 

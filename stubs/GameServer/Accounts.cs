@@ -95,6 +95,7 @@ namespace GameServer
             a.nick = nick;
             a.sex = sex;
             a.tutorial = Options.NewTutorial;
+            a.grade = TableRows("gradeParamList").Min(r => N(r, "grade"));   // the first dancer grade
             a.energy = Options.MaxEnergy;
             a.energy_at = Now;
             return a;

@@ -15,7 +15,7 @@ namespace GameServer
         public string id, auth;
         public long seq = -1;             // character number; -1 until signup
         public string nick, sex, token, ka;
-        public int lvl = 1, exp, grade, vip, stacked;
+        public int lvl = 1, exp, grade = 1101, vip, stacked;   // grade: the data's first dancer grade (gradeParamList), as NPC helpers have too
         public string ment = "", tutorial = "nnnnnnnnnnnn";
         public Dictionary<string, int> money = new Dictionary<string, int>();
         public Dictionary<string, string> wearing = new Dictionary<string, string>();
@@ -95,7 +95,6 @@ namespace GameServer
             a.nick = nick;
             a.sex = sex;
             a.tutorial = Options.NewTutorial;
-            a.grade = TableRows("gradeParamList").Min(r => N(r, "grade"));   // the first dancer grade
             a.energy = Options.MaxEnergy;
             a.energy_at = Now;
             return a;

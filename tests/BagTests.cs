@@ -15,9 +15,9 @@ public class BagTests
             Session.Ok(cb => NetManager.UpdateUserGrade(e => cb((int)e)));
 
             Assert.Equal(1201, NetManager.user.grade);
-            Assert.Equal(100, NetManager.monetary.dn);
-            Assert.Equal(3, NetManager.monetary.c1);
-            lock (s.Server.Sync) { Assert.Equal(1201, s.Me.grade); Assert.Equal(0, s.Me.money["a1"]); }
+            Assert.Equal(600, NetManager.monetary.dn);   // the first advance (the bag tutorial's) is free
+            Assert.Equal(5, NetManager.monetary.c1);
+            lock (s.Server.Sync) { Assert.Equal(1201, s.Me.grade); Assert.Equal(3, s.Me.money["a1"]); }
 
             // Grade 2 needs 1500 den, then a2 and c2 gems; after the last row there is no grade.
             Assert.Equal((int)NetManager.ErrorCode.ERROR_DEN_LACK_0, Session.Call(cb => NetManager.UpdateUserGrade(e => cb((int)e))));

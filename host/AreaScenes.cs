@@ -26,6 +26,7 @@ public static partial class Scenes
         Register(Scene.TournamentLobby, TournamentLobbyScene);
         Register(Scene.Senario, SenarioScene);
         Register(Scene.Tutorial_1th, TutorialScene);
+        EngineHost.RegisterPrefab("UI/TutorialMgr", TutorialMgrPrefab);
     }
 
     // 03.StoryStage: StoryStage with the music station, camera and props it finds when it starts.
@@ -308,5 +309,27 @@ public static partial class Scenes
             tuto.storyStage = stage;
             tuto.storyIngameObjects = new[] { stage.gameObject, music.gameObject };
         });
+    }
+
+    // UI/TutorialMgr: the lobby tutorials' frame, on the manager's own object (their steps take its TutorialSupport).
+    // The holes and the touch area sit in the mask canvas, the text in its holder in the description canvas, and the
+    // skip button and pop-up in the skip canvas, which only the first tutorial (A1) shows.
+    private static void TutorialMgrPrefab(GameObject root)
+    {
+        root.AddComponent<TutorialMgr>();
+        var ui = root.AddComponent<Tutorial_UI>();
+        ui.maskCanvas = Child<Canvas>(root.transform, "maskCanvas");
+        ui.dicCanvas = Child<Canvas>(root.transform, "dicCanvas");
+        ui.skipCanvas = Child<Canvas>(root.transform, "skipCanvas");
+        ui.hole = Parts<Image>(ui.maskCanvas.transform, "hole", 2);
+        ui.border = Parts<Image>(ui.maskCanvas.transform, "border", 3);   // the third frames a hexagon
+        ui.sprHole = new Sprite[3];
+        ui.sprBorder = new Sprite[3];
+        ui.touchArea = Child<Button>(ui.maskCanvas.transform, "touchArea");
+        ui.holder = Child<Image>(ui.dicCanvas.transform, "holder");
+        ui.txt = Child<Text>(ui.holder.transform, "txt");
+        ui.btSkip = Child<Button>(ui.skipCanvas.transform, "btSkip");
+        ui.skipPopupUI = Child<InGamePause_UI>(ui.skipCanvas.transform, "skipPopupUI");
+        root.AddComponent<TutorialSupport>().uiCtrl = ui;
     }
 }

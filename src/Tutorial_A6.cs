@@ -33,12 +33,11 @@ public class Tutorial_A6 : ControllerBase<A6> {
 
     IEnumerator STATE_INTRO() {
         yield return WaitSecond.EndOfFrame;
-        // The state's integer value selects the table entry; the step waits until the callback
-        // leaves INTRO.
-        yield return StartCoroutine(tutoSupport.TutoPlay((int)currentState, HORDER_SIZE_NORMAL,
-            () => SetState(A6.TUTOA6_END), new Vector4(0.0F, 0.0F, -340.0F, 0.0F)));
         while (currentState == A6.INTRO) {
-            yield return WaitSecond.EndOfFrame;
+            // The state's integer value selects the table entry; the loop replays the panel until
+            // the callback leaves INTRO.
+            yield return StartCoroutine(tutoSupport.TutoPlay((int)currentState, HORDER_SIZE_NORMAL,
+                () => SetState(A6.TUTOA6_END), new Vector4(0.0F, 0.0F, -340.0F, 0.0F)));
         }
     }
 

@@ -34,12 +34,11 @@ public class Tutorial_A7 : ControllerBase<A7> {
 
     IEnumerator STATE_INTRO() {
         yield return WaitSecond.EndOfFrame;
-        // The Vector4 offset matches the A6 step, so both panels sit in the same place at 790
-        // by 214.
-        yield return StartCoroutine(tutoSupport.TutoPlay((int)currentState, HORDER_SIZE_NORMAL,
-            () => SetState(A7.TUTOA7_END), new Vector4(0.0F, 0.0F, -340.0F, 0.0F)));
         while (currentState == A7.INTRO) {
-            yield return WaitSecond.EndOfFrame;
+            // The Vector4 offset matches the A6 step, so both panels sit in the same place at 790
+            // by 214.
+            yield return StartCoroutine(tutoSupport.TutoPlay((int)currentState, HORDER_SIZE_NORMAL,
+                () => SetState(A7.TUTOA7_END), new Vector4(0.0F, 0.0F, -340.0F, 0.0F)));
         }
     }
 

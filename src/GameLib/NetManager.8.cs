@@ -421,8 +421,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_dress.ToString()));
-            // The loader is shown before the request is sent. The response handler below does not
-            // close it.
+            // The loader is shown before the request is sent; the #else answer below closes it.
             UISceneController.Instance.TCPLoader(true);
 
 #if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
@@ -438,6 +437,7 @@ namespace GameLib
 #else
             BeginNCustomApply(msg, (ErrorCode pErCode, List<NetMsg.NetMsgRes.NetMsgResBlock> li) =>
             {
+                UISceneController.Instance.TCPLoader(false);
                 pAction(pErCode == ErrorCode.CLEAR ? li[0].Convert<NetData.FashionDressCodeData>() : new NetData.FashionDressCodeData());
             });
 #endif

@@ -156,6 +156,8 @@ public class StartTests
             BackToLobby();
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnIdolStar");
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
+            // The audition tab opens alone, and its dress code answer lowers the loader (left up, the app restarted 20 s later).
+            Run(() => Active("Canvas/Main/MainUIFashionRank/Audition") && !Active("Canvas/Main/MainUIFashionRank/Fashionista") && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             TapWhen(() => Active("Canvas/Main/MainUIFashionRank/btnFashionista"), "Canvas/Main/MainUIFashionRank/btnFashionista");
             Run(() => Text("Canvas/Main/MainUIFashionRank/Fashionista/ranker4/Text") == "0");
             BackToLobby();

@@ -166,6 +166,27 @@ public class FamilyTests
         }
     }
 
+    // The event store (server-only famEventStoreList) sells to the master for the family's coins, max_buy times a family.
+    [Fact]
+    public void EventStoreSellsForTheFamilysCoins()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            List<NetData.FamEventStoreProduct> store = null;
+            Session.Ok(cb => NetManager.ReqFamEventStore((e, l) => { store = l; cb((int)e); }));
+            NetData.FamEventStoreProduct row = store.First(p => p.max_buy == 1);
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_SHOP_FCOIN_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseFamEventStore(row.stock_id, row.monetary, row.price, e => cb((int)e))));
+            lock (s.Server.Sync) s.Server.Families.Single().fc = row.price * 2;
+            Session.Ok(cb => NetManager.ReqPurchaseFamEventStore(row.stock_id, row.monetary, row.price, e => cb((int)e)));
+            Assert.Equal(row.reward_qty, NetManager.monetary.dn);
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_SHOP_QTYERROR, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseFamEventStore(row.stock_id, row.monetary, row.price, e => cb((int)e))));
+            Session.Ok(cb => NetManager.ReqFamEventStore((e, l) => { store = l; cb((int)e); }));
+            Assert.Equal(1, store.Single(p => p.stock_id == row.stock_id).curr_buy);
+            lock (s.Server.Sync) Assert.Equal(row.price, s.Server.Families.Single().fc);
+        }
+    }
+
     [Fact]
     public void MasterRaisesEffectBuffsFromDonations()
     {

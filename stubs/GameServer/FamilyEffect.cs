@@ -2,7 +2,8 @@
 // den, npc) are raised by the master from the family's coins (famEffectBuffList); members supply
 // the mark, buff and store tracks (the client's FamHelper prices and rewards, levels from
 // famMarkList, famBuffList and famStoreList, unlocked by famSupportLimitList); the battle camp
-// page shows the family against the next one, with its daily tries.
+// page shows the family against the next one, with its daily tries; the master buys from the event
+// store (famEventStoreList) with the family's coins.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +27,7 @@ namespace GameServer
         public const int FAM_NOT_JOIN = -1103, FAM_SUPPOET_TYPE = 112301, FAM_SUPPOET_EXP_LOCK = 112302, FAM_SUPPOET_DEN_LOCK = 112305,
             FAM_SUPPOET_RUBY_LOCK = 112306, FAM_SUPPOET_MAXLV = 112307, FAM_BATTLE_RUBY_LOCK = 113001,
             FAM_BUFF_UPGRADE_LACK_00 = 114401, FAM_BUFF_UPGRADE_LACK_01 = 114402, FAM_BUFF_UPGRADE_LACK_02 = 114403,
-            FAM_BUFF_UPGRADE_LACK_03 = 114404, FAM_BUFF_UPGRADE_LACK_04 = 114405;
+            FAM_BUFF_UPGRADE_LACK_03 = 114404, FAM_BUFF_UPGRADE_LACK_04 = 114405, FAM_SHOP_QTYERROR = 112408;
 
         int SuppliesToday(Account a) { return a.supply_day.Date == Now.Date ? a.supply_cnt : 0; }
         int BattlesToday(Account a) { return a.battle_day.Date == Now.Date ? a.battle_cnt : 0; }
@@ -74,6 +75,36 @@ namespace GameServer
             f.fc -= fc;
             f.pt -= pt;
             f.buffs[buff]++;
+            return null;
+        }
+
+        // ---- event store: the server-only famEventStoreList rows, max_buy times a family ----------
+
+        int FamEventBought(Family f, string id) { int n; return f.event_bought.TryGetValue(id, out n) ? n : 0; }
+
+        [Tcp]
+        Obj get_fam_event_store(Call c)
+        {
+            Family f = FamilyOf(c.Acc) ?? throw new Fail(FAM_NOT_JOIN);
+            return new Obj { ["fam_event_store"] = TableRows("famEventStoreList").Select(r => new Obj {
+                ["stock_id"] = S(r, "stock_id"), ["monetary"] = S(r, "monetary"), ["reward_type"] = S(r, "reward_type"), ["reward_id"] = S(r, "reward_id"),
+                ["price"] = I(r, "price"), ["max_buy"] = I(r, "max_buy"), ["curr_buy"] = FamEventBought(f, S(r, "stock_id")), ["reward_qty"] = I(r, "reward_qty") }).ToList() };
+        }
+
+        /// <summary>The master (the store's buyer, as the client lets) buys a row with the family's coins; the reward is theirs.</summary>
+        [Tcp]
+        Obj set_fam_event_store_purchase(Call c)
+        {
+            Family f = FamilyOf(c.Acc) ?? throw new Fail(FAM_NOT_JOIN);
+            if (c.Acc.fam_auth != 0) throw new Fail(FAM_AUTHORITY_LACK);
+            string id = c.Need("stock_id");
+            JsonData row = TableRows("famEventStoreList").FirstOrDefault(r => S(r, "stock_id") == id) ?? throw new Fail(FAM_SHOP_NOTBUY);
+            if (FamEventBought(f, id) >= I(row, "max_buy")) throw new Fail(FAM_SHOP_QTYERROR);
+            if (f.fc < I(row, "price")) throw new Fail(FAM_SHOP_FCOIN_LOCK);
+            f.fc -= I(row, "price");
+            f.event_bought[id] = FamEventBought(f, id) + 1;
+            c.Balance = true;
+            Grant(c.Acc, S(row, "reward_type"), S(row, "reward_id"), I(row, "reward_qty"));
             return null;
         }
 

@@ -79,4 +79,19 @@ public class MailTests
             }
         }
     }
+
+    // The family tab: a family has no notes (no command sends one).
+    [Fact]
+    public void FamilyTabListsNoNotes()
+    {
+        using (var s = new Session("Mina"))
+        {
+            FamilyTests.Found(s, s.Me, "Stars", "n");
+            List<NetData.MailMsg> box = null;
+            int count = -1;
+            Session.Ok(cb => NetManager.RecvFamBoxRefresh(0, (e, l, n) => { box = l; count = n; cb((int)e); }));
+            Assert.Empty(box);
+            Assert.Equal(0, count);
+        }
+    }
 }

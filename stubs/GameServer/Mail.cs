@@ -108,6 +108,9 @@ namespace GameServer
             return new Obj { ["recv_list"] = NotePage(c.Acc.notes_in, c.Int("last_seq")).Select(NoteObj).ToList(), ["cnt"] = c.Acc.notes_in.Count };
         }
 
+        /// <summary>The family tab: no command sends a family note (the client has none), so a family has none.</summary>
+        [Tcp] Obj get_fam_note_recv_list(Call c) { MyFamily(c, false); return new Obj { ["recv_list"] = new List<Obj>(), ["cnt"] = 0 }; }
+
         [Tcp]
         Obj get_note_send_list(Call c)
         {

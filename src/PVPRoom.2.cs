@@ -477,7 +477,7 @@ public partial class PVPRoom : BaseRoom {
             return;
         }
 
-        StartCoroutine("OnReqObserverAction");
+        StartCoroutine("DoReq_ObserverMode_Action");
     }
 
     IEnumerator OnReqObserverAction() {

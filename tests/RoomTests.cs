@@ -859,6 +859,64 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
     }
 
+    const string ObserverAction = "Canvas/MainPvp/PVPRoom/Status_UI/btnObserverAction";
+
+    // The room's observer button: Watch moves a player to the observers (a lone player is refused with the code's
+    // message), Play reserves a seat, which a player's leaving frees.
+    [Fact]
+    public void ObserverButtonWatchesThenPlaysOnTheSeatALeaverFrees()
+    {
+        using (Peer2 other = h.Other())
+        using (Peer2 third = h.Other())
+        {
+            Create("Watch");
+            GameServer.Room r = MyRoom();
+            if (Commands.Find(ObserverAction) == null) Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnObserver");   // the list and its button shown
+            Run(() => Commands.Find(ObserverAction) != null);
+            Commands.Tap(ObserverAction);
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_ALONE_USER"));
+            Dismiss();
+
+            JoinReady(other, r);
+            third.Send("qJoinRoom", r.Seq, "");
+            third.Recv("sJoinRoom");
+            Commands.Tap(ObserverAction);
+            Run(() => h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq) && h.Room.Avatar_UI.GetPlayers().All(p => p.Seq != h.S.Me.seq));
+            Assert.Equal(2, other.Recv("bMoveUser")[0]);
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { true, (byte)2 }, new object[] { r.Watchers.Any(p => p.Acc.seq == h.S.Me.seq), r.Master });
+
+            // The new master locks the free seats: Play waits as number 1 until the third leaves, then seats Mina.
+            foreach (byte slot in new byte[] { 1, 4, 5, 6 }) other.Send("qLockSlot", slot, (byte)1);
+            Run(() => { lock (h.S.Server.Sync) return r.FreeSlot() == 0; });
+            Commands.Tap(ObserverAction);
+            Run(() => Commands.Screen().Contains("btnObserverAction: " + string.Format(NetTable.GetUITxt("watch_reservation"), 1)));
+            third.Send("qLeave");
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == h.S.Me.seq && p.Slot == 3) && !h.Room.Status_UI.GetObservers().Any());
+            lock (h.S.Server.Sync) Assert.Empty(r.Watchers);
+            h.BackToLobby();
+        }
+    }
+
+    // An observer who comes in while a match runs joins it with the room's Join in.
+    [Fact]
+    public void ObserverComingInDuringAMatchJoinsItWithJoinIn()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Running", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && Commands.Screen().Contains("btnObserverAction: " + NetTable.GetUITxt("watch_participation")));
+            Commands.Tap(ObserverAction);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.myPlayer.isObserver; }, 40);
+            UnityEngine.Object.FindObjectOfType<PVPStages>().observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void ObserverWatchesTheMatchAndLeaves()
     {

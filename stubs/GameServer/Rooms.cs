@@ -1,6 +1,7 @@
 // Stand-in for the game's servers: the dancing-hall rooms on the UDP side (list, create, join,
 // quick-join, leave, ready, team, slot lock, start, ban, in-room chat and the stage relay).
-// Slots are 1..6 on the wire; an empty slot's user is -1.
+// Slots are 1..6 on the wire; an empty slot's user is 0 (the client's empty entry, PVPRoom.DeleteUser: a room
+// refresh puts it in place of whoever left the seat).
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -21,6 +22,7 @@ namespace GameServer
         public bool Prevent, Playing;
         public readonly Peer[] Slots = new Peer[Size];
         public readonly List<Peer> Watchers = new List<Peer>();                           // observers, newest last
+        public readonly List<Peer> Reserved = new List<Peer>();                           // observers waiting for a seat (qPlayRsrv), first first
         public readonly byte[] State = new byte[Size], Team = new byte[Size];
         public readonly Dictionary<byte, string> Data = new Dictionary<byte, string>();   // Net_PVP_Set_Data slots
         public readonly Dictionary<long, byte> Entered = new Dictionary<long, byte>();    // Net_EnterPlayer state by player
@@ -47,7 +49,7 @@ namespace GameServer
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
-    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, Observer = 10,
+    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, Alone = 3 /* qGoToWch */, InOtherRoom = 4, WrongPassword = 5, Observer = 10,
         NoObservers = 11, ObserversFull = 12, NoRoom = 14 }
 
     public sealed partial class Server
@@ -83,7 +85,7 @@ namespace GameServer
         object[] RoomData(Room r, RoomResult result)
         {
             var a = new List<object> { r.Seq, (byte)result, r.Mode, r.Cate, r.Title, r.Phase, r.Stage, r.Music, r.Master };
-            System.Func<int, long> seq = i => r.Slots[i] == null ? -1L : r.Slots[i].Acc.seq;
+            System.Func<int, long> seq = i => r.Slots[i] == null ? 0L : r.Slots[i].Acc.seq;
             for (int i = 0; i < 4; i++) a.Add(seq(i));
             a.Add((byte)Room.Size);
             for (int i = 0; i < 4; i++) a.Add(r.State[i]);
@@ -128,6 +130,7 @@ namespace GameServer
             {
                 // An observer leaves as slot 255 (PVPRoom.OnReciveExitUser).
                 w.Watchers.Remove(p);
+                w.Reserved.Remove(p);
                 ToRoom(w, p.Acc.seq, "bQuit", (byte)255, w.Master, (byte)0, w.Bg, w.Txt, w.GradeOff);
             }
             Room r = RoomOf(p);
@@ -144,6 +147,7 @@ namespace GameServer
                 r.State[r.Master - 1] = 9;
             }
             ToRoom(r, p.Acc.seq, "bQuit", (byte)slot, r.Master, (byte)0, r.Bg, r.Txt, r.GradeOff);
+            FillSeats(r);
         }
 
         // ---- lobby -----------------------------------------------------------------------------
@@ -288,6 +292,69 @@ namespace GameServer
             if (w == null) return;
             ToRoom(r, m.Peer.Acc.seq, "bBanWch", (byte)0, seq);
             r.Watchers.Remove(w);
+            r.Reserved.Remove(w);
+        }
+
+        /// <summary>qGoToWch by a player → sGoToWch(result, 2 "now an observer", old slot, master slot, vip, bg, text colour)
+        /// from the mover to it (PVPRoom.OnMoveSlot); the room's others get bQuit for the seat, and the whole room
+        /// bMoveUser(2, observer list 0, master slot, vip, bg, text colour), on which each asks the observer list again;
+        /// the master's seat passes on as on a leave. Refused: 3 when no other player is seated (ERROR_ALONE_USER),
+        /// 11 when the room takes no observers, 12 when its list is full.</summary>
+        [Udp]
+        void qGoToWch(UdpMsg m)
+        {
+            Room r = RoomOf(m.Peer);
+            if (r == null || !Rooms.ContainsValue(r)) return;
+            int slot = r.SlotOf(m.Peer);
+            RoomResult res = r.Members.Count() < 2 ? RoomResult.Alone : r.Observer == 0 ? RoomResult.NoObservers
+                : r.Watchers.Count >= MaxWatchers ? RoomResult.ObserversFull : RoomResult.Observer;
+            if (res == RoomResult.Observer)
+            {
+                r.Slots[slot - 1] = null;
+                r.State[slot - 1] = 0;
+                r.Team[slot - 1] = 0;
+                if (slot == r.Master)
+                {
+                    r.Master = (byte)r.SlotOf(r.Members.First());
+                    r.State[r.Master - 1] = 9;
+                }
+                r.Watchers.Add(m.Peer);
+            }
+            Send(m.Peer, m.Peer.Acc.seq, "sGoToWch", (byte)res, (byte)(res == RoomResult.Observer ? 2 : 0), (byte)slot, r.Master, (byte)0, r.Bg, r.Txt);
+            if (res != RoomResult.Observer) return;
+            foreach (Peer p in r.Members.Concat(r.Watchers).Where(p => p != m.Peer).ToList())
+                Send(p, m.Peer.Acc.seq, "bQuit", (byte)slot, r.Master, (byte)0, r.Bg, r.Txt, r.GradeOff);
+            ToRoom(r, m.Peer.Acc.seq, "bMoveUser", (byte)2, (byte)0, r.Master, (byte)0, r.Bg, r.Txt);
+            FillSeats(r);
+        }
+
+        /// <summary>qPlayRsrv(1 reserve / 0 cancel) by an observer → sPlayRsrv(0, its place among the reserved, 0 once
+        /// cancelled; 255 when it watches no room), resent by the client every 5 s while reserved; then FillSeats.</summary>
+        [Udp]
+        void qPlayRsrv(UdpMsg m)
+        {
+            bool reserve = m.U8() == 1;
+            Room r = WatchedRoom(m.Peer);
+            if (r == null) { Send(m.Peer, 0, "sPlayRsrv", (byte)255, (byte)0); return; }
+            if (!reserve) r.Reserved.Remove(m.Peer);
+            else if (!r.Reserved.Contains(m.Peer)) r.Reserved.Add(m.Peer);
+            Send(m.Peer, 0, "sPlayRsrv", (byte)0, (byte)(r.Reserved.IndexOf(m.Peer) + 1));
+            FillSeats(r);
+        }
+
+        /// <summary>Seats the reserved observers, first first, while the room has a free seat and is not at play:
+        /// bMoveUser(1 "now a player", slot, master slot, vip, bg, text colour) from each to the room.</summary>
+        void FillSeats(Room r)
+        {
+            while (!r.Playing && r.Reserved.Count > 0 && r.FreeSlot() > 0)
+            {
+                Peer p = r.Reserved[0];
+                r.Reserved.RemoveAt(0);
+                r.Watchers.Remove(p);
+                int slot = r.FreeSlot();
+                Seat(r, p, slot);
+                ToRoom(r, p.Acc.seq, "bMoveUser", (byte)1, (byte)slot, r.Master, (byte)0, r.Bg, r.Txt);
+            }
         }
 
         // ---- in the room -----------------------------------------------------------------------

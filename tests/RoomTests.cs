@@ -545,6 +545,33 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     // The settings page's phase panel turns the room to teams: the server seats the two on red and blue,
     // and a one-a-side team match can't begin (teams of two at least).
+    // The master hands the room over from a seat's menu; a hand-over to a seat left empty is refused with the code's message.
+    [Fact]
+    public void MasterHandsTheRoomToAnotherPlayer()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Yield");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnOpenElement1");
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnMasterMandate1");
+            Assert.Equal(new byte[] { 0, 1, 2 }, other.Recv("bBossYield").Take(3));
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.MASTER) && Commands.Screen().Contains("Status_UI/btnReady"));
+            lock (h.S.Server.Sync) Assert.Equal(new byte[] { 2, 1, 9 }, new[] { r.Master, r.State[0], r.State[1] });
+
+            other.Send("qBossYield", (byte)1);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 1 && p.state == BaseRoom.UserState.MASTER));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnOpenElement1");
+            other.Send("qLeave");
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.EMPTY));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnMasterMandate1");
+            Run(() => Alert() == NetTable.GetUITxt("leader_error1"));
+            Dismiss();
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void MasterSetsTeamsOnTheSettingsPhasePanel()
     {

@@ -453,6 +453,24 @@ namespace GameServer
             ToRoom(r, m.Peer.Acc.seq, "bLockRoom", (byte)(shut ? 1 : 0));
         }
 
+        /// <summary>qBossYield(slot) by the master → the seat's player becomes master: bBossYield(0, old master slot,
+        /// new, vip, bg, text colour, grade off) to the room, as PVPUINetController.OnReceiveMasterMandateResult takes it.
+        /// A seat with no player, or a room at play, → bBossYield(1, ...) to the sender alone (leader_error1).</summary>
+        [Udp]
+        void qBossYield(UdpMsg m)
+        {
+            int slot = m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master) return;
+            int from = r.Master;
+            bool ok = slot >= 1 && slot <= Room.Size && slot != from && r.Slots[slot - 1] != null && !r.Playing;
+            if (!ok) { Send(m.Peer, m.Peer.Acc.seq, "bBossYield", (byte)1, (byte)from, (byte)slot, (byte)0, r.Bg, r.Txt, r.GradeOff); return; }
+            r.State[from - 1] = 1;
+            r.State[slot - 1] = 9;
+            r.Master = (byte)slot;
+            ToRoom(r, m.Peer.Acc.seq, "bBossYield", (byte)0, (byte)from, (byte)slot, (byte)0, r.Bg, r.Txt, r.GradeOff);
+        }
+
         [Udp]
         void qPlay(UdpMsg m) { Play(m, false); }
 

@@ -270,9 +270,10 @@ public abstract class BaseRoom : UIBaseState
             isAlreadyPlay = pData.isAlreadyPlay;
             maxSlot = pData.maxSlot;
             isMovable = pData.isMovable;
-            // The server sends flags as numbers: toggleGrade 0 means grade off, and only
-            // hasFreepass 1 or quiteMode 1 count as true, so any other value reads as false.
-            isGradeOff = pData.toggleGrade == 0;
+            // The server sends flags as numbers: toggleGrade 0 means grade on (as the room's
+            // grade button reads it), and only hasFreepass 1 or quiteMode 1 count as true, so
+            // any other value reads as false.
+            isGradeOff = pData.toggleGrade != 0;
             tournType = pData.tournType;
             hasFreepass = pData.hasFreepass == 1;
             bool quiet = pData.quiteMode == 1;

@@ -572,6 +572,28 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // Grade off: the master's switch is kept by the room (its refresh, list row and detail carry it, and the match
+    // reads it from the refresh) and told to the others; another player's switch changes nothing.
+    [Fact]
+    public void MasterSwitchesGradeOffForTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Grade");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            Assert.False(h.Room.Status_UI.GetRoomInfo().isGradeOff);
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnGradeOnOff");
+            Assert.Equal(1, other.Recv("bToggleGrade")[0]);
+            other.Send("qToggleGrade", (byte)0);
+            other.Send("qRoomStatus", r.Seq);
+            Assert.Equal(1, other.Recv("sRoomStatus").Last());
+            lock (h.S.Server.Sync) Assert.Equal(1, r.GradeOff);
+            Run(() => h.Room.Status_UI.GetRoomInfo().isGradeOff, 10);
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void MasterSetsTeamsOnTheSettingsPhasePanel()
     {

@@ -471,6 +471,19 @@ namespace GameServer
             ToRoom(r, m.Peer.Acc.seq, "bBossYield", (byte)0, (byte)from, (byte)slot, (byte)0, r.Bg, r.Txt, r.GradeOff);
         }
 
+        /// <summary>qToggleGrade(0 grade on / 1 off) by the master → kept in the room (sRoomInfo, sRoomStatus and sRoomDetail
+        /// carry it; the players' stages score by it), bToggleGrade(it) to the room and sToggleGrade(it) to the sender.</summary>
+        [Udp]
+        void qToggleGrade(UdpMsg m)
+        {
+            byte off = m.U8();
+            Room r = RoomOf(m.Peer);
+            if (r == null || r.SlotOf(m.Peer) != r.Master) return;
+            r.GradeOff = off;
+            ToRoom(r, m.Peer.Acc.seq, "bToggleGrade", off);
+            Send(m.Peer, 0, "sToggleGrade", off);
+        }
+
         [Udp]
         void qPlay(UdpMsg m) { Play(m, false); }
 

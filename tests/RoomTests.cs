@@ -545,6 +545,55 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     // The settings page's phase panel turns the room to teams: the server seats the two on red and blue,
     // and a one-a-side team match can't begin (teams of two at least).
+    // The master hands the room over from a seat's menu; a hand-over to a seat left empty is refused with the code's message.
+    [Fact]
+    public void MasterHandsTheRoomToAnotherPlayer()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Yield");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnOpenElement1");
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnMasterMandate1");
+            Assert.Equal(new byte[] { 0, 1, 2 }, other.Recv("bBossYield").Take(3));
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.MASTER) && Commands.Screen().Contains("Status_UI/btnReady"));
+            lock (h.S.Server.Sync) Assert.Equal(new byte[] { 2, 1, 9 }, new[] { r.Master, r.State[0], r.State[1] });
+
+            other.Send("qBossYield", (byte)1);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 1 && p.state == BaseRoom.UserState.MASTER));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnOpenElement1");
+            other.Send("qLeave");
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.state == BaseRoom.UserState.EMPTY));
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnMasterMandate1");
+            Run(() => Alert() == NetTable.GetUITxt("leader_error1"));
+            Dismiss();
+            h.BackToLobby();
+        }
+    }
+
+    // Grade off: the master's switch is kept by the room (its refresh, list row and detail carry it, and the match
+    // reads it from the refresh) and told to the others; another player's switch changes nothing.
+    [Fact]
+    public void MasterSwitchesGradeOffForTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Create("Grade");
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+            Assert.False(h.Room.Status_UI.GetRoomInfo().isGradeOff);
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnGradeOnOff");
+            Assert.Equal(1, other.Recv("bToggleGrade")[0]);
+            other.Send("qToggleGrade", (byte)0);
+            other.Send("qRoomStatus", r.Seq);
+            Assert.Equal(1, other.Recv("sRoomStatus").Last());
+            lock (h.S.Server.Sync) Assert.Equal(1, r.GradeOff);
+            Run(() => h.Room.Status_UI.GetRoomInfo().isGradeOff, 10);
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void MasterSetsTeamsOnTheSettingsPhasePanel()
     {
@@ -857,6 +906,64 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         RectTransform[] parts = tempo.GetComponentsInChildren<RectTransform>(true);
         RectTransform light = parts.First(p => p.name.EndsWith("Judge_light_musicstation") && p.gameObject.activeSelf), bead = parts.First(p => p.name.StartsWith("Judge_beads_on_") && p.gameObject.activeSelf);
         return Math.Abs(light.anchoredPosition.x + 8.2f - bead.anchoredPosition.x) < 3f;
+    }
+
+    const string ObserverAction = "Canvas/MainPvp/PVPRoom/Status_UI/btnObserverAction";
+
+    // The room's observer button: Watch moves a player to the observers (a lone player is refused with the code's
+    // message), Play reserves a seat, which a player's leaving frees.
+    [Fact]
+    public void ObserverButtonWatchesThenPlaysOnTheSeatALeaverFrees()
+    {
+        using (Peer2 other = h.Other())
+        using (Peer2 third = h.Other())
+        {
+            Create("Watch");
+            GameServer.Room r = MyRoom();
+            if (Commands.Find(ObserverAction) == null) Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnObserver");   // the list and its button shown
+            Run(() => Commands.Find(ObserverAction) != null);
+            Commands.Tap(ObserverAction);
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_ALONE_USER"));
+            Dismiss();
+
+            JoinReady(other, r);
+            third.Send("qJoinRoom", r.Seq, "");
+            third.Recv("sJoinRoom");
+            Commands.Tap(ObserverAction);
+            Run(() => h.Room.Status_UI.GetObservers().Any(o => o.userSeq == h.S.Me.seq) && h.Room.Avatar_UI.GetPlayers().All(p => p.Seq != h.S.Me.seq));
+            Assert.Equal(2, other.Recv("bMoveUser")[0]);
+            lock (h.S.Server.Sync) Assert.Equal(new object[] { true, (byte)2 }, new object[] { r.Watchers.Any(p => p.Acc.seq == h.S.Me.seq), r.Master });
+
+            // The new master locks the free seats: Play waits as number 1 until the third leaves, then seats Mina.
+            foreach (byte slot in new byte[] { 1, 4, 5, 6 }) other.Send("qLockSlot", slot, (byte)1);
+            Run(() => { lock (h.S.Server.Sync) return r.FreeSlot() == 0; });
+            Commands.Tap(ObserverAction);
+            Run(() => Commands.Screen().Contains("btnObserverAction: " + string.Format(NetTable.GetUITxt("watch_reservation"), 1)));
+            third.Send("qLeave");
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == h.S.Me.seq && p.Slot == 3) && !h.Room.Status_UI.GetObservers().Any());
+            lock (h.S.Server.Sync) Assert.Empty(r.Watchers);
+            h.BackToLobby();
+        }
+    }
+
+    // An observer who comes in while a match runs joins it with the room's Join in.
+    [Fact]
+    public void ObserverComingInDuringAMatchJoinsItWithJoinIn()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Running", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            other.Send("qPlay", "1", "1");
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && Commands.Screen().Contains("btnObserverAction: " + NetTable.GetUITxt("watch_participation")));
+            Commands.Tap(ObserverAction);
+            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.myPlayer.isObserver; }, 40);
+            UnityEngine.Object.FindObjectOfType<PVPStages>().observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+        }
     }
 
     [Fact]

@@ -11,6 +11,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
         EngineHost.RegisterBlank<ExtendAvatarCoordi>(CoordiSlots);
+        EngineHost.RegisterBlank<ItemShop>(row => row.sprGrade = new Sprite[5]);   // a ride's grade mark, grades 1..5 (the code's top grade 5)
         EngineHost.RegisterBlank<PopMyCoordi>(pop =>   // the wear and take-off buttons' labels
         {
             Child<Text>(pop.btnEquip.transform, "txtEquip");
@@ -166,6 +167,7 @@ public static partial class Scenes
         viewer.SlotTexture = System.Array.ConvertAll(viewer.SlotBox, b => Child<Image>(b.transform, "imgIcon"));
         viewer.objNotOwn = System.Array.ConvertAll(viewer.SlotBox, b => Objects(b.transform, false, "notOwn")[0]);
         viewer.objEmptySlot = System.Array.ConvertAll(Numbered("empty", 11), n => Objects(viewer.transform, false, n)[0]);
+        viewer.sprGrade = new Sprite[5];   // the ride slot's grade mark, grades 1..5 (the code's top grade 5)
     }
 
     // The outfit pop-up's viewer: its seven part slots, each a button frame with its icon and its

@@ -73,7 +73,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
 
     private string selectedVehicle; //자동차 주소
     private string beforeVehicle;
-    private List<string> selectedTakeApart;
+    private List<string> selectedTakeApart = new List<string>();
     private bool isTakeApartMode;
 
     GameObject objMasterEffect;

@@ -1,5 +1,7 @@
 // Stand-in for the game's servers: the bag (dancer grade promotion with gems, selling gems and
-// tickets, exchanging gems for the next grade). Costs and values come from the shipped data table.
+// tickets, exchanging gems for the next grade; rides reinforced and taken apart in the reform room).
+// Costs and values come from the shipped data table.
+using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 
@@ -8,6 +10,7 @@ namespace GameServer
     public static class BagErr
     {
         public const int GEM_LACK_0 = 11601, GEM_GRADE_MAX_0 = 11701, GEM_LACK_1 = 11702, DEN_LACK_2 = 11703, DEN_LACK_0 = 11901, GEM_LACK_2 = 11902, GOODS_SHORTAGE = 12102;
+        public const int VEHICLE_00 = 170700, VEHICLE_01 = 170701, VEHICLE_02 = 170702;   // no such ride owned, highest grade, materials or den short
     }
 
     public sealed partial class Server
@@ -88,6 +91,55 @@ namespace GameServer
             a.money["dn"] = Money(a, "dn") - price;
             a.money[key] = Money(a, key) + qty;
             return null;
+        }
+
+        /// <summary>The material a ride taken apart gives, RideSpanners of it per grade of the ride (the data has no column).</summary>
+        public const string RideSpanner = "rs";
+        public const int RideSpanners = 1;
+
+        JsonData RideRow(string id) { return TableRows("ridingGradeList").FirstOrDefault(r => S(r, "key") == id); }
+
+        /// <summary>Reinforces an owned ride: the ridingGradeList row of its set one grade up takes its require
+        /// materials ("type,qty|...") and den_qty den, and the ride becomes that row's costume (same expiry, worn if it was).</summary>
+        [Tcp]
+        Obj set_vehicle_grade(Call c)
+        {
+            Account a = c.Acc;
+            string id = c.Need("vehicle_id");
+            JsonData row = RideRow(id);
+            if (row == null || !Owns(a, id)) throw new Fail(BagErr.VEHICLE_00);
+            JsonData next = TableRows("ridingGradeList").FirstOrDefault(r => N(r, "set_type") == N(row, "set_type") && N(r, "grade") == N(row, "grade") + 1);
+            if (next == null) throw new Fail(BagErr.VEHICLE_01);
+            var mats = S(next, "require").Split('|').Select(m => m.Split(',')).Select(m => new { key = m[0], qty = int.Parse(m[1]) }).ToList();
+            int den = N(next, "den_qty");
+            if (Money(a, "dn") < den || mats.Any(m => Money(a, m.key) < m.qty)) throw new Fail(BagErr.VEHICLE_02);
+            a.money["dn"] = Money(a, "dn") - den;
+            foreach (var m in mats) a.money[m.key] = Money(a, m.key) - m.qty;
+            string up = S(next, "key");
+            a.costumes[up] = a.costumes[id];
+            a.costumes.Remove(id);
+            string worn;
+            if (a.wearing.TryGetValue("v", out worn) && worn == id) a.wearing["v"] = up;
+            return null;
+        }
+
+        /// <summary>Takes owned rides apart for RideSpanners of RideSpanner per grade; a worn ride is taken off.</summary>
+        [Tcp]
+        Obj set_vehicle_disassemble(Call c)
+        {
+            Account a = c.Acc;
+            List<string> ids = Strs(c, "vehicle_ids");
+            if (ids.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            if (ids.Any(id => RideRow(id) == null || !Owns(a, id))) throw new Fail(BagErr.VEHICLE_00);
+            int qty = ids.Distinct().Sum(id => N(RideRow(id), "grade")) * RideSpanners;
+            foreach (string id in ids)
+            {
+                a.costumes.Remove(id);
+                string worn;
+                if (a.wearing.TryGetValue("v", out worn) && worn == id) a.wearing["v"] = "";
+            }
+            Grant(a, "reform", RideSpanner, qty);
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = "reform", ["id"] = RideSpanner, ["qty_days"] = qty } } };
         }
     }
 }

@@ -132,14 +132,15 @@ namespace GameServer
 
         // ---- avatar shop ----------------------------------------------------------------------
 
-        /// <summary>The costumes on sale (no badges, sales or surprise offers run here).</summary>
+        /// <summary>The costumes on sale (no sales or surprise offers run here). A ride (part v) is badged new (n): the
+        /// shop shows rides only on its New tab (its ride tab is the MY tab's, MainUICostumeStore.UpdateSubTabStatus).</summary>
         [Tcp]
         Obj get_costume_product_list(Call c)
         {
             return new Obj
             {
                 ["product_list"] = TableRows("avatarCostumeList").Where(OnSale)
-                    .Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = "x", ["sale_w"] = 0, ["sale_m"] = 0, ["sale_i"] = 0 }).ToList(),
+                    .Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = Part(r) == "v" ? "n" : "x", ["sale_w"] = 0, ["sale_m"] = 0, ["sale_i"] = 0 }).ToList(),
                 ["license_list"] = new object[0], ["brand_list"] = new object[0], ["surprise_products"] = new object[0],
                 ["c_surprise_products"] = new object[0], ["surprise_dc"] = new object[0], ["cnt"] = 0, ["sur_dc_buy_cnt"] = 0,
                 ["couple_fashiony_star_sale"] = 0,

@@ -95,6 +95,18 @@ public static partial class Scenes
             sheet.uvX = sheet.uvY = 1;
             if (sheet.GetComponent<Renderer>() == null) sheet.gameObject.AddComponent<MeshRenderer>();
         });
+        // The room's outfit row (PopPvpCody): its back (saved, empty/VIP), its four slot frames (normal, colour,
+        // VIP, brand) and its seven part slots (w, x, y, z, f, a, b), each with its icon, frame, part mark and not-owned mark.
+        EngineHost.RegisterBlank<ItemPvpCody>(row =>
+        {
+            row.referSprBack = new Sprite[2];
+            row.sprSlots = new Sprite[4];
+            row.imgItemSlots = Images(row.transform, "part", 7);
+            row.imgItemImgs = System.Array.ConvertAll(row.imgItemSlots, p => Child<Image>(p.transform, "imgIcon"));
+            row.objParts = System.Array.ConvertAll(row.imgItemSlots, p => Objects(p.transform, true, "parts")[0]);
+            row.objNotOwns = System.Array.ConvertAll(row.imgItemSlots, p => Objects(p.transform, false, "notOwn")[0]);
+        });
+        EngineHost.RegisterBlank<ItemVehicle>(row => row.sprGrade = new Sprite[5]);   // a ride's grade mark, grades 1..5 (the code's top grade 5)
 
         // The room-making pop-up: six category toggles, a toggle per observer mode with its highlight, the
         // five discs of the mode carousel and a disc sprite per mode (UIHelper.PvpMode 0..11).
@@ -252,9 +264,17 @@ public static partial class Scenes
         cam.AddComponent<Camera>();
         room.backable = true;   // the back key returns to the lobby page the room sets as its previous one
         // The costume-change curtain the room clones: a prefab (inactive) whose sprite sheet is set up before it first shows.
+        // The sheet sits in the wait mark, hidden until the curtain's start shows it (the sheet then plays from its first
+        // frame) and hidden again by its end once the sheet has played: one cell, played once.
         room.pref_Curtain = new GameObject("pref_Curtain");
         room.pref_Curtain.SetActive(false);
-        room.pref_Curtain.AddComponent<Curtain>();
+        Curtain curtain = room.pref_Curtain.AddComponent<Curtain>();
+        Transform wait = Objects(room.pref_Curtain.transform, false, "wait")[0].transform;
+        AnimSpriteSheet sheet = Child<AnimSpriteSheet>(wait, "sheet");
+        sheet.uvX = sheet.uvY = sheet.repeatAmount = 1;
+        sheet.gameObject.AddComponent<MeshRenderer>();
+        SetField(curtain, "waitTrs", wait);
+        SetField(curtain, "anim", sheet);
         room.Status_UI = Child<PVPRoom_Status_UI>(room.transform, "Status_UI");
         ScrollGrid grid = Child<ScrollGrid>(Child<ScrollRectFlip>(room.Status_UI.transform, "observerScroll").transform, "observerGrid");
         grid.columRowAmount = grid.columColAmount = 1;

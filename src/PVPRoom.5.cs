@@ -391,10 +391,8 @@ public partial class PVPRoom : BaseRoom {
 	/// <param name="pUserInfo"></param>
 	/// <param name="pUpdateCostumeIDs"></param>
 	private void OnSendIntervalMyCostume(PlayerInfo pUserInfo, string pUpdateCostumeIDs) {
-		var isAllAdjustPlayer = true;
-		playerList.ListEvent(delegate(PVP_PlayerInfo pPlayerInfo) {
-			isAllAdjustPlayer = true;
-		});
+		MarkCodyChangedOwner((PVP_PlayerInfo)pUserInfo);
+		var isAllAdjustPlayer = CheckAllAdjustPlayer();
 
 		if (isAllAdjustPlayer && observerInfoList.Count == 0) return;
 

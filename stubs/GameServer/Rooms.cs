@@ -92,7 +92,7 @@ namespace GameServer
             a.AddRange(new object[] { (byte)(r.Prevent ? 1 : 0), (byte)0, r.Observer, r.Bg, r.Txt, r.Quiet, r.GradeOff,
                 seq(4), seq(5), r.State[4], r.State[5], r.Team[4], r.Team[5],
                 (byte)(r.Playing ? 1 : 0), (byte)1, (byte)0, "", (byte)0, (byte)0, (byte)(r.Pass.Length > 0 ? 1 : 0) });
-            for (int i = 0; i < Room.Size; i++) a.Add("");
+            for (int i = 0; i < Room.Size; i++) a.Add(r.Slots[i] == null ? "" : (string)Wearing(r.Slots[i].Acc)["v"]);   // each seat's ride
             return a.ToArray();
         }
 

@@ -3,7 +3,7 @@ using GameLib;
 using Xunit;
 
 // The bag: dancer grade promotion (set_dancer_upgrade), selling gems (set_gem_sell) and tickets (set_ticket_sell),
-// exchanging gems (set_gem_exchange).
+// exchanging gems (set_gem_exchange), rides reinforced (set_vehicle_grade) and taken apart (set_vehicle_disassemble).
 public class BagTests
 {
     [Fact]
@@ -71,6 +71,30 @@ public class BagTests
             Assert.Equal(4, NetManager.monetary.dn);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_GEM_LACK_1, Session.Call(cb => NetManager.ExchangeGem("a2", 1, e => cb((int)e))));
             lock (s.Server.Sync) { Assert.Equal(2, s.Me.money["a1"]); Assert.Equal(2, s.Me.money["a2"]); }
+        }
+    }
+
+    // The reform room: a ride taken apart pays spanners (RideSpanners a grade), which reinforce another to the next
+    // grade row's ride (its require and den_qty); without them the client's own message.
+    [Fact]
+    public void ARideTakenApartPaysTheSpannersThatReinforceTheNext()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            lock (s.Server.Sync) { s.Me.costumes["va0001"] = GameServer.Server.Infinity; s.Me.money["dn"] = 20; }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_18_VEHICLE_02, Session.Call(cb => NetManager.VehicleReinforce("va0001", e => cb((int)e))));
+            List<NetData.ObtainObj> got = null;
+            Session.Ok(cb => NetManager.VehicleTakeApart(new[] { "va0001" }, (e, list) => { got = list; cb((int)e); }));
+            Assert.Equal("rs", got[0].id);
+            Assert.Equal(1, got[0].qty_days);
+            Assert.Equal(1, NetManager.monetary.rs);
+
+            lock (s.Server.Sync) { Assert.Empty(s.Me.costumes); s.Me.costumes["va0001"] = GameServer.Server.Infinity; }
+            Session.Ok(cb => NetManager.VehicleReinforce("va0001", e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rs);
+            Assert.Equal(0, NetManager.monetary.dn);
+            lock (s.Server.Sync) Assert.Equal(new[] { "va0002" }, s.Me.costumes.Keys);
         }
     }
 }

@@ -522,6 +522,64 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The room's outfit pop-up wears a saved outfit (qCodyMount): the server puts it on and the others are shown it
+    // (shareCody); the outfit already on is the client's own "You have this on already.".
+    [Fact]
+    public void OutfitFromThePresetsIsWornAndSharedWithTheRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync)
+            {
+                h.S.Me.costumes["fw0101"] = GameServer.Server.Infinity;
+                h.S.Me.wearing["w"] = "fw0101";
+                h.S.Me.codies.Add(new CodySlot { slot = 1, cody_nm = "Skirt day", w = "fw0101", x = "", y = "", z = "", f = "", a = "", b = "" });
+                h.S.Me.codies.Add(new CodySlot { slot = 2, cody_nm = "Plain", w = "", x = "fx0000", y = "", z = "", f = "", a = "", b = "" });
+            }
+            Session.Ok(cb => NetManager.CodyRefresh((e, list) => cb((int)e)));
+            Session.Ok(cb => NetManager.CostumePutonsRefresh(e => cb((int)e)));
+            Create("Outfit");
+            JoinReady(other, MyRoom());
+            Action<int> wear = row =>
+            {
+                Commands.Tap("Canvas/MainPvp/PVPRoom/Status_UI/btnCody");
+                h.Settle();
+                Commands.Tap("PopupManager/PopPvpCody/grid/" + row + "/btnChange");
+                Commands.Tap("PopupManager/PopPvpCody/btnChange");
+                h.Settle();
+            };
+            wear(0);
+            Run(() => Alert() == NetTable.GetUITxt("costum_already_select"));
+            Dismiss();
+            Assert.Empty(Thrown(() => wear(1)));
+            byte[] share = other.Recv("shareCody");
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(share, 1));
+            Assert.Contains("fx0000", Encoding.UTF8.GetString(share, 10, share[9]));
+            lock (h.S.Server.Sync) { Assert.Equal("", h.S.Me.wearing["w"]); Assert.Equal("fx0000", h.S.Me.wearing["x"]); }
+            h.BackToLobby();
+        }
+    }
+
+    // A ride worn in the room (qWearVehi) is told to the room (bWearVehi) and the others' room page puts the player on it;
+    // a ride not owned is refused.
+    [Fact]
+    public void OthersRideWornInTheRoomShowsOnMyRoomPage()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) other.Acc.costumes["va0002"] = GameServer.Server.Infinity;
+            Create("Ride");
+            JoinReady(other, MyRoom());
+            other.Send("qWearVehi", "va0001");
+            Assert.Equal(1, other.Recv("sWearVehi")[0]);
+            other.Send("qWearVehi", "va0002");
+            Assert.Equal(0, other.Recv("sWearVehi")[0]);
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Slot == 2 && p.vehicleId == "va0002"));
+            lock (h.S.Server.Sync) Assert.Equal("va0002", other.Acc.wearing["v"]);
+            h.BackToLobby();
+        }
+    }
+
     // The room's macro pop-up opens on a new player's phrases: fifteen rows, the open ones on the default phrases
     // (a row not edited sends its own, from a field of its own even when the closed big chat windows leave the
     // alert's the one field open), the locked ones on the VIP level that opens each.

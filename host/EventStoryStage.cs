@@ -72,14 +72,21 @@ public static partial class Scenes
         stage.resultFailUI.btnRetry = Child<Button>(stage.resultFailUI.transform, "btnRetry");
     }
 
-    // The event ready page's helper list: ten rows, each with its select button and its nickname's gradation.
+    // The event ready page's helper list: ten rows, each sized by its layout element (the detail view sets its
+    // height), with its select button (and label) and its nickname's gradation.
     static void EventStoryFriendRows(EventStorySubPageFriend sub)
     {
         sub.listItem = Array.ConvertAll(Numbered("friend", 10), name =>
         {
             var item = Child<ItemEventStoryFriend>(sub.transform, name);
+            item.gameObject.AddComponent<LayoutElement>();
             item.btnSelect = Child<Image>(item.transform, "btnSelect").gameObject.AddComponent<Button>();   // drawn by its image: selected or not
-            item.txtNickname = Child<Text>(item.transform, "txtNickname");
+            item.txtButton = Child<Text>(item.btnSelect.transform, "txtButton");   // its label: ShowSelectButton hides the label's parent
+            // The row's texts sit in objActivate, which a hidden row (SetHide) turns off.
+            item.objActivate = Objects(item.transform, true, "objActivate")[0];
+            foreach (string text in new[] { "txtLevel", "txtRelation", "txtCooldown" })
+                typeof(ItemEventStoryFriend).GetField(text).SetValue(item, Child<Text>(item.objActivate.transform, text));
+            item.txtNickname = Child<Text>(item.objActivate.transform, "txtNickname");
             item.gradationNickName = item.txtNickname.gameObject.AddComponent<Gradation>();
             item.gradationNickName.text = item.txtNickname;
             item.crown = Child<Image>(Objects(item.transform, true, "crownFrame")[0].transform, "crown").gameObject;

@@ -206,6 +206,33 @@ public class StageTests
             Assert.Equal(new[] { 1200, 0 }, new[] { NetManager.monetary.dn, NetManager.monetary.da });
         }
     }
+    // Helpers hired for a round rest Server.EstoryHelperRestSec (the COOLDOWN tab lists them by estory_hire_sec); the
+    // tab's reset (100 rubies a resting helper, the page's price) frees them; too few rubies, or no reset left today
+    // (Server.EstoryResetsPerDay), are refused.
+    [Fact]
+    public void EventStoryHelpersRestAndAreResetForRubies()
+    {
+        using (var s = new Session("Hirer"))
+        {
+            Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", -1, -2, false, (e, r) => cb((int)e)));
+            System.Collections.Generic.List<NetData.EstoryFriend> helpers = null;
+            NetData.EventStoryCooldown resets = null;
+            Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; resets = x; cb((int)e); }));
+            Assert.All(helpers, h => Assert.InRange(h.estory_hire_sec, Server.EstoryHelperRestSec - 5, Server.EstoryHelperRestSec));
+            Assert.Equal(new[] { 0, Server.EstoryResetsPerDay }, new[] { resets.clear_hire_cnt, resets.max_clear_hire_cnt });
+
+            lock (s.Server.Sync) s.Me.money["rb"] = 199;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_RUBY_0, Session.Call(cb => NetManager.ReqEventStoryHelperCooldownReset(200, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["rb"] = 200;
+            Session.Ok(cb => NetManager.ReqEventStoryHelperCooldownReset(200, e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; resets = x; cb((int)e); }));
+            Assert.All(helpers, h => Assert.Equal(0, h.estory_hire_sec));
+            Assert.Equal(1, resets.clear_hire_cnt);
+            lock (s.Server.Sync) s.Me.estory_resets = Server.EstoryResetsPerDay;   // the day's resets spent
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_EVENTSTORY_16, Session.Call(cb => NetManager.ReqEventStoryHelperCooldownReset(0, e => cb((int)e))));
+        }
+    }
     // Clear tickets bought for rubies (the exchangeParamList ts row, TsDailyMax a day), then spent on a whole-episode
     // clear of the three-star stages; too few tickets are refused with the code the clear pop-up shows.
     [Fact]

@@ -37,6 +37,9 @@ namespace GameServer
         public DateTime score_day, score_week;
         public List<StoryRecord> estory_records = new List<StoryRecord>();   // event-story stages won (score unused)
         public Dictionary<string, int> estory_bought = new Dictionary<string, int>();   // event store prod id -> times bought
+        public Dictionary<string, DateTime> estory_rest = new Dictionary<string, DateTime>();   // hired helper seq -> end of its rest
+        public int estory_resets;                  // helper rest resets bought on estory_reset_day
+        public DateTime estory_reset_day;
     }
 
     public static class StageErr
@@ -45,7 +48,8 @@ namespace GameServer
         public const int NOT_AVAILABLE_CHARGE = 140701, CHARGE_LIMITED = 140702, CHARGE_COUNT_DIFF = 140703, ALREADY_CHARGE_FULL = 140704, CHARGE_RB_LACK = 140705;
         public const int DIFFRENT_REWARD = 140403, NOT_PLAYED_SCORE_BATTLE = 140601;
         public const int FREEPASS_LACK = 40901;
-        public const int SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
+        public const int ESTORY_RESET_LIMIT = 190603;   // ERROR_EVENTSTORY_16: the 1906xx codes taken as the helper reset's (the sixth event command)
+        public const int SHORTAGE_RUBY = 11502, SHORTAGE_ENERGY = 40301, ALREADY_COMPLETE = 40401, RECORD_NOTFOUND = 40501, NOTFAIL = 40502;
     }
 
     public sealed partial class Server
@@ -439,13 +443,45 @@ namespace GameServer
                 ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
         }
 
-        /// <summary>The helpers the event ready page offers (no hire cooldown is kept).</summary>
+        /// <summary>A hired helper rests this long (seconds) after the round it is hired for (the data has no figure);
+        /// its rest can be reset for rubies at most EstoryResetsPerDay times a day.</summary>
+        public const int EstoryHelperRestSec = 3600, EstoryResetsPerDay = 3;
+
+        int EstoryResetsToday(Account a)
+        {
+            if (a.estory_reset_day != Now.Date) { a.estory_reset_day = Now.Date; a.estory_resets = 0; }
+            return a.estory_resets;
+        }
+
+        long EstoryRestSec(Account a, object seq)
+        {
+            DateTime end;
+            return a.estory_rest.TryGetValue(seq.ToString(), out end) && end > Now ? (long)Math.Ceiling((end - Now).TotalSeconds) : 0;
+        }
+
+        /// <summary>The helpers the event ready page offers, each with the seconds it still rests, and today's resets.</summary>
         [Tcp]
         Obj get_estory_friends(Call c)
         {
             // Friends, then the NPC helpers npc001/npc002 (the page names any other helper by the object texts).
             return new Obj { ["friend_list"] = Friends(c.Acc).Select(x => Profile(x, c.Acc)).Concat(new[] { NpcHelper(1), NpcHelper(2) })
-                .Select(o => { o["estory_hire_sec"] = 0; return o; }).ToList(), ["clear_hire_cnt"] = 0, ["max_clear_hire_cnt"] = 0 };
+                .Select(o => { o["estory_hire_sec"] = EstoryRestSec(c.Acc, o["user_seq"]); return o; }).ToList(),
+                ["clear_hire_cnt"] = EstoryResetsToday(c.Acc), ["max_clear_hire_cnt"] = EstoryResetsPerDay };
+        }
+
+        /// <summary>The COOLDOWN tab's reset: the price the page sent (100 rubies a resting helper, the client's figure)
+        /// makes every helper free again; too few rubies or no reset left today is refused.</summary>
+        [Tcp]
+        Obj set_estory_friends_reset(Call c)
+        {
+            Account a = c.Acc;
+            int price = c.Int("price_r");
+            if (EstoryResetsToday(a) >= EstoryResetsPerDay) throw new Fail(StageErr.ESTORY_RESET_LIMIT);
+            if (Money(a, "rb") < price) throw new Fail(StageErr.SHORTAGE_RUBY);
+            a.money["rb"] = Money(a, "rb") - price;
+            a.estory_rest.Clear();
+            a.estory_resets++;
+            return null;
         }
 
         JsonData EventRow(int episode, int stage, string mode)
@@ -459,6 +495,7 @@ namespace GameServer
         {
             JsonData row = EventRow(c.Int("episode"), c.Int("stage"), c.Str("mode")) ?? throw new Fail(StageErr.RECORD_NOTFOUND);
             SpendEnergy(c.Acc, I(row, "energy"));
+            foreach (string key in new[] { "friend_seq1", "friend_seq2" }) c.Acc.estory_rest[c.Str(key)] = Now.AddSeconds(EstoryHelperRestSec);
             var rnd = new Random();
             StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "estory", mode = S(row, "mode"), episode = I(row, "episode"), stage = I(row, "stage"),
                 music = c.Str("played"), hero = rnd.Next(3) });

@@ -109,8 +109,8 @@ public class StageTests
     }
 
     // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
-    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the weekly rewards
-    // and ranking; recharges of the tries.
+    // den, the top step gem g1); 3 tries a day, a battle spends the page's cost (3 at the data's grades);
+    // another music or a spent day is refused; the weekly rewards and ranking; recharges of the tries.
     [Fact]
     public void ScoreBattleReadyAndDonePayTheReachedStep()
     {
@@ -130,7 +130,7 @@ public class StageTests
             Assert.Equal(400, done.base_reward.den);
             Assert.Equal("g1", done.obtain_list.Single().id);
             Assert.Equal(400, NetManager.monetary.dn);
-            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 3 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
             // The weekly rewards: one battle reaches the first row (300 den), taken once; the second needs five.
             NetData.ScoreBattleRewardStatus week = null;
             Session.Ok(cb => NetManager.ReqScoreBattleRewardStatus("n", (e, r) => { week = r; cb((int)e); }));
@@ -164,6 +164,27 @@ public class StageTests
             Assert.Equal(0, NetManager.monetary.rb);
             lock (s.Server.Sync) Assert.Equal(new[] { 0, 1 }, new[] { s.Me.score_used, s.Me.score_charges });
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ALREADY_CHARGE_FULL, Session.Call(cb => NetManager.ReqScoreBattleCharge(9, e => cb((int)e))));
+        }
+    }
+
+    // A battle spends the tries the page shows for its mode (MainUIScoreBattle.GetScoreBattle_PayCount, by grade; the
+    // mode is the one the page last loaded, get_score_info): normal at grade 59 costs 1, and the count then agrees;
+    // hard (3) with 2 left is refused.
+    [Fact]
+    public void ScoreBattleSpendsThePagesCost()
+    {
+        using (var s = new Session("Payer"))
+        {
+            lock (s.Server.Sync) s.Me.grade = 59;
+            NetData.TodayScoreBattle today = null;
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { today = t; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => cb((int)e)));
+            NetData.ScoreBattleCount count = null;
+            Session.Ok(cb => NetManager.ReqInQueryScoreBattleCnt((e, r) => { count = r; cb((int)e); }));
+            Assert.Equal(2, count.remain_cnt);
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("h", (e, a, t) => cb((int)e)));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_NOT_AVAILABLE,
+                Session.Call(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => cb((int)e))));
         }
     }
 

@@ -40,6 +40,7 @@ namespace GameServer
         public Dictionary<string, DateTime> estory_rest = new Dictionary<string, DateTime>();   // hired helper seq -> end of its rest
         public int estory_resets;                  // helper rest resets bought on estory_reset_day
         public DateTime estory_reset_day;
+        public string score_mode = "h";            // the score battle mode the page last showed (get_score_info)
     }
 
     public static class StageErr
@@ -304,6 +305,7 @@ namespace GameServer
         [Tcp]
         Obj get_score_info(Call c)
         {
+            c.Acc.score_mode = c.Str("mode");
             JsonData row = TodayScoreRow();
             var rankers = Accounts.Where(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > 0).OrderByDescending(x => x.score_best).Take(10)
                 .Select(x => new Obj { ["user_seq"] = x.seq, ["nickname"] = x.nick, ["sex"] = x.sex, ["lvl"] = x.lvl, ["score"] = x.score_best, ["costume"] = x.wearing, ["deco"] = Deco(x) }).ToList();
@@ -384,14 +386,26 @@ namespace GameServer
             return new Obj { ["page"] = page, ["list"] = list };
         }
 
-        /// <summary>Starts today's battle: a try is spent and a boss (hero 0..3) drawn.</summary>
+        /// <summary>Tries a battle costs, as the page shows it (MainUIScoreBattle.GetScoreBattle_PayCount, the client's
+        /// figures): hard 3; normal 1 below grade 60, 2 below 140, else 3; easy 1 below 20, 2 below 60, else 3.</summary>
+        public const int ScoreHardPay = 3, ScoreNormalPay1 = 60, ScoreNormalPay2 = 140, ScoreEasyPay1 = 20, ScoreEasyPay2 = 60;
+
+        static int ScorePay(Account a)
+        {
+            if (a.score_mode == "n") return a.grade < ScoreNormalPay1 ? 1 : a.grade < ScoreNormalPay2 ? 2 : 3;
+            if (a.score_mode == "e") return a.grade < ScoreEasyPay1 ? 1 : a.grade < ScoreEasyPay2 ? 2 : 3;
+            return ScoreHardPay;
+        }
+
+        /// <summary>Starts today's battle: the tries of the mode the page shows are spent (the request carries no
+        /// mode) and a boss (hero 0..3) drawn.</summary>
         [Tcp]
         Obj set_score_ready(Call c)
         {
             JsonData row = TodayScoreRow() ?? throw new Fail(StageErr.NOT_SCORE_BATTLE_TIME);
             if (c.Str("played") != S(row, "music")) throw new Fail(StageErr.DIFFRENT_MUSIC);
-            if (ScoreTriesLeft(c.Acc) <= 0) throw new Fail(StageErr.NOT_AVAILABLE);
-            c.Acc.score_used++;
+            if (ScoreTriesLeft(c.Acc) < ScorePay(c.Acc)) throw new Fail(StageErr.NOT_AVAILABLE);
+            c.Acc.score_used += ScorePay(c.Acc);
             StagePlay p = OpenPlay(c.Acc, new StagePlay { kind = "score", music = S(row, "music"), hero = new Random().Next(4) });
             return new Obj { ["play_seq"] = p.seq, ["hero"] = p.hero };
         }

@@ -109,8 +109,8 @@ public class StageTests
     }
 
     // Today's battle is the data's scoreBattleList row (music 1; steps 3000/8000/15000 pay 100/200/400
-    // den, the top step gem g1); 3 tries a day; another music or a spent day is refused; the weekly rewards
-    // and ranking; recharges of the tries.
+    // den, the top step gem g1); 3 tries a day, a battle spends the page's cost (3 at the data's grades);
+    // another music or a spent day is refused; the weekly rewards and ranking; recharges of the tries.
     [Fact]
     public void ScoreBattleReadyAndDonePayTheReachedStep()
     {
@@ -130,7 +130,7 @@ public class StageTests
             Assert.Equal(400, done.base_reward.den);
             Assert.Equal("g1", done.obtain_list.Single().id);
             Assert.Equal(400, NetManager.monetary.dn);
-            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 1 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
+            lock (s.Server.Sync) Assert.Equal(new[] { 16000, 1, 3 }, new[] { s.Me.score_best, s.Me.money["g1"], s.Me.score_used });
             // The weekly rewards: one battle reaches the first row (300 den), taken once; the second needs five.
             NetData.ScoreBattleRewardStatus week = null;
             Session.Ok(cb => NetManager.ReqScoreBattleRewardStatus("n", (e, r) => { week = r; cb((int)e); }));
@@ -164,6 +164,27 @@ public class StageTests
             Assert.Equal(0, NetManager.monetary.rb);
             lock (s.Server.Sync) Assert.Equal(new[] { 0, 1 }, new[] { s.Me.score_used, s.Me.score_charges });
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ALREADY_CHARGE_FULL, Session.Call(cb => NetManager.ReqScoreBattleCharge(9, e => cb((int)e))));
+        }
+    }
+
+    // A battle spends the tries the page shows for its mode (MainUIScoreBattle.GetScoreBattle_PayCount, by grade; the
+    // mode is the one the page last loaded, get_score_info): normal at grade 59 costs 1, and the count then agrees;
+    // hard (3) with 2 left is refused.
+    [Fact]
+    public void ScoreBattleSpendsThePagesCost()
+    {
+        using (var s = new Session("Payer"))
+        {
+            lock (s.Server.Sync) s.Me.grade = 59;
+            NetData.TodayScoreBattle today = null;
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("n", (e, a, t) => { today = t; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => cb((int)e)));
+            NetData.ScoreBattleCount count = null;
+            Session.Ok(cb => NetManager.ReqInQueryScoreBattleCnt((e, r) => { count = r; cb((int)e); }));
+            Assert.Equal(2, count.remain_cnt);
+            Session.Ok(cb => NetManager.ScoreBattleEnterRequest("h", (e, a, t) => cb((int)e)));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_NOT_AVAILABLE,
+                Session.Call(cb => NetManager.ReqScoreBattleReady(today.played, today.gem, false, (e, r) => cb((int)e))));
         }
     }
 
@@ -204,6 +225,33 @@ public class StageTests
             lock (s.Server.Sync) s.Me.money["da"] = 10;
             Session.Ok(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e)));
             Assert.Equal(new[] { 1200, 0 }, new[] { NetManager.monetary.dn, NetManager.monetary.da });
+        }
+    }
+    // Helpers hired for a round rest Server.EstoryHelperRestSec (the COOLDOWN tab lists them by estory_hire_sec); the
+    // tab's reset (100 rubies a resting helper, the page's price) frees them; too few rubies, or no reset left today
+    // (Server.EstoryResetsPerDay), are refused.
+    [Fact]
+    public void EventStoryHelpersRestAndAreResetForRubies()
+    {
+        using (var s = new Session("Hirer"))
+        {
+            Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, "n", "1", -1, -2, false, (e, r) => cb((int)e)));
+            System.Collections.Generic.List<NetData.EstoryFriend> helpers = null;
+            NetData.EventStoryCooldown resets = null;
+            Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; resets = x; cb((int)e); }));
+            Assert.All(helpers, h => Assert.InRange(h.estory_hire_sec, Server.EstoryHelperRestSec - 5, Server.EstoryHelperRestSec));
+            Assert.Equal(new[] { 0, Server.EstoryResetsPerDay }, new[] { resets.clear_hire_cnt, resets.max_clear_hire_cnt });
+
+            lock (s.Server.Sync) s.Me.money["rb"] = 199;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_STORYMODE_RESULT_SHORTAGE_RUBY_0, Session.Call(cb => NetManager.ReqEventStoryHelperCooldownReset(200, e => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["rb"] = 200;
+            Session.Ok(cb => NetManager.ReqEventStoryHelperCooldownReset(200, e => cb((int)e)));
+            Assert.Equal(0, NetManager.monetary.rb);
+            Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; resets = x; cb((int)e); }));
+            Assert.All(helpers, h => Assert.Equal(0, h.estory_hire_sec));
+            Assert.Equal(1, resets.clear_hire_cnt);
+            lock (s.Server.Sync) s.Me.estory_resets = Server.EstoryResetsPerDay;   // the day's resets spent
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_EVENTSTORY_16, Session.Call(cb => NetManager.ReqEventStoryHelperCooldownReset(0, e => cb((int)e))));
         }
     }
     // Clear tickets bought for rubies (the exchangeParamList ts row, TsDailyMax a day), then spent on a whole-episode

@@ -6,18 +6,19 @@ using UnityEngine.UI;
 // The lobby's pop-ups.
 public static partial class Scenes
 {
-    // The settings pop-up: one toggle (drawn with an Image) per receive setting (a, f, x) and per push setting (y, n) of each option.
+    // The settings pop-up: one toggle (drawn with an Image) per receive setting (a, f, x) and per push setting (y, n) of each option;
+    // each option's toggles are one group (turning one on turns the others off), as PopOption.UpdateToggles counts on.
     private static void RegisterLobbyPopups()
     {
         EngineHost.RegisterBlank<PopOption>(pop =>
         {
-            pop.tgWhis = Toggles(pop, Names<PopOption.RecvSetting>("tgWhis_"));
-            pop.tgMail = Toggles(pop, Names<PopOption.RecvSetting>("tgMail_"));
-            pop.tgPvpRoom = Toggles(pop, Names<PopOption.RecvSetting>("tgPvpRoom_"));
-            pop.tgProfile = Toggles(pop, Names<PopOption.PushSetting>("tgProfile_"));
-            pop.tgEvent = Toggles(pop, Names<PopOption.PushSetting>("tgEvent_"));
-            pop.tgNight = Toggles(pop, Names<PopOption.PushSetting>("tgNight_"));
-            pop.tgEnergy = Toggles(pop, Names<PopOption.PushSetting>("tgEnergy_"));
+            pop.tgWhis = OneOf(pop, Names<PopOption.RecvSetting>("tgWhis_"));
+            pop.tgMail = OneOf(pop, Names<PopOption.RecvSetting>("tgMail_"));
+            pop.tgPvpRoom = OneOf(pop, Names<PopOption.RecvSetting>("tgPvpRoom_"));
+            pop.tgProfile = OneOf(pop, Names<PopOption.PushSetting>("tgProfile_"));
+            pop.tgEvent = OneOf(pop, Names<PopOption.PushSetting>("tgEvent_"));
+            pop.tgNight = OneOf(pop, Names<PopOption.PushSetting>("tgNight_"));
+            pop.tgEnergy = OneOf(pop, Names<PopOption.PushSetting>("tgEnergy_"));
         });
         // The new character's attendance: six day boxes, the last day's box in each of its two frames, the two
         // lines, and the day stamp with its animation and effect.
@@ -97,6 +98,15 @@ public static partial class Scenes
     {
         Toggle[] row = Row<Toggle>(owner, names);
         Each<Image>(row);
+        return row;
+    }
+
+    // A row of toggles in one group of their own (an object named after the row, e.g. tgWhis_).
+    private static Toggle[] OneOf(Component owner, string[] names)
+    {
+        Toggle[] row = Toggles(owner, names);
+        var group = Child<ToggleGroup>(owner.transform, names[0].Substring(0, names[0].IndexOf('_') + 1));
+        foreach (Toggle t in row) t.group = group;
         return row;
     }
 }

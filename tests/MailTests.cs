@@ -34,6 +34,26 @@ public class MailTests
         }
     }
 
+    // A nickname ticket from the mail box renames without rubies and leaves the box; a taken name keeps it there.
+    [Fact]
+    public void NicknameTicket()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            Gift ticket;
+            lock (s.Server.Sync)
+            {
+                ((List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "other", seq = 900, nick = "Bob", sex = "m" });
+                ticket = s.Server.Give(s.Me, "ticket", "ni", 1, "op");
+            }
+            Assert.Equal(Server.NICKNAME_DUPLICATE_1, Session.Call(cb => NetManager.UpdateUserNickName_NickTicket(ticket.gift_seq, "Bob", e => cb((int)e))));
+            Session.Ok(cb => NetManager.UpdateUserNickName_NickTicket(ticket.gift_seq, "Nina", e => cb((int)e)));
+            Assert.Equal("Nina", NetManager.user.nickname);
+            lock (s.Server.Sync) { Assert.Equal("Nina", s.Me.nick); Assert.Empty(s.Me.gifts); Assert.Equal(0, s.Server.Money(s.Me, "rb")); }
+        }
+    }
+
     [Fact]
     public void CollectRules()
     {

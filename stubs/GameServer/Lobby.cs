@@ -64,6 +64,22 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>A new nickname for a nickname ticket (the mail box's ticket/ni gift gift_seq) in place of the rubies, by the
+        /// same rules; the ticket leaves the mail box (the client reloads the list, it does not collect the gift).</summary>
+        [Tcp]
+        Obj set_gift_nick_modify_ticket(Call c)
+        {
+            Gift ticket = Gifts(c.Acc, "a").FirstOrDefault(g => g.gift_seq == c.Int("gift_seq") && g.gift_type == "ticket" && g.gift_id == "ni")
+                ?? throw new Fail(LETTERBOX_NOTFOUND_GIFT);
+            string nick = c.Need("nickname").Trim();
+            if (nick.Any(char.IsWhiteSpace)) throw new Fail(Err.NICKNAME_SPACE);
+            if (nick.Length > NickMax) throw new Fail(Err.FIELD_MISSING);
+            if (FindByNick(nick) != null) throw new Fail(NICKNAME_DUPLICATE_1);
+            c.Acc.gifts.Remove(ticket);
+            c.Acc.nick = nick;
+            return null;
+        }
+
         // Settings (NetData.GameConfig): receive options a/f/x, push options y/n (set_config sends them as Y/N).
         static readonly string[] RecvKeys = { "whisp", "note", "invite" }, PushKeys = { "notice", "night", "gift", "energy", "profile" };
 

@@ -240,6 +240,23 @@ public class StoreTests
         }
     }
 
+    // A level reached is claimed once for its growthItemList reward; the status then marks it done.
+    [Fact]
+    public void AGrowthLevelIsClaimedOnceForItsReward()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) { s.Me.growth_owned.Add(UIStore.GROWTH_PACKAGE_ID); s.Me.lvl = 5; }   // an operator's: no purchase is granted
+            System.Collections.Generic.List<NetData.ObtainObj> got = null;
+            Session.Ok(cb => NetManager.ReqGetGrowthPackageItem(UIStore.GROWTH_PACKAGE_ID, 5, new System.Collections.Generic.List<NetData.SelectSbox>(), (e, l) => { got = l; cb((int)e); }));
+            Assert.Equal(new object[] { "money", "rb", 100 }, new object[] { got.Single().type, got.Single().id, got.Single().qty_days });
+            Assert.Equal(100, NetManager.monetary.rb);
+            Assert.Equal("y", Growth().status.Single().complete);
+            Assert.Equal(GameServer.StoreErr.INAPP_NOT_FIND, Session.Call(cb => NetManager.ReqGetGrowthPackageItem(UIStore.GROWTH_PACKAGE_ID, 5, new System.Collections.Generic.List<NetData.SelectSbox>(), (e, l) => cb((int)e))));
+            lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "rb"));
+        }
+    }
+
     static int Draw(ShopHelper.GachaType quality, int cnt)
     {
         return Session.Call(cb => NetManager.ExcuteGacha(quality, cnt, (e, got) => cb((int)e)));

@@ -17,7 +17,7 @@
 //   the tier's acc.
 // - The growth package's levels (get_upgrowth_package_status) are its growthItemList rows, listed once the
 //   character owns the package (growth_owned, which only an operator sets: no real-money purchase is
-//   granted); a level is reached at the character's level.
+//   granted); a level is reached at the character's level, and claimed once (set_upgrowth_package_obtain, growth_done).
 // - The lucky box draws from the server-only gachaObtainList rows of a quality at the gachaList price;
 //   a quality with a cooltime gives one free draw per cooltime.
 using System;
@@ -47,6 +47,7 @@ namespace GameServer
         public Dictionary<string, int> pay_acc = new Dictionary<string, int>();             // pay event id -> accumulated payment
         public List<string> pay_tiers = new List<string>();                                 // pay event tiers paid ("event:acc_cnt")
         public List<string> growth_owned = new List<string>();                              // growth packages owned (prod_id)
+        public List<string> growth_done = new List<string>();                               // growth levels claimed ("prod_id:qualification")
         public Dictionary<string, DateTime> gacha_free_at = new Dictionary<string, DateTime>(); // quality -> last free draw
         public int ts_bought; public DateTime ts_day;                                       // clear tickets bought that day
     }
@@ -366,9 +367,24 @@ namespace GameServer
             {
                 ["status"] = TableRows("growthItemList").Where(r => S(r, "pakege_id") == id && c.Acc.growth_owned.Contains(id)).Select(r => new Obj
                 {
-                    ["require_lvl"] = N(r, "qualification"), ["success"] = c.Acc.lvl >= N(r, "qualification") ? "y" : "n", ["complete"] = "n",
+                    ["require_lvl"] = N(r, "qualification"), ["success"] = c.Acc.lvl >= N(r, "qualification") ? "y" : "n",
+                    ["complete"] = c.Acc.growth_done.Contains(id + ":" + N(r, "qualification")) ? "y" : "n",
                 }).ToList(),
             };
+        }
+
+        /// <summary>Claims a growth package level (obtain_lvl, its row's qualification) once: the package owned and the
+        /// level reached; pays the growthItemList row's reward.</summary>
+        [Tcp]
+        Obj set_upgrowth_package_obtain(Call c)
+        {
+            string id = c.Need("prod_id"), level = id + ":" + c.Int("obtain_lvl");
+            JsonData row = TableRows("growthItemList").FirstOrDefault(r => S(r, "pakege_id") == id && N(r, "qualification") == c.Int("obtain_lvl"));
+            if (row == null || !c.Acc.growth_owned.Contains(id) || c.Acc.lvl < N(row, "qualification") || c.Acc.growth_done.Contains(level))
+                throw new Fail(StoreErr.INAPP_NOT_FIND);
+            c.Acc.growth_done.Add(level);
+            Grant(c.Acc, S(row, "reward_type"), S(row, "reward_id"), N(row, "reward_qty"));
+            return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = S(row, "reward_type"), ["id"] = S(row, "reward_id"), ["qty_days"] = N(row, "reward_qty") } } };
         }
 
         // ---- lucky box ----------------------------------------------------------------------------

@@ -513,14 +513,13 @@ public partial class MainUIDecoShop : UIBaseState
             txtMyMarks[i].text = !isExistMark ? string.Empty : UIHelper.GetScoreMarkRewardToString(myScoreMarkList[i].mode, myScoreMarkList[i].type);
         }
 
-        // The couple mark reuses pIsScoreExist as its own existence flag. By this point the out
-        // value has already been decided as true, and the caller then sees the couple result.
         coupleScoreMark = new ScoreMark(UIHelper.GetScoreRankMode(pScoreMark.couple_m),
                                         UIHelper.GetScoreRankType(pScoreMark.couple_r),
                                         pScoreMark.couple_r);
-        markIdx = GetMarkIdx(coupleScoreMark.mode, coupleScoreMark.type, out pIsScoreExist);
-        imgCoupleMark.gameObject.SetActive(pIsScoreExist);
-        if (pIsScoreExist)
+        bool isCoupleMark;
+        markIdx = GetMarkIdx(coupleScoreMark.mode, coupleScoreMark.type, out isCoupleMark);
+        imgCoupleMark.gameObject.SetActive(isCoupleMark);
+        if (isCoupleMark)
             imgCoupleMark.sprite = sprScoreMarks[markIdx];
     }
     #endregion

@@ -3,8 +3,8 @@ using System.Linq;
 using GameLib;
 using Xunit;
 
-// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change, set_deco_pack_change) through
-// NetManager.ReqDecoProductList, ReqSetDecoBuy and ReqSetDecoPackBuy, priced by the data's decoShopList.
+// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change, set_deco_pack_change, set_deco_score_mark)
+// through NetManager.ReqDecoProductList, ReqSetDecoBuy, ReqSetDecoPackBuy and ReqSetDecoScoreMark, priced by the data's decoShopList.
 public class DecoTests
 {
     static int Buy(DecoShopParam row, int rb, int dn, string owns = "")
@@ -34,6 +34,23 @@ public class DecoTests
             Assert.Equal(50, NetManager.monetary.rb);
             Assert.Equal(0, Buy(nick, 0, 0));                 // worn already: no charge
             lock (s.Server.Sync) { Assert.Equal("ni0001", s.Me.deco["n"]); Assert.Equal(50, s.Me.money["rb"]); Assert.Equal(100, s.Me.money["dn"]); }
+        }
+    }
+
+    // The score mark tab's Change wears the mark of a mode placed this week, kept and sent back in the deco answers;
+    // a mode with no place is refused.
+    [Fact]
+    public void ChangeWearsAScoreMarkPlacedThisWeek()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SCORE_BATTLE_01, Session.Call(cb => NetManager.ReqSetDecoScoreMark("n", (e, d) => cb((int)e))));
+            lock (s.Server.Sync) { s.Me.score_week = s.Server.Now.Date.AddDays(-(((int)s.Server.Now.DayOfWeek + 6) % 7)); s.Me.score_best = 9000; }
+            NetData.Deco deco = null;
+            Session.Ok(cb => NetManager.ReqSetDecoScoreMark("n", (e, d) => { deco = d; cb((int)e); }));
+            Assert.Equal(new object[] { "n", 1 }, new object[] { deco.score_m, deco.score_r });
+            Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
+            Assert.Equal(new object[] { "n", 1 }, new object[] { NetManager.user.deco.score_m, NetManager.user.deco.score_r });
         }
     }
 

@@ -9,11 +9,13 @@ namespace GameServer
     public static class DecoErr
     {
         public const int PRICE_DIFFERENT = 170201, RUBY_LACK = 170202, DEN_LACK = 170204, NOT_FIND = 170205, COUPLE_BG = 170207;
+        public const int SCORE_MARK_NONE = 170602;
     }
 
     public sealed partial class Account
     {
-        public Dictionary<string, string> deco = new Dictionary<string, string>();  // part letter (n, r, p, k, h, ...) -> worn deco id
+        public Dictionary<string, string> deco = new Dictionary<string, string>();  // part letter (n, r, p, k, h, ...) -> worn deco id; score_m: the worn score mark's mode
+        public int score_mark_r;                                                    // the worn score mark's place, as it was when chosen
     }
 
     public sealed partial class Server
@@ -31,7 +33,15 @@ namespace GameServer
         {
             Obj deco = Deco();
             foreach (var x in a.deco) deco[x.Key] = x.Value;
+            deco["score_r"] = a.score_mark_r;
             return deco;
+        }
+
+        /// <summary>This character's place in the week's score battle ranking (as get_score_info orders it; 0 without a score).</summary>
+        int ScorePlace(Account a)
+        {
+            return a.score_week == WeekStart && a.score_best > 0
+                ? 1 + Accounts.Count(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > a.score_best) : 0;
         }
 
         /// <summary>The decorations on sale: the data's rows with a price (no badges or sales run here).</summary>
@@ -50,10 +60,21 @@ namespace GameServer
         [Tcp]
         Obj get_deco_score_my_rank(Call c)
         {
+            return new Obj { ["score_rank"] = new Obj { ["h"] = 0, ["n"] = ScorePlace(c.Acc), ["e"] = 0, ["couple_m"] = "", ["couple_r"] = 0 } };
+        }
+
+        /// <summary>Wears the score mark of a mode (score_m) at this week's place in it: only the normal mode has a place
+        /// here (get_deco_score_my_rank); a mode without one is refused.</summary>
+        [Tcp]
+        Obj set_deco_score_mark(Call c)
+        {
             Account a = c.Acc;
-            int place = a.score_week == WeekStart && a.score_best > 0
-                ? 1 + Accounts.Count(x => x.HasCharacter && x.score_week == WeekStart && x.score_best > a.score_best) : 0;
-            return new Obj { ["score_rank"] = new Obj { ["h"] = 0, ["n"] = place, ["e"] = 0, ["couple_m"] = "", ["couple_r"] = 0 } };
+            string mode = c.Str("score_m") ?? "";
+            int place = mode == "n" ? ScorePlace(a) : 0;
+            if (place <= 0) throw new Fail(DecoErr.SCORE_MARK_NONE);
+            a.deco["score_m"] = mode;
+            a.score_mark_r = place;
+            return new Obj { ["deco"] = Deco(a) };
         }
 
         /// <summary>Buys and wears a decoration: the row's part must be the one sent, a couple background

@@ -203,6 +203,65 @@ public class ChatTests
         }
     }
 
+    sealed class FollowLog : MonoBehaviour
+    {
+        public List<string> Got = new List<string>();
+        public void sReqFollow(NetMessage m) { Got.Add("sReqFollow"); }
+        public void bFriend(NetMessage m) { Got.Add("bFriend"); }
+    }
+
+    // A friend request over the chat server (a room seat's btnUserAddN): recorded as set_friend_follow records it,
+    // told to the other, and once asked back both hear they are friends; asking a friend again is refused.
+    [Fact]
+    public void FriendRequestOverChatBecomesMutual()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            Account me = s.Me, other;
+            lock (s.Server.Sync) other = s.Server.FindByNick("Bob");
+            FollowLog minaLog = mina.Net.gameObject.AddComponent<FollowLog>(), bobLog = bob.Net.gameObject.AddComponent<FollowLog>();
+            var results = new List<ChatNetHandler.PeerResult>();
+            mina.Ui.SetListenner((seq, r) => results.Add(r));
+            mina.Net.Request_PeerRegister(other.seq);
+            Until(() => results.Count == 1 && bobLog.Got.Contains("sReqFollow"));
+            lock (s.Server.Sync) Assert.Equal(new List<long> { other.seq }, me.follows);
+            bob.Net.Request_PeerRegister(me.seq);
+            Until(() => minaLog.Got.Contains("bFriend") && bobLog.Got.Contains("bFriend"));
+            mina.Net.Request_PeerRegister(other.seq);
+            Until(() => results.Count == 2);
+            Assert.Equal(new List<ChatNetHandler.PeerResult> { ChatNetHandler.PeerResult.CLEAR, ChatNetHandler.PeerResult.ALREADY_PEER }, results);
+            lock (s.Server.Sync) Assert.Equal(new List<long> { me.seq }, other.follows);
+        }
+    }
+
+    // Couple chat (tabCOUPLE): the partner hears the line and the sender gets it back as sent; with the partner off
+    // (signed in elsewhere since) the sender gets NOT_ON, and nothing reaches the partner.
+    [Fact]
+    public void CoupleChatReachesThePartnerOrSaysItIsOff()
+    {
+        Client mina, bob;
+        using (var s = Start(out mina, out bob))
+        using (mina)
+        using (bob)
+        {
+            Account me = s.Me, other;
+            lock (s.Server.Sync) { other = s.Server.FindByNick("Bob"); me.couple_seq = other.seq; other.couple_seq = me.seq; }
+            mina.Net.Request_CoupleSendMsg(true, "hi dear");
+            Until(() => Global(mina) == 1 && Global(bob) == 1);
+            var queue = (Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController).GetField("globalMessageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mina.Ui);
+            Assert.Equal(ChatNetHandler.CoupleSendResult.CLEAR, queue.Last().param[0]);
+            Assert.Equal("Bob", queue.Last().nick);
+            lock (s.Server.Sync) other.ka = "signed in elsewhere";
+            mina.Net.Request_CoupleSendMsg(true, "are you there");
+            Until(() => Global(mina) == 2);
+            Assert.Equal(ChatNetHandler.CoupleSendResult.NOT_ON, queue.Last().param[0]);
+            Assert.Equal(1, Global(bob));
+        }
+    }
+
     [Fact]
     public void SignboardPostIsPaidShownToAllAndReportedOnce()
     {

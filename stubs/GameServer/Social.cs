@@ -139,6 +139,29 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>qFollow(character) from a room seat, a result row or a hall card: the request recorded as
+        /// set_friend_follow records it → sFollow(character, PeerResult: 0 sent, 1 asked already, 2 friends already,
+        /// 3 its friends full, 4 mine full) to the sender; sReqFollow(me, my nick, its nick) to it if connected, or,
+        /// once it is mutual, bFriend(me, my nick, its nick) to both.</summary>
+        [Udp]
+        void qFollow(UdpMsg m)
+        {
+            Account me = m.Peer.Acc, to = FindBySeq(m.I64());
+            if (to == null || to == me) return;
+            string now = Friendship(me, to);
+            byte result = now == "q" ? (byte)1 : now == "f" ? (byte)2 : Friends(me).Count >= FriendMax ? (byte)4
+                : now == "s" && Friends(to).Count >= FriendMax ? (byte)3 : (byte)0;
+            if (result == 0)
+            {
+                me.follows.Add(to.seq);
+                SaveState();
+                string cmd = now == "s" ? "bFriend" : "sReqFollow";
+                foreach (Peer p in LivePeers.Where(p => p.Acc == to || cmd == "bFriend" && p.Acc == me).ToList())
+                    Send(p, me.seq, cmd, me.seq, me.nick, to.nick);
+            }
+            Send(m.Peer, 0, "sFollow", to.seq, result);
+        }
+
         /// <summary>Removes friends, withdraws my requests and declines requests to me.</summary>
         [Tcp]
         Obj set_friend_unfollow(Call c)
@@ -288,6 +311,19 @@ namespace GameServer
         {
             Account me = m.Peer.Acc, partner = me.couple_seq > 0 ? FindBySeq(me.couple_seq) : null;
             Send(m.Peer, 0, "sCoupleOn", partner == null ? (byte)2 : LivePeers.Any(p => p.Acc == partner) ? (byte)1 : (byte)0);
+        }
+
+        /// <summary>qCoupleChatTo(emoticon, text) → sCoupleChatFr(my nick, emoticon, text) to the partner's clients
+        /// and sCoupleChatTo(CoupleSendResult: 0 sent, 1 partner off, 2 no couple, partner's nick, emoticon, text) to the sender.</summary>
+        [Udp]
+        void qCoupleChatTo(UdpMsg m)
+        {
+            string emot = m.Str(), text = m.Str();
+            Account me = m.Peer.Acc, partner = me.couple_seq > 0 ? FindBySeq(me.couple_seq) : null;
+            List<Peer> targets = partner == null ? new List<Peer>() : LivePeers.Where(p => p.Acc == partner).ToList();
+            foreach (Peer p in targets)
+                Send(p, me.seq, "sCoupleChatFr", me.nick, emot, text);
+            Send(m.Peer, 0, "sCoupleChatTo", partner == null ? (byte)2 : targets.Count == 0 ? (byte)1 : (byte)0, partner != null ? partner.nick : "", emot, text);
         }
 
         /// <summary>qLobbyCoupleBreak(partner seq) → bLobbyCoupleBreak to the former partner if connected.</summary>

@@ -79,6 +79,9 @@ public static partial class Scenes
                     sub.btnTabs = Buttons(sub, Names<PvpSubPageRecord.Tab>("btn"));
                     sub.scroll = Objects(sub.transform, true, Names<PvpSubPageRecord.Tab>("scroll"));
                     sub.emptyContainer = Objects(sub.transform, false, Names<PvpSubPageRecord.Tab>("empty"));
+                    // The players met in a list of their own; the rooms played in rows as the list's, as many as the server keeps (HallHistory).
+                    sub.historyPlayerGrid = List<ExtendScrollPvpPlayerHistory>(sub.scroll[0].transform, "grid", true);
+                    sub.historyRooms = Array.ConvertAll(Numbered("room", 10), n => RoomRow(Child<ItemPvpRoom>(sub.scroll[1].transform, n)));
                     sub.referSprBtns = new Sprite[2];   // selected, unselected
                 });
             });

@@ -34,9 +34,10 @@ public class ItemPvpConnectPeer : ScrollItem
     public void OnUpdate(PVPLobby_NetHandler.ConnectUserInfo pUserInfo, Sprite pSprRelation) {
         userInfo = pUserInfo;
 
-        // Info is requested on every refresh, and the row shows a loading state until name,
+        // Info is requested until the row has a name (each answer refreshes every row, which asked
+        // again at once without end), and the row shows a loading state until name,
         // gender, level and grade have all arrived.
-        if (onReqInfoCallback != null)
+        if (onReqInfoCallback != null && string.IsNullOrEmpty(userInfo.nickName))
             onReqInfoCallback(userInfo.userSeq);
         
         // Level and grade must be positive; zero is treated as not yet loaded.

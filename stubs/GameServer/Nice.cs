@@ -44,13 +44,30 @@ namespace GameServer
             Account to = FindBySeq(c.Long("to_user"));
             if (to == null || to == c.Acc) throw new Fail(Err.FIELD_MISSING);
             if ((Now - c.Acc.nice_at).TotalSeconds < NiceCooldownSeconds) throw new Fail(FRIEND_COOLTIME);
-            c.Acc.nice_at = Now;
+            Like(c.Acc, to);
+            return null;
+        }
+
+        void Like(Account from, Account to)
+        {
+            from.nice_at = Now;
             if (to.nice_season != Season) { to.nice = 0; to.nice_season = Season; }
             to.nice++;
             to.nice_a++;
             FanDay(to);
-            to.fans.Add(c.Acc.seq);
-            return null;
+            to.fans.Add(from.seq);
+        }
+
+        /// <summary>qNice(character) from a hall history card → sNice(character, NiceResult: 0 liked, 1 within the
+        /// cooldown, 2 oneself), as set_user_nice likes.</summary>
+        [Udp]
+        void qNice(UdpMsg m)
+        {
+            Account me = m.Peer.Acc, to = FindBySeq(m.I64());
+            if (to == null) return;
+            byte result = to == me ? (byte)2 : (Now - me.nice_at).TotalSeconds < NiceCooldownSeconds ? (byte)1 : (byte)0;
+            if (result == 0) { Like(me, to); SaveState(); }
+            Send(m.Peer, 0, "sNice", to.seq, result);
         }
 
         [Tcp] Obj get_nice_season(Call c) { return new Obj { ["seasons"] = new[] { Season } }; }

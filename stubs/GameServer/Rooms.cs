@@ -47,7 +47,7 @@ namespace GameServer
     }
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
-    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, Observer = 10,
+    public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, InOtherRoom = 4, WrongPassword = 5, NoUserRoom = 6, PasswordFirst = 7, Observer = 10,
         NoObservers = 11, ObserversFull = 12, NoRoom = 14 }
 
     public sealed partial class Server
@@ -244,17 +244,21 @@ namespace GameServer
         {
             Room r;
             Rooms.TryGetValue(m.I32(), out r);
-            string pass = m.Str();
+            Watch(m.Peer, r, m.Str());
+        }
+
+        void Watch(Peer p, Room r, string pass)
+        {
             Account master = r == null || r.Slots[r.Master - 1] == null ? null : r.Slots[r.Master - 1].Acc;
             RoomResult res = r == null ? RoomResult.NoRoom
-                : r.Observer == 0 || r.Observer == 2 && (m.Peer.Acc.fam_seq == 0 || master == null || master.fam_seq != m.Peer.Acc.fam_seq) ? RoomResult.NoObservers
+                : r.Observer == 0 || r.Observer == 2 && (p.Acc.fam_seq == 0 || master == null || master.fam_seq != p.Acc.fam_seq) ? RoomResult.NoObservers
                 : r.Watchers.Count >= MaxWatchers ? RoomResult.ObserversFull : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Observer;
-            if (res != RoomResult.Observer) { Send(m.Peer, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
-            Leave(m.Peer);
-            r.Watchers.Add(m.Peer);
-            Send(m.Peer, 0, "sJoinRoom", RoomData(r, RoomResult.Observer));
-            BtInfo(m.Peer, r);
-            ToRoom(r, m.Peer.Acc.seq, "bEntWch", (byte)0, m.Peer.Acc.nick ?? "", "");
+            if (res != RoomResult.Observer) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
+            Leave(p);
+            r.Watchers.Add(p);
+            Send(p, 0, "sJoinRoom", RoomData(r, RoomResult.Observer));
+            BtInfo(p, r);
+            ToRoom(r, p.Acc.seq, "bEntWch", (byte)0, p.Acc.nick ?? "", "");
         }
 
         /// <summary>qWatchers(order: 0 arrival, 1 name) → sWatchers(page 0, order, n, n × (seq, nick, grade)).</summary>
@@ -615,6 +619,7 @@ namespace GameServer
         /// <summary>After a match: the state saved, the room open again, the ready players waiting.</summary>
         void Reopen(Room r)
         {
+            Played(r);
             SaveState();
             r.Playing = r.Prevent = false;
             for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;

@@ -173,6 +173,15 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
             Run(() => Text("Canvas/Main/MainUIRanking/tab4/Text") == GameLib.NetTable.GetUITxt("gm_fam"));
             BackToLobby();
+            // The event story's ready page is left by its back button, after its COOLDOWN tab, for the event page (the
+            // host's helper rows lacked the LayoutElement its leave resizes: the leave threw and the page stayed half left).
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnChallenge");
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot"), "Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot");
+            TapWhen(() => Active("Canvas/Main/MainUIEventStory/npc0"), "Canvas/Main/MainUIEventStory/npc0");
+            TapWhen(() => Active("Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/friend0/objActivate/txtNickname"), "Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/btnCOOLDOWN");
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            Run(() => Active("Canvas/Main/MainUIEventStory/npc0") && !Active("Canvas/Main/MainUIEventStoryReady"));
+            BackToLobby();
 
             // The lucky box's free den draw: its result page names the prize once the card's reveal
             // clip sends its event (FxGachaReceiver.SendShowText).

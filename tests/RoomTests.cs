@@ -421,6 +421,74 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The hall's friends panel (connectFriends/btnFriend): an online friend's row fills from qUserSimple; its
+    // join asks the password of the friend's locked room, refuses a wrong one with the code's message, then joins.
+    [Fact]
+    public void FriendsPanelRowJoinsTheFriendsLockedRoom()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Friends", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/connectFriends/btnFriend");
+            Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/connectFriends/grid/0/txtNick")?.GetComponent<UnityEngine.UI.Text>().text == other.Acc.nick);
+            foreach (string pass in new[] { "0000", "1234" })
+            {
+                Commands.Tap("Canvas/MainPvp/PVPUILobby/connectFriends/grid/0/btnJoin");
+                Run(() => Commands.Find("PopupManager/PopJoinRoomByPW/btnConfirm") != null);
+                Commands.Type("PopupManager/PopJoinRoomByPW/inputPassNum/inputText", pass);
+                Commands.Tap("PopupManager/PopJoinRoomByPW/btnConfirm");
+                if (pass == "0000") { Run(() => Alert() == NetTable.GetSystemTxt("ERROR_DANCE_JOIN_PASSWORD")); Dismiss(); }
+            }
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.BackToLobby();
+        }
+    }
+
+    // The play history (PVPSubPageRoomList/btnToRecord): a match relayed leaves each player the other met and the room;
+    // Mina's With user row opens the player's card, whose like goes by UDP, and whose play with finds the player
+    // in no room (the code's message), then joins the room it opened.
+    [Fact]
+    public void HistoryCardLikesAndPlaysWithAPlayerMet()
+    {
+        using (Peer2 other = h.Other())
+        using (Peer2 third = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Played", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
+            third.Send("qJoinRoom", seq, "");
+            third.Recv("sJoinRoom");
+            third.Send("qReady", (byte)2);
+            other.Send("qPlay", "1", "1");
+            foreach (Peer2 p in new[] { other, third })
+                p.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, p.Acc.seq, 5000, (byte)0, (short)0);
+            other.Recv("Net_PVP_PlayEnd");
+            other.Send("qUserHist");
+            Assert.Equal(third.Acc.seq, BitConverter.ToInt64(other.Recv("sUserHist"), 1));
+            other.Send("qRoomHist");
+            Assert.Equal(seq, BitConverter.ToInt32(other.Recv("sRoomHist"), 1));
+            other.Send("qLeave");
+
+            lock (h.S.Server.Sync) h.S.Me.met.Insert(0, other.Acc.seq);   // as a match with it leaves
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnToRecord");
+            Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PvpSubPageRecord/scrollWithUser/grid/0/txtNick")?.GetComponent<UnityEngine.UI.Text>().text == other.Acc.nick);
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PvpSubPageRecord/scrollWithUser/grid/0/btnPlayer");
+            Run(() => Commands.Find("PopupManager/PopPeerDetail/btnPlayWith") != null);
+            Commands.Tap("PopupManager/PopPeerDetail/triggerNice");
+            Run(() => { lock (h.S.Server.Sync) return other.Acc.nice == 1; });
+            Commands.Tap("PopupManager/PopPeerDetail/btnPlayWith");
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_ROOM_NOT_ENTER"));
+            Dismiss();
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Again", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            Commands.Tap("PopupManager/PopPeerDetail/btnPlayWith");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.BackToLobby();
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PvpSubPageRecord/btnMoveToList");
+        }
+    }
+
     [Fact]
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {

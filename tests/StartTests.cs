@@ -134,14 +134,15 @@ public class StartTests
             TapWhen(() => true, "UISceneController/ChatRefer/chatOrigin/btnClose");
             // The settings page saves the option tapped, and a visit with no tap sends nothing (each option's toggles one group).
             Func<string> whisp = () => { lock (server.Sync) { string v; return server.Accounts.Single(a => a.nick == "Mina").config.TryGetValue("whisp", out v) ? v : "a"; } };
-            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
-            TapWhen(() => Active("PopupManager/PopOption/tgWhis_x"), "PopupManager/PopOption/tgWhis_x");
-            TapWhen(() => true, "PopupManager/PopOption/btnClose");
-            Run(() => whisp() == "x" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
-            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
-            TapWhen(() => Active("PopupManager/PopOption/btnClose") && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP), "PopupManager/PopOption/btnClose");
-            Run(Wait(60));
-            Assert.Equal("x", whisp());
+            foreach (string option in new[] { "x", "f", "a", "" })
+            {
+                TapWhen(() => Active("Canvas/Main/MainUIDefault/eleExpand/btnOption"), "Canvas/Main/MainUIDefault/eleExpand/btnOption");
+                if (option != "") TapWhen(() => Active("PopupManager/PopOption/tgWhis_" + option), "PopupManager/PopOption/tgWhis_" + option);
+                TapWhen(() => Active("PopupManager/PopOption/btnClose") && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP), "PopupManager/PopOption/btnClose");
+                Run(() => !Active("PopupManager/PopOption/btnClose") && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+                Run(Wait(30));
+                Assert.Equal(option == "" ? "a" : option, whisp());
+            }
             // One exit: the dancing menu's dancing hall loads PVPLobby, whose main object enters its
             // lobby page; the back button there returns to the Main scene's lobby.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnDancing");

@@ -246,6 +246,27 @@ public class GardenTests
     }
 
     [Fact]
+    public void APartnerOpensTheCoupleGardenAndWatersItsCrop()
+    {
+        using (var s = new Session("Owner"))
+        {
+            Money(s, 90);
+            int seq = Plant(s)[0].product_seq;
+            Account partner = s.SignUp("Partner");
+            Assert.Equal((int)ErrorCode.ERROR_GARDEN_COUPLE_NOT_00, Session.Call(cb => NetManager.ReqInqueryCoupleGardenVisit(-1, -1, (e, l) => cb((int)e))));
+            lock (s.Server.Sync) { partner.couple_seq = s.Me.seq; s.Me.couple_seq = partner.seq; }
+            List<NetData.GardenProduct> crops = null;
+            Session.Ok(cb => NetManager.ReqInqueryCoupleGardenVisit(-1, -1, (e, l) => { crops = l; cb((int)e); }));
+            Assert.Equal(9, crops.Count);
+            Wait(s, s.Me, seq);
+            List<NetData.GardenProduct> watered = null;
+            Session.Ok(cb => NetManager.ReqCoupleGardenSetFertilizer(1, new List<int> { seq }, (e, l) => { watered = l; cb((int)e); }));
+            Assert.Equal(1, watered.Single().lvl);
+            lock (s.Server.Sync) Assert.Equal(1, s.Me.garden.First(p => p.product_seq == seq).water_cnt);
+        }
+    }
+
+    [Fact]
     public void TonicsGrowOrHealACropAtTheirDataPriceOrForATicket()
     {
         using (var s = new Session("Tonic"))

@@ -22,6 +22,7 @@ namespace GameServer
         public const int TONIC_PRICE = 161401, TONIC_RUBY_LACK = 161402, TONIC_DEN_LACK = 161403;
         public const int NOT_TREE = 160701, TREE_EARLY = 160702;
         public const int MOVE_PLACE = 161501, KEEP_FAIL = 161601, TILE_PLACE = 161701, BOX_LACK = 161703, NO_HELP = 162201;
+        public const int COUPLE_NOT_00 = 162001, COUPLE_NOT_01 = 162101;
     }
 
     /// <summary>A thing on a garden cell, in the fields of the client's NetData.GardenProduct.</summary>
@@ -212,9 +213,11 @@ namespace GameServer
         /// <summary>Water (1) or a fertiliser (2..4, the data's fertiliser rows in order) on crops, each
         /// only once its time since the last one has passed.</summary>
         [Tcp]
-        Obj set_garden_put_fertilizer(Call c)
+        Obj set_garden_put_fertilizer(Call c) { return PutFertilizer(c, c.Acc); }
+
+        /// <summary>Water or fertiliser on the crops of owner's garden, paid by the caller.</summary>
+        Obj PutFertilizer(Call c, Account a)
         {
-            Account a = c.Acc;
             int kind = c.Int("fertilizer");
             JsonData row = kind == 1 ? TableRows("gardenItemList").FirstOrDefault(r => I(r, "objectType") == Tool && I(r, "skill") == SkillWater)
                 : TableRows("gardenItemList").Where(r => I(r, "objectType") == Tool && I(r, "skill") == SkillFert).ElementAtOrDefault(kind - 2);
@@ -229,7 +232,7 @@ namespace GameServer
                 if (Now < last.AddSeconds(GardenParam(kind == 1 ? "time_water" : "time_fertilizer"))) throw new Fail(GardenErr.TOO_EARLY);
                 crops.Add(p);
             }
-            Pay(a, S(row, "revalue_type"), I(row, "revalue") * crops.Count, GardenErr.RUBY_LACK, GardenErr.DEN_LACK);
+            Pay(c.Acc, S(row, "revalue_type"), I(row, "revalue") * crops.Count, GardenErr.RUBY_LACK, GardenErr.DEN_LACK);
             c.Balance = true;
             foreach (GardenProduct p in crops)
             {
@@ -483,6 +486,23 @@ namespace GameServer
             p.last_water_dn_time = p.last_fertilizer_dn_time = Now;
             return ProductList(new[] { p });
         }
+
+        // ---- the partner's garden ------------------------------------------------------------------
+
+        /// <summary>A married or dating partner's garden, answered as a friend's garden is.</summary>
+        [Tcp]
+        Obj get_garden_couple_product_list(Call c)
+        {
+            Obj o = ProductList(Products(Partner(c.Acc, GardenErr.COUPLE_NOT_00)));
+            o["my_garden"] = "n";
+            o["couple_visit"] = "n";
+            o["remain_help_cnt"] = HelpsLeft(c.Acc);
+            return o;
+        }
+
+        /// <summary>The couple tools: water or fertiliser on the partner's crops, as on one's own.</summary>
+        [Tcp]
+        Obj set_garden_couple_put_fertilizer(Call c) { return PutFertilizer(c, Partner(c.Acc, GardenErr.COUPLE_NOT_01)); }
 
         /// <summary>qGardenConnected: sent every 5 s while the garden page is open; the friend list puts
         /// the characters seen in their garden latest first.</summary>

@@ -150,20 +150,37 @@ public class CoupleTests
             s.SignUp("Single", "m");
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_NOT_2, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqCoupleStorageList("a", 1, (e, l) => cb((int)e))));
             Account other = Couple(s);
-            lock (s.Server.Sync) s.Server.Grant(s.Me, "ringmt", "mt_stone", 5);
+            lock (s.Server.Sync) s.Server.Grant(s.Me, "ringmt", "mt_stone1", 5);
             List<NetData.CoupleStorageData> items = null;
             Session.Ok(cb => NetManager.ReqCoupleStorageList("STICKY", 1, (e, l) => { items = l; cb((int)e); }));
-            Assert.Equal(5, items.Single(i => i.item_id == "mt_stone").amount);
-            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_02, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSellCoupleItem("mt_stone", 6, (e, r) => cb((int)e))));
+            Assert.Equal(5, items.Single(i => i.item_id == "mt_stone1").amount);
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_02, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqSellCoupleItem("mt_stone1", 6, (e, r) => cb((int)e))));
             NetData.SellCoupleItemInfo sold = null;
-            Session.Ok(cb => NetManager.ReqSellCoupleItem("mt_stone", 2, (e, r) => { sold = r; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqSellCoupleItem("mt_stone1", 2, (e, r) => { sold = r; cb((int)e); }));
             Assert.Equal("hc", sold.result_monetary);
             Assert.Equal(20, sold.result_amount);
             NetData.CoupleBankBookData book = null;
             Session.Ok(cb => NetManager.ReqGetCoupleBankBookHistory("", "desc", 0, (e, b) => { book = b; cb((int)e); }));
             Assert.Equal("Mina", book.book.nickname2);
             Assert.Equal(20, book.list.Single().amount);
-            lock (s.Server.Sync) { Assert.Equal(20, s.Me.couple_money["hc"]); Assert.Equal(3, s.Me.couple_items["mt_stone"]); }
+            lock (s.Server.Sync) { Assert.Equal(20, s.Me.couple_money["hc"]); Assert.Equal(3, s.Me.couple_items["mt_stone1"]); }
+        }
+    }
+
+    [Fact]
+    public void TenMaterialsOfAGradeMakeOneOfTheNext()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account other = Couple(s);
+            lock (s.Server.Sync) { other.money["dn"] = 200; s.Server.Grant(other, "ringmt", "mt_stone1", 25); }
+            NetData.UpgradeCoupleItemInfo made = null;
+            Session.Ok(cb => NetManager.ReqUpgradeCoupleItem("mt_stone1", "dn", 200, 2, (e, r) => { made = r; cb((int)e); }));
+            Assert.Equal("mt_stone2", made.result_item);
+            Assert.Equal(2, made.result_amount);
+            Assert.Equal(0, NetManager.monetary.dn);
+            Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_06, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpgradeCoupleItem("mt_stone1", "dn", 100, 1, (e, r) => cb((int)e))));
+            lock (s.Server.Sync) { Assert.Equal(5, s.Me.couple_items["mt_stone1"]); Assert.Equal(2, s.Me.couple_items["mt_stone2"]); }
         }
     }
 
@@ -173,9 +190,9 @@ public class CoupleTests
         using (var s = new Session("Mina"))
         {
             Account other = Couple(s);
-            lock (s.Server.Sync) { other.money["dn"] = 3000; s.Server.Grant(other, "ringmt", "mt_stone", 2); }
+            lock (s.Server.Sync) { other.money["dn"] = 3000; s.Server.Grant(other, "ringmt", "mt_stone1", 2); }
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_08, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e))));
-            lock (s.Server.Sync) s.Server.Grant(other, "ringmt", "mt_stone", 3);
+            lock (s.Server.Sync) s.Server.Grant(other, "ringmt", "mt_stone1", 3);
             Session.Ok(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e)));
             Assert.Equal(2000, NetManager.monetary.dn);
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLE_RING_09, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqPurchaseCoupleSpecialRing("ring_s01", e => cb((int)e))));
@@ -186,7 +203,7 @@ public class CoupleTests
             Assert.Equal(1, enchant);
             Assert.Equal(1000, NetManager.monetary.dn);
             Assert.Equal(NetManager.ErrorCode.ERROR_COUPLERING_MAXGRADE, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqEnchantCoupleRing("ring_s01", "special", 1, false, (e, ok, n) => cb((int)e))));
-            lock (s.Server.Sync) { Assert.Equal(1, other.rings["special/ring_s01"]); Assert.Equal(0, s.Me.couple_items["mt_stone"]); }
+            lock (s.Server.Sync) { Assert.Equal(1, other.rings["special/ring_s01"]); Assert.Equal(0, s.Me.couple_items["mt_stone1"]); }
         }
     }
 

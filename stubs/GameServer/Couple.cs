@@ -1,11 +1,12 @@
 // Stand-in for the game's servers: what a couple owns together. The storage (ring materials, from
-// rewards of type ringmt), the couple's bank (its monetaries and their history), the couple grade
-// (couple points from kisses, coupleGradeList), special rings (coupleSRingRecipeList), ring
-// enchant (coupleRingEnchantList) and the record of the last break-up. Both partners keep the same
-// copy of the shared fields.
+// rewards of type ringmt, and their grades in coupleItemStoreList), the couple's bank (its monetaries
+// and their history), the couple grade (couple points from kisses, coupleGradeList), special rings
+// (coupleSRingRecipeList), ring enchant (coupleRingEnchantList) and the record of the last break-up.
+// Both partners keep the same copy of the shared fields.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LitJson;
 
 namespace GameServer
@@ -27,11 +28,12 @@ namespace GameServer
     {
         /// <summary>Kiss days that fill the dating hearts (the client's FULL_KISS_POINT); rubies to clear the
         /// break-up record (the data has no column for it); materials listed a page at a time (the client's 9);
-        /// rubies to rename the couple (the client's COUPLE_NAME_CHANGE_PRICE).</summary>
-        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9, CoupleNickRb = 300;
+        /// rubies to rename the couple (the client's COUPLE_NAME_CHANGE_PRICE); materials of a grade that make
+        /// one of the next (the client's step in PopGemManage).</summary>
+        public const int CoupleFullKiss = 5, CoupleExResetRb = 100, CoupleItemPage = 9, CoupleNickRb = 300, CoupleUpgradeStep = 10;
         public const int DIVORCE_INITIALIZE_RUBY_LACK = 32301, COUPLE_NICKNAME_02 = 240100, COUPLE_NOT_1 = 240101,
             COUPLE_NICKNAME_01 = 240102, COUPLE_RUBY_01 = 240103, COUPLE_NOT_2 = 240500, COUPLE_NOT_3 = 240600, COUPLE_RING_02 = 240601,
-            COUPLE_NOT_6 = 241200, COUPLE_RING_08 = 241201, COUPLE_RING_09 = 241202,
+            COUPLE_NOT_4 = 241000, COUPLE_RING_06 = 241001, COUPLE_RING_07 = 241002, COUPLE_NOT_6 = 241200, COUPLE_RING_08 = 241201, COUPLE_RING_09 = 241202,
             COUPLERING_SYNC_00 = 32201, COUPLERING_NOT_ALEADY_00 = 32202, COUPLERING_NONEXISTENT_00 = 32203,
             COUPLERING_MAXGRADE = 32204, COUPLERING_MATERIAL_LACK_00 = 32205, COUPLERING_ITEMMATERIAL_LACK = 32206;
 
@@ -123,13 +125,15 @@ namespace GameServer
 
         // ---- storage and bank ------------------------------------------------------------------
 
-        /// <summary>Materials of a category ("a" all, else the coupleItemStoreList row's couple_item_type);
-        /// page 0 lists all, page n the n-th CoupleItemPage.</summary>
+        /// <summary>Materials of a category ("a" all; the client's tabs "STICKY", the ring materials, and "DECO",
+        /// the ring ornaments, list the coupleItemStoreList rows of couple_item_type ringmt and ringob, the
+        /// types the client reads); page 0 lists all, page n the n-th CoupleItemPage.</summary>
         [Tcp]
         Obj get_couple_inven_list(Call c)
         {
             Partner(c.Acc, COUPLE_NOT_2);
             string ctg = c.Str("category") ?? "a";
+            ctg = ctg == "STICKY" ? "ringmt" : ctg == "DECO" ? "ringob" : ctg;
             var types = TableRows("coupleItemStoreList").ToDictionary(r => S(r, "couple_item_id"), r => S(r, "couple_item_type"));
             var list = c.Acc.couple_items.Where(kv => kv.Value > 0 && (ctg == "a" || (types.ContainsKey(kv.Key) && types[kv.Key] == ctg)))
                 .OrderBy(kv => kv.Key).Select(kv => new Obj { ["item_id"] = kv.Key, ["amount"] = kv.Value });
@@ -159,6 +163,29 @@ namespace GameServer
             }
             else { Grant(c.Acc, "money", money, amount); c.Balance = true; }
             return new Obj { ["result_monetary"] = money, ["result_amount"] = amount };
+        }
+
+        /// <summary>Combines CoupleUpgradeStep materials of a grade into one of the next, cnt times, at the
+        /// row's upgrade_cost each in its upgrade_cost_type. A grade is the id's last digit; the next grade is
+        /// the next coupleItemStoreList row of the same name without digits, by id, as the client finds it.</summary>
+        [Tcp]
+        Obj set_couple_item_upgrade(Call c)
+        {
+            Account partner = Partner(c.Acc, COUPLE_NOT_4);
+            string id = c.Need("item_id");
+            int cnt = c.Int("cnt");
+            var grades = TableRows("coupleItemStoreList").Where(r => S(r, "couple_item_id").Contains(Regex.Replace(id, "[0-9]", "")))
+                .OrderBy(r => S(r, "couple_item_id"), StringComparer.Ordinal).ToList();
+            int at = grades.FindIndex(r => S(r, "couple_item_id") == id);
+            if (at < 0 || at + 1 >= grades.Count || !char.IsDigit(id[id.Length - 1])) throw new Fail(COUPLE_RING_07);
+            if (cnt <= 0 || Count(c.Acc.couple_items, id) < cnt * CoupleUpgradeStep) throw new Fail(COUPLE_RING_06);
+            string money = S(grades[at], "upgrade_cost_type"), next = S(grades[at + 1], "couple_item_id");
+            int price = int.Parse(S(grades[at], "upgrade_cost")) * cnt;
+            if (Money(c.Acc, money) < price) throw new Fail(GOODS_SHORTAGE);
+            c.Acc.money[money] = Money(c.Acc, money) - price;
+            c.Balance = true;
+            Both(c.Acc, partner, x => { x.couple_items[id] = Count(x.couple_items, id) - cnt * CoupleUpgradeStep; x.couple_items[next] = Count(x.couple_items, next) + cnt; });
+            return new Obj { ["result_item"] = next, ["result_amount"] = cnt };
         }
 
         [Tcp]

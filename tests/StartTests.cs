@@ -209,11 +209,13 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
             BackToLobby();
-            // The reform room opens and takes its take-apart mode (its list of rides to take apart is made): the mode's cancel shows.
+            // The reform room opens (hiding the take-apart mode's cancel) and takes that mode (showing it): its list of
+            // rides to take apart is made.
+            const string reform = "Canvas/Main/MainUIBagCostume/objReformRoom/";
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnReform"), "Canvas/Main/MainUIBagCostume/btnReform");
-            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objReformRoom/btnTakeApart"), "Canvas/Main/MainUIBagCostume/objReformRoom/btnTakeApart");
-            Run(() => Active("Canvas/Main/MainUIBagCostume/objReformRoom/btnTakeApartCancel"));
+            TapWhen(() => Active(reform + "btnTakeApart") && !Active(reform + "btnTakeApartCancel"), reform + "btnTakeApart");
+            Run(() => Active(reform + "btnTakeApartCancel"));
             BackToLobby();
             // A magic card: no second draw while the cards are shown (its result buttons wait for the last), and
             // the skip shows the result at once, throwing nothing.

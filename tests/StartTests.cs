@@ -229,6 +229,14 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
             BackToLobby();
+            // The reform room opens (hiding the take-apart mode's cancel) and takes that mode (showing it): its list of
+            // rides to take apart is made.
+            const string reform = "Canvas/Main/MainUIBagCostume/objReformRoom/";
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnReform"), "Canvas/Main/MainUIBagCostume/btnReform");
+            TapWhen(() => Active(reform + "btnTakeApart") && !Active(reform + "btnTakeApartCancel"), reform + "btnTakeApart");
+            Run(() => Active(reform + "btnTakeApartCancel"));
+            BackToLobby();
             // A magic card: no second draw while the cards are shown (its result buttons wait for the last), and
             // the skip shows the result at once, throwing nothing.
             lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["rb"] = 30;

@@ -123,6 +123,7 @@ public class LobbyTests
     {
         using (var s = new Session("Mina"))
         {
+            if (GameConfiguration.Instance == null) GameConfiguration.Create("settings");   // as UISceneController does after sign-in
             NetData.GameConfig config = null;
             Session.Ok(cb => NetManager.ApplyConfig("x", "f", "a", false, true, false, true, false, e => cb((int)e)));
             Session.Ok(cb => NetManager.ConfigRefresh((e, c) => { config = c; cb((int)e); }));
@@ -130,6 +131,20 @@ public class LobbyTests
                 new[] { config.whisp, config.note, config.invite, config.notice, config.night, config.gift, config.energy, config.profile });
             Assert.Equal(Err.FIELD_MISSING, Session.Call(cb => NetManager.ApplyConfig("q", "f", "a", true, true, true, true, true, e => cb((int)e))));
             lock (s.Server.Sync) Assert.Equal("x", s.Me.config["whisp"]);
+        }
+    }
+
+    // The sign-in's user data carries the account's settings, which the photos read (AvatarThumb: PushProfile)
+    // before any settings page is opened.
+    [Fact]
+    public void SignInLoadsTheSettings()
+    {
+        using (new Session("Mina"))
+        {
+            GameConfiguration.Create("signin-" + Guid.NewGuid().ToString("N"));   // a new install's, as UISceneController makes it
+            Session.Ok(cb => NetManager.ApplyConfig("f", "a", "a", true, true, true, true, false, e => cb((int)e)));
+            Session.Ok(cb => NetManager.InqueryUserInformation(e => cb((int)e)));
+            Assert.Equal(new[] { "f", "n" }, new[] { GameConfiguration.Instance.RecvWhisper, GameConfiguration.Instance.PushProfile });
         }
     }
 

@@ -63,6 +63,13 @@ namespace GameLib
                     GameConfiguration.Instance.SetTutoProgress(block.ConvertToInData<string>("status"));
                     break;
 
+                case CMD.get_config:
+                    {
+                        NetData.GameConfig config = block.Convert<NetData.GameConfig>();
+                        GameConfiguration.Instance.UpdateSetting(config.whisp, config.note, config.invite, config.notice, config.night, config.energy, config.profile);
+                        break;
+                    }
+
                 case CMD.get_item_list:
                     invenCostume.ItemsList.Clear();
                     invenCostume.ItemsList = new List<NetData.CostumeItem>(block.ConvertToInData<NetData.CostumeItem[]>("item_list"));

@@ -143,11 +143,13 @@ namespace GameLib {
 				}
 			));
 #else
-			// The account and money first (as RequestInqueryUserInformation below asks them), then the
-			// secondary user data of RefreshEnumerator (NetManager.12.cs); pCallback gets the first failure.
+			// The account and money first (as RequestInqueryUserInformation below asks them) with the settings
+			// the lobby reads (GameConfiguration: the photo and push options), then the secondary user data of
+			// RefreshEnumerator (NetManager.12.cs); pCallback gets the first failure.
 			NetMsg.Request.Msg tMsg = GetMsgHolder(true);
 			tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_account.ToString()));
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
+			tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_config.ToString()));
 			BeginNResultApply(tMsg, (ErrorCode pErCode) => {
 				if (pErCode != ErrorCode.CLEAR)
 					pCallback(pErCode);

@@ -197,10 +197,11 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>The image at a photo url (photo/SEQ_NO.jpg), while that photo is in use.</summary>
+        /// <summary>The image at a photo url (photo/SEQ_NO.jpg, and SEQ_NO_L.jpg, the large one a card asks: NetImagePool.ConvertUrl),
+        /// while that photo is in use.</summary>
         byte[] PhotoFile(string path)
         {
-            string[] key = path.Substring("/photo/".Length).Replace(".jpg", "").Split('_');
+            string[] key = path.Substring("/photo/".Length).Replace("_L.jpg", ".jpg").Replace(".jpg", "").Split('_');
             Account a = key.Length == 2 ? Accounts.FirstOrDefault(x => x.HasCharacter && x.seq.ToString() == key[0]) : null;
             return a != null && a.photo_use == "y" && a.photo_no.ToString() == key[1] ? Convert.FromBase64String(a.photo) : null;
         }

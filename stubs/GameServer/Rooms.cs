@@ -531,6 +531,14 @@ namespace GameServer
         [Udp]
         void sync_res(UdpMsg m) { Relay(m, m.U8(), m.I64(), m.U8()); }
 
+        /// <summary>A member's chance level (shareChanceLevel(slot, level)) and the list a member sends a newcomer
+        /// (shareChanceLevelList(sender, target, slots, levels); only the target applies it) go to the room.</summary>
+        [Udp]
+        void shareChanceLevel(UdpMsg m) { Relay(m, m.U8(), m.U8()); }
+
+        [Udp]
+        void shareChanceLevelList(UdpMsg m) { Relay(m, m.I64(), m.I64(), m.Str(), m.Str()); }
+
         void Relay(UdpMsg m, params object[] args)
         {
             Room r = RoomOf(m.Peer);

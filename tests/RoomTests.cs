@@ -30,7 +30,13 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     readonly Hall h;
-    public RoomTests(Hall hall) { h = hall; }
+
+    /// <summary>Each test starts in the lobby: one that failed in a room leaves it here, not to the tests after it.</summary>
+    public RoomTests(Hall hall)
+    {
+        h = hall;
+        if (UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM) h.BackToLobby();
+    }
 
     /// <summary>The signed-in client in the dancing hall's lobby, shared by the tests (the engine's
     /// persistent objects live once per process); each test ends back in the lobby.</summary>

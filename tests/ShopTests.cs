@@ -153,6 +153,72 @@ public class ShopTests
             lock (s.Server.Sync) Assert.Equal(2, s.Me.costumes.Count);
         }
     }
+
+    static void LoadProducts()
+    {
+        Session.Call(cb => NetManager.CostumeProductsRefresh(false, (e, info) => { ShopHelper.SetProductList(info); cb((int)e); }));
+    }
+
+    // The surprise sub-tab (subs): the account's draw at its count's discount, a piece bought through the basket
+    // (PopItemBuy.OnSendBuyCostume) up to MAX_SURPRISE_BUY_CNT, and the paid refresh (btnSurprise) at the shown price.
+    [Fact]
+    public void SurpriseSaleIsBoughtAndRenewedAtTheShownPrice()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
+        {
+            lock (s.Server.Sync) { s.Me.money["rb"] = 29; s.Me.money["dn"] = 1000; }
+            LoadProducts();
+            int now, next, price;
+            ShopHelper.GetSurpriseSaleInfo(out now, out next, out price);
+            Assert.Equal(new[] { 10, 20, 30 }, new[] { now, next, price });
+            var piece = new ShopHelper.CostumeShopParam(NetTable.GetAvatarCostumeList().Find(r => r.ID == ShopHelper.SurpriseProductList[0].costumeId), true);
+            Assert.True(piece.IsSurpriseSaleItem);
+            int cost = ShopHelper.GetItemPrice(ShopHelper.PriceType.Normal, UIHelper.Period.w, piece.parts, piece.revalue, piece.sale_w);
+            var basket = new List<NetData.CostumeBasket> { new NetData.CostumeBasket { costume_id = piece.itemID } };
+            bool rb = piece.revalue_type == "rb";
+            Assert.Equal(0, Session.Call(cb => NetManager.BuyCostume(new List<string>(), UIHelper.Period.w, 0, 0, 0, 0, false, -1, new List<int>(),
+                basket, rb ? cost : 0, rb ? 0 : cost, 0, false, e => cb((int)e))));
+            Assert.Equal(1, ShopHelper.SurpriseBuyCnt);
+            lock (s.Server.Sync) { Assert.True(s.Me.costumes.ContainsKey(piece.itemID)); s.Me.sur_buy_cnt = ShopHelper.MAX_SURPRISE_BUY_CNT; }
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISEDISCOUNT_04, Session.Call(cb => NetManager.BuyCostume(new List<string>(), UIHelper.Period.w, 0, 0, 0, 0,
+                false, -1, new List<int>(), basket, rb ? cost : 0, rb ? 0 : cost, 0, false, e => cb((int)e))));
+
+            // 29 rubies are short of 30; 30 renew it once, at the next discount.
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_SURPRISEDISCOUNT_09, Session.Call(cb => NetManager.CostumeSurpriseProductsRefresh((e, b, n, l) => cb((int)e))));
+            lock (s.Server.Sync) s.Me.money["rb"] = 30;
+            List<NetData.SurpriseShopProduct> list = null;
+            int cnt = 0;
+            Session.Ok(cb => NetManager.CostumeSurpriseProductsRefresh((e, b, n, l) => { cnt = n; list = l; cb((int)e); }));
+            Assert.Equal(1, cnt);
+            Assert.Equal(20, list[0].sale_w);
+            Assert.Equal(0, NetManager.monetary.rb);
+        }
+    }
+
+    // The hot (subh) and brand (subr) sub-tabs: a HotCostumes row badged h, the brand row listed and bought for good
+    // at its brand price (PopItemBuy, PurchaseType.Brand: price_r and price_b).
+    [Fact]
+    public void HotAndBrandRowsAreListedAndTheBrandRowBoughtAtItsPrice()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
+        {
+            lock (s.Server.Sync) s.Me.money["rb"] = 150;
+            LoadProducts();
+            Assert.Equal("h", ShopHelper.ProductList.Find(p => p.costume_id == "fx0101").badge);
+            Assert.Equal("fw0301", ShopHelper.BrandProductList.Find(p => p.costume_id.StartsWith("f")).costume_id);
+            var brand = new ShopHelper.CostumeShopParam(NetTable.GetAvatarCostumeList().Find(r => r.ID == "fw0301"), true);
+            int price = ShopHelper.GetItemPrice(ShopHelper.GetPriceType(brand.viewType), UIHelper.Period.i, brand.parts, brand.revalue, brand.sale_i);
+            Assert.Equal(100, price);
+            Assert.Equal(0, Session.Call(cb => NetManager.BuyCostume(new List<string> { "fw0301" }, UIHelper.Period.i, price, 0, 0, price, false, -1,
+                new List<int> { 0 }, new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e))));
+            Assert.Equal(50, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Equal("infinity", s.Me.costumes["fw0301"]);
+        }
+    }
 }
 
 // Item shop (set_item_purchase) through NetManager.CostumeItemPurchase, priced by the data's itemStoreList.

@@ -16,6 +16,7 @@ namespace GameServer
         public const int ITEM_NOT_RUBY_BUY = 130201, ITEM_RUBY_LACK = 130202, ITEM_NOT_DEN_BUY = 130203, ITEM_DEN_LACK = 130204;
         public const int VIPSHOP_00 = 82001, VIPSHOP_01 = 82002, CROWN_TYPE_00 = 180101, CROWN_TYPE_01 = 180102, CROWN_TYPE_02 = 180103;
         public const int ITEM_PRICE_NOT_BUY = 130206, ITEM_LV_NOTBUY = 130207, ITEM_GRADE_NOTBUY = 130208, ITEM_DIFFERENT = 130211;
+        public const int SURPRISEDISCOUNT_03 = 22006, SURPRISEDISCOUNT_04 = 22007, SURPRISEDISCOUNT_09 = 22009;
     }
 
     /// <summary>A saved outfit (NetData.Codi).</summary>
@@ -30,6 +31,9 @@ namespace GameServer
         public Dictionary<string, string> costumes = new Dictionary<string, string>();   // costume id -> expiry ("infinity" or a date)
         public Dictionary<string, DateTime> items = new Dictionary<string, DateTime>();  // item id -> expiry
         public List<CodySlot> codies = new List<CodySlot>();
+        public List<string> sur_draw = new List<string>();   // the surprise sale's current draw (costume ids)
+        public int sur_cnt, sur_buy_cnt;                      // its refreshes and surprise pieces bought that day
+        public DateTime sur_day;                              // the day of the draw
     }
 
     public sealed partial class Server
@@ -132,23 +136,93 @@ namespace GameServer
 
         // ---- avatar shop ----------------------------------------------------------------------
 
-        /// <summary>The costumes on sale (no sales or surprise offers run here). A ride (part v) is badged new (n): the
-        /// shop shows rides only on its New tab (its ride tab is the MY tab's, MainUICostumeStore.UpdateSubTabStatus).</summary>
+        /// <summary>Rows the shop badges hot (h), listed on its Hot tab.</summary>
+        static readonly string[] HotCostumes = { "fx0101", "mx0101" };
+
+        /// <summary>Brand rows: view SellBrand (11) with a price, sold for good at their revalue (ShopHelper.GetItemPrice, Brand).</summary>
+        static bool Brand(JsonData row) { return N(row, "view") == 11 && N(row, "revalue") > 0; }
+
+        /// <summary>The surprise sale by refresh count: cnt, the ruby price of the refresh to it, and its draw's
+        /// discount (%) (the client's surprise_dc, NetData.SurpriseShopSalePrice).</summary>
+        static readonly int[][] SurpriseDc = { new[] { 0, 0, 10 }, new[] { 1, 30, 20 }, new[] { 2, 60, 30 } };
+        /// <summary>Pieces in a draw; surprise pieces bought a day (ShopHelper.MAX_SURPRISE_BUY_CNT); ruby added per
+        /// refresh past the last row (ShopHelper.MAX_SURPRISE_SALE_CNT_OVER_RUBY).</summary>
+        const int SurpriseDrawSize = 2, SurpriseMaxBuy = 10, SurpriseOverRuby = 500;
+        readonly Random surpriseRnd = new Random();
+
+        static int SurpriseSale(int cnt) { return SurpriseDc[Math.Min(cnt, SurpriseDc.Length - 1)][2]; }
+
+        /// <summary>The price of the next refresh, as ShopHelper.GetSurpriseSaleInfo shows it.</summary>
+        static int SurpriseRenewPrice(int cnt)
+        {
+            int last = SurpriseDc.Length - 1;
+            return SurpriseDc[Math.Min(cnt + 1, last)][1] + SurpriseOverRuby * Math.Max(cnt + 1 - last, 0);
+        }
+
+        /// <summary>Draws the surprise sale from the rows on sale for the character's gender (or none).</summary>
+        void SurpriseDraw(Account a)
+        {
+            a.sur_draw = TableRows("avatarCostumeList").Where(r => OnSale(r) && (S(r, "gender") == "" || S(r, "gender") == a.sex))
+                .Select(r => S(r, "costume_id")).OrderBy(id => surpriseRnd.Next()).Take(SurpriseDrawSize).ToList();
+        }
+
+        /// <summary>A new day starts a new draw with no refreshes and no purchases.</summary>
+        void SurpriseToday(Account a)
+        {
+            if (a.sur_day.Date == Now.Date) return;
+            a.sur_day = Now;
+            a.sur_cnt = a.sur_buy_cnt = 0;
+            SurpriseDraw(a);
+        }
+
+        List<Obj> SurpriseProducts(Account a)
+        {
+            int dc = SurpriseSale(a.sur_cnt);
+            return a.sur_draw.Select(id => new Obj { ["costumeId"] = id, ["sale_w"] = dc, ["sale_m"] = dc, ["sale_i"] = dc }).ToList();
+        }
+
+        /// <summary>The costumes on sale (no package sales run here). A ride (part v) is badged new (n): the shop shows
+        /// rides only on its New tab (its ride tab is the MY tab's, MainUICostumeStore.UpdateSubTabStatus); HotCostumes
+        /// are badged hot (h). Brand rows, and the account's surprise draw at its count's discount.</summary>
         [Tcp]
         Obj get_costume_product_list(Call c)
         {
+            SurpriseToday(c.Acc);
             return new Obj
             {
                 ["product_list"] = TableRows("avatarCostumeList").Where(OnSale)
-                    .Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = Part(r) == "v" ? "n" : "x", ["sale_w"] = 0, ["sale_m"] = 0, ["sale_i"] = 0 }).ToList(),
-                ["license_list"] = new object[0], ["brand_list"] = new object[0], ["surprise_products"] = new object[0],
-                ["c_surprise_products"] = new object[0], ["surprise_dc"] = new object[0], ["cnt"] = 0, ["sur_dc_buy_cnt"] = 0,
+                    .Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = Part(r) == "v" ? "n" : HotCostumes.Contains(S(r, "costume_id")) ? "h" : "x", ["sale_w"] = 0, ["sale_m"] = 0, ["sale_i"] = 0 }).ToList(),
+                ["license_list"] = new object[0],
+                ["brand_list"] = TableRows("avatarCostumeList").Where(Brand).Select(r => new Obj { ["costume_id"] = S(r, "costume_id"), ["badge"] = "x", ["sale"] = 0 }).ToList(),
+                ["surprise_products"] = SurpriseProducts(c.Acc),
+                ["c_surprise_products"] = new object[0],
+                ["surprise_dc"] = SurpriseDc.Select(d => new Obj { ["cnt"] = d[0], ["ruby"] = d[1], ["dc"] = d[2] }).ToList(),
+                ["cnt"] = c.Acc.sur_cnt, ["sur_dc_buy_cnt"] = c.Acc.sur_buy_cnt,
                 ["couple_fashiony_star_sale"] = 0,
             };
         }
 
+        /// <summary>A new surprise draw for the price of the count's next refresh; its discount is the next row's.</summary>
+        [Tcp]
+        Obj set_surprise_dc_renew(Call c)
+        {
+            Account a = c.Acc;
+            SurpriseToday(a);
+            int price = SurpriseRenewPrice(a.sur_cnt);
+            if (Money(a, "rb") < price) throw new Fail(ShopErr.SURPRISEDISCOUNT_09);
+            a.money["rb"] = Money(a, "rb") - price;
+            a.sur_cnt++;
+            SurpriseDraw(a);
+            return new Obj { ["sur_dc_buy_cnt"] = a.sur_buy_cnt, ["cnt"] = a.sur_cnt, ["product_list"] = SurpriseProducts(a) };
+        }
+
+        /// <summary>A price less a sale (%), rounded up as ShopHelper.GetItemPrice does.</summary>
+        static int SalePrice(int price, int sale) { return sale == 0 ? price : (int)Math.Ceiling((float)(price * (100 - sale) * 0.01f)); }
+
         /// <summary>Buys costumes (for oneself or a friend): the prices sent must be the data's price
-        /// (revalue in revalue_type, times the period factor), and the balance must cover them.</summary>
+        /// (revalue in revalue_type, times the period factor; a brand row its revalue, for good, also sent as
+        /// price_b), and the balance must cover them. The basket (sur_basket, one's own purchase) holds pieces
+        /// of the surprise draw at its discount (sur_price_r, sur_price_d), SurpriseMaxBuy a day.</summary>
         [Tcp]
         Obj set_costume_purchase(Call c)
         {
@@ -156,30 +230,44 @@ namespace GameServer
             long friend = c.Long("friend_seq");
             if (friend > 0) to = FindBySeq(friend) ?? throw new Fail(Err.ACCOUNT_MISSING);
             if (c.Str("use_ticket") == "y") throw new Fail(ShopErr.COSTUME_NOT_BUY);
-            List<string> ids = Strs(c, "costumes");
-            if (ids.Count == 0) throw new Fail(Err.FIELD_MISSING);
+            List<string> ids = Strs(c, "costumes"), sur = new List<string>();
+            JsonData basket = c.Req.ContainsKey("sur_basket") ? c.Req["sur_basket"] : null;
+            for (int i = 0; basket != null && basket.IsArray && i < basket.Count; i++) sur.Add(S(basket[i], "costume_id"));
+            if (ids.Count == 0 && sur.Count == 0) throw new Fail(Err.FIELD_MISSING);
             string period = c.Str("period") ?? "";
-            int rb = 0, dn = 0;
-            foreach (string id in ids)
+            int rb = 0, dn = 0, br = 0, srb = 0, sdn = 0;
+            if (sur.Count > 0) SurpriseToday(a);
+            List<string> all = ids.Concat(sur).ToList();
+            for (int i = 0; i < all.Count; i++)
             {
+                string id = all[i];
                 JsonData row = ShopRow(id);
+                bool surprise = i >= ids.Count, brand = row != null && Brand(row);
                 // The avatar shop's tutorial (A4, not done yet) gives a character with no costume its free piece (a row not sold, with no price).
                 bool tutorialGift = row != null && a.tutorial[3] == 'n' && a.costumes.Count == 0 && N(row, "view") == 0 && N(row, "revalue") == 0;
-                if (row == null || !OnSale(row) && !tutorialGift) throw new Fail(ShopErr.COSTUME_NOT_BUY);
+                if (row == null || !OnSale(row) && !brand && !tutorialGift) throw new Fail(ShopErr.COSTUME_NOT_BUY);
                 // Emoticon and motion rows have no gender: anyone may buy them (PopItemBuy.bBuyable).
                 if (S(row, "gender") != "" && S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
-                int price = N(row, "revalue") * PeriodFactor(period, Part(row));
-                if (S(row, "revalue_type") == "dn") dn += price; else rb += price;
+                if (surprise && (to != a || !a.sur_draw.Contains(id))) throw new Fail(ShopErr.SURPRISEDISCOUNT_03);
+                if (brand && period != (Part(row) == "c" || Part(row) == "d" ? "q" : "i")) throw new Fail(ShopErr.PRICE_DIFFERENT_1);
+                int price = brand ? N(row, "revalue") : N(row, "revalue") * PeriodFactor(period, Part(row));
+                if (surprise) price = SalePrice(price, SurpriseSale(a.sur_cnt));
+                if (S(row, "revalue_type") == "dn") { if (surprise) sdn += price; else dn += price; }
+                else if (surprise) srb += price;
+                else { rb += price; if (brand) br += price; }
             }
-            if (c.Int("price_r") != rb || c.Int("price_d") != dn) throw new Fail(ShopErr.PRICE_DIFFERENT_0);
-            Pay(a, rb, dn);
+            if (c.Int("price_r") != rb || c.Int("price_d") != dn || c.Int("price_b") != br || c.Int("sur_price_r") != srb || c.Int("sur_price_d") != sdn)
+                throw new Fail(ShopErr.PRICE_DIFFERENT_0);
+            if (a.sur_buy_cnt + sur.Count > SurpriseMaxBuy) throw new Fail(ShopErr.SURPRISEDISCOUNT_04);
+            Pay(a, rb + srb, dn + sdn);
+            a.sur_buy_cnt += sur.Count;
             var bought = new List<Obj>();
-            foreach (string id in ids)
+            foreach (string id in all)
             {
                 to.costumes[id] = Expiry(period);
                 bought.Add(CostumeObj(id, to.costumes[id]));
             }
-            return new Obj { ["costume_list"] = to == a ? bought : new List<Obj>(), ["sur_dc_buy_cnt"] = 0 };
+            return new Obj { ["costume_list"] = to == a ? bought : new List<Obj>(), ["sur_dc_buy_cnt"] = a.sur_buy_cnt };
         }
 
         [Tcp]

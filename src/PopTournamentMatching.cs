@@ -80,12 +80,12 @@ public class PopTournamentMatching : UIBasePopup
             StopCoroutine(this.coroutinLodingAnim);
         }
 
-        this.bMatchSuccess = false;
-
         if (this.onCompleteCallback != null)
         {
             this.onCompleteCallback(this.bMatchSuccess);
         }
+
+        this.bMatchSuccess = false;
 
         base.OnLeave();
     }

@@ -333,6 +333,7 @@ public class TournamentTests
         public void bPlay(NetMessage m) { Got.Add("bPlay " + m.UInt8 + " " + m.String + " " + m.String); }
         public void bUtournInvite(NetMessage m) { Got.Add("bUtournInvite " + m.String + " " + m.Int32 + " " + m.String); }
         public void bUtournBanish(NetMessage m) { Got.Add("bUtournBanish " + m.Int32 + " " + m.Int64); }
+        public void bTournTeamMatching(NetMessage m) { Got.Add("bTournTeamMatching " + m.UInt8 + " " + m.Int64); }
         public MultiStage_NetHandler.MultiStageResult End;
         public void Net_PVP_PlayEnd(NetMessage m) { End = new MultiStage_NetHandler.MultiStageResult(m); }
     }
@@ -433,6 +434,56 @@ public class TournamentTests
             Assert.DoesNotContain(pc.Got, g => g.StartsWith("bUtournBanish"));
             lock (s.Server.Sync) Assert.Equal(new[] { host.seq }, s.Server.Tourns.Single().entries.Select(e => e.seq));
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
+        }
+    }
+
+    // An official tournament of couples: a couple waiting is matched (CLEAR with each one's partner), sits in one
+    // match room as one team and both earn the team's points; the ranking shows the couple in one row. A player
+    // with no couple is refused, and a cancel leaves the queue.
+    [Fact]
+    public void CoupleTeamMatchingSeatsTheCoupleAsOneTeamThatScoresTogether()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account mina = s.Me, rin = s.SignUp("Rin", "m"), solo = s.SignUp("Solo");
+            Tourn gm = RunningGm(s);
+            lock (s.Server.Sync)
+            {
+                gm.team = "c";
+                mina.couple_seq = rin.seq;
+                rin.couple_seq = mina.seq;
+                foreach (Account a in new[] { mina, rin, solo }) gm.entries.Add(new TournEntry { seq = a.seq });
+                s.Server.TournCountdown = 1;
+            }
+            Probe pm = Probe.Connect(s, mina), pr = Probe.Connect(s, rin), ps = Probe.Connect(s, solo);
+            System.Action<Probe, string> ask = (p, cmd) => p.Call(cmd, new object[] { "gm", (byte)5 }, new[] { p.server });
+            ask(ps, "qTournTeamMatching");
+            ps.Until(() => ps.Got.Contains("bTournTeamMatching 5 -1"));                   // NO_EXIST_COUPLE
+            ask(pm, "qTournTeamMatching");
+            pm.Until(() => pm.Got.Contains("bTournTeamMatching 1 -1"));                   // WAIT
+            ask(pm, "qTournTeamCancel");
+            ask(pr, "qTournTeamMatching");
+            pr.Until(() => pr.Got.Contains("bTournTeamMatching 1 -1"));                   // Mina left the queue
+            ask(pm, "qTournTeamMatching");
+            pm.Until(() => pm.Got.Contains("bTournTeamMatching 0 " + rin.seq) && pr.Got.Contains("bTournTeamMatching 0 " + mina.seq));
+            pm.Until(() => pm.Got.Any(g => g.StartsWith("bPlay")) && pr.Got.Any(g => g.StartsWith("bPlay")));
+            Assert.Equal(pm.Room.Seq, pr.Room.Seq);
+            Assert.Equal(PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM, pr.Room.teamMode);
+            Assert.Equal(new byte[] { 1, 1 }, pr.Room.SlotTeamStatus.Take(2));
+
+            var end = new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)2, mina.seq, 100, rin.seq, 900, (byte)0, (short)0 };
+            pm.Call("Net_PVP_PlayEnd", end, new[] { pm.server });
+            pr.Call("Net_PVP_PlayEnd", end, new[] { pr.server });
+            pm.Until(() => pm.End != null && pr.End != null);
+            Assert.Equal(new[] { 2, 2 }, new[] { pm.End.bp, pr.End.bp });                 // one team: TEAM_OBTAIN_POINT's 2
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            NetData.TournamentRank rank = null;
+            Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, r) => { rank = r; cb((int)e); }));
+            Assert.Equal(new[] { "Mina Rin 2", "Solo  0" }, rank.ranking.Select(r => r.nickname + " " + r.nickname1 + " " + r.score));
+            lock (s.Server.Sync) Assert.Equal(new[] { 2, 2 }, new[] { mina.tourn_pt, rin.tourn_pt });
+            foreach (Probe p in new[] { pm, pr, ps }) UnityEngine.Object.Destroy(p.gameObject);
         }
     }
 }

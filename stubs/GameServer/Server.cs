@@ -35,6 +35,7 @@ namespace GameServer
         public string NewTutorial = "nnnnnnnnnnnn";         // tutorial steps (y/n) a new character starts with
         public int MaxEnergy = 10, EnergySeconds = 120;
         public int Channels = 10, ChannelSize = 100;
+        public string TournTeam = "s";                      // the official tournament's team kind (TournamentHelper.TeamType: s, t, c, f)
         public TextWriter Log = Console.Out;
     }
 

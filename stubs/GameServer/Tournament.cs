@@ -24,6 +24,7 @@ namespace GameServer
         public long seq;
         public int score, games, wins;
         public int prev;                            // place before the last match scored (0: none yet)
+        public long partner;                        // the team mate of the last team matching (0: none)
         public bool rewarded;
     }
 
@@ -74,7 +75,7 @@ namespace GameServer
             get
             {
                 if (gm == null || Now >= gm.close)
-                    gm = new Tourn { name = "gm", ut_id = "gm", mode = 31, apply_grade = "y", created = Now.Date, start = Now.Date,
+                    gm = new Tourn { name = "gm", ut_id = "gm", mode = 31, team = Options.TournTeam, apply_grade = "y", created = Now.Date, start = Now.Date,
                         end = Now.Date.AddHours(22), close = Now.Date.AddDays(1) };
                 return gm;
             }
@@ -87,27 +88,47 @@ namespace GameServer
 
         static int RowInt(JsonData row, string key) { return row.ContainsKey(key) ? int.Parse(row[key].ToString()) : 0; }
 
+        /// <summary>TournamentHelper.TEAM_OBTAIN_POINT: points by place for 1 to 3 teams in a match.</summary>
+        static readonly int[][] TeamMatchPoints = { new[] { 2 }, new[] { 2, 1 }, new[] { 3, 2, 1 } };
+
         /// <summary>Records one finished match of a tournament: players in order of place earn the
-        /// points of TournamentHelper's table times the tournament's buff_per % (the top place counts as a win); every entrant's place
-        /// before the match is kept for the ranking's change arrows. Answers the points by place.</summary>
+        /// points of TournamentHelper's table times the tournament's buff_per % (the top place counts as a win); in a
+        /// official team tournament a matched pair places as one team, at its better player's place, and both earn the team's
+        /// points of the team table. Every row's place before the match is kept for the ranking's change arrows.
+        /// Answers the points by place.</summary>
         public int[] TournamentMatch(Tourn t, IList<long> byPlace)
         {
-            if (t.State(Now) != 1 || byPlace.Count < 1 || byPlace.Count > MatchPoints.Length) return new int[byPlace.Count];
-            List<TournEntry> ranked = t.Ranked();
+            bool paired = t.id == 0 && t.team != "s";   // the official tournament's team kinds play matched pairs
+            Func<long, long> team = s => !paired || t.Entry(s) == null || t.Entry(s).partner == 0 ? s : Math.Min(s, t.Entry(s).partner);
+            List<long> teams = byPlace.Select(team).Distinct().ToList();
+            int[][] table = paired ? TeamMatchPoints : MatchPoints;
+            if (t.State(Now) != 1 || teams.Count < 1 || teams.Count > table.Length) return new int[byPlace.Count];
+            List<TournEntry> ranked = Rows(t);
             for (int i = 0; i < ranked.Count; i++) ranked[i].prev = i + 1;
-            int[] points = MatchPoints[byPlace.Count - 1].Select(x => x * t.buff / 100).ToArray();
+            int[] points = byPlace.Select(s => table[teams.Count - 1][teams.IndexOf(team(s))] * t.buff / 100).ToArray();
             for (int i = 0; i < byPlace.Count; i++)
             {
                 TournEntry e = t.Entry(byPlace[i]);
                 if (e == null) continue;
                 e.score += points[i];
                 e.games++;
-                if (i == 0) e.wins++;
+                if (teams.IndexOf(team(byPlace[i])) == 0) e.wins++;
                 Account a = FindBySeq(e.seq);
                 if (a != null && t.id > 0) a.utourn_challenge++;
                 if (a != null && t.id == 0) a.tourn_pt += points[i];
             }
             return points;
+        }
+
+        /// <summary>The ranking's rows by points: one per entrant, or in a couple (c) or family (f) tournament one
+        /// per couple or family, at its best-placed entrant.</summary>
+        List<TournEntry> Rows(Tourn t)
+        {
+            return t.Ranked().GroupBy(e =>
+            {
+                Account a = FindBySeq(e.seq);
+                return a == null ? e.seq : t.team == "c" && a.couple_seq > 0 ? Math.Min(a.seq, a.couple_seq) : t.team == "f" && a.fam_seq > 0 ? -a.fam_seq : e.seq;
+            }).Select(g => g.First()).ToList();
         }
 
         /// <summary>The user tournament named by the block, checked against its password when one is sent.</summary>
@@ -147,19 +168,26 @@ namespace GameServer
             };
         }
 
-        /// <summary>NetData.TournamentRank: page n holds places 10n-9 to 10n; page 0 is the page with my place.</summary>
+        /// <summary>NetData.TournamentRank: page n holds places 10n-9 to 10n; page 0 is the page with my place. A
+        /// couple's row names both (the partner second, is_break "y" once they broke up), a family's its family.</summary>
         Obj TournRank(Tourn t, Account me, int page)
         {
-            List<TournEntry> ranked = t.Ranked();
-            int myRank = ranked.FindIndex(e => e.seq == me.seq) + 1;
+            List<TournEntry> ranked = Rows(t);
+            int myRank = ranked.FindIndex(e => e.seq == me.seq || t.team == "c" && e.seq == me.couple_seq && me.couple_seq > 0 || t.team == "f" && me.fam_seq > 0 && FindBySeq(e.seq)?.fam_seq == me.fam_seq) + 1;
             if (page <= 0) page = myRank > 0 ? (myRank - 1) / 10 + 1 : 1;
             var rows = new List<Obj>();
             for (int i = (page - 1) * 10; i < ranked.Count && i < page * 10; i++)
             {
                 Obj host = HostUser(ranked[i].seq) ?? new Obj();
+                Account a = FindBySeq(ranked[i].seq), mate = t.team == "c" && a != null && a.couple_seq > 0 ? FindBySeq(a.couple_seq) : null;
+                Obj other = mate != null ? HostUser(mate.seq) : new Obj { ["nickname"] = "", ["sex"] = "", ["w"] = "", ["f"] = "", ["deco"] = Deco() };
+                Family fam = a != null ? FamilyOf(a) : null;
                 rows.Add(new Obj
                 {
-                    ["nickname"] = host["nickname"], ["sex"] = host["sex"], ["w"] = host["w"], ["f"] = host["f"], ["fam_nm"] = "", ["deco"] = host["deco"],
+                    ["nickname"] = host["nickname"], ["sex"] = host["sex"], ["w"] = host["w"], ["f"] = host["f"], ["deco"] = host["deco"],
+                    ["nickname1"] = other["nickname"], ["sex1"] = other["sex"], ["w1"] = other["w"], ["f1"] = other["f"], ["deco1"] = other["deco"],
+                    ["user_seq1"] = mate != null ? mate.seq : 0, ["is_break"] = t.team == "c" && mate == null ? "y" : "n",
+                    ["fam_nm"] = fam != null ? fam.name : "", ["fam_mark"] = fam != null ? fam.mark : "", ["fam_seq"] = fam != null ? fam.seq : 0,
                     ["rank"] = i + 1, ["prev_rank"] = ranked[i].prev > 0 ? ranked[i].prev : i + 1, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
                     ["room_id"] = 0, ["user_seq"] = ranked[i].seq, ["reward_list"] = i == 0 ? Rewards(t.ut_id) : new List<Obj>(),
                 });
@@ -167,7 +195,7 @@ namespace GameServer
             TournEntry mine = t.Entry(me.seq);
             return new Obj
             {
-                ["entry_cnt"] = t.entries.Count, ["max_cnt"] = t.max, ["my_rank"] = myRank, ["p_my_score"] = mine != null ? mine.score : 0,
+                ["entry_cnt"] = ranked.Count, ["max_cnt"] = t.max, ["my_rank"] = myRank, ["p_my_score"] = mine != null ? mine.score : 0,
                 ["s_my_score"] = 0, ["drop_round"] = 0, ["page"] = page, ["ranking"] = rows,
             };
         }

@@ -2,7 +2,7 @@
 // tournament's matches run are put together into its match rooms (up to four players, in the order
 // they come); once two are in, a countdown (bTimerTourn) runs and the room starts (bPlay). The room
 // snapshot is the layout PVPLobby_NetHandler.ConvertDataRoom reads. Also the user-tournament lobby:
-// presence, invitations and the host sending an entrant away.
+// presence, invitations and the host sending an entrant away; and the official tournament's team matching.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,13 +61,26 @@ namespace GameServer
                 Send(p, 0, "sJoinRoom", RoomSnapshot(new TournRoom { tourn = t ?? new Tourn() }, result));
                 return;
             }
-            LeaveTournRooms(seq);
-            TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Contains(-1));
+            SeatTourn(t, new[] { p });
+        }
+
+        /// <summary>Seats one player, or a matched pair as one team (team 1, or 2 when a team 1 sits there), in a
+        /// match room of the tournament with seats for all; once two are in, the countdown runs.</summary>
+        void SeatTourn(Tourn t, IList<Peer> players)
+        {
+            foreach (Peer p in players) LeaveTournRooms(p.Acc.seq);
+            TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Count(s => s < 0) >= players.Count);
             if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom, tourn = t, Room = { Seq = nextTournRoom++ } });
-            room.slots[Array.IndexOf(room.slots, -1L)] = seq;
-            Seat(room.Room, p, Array.IndexOf(room.slots, seq) + 1);
-            Send(p, 0, "sJoinRoom", RoomSnapshot(room, RoomClear));
-            foreach (Peer other in RoomPeers(room).Where(o => o.Acc.seq != seq))
+            byte team = (byte)(players.Count < 2 ? 0 : Enumerable.Range(0, 4).Any(i => room.slots[i] >= 0 && room.Room.Team[i] == 1) ? 2 : 1);
+            foreach (Peer p in players)
+            {
+                int i = Array.IndexOf(room.slots, -1L);
+                room.slots[i] = p.Acc.seq;
+                Seat(room.Room, p, i + 1);
+                room.Room.Team[i] = team;
+            }
+            foreach (Peer p in players) Send(p, 0, "sJoinRoom", RoomSnapshot(room, RoomClear));
+            foreach (Peer other in RoomPeers(room).Where(o => !players.Contains(o)))
                 Send(other, 0, "sRoomInfo", RoomSnapshot(room, RoomClear));
             if (room.Players.Count() >= 2 && room.countdown < 0)
             {
@@ -75,6 +88,46 @@ namespace GameServer
                 room.timer = new Timer(_ => TournTick(room), null, 0, 1000);
             }
         }
+
+        // ---- official tournament team matching -------------------------------------------------
+
+        // TournamentUIReady.MatchingResult values the team matching answers with.
+        const byte MatchClear = 0, MatchWait = 1, MatchNotJoin = 2, MatchNotTime = 3, MatchNoFam = 4, MatchNoCouple = 5;
+        readonly List<long> tournQueue = new List<long>();   // entrants of the official tournament waiting for a partner
+
+        /// <summary>qTournTeamMatching(tourn id, round) → bTournTeamMatching(result, partner seq) for a team kind of
+        /// the official tournament: WAIT until a partner of its kind waits (t: anyone, c: the couple partner,
+        /// f: one of the same family), then CLEAR with each one's partner to both, and the pair sits down in a
+        /// match room as one team; else the client's refusals.</summary>
+        [Udp]
+        void qTournTeamMatching(UdpMsg m)
+        {
+            string id = m.Str();
+            m.U8();
+            Tourn t = id == "gm" ? Gm : null;
+            Account a = m.Peer.Acc;
+            byte result = t == null || t.State(Now) != 1 ? MatchNotTime : t.Entry(a.seq) == null ? MatchNotJoin
+                : t.team == "c" && (a.couple_seq <= 0 || FindBySeq(a.couple_seq) == null) ? MatchNoCouple : t.team == "f" && FamilyOf(a) == null ? MatchNoFam : MatchWait;
+            Peer mate = result != MatchWait ? null : LivePeers.FirstOrDefault(p => p.Acc.seq != a.seq && tournQueue.Contains(p.Acc.seq)
+                && (t.team == "c" ? a.couple_seq == p.Acc.seq : t.team == "f" ? a.fam_seq == p.Acc.fam_seq : true));
+            if (mate == null)
+            {
+                if (result == MatchWait && !tournQueue.Contains(a.seq)) tournQueue.Add(a.seq);
+                Send(m.Peer, 0, "bTournTeamMatching", result, -1L);
+                return;
+            }
+            tournQueue.Remove(a.seq);
+            tournQueue.Remove(mate.Acc.seq);
+            t.Entry(a.seq).partner = mate.Acc.seq;
+            t.Entry(mate.Acc.seq).partner = a.seq;
+            Send(m.Peer, 0, "bTournTeamMatching", MatchClear, mate.Acc.seq);
+            Send(mate, 0, "bTournTeamMatching", MatchClear, a.seq);
+            SeatTourn(t, new[] { m.Peer, mate });
+        }
+
+        /// <summary>qTournTeamCancel(tourn id, round): the player leaves the matching queue.</summary>
+        [Udp]
+        void qTournTeamCancel(UdpMsg m) { tournQueue.Remove(m.Peer.Acc.seq); }
 
         /// <summary>One second of a room's countdown: bTimerTourn(seconds left) to its players; at
         /// zero the room plays (bPlay(1, music, stage)) unless fewer than two players are left.</summary>
@@ -115,7 +168,7 @@ namespace GameServer
             foreach (TournRoom r in TournRooms.Where(r => r.slots.Contains(seq)).ToList())
             {
                 r.slots[Array.IndexOf(r.slots, seq)] = -1;
-                for (int i = 0; i < Room.Size; i++) if (r.Room.Slots[i]?.Acc.seq == seq) { r.Room.Slots[i] = null; r.Room.State[i] = 0; }
+                for (int i = 0; i < Room.Size; i++) if (r.Room.Slots[i]?.Acc.seq == seq) { r.Room.Slots[i] = null; r.Room.State[i] = 0; r.Room.Team[i] = 0; }
                 if (!r.Players.Any()) { r.timer?.Dispose(); TournRooms.Remove(r); }
                 else foreach (Peer p in RoomPeers(r)) Send(p, 0, "sRoomInfo", RoomSnapshot(r, RoomClear));
             }
@@ -131,8 +184,8 @@ namespace GameServer
             for (int i = 0; i < 4; i++) a.Add(r.slots[i]);
             a.Add((byte)4);
             for (int i = 0; i < 4; i++) a.Add((byte)0);           // slot status: open
-            a.Add((byte)0);                                        // team system: solo
-            for (int i = 0; i < 4; i++) a.Add((byte)0);           // team of each slot
+            a.Add((byte)(r.Room.Team.Any(x => x > 0) ? 1 : 0));   // team system: solo, or teams once a pair sits
+            for (int i = 0; i < 4; i++) a.Add(r.Room.Team[i]);    // team of each slot
             // lock, vip, observer mode, background and text colours, quiet, grade off
             a.AddRange(new object[] { (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)(t.apply_grade == "n" ? 1 : 0) });
             a.AddRange(new object[] { -1L, -1L, (byte)1, (byte)1, (byte)0, (byte)0 });  // slots 5 and 6: closed

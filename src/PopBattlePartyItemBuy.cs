@@ -110,6 +110,7 @@ public class PopBattlePartyItemBuy : UIBasePopup
     private void InitGrid(List<ItemStoreParam> pCrewList)
     {
         grid.SetCrewSelectListener(OnCrewSelect);
+        grid.UpdateBuyList(buyList);
         grid.SetCondition(pCrewList);
         grid.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     }

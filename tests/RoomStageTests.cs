@@ -208,6 +208,38 @@ public class RoomStageTests
         }
     }
 
+    static int Reset(List<string> crews, int price) { return Session.Call(cb => NetManager.ReqBattlePartyResest(crews, price, e => cb((int)e))); }
+
+    // The item shop's crew item: the crew group won lists its reset row (itemStoreList bt_01, 10 rubies);
+    // bought, the group's clears go, so the next win pays a first clear's reward again.
+    [Fact]
+    public void TheCrewResetClearsTheCrewsWinsSoItsNextWinPaysAFirstClear()
+    {
+        using (var s = new Session("Mina"))
+        {
+            var h = Player<BattlePary_NetHandler>(s, s.Me);
+            Room r = Seat(s, 5, s.Me);
+            h.EnterPlayer((int)NET_PLAYER_STATE.ENTER, 1);
+            Until(() => { lock (s.Server.Sync) return r.RankPt.Count == 1; });
+            var hs = new[] { h };
+            var seqs = new[] { s.Me.seq };
+            Assert.Equal(700, EndParty(r, s, hs, seqs, new[] { 6000 }, 5000)[0].den);     // base_reward 100 × 7
+
+            List<string> crews = null;
+            Session.Ok(cb => NetManager.ReqInqueryBattlePartyResetList((e, list, fbt, cbt) => { crews = list; cb((int)e); }));
+            Assert.Equal(new[] { "bt_01" }, crews);
+            lock (s.Server.Sync) s.Me.money["rb"] = 9;
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_BT_RB_LACK, Reset(crews, 10));
+            lock (s.Server.Sync) s.Me.money["rb"] = 10;
+            Assert.Equal(0, Reset(crews, 10));
+            Assert.Equal(0, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Empty(s.Me.bt_clears);
+
+            Assert.Equal(700, EndParty(r, s, hs, seqs, new[] { 6000 }, 5000)[0].den);     // a first clear again, not 100 × 5
+            Done(h);
+        }
+    }
+
     [Fact]
     public void ClubVotesPairsTheDancersAndRanksTheMatch()
     {

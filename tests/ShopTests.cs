@@ -210,4 +210,19 @@ public class VipShopTests
             lock (s.Server.Sync) Assert.Equal(5, s.Me.money["a1"]);
         }
     }
+
+    // The Costumes tab's row, "mx0101|fx0101", shows each player the costume of their gender
+    // (MakeVIPTicketShop.UpdateGrid), which is bought under its own id.
+    [Fact]
+    public void TheCostumesTabsRowIsBoughtAsTheCostumeThePlayerIsShown()
+    {
+        using (var s = new Session("Mina"))
+        {
+            lock (s.Server.Sync) s.Me.money["tv"] = 2;
+            Assert.Equal(0, Session.Call(cb => NetManager.ReqPurchaseFromVipShop("costume", "fx0101", 0, new List<NetData.SelectSbox>(), "ticket", "tv", 2,
+                (e, list) => cb((int)e))));
+            Assert.Equal(0, NetManager.monetary.tv);
+            lock (s.Server.Sync) Assert.Equal("infinity", s.Me.costumes["fx0101"]);
+        }
+    }
 }

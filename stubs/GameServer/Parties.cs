@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the dancing hall's party modes on the stage relay — battle party
 // (a crew's boss: clears per crew, the reward scaled by them), club (votes and partners) and
-// wedding / love party (the couple's clear, the ticket used).
+// wedding / love party (the couple's clear, the ticket used); and the item shop's crew reset (a crew group's clears).
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -23,6 +23,49 @@ namespace GameServer
         {
             int n;
             return a.bt_clears.TryGetValue(mode + "_" + group + "_" + crew, out n) ? n : 0;
+        }
+
+        // ---- the item shop's crew item ----------------------------------------------------------
+
+        public const int ITEM_BT_BUY_FAIL = 130501, ITEM_BT_PRICE_DIFFERENT = 130502, ITEM_BT_RB_LACK = 130503;
+
+        /// <summary>A crew reset row's mode, as the client reads its id (ItemBattlePartyCrewSlot): "fbt" family, "cbt" couple, else battle party.</summary>
+        static byte BtItemMode(string id) { return (byte)(id.Contains("fbt") ? 8 : id.Contains("cbt") ? 11 : 5); }
+
+        /// <summary>The crew reset rows (itemStoreList, item_type 4, the id's digits its crew group) of the mode's
+        /// groups where the player has a clear.</summary>
+        string[] BtResets(Account a, byte mode)
+        {
+            return TableRows("itemStoreList").Where(x => I(x, "item_type") == 4).Select(x => S(x, "item_id")).Where(id => BtItemMode(id) == mode)
+                .Where(id => a.bt_clears.Any(k => k.Value > 0 && k.Key.StartsWith(mode + "_" + Digits(id) + "_"))).ToArray();
+        }
+
+        static int Digits(string id) { int n; return int.TryParse(new string(id.Where(char.IsDigit).ToArray()), out n) ? n : 0; }
+
+        /// <summary>The crews the player can reset: list (battle party), fbt_list (family), cbt_list (couple).</summary>
+        [Tcp]
+        Obj get_item_battleparty_info(Call c)
+        {
+            return new Obj { ["list"] = BtResets(c.Acc, 5), ["fbt_list"] = BtResets(c.Acc, 8), ["cbt_list"] = BtResets(c.Acc, 11) };
+        }
+
+        /// <summary>items (reset rows), price_r (their sum): each row's revalue is paid in its revalue_type, and the
+        /// clears of its crew group are cleared, so the next win pays a first clear's reward.</summary>
+        [Tcp]
+        Obj set_item_battleparty_reset(Call c)
+        {
+            Account a = c.Acc;
+            JsonData items = c.Req.ContainsKey("items") ? c.Req["items"] : null;
+            var ids = Enumerable.Range(0, items != null && items.IsArray ? items.Count : 0).Select(i => items[i].ToString()).ToList();
+            if (ids.Count == 0 || ids.Distinct().Count() != ids.Count || ids.Any(id => !BtResets(a, BtItemMode(id)).Contains(id))) throw new Fail(ITEM_BT_BUY_FAIL);
+            var rows = ids.Select(id => TableRows("itemStoreList").First(x => S(x, "item_id") == id)).ToList();
+            if (rows.Sum(x => I(x, "revalue")) != c.Int("price_r")) throw new Fail(ITEM_BT_PRICE_DIFFERENT);
+            var pay = rows.GroupBy(x => S(x, "revalue_type")).ToDictionary(g => g.Key, g => g.Sum(x => I(x, "revalue")));
+            if (pay.Any(p => Money(a, p.Key) < p.Value)) throw new Fail(ITEM_BT_RB_LACK);    // the client's one lack code
+            foreach (var p in pay) a.money[p.Key] = Money(a, p.Key) - p.Value;
+            foreach (string id in ids)
+                foreach (string k in a.bt_clears.Keys.Where(k => k.StartsWith(BtItemMode(id) + "_" + Digits(id) + "_")).ToList()) a.bt_clears.Remove(k);
+            return null;
         }
 
         /// <summary>sBtInfo(result 0, crew group, crew, clears of that crew): the room's battle-party crew,

@@ -346,7 +346,7 @@ namespace GameServer
             Account a = c.Acc;
             string type = c.Need("prod_type"), id = c.Need("prod_id"), ticket = c.Need("buy_id");
             int qty = c.Int("prod_qty"), price = c.Int("buy_qty");
-            JsonData row = TableRows("vipTicketShopList").FirstOrDefault(r => S(r, "item_id") == id && N(r, "view") == 1);
+            JsonData row = TableRows("vipTicketShopList").FirstOrDefault(r => S(r, "item_id").Split('|').Contains(id) && N(r, "view") == 1);   // a costume row: "male|female"
             if (row == null || c.Str("buy_type") != "ticket" || S(row, "revalue_type") != ticket || N(row, "revalue") != price
                 || N(row, "item_revalue") != qty || a.lvl < N(row, "lvl") || a.grade < N(row, "grade"))
                 throw new Fail(ShopErr.VIPSHOP_00);

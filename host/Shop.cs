@@ -11,7 +11,17 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
         EngineHost.RegisterBlank<ExtendAvatarCoordi>(CoordiSlots);
-        EngineHost.RegisterBlank<ItemShop>(row => row.sprGrade = new Sprite[5]);   // a ride's grade mark, grades 1..5 (the code's top grade 5)
+        // A shop cell: the item's picture, marks, texts and buttons sit in objItem, which an empty cell hides (ItemShop.OnUpdate);
+        // objEmpty and the background are beside it. The time left (MY tab only) and the grade lock's text are in their marks.
+        EngineHost.RegisterBlank<ItemShop>(row =>
+        {
+            row.sprGrade = new Sprite[5];   // a ride's grade mark, grades 1..5 (the code's top grade 5)
+            row.txtRemain.transform.SetParent(row.objRemain.transform, false);
+            row.imgRemainBg.transform.SetParent(row.objRemain.transform, false);
+            row.txtGradeLock.transform.SetParent(row.objGradeLock.transform, false);
+            foreach (Transform part in row.transform)
+                if (part != row.objItem.transform && part != row.objEmpty.transform && part != row.imgBg.transform) part.SetParent(row.objItem.transform, false);
+        });
         EngineHost.RegisterBlank<PopMyCoordi>(pop =>   // the wear and take-off buttons' labels
         {
             Child<Text>(pop.btnEquip.transform, "txtEquip");

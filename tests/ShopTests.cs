@@ -81,6 +81,26 @@ public class ShopTests
         }
     }
 
+    // The avatar shop lists the costume rows of view Sell (MainUICostumeStore.InitilizeItemList): each has the price
+    // its buy pop-up reads (PopItemBuy.InitData) and a week of it is sold at that price. The basic pieces, free and
+    // worn by default, are not listed.
+    [Fact]
+    public void EveryCostumeTheShopListsHasAPriceAndIsSoldAtIt()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            lock (s.Server.Sync) { s.Me.money["rb"] = 1000; s.Me.money["dn"] = 1000; }
+            var listed = NetTable.GetAvatarCostumeList().FindAll(c => ShopHelper.IsBuyAbleItem(c.view) && c.gender != "m").ConvertAll(c => new ShopHelper.CostumeShopParam(c));
+            foreach (ShopHelper.CostumeShopParam item in listed)
+            {
+                bool rb = item.revalue_type == UIHelper.Money.rb.ToString();
+                Assert.True(rb || item.revalue_type == UIHelper.Money.dn.ToString());
+                Assert.Equal(0, Buy(item.itemID, UIHelper.Period.w, rb ? item.revalue : 0, rb ? 0 : item.revalue));
+            }
+        }
+    }
+
     [Fact]
     public void BuyingACostumeTakesTheDataPriceAndAddsItToTheWardrobe()
     {

@@ -219,9 +219,19 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnSecretCube");
             TapWhen(() => Active("Canvas/Main/MainUISecretCube/btnStore"), "Canvas/Main/MainUISecretCube/btnStore");
             Run(() => !string.IsNullOrEmpty(Text("PopupManager/PopExchangeStore/grid/1/txtPrice")));
-            Assert.Equal("Pleated skirt", Text("PopupManager/PopExchangeStore/grid/0/rewardBase/txtRewardName"));
+            Assert.Equal("Braided hair", Text("PopupManager/PopExchangeStore/grid/0/rewardBase/txtRewardName"));
             Assert.Equal("den", Text("PopupManager/PopExchangeStore/grid/1/rewardBase/txtRewardName"));
             TapWhen(() => true, "PopupManager/PopExchangeStore/btnClose");
+            BackToLobby();
+            // The avatar shop's MY tab after a tab with rows: Mina owns nothing, so its first cell shows no text and no button.
+            const string shop = "Canvas/Main/MainUICostumeStore/";
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot"), "Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot");
+            TapWhen(() => Active(shop + "subx"), shop + "subx");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Lace blouse", shop + "btnMY");
+            Run(() => !Active(shop + "objGrid/grids/0.Contents/objItem"));
+            Assert.DoesNotContain(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Text>(), t => t.text != "");
+            Assert.Empty(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Button>());
             BackToLobby();
             // The outfits button is the costume bag's: back on the dress room's hub it is gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");

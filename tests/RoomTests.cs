@@ -1264,6 +1264,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.False(r.Playing);
             }
 
+            // The result page's friend button: off on my row (rank1), live on the other's (rank0), whose tap asks the other.
+            string rank = "PVPStages(Clone)/resultWindow/rank";
+            Assert.False(Commands.Find(rank + "1/btnRequestFriend").GetComponent<UnityEngine.UI.Button>().interactable);
+            Commands.Tap(rank + "0/btnRequestFriend");
+            Assert.Equal(h.S.Me.seq, BitConverter.ToInt64(other.Recv("sReqFollow"), 0));
+
             // Back in the room after the match, the settings page opens and sends its settings.
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);

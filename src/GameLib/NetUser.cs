@@ -25,7 +25,7 @@ namespace GameLib
 
 		public NetUser(long pUserSeq, IPEndPoint pEndPoint, bool pIsKeepAlive)
 		{
-			user_seq = pUserSeq;
+			ID = user_seq = pUserSeq;
 			ep = pEndPoint;
 			isKeepAlive = pIsKeepAlive;
 		}

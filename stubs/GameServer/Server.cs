@@ -160,7 +160,12 @@ namespace GameServer
         /// <summary>A self-signed certificate for the bind address, made at each start; the DER form goes to CertPath.</summary>
         void MakeCertificate()
         {
-            var rsa = new RSACryptoServiceProvider(2048);
+            // Mono's PKCS#8 writer keeps a leading zero byte of a key number, which the TLS library refuses as
+            // not minimal DER: the handshake then has no private key. Such a key is made again.
+            RSACryptoServiceProvider rsa;
+            RSAParameters k;
+            do { rsa = new RSACryptoServiceProvider(2048); k = rsa.ExportParameters(true); }
+            while (k.D[0] == 0 || k.DP[0] == 0 || k.DQ[0] == 0 || k.InverseQ[0] == 0);
             var builder = new Mono.Security.X509.X509CertificateBuilder(3)
             {
                 SerialNumber = Guid.NewGuid().ToByteArray(),

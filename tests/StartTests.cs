@@ -239,6 +239,22 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
             BackToLobby();
+            // A changed outfit asks to be saved on leaving the dress room; its buttons read the texts of their keys.
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["dn"] = 300;
+            bool bought = false;
+            GameLib.NetManager.BuyCostume(new List<string> { "fx0101" }, GameLib.UIHelper.Period.w, 0, 300, 0, 0, false, -1, new List<int> { 0 },
+                new List<GameLib.NetData.CostumeBasket>(), 0, 0, 0, false, e => bought = true);
+            Run(() => bought);
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
+            TapWhen(() => true, "Canvas/Main/MainUIBagCostume/tabx");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/grid/0.Contents"), "Canvas/Main/MainUIBagCostume/grid/0.Contents");
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            Run(() => AlertSays("outfit"));
+            Assert.Equal(new[] { GameLib.NetTable.GetUITxt("message_btn_save"), GameLib.NetTable.GetUITxt("message_btn_not_save") },
+                new[] { Text("UISceneController/compAlert/txtConfirm"), Text("UISceneController/compAlert/txtCancel") });
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectCancle");
+            BackToLobby();
             // The reform room opens (hiding the take-apart mode's cancel) and takes that mode (showing it): its list of
             // rides to take apart is made.
             const string reform = "Canvas/Main/MainUIBagCostume/objReformRoom/";

@@ -865,6 +865,9 @@ public partial class MainUIDecoShop : UIBaseState
             // An empty selection is sent as "off", which turns the special effect off.
             NetManager.ReqSetDecoSpecial(!string.IsNullOrEmpty(selectNiceID) ? selectNiceID : "off", (pDeco) =>
             {
+                UISceneController.Instance.TCPLoader(false);
+                if (pDeco != null)
+                    NetManager.SetUpdateDeco(pDeco);
                 pressRefeshBtn();
             });
         }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using GameLib;
+using GameServer;
 using Xunit;
 
-// Decoration shop (get_deco_product_list, get_deco_score_my_rank, set_deco_change, set_deco_pack_change, set_deco_score_mark)
-// through NetManager.ReqDecoProductList, ReqSetDecoBuy, ReqSetDecoPackBuy and ReqSetDecoScoreMark, priced by the data's decoShopList.
+// Decoration shop (get_deco_product_list, get_deco_special, get_deco_score_my_rank, set_deco_change, set_deco_pack_change,
+// set_deco_score_mark, set_deco_special) through NetManager.ReqDecoProductList, ReqSetDecoBuy, ReqSetDecoPackBuy,
+// ReqSetDecoScoreMark and ReqSetDecoSpecial, priced by the data's decoShopList.
 public class DecoTests
 {
     static int Buy(DecoShopParam row, int rb, int dn, string owns = "")
@@ -23,7 +25,7 @@ public class DecoTests
             NetData.DecoScoreMarkRank marks = null;
             lock (s.Server.Sync) { s.Me.score_week = s.Server.Now.Date.AddDays(-(((int)s.Server.Now.DayOfWeek + 6) % 7)); s.Me.score_best = 9000; }
             Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { list = l; marks = m; cb(0); }));
-            Assert.Equal(new[] { "ni0001", "sb0001", "kn0001" }, list.Select(p => p.deco_id));
+            Assert.Equal(new[] { "ni0001", "sb0001", "kn0001", "cb0001" }, list.Select(p => p.deco_id));
             Assert.Equal(1, marks.n);   // first of the week's score battle
             DecoShopParam nick = NetTable.decoShopList.First(r => r.deco_id == "ni0001"), skin = NetTable.decoShopList.First(r => r.deco_id == "sb0001");
             lock (s.Server.Sync) { s.Me.money["rb"] = 350; s.Me.money["dn"] = 100; }
@@ -51,6 +53,48 @@ public class DecoTests
             Assert.Equal(new object[] { "n", 1 }, new object[] { deco.score_m, deco.score_r });
             Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
             Assert.Equal(new object[] { "n", 1 }, new object[] { NetManager.user.deco.score_m, NetManager.user.deco.score_r });
+        }
+    }
+
+    // A like in a new season keeps the last season's count; its place there is a likes mark, worn by Change and kept.
+    [Fact]
+    public void ChangeWearsALikesMarkOfAFinishedSeason()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Loader())
+        {
+            Account other = s.SignUp("Other");
+            string last = s.Server.Now.AddMonths(-1).ToString("yyyyMM");
+            lock (s.Server.Sync) { s.Me.nice = 3; s.Me.nice_season = other.nice_season = last; other.nice = 5; }
+            Session.Ok(cb => NetManager.NiceToUser(s.Me.seq, e => cb((int)e)));   // this season's first like
+            FriendTests.As(s.Me);
+            List<string> marks = null;
+            Session.Ok(cb => NetManager.ReqDecoProductList(null, (l, n, m) => { marks = n; cb(0); }));
+            Assert.Equal(new[] { last + ":2" }, marks);
+            NetData.Deco deco = null;
+            Session.Ok(cb => NetManager.ReqSetDecoSpecial(last, d => { deco = d; cb(0); }));
+            Assert.Equal(new object[] { last, 2 }, new object[] { deco.nice_s, deco.nice_r });
+            Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
+            Assert.Equal(new object[] { last, 2 }, new object[] { NetManager.user.deco.nice_s, NetManager.user.deco.nice_r });
+        }
+    }
+
+    // A couple background bought by one partner is the couple's: the other sees it on the couple profile.
+    [Fact]
+    public void ACoupleBackgroundIsThePartnersToo()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
+        {
+            Account other = s.SignUp("Rin", "m");
+            lock (s.Server.Sync) { s.Me.couple_seq = other.seq; other.couple_seq = s.Me.seq; s.Me.couple_lvl = other.couple_lvl = 2; s.Me.money["rb"] = 500; }
+            FriendTests.As(s.Me);
+            Assert.Equal(0, Buy(NetTable.decoShopList.First(r => r.deco_id == "cb0001"), 500, 0));
+            Assert.Equal("cb0001", NetManager.user.deco.p);
+            FriendTests.As(other);
+            Session.Ok(cb => NetManager.CoupleOnEnterRequest(other.seq, false, (e, i) => cb((int)e)));
+            Assert.Equal("cb0001", NetManager.coupleUser.deco.p);
         }
     }
 

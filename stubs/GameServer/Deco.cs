@@ -16,6 +16,7 @@ namespace GameServer
     {
         public Dictionary<string, string> deco = new Dictionary<string, string>();  // part letter (n, r, p, k, h, ...) -> worn deco id; score_m: the worn score mark's mode
         public int score_mark_r;                                                    // the worn score mark's place, as it was when chosen
+        public int nice_mark_r;                                                     // the worn likes mark's place (its season: deco nice_s)
     }
 
     public sealed partial class Server
@@ -34,6 +35,7 @@ namespace GameServer
             Obj deco = Deco();
             foreach (var x in a.deco) deco[x.Key] = x.Value;
             deco["score_r"] = a.score_mark_r;
+            deco["nice_r"] = a.nice_mark_r;
             return deco;
         }
 
@@ -52,8 +54,27 @@ namespace GameServer
                 .Select(r => new Obj { ["deco_id"] = S(r, "deco_id"), ["badge"] = "x", ["sale"] = 0 }).ToList() };
         }
 
-        // Marks earned by a finished likes season (season:place): none, as seasons do not end here.
-        [Tcp] Obj get_deco_special(Call c) { return new Obj { ["nice_ranks"] = new string[0] }; }
+        /// <summary>The likes marks: this character's place in each finished likes season (season:place).</summary>
+        [Tcp]
+        Obj get_deco_special(Call c)
+        {
+            return new Obj { ["nice_ranks"] = NiceSeasonsEnded(c.Acc).Select(s => s + ":" + NicePlace(c.Acc, s)).ToList() };
+        }
+
+        /// <summary>Wears the likes mark of a finished season (nice_s) at this character's place in it; "off" takes
+        /// it off; a season without a place is refused.</summary>
+        [Tcp]
+        Obj set_deco_special(Call c)
+        {
+            Account a = c.Acc;
+            string season = c.Need("nice_s");
+            int place = season == "off" ? 0 : NicePlace(a, season);
+            if (season != "off" && place <= 0) throw new Fail(DecoErr.NOT_FIND);
+            if (place > 0) a.deco["nice_s"] = season; else a.deco.Remove("nice_s");
+            a.nice_mark_r = place;
+            return new Obj { ["deco"] = Deco(a) };
+        }
+
         /// <summary>The score marks: this character's place in the week's score battle ranking (as get_score_info
         /// orders it; 0 without a score), as the normal mode's, the stand-in keeping one ranking of no
         /// difficulty; no couple ranking is kept.</summary>
@@ -78,7 +99,7 @@ namespace GameServer
         }
 
         /// <summary>Buys and wears a decoration: the row's part must be the one sent, a couple background
-        /// needs a couple, the price sent must be the row's (none for the one already worn), and the
+        /// needs a couple (and is the partner's too), the price sent must be the row's (none for the one already worn), and the
         /// balance must cover it.</summary>
         [Tcp]
         Obj set_deco_change(Call c)
@@ -96,6 +117,8 @@ namespace GameServer
             if (Money(a, key) < price) throw new Fail(den ? DecoErr.DEN_LACK : DecoErr.RUBY_LACK);
             a.money[key] = Money(a, key) - price;
             a.deco[part] = id;
+            Account partner = part == "p" ? FindBySeq(a.couple_seq) : null;
+            if (partner != null) partner.deco["p"] = id;   // the couple's background: both keep it
             return new Obj { ["deco"] = Deco(a) };
         }
 

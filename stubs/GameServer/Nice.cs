@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: likes ("nice") between players, the monthly likes ranking
-// (season yyyyMM) and fan service (gifts back to today's fans, FanServiceCost den each).
+// (season yyyyMM, ended by the calendar as the score battle's week is) and fan service (gifts back to
+// today's fans, FanServiceCost den each).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,7 @@ namespace GameServer
     {
         public long nice, nice_a;                     // likes this season and all-time
         public string nice_season = "";
+        public Dictionary<string, long> nice_past = new Dictionary<string, long>();  // likes of finished seasons, by season
         public DateTime nice_at;                      // when this character last liked someone
         public List<long> fans = new List<long>();    // who liked this character on fan_day (once per like)
         public List<long> fans_served = new List<long>();
@@ -38,6 +40,25 @@ namespace GameServer
 
         List<Account> NiceRanked() { return Characters.Where(a => SeasonNice(a) > 0).OrderByDescending(SeasonNice).ThenBy(a => a.seq).ToList(); }
 
+        long NiceIn(Account a, string season)
+        {
+            long n;
+            return a.nice_season == season ? a.nice : a.nice_past.TryGetValue(season, out n) ? n : 0;
+        }
+
+        /// <summary>The seasons that ended with likes for this character, newest first.</summary>
+        List<string> NiceSeasonsEnded(Account a)
+        {
+            return a.nice_past.Keys.Concat(new[] { a.nice_season }).Where(s => s != Season && NiceIn(a, s) > 0).Distinct().OrderByDescending(s => s).ToList();
+        }
+
+        /// <summary>This character's place in a finished season, ordered as NiceRanked orders (0: none).</summary>
+        int NicePlace(Account a, string season)
+        {
+            if (season == Season || NiceIn(a, season) <= 0) return 0;
+            return Characters.Where(x => NiceIn(x, season) > 0).OrderByDescending(x => NiceIn(x, season)).ThenBy(x => x.seq).ToList().IndexOf(a) + 1;
+        }
+
         [Tcp]
         Obj set_user_nice(Call c)
         {
@@ -51,7 +72,12 @@ namespace GameServer
         void Like(Account from, Account to)
         {
             from.nice_at = Now;
-            if (to.nice_season != Season) { to.nice = 0; to.nice_season = Season; }
+            if (to.nice_season != Season)
+            {
+                if (to.nice > 0) to.nice_past[to.nice_season] = to.nice;
+                to.nice = 0;
+                to.nice_season = Season;
+            }
             to.nice++;
             to.nice_a++;
             FanDay(to);

@@ -866,8 +866,6 @@ public partial class MainUIDecoShop : UIBaseState
             NetManager.ReqSetDecoSpecial(!string.IsNullOrEmpty(selectNiceID) ? selectNiceID : "off", (pDeco) =>
             {
                 UISceneController.Instance.TCPLoader(false);
-                if (pDeco != null)
-                    NetManager.SetUpdateDeco(pDeco);
                 pressRefeshBtn();
             });
         }

@@ -65,6 +65,7 @@ public static partial class Scenes
         success.objBuffIcons = Objects(success.transform, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in success.objBuffIcons) Child<Text>(icon.transform, "value");
         success.storyResultPopup = ResultPopup(success.transform);
+        SetField(success, "rewardBases", Row<RewardBase>(success, Numbered("reward", 3)));   // the won round's drop (set_estory_done's reward)
         foreach (string name in new[] { "btnRetry", "btnNextMap", "btnStageMap", "btnMain" })
             typeof(EventStoryResult_SuccessUI).GetField(name).SetValue(success, Child<Button>(success.transform, name));
         stage.resultFailUI = Inactive<EventStoryResult_FailUI>(t, "resultFailUI");

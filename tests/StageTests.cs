@@ -202,6 +202,7 @@ public class StageTests
             NetData.EventStoryDone done = null;
             Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 1, 0, 0, 0, 1, 0, (e, r) => { done = r; cb((int)e); }));
             Assert.Equal(80, done.after.exp);
+            Assert.Equal(new object[] { "medal", "da", Server.EstoryMedalDrop, Server.EstoryMedalDrop }, new object[] { done.reward.Single().type, done.reward.Single().id, done.reward.Single().qty_days, NetManager.monetary.da });
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(7, NetManager.energyStatus.energy);
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);
@@ -218,13 +219,35 @@ public class StageTests
             Session.Ok(cb => NetManager.ReqEventStoryFriendList((e, l, x) => { helpers = l; cb((int)e); }));
             Assert.Equal(new[] { "npc001", "npc002" }, helpers.Select(h => h.nickname));
 
-            // The event store (server-only estoryStoreList): 1000 den for 10 da; too few da is refused.
+            // The event store (server-only estoryStoreList): 1000 den for the 10 da the round's drop paid; too few da is refused.
             System.Collections.Generic.List<NetData.EventStoryStoreProduct> store = null;
             Session.Ok(cb => NetManager.ReqEventStoryStoreProduct(1, (e, l) => { store = l; cb((int)e); }));
-            Assert.Equal((int)NetManager.ErrorCode.ERROR_GOODS_SHORTAGE, Session.Call(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e))));
-            lock (s.Server.Sync) s.Me.money["da"] = 10;
             Session.Ok(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e)));
             Assert.Equal(new[] { 1200, 0 }, new[] { NetManager.monetary.dn, NetManager.monetary.da });
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_GOODS_SHORTAGE, Session.Call(cb => NetManager.ReqEventStoryStorePurchase(1, store[0].prod_id, e => cb((int)e))));
+        }
+    }
+    // The event page opens a difficulty when every record of the one below is won (MainUIEventStory.SetMode): the
+    // records list each stage of the data, so Elite stays shut until Normal is won, and Master until Elite is.
+    [Fact]
+    public void EventStoryEliteOpensAfterNormalAndMasterAfterElite()
+    {
+        using (var s = new Session("Climber"))
+        {
+            System.Func<string, bool> won = mode =>
+            {
+                NetData.EventStoryRecord record = null;
+                Session.Ok(cb => NetManager.ReqEventStoryRecord(1, (e, r) => { record = r; cb((int)e); }));
+                return record.GetRecordList(1, mode).All(r => r.win.Equals("y"));
+            };
+            foreach (string mode in new[] { "n", "e", "m" })
+            {
+                Assert.False(won(mode));
+                NetData.EventStoryReady ready = null;
+                Session.Ok(cb => NetManager.ReqEventStoryReadyStatus(1, 1, mode, "1", 0, 0, false, (e, r) => { ready = r; cb((int)e); }));
+                Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 1, 0, 0, 0, 1, 0, (e, r) => cb((int)e)));
+                Assert.True(won(mode));
+            }
         }
     }
     // Helpers hired for a round rest Server.EstoryHelperRestSec (the COOLDOWN tab lists them by estory_hire_sec); the

@@ -446,15 +446,22 @@ namespace GameServer
 
         // ---- event story -----------------------------------------------------------------------
 
-        /// <summary>The stages of one event episode won so far; today_clear counts today's wins.</summary>
+        /// <summary>Every stage of one event episode in the data, won ("y") or not yet ("n"): the page opens a difficulty
+        /// only when each record of the one below is won (the lock is the client's; ready checks none); today_clear
+        /// counts today's wins.</summary>
         [Tcp]
         Obj get_estory_records(Call c)
         {
             int episode = c.Int("episode");
             var list = c.Acc.estory_records.Where(r => episode == 0 || r.episode == episode).ToList();
             foreach (StoryRecord r in list) if (r.day != Now.Date) { r.day = Now.Date; r.today_clear = 0; }
-            return new Obj { ["remain_sec"] = SecondsToMidnight, ["record_list"] = list.Select(r => new Obj { ["episode"] = r.episode,
-                ["stage"] = r.stage, ["today_clear"] = r.today_clear, ["mode"] = r.mode, ["win"] = "y" }).ToList() };
+            var stages = TableRows("eventStoryList").Where(r => I(r, "boss") == 1 && (episode == 0 || I(r, "episode") == episode))
+                .Select(r => new { episode = I(r, "episode"), stage = I(r, "stage"), mode = S(r, "mode") }).Distinct();
+            return new Obj { ["remain_sec"] = SecondsToMidnight, ["record_list"] = stages.Select(t =>
+            {
+                StoryRecord rec = list.FirstOrDefault(r => r.episode == t.episode && r.stage == t.stage && r.mode == t.mode);
+                return new Obj { ["episode"] = t.episode, ["stage"] = t.stage, ["today_clear"] = rec?.today_clear ?? 0, ["mode"] = t.mode, ["win"] = rec != null ? "y" : "n" };
+            }).ToList() };
         }
 
         /// <summary>A hired helper rests this long (seconds) after the round it is hired for (the data has no figure);
@@ -516,8 +523,11 @@ namespace GameServer
             return new Obj { ["play_seq"] = p.seq, ["hero1"] = p.hero, ["hero2"] = (p.hero + 1 + rnd.Next(2)) % 3 };
         }
 
+        /// <summary>Medals (da/ds) paid for each id of a row's drop, on every win (the data has no quantity column).</summary>
+        public const int EstoryMedalDrop = 10;
+
         /// <summary>Ends an event-story play: played to the end with the team's round points at least the NPCs' (and
-        /// above 0, the client's EventStoryUI.GetWin) wins the row's exp and den.</summary>
+        /// above 0, the client's EventStoryUI.GetWin) wins the row's exp and den, and EstoryMedalDrop of each medal in its drop.</summary>
         [Tcp]
         Obj set_estory_done(Call c)
         {
@@ -539,7 +549,9 @@ namespace GameServer
                 if (rec.day != Now.Date) { rec.day = Now.Date; rec.today_clear = 0; }
                 rec.today_clear++;
             }
-            return new Obj { ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["reward"] = new object[0],
+            var drop = won ? S(row, "drop").Split(',').Select(x => x.Trim()).Where(x => x != "").ToList() : new List<string>();
+            foreach (string id in drop) Grant(a, "medal", id, EstoryMedalDrop);
+            return new Obj { ["buff"] = new Obj(), ["plus_reward"] = new Obj(), ["reward"] = drop.Select(id => new Obj { ["type"] = "medal", ["id"] = id, ["qty_days"] = EstoryMedalDrop }).ToList(),
                 ["base_reward"] = new Obj { ["exp"] = exp, ["den"] = den }, ["before"] = before, ["after"] = Level(a) };
         }
 

@@ -188,7 +188,7 @@ public class StageTests
         }
     }
 
-    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200. Played to the end with the team's
+    // The event row (episode 1, stage 1, n): energy 3, exp 80, den 200, drop da (Server.EstoryMedalDrop a win). Played to the end with the team's
     // round points at least the NPCs' wins (a 1:1 tie here, as the client counts it); an error now reaches
     // the begin path's callback (energy shortage).
     [Fact]
@@ -202,7 +202,8 @@ public class StageTests
             NetData.EventStoryDone done = null;
             Session.Ok(cb => NetManager.ReqEventStoryFinish(ready.play_seq, "1", "y", 1, 0, 0, 0, 1, 0, (e, r) => { done = r; cb((int)e); }));
             Assert.Equal(80, done.after.exp);
-            Assert.Equal(new object[] { "medal", "da", Server.EstoryMedalDrop, Server.EstoryMedalDrop }, new object[] { done.reward.Single().type, done.reward.Single().id, done.reward.Single().qty_days, NetManager.monetary.da });
+            NetData.ObtainObj medal = done.reward.Single();
+            Assert.Equal(new object[] { "medal", "da", Server.EstoryMedalDrop, Server.EstoryMedalDrop }, new object[] { medal.type, medal.id, medal.qty_days, NetManager.monetary.da });
             Assert.Equal(200, NetManager.monetary.dn);
             Assert.Equal(7, NetManager.energyStatus.energy);
             lock (s.Server.Sync) Assert.Equal("won", s.Me.plays.Single().state);

@@ -57,7 +57,7 @@ public class QuestTests
             NetData.AchievePeriod q = list.Single(x => x.achiev_id == "ds01");
             Assert.Equal(new object[] { "d", 3L, 3L, "y", "n" }, new object[] { q.dur, q.achiev_num, q.to_num, q.success, q.complete });
             Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
-            Assert.Equal(1, NetManager.checkNew.achiev_dur);
+            Assert.Equal(2, NetManager.checkNew.achiev_dur);   // ds01 and the month's ms01
             List<NetData.ObtainObj> got = null;
             Session.Ok(cb => NetManager.AchievePeriodReward("ds01", "d", new List<NetData.SelectSbox>(), (e, o, u) => { got = o; list = u; cb((int)e); }));
             Assert.Equal(50, got.Single().qty_days);
@@ -89,6 +89,68 @@ public class QuestTests
             lock (s.Server.Sync) s.Me.quest_done["ds01"]--;
             Assert.Equal(0, claim("ds01"));
             lock (s.Server.Sync) Assert.Equal(100, s.Server.Money(s.Me, "dn"));
+        }
+    }
+
+    // ms01 (dur m) counts today's story clears like ds01 and is paid once a month: a play moves it, an early claim is refused.
+    [Fact]
+    public void MonthQuestMovesWithPlayAndIsPaidOnce()
+    {
+        using (var s = new Session("Mina"))
+        {
+            System.Func<int> claim = () => Session.Call(cb => NetManager.AchievePeriodReward("ms01", "m", new List<NetData.SelectSbox>(), (e, o, u) => cb((int)e)));
+            StageTests.Finish(StageTests.BeginOk(), 6000, false);
+            List<NetData.AchievePeriod> list = null;
+            Session.Ok(cb => NetManager.AchievePeriodRefresh("", UIHelper.PeriodQuestCondition.m, (e, l) => { list = l; cb((int)e); }));
+            NetData.AchievePeriod q = list.Single(x => x.achiev_id == "ms01");
+            Assert.Equal(new object[] { "m", 1L, 3L, "n" }, new object[] { q.dur, q.achiev_num, q.to_num, q.success });
+            Assert.Equal(Server.ACHIEVEMENT_TERM_SHORTFALL, claim());
+            int rb;
+            lock (s.Server.Sync) { s.Me.story_records[0].today_clear = 3; rb = s.Server.Money(s.Me, "rb"); }
+            Assert.Equal(0, claim());
+            Assert.Equal(Server.ACHIEVEMENT_TERM_ALREADY_GET, claim());
+            lock (s.Server.Sync) Assert.Equal(rb + 10, s.Server.Money(s.Me, "rb"));
+        }
+    }
+
+    // bw01 counts the hall matches won (first of two or more), fr01 the friends; each step is paid once.
+    [Fact]
+    public void BattleAndFriendQuestsFollowTheAccount()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account b = s.SignUp("Joe", "m");
+            Session.Ok(cb => NetManager.RequestFriendShip(false, s.Me.seq, e => cb((int)e)));
+            FriendTests.As(s.Me);
+            Session.Ok(cb => NetManager.RequestFriendShip(true, b.seq, e => cb((int)e)));
+            var hs = new[] { RoomStageTests.Player<PVPStages_NetHandler>(s, s.Me), RoomStageTests.Player<PVPStages_NetHandler>(s, b) };
+            Room r = RoomStageTests.Seat(s, 1, s.Me, b);
+            foreach (var h in hs) h.SetGameResult(0, 10, 2, 1, 0, 3, 0, 2, new[] { s.Me.seq, b.seq }, new[] { 4200, 1000 }, 0, 0);
+            RoomStageTests.Until(() => { lock (s.Server.Sync) return !r.Playing; });
+            RoomStageTests.Done(hs);
+
+            List<NetData.AchievePermanent> list = null;
+            Session.Ok(cb => NetManager.AchievePermenetRefresh("", UIHelper.PermanentQuestCondition.all, (e, l) => { list = l; cb((int)e); }));
+            Assert.Equal(new[] { "1/1y", "1/1y" }, new[] { "bw01", "fr01" }.Select(id => list.Single(x => x.achiev_id == id)).Select(x => x.achiev_num + "/" + x.to_num + x.success));
+            System.Func<string, int> claim = id => Session.Call(cb => NetManager.AchievePermenetReward(id, 1, new List<NetData.SelectSbox>(), (e, o, u) => cb((int)e)));
+            Assert.Equal(new[] { 0, 0, Server.ACHIEVEMENT_ALREADY_GET }, new[] { claim("bw01"), claim("fr01"), claim("bw01") });
+            lock (s.Server.Sync) Assert.False(b.mission_count.ContainsKey("hall_win"));   // Joe placed second
+        }
+    }
+
+    // Issue 49: sr01 counts the stars the story's records hold; a step is paid once.
+    [Fact]
+    public void StoryStarsQuestCountsTheStoryRecords()
+    {
+        using (var s = new Session("Mina"))
+        {
+            StageTests.Finish(StageTests.BeginOk(), 6000, false);
+            List<NetData.AchievePermanent> list = null;
+            Session.Ok(cb => NetManager.AchievePermenetRefresh("", UIHelper.PermanentQuestCondition.story, (e, l) => { list = l; cb((int)e); }));
+            NetData.AchievePermanent q = list.Single(x => x.achiev_id == "sr01");
+            Assert.Equal(new object[] { 3L, 3, "y" }, new object[] { q.achiev_num, q.achiev_no, q.success });
+            System.Func<int> claim = () => Session.Call(cb => NetManager.AchievePermenetReward("sr01", 3, new List<NetData.SelectSbox>(), (e, o, u) => cb((int)e)));
+            Assert.Equal(new[] { 0, Server.ACHIEVEMENT_ALREADY_GET }, new[] { claim(), claim() });
         }
     }
 }

@@ -36,7 +36,7 @@ public class RoomStageTests
         public void bPartnerResult(NetMessage m) { Got.Add("couples " + string.Join(",", Enumerable.Range(0, 4).Select(i => m.Int64 + ":" + m.UInt8 + ":" + m.Int64))); }
     }
 
-    static T Player<T>(Session s, Account a) where T : NetUDPHandler
+    internal static T Player<T>(Session s, Account a) where T : NetUDPHandler
     {
         var go = new UnityEngine.GameObject("player-" + a.nick);
         go.AddComponent<Seen>();
@@ -51,7 +51,7 @@ public class RoomStageTests
 
     static Peer Peer(Session s, Account a) { lock (s.Server.Sync) return s.Server.LivePeers.FirstOrDefault(p => p.Acc == a); }
 
-    static void Until(System.Func<bool> done)
+    internal static void Until(System.Func<bool> done)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done())
@@ -125,7 +125,7 @@ public class RoomStageTests
     }
 
     /// <summary>A playing room of the mode with the players seated in order, the first as master.</summary>
-    static Room Seat(Session s, byte mode, params Account[] players)
+    internal static Room Seat(Session s, byte mode, params Account[] players)
     {
         lock (s.Server.Sync)
         {
@@ -136,7 +136,7 @@ public class RoomStageTests
         }
     }
 
-    static void Done(params NetUDPHandler[] hs) { foreach (var h in hs) UnityEngine.Object.Destroy(h.gameObject); }
+    internal static void Done(params NetUDPHandler[] hs) { foreach (var h in hs) UnityEngine.Object.Destroy(h.gameObject); }
 
     /// <summary>Each party member sends its end (the boss's score as its stage saw it); waits for every answer.</summary>
     static BattlePary_NetHandler.BattleResult[] EndParty(Room r, Session s, BattlePary_NetHandler[] hs, long[] seqs, int[] scores, int boss)

@@ -18,11 +18,13 @@ namespace GameServer
     {
         public const int ACHIEVEMENT_SHORTFALL = 50401, ACHIEVEMENT_ALREADY_GET = 50402;
 
-        /// <summary>Progress of a quest: gr01 is the level reached; others count what the contents add up.</summary>
+        /// <summary>Progress of a quest: gr01 is the level reached, sr01 the stars of the story's normal mode
+        /// (as its star rewards count them), bw01 the hall matches won, fr01 the friends; others count what the contents add up.</summary>
         long QuestProgress(Account a, string id)
         {
             long n;
-            return id == "gr01" ? a.lvl : a.quest_count.TryGetValue(id, out n) ? n : 0;
+            return id == "gr01" ? a.lvl : id == "sr01" ? Stars(a, "n") : id == "bw01" ? MissionCount(a, "hall_win") : id == "fr01" ? Friends(a).Count
+                : a.quest_count.TryGetValue(id, out n) ? n : 0;
         }
 
         /// <summary>The steps of each permanent quest (ids start with the category letter s, b, g or f).</summary>

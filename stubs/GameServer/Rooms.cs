@@ -661,6 +661,7 @@ namespace GameServer
                 bool ranked = SpendRoomEnergy(r, p.Acc);   // only a game played with energy on earns ranking points
                 int bp = t != null ? (at < 0 ? 0 : tp[at]) : place < 0 || !ranked ? 0 : RoomBp * (ranking.Count - 1 - place);
                 if (t == null) AddRankPt(p.Acc, "bp", bp);
+                if (place == 0 && ranking.Count > 1) Did(p.Acc, "hall_win");   // a match won: first of two or more
                 Answer(r, p, m.Cmd, Result(r, p.Acc, ranking, I(row, "den"), I(row, "exp"), bp, 0, t != null ? t.tourn.buff - 100 : 0));
             }
             Reopen(r);

@@ -19,11 +19,14 @@ namespace GameServer
 
         List<JsonData> StarRows(string mode) { return TableRows("questRewardList").Where(r => S(r, "arch_id") == "sr" + (System.Array.IndexOf(StoryModes, mode) + 1).ToString("D2")).OrderBy(r => int.Parse(S(r, "arch_no"))).ToList(); }
 
+        /// <summary>The stars a mode's stage records hold.</summary>
+        int Stars(Account a, string mode) { return a.story_records.Where(r => r.mode == mode).Sum(r => r.rating); }
+
         /// <summary>A mode's state: its stars, the first row not yet claimed (else the last, complete).</summary>
         Obj RatingStatus(Account a, string mode)
         {
             var rows = StarRows(mode);
-            int stars = a.story_records.Where(r => r.mode == mode).Sum(r => r.rating);
+            int stars = Stars(a, mode);
             JsonData next = rows.FirstOrDefault(r => !a.star_rewards.Contains(S(r, "arch_id") + ":" + S(r, "arch_no")));
             int to = int.Parse(S(next ?? rows.Last(), "arch_no"));
             return new Obj { ["mode"] = mode, ["success"] = stars >= to ? "y" : "n", ["complete"] = next == null ? "y" : "n", ["to_rating"] = to, ["user_rating"] = stars };

@@ -83,7 +83,7 @@ public class ShopTests
 
     // The avatar shop lists the costume rows of view Sell (MainUICostumeStore.InitilizeItemList): each has the price
     // its buy pop-up reads (PopItemBuy.InitData) and a week of it is sold at that price. The basic pieces, free and
-    // worn by default, are not listed.
+    // worn by default, are not listed. Brand rows sell only for good (HotAndBrandRowsAreListedAndTheBrandRowBoughtAtItsPrice).
     [Fact]
     public void EveryCostumeTheShopListsHasAPriceAndIsSoldAtIt()
     {
@@ -91,7 +91,7 @@ public class ShopTests
         using (Tables.Load())
         {
             lock (s.Server.Sync) { s.Me.money["rb"] = 1000; s.Me.money["dn"] = 1000; }
-            var listed = NetTable.GetAvatarCostumeList().FindAll(c => ShopHelper.IsBuyAbleItem(c.view) && c.gender != "m").ConvertAll(c => new ShopHelper.CostumeShopParam(c));
+            var listed = NetTable.GetAvatarCostumeList().FindAll(c => ShopHelper.IsBuyAbleItem(c.view) && c.view != (int)ShopHelper.ViewType.SellBrand && c.gender != "m").ConvertAll(c => new ShopHelper.CostumeShopParam(c));
             foreach (ShopHelper.CostumeShopParam item in listed)
             {
                 bool rb = item.revalue_type == UIHelper.Money.rb.ToString();

@@ -486,4 +486,35 @@ public class TournamentTests
             foreach (Probe p in new[] { pm, pr, ps }) UnityEngine.Object.Destroy(p.gameObject);
         }
     }
+
+    // A two-player team tournament: the pair with the higher total (Mina+Jun 4,455) gets the first place's points, as
+    // the stage judges the team win, though Ken has the best single score.
+    [Fact]
+    public void TwoPlayerTeamsPlaceByTheirTotal()
+    {
+        using (var s = new Session("Sora"))
+        {
+            Account[] a = { s.Me, s.SignUp("Ken", "m"), s.SignUp("Mina"), s.SignUp("Jun", "m") };
+            Tourn gm = RunningGm(s);
+            lock (s.Server.Sync)
+            {
+                gm.team = "t";
+                foreach (Account x in a) gm.entries.Add(new TournEntry { seq = x.seq });
+                s.Server.TournCountdown = 1;
+            }
+            Probe[] p = a.Select(x => Probe.Connect(s, x)).ToArray();
+            foreach (Probe x in p)
+            {
+                x.Call("qTournTeamMatching", new object[] { "gm", (byte)5 }, new[] { x.server });
+                x.Until(() => x.Got.Any(g => g.StartsWith("bTournTeamMatching")));     // WAIT, then CLEAR: Sora+Ken, Mina+Jun
+            }
+            foreach (Probe x in p) x.Until(() => x.Got.Any(g => g.StartsWith("bPlay")));
+            var end = new object[] { (short)0, (short)0, (short)0, (short)0, (short)0, (short)0, (short)0,
+                (byte)4, a[0].seq, 0, a[1].seq, 2700, a[2].seq, 2290, a[3].seq, 2165, (byte)0, (short)0 };
+            foreach (Probe x in p) x.Call("Net_PVP_PlayEnd", end, new[] { x.server });
+            foreach (Probe x in p) x.Until(() => x.End != null);
+            Assert.Equal(new[] { 1, 1, 2, 2 }, p.Select(x => x.End.bp));
+            foreach (Probe x in p) UnityEngine.Object.Destroy(x.gameObject);
+        }
+    }
 }

@@ -652,7 +652,7 @@ namespace GameServer
             {
                 TournRooms.Remove(t);
                 byPlace = ranking.Where(s => t.slots.Contains(s)).Concat(t.Players.Where(s => !ranking.Contains(s))).ToList();
-                tp = TournamentMatch(t.tourn, byPlace);
+                tp = TournamentMatch(t.tourn, byPlace, s => Score(r, s));
             }
             foreach (Peer p in players)
             {

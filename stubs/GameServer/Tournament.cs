@@ -93,14 +93,14 @@ namespace GameServer
 
         /// <summary>Records one finished match of a tournament: players in order of place earn the
         /// points of TournamentHelper's table times the tournament's buff_per % (the top place counts as a win); in a
-        /// official team tournament a matched pair places as one team, at its better player's place, and both earn the team's
-        /// points of the team table. Every row's place before the match is kept for the ranking's change arrows.
+        /// official team tournament a matched pair places as one team, by its players' total `score` (as the stage judges the
+        /// team win), and both earn the team's points of the team table. Every row's place before the match is kept for the ranking's change arrows.
         /// Answers the points by place.</summary>
-        public int[] TournamentMatch(Tourn t, IList<long> byPlace)
+        public int[] TournamentMatch(Tourn t, IList<long> byPlace, Func<long, int> score = null)
         {
             bool paired = t.id == 0 && t.team != "s";   // the official tournament's team kinds play matched pairs
             Func<long, long> team = s => !paired || t.Entry(s) == null || t.Entry(s).partner == 0 ? s : Math.Min(s, t.Entry(s).partner);
-            List<long> teams = byPlace.Select(team).Distinct().ToList();
+            List<long> teams = byPlace.Select(team).Distinct().OrderByDescending(k => byPlace.Where(s => team(s) == k).Sum(s => score == null ? 0 : score(s))).ToList();
             int[][] table = paired ? TeamMatchPoints : MatchPoints;
             if (t.State(Now) != 1 || teams.Count < 1 || teams.Count > table.Length) return new int[byPlace.Count];
             List<TournEntry> ranked = Rows(t);

@@ -522,6 +522,7 @@ public class ElementMainCenter : UIBehaviour {
 
 						NetManager.ReqInqueryAttendFam(delegate(NetManager.ErrorCode err, GameLib.NetData.FamAttendStatus pAttend) {
 							if (err == NetManager.ErrorCode.OK) {
+								UISceneController.Instance.TCPLoader(false);
 								UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM, false, true, false);
 								UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(pInfo[0], pList, pAttend, pTodayInfo);
 							}

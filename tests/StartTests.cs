@@ -308,6 +308,15 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUICrown/btnReinforce");
             Run(() => Text("Canvas/Main/MainUICrown/txtLvInfo") == "Lv.1 > Lv.2 bonuses" && !UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             BackToLobby();
+            // The family page opened by a member lowers its request's loader once it shows the family (left up, the app restarted 20 s later).
+            lock (server.Sync) mina.money["dn"] = Server.FamCreateFee;
+            bool founded = false;
+            GameLib.NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => founded = true);
+            Run(() => founded);
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnFam");
+            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/infoTab/txtFamName") == "Stars");
+            Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+            BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");
             TapWhen(() => Active("Canvas/MainGarden/MainUIGarden/btnFERT"), "Canvas/MainGarden/MainUIGarden/btnFERT");

@@ -159,7 +159,9 @@ namespace UnityEngine
             if (SerialRules.IsListType(ft)) return Activator.CreateInstance(ft);
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
-                if (owner == null || s_Depth > MaxDepth || ft.IsAbstract || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
+                // Once the application quits no part is made: a script that makes an object then (a singleton asked for
+                // again in a teardown) has its references empty, as the engine leaves them, and wakes no loading page.
+                if (owner == null || s_Depth > MaxDepth || ft.IsAbstract || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || EngineHost.QuitRequested) return null;
                 // A reference to a component that an ancestor carries (a window's controller) points there.
                 if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft))
                     for (Transform t = owner.m_Transform; t != null; t = t.m_Parent)

@@ -11,6 +11,8 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UI/Pop/PopItemBuy", root => PeriodSlots(root.AddComponent<PopItemBuy>()));
         EngineHost.RegisterBlank<ExtendAvatarStore>(AvatarSlots);
         EngineHost.RegisterBlank<ExtendAvatarCoordi>(CoordiSlots);
+        // The deco shop's Nice rows share their list's group, which lets a chosen row tap off (Change then sends "off").
+        EngineHost.RegisterBlank<ExtendScrollNice>(list => list.GetComponent<ToggleGroup>().allowSwitchOff = true);
         // A shop cell: the item's picture, marks, texts and buttons sit in objItem, which an empty cell hides (ItemShop.OnUpdate);
         // objEmpty and the background are beside it. The time left (MY tab only) and the grade lock's text are in their marks.
         EngineHost.RegisterBlank<ItemShop>(row =>

@@ -74,6 +74,7 @@ public class DecoTests
             NetData.Deco deco = null;
             Session.Ok(cb => NetManager.ReqSetDecoSpecial(last, d => { deco = d; cb(0); }));
             Assert.Equal(new object[] { last, 2 }, new object[] { deco.nice_s, deco.nice_r });
+            Assert.Equal(last, NetManager.user.deco.nice_s);   // the client's own deco wears it before any sign-in
             Session.Ok(cb => NetManager.AccountRefresh(e => cb((int)e)));
             Assert.Equal(new object[] { last, 2 }, new object[] { NetManager.user.deco.nice_s, NetManager.user.deco.nice_r });
         }

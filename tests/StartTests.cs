@@ -292,6 +292,12 @@ public class StartTests
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
             BackToLobby();
+            // Opened again in the same scene, the same row (still on) is priced again when tapped.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
+            TapWhen(() => Text("Canvas/Main/MainUIDecoShop/textPrice") == "0", "Canvas/Main/MainUIDecoShop/scrollNick/0/button");
+            Assert.Equal("300", Text("Canvas/Main/MainUIDecoShop/textPrice"));
+            BackToLobby();
             // The crown at level 25 (an operator's edit, read as a sign-in does): no crown yet is one whole step;
             // a refused step is told and a taken one shows the next level; either answer lowers the loader.
             Account mina = server.Accounts.Single(a => a.nick == "Mina");

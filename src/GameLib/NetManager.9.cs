@@ -394,7 +394,10 @@ namespace GameLib
             BeginNCustomApply(msg,
             delegate (ErrorCode pErCode, List<NetMsgRes.NetMsgResBlock> pCmdList)
             {
-                pCallback(pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Deco>("deco") : null);
+                NetData.Deco deco = pErCode == ErrorCode.CLEAR ? pCmdList[0].ConvertToInData<NetData.Deco>("deco") : null;
+                if (deco != null)
+                    NetManager.user.deco.Copy(deco);
+                pCallback(deco);
             });
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for the game engine: UnityEngine.UI.Toggle and ToggleGroup. Setting isOn to a new value
 // invokes onValueChanged; a toggle turned on in a group turns the group's other toggles off (each
 // reporting its change), and unless the group allows switching off, its last toggle that is on
-// cannot be turned off. A toggle belongs to its group's members while it is active and enabled.
+// cannot be turned off (it stays on and reports on). A toggle belongs to its group's members while
+// it is active and enabled.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -70,7 +71,7 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             bool grouped = m_Group != null && IsActive();
-            if (!value && grouped && !m_Group.allowSwitchOff && !m_Group.AnyOtherToggleOn(this)) return;
+            if (!value && grouped && !m_Group.allowSwitchOff && !m_Group.AnyOtherToggleOn(this)) { onValueChanged.Invoke(true); return; }
             m_IsOn = value;
             if (value && grouped) m_Group.NotifyToggleOn(this);
             onValueChanged.Invoke(m_IsOn);

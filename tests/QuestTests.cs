@@ -138,7 +138,7 @@ public class QuestTests
         }
     }
 
-    // Issue 49: sr01 counts the stars the story's records hold; a step is paid once.
+    // Issue 49: sr01 counts the stars the story's records hold; a step is paid once, on the quests page or the story page.
     [Fact]
     public void StoryStarsQuestCountsTheStoryRecords()
     {
@@ -150,7 +150,8 @@ public class QuestTests
             NetData.AchievePermanent q = list.Single(x => x.achiev_id == "sr01");
             Assert.Equal(new object[] { 3L, 3, "y" }, new object[] { q.achiev_num, q.achiev_no, q.success });
             System.Func<int> claim = () => Session.Call(cb => NetManager.AchievePermenetReward("sr01", 3, new List<NetData.SelectSbox>(), (e, o, u) => cb((int)e)));
-            Assert.Equal(new[] { 0, Server.ACHIEVEMENT_ALREADY_GET }, new[] { claim(), claim() });
+            System.Func<int> story = () => Session.Call(cb => NetManager.StoryClearStarRewardObtain("n", 3, (e, o) => cb((int)e)));
+            Assert.Equal(new[] { 0, Server.ACHIEVEMENT_ALREADY_GET, Server.STORYMODE_ALREADY_GET }, new[] { claim(), claim(), story() });   // the story page's row too
         }
     }
 }

@@ -42,10 +42,13 @@ public class StageTests
     {
         using (var s = new Session("Story"))
         {
-            lock (s.Server.Sync) ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" });
+            Account joe = s.SignUp("Joe");
+            FriendTests.As(s.Me);
+            lock (s.Server.Sync) { ((System.Collections.Generic.List<Account>)s.Server.Accounts).Add(new Account { type = 1, id = "helper", seq = 900, nick = "Helper", sex = "m" }); s.Me.follows.Add(joe.seq); joe.follows.Add(s.Me.seq); }
             System.Collections.Generic.List<NetData.Friend> helpers = null;
             Session.Ok(cb => NetManager.StoryRndUsersRefresh((e, list) => { helpers = list; cb((int)e); }));
-            // The begin page takes two helpers: fewer other characters are filled with the data's NPC helpers.
+            // The begin page takes two helpers: fewer other characters are filled with the data's NPC helpers; friends
+            // (the page lists them first) are not among them.
             Assert.Equal(new object[] { 900L, -1L, "npc001" }, new object[] { helpers[0].user_seq, helpers[1].user_seq, helpers[1].nickname });
 
             int seq;

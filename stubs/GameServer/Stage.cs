@@ -110,11 +110,11 @@ namespace GameServer
             return o;
         }
 
-        IEnumerable<Account> Others(Account a) { return Accounts.Where(x => x.HasCharacter && x != a).Take(20); }
+        IEnumerable<Account> Others(Account a) { return Accounts.Where(x => x.HasCharacter && x != a && Friendship(a, x) != "f").Take(20); }
 
         // ---- story -----------------------------------------------------------------------------
 
-        /// <summary>The helpers the story begin page offers: the other characters, filled up to the page's two
+        /// <summary>The helpers the story begin page offers after the account's friends: the other characters but friends, filled up to the page's two
         /// with the data's NPC helpers npc001/npc002 (negative seq and the NPC's key as nickname, as the page takes them).</summary>
         [Tcp]
         Obj get_story_team_recommand(Call c)

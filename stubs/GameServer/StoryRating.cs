@@ -1,17 +1,13 @@
 // Stand-in for the game's servers: story star rewards. Each story mode (n, e, m as the client numbers
 // them, sr01..sr03) collects the stars of its stage records; its questRewardList rows (arch_no: the
-// stars needed) are claimed in order, once each.
+// stars needed) are claimed in order, once each, in quest_done (the
+// permanent quest of the same id, Quests.cs, keeps its last claimed step there too).
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 
 namespace GameServer
 {
-    public sealed partial class Account
-    {
-        public List<string> star_rewards = new List<string>();   // claimed rows, "sr01:3"
-    }
-
     public sealed partial class Server
     {
         static readonly string[] StoryModes = { "n", "e", "m" };
@@ -27,7 +23,8 @@ namespace GameServer
         {
             var rows = StarRows(mode);
             int stars = Stars(a, mode);
-            JsonData next = rows.FirstOrDefault(r => !a.star_rewards.Contains(S(r, "arch_id") + ":" + S(r, "arch_no")));
+            int done = 0;
+            JsonData next = rows.FirstOrDefault(r => !a.quest_done.TryGetValue(S(r, "arch_id"), out done) || int.Parse(S(r, "arch_no")) > done);
             int to = int.Parse(S(next ?? rows.Last(), "arch_no"));
             return new Obj { ["mode"] = mode, ["success"] = stars >= to ? "y" : "n", ["complete"] = next == null ? "y" : "n", ["to_rating"] = to, ["user_rating"] = stars };
         }
@@ -41,9 +38,10 @@ namespace GameServer
             string mode = c.Need("mode");
             int to = c.Int("to_rating");
             JsonData row = StarRows(mode).FirstOrDefault(r => S(r, "arch_no") == to.ToString()) ?? throw new Fail(Err.FIELD_MISSING);
-            if (c.Acc.star_rewards.Contains(S(row, "arch_id") + ":" + to)) throw new Fail(STORYMODE_ALREADY_GET);
-            if ((int)RatingStatus(c.Acc, mode)["user_rating"] < to) throw new Fail(STORYMODE_GETSTAR_LACK);
-            c.Acc.star_rewards.Add(S(row, "arch_id") + ":" + to);
+            Obj status = RatingStatus(c.Acc, mode);
+            if ((string)status["complete"] == "y" || (int)status["to_rating"] > to) throw new Fail(STORYMODE_ALREADY_GET);
+            if ((int)status["user_rating"] < to || (int)status["to_rating"] < to) throw new Fail(STORYMODE_GETSTAR_LACK);
+            c.Acc.quest_done[S(row, "arch_id")] = to;
             int qty = int.Parse(S(row, "reward_qty"));
             Grant(c.Acc, S(row, "rewar_type"), S(row, "reward_id"), qty);
             return new Obj { ["obtain_list"] = new[] { new Obj { ["type"] = S(row, "rewar_type"), ["id"] = S(row, "reward_id"), ["qty_days"] = qty } } };

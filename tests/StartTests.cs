@@ -232,12 +232,18 @@ public class StartTests
             Run(() => !Active(shop + "objGrid/grids/0.Contents/objItem"));
             Assert.DoesNotContain(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Text>(), t => t.text != "");
             Assert.Empty(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Button>());
+            // The other gender's emoticon sub-tab (its avatar an NPC) lists its row, and the shop answers after it.
+            TapWhen(() => true, shop + "btnMALE");
+            TapWhen(() => true, shop + "sube");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Smile", shop + "subx");
+            Run(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Denim jacket");
             BackToLobby();
-            // The outfits button is the costume bag's: back on the dress room's hub it is gone.
+            // The outfits button and the part tabs are the costume bag's: back on the dress room's hub they are gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"), "Canvas/Main/LTBack");
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnCoordi.gameObject.activeInHierarchy);
+            Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBagCostume>().btnTabs[1].gameObject.activeInHierarchy);
             BackToLobby();
             // A changed outfit asks to be saved on leaving the dress room; its buttons read the texts of their keys.
             lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["dn"] = 300;
@@ -247,7 +253,7 @@ public class StartTests
             Run(() => bought);
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
-            TapWhen(() => true, "Canvas/Main/MainUIBagCostume/tabx");
+            TapWhen(() => true, "Canvas/Main/MainUIBagCostume/objCostumeBag/tabx");
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/grid/0.Contents"), "Canvas/Main/MainUIBagCostume/grid/0.Contents");
             TapWhen(() => true, "Canvas/Main/LTBack");
             Run(() => AlertSays("outfit"));

@@ -28,7 +28,7 @@ namespace GameLib
             sex = pParam.gender;
             costume = new Costume() {
                 f = pParam.face, w = pParam.hair, x = pParam.jacket, y = pParam.pants, z = pParam.shose,
-                b = pParam.back, a = pParam.hands, m = pParam.emotion
+                b = pParam.back, a = pParam.hands, m = pParam.emotion, c = "", d = "", o = "", e = "", v = ""
             };
             deco = new NetData.Deco { p = "", r = "", u = "", n = "", k = "", h = "", i = "", j = "", g = "", nice_s = "", score_m = "" };
 

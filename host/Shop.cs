@@ -32,6 +32,32 @@ public static partial class Scenes
             pop.gridCostume = List<ExtendScrollCoordiCostume>(pop.objGridCostume.transform, "grid", true);
             pop.gridWishList = List<ExtendScrollWishList>(pop.objGridWishList.transform, "grid", true);
         });
+        // The batch purchase pop-up: its tab row follows PopBatchPurchase.Tab, its period row the periods w, m, i
+        // (UIHelper.Period's first three); the buttons sit in the bottom bar each mode shows, the buy label on its button.
+        EngineHost.RegisterBlank<PopBatchPurchase>(pop =>
+        {
+            pop.btnTabs = Buttons(pop, Names<PopBatchPurchase.Tab>("tab"));
+            pop.btnPeriods = Buttons(pop, "periodw", "periodm", "periodi");
+            foreach (Button b in new[] { pop.btnRemove, pop.btnCoordi, pop.btnBuy }) b.transform.SetParent(pop.objNormalMode.transform, false);
+            pop.btnRemoveConfirm.transform.SetParent(pop.objRemoveMode.transform, false);
+            pop.btnRemoveCancel.transform.SetParent(pop.objRemoveMode.transform, false);
+            pop.txtBuy.transform.SetParent(pop.btnBuy.transform, false);
+            pop.txtVip.transform.SetParent(pop.objVip.transform, false);
+            pop.imgVip.transform.SetParent(pop.objVip.transform, false);
+        });
+        // Its row: a piece's parts sit in objBuyGroup (the dim overlay too, which the row moves among them, with its mark), the coupon
+        // list in objCouponGroup; the price with its icon, the sale text and the exclude label in their holders.
+        EngineHost.RegisterBlank<ItemBatchBuy>(row =>
+        {
+            row.txtPrice.transform.SetParent(row.objPrice.transform, false);
+            row.imgCost.transform.SetParent(row.objPrice.transform, false);
+            row.txtSale.transform.SetParent(row.objSale.transform, false);
+            row.imgExcept.transform.SetParent(row.objDimmed.transform, false);
+            row.txtExcept.transform.SetParent(row.toggleExcept.transform, false);
+            row.couponGrid.transform.SetParent(row.objCouponGroup.transform, false);
+            foreach (Transform part in row.transform)
+                if (part != row.objBuyGroup.transform && part != row.objCouponGroup.transform && part != row.imgBg.transform) part.SetParent(row.objBuyGroup.transform, false);
+        });
         // The surprise store's stock count sits in its holder, which the store hides when the offer counts no stock;
         // the offer's product (one a row) is drawn in its reward slot.
         EngineHost.RegisterBlank<PopSurpriseStore>(pop =>

@@ -43,7 +43,7 @@ public class ExtendScrollBatchBuy : ScrollLimitedController
 
     PopBatchPurchase.OnSelectCouponCallback callback;
 
-    List<ItemBatchBuy> itemList;
+    List<ItemBatchBuy> itemList = new List<ItemBatchBuy>();
     public void SetExceptListener(PopBatchPurchase.OnExceptCallback pCallback)
     {
         onExceptCallback = pCallback;

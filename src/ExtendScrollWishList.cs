@@ -11,7 +11,7 @@ public class ExtendScrollWishList : ScrollLimitedController
     public ToggleGroup toggleGroup;
 
     // 表示用リスト
-    List<GameLib.GameConfiguration.WishItem> showList;
+    List<GameLib.GameConfiguration.WishItem> showList = new List<GameLib.GameConfiguration.WishItem>();
 
     // 選択中スロットNo
     int selectSlotNum;

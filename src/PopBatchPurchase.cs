@@ -45,11 +45,11 @@ public class PopBatchPurchase : UIBasePopup
     public ExtendScrollBatchBuy                     grid;               // 그리드
 
     private List<ShopHelper.CostumeShopParam>       equipList;          // 장착중인 아이템 ID 리스트
-    private List<ShopHelper.CostumeShopParam>       buyList;            // 구매 리스트
-    private List<ShopHelper.CostumeShopParam>       exceptList;         // 구매에서 제외된 리스트
-    private List<ShopHelper.CostumeShopParam>       cartList;           // 서버에 저장되어있는 장바구니 리스트
+    private List<ShopHelper.CostumeShopParam>       buyList = new List<ShopHelper.CostumeShopParam>();            // 구매 리스트
+    private List<ShopHelper.CostumeShopParam>       exceptList = new List<ShopHelper.CostumeShopParam>();         // 구매에서 제외된 리스트
+    private List<ShopHelper.CostumeShopParam>       cartList = new List<ShopHelper.CostumeShopParam>();           // 서버에 저장되어있는 장바구니 리스트
 
-    private Dictionary<string, int>                 couponDicList;      // 적용중인 쿠폰 리스트(Dictionary<상품id, 쿠폰Seq>)
+    private Dictionary<string, int>                 couponDicList = new Dictionary<string, int>();      // 적용중인 쿠폰 리스트(Dictionary<상품id, 쿠폰Seq>)
 
     private Tab                                     nowTab;             // 현재 탭
     private CallType                                nowCallType;        // 페이지에서 호출한건지 팝업에서 호출 한건지

@@ -232,6 +232,41 @@ public class StartTests
             Run(() => !Active(shop + "objGrid/grids/0.Contents/objItem"));
             Assert.DoesNotContain(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Text>(), t => t.text != "");
             Assert.Empty(Commands.Find(shop + "objGrid/grids/0.Contents").GetComponentsInChildren<Button>());
+            // Two pieces tried on are bought in one batch (PopBatchPurchase, its tried-on tab) at the totals it shows; a total the
+            // server no longer asks (its price raised meanwhile) is refused with the client's text. The wish list's buy opens it too.
+            const string batch = "PopupManager/PopBatchPurchase/";
+            Account buyer = server.Accounts.Single(a => a.nick == "Mina");
+            lock (server.Sync) { buyer.money["rb"] = GameLib.NetManager.monetary.rb = 100; buyer.sur_draw.Clear(); }   // no surprise sale (its pieces are not in a batch's totals)
+            TapWhen(() => true, shop + "btnFEMALE");
+            TapWhen(() => true, shop + "subw");
+            TapWhen(() => Text(shop + "objGrid/grids/1.Contents/objItem/txtItemName") == "Braided hair", shop + "objGrid/grids/1.Contents");
+            TapWhen(() => true, shop + "subx");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Lace blouse", shop + "objGrid/grids/0.Contents");
+            var hair = server.TableRows("avatarCostumeList").Single(r => r["costume_id"].ToString() == "fw0101");
+            int rb = 0;
+            foreach (int revalue in new[] { 25, 20 })
+            {
+                TapWhen(() => !Active(batch + "btnClose"), shop + "btnEquipItems");
+                TapWhen(() => Active(batch + "tabEquipItems"), batch + "tabEquipItems");
+                rb = int.Parse(Text(batch + "txtRb"));
+                Assert.Equal(new[] { "Braided hair", "Lace blouse", "300" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn") });
+                lock (server.Sync) { hair["revalue"] = revalue; buyer.money["dn"] = GameLib.NetManager.monetary.dn = 1000; }
+                TapWhen(() => true, batch + "objNormalMode/btnBuy");
+                TapWhen(() => AlertSays("wearing"), "UISceneController/compAlert/btnSelectOK");
+                if (revalue == 25) TapWhen(() => Text("UISceneController/compAlert/textContents") == GameLib.NetTable.GetSystemTxt("ERROR_PRICE_DIFFERENT_0"), "UISceneController/compAlert/btnConfirm");
+            }
+            Run(() => !Active(batch + "btnClose"));
+            lock (server.Sync) Assert.Equal(new object[] { 100 - rb, 700, true }, new object[] { buyer.money["rb"], buyer.money["dn"], buyer.costumes.ContainsKey("fw0101") && buyer.costumes.ContainsKey("fx0101") });
+            GameLib.GameConfiguration.Instance.AddWishList(new GameLib.GameConfiguration.WishItem { nickName = "Taken", gender = "f", w = "fw0101", x = "fx0101", y = "", z = "", f = "", a = "", b = "" });
+            TapWhen(() => true, shop + "btnMyCoordi");
+            TapWhen(() => Active("PopupManager/PopMyCoordi/tabFemale"), "PopupManager/PopMyCoordi/tabFemale");
+            TapWhen(() => Active("PopupManager/PopMyCoordi/objGridWishList/grid/0/toggleTouch"), "PopupManager/PopMyCoordi/objGridWishList/grid/0/toggleTouch");
+            TapWhen(() => true, "PopupManager/PopMyCoordi/btnBuyWishList");
+            Run(() => Text(batch + "grid/1/objBuyGroup/txtTitle") == "Lace blouse");
+            TapWhen(() => true, batch + "btnClose");
+            TapWhen(() => Active("PopupManager/PopMyCoordi/btnClose"), "PopupManager/PopMyCoordi/btnClose");
+            TapWhen(() => !Active("PopupManager/PopMyCoordi/btnClose"), "Canvas/Main/LTBack");
+            TapWhen(() => AlertSays("outfit"), "UISceneController/compAlert/btnSelectCancle");
             BackToLobby();
             // The outfits button is the costume bag's: back on the dress room's hub it is gone.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnCostume");

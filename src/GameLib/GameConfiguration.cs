@@ -491,7 +491,7 @@ namespace GameLib
 		//----- Wish list
 		public static readonly int MAX_ALLOW_WISHLIST = 10;
 		List<WishItem> _wishList = null;
-		List<string> _savedWishList;
+		List<string> _savedWishList = new List<string>();
 		public List<string> SavedWishList		{ 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get { return _savedWishList; } 

@@ -254,7 +254,7 @@ public class StartTests
                 TapWhen(() => !Active(batch + "btnClose"), shop + "btnEquipItems");
                 TapWhen(() => Active(batch + "tabEquipItems"), batch + "tabEquipItems");
                 rb = int.Parse(Text(batch + "txtRb"));
-                Assert.Equal(new[] { "Braided hair", "Lace blouse", "300" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn") });
+                Assert.Equal(new[] { "Braided hair", "Lace blouse", "300", "20" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn"), Text(batch + "txtRb") });   // only the two tried on
                 lock (server.Sync) { hair["revalue"] = revalue; buyer.money["dn"] = GameLib.NetManager.monetary.dn = 1000; }
                 TapWhen(() => true, batch + "objNormalMode/btnBuy");
                 TapWhen(() => AlertSays("wearing"), "UISceneController/compAlert/btnSelectOK");

@@ -25,14 +25,14 @@ namespace GameServer
         bool Blocked(Account a) { return a.block_reason != null && Now >= a.block_fr && Now < a.block_to; }
 
         /// <summary>The user record the client keeps (NetData.User fields).</summary>
-        Obj UserObj(Account a)
+        Obj UserObj(Account a, bool own = false)
         {
             return SocialFields(a, new Obj
             {
                 ["user_seq"] = a.seq, ["nickname"] = a.nick, ["sex"] = a.sex, ["lvl"] = a.lvl, ["exp"] = a.exp, ["max_exp"] = MaxExp(a.lvl),
                 ["grade"] = a.grade, ["ment"] = a.ment, ["vip"] = a.vip, ["token"] = a.token, ["ka"] = a.ka,
                 ["server_time"] = Now, ["ui_off"] = Options.UiOff, ["s_url"] = "", ["ment_block"] = a.ment_block,
-                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a), ["deco"] = Deco(a), ["photo"] = PhotoObj(a),
+                ["login_plus"] = false, ["last_con"] = 0, ["costume"] = Wearing(a, own), ["deco"] = Deco(a), ["photo"] = PhotoObj(a),
                 ["lss"] = CrownStep(a, "s"), ["lsd"] = CrownStep(a, "d"), ["lsb"] = CrownStep(a, "b"), ["lst"] = CrownStep(a, "t"),
             });
         }
@@ -43,7 +43,7 @@ namespace GameServer
             a.ka = NewKey(8);
             a.login_at = Now;
             c.Acc = a;
-            return UserObj(a);
+            return UserObj(a, true);
         }
 
         [Tcp(NoToken = true)]
@@ -101,7 +101,7 @@ namespace GameServer
 
         // ---- user state ------------------------------------------------------------------------
 
-        [Tcp] Obj get_user_account(Call c) { return UserObj(c.Acc); }
+        [Tcp] Obj get_user_account(Call c) { return UserObj(c.Acc, true); }
 
         [Tcp]
         Obj get_user_monetary(Call c)

@@ -81,12 +81,12 @@ namespace GameServer
         }
 
         /// <summary>The worn parts with every part present ("" for none).</summary>
-        public Obj Wearing(Account a)
+        public Obj Wearing(Account a, bool own = false)
         {
             var o = new Obj();
             foreach (string p in WornParts) { string id; o[p] = a.wearing.TryGetValue(p, out id) && id != null ? id : ""; }
-            // No emoticon worn: the data's first emoticon (the story begin page draws every helper's).
-            if ((string)o["e"] == "") o["e"] = TableRows("emoticonList").Select(r => S(r, "key")).FirstOrDefault() ?? "";
+            // Another character wearing no emoticon: the data's first emoticon (the story begin page draws every helper's).
+            if (!own && (string)o["e"] == "") o["e"] = TableRows("emoticonList").Select(r => S(r, "key")).FirstOrDefault() ?? "";
             return o;
         }
 
@@ -278,7 +278,7 @@ namespace GameServer
 
         // ---- wardrobe -------------------------------------------------------------------------
 
-        [Tcp] Obj get_costume_wearing(Call c) { return Wearing(c.Acc); }
+        [Tcp] Obj get_costume_wearing(Call c) { return Wearing(c.Acc, true); }
 
         /// <summary>Puts on owned (or free) costumes, each in its own part.</summary>
         [Tcp]

@@ -248,12 +248,10 @@ public class StartTests
             TapWhen(() => true, shop + "subx");
             TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Lace blouse", shop + "objGrid/grids/0.Contents");
             var hair = server.TableRows("avatarCostumeList").Single(r => r["costume_id"].ToString() == "fw0101");
-            int rb = 0;
             foreach (int revalue in new[] { 25, 20 })
             {
                 TapWhen(() => !Active(batch + "btnClose"), shop + "btnEquipItems");
                 TapWhen(() => Active(batch + "tabEquipItems"), batch + "tabEquipItems");
-                rb = int.Parse(Text(batch + "txtRb"));
                 Assert.Equal(new[] { "Braided hair", "Lace blouse", "300", "20" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn"), Text(batch + "txtRb") });   // only the two tried on
                 lock (server.Sync) { hair["revalue"] = revalue; buyer.money["dn"] = GameLib.NetManager.monetary.dn = 1000; }
                 TapWhen(() => true, batch + "objNormalMode/btnBuy");
@@ -261,7 +259,7 @@ public class StartTests
                 if (revalue == 25) TapWhen(() => Text("UISceneController/compAlert/textContents") == GameLib.NetTable.GetSystemTxt("ERROR_PRICE_DIFFERENT_0"), "UISceneController/compAlert/btnConfirm");
             }
             Run(() => !Active(batch + "btnClose"));
-            lock (server.Sync) Assert.Equal(new object[] { 100 - rb, 700, true }, new object[] { buyer.money["rb"], buyer.money["dn"], buyer.costumes.ContainsKey("fw0101") && buyer.costumes.ContainsKey("fx0101") });
+            lock (server.Sync) Assert.Equal(new object[] { 80, 700, true }, new object[] { buyer.money["rb"], buyer.money["dn"], buyer.costumes.ContainsKey("fw0101") && buyer.costumes.ContainsKey("fx0101") });
             GameLib.GameConfiguration.Instance.AddWishList(new GameLib.GameConfiguration.WishItem { nickName = "Taken", gender = "f", w = "fw0101", x = "fx0101", y = "", z = "", f = "", a = "", b = "" });
             TapWhen(() => true, shop + "btnMyCoordi");
             TapWhen(() => Active("PopupManager/PopMyCoordi/tabFemale"), "PopupManager/PopMyCoordi/tabFemale");

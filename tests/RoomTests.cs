@@ -574,6 +574,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             Create("Config");
             GameServer.Room r = MyRoom();
+            string shown = "txtLockDownMent: " + NetTable.GetUITxt("dancinghall_lobby_hide_notice_02");   // the hall lists every room
+            Assert.Contains(shown, Commands.Screen());
             other.Send("qJoinRoom", r.Seq, "");
             other.Recv("sJoinRoom");
             Assert.Equal(0, other.Recv("sBtInfo")[0]);     // the crew info the settings page copies
@@ -584,6 +586,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Renamed", 1, "77", 1, 1, 0, 0, "", "RND_3", 3, 3, 0, 0, 0);
             Assert.Contains("RND_3", Encoding.UTF8.GetString(other.Recv("bConfigRoom")));
             Run(() => h.Room.Status_UI.GetRoomInfo().music == "RND_3" && h.Room.Status_UI.GetRoomInfo().topic == "Renamed");
+            Assert.Contains(shown, Commands.Screen());
             lock (h.S.Server.Sync)
             {
                 Assert.Equal(new object[] { "Renamed", "77", "RND_3", (byte)1 }, new object[] { r.Title, r.Pass, r.Music, r.State[1] });
@@ -592,6 +595,21 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Net.RequestChangePVPRoomConfig((byte)UIHelper.PvpMode.MOTION, 2, "Renamed", 1, "", 1, 1, 0, 0, "", "RND_3", 3, 3, 0, 0, 0);
             other.Recv("bConfigRoom");
             lock (h.S.Server.Sync) Assert.Equal("77", r.Pass);
+            h.BackToLobby();
+        }
+    }
+
+    // A master whose keepalives stopped a minute ago leaves as on qLeave: Mina, seated in its room, is told and becomes master.
+    [Fact]
+    public void MasterGoneSilentAMinuteLeavesTheRoomToTheNextPlayer()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Silent", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            lock (h.S.Server.Sync) MyRoom().Slots[0].Seen = DateTime.Now.AddMinutes(-1);   // its program ended a minute ago
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == h.S.Me.seq && p.state == BaseRoom.UserState.MASTER) && !h.InRoom(other.Acc.seq));
             h.BackToLobby();
         }
     }

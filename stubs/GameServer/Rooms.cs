@@ -91,7 +91,8 @@ namespace GameServer
             for (int i = 0; i < 4; i++) a.Add(r.State[i]);
             a.Add(TeamMode(r));
             for (int i = 0; i < 4; i++) a.Add(r.Team[i]);
-            a.AddRange(new object[] { (byte)(r.Prevent ? 1 : 0), (byte)0, r.Observer, r.Bg, r.Txt, r.Quiet, r.GradeOff,
+            // 1: shown in the lobby (BaseRoom.GetDisPlayType; bConfigRoom sends it as 0): the hall lists every room.
+            a.AddRange(new object[] { (byte)1, (byte)0, r.Observer, r.Bg, r.Txt, r.Quiet, r.GradeOff,
                 seq(4), seq(5), r.State[4], r.State[5], r.Team[4], r.Team[5],
                 (byte)(r.Playing ? 1 : 0), (byte)1, (byte)0, "", (byte)0, (byte)0, (byte)(r.Pass.Length > 0 ? 1 : 0) });
             for (int i = 0; i < Room.Size; i++) a.Add(r.Slots[i] == null ? "" : (string)Wearing(r.Slots[i].Acc)["v"]);   // each seat's ride
@@ -399,7 +400,7 @@ namespace GameServer
         /// <summary>qConfigRoom(mode, category, title, password lock, password, bg, text colour, observer mode,
         /// quiet, stage, music, bpm, phase, team mode, crew group, crew) by the master → bConfigRoom to the
         /// room, in the order PVPUINetController.OnReciveUpdateConfigRoom takes it (success 0, mode, category,
-        /// title, 0 when shut, bg, text colour, observer mode, quiet, stage, music, phase, team mode, six
+        /// title, 0 shown in the lobby, bg, text colour, observer mode, quiet, stage, music, phase, team mode, six
         /// teams, password lock, crew group, crew); the ready players wait again.</summary>
         [Udp]
         void qConfigRoom(UdpMsg m)
@@ -423,7 +424,7 @@ namespace GameServer
                 if (r.State[i] == 2) r.State[i] = 1;
                 if (r.Slots[i] != null) r.Team[i] = (byte)(TeamMode(r) == 1 ? (i % 2 == 0 ? 1 : 2) : 0);
             }
-            var a = new List<object> { (byte)0, mode, cate, title, (byte)(r.Prevent ? 0 : 1), bg, txt, observer, quiet, stage, music, phase, TeamMode(r) };
+            var a = new List<object> { (byte)0, mode, cate, title, (byte)0, bg, txt, observer, quiet, stage, music, phase, TeamMode(r) };
             a.AddRange(r.Team.Select(t => (object)t));
             a.AddRange(new object[] { (byte)(locked ? 1 : 0), crewGroup, crew });
             ToRoom(r, m.Peer.Acc.seq, "bConfigRoom", a.ToArray());

@@ -87,6 +87,8 @@ namespace GameServer
                 peers[from] = peer = new Peer { EndPoint = from, Acc = acc, Ka = acc.ka };
             }
             peer.Seen = Now;
+            // A player whose keepalives stopped a minute ago (gone from LivePeers) leaves its room as on qLeave.
+            foreach (Peer gone in peers.Values.Where(p => (Now - p.Seen).TotalSeconds >= 60 && (RoomOf(p) ?? WatchedRoom(p)) != null).ToList()) Leave(gone);
             msg.Peer = peer;
             Action<UdpMsg> handler;
             if (UdpCommands.TryGetValue(msg.Cmd, out handler)) handler(msg);

@@ -99,6 +99,24 @@ public class DecoTests
         }
     }
 
+    // The partner's shop, signed in before the couple background was bought, still sells it: Buy is refused as the couple's,
+    // and the client's re-read of its own deco (the shop's recovery) wears it at price 0.
+    [Fact]
+    public void BuyingTheCoupleBackgroundThePartnerBoughtIsRefusedAsTheCouples()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        using (Tables.Loader())
+        {
+            Account rin = s.SignUp("Rin", "m");
+            lock (s.Server.Sync) { s.Me.couple_seq = rin.seq; rin.couple_seq = s.Me.seq; s.Me.deco["p"] = rin.deco["p"] = "cb0001"; rin.money["rb"] = 500; }
+            var row = new MainUIDecoShop.DecoSkinData(NetTable.decoShopList.First(r => r.deco_id == "cb0001"));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_COUPLEBACKGROUND_01, Buy(row, row.GetPriceAlreadyCheck(new Dictionary<string, int>()), 0));
+            Session.Ok(cb => NetManager.FriendsInqueryInformation(new List<long> { rin.seq }, (e, l) => { NetManager.SetUpdateDeco(l[0].deco); cb((int)e); }));
+            Assert.Equal(0, row.GetPriceAlreadyCheck(new Dictionary<string, int>()));
+        }
+    }
+
     [Fact]
     public void BuyingABodySkinPackTakesTheRowsPriceAndWearsThem()
     {

@@ -8,7 +8,7 @@ namespace GameServer
 {
     public static class DecoErr
     {
-        public const int PRICE_DIFFERENT = 170201, RUBY_LACK = 170202, DEN_LACK = 170204, NOT_FIND = 170205, COUPLE_BG = 170207;
+        public const int PRICE_DIFFERENT = 170201, RUBY_LACK = 170202, DEN_LACK = 170204, NOT_FIND = 170205, ALREADY_WEAR = 170206, COUPLE_BG = 170207, COUPLE_BG_WORN = 170208;
         public const int SCORE_MARK_NONE = 170602;
     }
 
@@ -99,7 +99,8 @@ namespace GameServer
         }
 
         /// <summary>Buys and wears a decoration: the row's part must be the one sent, a couple background
-        /// needs a couple (and is the partner's too), the price sent must be the row's (none for the one already worn), and the
+        /// needs a couple (and is the partner's too), the price sent must be the row's (none for the one already worn: a price
+        /// sent for it is refused as worn, a couple background as the couple's, the partner may have bought it), and the
         /// balance must cover it.</summary>
         [Tcp]
         Obj set_deco_change(Call c)
@@ -112,7 +113,7 @@ namespace GameServer
             string worn;
             int price = a.deco.TryGetValue(part, out worn) && worn == id ? 0 : N(row, "revalue");
             bool den = S(row, "revalue_type") == "dn";
-            if (c.Int("price_r") != (den ? 0 : price) || c.Int("price_d") != (den ? price : 0)) throw new Fail(DecoErr.PRICE_DIFFERENT);
+            if (c.Int("price_r") != (den ? 0 : price) || c.Int("price_d") != (den ? price : 0)) throw new Fail(worn != id ? DecoErr.PRICE_DIFFERENT : part == "p" ? DecoErr.COUPLE_BG_WORN : DecoErr.ALREADY_WEAR);
             string key = den ? "dn" : "rb";
             if (Money(a, key) < price) throw new Fail(den ? DecoErr.DEN_LACK : DecoErr.RUBY_LACK);
             a.money[key] = Money(a, key) - price;

@@ -15,9 +15,10 @@ public static partial class Scenes
             grid.sprRanks = new Sprite[3];
         });
         // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family),
-        // and its rank change arrows, one Image per RankChangeState.
+        // its rank change arrows, one Image per RankChangeState, and the family row's mark parts, one per FamHelper.MarkType.
         EngineHost.RegisterBlank<ItemTournamentRanking>(item =>
         {
+            item.imgMarks = Row<UnityEngine.UI.Image>(item, Names<FamHelper.MarkType>("mark"));
             item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info"));
             item.objChangeRank = Array.ConvertAll(Row<UnityEngine.UI.Image>(item, Names<ExtendScrollTournamentRanking.RankChangeState>("changeRank")), i => i.gameObject);
         });

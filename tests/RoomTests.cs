@@ -988,6 +988,33 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The official family tournament's page: the family's row (first, with its points) shows its mark, a part per
+    // mark type, and the row after it (mine, no family) is drawn too.
+    [Fact]
+    public void FamilyTournamentPageDrawsEveryRowAndTheFamilyMark()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync)
+            {
+                ((List<Family>)h.S.Server.Families).Add(new Family { seq = 900, name = "Steppers", mark = "000,000,001" });
+                other.Acc.fam_seq = 900;
+                h.S.Server.Gm.team = "f";
+                h.S.Server.Gm.entries.AddRange(new[] { new TournEntry { seq = other.Acc.seq, score = 2 }, new TournEntry { seq = h.S.Me.seq } });
+            }
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.GM;
+            Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
+            ViaMain(Page.MAIN_PAGE_TOURNAMENT);
+            const string grid = "Canvas/MainTournament/TournamentUIReady/grid/";
+            Run(() => Commands.Find(grid + "0/txtFamName") != null);
+            h.Settle();
+            Assert.True(Commands.Find(grid + "0/markac") != null && Commands.Find(grid + "0/markpt") == null);
+            Assert.Equal(NetTable.GetUITxt("tournament_out_fam"), Commands.Find(grid + "1/txtBreak").GetComponent<UnityEngine.UI.Text>().text);
+            ViaMain(Page.MAIN_PAGE_LOBBY);
+            h.BackToLobby();
+        }
+    }
+
     // Presses a lane's key while its note is over the lane's judge area, until the server has the match's end:
     // each press must judge PERFECT, count in the combo and add one note's score; all six notes of the song's
     // row are hit. Gives the player's score.

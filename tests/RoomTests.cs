@@ -504,6 +504,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
             Dismiss();
+            // A room number no room holds: the same message.
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, 99999, "");
+            Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
+            Dismiss();
 
             // The other's room has a password: a wrong one is refused with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);

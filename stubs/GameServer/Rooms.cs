@@ -110,7 +110,7 @@ namespace GameServer
         /// in the order PVPUINetController.OnReciveEnterRoom takes them).</summary>
         void Join(Peer p, Room r, string pass)
         {
-            RoomResult res = r == null ? RoomResult.NoRoom : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
+            RoomResult res = r == null ? RoomResult.NoneFound : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
                 : r.FreeSlot() == 0 ? RoomResult.Full : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Clear;
             if (res != RoomResult.Clear) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
             Leave(p);
@@ -217,7 +217,7 @@ namespace GameServer
             BtInfo(m.Peer, r);
         }
 
-        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password: the result only).</summary>
+        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password, no such room as "none found": the result only).</summary>
         [Udp]
         void qJoinRoom(UdpMsg m)
         {

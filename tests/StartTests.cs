@@ -237,29 +237,31 @@ public class StartTests
             TapWhen(() => true, shop + "sube");
             TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Smile", shop + "subx");
             Run(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Denim jacket");
-            // Two pieces tried on are bought in one batch (PopBatchPurchase, its tried-on tab) at the totals it shows; a total the
-            // server no longer asks (its price raised meanwhile) is refused with the client's text. The wish list's buy opens it too.
+            // Two pieces tried on, one a brand piece (its rubies sent apart), are bought for good in one batch (PopBatchPurchase, its
+            // tried-on tab) at the totals it shows; a total the server no longer asks (its price raised meanwhile) is refused with the
+            // client's text. The wish list's buy opens it too.
             const string batch = "PopupManager/PopBatchPurchase/";
             Account buyer = server.Accounts.Single(a => a.nick == "Mina");
             lock (server.Sync) { buyer.money["rb"] = GameLib.NetManager.monetary.rb = 100; buyer.sur_draw.Clear(); }   // no surprise sale (its pieces are not in a batch's totals)
             TapWhen(() => true, shop + "btnFEMALE");
             TapWhen(() => true, shop + "subw");
-            TapWhen(() => Text(shop + "objGrid/grids/1.Contents/objItem/txtItemName") == "Braided hair", shop + "objGrid/grids/1.Contents");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Star braid", shop + "objGrid/grids/0.Contents");
             TapWhen(() => true, shop + "subx");
             TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Lace blouse", shop + "objGrid/grids/0.Contents");
-            var hair = server.TableRows("avatarCostumeList").Single(r => r["costume_id"].ToString() == "fw0101");
-            foreach (int revalue in new[] { 25, 20 })
+            var braid = server.TableRows("avatarCostumeList").Single(r => r["costume_id"].ToString() == "fw0301");
+            foreach (int revalue in new[] { 105, 100 })
             {
                 TapWhen(() => !Active(batch + "btnClose"), shop + "btnEquipItems");
                 TapWhen(() => Active(batch + "tabEquipItems"), batch + "tabEquipItems");
-                Assert.Equal(new[] { "Braided hair", "Lace blouse", "300", "20" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn"), Text(batch + "txtRb") });   // only the two tried on
-                lock (server.Sync) { hair["revalue"] = revalue; buyer.money["dn"] = GameLib.NetManager.monetary.dn = 1000; }
+                TapWhen(() => true, batch + "periodi");
+                Assert.Equal(new[] { "Star braid", "Lace blouse", "1,800", "100" }, new[] { Text(batch + "grid/0/objBuyGroup/txtTitle"), Text(batch + "grid/1/objBuyGroup/txtTitle"), Text(batch + "txtDn"), Text(batch + "txtRb") });   // only the two tried on
+                lock (server.Sync) { braid["revalue"] = revalue; buyer.money["dn"] = GameLib.NetManager.monetary.dn = 2000; }
                 TapWhen(() => true, batch + "objNormalMode/btnBuy");
                 TapWhen(() => AlertSays("wearing"), "UISceneController/compAlert/btnSelectOK");
-                if (revalue == 25) TapWhen(() => Text("UISceneController/compAlert/textContents") == GameLib.NetTable.GetSystemTxt("ERROR_PRICE_DIFFERENT_0"), "UISceneController/compAlert/btnConfirm");
+                if (revalue == 105) TapWhen(() => Text("UISceneController/compAlert/textContents") == GameLib.NetTable.GetSystemTxt("ERROR_PRICE_DIFFERENT_0"), "UISceneController/compAlert/btnConfirm");
             }
             Run(() => !Active(batch + "btnClose"));
-            lock (server.Sync) Assert.Equal(new object[] { 80, 700, true }, new object[] { buyer.money["rb"], buyer.money["dn"], buyer.costumes.ContainsKey("fw0101") && buyer.costumes.ContainsKey("fx0101") });
+            lock (server.Sync) Assert.Equal(new object[] { 0, 200, true }, new object[] { buyer.money["rb"], buyer.money["dn"], buyer.costumes.ContainsKey("fw0301") && buyer.costumes.ContainsKey("fx0101") });
             GameLib.GameConfiguration.Instance.AddWishList(new GameLib.GameConfiguration.WishItem { nickName = "Taken", gender = "f", w = "fw0101", x = "fx0101", y = "", z = "", f = "", a = "", b = "" });
             TapWhen(() => true, shop + "btnMyCoordi");
             TapWhen(() => Active("PopupManager/PopMyCoordi/tabFemale"), "PopupManager/PopMyCoordi/tabFemale");

@@ -221,8 +221,9 @@ namespace GameServer
 
         /// <summary>Buys costumes (for oneself or a friend): the prices sent must be the data's price
         /// (revalue in revalue_type, times the period factor; a brand row its revalue, for good, also sent as
-        /// price_b), and the balance must cover them. The basket (sur_basket, one's own purchase) holds pieces
-        /// of the surprise draw at its discount (sur_price_r, sur_price_d), SurpriseMaxBuy a day.</summary>
+        /// price_b; price_r with it, or without it as the batch pop-up sends it), and the balance must cover them.
+        /// The basket (sur_basket, one's own purchase) holds pieces of the surprise draw at its discount
+        /// (sur_price_r, sur_price_d), SurpriseMaxBuy a day.</summary>
         [Tcp]
         Obj set_costume_purchase(Call c)
         {
@@ -256,7 +257,7 @@ namespace GameServer
                 else if (surprise) srb += price;
                 else { rb += price; if (brand) br += price; }
             }
-            if (c.Int("price_r") != rb || c.Int("price_d") != dn || c.Int("price_b") != br || c.Int("sur_price_r") != srb || c.Int("sur_price_d") != sdn)
+            if (c.Int("price_r") != rb && c.Int("price_r") != rb - br || c.Int("price_d") != dn || c.Int("price_b") != br || c.Int("sur_price_r") != srb || c.Int("sur_price_d") != sdn)
                 throw new Fail(ShopErr.PRICE_DIFFERENT_0);
             if (a.sur_buy_cnt + sur.Count > SurpriseMaxBuy) throw new Fail(ShopErr.SURPRISEDISCOUNT_04);
             Pay(a, rb + srb, dn + sdn);
@@ -287,9 +288,9 @@ namespace GameServer
             List<string> ids = Strs(c, "costume_ids");
             if (ids.Count == 0) throw new Fail(Err.FIELD_MISSING);
             foreach (string id in ids)
-                if (CostumeRow(id) == null) throw new Fail(ShopErr.COSTUME_NOTFOUND);
+                if (ShopRow(id) == null) throw new Fail(ShopErr.COSTUME_NOTFOUND);
                 else if (!MayWear(c.Acc, id)) throw new Fail(ShopErr.COSTUME_NOT_ON);
-            foreach (string id in ids) c.Acc.wearing[Part(CostumeRow(id))] = id;
+            foreach (string id in ids) c.Acc.wearing[Part(ShopRow(id))] = id;
             return null;
         }
 

@@ -214,7 +214,13 @@ public static partial class Scenes
     private static ItemPvpRoom RoomRow(ItemPvpRoom row)
     {
         row.gameObject.AddComponent<LayoutElement>();
-        row.sprMan = Images(row.transform, "sprMan", 6);
+        // The row's seats, buttons, texts and marks sit in objActivate, which a row waiting for its room turns off (SetActivateShow).
+        Transform part = (row.objActivate = Objects(row.transform, true, "objActivate")[0]).transform;
+        row.sprMan = Images(part, "sprMan", 6);
+        Func<string, Button> button = name => Child<Image>(part, name).gameObject.AddComponent<Button>();   // drawn by its image
+        row.btnEnter = button("btnEnter"); row.btnDetail = button("btnDetail"); row.btnObserver = button("btnObserver");
+        row.txtCate = Child<Text>(part, "txtCate"); row.txtMode = Child<Text>(part, "txtMode"); row.txtTitle = Child<Text>(part, "txtTitle");
+        row.sprCateBadge = Child<Image>(part, "sprCateBadge"); row.sprModeDisc = Child<Image>(part, "sprModeDisc"); row.sprStatus = Child<Image>(part, "sprStatus");
         row.referBG = new Sprite[6];
         row.referSprManKind = new Sprite[3];
         row.referRoomStatus = new Sprite[4];

@@ -355,7 +355,7 @@ public partial class PVPRoom : BaseRoom
         this._quietPlayerFire = (flag && !this._systemLock);
         if (this._quietPlayerFire && this._quietPlayerFire != quietPlayerFire)
         {
-            base.StartCoroutine("StartQuietPlayerFireTimer");
+            base.StartCoroutine("CoroutineHU");
         }
     }
 
@@ -368,7 +368,7 @@ public partial class PVPRoom : BaseRoom
             this._quietPlayerAutoReady = BaseRoom.ConfigState.NONE;
         }
 
-        base.StopCoroutine("StartQuietPlayerFireTimer");
+        base.StopCoroutine("CoroutineHU");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -411,7 +411,7 @@ public partial class PVPRoom : BaseRoom
         // while it stays true do not start it again.
         if (this._masterFire && this._masterFire != masterFire)
         {
-            base.StartCoroutine("StartMasterFireTimer");
+            base.StartCoroutine("CoroutineTurnOver");
         }
     }
 
@@ -419,7 +419,7 @@ public partial class PVPRoom : BaseRoom
     private void StopMasterFireTimer()
     {
         this._masterFire = false;
-        base.StopCoroutine("StartMasterFireTimer");
+        base.StopCoroutine("CoroutineTurnOver");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

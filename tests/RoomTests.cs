@@ -293,6 +293,32 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A row still waiting for its room after a reload takes no tap (its buttons sit in the hidden objActivate); loaded, it enters.
+    [Fact]
+    public void HallRowStillLoadingTakesNoTapThenEntersOnceLoaded()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Loading", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            GameServer.Room r;
+            lock (h.S.Server.Sync) r = h.S.Server.Rooms.Values.Single(x => x.Members.Any(p => p.Acc.seq == other.Acc.seq));
+            ItemPvpRoom row = null;
+            foreach (bool loaded in new[] { true, false })   // the row shown once, then reloaded
+            {
+                Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
+                Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == r.Seq && (x.room != null) == loaded)) != null);
+            }
+            Assert.Empty(Thrown(() => Commands.Tap(Commands.PathOf(row.btnEnter.transform))));
+            Assert.False(h.InRoom(h.S.Me.seq));
+            Run(() => row.room != null);
+            Commands.Tap(Commands.PathOf(row.btnEnter.transform));
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.BackToLobby();
+            other.Send("qLeave");
+        }
+    }
+
     /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
     DateRoom Date(Peer2 other)
     {
@@ -401,6 +427,27 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_06"));
             Dismiss();
             h.Settle();
+        }
+    }
+
+    // The others all ready and the master idle: the room counts the master down in the chat; one no longer ready stops
+    // it; run out, it sends the master back to the hall with the code's text.
+    [Fact]
+    public void IdleMasterIsCountedDownThenSentBackToTheHall()
+    {
+        using (Peer2 other = h.Other())
+        {
+            Func<string, bool> lastSaid = text => Commands.Screen().Split('\n').Any(l => l.TrimEnd().EndsWith(text));   // the chat's newest line
+            Create("Idle");
+            JoinReady(other, MyRoom());
+            Run(() => lastSaid(string.Format(NetTable.GetUITxt("pvp_room_leave_owner"), 14)));
+            other.Send("qReady", (byte)1);
+            Run(() => lastSaid(NetTable.GetUITxt("pvp_room_leave_owner_end")));
+            other.Send("qReady", (byte)2);
+            Run(() => Alert() == NetTable.GetUITxt("pvp_roomlist_leave_owner"));
+            Assert.Equal(Page.MAIN_PAGE_LOBBY, UISceneController.Instance.CurPage);
+            Dismiss();
+            Run(() => !h.InRoom(h.S.Me.seq));
         }
     }
 

@@ -327,11 +327,11 @@ public partial class PVPRoom : BaseRoom
             return;
         }
 
-        // Every player in the list must have left IDLE, so one idle player blocks the quiet start.
+        // Every other player in the list must have left IDLE, so one other idle player blocks the quiet start.
         bool flag = true;
         for (int i = 0; i < this.playerList.Count; i++)
         {
-            if (this.playerList[i].state == BaseRoom.UserState.IDLE)
+            if (this.playerList[i] != myPlayerInfo && this.playerList[i].state == BaseRoom.UserState.IDLE)
             {
                 flag = false;
                 break;

@@ -249,7 +249,7 @@ public partial class PVPRoom : BaseRoom
         }
         else if (pBattleData != null)
         {
-            flag = !this.battlePartyInfo.Equals(pBattleData);
+            flag = this.battlePartyInfo == null || !this.battlePartyInfo.Equals(pBattleData);
         }
 
         if (!flag)

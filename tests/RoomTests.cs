@@ -458,7 +458,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Quiet", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)1, "RND_2", (byte)3);
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
-            Run(() => Commands.Screen().Contains(string.Format(NetTable.GetUITxt("pvp_room_hush_player"), 9)));
+            Assert.Empty(Thrown(() => Run(() => Commands.Screen().Contains(string.Format(NetTable.GetUITxt("pvp_room_hush_player"), 9)))));   // the room's crew info too
             Run(() => Alert() == NetTable.GetUITxt("pvp_roomlist_hush_leave_player"));
             Dismiss();
             Run(() => !h.InRoom(h.S.Me.seq));

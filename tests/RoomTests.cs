@@ -462,6 +462,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => Alert() == NetTable.GetUITxt("pvp_roomlist_hush_leave_player"));
             Dismiss();
             Run(() => !h.InRoom(h.S.Me.seq));
+            other.Send("qLeave");
         }
     }
 

@@ -25,6 +25,13 @@ public static partial class Scenes
             pop.txtModifys = Labels(pop.btnModifys);
             pop.inputNotices = Row<NInputFieldCtrl>(pop, Numbered("inputNotice", 3));
         });
+        // The mark pop-up: a tab and a mark part image per FamHelper.MarkType; a found family's row: its mark parts.
+        EngineHost.RegisterBlank<PopFamMarkSet>(pop =>
+        {
+            pop.btnTabs = Buttons(pop, Names<FamHelper.MarkType>("tab"));
+            pop.imgMarks = Row<Image>(pop, Names<FamHelper.MarkType>("mark"));
+        });
+        EngineHost.RegisterBlank<ItemFamFind>(row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
         // The history list's icons, one per LookFamHistory.HistoryIconType.
         EngineHost.RegisterBlank<ExtendScrollFamHistory>(grid => grid.sprIcons = new Sprite[Names<LookFamHistory.HistoryIconType>("").Length]);
         // The effect buff pop-up: a button and a rate text per buff (exp, den, npc).

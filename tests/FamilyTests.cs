@@ -265,7 +265,7 @@ public class FamilyTests
     }
 
     [Fact]
-    public void MasterManagesRanksNameMarkAndHistory()
+    public void MasterManagesRanksNameAndHistory()
     {
         using (var s = new Session("Mina"))
         {
@@ -282,9 +282,6 @@ public class FamilyTests
             lock (s.Server.Sync) s.Me.money["rb"] = Server.FamNameRb;
             Session.Ok(cb => NetManager.ReqUpdateFamName("Suns", e => cb((int)e)));
             Assert.Equal(0, NetManager.monetary.rb);
-            // The mark supply is at level 1: bg_001 needs level 2.
-            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_MARK_EXP_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpdateFamMark("ac_001,bg_001", e => cb((int)e))));
-            Session.Ok(cb => NetManager.ReqUpdateFamMark("ac_001", e => cb((int)e)));
             Session.Ok(cb => NetManager.ReqSetFamMaster(other.seq, e => cb((int)e)));
             List<NetData.FamHistory> history = null;
             Session.Ok(cb => NetManager.ReqInqueryHistoryFam((e, h) => { history = h; cb((int)e); }));
@@ -295,10 +292,27 @@ public class FamilyTests
             {
                 Family f = s.Server.Families.Single();
                 Assert.Equal("Suns", f.name);
-                Assert.Equal("ac_001", f.mark);
                 Assert.Equal(new[] { 1, 3 }, f.ctg);
                 Assert.Equal(new[] { 8, 0 }, new[] { s.Me.fam_auth, other.fam_auth });
             }
+        }
+    }
+
+    // A new family's mark is a part per FamHelper.MarkType, none set ("000"), as the mark pop-up splits it; the pop-up
+    // sends each part's number (icon ac_001: "001"), open from its row's mark_lv (pt_001 needs level 3).
+    [Fact]
+    public void MarkIsAPartPerMarkTypeAsThePopUpSendsIt()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Found(s, s.Me, "Stars", "n");
+            List<NetData.FamInfo> info = null;
+            Session.Ok(cb => NetManager.ReqFAM_MemberWithInfo(-1, false, (e, i, m, t) => { info = i; cb((int)e); }));
+            Assert.Equal("000,000,000", info.Single().fam_mark);
+            lock (s.Server.Sync) s.Server.Families.Single().supply["m"][0] = 2;
+            Assert.Equal(NetManager.ErrorCode.ERROR_FAM_MARK_EXP_LOCK, (NetManager.ErrorCode)Session.Call(cb => NetManager.ReqUpdateFamMark("001,001,001", e => cb((int)e))));
+            Session.Ok(cb => NetManager.ReqUpdateFamMark("000,001,001", e => cb((int)e)));
+            lock (s.Server.Sync) Assert.Equal("000,001,001", s.Server.Families.Single().mark);
         }
     }
 }

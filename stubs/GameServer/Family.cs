@@ -18,7 +18,7 @@ namespace GameServer
     public sealed class Family
     {
         public int seq, lvl = 1, exp;
-        public string name, confirm = "n", notice = "", mark = "";
+        public string name, confirm = "n", notice = "", mark = "000,000,000";   // a part per mark type, "000" none
         public int[] ctg = new int[0];
         public DateTime established;
         public List<Obj> history = new List<Obj>();
@@ -293,16 +293,22 @@ namespace GameServer
             return null;
         }
 
-        /// <summary>Sets the mark "a,b,c" (one famMarkList icon per mark type); each needs its row's mark_lv
-        /// within the family's mark supply level.</summary>
+        static readonly string[] MarkTypes = { "pt", "bg", "ac" };   // the client's FamHelper.MarkType order
+
+        /// <summary>Sets the mark "001,000,001": a part per mark type, its famMarkList icon's number (icon "pt_001"
+        /// gives "001"; "000" none); each needs its row's mark_lv within the family's mark supply level.</summary>
         [Tcp]
         Obj set_fam_mark(Call c)
         {
             Family f = MyFamily(c, true);
             string mark = c.Need("mark");
-            foreach (string icon in mark.Split(','))
+            string[] parts = mark.Split(',');
+            if (parts.Length != MarkTypes.Length) throw new Fail(FAM_MARK_NOT_DATA);
+            for (int i = 0; i < parts.Length; i++)
             {
-                JsonData row = TableRows("famMarkList").FirstOrDefault(r => r["icon_name"].ToString() == icon) ?? throw new Fail(FAM_MARK_NOT_DATA);
+                if (parts[i] == "000") continue;
+                string icon = MarkTypes[i] + "_" + parts[i];
+                JsonData row = TableRows("famMarkList").FirstOrDefault(r => r["icon_name"].ToString().Split('|').Contains(icon)) ?? throw new Fail(FAM_MARK_NOT_DATA);
                 if (int.Parse(row["mark_lv"].ToString()) > f.supply["m"][0]) throw new Fail(FAM_MARK_EXP_LOCK);
             }
             f.mark = mark;

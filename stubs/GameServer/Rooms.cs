@@ -50,7 +50,7 @@ namespace GameServer
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
     public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, Alone = 3 /* qGoToWch */, InOtherRoom = 4, WrongPassword = 5, NoUserRoom = 6, PasswordFirst = 7, Observer = 10,
-        NoObservers = 11, ObserversFull = 12, NoRoom = 14 }
+        NoObservers = 11, ObserversFull = 12 }
 
     public sealed partial class Server
     {
@@ -243,7 +243,7 @@ namespace GameServer
 
         /// <summary>qWatchRoom(room, password) → sJoinRoom(result 10 "observer") and bEntWch(0, nick, grade) from
         /// the observer to the room, itself included; a room that shuts out observers (observer mode 0, or 2
-        /// and not of the master's family) answers 11, a full list 12. A room at play may be watched.</summary>
+        /// and not of the master's family) answers 11, a full list 12, no such room 3 ("none found", as qJoinRoom). A room at play may be watched.</summary>
         [Udp]
         void qWatchRoom(UdpMsg m)
         {
@@ -255,7 +255,7 @@ namespace GameServer
         void Watch(Peer p, Room r, string pass)
         {
             Account master = r == null || r.Slots[r.Master - 1] == null ? null : r.Slots[r.Master - 1].Acc;
-            RoomResult res = r == null ? RoomResult.NoRoom
+            RoomResult res = r == null ? RoomResult.NoneFound
                 : r.Observer == 0 || r.Observer == 2 && (p.Acc.fam_seq == 0 || master == null || master.fam_seq != p.Acc.fam_seq) ? RoomResult.NoObservers
                 : r.Watchers.Count >= MaxWatchers ? RoomResult.ObserversFull : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Observer;
             if (res != RoomResult.Observer) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }

@@ -293,6 +293,25 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22).
+    [Fact]
+    public void HallRowDetailNamesTheDifficultyTheRoomPlays()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Detail", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            int seq;
+            lock (h.S.Server.Sync) seq = h.S.Server.Rooms.Values.Single(x => x.Members.Any(p => p.Acc.seq == other.Acc.seq)).Seq;
+            ItemPvpRoom row = null;
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
+            Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == seq && x.room != null)) != null);
+            Commands.Tap(Commands.PathOf(row.btnDetail.transform));
+            Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtDiff").GetComponent<UnityEngine.UI.Text>().text == NetTable.GetUITxt("dancinghall_stageinfo_mode_22"));
+            other.Send("qLeave");
+        }
+    }
+
     // A row still waiting for its room after a reload takes no tap (its buttons sit in the hidden objActivate); loaded, it enters.
     [Fact]
     public void HallRowStillLoadingTakesNoTapThenEntersOnceLoaded()
@@ -427,6 +446,25 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_LOBBY && Alert() == NetTable.GetUITxt("dancinghall_gameroom_date_06"));
             Dismiss();
             h.Settle();
+        }
+    }
+
+    // A married couple (level 4) in one room: Mina's effect on her partner's seat plays on her page and reaches the partner.
+    [Fact]
+    public void CoupleEffectOnThePartnersSeatReachesBothSeats()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) { h.S.Me.couple_seq = other.Acc.seq; other.Acc.couple_seq = h.S.Me.seq; h.S.Me.couple_lvl = other.Acc.couple_lvl = 4; }
+            Create("Effect");
+            JoinReady(other, MyRoom());
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnOpenElement1");
+            Commands.Tap("Canvas/MainPvp/PVPRoom/Avatar_UI/btnEffect1");
+            Assert.Equal(new byte[] { 2 }, other.Recv("shareEffect"));
+            Run(() => h.Room.Avatar_UI.IsShowEffect);
+            lock (h.S.Server.Sync) { h.S.Me.couple_seq = 0; h.S.Me.couple_lvl = 1; }
+            other.Send("qLeave");
+            h.BackToLobby();
         }
     }
 

@@ -184,13 +184,13 @@ namespace GameServer
                 r.Bg, r.Txt, r.Observer, r.Quiet, r.GradeOff);
         }
 
-        /// <summary>qRoomDetail(room) → sRoomDetail: music, difficulty and the players.</summary>
+        /// <summary>qRoomDetail(room) → sRoomDetail: music, difficulty (what the stage plays: 22 for an unset phase) and the players.</summary>
         [Udp]
         void qRoomDetail(UdpMsg m)
         {
             Room r;
             if (!Rooms.TryGetValue(m.I32(), out r)) return;
-            var a = new List<object> { r.Seq, r.Music, r.Phase, (byte)r.Members.Count() };
+            var a = new List<object> { r.Seq, r.Music, r.Phase == 0 ? (byte)22 : r.Phase, (byte)r.Members.Count() };
             foreach (Account acc in r.Members.Select(p => p.Acc))
                 a.AddRange(new object[] { acc.seq, acc.sex ?? "f", "", "", acc.nick ?? "", (byte)acc.lvl, (short)acc.grade, (byte)0, "" });
             a.AddRange(new object[] { (byte)0, r.Quiet, r.GradeOff });
@@ -539,6 +539,10 @@ namespace GameServer
 
         [Udp]
         void shareChanceLevelList(UdpMsg m) { Relay(m, m.I64(), m.I64(), m.Str(), m.Str()); }
+
+        /// <summary>A couple's effect (shareEffect(target slot)) goes to the room, the sender included: each plays it from the sender's seat.</summary>
+        [Udp]
+        void shareEffect(UdpMsg m) { Relay(m, m.U8()); }
 
         void Relay(UdpMsg m, params object[] args)
         {

@@ -16,11 +16,16 @@ public static partial class Scenes
         });
         // A ranking row's info panel for each TournamentHelper.TeamType (solo, pair, couple, family),
         // its rank change arrows, one Image per RankChangeState, and the family row's mark parts, one per FamHelper.MarkType.
+        // These, the names, buttons and marks sit in objNormalRect, which a broken couple's or left family's row turns off
+        // (ItemTournamentRanking.OnUpdate); its out text and rank info (place, points, fail mark) are beside it.
         EngineHost.RegisterBlank<ItemTournamentRanking>(item =>
         {
             item.imgMarks = Row<UnityEngine.UI.Image>(item, Names<FamHelper.MarkType>("mark"));
             item.objInfoRects = Objects(item.transform, false, Names<TournamentHelper.TeamType>("info"));
             item.objChangeRank = Array.ConvertAll(Row<UnityEngine.UI.Image>(item, Names<ExtendScrollTournamentRanking.RankChangeState>("changeRank")), i => i.gameObject);
+            Transform[] beside = Array.ConvertAll(new Component[] { item.txtBreak, item.imgRank, item.txtRank, item.imgScore, item.txtScore, item.objFail.transform, item.objNormalRect.transform }, c => c.transform);
+            foreach (Transform part in item.transform)
+                if (Array.IndexOf(beside, part) < 0) part.SetParent(item.objNormalRect.transform, false);
         });
         // The spawn pop-up's team dropdown is its own (blank, it would share the mode dropdown, the one of its kind made first).
         EngineHost.RegisterBlank<PopTournamentSpwanOption>(pop => pop.dropdownTeamType = Child<DropdownControllable>(pop.transform, "dropdownTeamType"));

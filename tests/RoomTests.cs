@@ -1062,7 +1062,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             stage.resultWindow.OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT);
             h.Settle();
-            Assert.Equal(new[] { h.S.Me.nick, other.Acc.nick }, new[] { 0, 1 }.Select(i => Commands.Find("Canvas/MainTournament/TournamentUIReady/grid/" + i + "/txtNick").GetComponent<UnityEngine.UI.Text>().text));
+            Assert.Equal(new[] { h.S.Me.nick, other.Acc.nick }, new[] { 0, 1 }.Select(i => Commands.Find("Canvas/MainTournament/TournamentUIReady/grid/" + i + "/objNormalRect/txtNick").GetComponent<UnityEngine.UI.Text>().text));
             NetData.TournamentRank rank = null;
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
             Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(x => x.score));
@@ -1090,10 +1090,11 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Session.Ok(cb => NetManager.ReqTournamentEnter(1, e => cb((int)e)));
             ViaMain(Page.MAIN_PAGE_TOURNAMENT);
             const string grid = "Canvas/MainTournament/TournamentUIReady/grid/";
-            Run(() => Commands.Find(grid + "0/txtFamName") != null);
+            Run(() => Commands.Find(grid + "0/objNormalRect/txtFamName") != null);
             h.Settle();
-            Assert.True(Commands.Find(grid + "0/markac") != null && Commands.Find(grid + "0/markpt") == null);
+            Assert.True(Commands.Find(grid + "0/objNormalRect/markac") != null && Commands.Find(grid + "0/objNormalRect/markpt") == null);
             Assert.Equal(NetTable.GetUITxt("tournament_out_fam"), Commands.Find(grid + "1/txtBreak").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.True(Commands.Find(grid + "0/objNormalRect/btnDetail") != null && Commands.Find(grid + "1/objNormalRect/btnDetail") == null);
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();
         }

@@ -187,6 +187,8 @@ public class StartTests
             // The event story's ready page is left by its back button, after its COOLDOWN tab, for the event page (the
             // host's helper rows lacked the LayoutElement its leave resizes: the leave threw and the page stayed half left).
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnChallenge");
+            // The score battle's slot names the level its page asks for (ElementMainCenter.OnOpenScoreBattle).
+            Run(() => Text("Canvas/Main/MainUIDefault/Center/objPopup/grid/1/txtLimit") == string.Format(GameLib.NetTable.GetUITxt("common_level_lack"), 3));
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot"), "Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIEventStory/npc0"), "Canvas/Main/MainUIEventStory/npc0");
             TapWhen(() => Active("Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/friend0/objActivate/txtNickname"), "Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/btnCOOLDOWN");

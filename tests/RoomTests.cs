@@ -1209,6 +1209,43 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A wedding's observer: the couple's loading notice is theirs alone, so the observer waits for both players'
+    // records (ObserverMode.SET_PLAYER_INFO's slots), then syncs on song 3's ready display (madi 1, before the count-down).
+    [Fact]
+    public void ObserverOfAWeddingGetsBothPlayersRecordsThenTheStage()
+    {
+        using (Peer2 groom = h.Other())
+        using (Peer2 bride = h.Other())
+        {
+            lock (h.S.Server.Sync) bride.Acc.sex = "f";
+            groom.Send("qMakeRoom", (byte)UIHelper.PvpMode.WEDDING, (byte)0, "Wedding", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            int seq = BitConverter.ToInt32(groom.Recv("sJoinRoom"), 0);
+            bride.Send("qJoinRoom", seq, "");
+            bride.Recv("sJoinRoom");
+            bride.Send("qReady", (byte)2);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == bride.Acc.seq && p.state == BaseRoom.UserState.READY && p.GetAvatar() != null));
+            groom.Send("qPlay", "3", "1");
+            groom.Send("Net_PVP_Set_Data", (byte)1, "1,2,3,4,5,6,7,8,9,10");   // the master's note seed
+            groom.Send("Net_PVP_Set_Data", (byte)8, "SYNC{\"passedTime\":0,\"currentMadi\":1}");   // the master's sync on madi 1
+            WeddingStage stage = null;
+            Run(() => (stage = UnityEngine.Object.FindObjectOfType<WeddingStage>()) != null && stage.currentState == MultiStageBase.MULTI_STATE.WAIT, 40);
+            groom.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            bride.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            int frames = 0;
+            Run(() => ++frames > 30);
+            groom.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + groom.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
+            bride.Send("Net_PVP_Set_Data", (byte)3, "SERIAL0|0|{\"seq\":" + bride.Acc.seq + ",\"slot\":2,\"group\":1,\"master\":false}");
+            Run(() => stage.currentState >= MultiStageBase.MULTI_STATE.ALLOC, 40);
+            var records = (List<ObserverMode.SerialPLAYER>)typeof(ObserverMode).GetField("_reciveSerialPlayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(stage.observer);
+            Assert.Equal(new[] { groom.Acc.seq, bride.Acc.seq }, records.Select(x => x.seq).OrderBy(x => x != groom.Acc.seq));
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.BEGIN_MUSIC && !stage.observer.container.activeSelf, 40);   // past "Loading the players..."
+            Assert.True(stage.myPlayer.isObserver && stage.inPlayers.All(p => p.avatarController != null));
+            stage.observer.btnObserverExit.onClick.Invoke();
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void ObserverWatchesTheMatchAndLeaves()
     {

@@ -568,7 +568,7 @@ namespace GameServer
         }
 
         /// <summary>Net_EnterPlayer(state, rank points), resent each second while loading → Net_EnterPlayer
-        /// to the room: n × (seq, address, port, state), loading complete (all seated have reported),
+        /// to the room's players (not its observers, who go on through ObserverMode): n × (seq, address, port, state), loading complete (all seated have reported),
         /// the n who left while loading and their seqs, the room's crew group and crew, a reserved byte (MultiStage_NetHandler.Net_EnterPlayer).</summary>
         [Udp]
         void Net_EnterPlayer(UdpMsg m)
@@ -590,7 +590,7 @@ namespace GameServer
             a.Add((byte)gone.Count);
             a.AddRange(gone);
             a.AddRange(new object[] { r.CrewGroup, r.Crew, (byte)0 });   // the battle party's crew (BattlePary_NetHandler), unread by the others
-            ToRoom(r, 0, m.Cmd, a.ToArray());
+            foreach (Peer p in members) Send(p, 0, m.Cmd, a.ToArray());
         }
 
         /// <summary>The begin signals and the judgements of each mode go as they are to the whole room

@@ -1133,6 +1133,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.True(Commands.Find(grid + "0/objNormalRect/markac") != null && Commands.Find(grid + "0/objNormalRect/markpt") == null);
             Assert.Equal(NetTable.GetUITxt("tournament_out_fam"), Commands.Find(grid + "1/txtBreak").GetComponent<UnityEngine.UI.Text>().text);
             Assert.True(Commands.Find(grid + "0/objNormalRect/btnDetail") != null && Commands.Find(grid + "1/objNormalRect/btnDetail") == null);
+            Commands.Tap(grid + "0/objNormalRect/btnDetail");   // the family's pop-up shows the mark too
+            Run(() => UnityEngine.Object.FindObjectOfType<PopFamInfo>()?.baseFam.imgMarks[(int)FamHelper.MarkType.ac].gameObject.activeSelf == true);
+            PopupManager.Instance.ClosePopup();
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();
         }

@@ -154,7 +154,12 @@ public static partial class Scenes
             if (comp is ClubStage)
             {
                 EngineHost.KeepNull(comp, "musicStation", "netHandler");
-                EngineHost.KeepNull(root.GetComponent<ClubUI>(), "stageCamera");
+                ClubUI ui = root.GetComponent<ClubUI>();
+                EngineHost.KeepNull(ui, "stageCamera");
+                ((ClubStage)(object)comp).myPlayer = new NetPlayer();   // the prefab's player has no avatar (a blank one, never set, got the finish's hand tail)
+                ui.flowerTextTexture = new Texture[1];   // the PR time's closing flower text (one picture: the code never draws the last of more)
+                for (int i = 4; i < ui.panel_PlayerRanks.Length; i++) UnityEngine.Object.DestroyImmediate(ui.panel_PlayerRanks[i].gameObject, true);
+                System.Array.Resize(ref ui.panel_PlayerRanks, 4);   // a score bar per player of the four (the score update fills every bar)
             }
             else if (comp is MultiStageBase)
             {

@@ -238,6 +238,9 @@ public static partial class Scenes
         row.rankBarHighlight = Images(row.transform, "rankBarHighlight", 2);
         row.sprRequestFriend = new Sprite[System.Enum.GetValues(typeof(PVPStage_Result_Rank.REQUEST_FRIEND_STATE)).Length];
         row.sprChanceLevel = new Sprite[10];
+        // The row's player is given on the result; the prefab's has no avatar (the blank one made for it, never set, got the club's hand tail).
+        foreach (AvatarController blank in row.GetComponentsInChildren<AvatarController>(true)) UnityEngine.Object.DestroyImmediate(blank.gameObject, true);
+        row.netRankUser = new NetPlayer();
         return row;
     }
 

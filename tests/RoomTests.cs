@@ -1396,8 +1396,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The club plays song 4, long enough for its phases (from the song's startMADI: partner pick 17-25, the dance from 26).
     [Fact]
-    public void PlayAClubMatchOfFourToItsRankedResult()
+    public void PlayAClubMatchOfFourThroughItsPartnerPickAndDanceToItsRankedResult()
     {
         using (Peer2 joe = h.Other())
         using (Peer2 ann = h.Other())
@@ -1411,34 +1412,58 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             var others = new[] { joe, ann, bob };
             foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
             Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
-            h.Net.RequestGameBegin("1", "1");
+            h.Net.RequestGameBegin("4", "1");
             foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
 
-            // The others vote and Ann takes Bob; the song plays to its end.
+            // The others vote; Mina votes with the touch over Bob (each vote touch is named by its player).
             joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
-            ann.Send("qPartner", (byte)2, bob.Acc.seq);
-            // Mina votes with the touch over one of the other sex (ClubAvatarMgr's vote buttons, each named by its
-            // player): Bob's, the second; nothing throws on it.
-            Assert.Empty(Thrown(() =>
-            {
-                Run(() => Commands.Find("ClubStage(Clone)/root/vote" + bob.Acc.nick) != null, 30);
-                Commands.Tap("ClubStage(Clone)/root/vote" + bob.Acc.nick);
-                Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] == bob.Acc.seq; });
-            }));
-            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Votes[h.S.Me.seq]);
-            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
-            int den = NetManager.monetary.dn;
-            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 150);
-            lock (h.S.Server.Sync) Assert.Equal(bob.Acc.seq, r.Partners[ann.Acc.seq][1]);
-            int score = 9000;
-            foreach (Peer2 o in others)
-                o.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, score -= 1000, (byte)0, (short)0);
+            Run(() => Commands.Find("ClubStage(Clone)/root/vote" + bob.Acc.nick) != null, 30);
+            Commands.Tap("ClubStage(Clone)/root/vote" + bob.Acc.nick);
+            Run(() => { lock (h.S.Server.Sync) return r.Votes.ContainsKey(h.S.Me.seq) && r.Votes[h.S.Me.seq] == bob.Acc.seq; });
 
-            // Last of the four: pvpRewardList rank 4, shown and kept.
-            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 100);
-            lock (h.S.Server.Sync) Assert.Equal(den + 100, h.S.Me.money["dn"]);
+            // The partner pick, a round per lady: in Mina's, Joe dashes to her and she takes him with the touch over him;
+            // Ann takes Bob in the other.
+            var stage = UnityEngine.Object.FindObjectOfType<ClubStage>();
+            int danced = 0, den = NetManager.monetary.dn;
+            Assert.Empty(Thrown(() =>   // nor the PR time's finish (its hand tails) throws
+            {
+                Run(() => stage.currentState == CLUB_STATE.PARTHNER_SELECT && stage.nowLadySeq == h.S.Me.seq, 60);
+                joe.Send("Net_CLUB_DASH_LADY", stage.GetNowParthnerIdx, joe.Acc.seq, h.S.Me.seq);
+                ann.Send("qPartner", (byte)(3 - stage.GetNowParthnerIdx), bob.Acc.seq);
+                Run(() => Commands.Find("ClubStage(Clone)/root/votePrefab(Clone)") != null);
+                Commands.Tap("ClubStage(Clone)/root/votePrefab(Clone)");
+                Run(() => { lock (h.S.Server.Sync) return r.Partners.ContainsKey(h.S.Me.seq) && r.Partners[h.S.Me.seq][1] == joe.Acc.seq; });
+
+                // The dance: Mina plays each pattern and the beat bar on the light; a score counts from the dance on.
+                Run(() =>
+                {
+                    lock (h.S.Server.Sync) if (r.Ends.ContainsKey(h.S.Me.seq)) return true;
+                    MusicStation m = stage.musicStation;
+                    MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
+                    if (stage.currentState != CLUB_STATE.DANCE || !board.gameObject.activeSelf || m.isFinish) return false;
+                    if (board.totalNoteCount > 0 && !board.isComplete)
+                        for (int i = 0; i < board.totalNoteCount; i++) Press(m.prop_TouchNoteKeys.First(k => k.inputKeyNum == board.noteProps[i].key).gameObject);
+                    if (danced != m.currentCHABO && board.isComplete && m.prop_TouchTempo.eventTrigger.enabled && m.prop_TouchTempo.IsTouchActivate() && OnTheLight(m.prop_TouchTempo))
+                    {
+                        danced = m.currentCHABO;
+                        Press(m.prop_TouchTempo.gameObject);
+                    }
+                    return false;
+                }, 60);
+            }));
+            int score;
+            lock (h.S.Server.Sync) score = r.Ends[h.S.Me.seq].Scores[h.S.Me.seq];
+            Assert.True(danced > 12 && score > 0 && score == stage.myPlayer.score.RawValue);
+            joe.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, joe.Acc.seq, score + 1, (byte)0, (short)0);
+            ann.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, ann.Acc.seq, score - 1, (byte)0, (short)0);
+            bob.Send("Net_PVP_PlayEnd", (short)0, (short)30, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, bob.Acc.seq, 0, (byte)0, (short)0);
+
+            // Second of the four by the scores played: pvpRewardList rank 2, shown and kept.
+            Run(() => stage.currentState == CLUB_STATE.GAME_RESULT && NetManager.monetary.dn == den + 200);
+            Assert.Contains("resultWindow/rank1/resultScore: " + score.ToString("N0"), Commands.Screen());
+            lock (h.S.Server.Sync) Assert.Equal(den + 200, h.S.Me.money["dn"]);
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
             h.BackToLobby();

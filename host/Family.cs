@@ -32,7 +32,7 @@ public static partial class Scenes
             pop.imgMarks = Row<Image>(pop, Names<FamHelper.MarkType>("mark"));
         });
         EngineHost.RegisterBlank<ItemFamFind>(row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
-        // A family's info (the family pop-up's and the info tab's): its mark parts.
+        // A family's info made blank (the family pop-up's baseFam): its mark parts.
         EngineHost.RegisterBlank<BaseFamInfo>(fam => fam.imgMarks = Row<Image>(fam, Names<FamHelper.MarkType>("mark")));
         // The history list's icons, one per LookFamHistory.HistoryIconType.
         EngineHost.RegisterBlank<ExtendScrollFamHistory>(grid => grid.sprIcons = new Sprite[Names<LookFamHistory.HistoryIconType>("").Length]);

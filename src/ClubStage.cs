@@ -50,7 +50,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
 
     int parthnerIdx, beginDanceIdx;
     List<ChoiceResult> _rec_VOTE_RESULT;
-    Queue<ChoiceResultExtend> _rec_CHOICE_LADY_RESULT = new Queue<ChoiceResultExtend>();   // the partner pick's dashes (never made)
+    Queue<ChoiceResultExtend> _rec_CHOICE_LADY_RESULT = new Queue<ChoiceResultExtend>();   // the partner pick's dashes
     public PVPStage_Result resultWindow;
     public Story_Result_Popup storyResultPopup;
     int BEGIN_MADI;
@@ -583,7 +583,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
         }
     }
 
-    List<ChoiceResultExtend> _dashManSeqs = new List<ChoiceResultExtend>();   // the pick's dash men (never made)
+    List<ChoiceResultExtend> _dashManSeqs = new List<ChoiceResultExtend>();   // the pick's dash men
 
     #region CALLBACK
     private void OnResultScore(int pScore, bool pIsSuccess, int pLatestJudge, int pCombo, int pPetState, int pCurrentChabo, bool pisBomb)

@@ -53,6 +53,8 @@ public static partial class Scenes
         });
         // A guide quest row takes its own reward display (blank, it would share the first row's).
         EngineHost.RegisterBlank<ItemBonusQuestSlot>(row => SetField(row, "rewardBase", Child<RewardBase>(row.transform, "rewardBase")));
+        // The help guide's category list: a view as high as its 25 rows (TheGuide.GUIDETYPE), so each type's button shows.
+        EngineHost.RegisterBlank<PopMainGuide>(pop => ((RectTransform)pop.gridGuideInfo.GetComponent<ScrollGrid>().scRect.transform).sizeDelta = new Vector2(1000f, 2500f));
         RegisterProfilePhoto();
     }
 

@@ -143,6 +143,14 @@ public class StartTests
                 Run(Wait(30));
                 Assert.Equal(option == "" ? "a" : option, whisp());
             }
+            // The help guide opens on its story page; the last category button (the tournament's) turns it to that page.
+            List<GameLib.ScriptableData.GuideInfo> guides = GameLib.ResourceManager.LoadScriptableObject<GuideObjAsset>("FixGuide").guideList;
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnHelp");
+            Run(() => Text("PopupManager/PopMainGuide/guideText") == guides[0].txtDesc);
+            Assert.Equal(GameLib.NetTable.GetUITxt("guide_button_tournament"), Text("PopupManager/PopMainGuide/gridGuideInfo/24/guideButtonText"));
+            TapWhen(() => true, "PopupManager/PopMainGuide/gridGuideInfo/24/guideButton");
+            Run(() => Text("PopupManager/PopMainGuide/guideText") == guides[(int)TheGuide.GUIDETYPE.TOURNAMENT].txtDesc);
+            TapWhen(() => true, "PopupManager/PopMainGuide/btnClose");
             // One exit: the dancing menu's dancing hall loads PVPLobby, whose main object enters its
             // lobby page; the back button there returns to the Main scene's lobby.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnDancing");

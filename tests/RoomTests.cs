@@ -1374,6 +1374,44 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The love party's ticket p0002 is the item shop's too (its itemStoreList row); a clear uses it.
+    [Fact]
+    public void PlayALovePartyWithTheTicketFromTheItemShopToItsClear()
+    {
+        using (Peer2 other = h.Other())
+        {
+            lock (h.S.Server.Sync) h.S.Me.money["dn"] = 1000;
+            Session.Ok(cb => NetManager.CostumeItemPurchase("", "p0002", (int)PopItemBuy.PurchaseType.ItemInf, 0, 1000, -1, (e, list) => cb((int)e)));
+            Assert.True(NetManager.IsableLoveParty);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.LOVE_PARTY, UIHelper.PvpCategory.ALL, "Love party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            GameServer.Room r = MyRoom();
+            JoinReady(other, r);
+
+            Assert.Empty(Thrown(() =>
+            {
+                h.Net.RequestGameBegin(PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM), "1");
+                Assert.Equal(1, other.Recv("bPlay")[0]);
+                Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+                other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+                Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+            }));
+            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+
+            var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
+            Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearLp && stage.uiCtrl.objResultSuccess.activeSelf);
+            lock (h.S.Server.Sync) Assert.False(h.S.Me.items.ContainsKey("p0002"));
+            stage.uiCtrl.btnSuccessExit.onClick.Invoke();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
+            Run(() => Alert() == NetTable.GetUITxt("pvp_gameroom_loveparty_success"));
+            Dismiss();
+            h.BackToLobby();
+            Run(() => !NetManager.IsableLoveParty);
+        }
+    }
+
     // Mina plays with energy on (the code's alert): the match spends her game's energy (RoomEnergy), and the
     // bar shows it back in the room; the other, without energy, keeps its own and wins no ranking points.
     [Fact]

@@ -36,6 +36,7 @@ public static partial class Scenes
         EngineHost.RegisterBlank<BaseFamInfo>(fam => fam.imgMarks = Row<Image>(fam, Names<FamHelper.MarkType>("mark")));
         // The history list's icons, one per LookFamHistory.HistoryIconType.
         EngineHost.RegisterBlank<ExtendScrollFamHistory>(grid => grid.sprIcons = new Sprite[Names<LookFamHistory.HistoryIconType>("").Length]);
+        EngineHost.RegisterBlank<ExtendScrollFamDonateRank>(grid => grid.sprRanks = new Sprite[3]);   // the donation ranking's medals of the first three places
         // The effect buff pop-up: a button and a rate text per buff (exp, den, npc).
         EngineHost.RegisterPrefab("UI/Pop/PopFamEffectBuff", root =>
         {

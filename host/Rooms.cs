@@ -87,6 +87,9 @@ public static partial class Scenes
             result.scoreTitleEx1 = Images(result.transform, "scoreTitleEx1_", 2);   // standard, bubble
             result.resultRank = System.Array.ConvertAll(Numbered("rank", 6), n => ResultRow(Child<PVPStage_Result_Rank>(result.transform, n)));   // a row per player
             Child<ResultExit>(result.transform, "btnExit");   // the page's exit (OnExit, wired in the scene)
+            // The bonus panel: an object per PVPStage_Result.BUFF_KIND, each with its percentage, hidden until a bonus shows it.
+            result.resultBuff.buffObjs = Objects(result.resultBuff.transform, false, Names<PVPStage_Result.BUFF_KIND>("buff"));
+            foreach (GameObject buff in result.resultBuff.buffObjs) Child<Text>(buff.transform, "Text");
         });
         EngineHost.RegisterBlank<MusicStation_Prop_BeatupTouchTempo>(tempo =>
             tempo.eventTrigger = System.Array.ConvertAll(Numbered("trigger", 6), n => Child<UnityEngine.EventSystems.EventTrigger>(tempo.transform, n)));   // the six beat-up keys

@@ -94,6 +94,8 @@ public static partial class Scenes
         });
         page.famGrid = RankingList<ExtendScrollFamRanking, ItemRankingFamSlot>(page, view, "fam", out page.objFamRect,
             row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
+        page.objNoList = Objects(page.transform, false, "objNoList")[0];   // an empty list's notice holds its text: hidden with it
+        page.txtNoList = Child<Text>(page.objNoList.transform, "txtNoList");
     }
 
     private static T RankingList<T, TRow>(Component page, ScrollRectFlip view, string kind, out GameObject area, Action<TRow> setRow)

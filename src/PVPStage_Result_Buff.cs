@@ -52,7 +52,7 @@ public class PVPStage_Result_Buff : MonoBehaviour
 
             // Negative values other than the ignore marker leave the object hidden.
             buffObjs[i].SetActive(0 < pBuffs[i]);
-            buffObjs[i].GetComponentInChildren<Text>().text = string.Format("+{0:d}%", pBuffs[i]);
+            buffObjs[i].GetComponentInChildren<Text>(true).text = string.Format("+{0:d}%", pBuffs[i]);   // a zero bonus's object was just hidden
             LeanTween.scale(buffObjs[i], Vector3.one, 1.0f).setEase(LeanTweenType.punch);
         }
     }

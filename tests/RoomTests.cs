@@ -1037,15 +1037,16 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     // enters the match; the server seats the entrants in a match room, counts down and deals the lanes
     // (bBeatPlay) with a song of beatupNoteList. The tournament plays grade off (apply_grade n): a note
     // scores 200 x the board's count (1 plus the crowns' tournament bonuses) with no avatar bonus; the
-    // server scores the match's places in tournament points, and the result leads back to the page.
+    // server scores the match's places in tournament points (the 150 % tier's: its result shows the +50 % bonus),
+    // and the result leads back to the page.
     [Fact]
     public void PlayATournamentBeatupMatchFromItsPageToItsPoints()
     {
         using (Peer2 other = h.Other())
         {
-            lock (h.S.Server.Sync) { h.S.Me.money["dn"] = 3000; h.S.Server.TournCountdown = 3; }
+            lock (h.S.Server.Sync) { h.S.Me.money["rb"] = 30; h.S.Server.TournCountdown = 3; }
             int id = 0;
-            Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_1", "dn", 3000, (e, m, t) => { id = t; cb((int)e); }));
+            Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_2", "rb", 30, (e, m, t) => { id = t; cb((int)e); }));
             Tourn tourn;
             // The other entrant is placed first, so the match changes the order.
             lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
@@ -1087,11 +1088,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 (byte)2, h.S.Me.seq, score, other.Acc.seq, 0, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
             Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
-            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1 (buff_per 100)
+            Run(() => NetManager.monetary.dn == den + 300);    // first place: pvpRewardList rank 1
+            Assert.Contains("resultWindow/resultBuff/buffBP/Text: +50%", Commands.Screen());   // the 150 % tier's bonus
             lock (h.S.Server.Sync)
             {
                 Assert.Equal(den + 300, h.S.Me.money["dn"]);
-                Assert.Equal(new[] { 2, 1 }, new[] { tourn.Entry(h.S.Me.seq).score, tourn.Entry(other.Acc.seq).score });   // places 1 and 2 of two
+                Assert.Equal(new[] { 3, 1 }, new[] { tourn.Entry(h.S.Me.seq).score, tourn.Entry(other.Acc.seq).score });   // places 1 and 2 of two, at 150 %
                 Assert.Equal(1, tourn.Entry(h.S.Me.seq).wins);
             }
 
@@ -1103,7 +1105,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.Equal(new[] { h.S.Me.nick, other.Acc.nick }, new[] { 0, 1 }.Select(i => Commands.Find("Canvas/MainTournament/TournamentUIReady/grid/" + i + "/objNormalRect/txtNick").GetComponent<UnityEngine.UI.Text>().text));
             NetData.TournamentRank rank = null;
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
-            Assert.Equal(new[] { 2, 1 }, rank.ranking.Select(x => x.score));
+            Assert.Equal(new[] { 3, 1 }, rank.ranking.Select(x => x.score));
             Assert.Equal(1, rank.my_rank);
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();

@@ -163,6 +163,14 @@ public class StartTests
             TapWhen(() => true, "PopupManager/PopPeerDetail/btnExit");
             TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
             Run(() => UISceneController.Instance.CurPage == UISceneController.Page.MAIN_PAGE_RANKING && Active("Canvas/Main/MainUIRanking/place2/btnShowList"));
+            // An empty list (the dance ranking: no match played) tells so; a list with rows opened after it hides the telling.
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place1/btnShowList");
+            TapWhen(() => Active("Canvas/Main/MainUIRankingList/objNoList/txtNoList") && !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIRanking/place2/btnShowList") && !UISceneController.Instance.IsChanging, "Canvas/Main/MainUIRanking/place2/btnShowList");
+            Run(() => Active("Canvas/Main/MainUIRankingList/normalRect/normalGrid/0/btnDetail"));
+            Assert.False(Active("Canvas/Main/MainUIRankingList/objNoList/txtNoList"));
+            TapWhen(() => !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            Run(() => UISceneController.Instance.CurPage == UISceneController.Page.MAIN_PAGE_RANKING && Active("Canvas/Main/MainUIRanking/place2/btnShowList"));
             // Back in the lobby, the idol star's fashionistas tab lists its five places with their votes.
             BackToLobby();
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnIdolStar");
@@ -365,6 +373,15 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnFam");
             Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/infoTab/txtFamName") == "Stars");
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
+            // Its donation ranking lists a donor by name, the first place with its medal.
+            lock (server.Sync) mina.money["fc"] = 3;
+            bool gave = false;
+            GameLib.NetManager.ReqSetFamDonate(3, e => gave = true);
+            Run(() => gave);
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnEffect");
+            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking"), "Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking");
+            Run(() => Text("PopupManager/PopFamDonateRank/grid/0/txtName") == "Mina");
+            TapWhen(() => true, "PopupManager/PopFamDonateRank/btnConfirm");
             BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");

@@ -22,7 +22,7 @@ namespace GameServer
         public string StatePath;                            // optional file keeping the account store between runs
         public string PackageHash = new string('0', 32);    // package hash (32 hex) the qImFine answer is checked with
         public int AppVersion;                              // newest app version: older clients are sent to the store
-        public int BundleVersion = 9;                       // raised with the shipped data, so a client fetches its tables again
+        public int BundleVersion = 10;                       // raised with the shipped data, so a client fetches its tables again
         public string ServerName = "Server 1";
         public int ServerMax = 1000;
         public int SdkSandbox = 1;                          // 1: test platform (the guest sign-in is offered)

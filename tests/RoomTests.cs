@@ -293,22 +293,29 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
-    // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22).
+    // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22), and the
+    // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM).
     [Fact]
     public void HallRowDetailNamesTheDifficultyTheRoomPlays()
     {
         using (Peer2 other = h.Other())
         {
-            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Detail", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
-            other.Recv("sJoinRoom");
-            int seq;
-            lock (h.S.Server.Sync) seq = h.S.Server.Rooms.Values.Single(x => x.Members.Any(p => p.Acc.seq == other.Acc.seq)).Seq;
-            ItemPvpRoom row = null;
-            Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
-            Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == seq && x.room != null)) != null);
-            Commands.Tap(Commands.PathOf(row.btnDetail.transform));
-            Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtDiff").GetComponent<UnityEngine.UI.Text>().text == NetTable.GetUITxt("dancinghall_stageinfo_mode_22"));
-            other.Send("qLeave");
+            foreach (string music in new[] { "RND_2", "2" })
+            {
+                other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Detail", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, music, (byte)3);
+                other.Recv("sJoinRoom");
+                int seq;
+                lock (h.S.Server.Sync) seq = h.S.Server.Rooms.Values.Single(x => x.Members.Any(p => p.Acc.seq == other.Acc.seq)).Seq;
+                ItemPvpRoom row = null;
+                Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
+                Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == seq && x.room != null)) != null);
+                Commands.Tap(Commands.PathOf(row.btnDetail.transform));
+                string bpm = music == "2" ? string.Format(NetTable.GetUITxt("watch_bpm"), 120) : NetTable.GetUITxt("watch_RND_2");
+                Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtDiff").GetComponent<UnityEngine.UI.Text>().text == NetTable.GetUITxt("dancinghall_stageinfo_mode_22")
+                    && Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtBpm").GetComponent<UnityEngine.UI.Text>().text == bpm);
+                Commands.Tap(Commands.PathOf(row.btnDetail.transform));   // closes the detail
+                other.Send("qLeave");
+            }
         }
     }
 
@@ -1242,11 +1249,20 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             other.Send("qPlay", "1", "1");
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
             other.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + other.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
+            other.Send("Net_PVP_Set_Data", (byte)1, "1,2,3,4,5,6,7,8,9,10");   // the master's note seed
+            other.Send("Net_PVP_Set_Data", (byte)8, "SYNC{\"passedTime\":10,\"currentMadi\":6}");   // the master 10 s into song 1 (22 s)
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && Commands.Screen().Contains("btnObserverAction: " + NetTable.GetUITxt("watch_participation")));
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && Commands.Screen().Contains("btnObserverAction: " + NetTable.GetUITxt("watch_participation"))
+                && h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.GetAvatar() != null));   // the player's avatar, which the stage dances
             Commands.Tap(ObserverAction);
-            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.myPlayer != null && st.myPlayer.isObserver; }, 40);
-            UnityEngine.Object.FindObjectOfType<PVPStages>().observer.btnObserverExit.onClick.Invoke();
+            PVPStages stage = null;
+            Run(() => (stage = UnityEngine.Object.FindObjectOfType<PVPStages>()) != null && stage.myPlayer != null && stage.myPlayer.isObserver, 40);
+
+            // The observer's view joins the match where the master is: 12 s left (the timer's first read, before the sync, is the song's 22).
+            UnityEngine.UI.Text left = stage.uiCtrl.txtRemainTime;
+            Run(() => stage.musicStation != null && stage.musicStation.musicPlayer.isPlaying && left.text != "" && left.text != "00:22", 40);
+            Assert.InRange(int.Parse(left.text.Substring(3)), 10, 12);
+            stage.observer.btnObserverExit.onClick.Invoke();
             h.BackToLobby();
         }
     }

@@ -1886,7 +1886,7 @@ namespace GameLib
 			for (int i = 0; i < musicList.Count; ++i)
 			{
 				MusicParam lvParam = musicList[i];
-				if (lvParam.id.Equals(id))
+				if (lvParam.id.ToString().Equals(id))
 				{
 					return lvParam;
 				}

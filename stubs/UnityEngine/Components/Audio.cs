@@ -1,7 +1,8 @@
 // Stand-in for the game engine: AudioSource and AudioListener. No sound is made. A source keeps its
-// settings; after Play its time runs on in real time (Time.unscaledDeltaTime) while it is
-// enabled and not paused, until Stop, or until the clip's end when not looping (a looping source
-// wraps). A blank clip lasts 0 seconds, so it ends on the next frame.
+// settings; Play starts a stopped source from the time set on it (a playing one restarts from 0), then
+// its time runs on in real time (Time.unscaledDeltaTime) while it is enabled and not paused, until Stop,
+// or until the clip's end when not looping (a looping source wraps). A blank clip lasts 0 seconds, so it
+// ends on the next frame.
 using System;
 
 namespace UnityEngine
@@ -37,9 +38,9 @@ namespace UnityEngine
         public void Play()
         {
             if (clip == null) return;
+            if (playing) position = 0f;
             playing = true;
             paused = false;
-            position = 0f;
             if (!ticking)
             {
                 ticking = true;

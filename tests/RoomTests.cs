@@ -1368,17 +1368,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Session.Ok(cb => NetManager.CostumeItemPurchase("", "p0001", (int)PopItemBuy.PurchaseType.ItemInf, 0, 1000, -1, (e, list) => cb((int)e)));
             Assert.True(NetManager.IsableWedding);
 
-            Assert.Empty(Thrown(() =>
-            {
-                h.Net.RequestGameBegin(song, "1");
-                Assert.Equal(1, other.Recv("bPlay")[0]);
-                lock (h.S.Server.Sync) Assert.Equal("3", r.Music);
-                Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-                other.Send("Net_EnterPlayer", (byte)1, (byte)0);
-                Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
-            }));
-            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
-            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+            PlayWpLpToItsEnd(other, r, song);
 
             // Cleared: the ticket used; back in the lobby the bag no longer holds it.
             var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
@@ -1390,6 +1380,23 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.BackToLobby();
             Run(() => !NetManager.IsableWedding);
         }
+    }
+
+    // A wedding or love party begun by the master on its band's song ('Wedding Waltz', 3): both play it out, the other
+    // reports the pair's result, and both get the clear.
+    void PlayWpLpToItsEnd(Peer2 other, GameServer.Room r, string song)
+    {
+        Assert.Empty(Thrown(() =>
+        {
+            h.Net.RequestGameBegin(song, "1");
+            Assert.Equal(1, other.Recv("bPlay")[0]);
+            lock (h.S.Server.Sync) Assert.Equal("3", r.Music);
+            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
+            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
+        }));
+        other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
+        Assert.Equal(1, other.Recv("bResultWpLp")[0]);
     }
 
     // The love party's ticket p0002 is the item shop's too (its itemStoreList row); a clear uses it.
@@ -1407,16 +1414,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameServer.Room r = MyRoom();
             JoinReady(other, r);
 
-            Assert.Empty(Thrown(() =>
-            {
-                h.Net.RequestGameBegin(PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM), "1");
-                Assert.Equal(1, other.Recv("bPlay")[0]);
-                Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-                other.Send("Net_EnterPlayer", (byte)1, (byte)0);
-                Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90);
-            }));
-            other.Send("qResultWpLp", (byte)0, (byte)40, (byte)0, (byte)0, (byte)0, (byte)0, (byte)3, (byte)2, h.S.Me.seq, 0, other.Acc.seq, 9000);
-            Assert.Equal(1, other.Recv("bResultWpLp")[0]);
+            PlayWpLpToItsEnd(other, r, PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM));
 
             var stage = UnityEngine.Object.FindObjectOfType<WeddingStage>();
             Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && DynamicEnvironment.IsClearLp && stage.uiCtrl.objResultSuccess.activeSelf);

@@ -174,6 +174,21 @@ public class ShopTests
         }
     }
 
+    // A room copies the player's own record (get_others_info) over the worn outfit (BaseRoomAvatarCtrl.OnResultActivateAvatar):
+    // it must not add an emoticon the player never tried on, which the batch's worn list would then sell.
+    [Fact]
+    public void OwnRecordInARoomAddsNoEmoticonToTheWornOutfit()
+    {
+        using (var s = new Session("Mina"))
+        using (Tables.Load())
+        {
+            List<NetData.Friend> mine = null;
+            Session.Ok(cb => NetManager.FriendsInqueryInformation(new List<long> { s.Me.seq }, (e, list) => { mine = list; cb((int)e); }));
+            NetManager.SetUpdateCostume(new AvatarBase(mine[0]).costume);
+            Assert.Equal("", NetManager.user.costume.e);
+        }
+    }
+
     static void LoadProducts()
     {
         Session.Call(cb => NetManager.CostumeProductsRefresh(false, (e, info) => { ShopHelper.SetProductList(info); cb((int)e); }));

@@ -46,7 +46,7 @@ namespace GameServer
         /// <summary>Another character as the client's NetData.Friend, seen by `me`.</summary>
         Obj Profile(Account a, Account me)
         {
-            Obj o = UserObj(a);
+            Obj o = UserObj(a, a == me);
             o.Remove("token");
             o.Remove("ka");
             o["friendship"] = Friendship(me, a);

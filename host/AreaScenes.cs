@@ -164,6 +164,7 @@ public static partial class Scenes
             else if (comp is MultiStageBase)
             {
                 EngineHost.KeepNull(comp, "musicStation");
+                ((MultiStageBase)(object)comp).myPlayer = new NetPlayer();   // as the club's: a blank avatar, never set, stayed on the stage, where a chat line asks every avatar its nickname
                 // The observer's panel holds its text: ObserverMode shows and hides only the panel.
                 ObserverMode observer = ((MultiStageBase)(object)comp).observer = Child<ObserverMode>(root.transform, "observer");
                 observer.container = Objects(observer.transform, true, "container")[0];

@@ -208,6 +208,24 @@ public class RoomStageTests
         }
     }
 
+    // A married couple's win pays the couple as a kiss day does: the partner with energy earns 40 (10 × 4) for both, past l0002's 20.
+    [Fact]
+    public void ACoupleBattlePartyWinPaysBothPartnersAndRaisesTheirGrade()
+    {
+        using (var s = new Session("Mina"))
+        {
+            Account b = s.SignUp("Joe", "m");
+            var hs = new[] { Player<BattlePary_NetHandler>(s, s.Me), Player<BattlePary_NetHandler>(s, b) };
+            lock (s.Server.Sync) { s.Me.couple_seq = b.seq; b.couple_seq = s.Me.seq; s.Me.couple_lvl = b.couple_lvl = 2; }
+            Room r = Seat(s, 11, s.Me, b);
+            foreach (var h in hs) h.EnterPlayer((int)NET_PLAYER_STATE.ENTER, h == hs[1] ? 0 : 1);     // Joe plays without energy
+            Until(() => { lock (s.Server.Sync) return r.RankPt.Count == 2; });
+            EndParty(r, s, hs, new[] { s.Me.seq, b.seq }, new[] { 3000, 2500 }, 5000);
+            lock (s.Server.Sync) Assert.Equal(new[] { 40, 3, 40, 3 }, new[] { s.Me.couple_exp, s.Me.couple_lvl, b.couple_exp, b.couple_lvl });
+            Done(hs);
+        }
+    }
+
     static int Reset(List<string> crews, int price) { return Session.Call(cb => NetManager.ReqBattlePartyResest(crews, price, e => cb((int)e))); }
 
     // The item shop's crew item: the crew group won lists its reset row (itemStoreList bt_01, 10 rubies);

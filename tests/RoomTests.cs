@@ -319,6 +319,25 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // The detail of a row whose room has gone since the reload: room 0, "This room no longer exists." (the client's branch).
+    [Fact]
+    public void HallRowDetailOfAGoneRoomSaysItNoLongerExists()
+    {
+        using (Peer2 other = h.Other())
+        {
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Gone", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            other.Recv("sJoinRoom");
+            ItemPvpRoom row = null;
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
+            Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.room != null && x.room.title == "Gone")) != null);
+            other.Send("qLeave");
+            Run(() => !h.InRoom(other.Acc.seq));
+            Commands.Tap(Commands.PathOf(row.btnDetail.transform));
+            Run(() => Alert() == NetTable.GetUITxt("wach_delete"));
+            Dismiss();
+        }
+    }
+
     // A row still waiting for its room after a reload takes no tap (its buttons sit in the hidden objActivate); loaded, it enters.
     [Fact]
     public void HallRowStillLoadingTakesNoTapThenEntersOnceLoaded()

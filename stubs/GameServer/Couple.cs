@@ -64,8 +64,7 @@ namespace GameServer
         static void Both(Account a, Account b, Action<Account> change) { change(a); change(b); }
 
         /// <summary>A completed kiss day (both kissed): a dating couple's hearts fill and at CoupleFullKiss they
-        /// marry; a married couple earns the client's couple points, min(kisspt + 1, 5) + grade - 1, and grows
-        /// its grade while its coupleGradeList row's gradeup_cp_exp is reached and a next row exists.</summary>
+        /// marry; a married couple earns the client's couple points, min(kisspt + 1, 5) + grade - 1.</summary>
         void KissDay(Account a, Account b)
         {
             if (a.couple_lvl <= 1)
@@ -74,7 +73,13 @@ namespace GameServer
                 if (a.kisspt >= CoupleFullKiss) Both(a, b, x => { x.couple_lvl = 2; x.wedding_dt = Now; x.wedding_cnt++; });
                 return;
             }
-            int cp = Math.Min(a.kisspt + 1, 5) + a.couple_lvl - 1;
+            CouplePoints(a, b, Math.Min(a.kisspt + 1, 5) + a.couple_lvl - 1);
+        }
+
+        /// <summary>A married couple's points (a kiss day, a couple battle party's win) go to both partners, and the grade grows
+        /// while its coupleGradeList row's gradeup_cp_exp is reached and a next row exists.</summary>
+        void CouplePoints(Account a, Account b, int cp)
+        {
             Both(a, b, x => x.couple_exp += cp);
             AddRankPt(a, "cp", cp);
             var grades = TableRows("coupleGradeList").OrderBy(r => S(r, "id"), StringComparer.Ordinal).ToList();

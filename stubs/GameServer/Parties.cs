@@ -121,7 +121,7 @@ namespace GameServer
                 int den = won ? (int)System.Math.Floor(I(row, "base_reward") * BtDenRate[at]) / (energy ? 1 : 3) : 0;
                 int other = won && energy ? (int)System.Math.Floor(I(row, "base_cp") * BtOtherRate[at]) : 0;
                 if (won) a.bt_clears[r.Mode + "_" + r.CrewGroup + "_" + r.Crew] = BtClears(a, r.Mode, r.CrewGroup, r.Crew) + 1;
-                if (won && r.Mode == 11) { a.couple_exp += other; AddRankPt(a, "cp", other); }
+                if (won && r.Mode == 11 && a.couple_lvl > 1 && a.couple_seq > 0) CouplePoints(a, FindBySeq(a.couple_seq), other);
                 List<object> res = Result(r, a, ranking, den, 0, 0, r.Mode == 11 ? other : 0, 0);
                 res.AddRange(new object[] { (byte)(won ? 1 : 0), boss, sum, 0, counts[0], counts[1], counts[2] });
                 Answer(r, p, "Net_PVP_PlayEnd", res);

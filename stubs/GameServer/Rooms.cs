@@ -184,12 +184,13 @@ namespace GameServer
                 r.Bg, r.Txt, r.Observer, r.Quiet, r.GradeOff);
         }
 
-        /// <summary>qRoomDetail(room) → sRoomDetail: music, difficulty (what the stage plays: 22 for an unset phase) and the players.</summary>
+        /// <summary>qRoomDetail(room) → sRoomDetail: music, difficulty (what the stage plays: 22 for an unset phase) and the players;
+        /// for a room no longer there, room 0 and no players (the client's "This room no longer exists.").</summary>
         [Udp]
         void qRoomDetail(UdpMsg m)
         {
             Room r;
-            if (!Rooms.TryGetValue(m.I32(), out r)) return;
+            if (!Rooms.TryGetValue(m.I32(), out r)) { Send(m.Peer, 0, "sRoomDetail", 0, "", (byte)0, (byte)0, (byte)0, (byte)0, (byte)0); return; }
             var a = new List<object> { r.Seq, r.Music, r.Phase == 0 ? (byte)22 : r.Phase, (byte)r.Members.Count() };
             foreach (Account acc in r.Members.Select(p => p.Acc))
                 a.AddRange(new object[] { acc.seq, acc.sex ?? "f", "", "", acc.nick ?? "", (byte)acc.lvl, (short)acc.grade, (byte)0, "" });

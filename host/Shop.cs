@@ -156,12 +156,13 @@ public static partial class Scenes
         return go.AddComponent<T>();
     }
 
-    // One item per line, in a view ten rows high that does not move.
+    // One item per line, in a view ten rows high that does not move, its rows kept in it (StillRows).
     private static void StillView(ScrollGrid grid)
     {
         grid.columRowAmount = grid.columColAmount = 1;
         ((RectTransform)grid.scRect.transform).sizeDelta = new Vector2(1000f, 1000f);
         grid.scRect.enabled = false;
+        grid.gameObject.AddComponent<StillRows>();
     }
 
     // The avatar shop: its sub-tab row follows ShopHelper.StoreSubTab; the item list sits in its
@@ -307,5 +308,17 @@ public static partial class Scenes
     private static Text BonusText(Component row)
     {
         return Child<Text>(Objects(row.transform, true, "bonus")[0].transform, "txtDesc");
+    }
+}
+
+// A list in a still view moves no further than its view's rows reach, as the engine's view would pull it back: one opened
+// at its end (or moved to a row) shows its last rows, and one that fits, all of them.
+public class StillRows : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        ScrollGrid grid = GetComponent<ScrollGrid>();
+        Vector2 at = grid._RectTransform.anchoredPosition;
+        if (grid.isCompleteInit) grid._RectTransform.anchoredPosition = new Vector2(at.x, Mathf.Clamp(at.y, 0f, Mathf.Max(0, grid.maxAllowItems - grid.showingAmount) * grid.ItemScale.y));
     }
 }

@@ -381,14 +381,21 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnFam");
             Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/infoTab/txtFamName") == "Stars");
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
-            // Its donation ranking lists a donor by name, the first place with its medal.
-            lock (server.Sync) mina.money["fc"] = 3;
+            // Its donation ranking lists its three donors by name from the first place, with its medal.
+            lock (server.Sync)
+            {
+                mina.money["fc"] = 3;
+                Account taken = server.Accounts.Single(a => a.seq == 900);
+                taken.fam_seq = mina.fam_seq;
+                taken.contribute = 9;
+                ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "ken", seq = 901, nick = "Ken", sex = "m", fam_seq = mina.fam_seq, contribute = 1 });
+            }
             bool gave = false;
             GameLib.NetManager.ReqSetFamDonate(3, e => gave = true);
             Run(() => gave);
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnEffect");
             TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking"), "Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking");
-            Run(() => Text("PopupManager/PopFamDonateRank/grid/0/txtName") == "Mina");
+            Run(() => Text("PopupManager/PopFamDonateRank/grid/0/txtName") == "Taken");
             TapWhen(() => true, "PopupManager/PopFamDonateRank/btnConfirm");
             BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.

@@ -378,8 +378,11 @@ public class StartTests
             bool founded = false;
             GameLib.NetManager.ReqCreateFAM("Stars", "n", new[] { 2 }, e => founded = true);
             Run(() => founded);
+            Application.logMessageReceivedThreaded += log;     // its members' list draws each one's emoticon, the player's own too
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnFam");
             Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/infoTab/txtFamName") == "Stars");
+            Application.logMessageReceivedThreaded -= log;
+            Assert.Empty(thrown);
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
             // Its donation ranking lists its three donors by name from the first place, with its medal.
             lock (server.Sync)

@@ -46,7 +46,7 @@ namespace GameServer
         /// <summary>Another character as the client's NetData.Friend, seen by `me`.</summary>
         Obj Profile(Account a, Account me)
         {
-            Obj o = UserObj(a, a == me);
+            Obj o = UserObj(a);
             o.Remove("token");
             o.Remove("ka");
             o["friendship"] = Friendship(me, a);
@@ -121,7 +121,9 @@ namespace GameServer
             var seqs = new List<long>();
             for (int i = 0; c.Req.ContainsKey("others_seq") && c.Req["others_seq"].IsArray && i < c.Req["others_seq"].Count; i++)
                 seqs.Add(long.Parse(c.Req["others_seq"][i].ToString()));
-            return new Obj { ["others_list"] = Profiles(seqs.Take(10).Select(FindBySeq).Where(a => a != null), c.Acc) };
+            // The asking player's own record carries what the player wears: a room copies it over the player's outfit.
+            return new Obj { ["others_list"] = seqs.Take(10).Select(FindBySeq).Where(a => a != null)
+                .Select(a => { Obj o = Profile(a, c.Acc); if (a == c.Acc) o["costume"] = Wearing(a, true); return o; }).ToList() };
         }
 
         /// <summary>Asks a character to be friends, or accepts its request by asking back.</summary>

@@ -312,9 +312,14 @@ public static partial class Scenes
 }
 
 // A list in a still view moves no further than its view's rows reach, as the engine's view would pull it back: one opened
-// at its end (or moved to a row) shows its last rows, and one that fits, all of them.
-public class StillRows : MonoBehaviour
+// at its end (or moved to a row) shows its last rows, and one that fits, all of them; a drag on the list moves it.
+public class StillRows : MonoBehaviour, UnityEngine.EventSystems.IDragHandler
 {
+    public void OnDrag(UnityEngine.EventSystems.PointerEventData data)
+    {
+        GetComponent<ScrollGrid>()._RectTransform.anchoredPosition += new Vector2(0f, data.delta.y);
+    }
+
     void LateUpdate()
     {
         ScrollGrid grid = GetComponent<ScrollGrid>();

@@ -384,20 +384,24 @@ public class StartTests
             Application.logMessageReceivedThreaded -= log;
             Assert.Empty(thrown);
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
-            // Its donation ranking lists its three donors by name from the first place, with its medal.
+            // Its donation ranking of fourteen donors, more than its view holds, opens at its end; a drag reaches the first place.
             lock (server.Sync)
             {
                 mina.money["fc"] = 3;
                 Account taken = server.Accounts.Single(a => a.seq == 900);
                 taken.fam_seq = mina.fam_seq;
                 taken.contribute = 9;
-                ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "ken", seq = 901, nick = "Ken", sex = "m", fam_seq = mina.fam_seq, contribute = 1 });
+                for (int i = 0; i < 12; i++)
+                    ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "ken" + i, seq = 901 + i, nick = "Ken" + i, sex = "m", fam_seq = mina.fam_seq, contribute = 1 });
             }
             bool gave = false;
             GameLib.NetManager.ReqSetFamDonate(3, e => gave = true);
             Run(() => gave);
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnEffect");
             TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking"), "Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking");
+            Run(() => Commands.Screen().Contains("/txtName: Ken11"));
+            Assert.DoesNotContain("/txtName: Taken", Commands.Screen());
+            Commands.Drag("PopupManager/PopFamDonateRank/grid", "500,1300 500,100");
             Run(() => Text("PopupManager/PopFamDonateRank/grid/0/txtName") == "Taken");
             TapWhen(() => true, "PopupManager/PopFamDonateRank/btnConfirm");
             BackToLobby();

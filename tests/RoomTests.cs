@@ -1447,31 +1447,6 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
-    // A line the other sends during the match shows as a bubble over its avatar (every avatar of the stage is asked its nickname).
-    [Fact]
-    public void PlayAMatchWhoseChatLineShowsOverTheSendersAvatar()
-    {
-        using (Peer2 other = h.Other())
-        {
-            Create("Chat");
-            GameServer.Room r = MyRoom();
-            JoinReady(other, r);
-            h.Net.RequestGameBegin("1", "1");
-            Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-            other.Send("Net_EnterPlayer", (byte)1, (byte)0);
-            Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.currentState >= MultiStageBase.MULTI_STATE.BEGIN_MUSIC; }, 60);
-            other.Send("qChat", "", "nice moves");
-            Assert.Empty(Thrown(() => Run(() => UnityEngine.Object.FindObjectsOfType<Props_Speech_Bubble>().Any(b => b.txtSpeech.text == "nice moves" && b.avatarController.avatarBase.GetNickname() == other.Acc.nick))));
-            Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 60);
-            other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,
-                (byte)2, h.S.Me.seq, 0, other.Acc.seq, 5000, (byte)0, (short)0);
-            Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
-            UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
-            h.BackToLobby();
-        }
-    }
-
     // Mina plays with energy on (the code's alert): the match spends her game's energy (RoomEnergy), and the
     // bar shows it back in the room; the other, without energy, keeps its own and wins no ranking points.
     [Fact]
@@ -1542,6 +1517,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
             other.Send("Net_EnterPlayer", (byte)1, (byte)0);
             Run(() => { var st = UnityEngine.Object.FindObjectOfType<PVPStages>(); return st != null && st.currentState >= MultiStageBase.MULTI_STATE.ALLOC; });
+            // A line the other sends during the match shows as a bubble over its avatar (every avatar of the stage is asked its nickname).
+            Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState >= MultiStageBase.MULTI_STATE.BEGIN_MUSIC, 60);
+            other.Send("qChat", "", "nice moves");
+            Assert.Empty(Thrown(() => Run(() => UnityEngine.Object.FindObjectsOfType<Props_Speech_Bubble>().Any(b => b.txtSpeech.text == "nice moves" && b.avatarController.avatarBase.GetNickname() == other.Acc.nick))));
             int den = NetManager.monetary.dn;
             Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 60);
             other.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0,

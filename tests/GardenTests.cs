@@ -246,6 +246,24 @@ public class GardenTests
     }
 
     [Fact]
+    public void TheFamilyTabListsTheOtherMembersWithAGarden()
+    {
+        using (var s = new Session("Sora"))
+        {
+            Money(s, 90);
+            Plant(s);
+            FamilyTests.Found(s, s.Me, "Stars", "n");
+            s.SignUp("Mina");
+            List<NetData.Friend> famList = null;
+            Session.Ok(cb => NetManager.ReqInqueryGardenFriends((e, fam, help) => { famList = fam; cb((int)e); }));
+            Assert.Empty(famList);   // no family yet
+            Session.Ok(cb => NetManager.ReqSendJoinFam(s.Me.fam_seq, (e, r) => cb((int)e)));
+            Session.Ok(cb => NetManager.ReqInqueryGardenFriends((e, fam, help) => { famList = fam; cb((int)e); }));
+            Assert.Equal("Sora", famList.Single().nickname);
+        }
+    }
+
+    [Fact]
     public void APartnerOpensTheCoupleGardenAndWatersItsCrop()
     {
         using (var s = new Session("Owner"))

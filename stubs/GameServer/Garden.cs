@@ -441,11 +441,13 @@ namespace GameServer
         }
 
         /// <summary>"help": the other characters with crops in their garden, the latest in a garden first;
-        /// "fam": family members (no families are kept here, so none).</summary>
+        /// "fam": the other members of the caller's family who have a garden.</summary>
         [Tcp]
         Obj get_garden_friend_list(Call c)
         {
-            IEnumerable<Account> list = c.Str("flag") != "help" ? Enumerable.Empty<Account>()
+            Family f = FamilyOf(c.Acc);
+            IEnumerable<Account> list = c.Str("flag") == "fam" ? (f == null ? Enumerable.Empty<Account>() : Members(f).Where(x => x != c.Acc && x.garden != null))
+                : c.Str("flag") != "help" ? Enumerable.Empty<Account>()
                 : Accounts.Where(x => x != c.Acc && x.HasCharacter && x.garden != null && x.garden.Any(p => p.type == Plot))
                     .OrderByDescending(x => x.garden_alive).Take(GardenParam("friend_cnt"));
             return new Obj

@@ -634,6 +634,11 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, 99999, "");
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
             Dismiss();
+            // The other's couple battle party takes its master's partner only: Mina is refused with the code's message.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.COUPLE_BATTLE_PARTY, (byte)0, "Party", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
+            Run(() => Alert() == NetTable.GetSystemTxt("NOT_COUPLE_WITH_MASTER"));
+            Dismiss();
 
             // The other's room has a password: a wrong one is refused with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
@@ -1631,6 +1636,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     {
         using (Peer2 other = h.Other())
         {
+            lock (h.S.Server.Sync) h.S.Me.couple_seq = other.Acc.seq;     // the partner joins
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
             h.Settle();
@@ -1664,6 +1670,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.Net != null && h.Room != null);
             h.BackToLobby();
+            lock (h.S.Server.Sync) h.S.Me.couple_seq = 0;
         }
     }
 }

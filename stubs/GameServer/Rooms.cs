@@ -50,7 +50,7 @@ namespace GameServer
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
     public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, Alone = 3 /* qGoToWch */, InOtherRoom = 4, WrongPassword = 5, NoUserRoom = 6, PasswordFirst = 7, Observer = 10,
-        NoObservers = 11, ObserversFull = 12 }
+        NoObservers = 11, ObserversFull = 12, NotCoupleWithMaster = 22 }
 
     public sealed partial class Server
     {
@@ -111,7 +111,8 @@ namespace GameServer
         void Join(Peer p, Room r, string pass)
         {
             RoomResult res = r == null ? RoomResult.NoneFound : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
-                : r.FreeSlot() == 0 ? RoomResult.Full : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword : RoomResult.Clear;
+                : r.FreeSlot() == 0 ? RoomResult.Full : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword
+                : r.Mode == 11 && r.Slots[r.Master - 1].Acc.couple_seq != p.Acc.seq ? RoomResult.NotCoupleWithMaster : RoomResult.Clear;   // a couple battle party: the master's partner only
             if (res != RoomResult.Clear) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
             Leave(p);
             int slot = r.FreeSlot();
@@ -218,7 +219,7 @@ namespace GameServer
             BtInfo(m.Peer, r);
         }
 
-        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password, no such room as "none found": the result only).</summary>
+        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password, not the couple battle party master's partner, no such room as "none found": the result only).</summary>
         [Udp]
         void qJoinRoom(UdpMsg m)
         {

@@ -108,15 +108,17 @@ public class ShopTests
         using (Tables.Load())
         {
             lock (s.Server.Sync) s.Me.money["dn"] = 1000;
-            // fx0101 costs 300 den a week; a month is twice that.
+            // fx0101 costs 300 den a week; a month is twice that. Bought again, a week adds to the month left.
             Assert.Equal(0, Buy("fx0101", UIHelper.Period.m, 0, 600));
+            Assert.Equal(0, Buy("fx0101", UIHelper.Period.w, 0, 300));
 
             Assert.True(NetManager.invenCostume.FindeCostumesIndexID("fx0101") >= 0);
-            Assert.Equal(400, NetManager.monetary.dn);
+            Assert.Equal(100, NetManager.monetary.dn);
             lock (s.Server.Sync)
             {
-                Assert.Equal(400, s.Me.money["dn"]);
-                Assert.True(s.Me.costumes.ContainsKey("fx0101"));
+                Assert.Equal(100, s.Me.money["dn"]);
+                Assert.Equal(s.Me.costumes["fx0101"], NetManager.invenCostume.GetCostumesID("fx0101").expire_dt);
+                Assert.InRange((DateTime.Parse(s.Me.costumes["fx0101"]) - s.Server.Now).TotalDays, 36.9, 37);
             }
         }
     }

@@ -112,15 +112,17 @@ namespace GameServer
             }
         }
 
-        string Expiry(string period)
+        string Expiry(string period, string had)
         {
+            DateTime from;
+            if (!DateTime.TryParse(had, CultureInfo.InvariantCulture, DateTimeStyles.None, out from) || from < Now) from = Now;
             switch (period)
             {
-                case "w": return Now.AddDays(7).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
-                case "m": return Now.AddDays(30).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
-                case "q": return Now.AddDays(90).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
-                case "td": case "th": return Now.AddDays(3).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
-                case "oh": return Now.AddDays(1).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "w": return from.AddDays(7).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "m": return from.AddDays(30).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "q": return from.AddDays(90).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "td": case "th": return from.AddDays(3).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
+                case "oh": return from.AddDays(1).ToString(Json.DateFormat, CultureInfo.InvariantCulture);
                 default: return Infinity;
             }
         }
@@ -265,7 +267,8 @@ namespace GameServer
             var bought = new List<Obj>();
             foreach (string id in all)
             {
-                to.costumes[id] = Expiry(period);
+                string had;
+                to.costumes[id] = Expiry(period, to.costumes.TryGetValue(id, out had) ? had : null);
                 bought.Add(CostumeObj(id, to.costumes[id]));
             }
             return new Obj { ["costume_list"] = to == a ? bought : new List<Obj>(), ["sur_dc_buy_cnt"] = a.sur_buy_cnt };

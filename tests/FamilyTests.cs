@@ -142,6 +142,9 @@ public class FamilyTests
             lock (s.Server.Sync) s.Me.money["fc"] = 30;
             Session.Ok(cb => NetManager.ReqSetFamDonate(10, e => cb((int)e)));
             Assert.Equal(20, NetManager.monetary.fc);
+            // A supply adds to the contribution, not to the coins donated that the ranking shows.
+            lock (s.Server.Sync) s.Me.money["dn"] = Server.SupplyDen;
+            Session.Ok(cb => NetManager.ReqSupplyFam(FamHelper.SupportType.b, (e, fc) => cb((int)e)));
             NetData.FamDonateRanker rank = null;
             Session.Ok(cb => NetManager.ReqInQueryFamDonateRank(1, (e, r) => { rank = r; cb((int)e); }));
             Assert.Equal(10, rank.list.Single().fc);

@@ -390,9 +390,9 @@ public class StartTests
                 mina.money["fc"] = 3;
                 Account taken = server.Accounts.Single(a => a.seq == 900);
                 taken.fam_seq = mina.fam_seq;
-                taken.contribute = 9;
+                taken.donated = 9;
                 for (int i = 0; i < 12; i++)
-                    ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "ken" + i, seq = 901 + i, nick = "Ken" + i, sex = "m", fam_seq = mina.fam_seq, contribute = 1 });
+                    ((List<Account>)server.Accounts).Add(new Account { type = 1, id = "ken" + i, seq = 901 + i, nick = "Ken" + i, sex = "m", fam_seq = mina.fam_seq, donated = 1 });
             }
             bool gave = false;
             GameLib.NetManager.ReqSetFamDonate(3, e => gave = true);

@@ -10,6 +10,7 @@ namespace GameServer
     public sealed partial class Account
     {
         public int fam_seq, fam_auth = 8, contribute;       // auth: 0 master, 8 member
+        public int donated;                                 // family coins given to the family (its donation ranking)
         public List<int> fam_wait = new List<int>();        // families this character asked to join
         public DateTime fam_attend_at;
     }
@@ -83,7 +84,7 @@ namespace GameServer
         {
             a.fam_seq = f.seq;
             a.fam_auth = auth;
-            a.contribute = 0;
+            a.contribute = a.donated = 0;
             a.fam_wait.Clear();
             History(f, type, a.nick);
         }
@@ -424,6 +425,7 @@ namespace GameServer
             if (Money(c.Acc, "fc") < fc) throw new Fail(GOODS_SHORTAGE);
             c.Acc.money["fc"] = Money(c.Acc, "fc") - fc;
             c.Acc.contribute += fc;
+            c.Acc.donated += fc;
             f.exp += fc;
             f.fc += fc;
             History(f, HistDonate, c.Acc.nick, "", fc);
@@ -434,8 +436,8 @@ namespace GameServer
         Obj get_fam_donate(Call c)
         {
             int page = Math.Max(1, c.Int("page"));
-            var list = Members(MyFamily(c, false)).Where(a => a.contribute > 0).OrderByDescending(a => a.contribute)
-                .Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["fc"] = a.contribute; return o; });
+            var list = Members(MyFamily(c, false)).Where(a => a.donated > 0).OrderByDescending(a => a.donated)
+                .Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["fc"] = a.donated; return o; });
             return new Obj { ["page"] = page, ["list"] = list.Skip((page - 1) * FamBoardPage).Take(FamBoardPage).ToList() };
         }
 

@@ -72,6 +72,14 @@ public static partial class Scenes
                 {
                     sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
                     sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
+                    // The detail a row opens holds a row per seat: thumb, grade, level and nickname with its gradation.
+                    sub.transDetail = Child<RectTransform>(sub.transform, "transDetail");
+                    sub.objDetailPlayers = Objects(sub.transDetail, true, Numbered("player", 6));
+                    sub.avatarThumbs = Array.ConvertAll(sub.objDetailPlayers, o => Child<AvatarThumb>(o.transform, "avatarThumb"));
+                    sub.imgGrades = Array.ConvertAll(sub.objDetailPlayers, o => Child<Image>(o.transform, "imgGrade"));
+                    sub.txtLvls = Array.ConvertAll(sub.objDetailPlayers, o => Child<Text>(o.transform, "txtLvl"));
+                    sub.txtNicks = Array.ConvertAll(sub.objDetailPlayers, o => Child<Text>(o.transform, "txtNick"));
+                    sub.gradationNickName = Array.ConvertAll(sub.txtNicks, t => t.gameObject.AddComponent<Gradation>());
                 });
                 page.recordViewer = AddPage<PvpSubPageRecord>(page, Page.SUB_PAGE, sub =>
                 {

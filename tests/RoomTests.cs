@@ -294,7 +294,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22), and the
-    // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM).
+    // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM); it lists the one player in a row alone.
     [Fact]
     public void HallRowDetailNamesTheDifficultyTheRoomPlays()
     {
@@ -313,6 +313,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 string bpm = music == "2" ? string.Format(NetTable.GetUITxt("watch_bpm"), 120) : NetTable.GetUITxt("watch_RND_2");
                 Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtDiff").GetComponent<UnityEngine.UI.Text>().text == NetTable.GetUITxt("dancinghall_stageinfo_mode_22")
                     && Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtBpm").GetComponent<UnityEngine.UI.Text>().text == bpm);
+                Assert.Equal(new[] { "player0/txtLvl: Lv.1", "player0/txtNick: " + other.Acc.nick },
+                    Commands.Screen().Split('\n').Where(l => l.Contains("/transDetail/")).Select(l => l.Substring(l.IndexOf("player")).TrimEnd()));
                 Commands.Tap(Commands.PathOf(row.btnDetail.transform));   // closes the detail
                 other.Send("qLeave");
             }

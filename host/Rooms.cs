@@ -288,6 +288,9 @@ public static partial class Scenes
         SetField(curtain, "waitTrs", wait);
         SetField(curtain, "anim", sheet);
         room.Status_UI = Child<PVPRoom_Status_UI>(room.transform, "Status_UI");
+        // The observer count sits on its button, which a room closed to observers hides (PVPRoom_Status_UI.ActivateUI_Observer).
+        room.Status_UI.btnObserver = Child<Image>(room.Status_UI.transform, "btnObserver").gameObject.AddComponent<Button>();
+        room.Status_UI.txtObserverCnt = Child<Text>(room.Status_UI.btnObserver.transform, "txtObserverCnt");
         ScrollGrid grid = Child<ScrollGrid>(Child<ScrollRectFlip>(room.Status_UI.transform, "observerScroll").transform, "observerGrid");
         grid.columRowAmount = grid.columColAmount = 1;
         room.Status_UI.observerGrid = grid.gameObject.AddComponent<ExtendScrollPvpObserver>();

@@ -24,6 +24,8 @@ public static partial class Scenes
             foreach (Transform part in row.transform)
                 if (part != row.objItem.transform && part != row.objEmpty.transform && part != row.imgBg.transform) part.SetParent(row.objItem.transform, false);
         });
+        // An item shop row: the free-draw time and its bar sit in objCoolTime, which a row with no cool time hides (ItemShopSlot.UpdateCoolTimeObj).
+        EngineHost.RegisterBlank<ItemShopSlot>(row => { row.txtRemainTime.transform.SetParent(row.objCoolTime.transform, false); row.sliderTime.transform.SetParent(row.objCoolTime.transform, false); });
         EngineHost.RegisterBlank<PopMyCoordi>(pop =>   // the wear and take-off buttons' labels
         {
             Child<Text>(pop.btnEquip.transform, "txtEquip");

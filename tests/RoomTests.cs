@@ -1259,6 +1259,23 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // Each label sits in the part the code shows and hides: a room closed to observers hides btnObserver with its
+    // count (ActivateUI_Observer; beside it the last room's "Watching 1" stayed), and an item shop row with no cool
+    // time objCoolTime with the free-draw time and its bar (UpdateCoolTimeObj; the Wedding ticket's row kept "Free in ...").
+    [Fact]
+    public void ObserverCountAndFreeDrawTimeHideWithTheirParts()
+    {
+        h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.MOTION, UIHelper.PvpCategory.ALL, "Closed", "", 1u, 1u, 0u, UIHelper.PvpRoomQuiteMode.OFF);
+        Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+        h.Settle();
+        Assert.False(h.Room.Status_UI.txtObserverCnt.gameObject.activeInHierarchy);
+        h.BackToLobby();
+        ItemShopSlot row = UnityEngine.Object.Instantiate(Resources.Load<ItemShopSlot>("ItemShopSlot"));   // a row as the host lays it out
+        row.OnUpdate(new ShopHelper.ItemShopParam("p0001", "", (int)ShopHelper.ItemType.ItemDay, UIHelper.Money.dn, 1000, 0, 0, 0), null, null);
+        Assert.False(row.txtRemainTime.gameObject.activeInHierarchy || row.sliderTime.gameObject.activeInHierarchy);
+        UnityEngine.Object.Destroy(row.gameObject);
+    }
+
     // An observer who comes in while a match runs joins it with the room's Join in.
     [Fact]
     public void ObserverComingInDuringAMatchJoinsItWithJoinIn()

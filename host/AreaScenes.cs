@@ -70,10 +70,12 @@ public static partial class Scenes
             {
                 page.viewer = AddPage<PVPSubPageRoomList>(page, Page.SUB_PAGE, sub =>
                 {
-                    sub.iconMode = Objects(sub.transform, false, "iconQuiet", "iconGrade");
                     sub.rooms = Array.ConvertAll(Numbered("room", 15), n => RoomRow(Child<ItemPvpRoom>(sub.transform, n)));   // the list's 15 rows
-                    // The detail a row opens holds a row per seat: thumb, grade, level and nickname with its gradation.
+                    // The detail a row opens holds its texts, mode icons and a row per seat: thumb, grade, level and nickname with its gradation.
                     sub.transDetail = Child<RectTransform>(sub.transform, "transDetail");
+                    foreach (string text in new[] { "txtBpm", "txtDiff", "txtObCnt", "txtPlayerCnt" })
+                        typeof(PVPSubPageRoomList).GetField(text).SetValue(sub, Child<Text>(sub.transDetail, text));
+                    sub.iconMode = Objects(sub.transDetail, false, "iconQuiet", "iconGrade");
                     sub.objDetailPlayers = Objects(sub.transDetail, true, Numbered("player", 6));
                     sub.avatarThumbs = Array.ConvertAll(sub.objDetailPlayers, o => Child<AvatarThumb>(o.transform, "avatarThumb"));
                     sub.imgGrades = Array.ConvertAll(sub.objDetailPlayers, o => Child<Image>(o.transform, "imgGrade"));

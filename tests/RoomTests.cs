@@ -294,11 +294,13 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22), and the
-    // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM); it lists the one player in a row alone.
+    // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM); it lists the one player in a row alone,
+    // counts the room's observer, and its texts close with it.
     [Fact]
     public void HallRowDetailNamesTheDifficultyTheRoomPlays()
     {
         using (Peer2 other = h.Other())
+        using (Peer2 watcher = h.Other())
         {
             foreach (string music in new[] { "RND_2", "2" })
             {
@@ -306,16 +308,21 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 other.Recv("sJoinRoom");
                 int seq;
                 lock (h.S.Server.Sync) seq = h.S.Server.Rooms.Values.Single(x => x.Members.Any(p => p.Acc.seq == other.Acc.seq)).Seq;
+                watcher.Send("qWatchRoom", seq, "");
+                watcher.Recv("sJoinRoom");
                 ItemPvpRoom row = null;
+                PVPSubPageRoomList sub = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>();
                 Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnReload");
-                Run(() => (row = UnityEngine.Object.FindObjectOfType<PVPSubPageRoomList>().rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == seq && x.room != null)) != null);
+                Run(() => (row = sub.rooms.FirstOrDefault(x => x.isActiveAndEnabled && x.SeqRoom == seq && x.room != null)) != null);
                 Commands.Tap(Commands.PathOf(row.btnDetail.transform));
                 string bpm = music == "2" ? string.Format(NetTable.GetUITxt("watch_bpm"), 120) : NetTable.GetUITxt("watch_RND_2");
-                Run(() => Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtDiff").GetComponent<UnityEngine.UI.Text>().text == NetTable.GetUITxt("dancinghall_stageinfo_mode_22")
-                    && Commands.Find("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/txtBpm").GetComponent<UnityEngine.UI.Text>().text == bpm);
-                Assert.Equal(new[] { "player0/txtLvl: Lv.1", "player0/txtNick: " + other.Acc.nick },
-                    Commands.Screen().Split('\n').Where(l => l.Contains("/transDetail/")).Select(l => l.Substring(l.IndexOf("player")).TrimEnd()));
-                Commands.Tap(Commands.PathOf(row.btnDetail.transform));   // closes the detail
+                Run(() => sub.transDetail.gameObject.activeInHierarchy && sub.txtBpm.text == bpm);
+                // The detail's texts sit in transDetail with its rows, the observer count the room's.
+                Assert.Equal(new[] { "player0/txtLvl: Lv.1", "player0/txtNick: " + other.Acc.nick, "txtBpm: " + bpm, "txtDiff: " + NetTable.GetUITxt("dancinghall_stageinfo_mode_22"),
+                    "txtObCnt: " + string.Format(NetTable.GetUITxt("watch_people"), 1), "txtPlayerCnt: " + string.Format(NetTable.GetUITxt("watch_player"), 1, 6) },
+                    Commands.Screen().Split('\n').Where(l => l.Contains("/transDetail/")).Select(l => l.Substring(l.IndexOf("/transDetail/") + 13).TrimEnd()));
+                Commands.Tap(Commands.PathOf(row.btnDetail.transform));   // closes the detail, its texts with it
+                Assert.DoesNotContain(Commands.Screen().Split('\n'), l => new[] { "/txtBpm:", "/txtDiff:", "/txtObCnt:", "/txtPlayerCnt:" }.Any(l.Contains));
                 other.Send("qLeave");
             }
         }

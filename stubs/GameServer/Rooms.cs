@@ -195,7 +195,7 @@ namespace GameServer
             var a = new List<object> { r.Seq, r.Music, r.Phase == 0 ? (byte)22 : r.Phase, (byte)r.Members.Count() };
             foreach (Account acc in r.Members.Select(p => p.Acc))
                 a.AddRange(new object[] { acc.seq, acc.sex ?? "f", "", "", acc.nick ?? "", (byte)acc.lvl, (short)acc.grade, (byte)0, "" });
-            a.AddRange(new object[] { (byte)0, r.Quiet, r.GradeOff });
+            a.AddRange(new object[] { (byte)r.Watchers.Count, r.Quiet, r.GradeOff });
             Send(m.Peer, 0, "sRoomDetail", a.ToArray());
         }
 

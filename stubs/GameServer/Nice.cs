@@ -38,7 +38,10 @@ namespace GameServer
             a.fan_day = Now;
         }
 
-        List<Account> NiceRanked() { return Characters.Where(a => SeasonNice(a) > 0).OrderByDescending(SeasonNice).ThenBy(a => a.seq).ToList(); }
+        List<Account> NiceRanked(string season) { return Characters.Where(a => NiceIn(a, season) > 0).OrderByDescending(a => NiceIn(a, season)).ThenBy(a => a.seq).ToList(); }
+
+        /// <summary>The season a ranking asks for (none: the running one).</summary>
+        string NiceSeasonAsked(Call c) { string s = c.Str("season"); return string.IsNullOrEmpty(s) ? Season : s; }
 
         long NiceIn(Account a, string season)
         {
@@ -56,7 +59,7 @@ namespace GameServer
         int NicePlace(Account a, string season)
         {
             if (season == Season || NiceIn(a, season) <= 0) return 0;
-            return Characters.Where(x => NiceIn(x, season) > 0).OrderByDescending(x => NiceIn(x, season)).ThenBy(x => x.seq).ToList().IndexOf(a) + 1;
+            return NiceRanked(season).IndexOf(a) + 1;
         }
 
         [Tcp]
@@ -96,19 +99,21 @@ namespace GameServer
             Send(m.Peer, 0, "sNice", to.seq, result);
         }
 
-        [Tcp] Obj get_nice_season(Call c) { return new Obj { ["seasons"] = new[] { Season } }; }
+        [Tcp] Obj get_nice_season(Call c) { return new Obj { ["seasons"] = new[] { Now.AddMonths(-1).ToString("yyyyMM"), Season } }; }
 
         [Tcp]
         Obj get_nice_rank_top5(Call c)
         {
-            return new Obj { ["season"] = Season, ["top5"] = NiceRanked().Take(5).Select(a => { Obj o = Profile(a, c.Acc); o["nice"] = SeasonNice(a); return o; }).ToList() };
+            string s = NiceSeasonAsked(c);
+            return new Obj { ["season"] = s, ["top5"] = NiceRanked(s).Take(5).Select(a => { Obj o = Profile(a, c.Acc); o["nice"] = NiceIn(a, s); return o; }).ToList() };
         }
 
         [Tcp]
         Obj get_nice_rank_list(Call c)
         {
             int page = Math.Max(1, c.Int("page"));
-            return new Obj { ["page"] = page, ["ranking"] = NiceRanked().Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["nice"] = SeasonNice(a); return o; })
+            string s = NiceSeasonAsked(c);
+            return new Obj { ["page"] = page, ["ranking"] = NiceRanked(s).Select((a, i) => { Obj o = Ranker(a, i + 1, 0); o.Remove("pt"); o["nice"] = NiceIn(a, s); return o; })
                 .Skip((page - 1) * RankPage).Take(RankPage).ToList() };
         }
 
@@ -116,7 +121,7 @@ namespace GameServer
         Obj get_my_nice(Call c)
         {
             FanDay(c.Acc);
-            return new Obj { ["rank"] = NiceRanked().IndexOf(c.Acc) + 1, ["accumulate"] = c.Acc.nice_a, ["today"] = c.Acc.fans.Count,
+            return new Obj { ["rank"] = NiceRanked(Season).IndexOf(c.Acc) + 1, ["accumulate"] = c.Acc.nice_a, ["today"] = c.Acc.fans.Count,
                 ["fs_enable"] = c.Acc.fans.Distinct().Count(s => !c.Acc.fans_served.Contains(s)) };
         }
 

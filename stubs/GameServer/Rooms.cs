@@ -234,7 +234,8 @@ namespace GameServer
         {
             byte mode = m.U8(), bpm = m.U8(), quiet = m.U8();
             Room r = Rooms.Values.FirstOrDefault(x => (mode == 0 || x.Mode == mode) && (bpm == 0 || x.Bpm == bpm) && (quiet == 2 || x.Quiet == quiet)
-                && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer));
+                && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer)
+                && (x.Mode != 11 || x.Slots[x.Master - 1].Acc.couple_seq == m.Peer.Acc.seq));
             if (r == null) Send(m.Peer, 0, "sJoinRoom", RoomData(new Room(), RoomResult.NoneFound));
             else Join(m.Peer, r, "");
         }

@@ -268,7 +268,7 @@ public class MultiStageInit : MonoBehaviour
     private void LoadBaseAnimation( List<string> pFinishAnis, List<string> pNomarlAnis )
     {
         List<NetPlayer> 	inPlayers 	= NetStageForm.EnterTo.players;
-        AvatarAnimator[] 	anims     	= inPlayers.Select( player => player.avatarController.avatarAnimator ).ToArray();
+        AvatarAnimator[] 	anims     	= inPlayers.Where( player => player.avatarController != null ).Select( player => player.avatarController.avatarAnimator ).ToArray();
 
         foreach ( AvatarAnimator anim in anims )
         {

@@ -1145,6 +1145,54 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A user tournament's match watched from its page by a player not in it: while the match plays, each entrant's
+    // row offers Watch (its match room); the watcher's stage takes the players' records and their avatars.
+    [Fact]
+    public void WatchATournamentMatchFromItsPage()
+    {
+        using (Peer2 a = h.Other())
+        using (Peer2 b = h.Other())
+        {
+            Tourn t;
+            lock (h.S.Server.Sync)
+            {
+                DateTime now = h.S.Server.Now;
+                h.S.Server.TournCountdown = 1;
+                h.S.Server.Tourns.Add(t = new Tourn { id = 77, name = "Cup", ut_id = "ut_1", mode = (int)UIHelper.PvpMode.TM_MOTION, host = a.Acc.seq, created = now, start = now.AddHours(1), end = now.AddHours(2), close = now.AddDays(1) });
+                t.entries.AddRange(new[] { new TournEntry { seq = a.Acc.seq }, new TournEntry { seq = b.Acc.seq } });
+            }
+            DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
+            Session.Ok(cb => NetManager.ReqUserTournamentList((e, info) => { NetManager.UserTournamentInfo = info; cb((int)e); }));
+            GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);
+            ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
+            Run(() => Commands.Screen().Contains("tournament0/txtTournamentTitle: Cup"));
+            Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");
+            const string U = "Canvas/MainTournament/TournamentUIReady/";
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find(U + "btnRefresh") != null);
+            h.Settle();
+            lock (h.S.Server.Sync) t.start = h.S.Server.Now;                  // the matches begin; the two play one
+            a.Send("qJoinUtourn", 77);
+            b.Send("qJoinUtourn", 77);
+            a.Recv("bPlay");
+            a.Send("Net_PVP_Set_Data", (byte)1, "1,2,3,4,5,6,7,8,9,10");   // the master's note seed, then each one's record
+            a.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + a.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
+            b.Send("Net_PVP_Set_Data", (byte)3, "SERIAL0|0|{\"seq\":" + b.Acc.seq + ",\"slot\":2,\"group\":1,\"master\":false}");
+            Commands.Tap(U + "btnRefresh");
+            h.Settle();
+            Commands.Tap(U + "btnt");
+            Run(() => Commands.Screen().Contains(U + "grid/1/objNormalRect/txtAction: " + NetTable.GetUITxt("watch_room")));
+            Commands.Tap(U + "grid/1/objNormalRect/btnAction");
+            PVPStages stage = null;
+            Run(() => (stage = UnityEngine.Object.FindObjectOfType<PVPStages>()) != null && stage.currentState >= MultiStageBase.MULTI_STATE.ALLOC, 40);
+            Assert.True(stage.myPlayer.isObserver);
+            Assert.Equal(new[] { a.Acc.seq, b.Acc.seq }, stage.inPlayers.Where(p => p.avatarController != null).Select(p => p.user_seq).OrderBy(s => s));
+            stage.observer.btnObserverExit.onClick.Invoke();
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT);
+            ViaMain(Page.MAIN_PAGE_LOBBY);
+            h.BackToLobby();
+        }
+    }
+
     // The official family tournament's page: the family's row (first, with its points) shows its mark, a part per
     // mark type, and the row after it (mine, no family) is drawn too.
     [Fact]

@@ -371,6 +371,7 @@ public class TournamentTests
             Assert.Contains("bPlay 1 " + music + " 1", ph.Got);
             Assert.Equal(ph.Room.Seq, pb.Room.Seq);
             Assert.Equal(new[] { host.seq, b.seq }, pb.Room.UserSeq.Take(2));
+            Assert.Equal(PVPLobby_NetHandler.PVPDataRoom.ObserverMode.ALL, pb.Room.observerMode);   // open to watchers: the players publish their records
             Assert.Contains("sRoomInfo", ph.Got);
             Assert.Contains("bTimerTourn 0", pb.Got);
             lock (s.Server.Sync) Assert.True(s.Server.TournRoomOf(b.seq).playing);

@@ -60,7 +60,7 @@ namespace GameServer
         public Room RoomOf(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Slots.Contains(p)); }
 
         /// <summary>The room the peer watches as an observer.</summary>
-        public Room WatchedRoom(Peer p) { return Rooms.Values.FirstOrDefault(r => r.Watchers.Contains(p)); }
+        public Room WatchedRoom(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Watchers.Contains(p)); }
 
         /// <summary>To the room's players and its observers.</summary>
         void ToRoom(Room r, long sender, string cmd, params object[] args)
@@ -243,15 +243,14 @@ namespace GameServer
 
         public const int MaxWatchers = 10;   // observers a room takes (the data has no figure)
 
-        /// <summary>qWatchRoom(room, password) → sJoinRoom(result 10 "observer") and bEntWch(0, nick, grade) from
+        /// <summary>qWatchRoom(room: a hall room or a tournament's match room, password) → sJoinRoom(result 10 "observer") and bEntWch(0, nick, grade) from
         /// the observer to the room, itself included; a room that shuts out observers (observer mode 0, or 2
         /// and not of the master's family) answers 11, a full list 12, no such room 3 ("none found", as qJoinRoom). A room at play may be watched.</summary>
         [Udp]
         void qWatchRoom(UdpMsg m)
         {
-            Room r;
-            Rooms.TryGetValue(m.I32(), out r);
-            Watch(m.Peer, r, m.Str());
+            int seq = m.I32();
+            Watch(m.Peer, Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Seq == seq), m.Str());
         }
 
         void Watch(Peer p, Room r, string pass)

@@ -189,7 +189,7 @@ namespace GameServer
                     ["user_seq1"] = mate != null ? mate.seq : 0, ["is_break"] = t.team == "c" && mate == null ? "y" : "n",
                     ["fam_nm"] = fam != null ? fam.name : "", ["fam_mark"] = fam != null ? fam.mark : "", ["fam_seq"] = fam != null ? fam.seq : 0,
                     ["rank"] = i + 1, ["prev_rank"] = ranked[i].prev > 0 ? ranked[i].prev : i + 1, ["score"] = ranked[i].score, ["playOn"] = t.State(Now) == 1 ? 3 : 0,
-                    ["room_id"] = 0, ["user_seq"] = ranked[i].seq, ["reward_list"] = i == 0 ? Rewards(t.ut_id) : new List<Obj>(),
+                    ["room_id"] = TournRooms.Where(r => r.playing && r.slots.Contains(ranked[i].seq)).Select(r => r.seq).FirstOrDefault(), ["user_seq"] = ranked[i].seq, ["reward_list"] = i == 0 ? Rewards(t.ut_id) : new List<Obj>(),
                 });
             }
             TournEntry mine = t.Entry(me.seq);

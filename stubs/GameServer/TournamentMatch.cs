@@ -70,7 +70,7 @@ namespace GameServer
         {
             foreach (Peer p in players) LeaveTournRooms(p.Acc.seq);
             TournRoom room = TournRooms.FirstOrDefault(r => r.tourn == t && !r.playing && r.slots.Count(s => s < 0) >= players.Count);
-            if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom, tourn = t, Room = { Seq = nextTournRoom++ } });
+            if (room == null) TournRooms.Add(room = new TournRoom { seq = nextTournRoom, tourn = t, Room = { Seq = nextTournRoom++, Mode = (byte)t.mode, Observer = 1 } });
             byte team = (byte)(players.Count < 2 ? 0 : Enumerable.Range(0, 4).Any(i => room.slots[i] >= 0 && room.Room.Team[i] == 1) ? 2 : 1);
             foreach (Peer p in players)
             {
@@ -153,7 +153,7 @@ namespace GameServer
                 foreach (Peer p in RoomPeers(room))
                 {
                     // Every seated player plays: ready (the master as master), the states TournamentRoom takes into the match.
-                    for (int i = 0; i < Room.Size; i++) if (room.Room.Slots[i] != null) Send(p, 0, "bReady", (byte)(i + 1), (byte)(i + 1 == room.Room.Master ? 9 : 2));
+                    for (int i = 0; i < Room.Size; i++) if (room.Room.Slots[i] != null) Send(p, 0, "bReady", (byte)(i + 1), room.Room.State[i] = (byte)(i + 1 == room.Room.Master ? 9 : 2));
                     Send(p, 0, beat ? "bBeatPlay" : "bPlay", new object[] { (byte)1, room.Room.Music, room.Room.Stage }.Concat(keys).ToArray());
                 }
                 Log("tournament room {0} plays: {1}", room.seq, string.Join(",", room.Players));
@@ -187,7 +187,7 @@ namespace GameServer
             a.Add((byte)(r.Room.Team.Any(x => x > 0) ? 1 : 0));   // team system: solo, or teams once a pair sits
             for (int i = 0; i < 4; i++) a.Add(r.Room.Team[i]);    // team of each slot
             // lock, vip, observer mode, background and text colours, quiet, grade off
-            a.AddRange(new object[] { (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)0, (byte)(t.apply_grade == "n" ? 1 : 0) });
+            a.AddRange(new object[] { (byte)0, (byte)0, r.Room.Observer, (byte)0, (byte)0, (byte)0, (byte)(t.apply_grade == "n" ? 1 : 0) });
             a.AddRange(new object[] { -1L, -1L, (byte)1, (byte)1, (byte)0, (byte)0 });  // slots 5 and 6: closed
             a.AddRange(new object[] { (byte)(r.playing ? 1 : 0), (byte)0, (byte)0, t.id == 0 ? "gm" : t.id.ToString(), (byte)5, (byte)0, (byte)0 });
             for (int i = 0; i < 6; i++) a.Add("");                 // vehicles

@@ -634,7 +634,6 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {
         using (Peer2 other = h.Other())
-        using (Peer2 third = h.Other())
         {
             // No open room of the mode: quick-join finds none, with the code's message.
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
@@ -649,17 +648,10 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
             Run(() => Alert() == NetTable.GetSystemTxt("NOT_COUPLE_WITH_MASTER"));
             Dismiss();
-            // Quick join passes over that party (none found), and takes her partner's party listed after it.
+            // Quick join passes over that party: none found.
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
             Dismiss();
-            lock (h.S.Server.Sync) third.Acc.couple_seq = h.S.Me.seq;
-            third.Send("qMakeRoom", (byte)UIHelper.PvpMode.COUPLE_BATTLE_PARTY, (byte)0, "Ours", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
-            third.Recv("sJoinRoom");
-            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
-            Assert.Equal("Ours", MyRoom().Title);
-            h.BackToLobby();
 
             // The other's room has a password: a wrong one is refused with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);

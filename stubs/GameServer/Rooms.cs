@@ -57,10 +57,13 @@ namespace GameServer
         public readonly Dictionary<int, Room> Rooms = new Dictionary<int, Room>();
         int nextRoom = 1;
 
-        public Room RoomOf(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Slots.Contains(p)); }
+        /// <summary>The hall's rooms and the tournaments' match rooms.</summary>
+        IEnumerable<Room> AllRooms { get { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)); } }
+
+        public Room RoomOf(Peer p) { return AllRooms.FirstOrDefault(r => r.Slots.Contains(p)); }
 
         /// <summary>The room the peer watches as an observer.</summary>
-        public Room WatchedRoom(Peer p) { return Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Watchers.Contains(p)); }
+        public Room WatchedRoom(Peer p) { return AllRooms.FirstOrDefault(r => r.Watchers.Contains(p)); }
 
         /// <summary>To the room's players and its observers.</summary>
         void ToRoom(Room r, long sender, string cmd, params object[] args)
@@ -251,7 +254,7 @@ namespace GameServer
         void qWatchRoom(UdpMsg m)
         {
             int seq = m.I32();
-            Watch(m.Peer, Rooms.Values.Concat(TournRooms.Select(t => t.Room)).FirstOrDefault(r => r.Seq == seq), m.Str());
+            Watch(m.Peer, AllRooms.FirstOrDefault(r => r.Seq == seq), m.Str());
         }
 
         void Watch(Peer p, Room r, string pass)

@@ -111,7 +111,7 @@ public static partial class Scenes
         });
         EngineHost.RegisterBlank<ItemVehicle>(row => row.sprGrade = new Sprite[5]);   // a ride's grade mark, grades 1..5 (the code's top grade 5)
 
-        // The room-making pop-up: six category toggles, a toggle per observer mode with its highlight, the
+        // The room-making pop-up: six category toggles, a toggle per observer mode (one group) with its highlight, the
         // five discs of the mode carousel and a disc sprite per mode (UIHelper.PvpMode 0..11).
         EngineHost.RegisterPrefab("UI/Pop/PopPvpRoomSpwanOption", root =>
         {
@@ -120,7 +120,8 @@ public static partial class Scenes
             foreach (Toggle t in pop.btnCateGroups) { t.image = t.gameObject.AddComponent<Image>(); Child<Text>(t.transform, "Text"); }
             string[] observers = Names<PVPLobby_NetHandler.PVPDataRoom.ObserverMode>("tg");
             pop.tgObservers = Row<Toggle>(pop, observers);
-            foreach (Toggle t in pop.tgObservers) t.image = t.gameObject.AddComponent<Image>();
+            var observerGroup = Child<ToggleGroup>(pop.transform, "observerGroup");
+            foreach (Toggle t in pop.tgObservers) { t.image = t.gameObject.AddComponent<Image>(); t.group = observerGroup; }
             pop.objObserverHls = Objects(pop.transform, false, observers);
             pop.showModeList = new System.Collections.Generic.List<Image>(Images(pop.transform, "disc", 5));
             pop.referSprDisc = new Sprite[12];

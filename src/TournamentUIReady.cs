@@ -1426,13 +1426,6 @@ public class TournamentUIReady : UIBaseState
         grid.SetData(tmParam, bHost);
 
         grid.SetCondition(tmRank.ranking, LIMIT, limit, beforeFailRank);
-        // Moving forward shows the grid from its first item, and moving back shows it from the end
-        // of the loaded list.
-        grid.Init(
-            (bShowFirstItem ? 0 : tmRank.ranking.Count),
-            false,
-            OnRequest);
-
         // The command is fixed in a local so the observer listener always starts an observer join.
         DO_COMMAND command = DO_COMMAND.JOIN_TOURN_OBSERVER;
         grid.SetObserverListener(delegate (int pRoomNum)
@@ -1446,6 +1439,13 @@ public class TournamentUIReady : UIBaseState
             doReqUserSeq = pSeq;
             coroutineDoReqCommand = StartCoroutine(DoReqCommand(DO_COMMAND.BANISH_USER));
         });
+
+        // Moving forward shows the grid from its first item, and moving back shows it from the end
+        // of the loaded list.
+        grid.Init(
+            (bShowFirstItem ? 0 : tmRank.ranking.Count),
+            false,
+            OnRequest);
 
         if (nowRankTab == RANK_TAB.m)
         {

@@ -118,7 +118,7 @@ public class ChatTests
         using (Tables.Load())
         {
             lock (s.Server.Sync) { foreach (Peer p in s.Server.LivePeers) p.Channel = 3; s.Server.FindByNick("Bob").money["rb"] = 100; }   // the signed-in client is Bob's
-            Assert.Equal(0, ShopTests.Buy("emoticon_01", UIHelper.Period.i, 60, 0));
+            Assert.Equal(0, ShopTests.Buy("e0001", UIHelper.Period.i, 60, 0));
             Assert.Equal(0, ShopTests.Buy("m0014", UIHelper.Period.w, 20, 0));
             var chat = new GameObject("ChatRefer").AddComponent<ChatRefer>();
             typeof(ChatRefer).GetField("netController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chat, bob.Ui);

@@ -243,6 +243,23 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     GameServer.Room MyRoom() { lock (h.S.Server.Sync) return h.S.Server.Rooms.Values.Single(r => r.Members.Any(p => p.Acc.seq == h.S.Me.seq)); }
 
+    // The room-making pop-up (btnRoomSpwan), opened again after a room: one tap on "All" watching makes an open room each time.
+    [Fact]
+    public void CreateFromThePopUpOpenToAllEveryTime()
+    {
+        const string pop = "PopupManager/PopPvpRoomSpwanOption/";
+        for (int i = 0; i < 2; i++)
+        {
+            Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnRoomSpwan");
+            Run(() => Commands.Find(pop + "tgALL") != null && Commands.Find(pop + "tgALL").activeInHierarchy);
+            Commands.Tap(pop + "tgALL");
+            Commands.Tap(pop + "btnConfirm");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            lock (h.S.Server.Sync) Assert.Equal((byte)PVPLobby_NetHandler.PVPDataRoom.ObserverMode.ALL, MyRoom().Observer);
+            h.BackToLobby();
+        }
+    }
+
     [Fact]
     public void CreateARoomThenAnotherFindsAndJoinsIt()
     {
@@ -1156,8 +1173,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
-    // A user tournament's match watched from its page by a player not in it: while the match plays, each entrant's
-    // row offers Watch (its match room); the watcher's stage takes the players' records and their avatars.
+    // A user tournament's match watched from its page by a player not in it: the page opened while the match plays, each
+    // entrant's row of its first list offers Watch (its match room); the watcher's stage takes the players' records and their avatars.
     [Fact]
     public void WatchATournamentMatchFromItsPage()
     {
@@ -1177,10 +1194,6 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);
             ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
             Run(() => Commands.Screen().Contains("tournament0/txtTournamentTitle: Cup"));
-            Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");
-            const string U = "Canvas/MainTournament/TournamentUIReady/";
-            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find(U + "btnRefresh") != null);
-            h.Settle();
             lock (h.S.Server.Sync) t.start = h.S.Server.Now;                  // the matches begin; the two play one
             a.Send("qJoinUtourn", 77);
             b.Send("qJoinUtourn", 77);
@@ -1188,10 +1201,11 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             a.Send("Net_PVP_Set_Data", (byte)1, "1,2,3,4,5,6,7,8,9,10");   // the master's note seed, then each one's record
             a.Send("Net_PVP_Set_Data", (byte)2, "SERIAL0|0|{\"seq\":" + a.Acc.seq + ",\"slot\":1,\"group\":0,\"master\":true}");
             b.Send("Net_PVP_Set_Data", (byte)3, "SERIAL0|0|{\"seq\":" + b.Acc.seq + ",\"slot\":2,\"group\":1,\"master\":false}");
-            Commands.Tap(U + "btnRefresh");
+            Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");
+            const string U = "Canvas/MainTournament/TournamentUIReady/";
+            // The page's first list offers Watch, and its row takes the page's callback.
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Screen().Contains(U + "grid/1/objNormalRect/txtAction: " + NetTable.GetUITxt("watch_room")));
             h.Settle();
-            Commands.Tap(U + "btnt");
-            Run(() => Commands.Screen().Contains(U + "grid/1/objNormalRect/txtAction: " + NetTable.GetUITxt("watch_room")));
             Commands.Tap(U + "grid/1/objNormalRect/btnAction");
             PVPStages stage = null;
             Run(() => (stage = UnityEngine.Object.FindObjectOfType<PVPStages>()) != null && stage.currentState >= MultiStageBase.MULTI_STATE.ALLOC, 40);

@@ -73,9 +73,9 @@ public class ShopTests
             lock (s.Server.Sync) s.Me.money["rb"] = 100;
             // The buy pop-up's title (PopItemBuy.InitData) is the row's own text.
             Assert.Equal("Smile", new ShopHelper.CostumeShopParam(NetTable.GetEmoticonList()[0]).itemName);
-            Assert.Equal(0, Buy("emoticon_01", UIHelper.Period.i, 60, 0));
+            Assert.Equal(0, Buy("e0001", UIHelper.Period.i, 60, 0));
             Assert.Equal(0, Buy("m0014", UIHelper.Period.w, 20, 0));
-            Assert.True(NetManager.invenCostume.GetEmoticonIndexID("emoticon_01") >= 0);
+            Assert.True(NetManager.invenCostume.GetEmoticonIndexID("e0001") >= 0);
             Assert.True(NetManager.invenCostume.MotionExistsID("m0014"));
             lock (s.Server.Sync) { Assert.Equal(20, s.Me.money["rb"]); Assert.Equal(2, s.Me.costumes.Count); }
         }

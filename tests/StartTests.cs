@@ -262,7 +262,18 @@ public class StartTests
             Account buyer = server.Accounts.Single(a => a.nick == "Mina");
             lock (server.Sync) { buyer.money["rb"] = GameLib.NetManager.monetary.rb = 100; buyer.sur_draw.Clear(); }   // no surprise sale (its pieces are not in a batch's totals)
             TapWhen(() => true, shop + "btnFEMALE");
-            TapWhen(() => true, shop + "subw");
+            // An emoticon and a motion put in the cart are both listed on its tab.
+            TapWhen(() => true, shop + "sube");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Smile", shop + "objGrid/grids/0.Contents/objItem/btnCart");
+            TapWhen(() => AlertSays("cart"), "UISceneController/compAlert/btnConfirm");
+            TapWhen(() => true, shop + "subm");
+            TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Idle: /idle", shop + "objGrid/grids/0.Contents/objItem/btnCart");
+            TapWhen(() => AlertSays("cart"), "UISceneController/compAlert/btnConfirm");
+            TapWhen(() => true, shop + "btnEquipItems");
+            Run(() => Text(batch + "grid/1/objBuyGroup/txtTitle") == "Idle");
+            Assert.Equal("Smile", Text(batch + "grid/0/objBuyGroup/txtTitle"));
+            TapWhen(() => true, batch + "btnClose");
+            TapWhen(() => !Active(batch + "btnClose"), shop + "subw");
             TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Star braid", shop + "objGrid/grids/0.Contents");
             TapWhen(() => true, shop + "subx");
             TapWhen(() => Text(shop + "objGrid/grids/0.Contents/objItem/txtItemName") == "Lace blouse", shop + "objGrid/grids/0.Contents");

@@ -16,12 +16,12 @@ public class WardrobeTests
         using (var s = new Session("Mina"))
         using (Tables.Load())
         {
-            lock (s.Server.Sync) { s.Me.money["dn"] = 300; s.Me.costumes["emoticon_01"] = s.Me.costumes["m0014"] = "infinity"; }
+            lock (s.Server.Sync) { s.Me.money["dn"] = 300; s.Me.costumes["e0001"] = s.Me.costumes["m0014"] = "infinity"; }
             Assert.Equal(0, ShopTests.Buy("fx0101", UIHelper.Period.w, 0, 300));
 
             // An owned emoticon and motion are worn parts too (e, m).
-            Assert.Equal(0, Wear(new List<string> { "fx0101", "fw0000", "emoticon_01", "m0014" }, new List<string> { "a" }));
-            Assert.Equal(new[] { "emoticon_01", "m0014" }, new[] { NetManager.user.costume.e, NetManager.user.costume.m });
+            Assert.Equal(0, Wear(new List<string> { "fx0101", "fw0000", "e0001", "m0014" }, new List<string> { "a" }));
+            Assert.Equal(new[] { "e0001", "m0014" }, new[] { NetManager.user.costume.e, NetManager.user.costume.m });
             Assert.Equal("fx0101", NetManager.user.costume.x);
             Assert.Equal("fw0000", NetManager.user.costume.w);
             Assert.Equal("", NetManager.user.costume.a);

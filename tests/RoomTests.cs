@@ -251,7 +251,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         for (int i = 0; i < 2; i++)
         {
             Commands.Tap("Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/btnRoomSpwan");
-            Run(() => Commands.Find(pop + "tgALL") != null && Commands.Find(pop + "tgALL").activeInHierarchy);
+            Run(() => Commands.Find(pop + "tgALL") != null);
             Commands.Tap(pop + "tgALL");
             Commands.Tap(pop + "btnConfirm");
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));

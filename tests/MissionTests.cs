@@ -39,17 +39,21 @@ public class MissionTests
     {
         using (var s = new Session("Mina"))
         {
-            lock (s.Server.Sync) s.Me.mission_count["ev01/mission_txt_1"] = 2;
+            lock (s.Server.Sync) { s.Me.mission_count["ev01/mission_txt_1"] = 2; s.Me.lvl = 3; }
             List<NetData.MissionEvtStatus> list = null;
             NetData.MissionEvtClearStatus clear = null;
             Session.Ok(cb => NetManager.MissionEventAllStatus("ev01", (e, l, c) => { list = l; clear = c; cb((int)e); }));
-            Assert.Equal(new[] { "y", "n", "n" }, list.Select(m => m.success));
-            Assert.Equal(1, clear.clear_cnt);
+            Assert.Equal(new[] { "y", "y", "n" }, list.Select(m => m.success));
+            Assert.Equal(3, list[1].curr_num);   // gr01: the level reached
+            Assert.Equal(2, clear.clear_cnt);
             Assert.Equal("y", clear.GetMissionEvtClear(1).success);
+            int rb = NetManager.monetary.rb;
             Session.Ok(cb => NetManager.MissionEventReward("ev01", 2, NoBox, (e, o) => cb((int)e)));
+            Session.Ok(cb => NetManager.MissionEventReward("ev01", 3, NoBox, (e, o) => cb((int)e)));
             Session.Ok(cb => NetManager.MissionEventClearReward("ev01", 1, NoBox, (e, o) => cb((int)e)));
             Assert.Equal(1200, NetManager.monetary.dn);
-            lock (s.Server.Sync) Assert.Equal(new[] { "ev01/mission_txt_1/2", "ev01/clear/1" }, s.Me.mission_done);
+            Assert.Equal(rb + 3, NetManager.monetary.rb);
+            lock (s.Server.Sync) Assert.Equal(new[] { "ev01/mission_txt_1/2", "ev01/gr01/3", "ev01/clear/1" }, s.Me.mission_done);
         }
     }
 

@@ -1597,7 +1597,13 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.False(r.Playing);
             h.Room.OneGameStartSetting = false;
 
-            // Chat in the room reaches the other member.
+            // A line said in the hall reaches its channel's players outside rooms, not the room's members; the room's own line does.
+            using (Peer2 hall = h.Other())
+            {
+                lock (h.S.Server.Sync) { int ch = h.S.Server.LivePeers.First(p => p.Acc.seq == h.S.Me.seq).Channel; foreach (var p in h.S.Server.LivePeers) p.Channel = ch; }
+                hall.Send("qChat", "", "in the hall");
+                hall.Recv("bChat");
+            }
             NetUDPController.Instance.chatHandler.Request_SendMsg(true, "hello");
             Assert.Contains("hello", Encoding.UTF8.GetString(other.Recv("bChat")));
 

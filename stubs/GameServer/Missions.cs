@@ -114,14 +114,17 @@ namespace GameServer
             return rows.Where(r => S(r, "mission_id") != "clear").ToList();
         }
 
-        bool EventMissionDone(Account a, string group, JsonData r) { return MissionCount(a, group + "/" + S(r, "mission_id")) >= N(r, "mission_no"); }
+        /// <summary>An event mission's count: gr01 is the level reached, as the quests read it; others count what the contents add up.</summary>
+        long EventMissionCount(Account a, string group, JsonData r) { return S(r, "mission_id") == "gr01" ? a.lvl : MissionCount(a, group + "/" + S(r, "mission_id")); }
+
+        bool EventMissionDone(Account a, string group, JsonData r) { return EventMissionCount(a, group, r) >= N(r, "mission_no"); }
 
         [Tcp]
         Obj get_mission_event_status(Call c)
         {
             string group = c.Need("mission_id");
             return new Obj { ["mission_status"] = EventMissions(group).Select(r => new Obj { ["mission_no"] = N(r, "mission_no"),
-                ["curr_num"] = MissionCount(c.Acc, group + "/" + S(r, "mission_id")), ["to_num"] = N(r, "mission_no"),
+                ["curr_num"] = EventMissionCount(c.Acc, group, r), ["to_num"] = N(r, "mission_no"),
                 ["success"] = EventMissionDone(c.Acc, group, r) ? "y" : "n",
                 ["complete"] = c.Acc.mission_done.Contains(group + "/" + S(r, "mission_id") + "/" + N(r, "mission_no")) ? "y" : "n" }).ToList() };
         }

@@ -742,11 +742,12 @@ namespace GameServer
             for (int i = 0; i < Room.Size; i++) if (r.State[i] == 2) r.State[i] = 1;
         }
 
-        /// <summary>Who hears a chat line: the room's members while in a room, else the channel.</summary>
+        /// <summary>Who hears a chat line: the room's members while in a room, else the channel's players outside rooms.</summary>
         IEnumerable<Peer> ChatTargets(Peer from)
         {
             Room r = RoomOf(from) ?? WatchedRoom(from);
-            return r != null ? r.Members.Concat(r.Watchers) : from.Channel == 0 ? Enumerable.Empty<Peer>() : LivePeers.Where(p => p.Channel == from.Channel);
+            return r != null ? r.Members.Concat(r.Watchers) : from.Channel == 0 ? Enumerable.Empty<Peer>()
+                : LivePeers.Where(p => p.Channel == from.Channel && RoomOf(p) == null && WatchedRoom(p) == null);
         }
 
         /// <summary>qMacro(motion, text) → bMacro(0, nick, motion, text, nick colour, 0), to whom qChat goes.</summary>

@@ -434,6 +434,10 @@ public class TournamentTests
             ph.Until(() => ph.Got.Contains("bUtournBanish 8 " + b.seq) && pb.Got.Contains("bUtournBanish 8 " + b.seq));
             Assert.DoesNotContain(pc.Got, g => g.StartsWith("bUtournBanish"));
             lock (s.Server.Sync) Assert.Equal(new[] { host.seq }, s.Server.Tourns.Single().entries.Select(e => e.seq));
+            lock (s.Server.Sync) { s.Server.Tourns.Single().start = s.Server.Now; s.Server.Tourns.Single().entries.Add(new TournEntry { seq = c.seq }); }
+            ph.Call("qUtournBanish", new object[] { 8, c.seq }, new[] { ph.server });   // and once it has started
+            pc.Until(() => pc.Got.Contains("bUtournBanish 8 " + c.seq));
+            lock (s.Server.Sync) Assert.Equal(new[] { host.seq }, s.Server.Tourns.Single().entries.Select(e => e.seq));
             foreach (Probe p in new[] { ph, pb, pc }) UnityEngine.Object.Destroy(p.gameObject);
         }
     }

@@ -218,8 +218,8 @@ namespace GameServer
                 Send(p, m.Peer.Acc.seq, "bUtournInvite", t.password, id, m.Peer.Acc.nick);
         }
 
-        /// <summary>qUtournBanish(utourn id, user seq): the host removes an entrant before the start;
-        /// bUtournBanish(utourn id, user seq) goes to the host and to the one sent away.</summary>
+        /// <summary>qUtournBanish(utourn id, user seq): the host removes an entrant, before the start as after it (one
+        /// in a match plays it out, unscored); bUtournBanish(utourn id, user seq) goes to the host and to the one sent away.</summary>
         [Udp]
         void qUtournBanish(UdpMsg m)
         {
@@ -227,7 +227,7 @@ namespace GameServer
             long seq = m.I64();
             Tourn t = Tourns.FirstOrDefault(x => x.id == id);
             TournEntry e = t == null ? null : t.Entry(seq);
-            if (e == null || t.host != m.Peer.Acc.seq || seq == t.host || t.State(Now) != 0) return;
+            if (e == null || t.host != m.Peer.Acc.seq || seq == t.host) return;
             t.entries.Remove(e);
             Account gone = FindBySeq(seq);
             if (gone != null) gone.utourn_join--;

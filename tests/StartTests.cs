@@ -415,6 +415,15 @@ public class StartTests
             Commands.Drag("PopupManager/PopFamDonateRank/grid", "500,1300 500,100");
             Run(() => Text("PopupManager/PopFamDonateRank/grid/0/txtName") == "Taken");
             TapWhen(() => true, "PopupManager/PopFamDonateRank/btnConfirm");
+            // The store's Ticket tab lists the store level's tickets (a higher one locked); a member buys one for family coins.
+            lock (server.Sync) mina.money["fc"] = 100;
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnStore");
+            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket"), "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket");
+            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/txtTitle") == "Co-op ticket" && Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/1/txtLock"));
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/btnBuy");
+            TapWhen(() => AlertSays("Co-op ticket"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
+            lock (server.Sync) Assert.Equal(1, mina.money["tc"]);
             BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");

@@ -669,6 +669,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
             Dismiss();
+            // A love party takes no one its start would stop (no couple, no ticket): Mina is refused, and quick join passes over it.
+            other.Send("qMakeRoom", (byte)UIHelper.PvpMode.LOVE_PARTY, (byte)0, "Love", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GAMEROOM_LOVE_CREATRFAIL"));
+            Dismiss();
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.ALL, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
+            Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
+            Dismiss();
 
             // The other's room has a password: a wrong one is refused with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Locked", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
@@ -1393,7 +1401,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         using (Peer2 groom = h.Other())
         using (Peer2 bride = h.Other())
         {
-            lock (h.S.Server.Sync) bride.Acc.sex = "f";
+            lock (h.S.Server.Sync) { bride.Acc.sex = "f"; bride.Acc.items["p0001"] = DateTime.MaxValue.Date; }   // a ticket of her own lets her in
             groom.Send("qMakeRoom", (byte)UIHelper.PvpMode.WEDDING, (byte)0, "Wedding", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             int seq = BitConverter.ToInt32(groom.Recv("sJoinRoom"), 0);
             bride.Send("qJoinRoom", seq, "");
@@ -1470,6 +1478,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
             h.Settle();
             GameServer.Room r = MyRoom();
+            lock (h.S.Server.Sync) other.Acc.items["p0001"] = DateTime.MaxValue.Date;   // a ticket of its own lets it in
             JoinReady(other, r);
 
             // The room's song is the random 121-140 bpm band's (PVPRoom.BeginGameSync).
@@ -1528,6 +1537,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
             h.Settle();
             GameServer.Room r = MyRoom();
+            lock (h.S.Server.Sync) other.Acc.items["p0002"] = DateTime.MaxValue.Date;   // a ticket of its own lets it in
             JoinReady(other, r);
 
             PlayWpLpToItsEnd(other, r, PVPRoomHelper.GetConfigMusic(PVPRoomHelper.defaultBPM));

@@ -50,7 +50,7 @@ namespace GameServer
 
     /// <summary>Join results, as the client's PVPLobby_NetHandler.PVPResult numbers them.</summary>
     public enum RoomResult : byte { Clear = 0, AlreadyPlay = 1, Full = 2, NoneFound = 3, Alone = 3 /* qGoToWch */, InOtherRoom = 4, WrongPassword = 5, NoUserRoom = 6, PasswordFirst = 7, Observer = 10,
-        NoObservers = 11, ObserversFull = 12, NotCoupleWithMaster = 22 }
+        NoObservers = 11, ObserversFull = 12, NotCoupleWithMaster = 22, NotAchieveWp = 24, NotAchieveLp = 25 }
 
     public sealed partial class Server
     {
@@ -109,13 +109,21 @@ namespace GameServer
             r.Team[slot - 1] = (byte)(TeamMode(r) == 1 ? (slot % 2 == 1 ? 1 : 2) : 0);
         }
 
+        /// <summary>A wedding's or love party's start (PVPRoomHelper.OnValidOwnItem) stops a player with no couple who holds no ticket of the room (p0001 / p0002).</summary>
+        bool WpLpStops(Room r, Account a)
+        {
+            System.DateTime until;
+            return (r.Mode == 6 || r.Mode == 7) && FindBySeq(a.couple_seq) == null && !(a.items.TryGetValue(r.Mode == 6 ? "p0001" : "p0002", out until) && until > Now);
+        }
+
         /// <summary>Puts the peer in the room and tells it (sJoinRoom) and the others (bEnter: slot, team,
         /// in the order PVPUINetController.OnReciveEnterRoom takes them).</summary>
         void Join(Peer p, Room r, string pass)
         {
             RoomResult res = r == null ? RoomResult.NoneFound : r.Playing || r.Prevent ? RoomResult.AlreadyPlay
                 : r.FreeSlot() == 0 ? RoomResult.Full : r.Pass.Length > 0 && r.Pass != pass ? RoomResult.WrongPassword
-                : r.Mode == 11 && r.Slots[r.Master - 1].Acc.couple_seq != p.Acc.seq ? RoomResult.NotCoupleWithMaster : RoomResult.Clear;   // a couple battle party: the master's partner only
+                : r.Mode == 11 && r.Slots[r.Master - 1].Acc.couple_seq != p.Acc.seq ? RoomResult.NotCoupleWithMaster   // a couple battle party: the master's partner only
+                : WpLpStops(r, p.Acc) ? (r.Mode == 6 ? RoomResult.NotAchieveWp : RoomResult.NotAchieveLp) : RoomResult.Clear;
             if (res != RoomResult.Clear) { Send(p, 0, "sJoinRoom", RoomData(r ?? new Room(), res)); return; }
             Leave(p);
             int slot = r.FreeSlot();
@@ -222,7 +230,7 @@ namespace GameServer
             BtInfo(m.Peer, r);
         }
 
-        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password, not the couple battle party master's partner, no such room as "none found": the result only).</summary>
+        /// <summary>qJoinRoom(room, password) → sJoinRoom (full, playing, wrong password, not the couple battle party master's partner, a wedding or love party its start would stop, no such room as "none found": the result only).</summary>
         [Udp]
         void qJoinRoom(UdpMsg m)
         {
@@ -238,7 +246,7 @@ namespace GameServer
             byte mode = m.U8(), bpm = m.U8(), quiet = m.U8();
             Room r = Rooms.Values.FirstOrDefault(x => (mode == 0 || x.Mode == mode) && (bpm == 0 || x.Bpm == bpm) && (quiet == 2 || x.Quiet == quiet)
                 && x.Pass.Length == 0 && !x.Playing && !x.Prevent && x.FreeSlot() > 0 && !x.Slots.Contains(m.Peer)
-                && (x.Mode != 11 || x.Slots[x.Master - 1].Acc.couple_seq == m.Peer.Acc.seq));
+                && (x.Mode != 11 || x.Slots[x.Master - 1].Acc.couple_seq == m.Peer.Acc.seq) && !WpLpStops(x, m.Peer.Acc));
             if (r == null) Send(m.Peer, 0, "sJoinRoom", RoomData(new Room(), RoomResult.NoneFound));
             else Join(m.Peer, r, "");
         }

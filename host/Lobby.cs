@@ -61,11 +61,14 @@ public static partial class Scenes
     // The lobby's tip bubble (ElementMainTip, which the lobby scene holds: no script refers to it): the buttons it
     // points at in its keys' order (the profile and the energy, den and ruby buttons of the bars, the quest
     // button; the challenge button for the score and story keys, the crown for the treasure key), the bubble with
-    // its text, and the quest button group that hides it.
+    // its text, and the quest button group that hides it. The currency bar sits in the scene's base canvas, which the
+    // draw pages hide and each page change shows again (the bar redraws as it is shown).
     private static void MainTip(global::Main main, MainUIDefault page)
     {
         var user = Child<MainUIElementProfile>(main.transform, "panelUser");
-        var asset = Child<MainUIElemntPropertly>(main.transform, "panelAsset");
+        GameObject show = Objects(main.transform, true, "canvasBaseShow")[0];
+        var asset = Child<MainUIElemntPropertly>(show.transform, "panelAsset");
+        SetField(main, "canvasBaseShow", show);
         SetField(main, "panelUser", user);
         SetField(main, "panelAsset", asset);
         user.btnMyProfile = Buttons(user, "btnMyProfile")[0];

@@ -213,13 +213,15 @@ public class StartTests
             BackToLobby();
 
             // The lucky box's free den draw: its result page names the prize once the card's reveal
-            // clip sends its event (FxGachaReceiver.SendShowText).
+            // clip sends its event (FxGachaReceiver.SendShowText). The balances it brings back (30 rubies) show once it is left.
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").money["rb"] = 30;
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnShopping");
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/1/btnSlot");
             TapWhen(() => Active("Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy"), "Canvas/Main/MainUIItemShop/objItemShop/grid/2/btnBuy");
             Run(() => Active("Canvas/Main/MainUIGacha/card0/count"));
             // Its OK leaves the page once the reveal is over (the hidden cards' clips stopped as they were hidden).
             TapWhen(() => Text("Canvas/Main/MainUIGacha/txtConfirm") == GameLib.NetTable.GetUITxt("common_confirm"), "Canvas/Main/MainUIGacha/btnConfirm");
+            Run(() => Text("Canvas/Main/canvasBaseShow/panelAsset/txtCash") == "30");
 
             // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
             GameLib.NetManager.monetary.a1 = 3;
@@ -441,7 +443,7 @@ public class StartTests
             // The currency exchange confirms on the payment store's own alert, and OK exchanges; another tab
             // shows its own rows alone.
             lock (server.Sync) mina.money["rb"] = 10;
-            TapWhen(() => true, "Canvas/Main/panelAsset/btnDen");
+            TapWhen(() => true, "Canvas/Main/canvasBaseShow/panelAsset/btnDen");
             TapWhen(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase"), "IAP_STORE/contentDEN/grid_dn/0/btnPurchase");
             TapWhen(() => Active("IAP_STORE/netStore/alert/btnSelectOK"), "IAP_STORE/netStore/alert/btnSelectOK");
             TapWhen(() => Text("IAP_STORE/netStore/alert/textContents") == GameLib.NetTable.GetSystemTxt("COMPLETE_SHOP_CHARGE"), "IAP_STORE/netStore/alert/btnConfirm");

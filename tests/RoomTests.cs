@@ -674,7 +674,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
             Run(() => Alert() == NetTable.GetSystemTxt("ERROR_GAMEROOM_LOVE_CREATRFAIL"));
             Dismiss();
-            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.ALL, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.LOVE_PARTY, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
             Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
             Dismiss();
 

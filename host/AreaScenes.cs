@@ -294,6 +294,8 @@ public static partial class Scenes
                 page.imgSliderTimes = Array.ConvertAll(page.sliderTimes, s => Child<Image>(s.transform, "fill"));
                 page.sprRemainTimes = new Sprite[3];
                 page.btnRankTabs = Buttons(page, Names<TournamentUIReady.RANK_TAB>("btn"));
+                page.btnEnter = Buttons(page, "btnEnter")[0];
+                page.txtEnter = Child<Text>(page.btnEnter.transform, "txtEnter");   // the button's text
             });
             var room = AddPage<TournamentRoom>(main, Page.MAIN_PAGE_MATCHINGROOM, TournamentRoomPanels);
             ready.pageTournamentLobby = list;

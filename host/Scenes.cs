@@ -163,7 +163,14 @@ public static partial class Scenes
         T comp = go.AddComponent<T>();
         // A scene's main object sits under the scene's canvas: BaseMain keeps a root one across
         // scene loads, which would leave it, and its pages, in the next scene.
-        if (comp is BaseMain) go.transform.SetParent(new GameObject("Canvas").transform, false);
+        if (comp is BaseMain)
+        {
+            go.transform.SetParent(new GameObject("Canvas").transform, false);
+            // The back button holds its text (the page's title), which shows and hides with it.
+            Button back = Buttons(comp, "LTBack")[0];
+            SetField(comp, "LTBack", back.gameObject);
+            SetField(comp, "topLeftLabel", Child<Text>(back.transform, "topLeftLabel"));
+        }
         if (setup != null) setup(comp);
         go.SetActive(true);
         return comp;

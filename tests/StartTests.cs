@@ -421,8 +421,8 @@ public class StartTests
             lock (server.Sync) mina.money["fc"] = 100;
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnStore");
             TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket"), "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket");
-            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/txtTitle") == "Co-op ticket" && Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/1/txtLock"));
-            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/btnBuy");
+            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/txtTitle") == "Co-op ticket" && Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/1/objSlot/objLock/txtLock"));
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/btnBuy");
             TapWhen(() => AlertSays("Co-op ticket"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
             lock (server.Sync) Assert.Equal(1, mina.money["tc"]);

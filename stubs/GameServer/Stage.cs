@@ -184,7 +184,7 @@ namespace GameServer
                 if (mission != null && c.Str("mission_success") == "y")
                 {
                     Grant(a, "money", S(mission, "reward_type"), I(mission, "reward_value"));
-                    missionReward.Add(new Obj { ["type"] = S(mission, "reward_type"), ["id"] = S(mission, "reward_type"), ["qty_days"] = 0 });
+                    missionReward.Add(new Obj { ["type"] = S(mission, "reward_type"), ["id"] = S(mission, "reward_type"), ["qty_days"] = I(mission, "reward_value") });
                 }
                 StoryRecord rec = a.story_records.FirstOrDefault(r => r.episode == p.episode && r.stage == p.stage && r.mode == p.mode);
                 if (rec == null) a.story_records.Add(rec = new StoryRecord { episode = p.episode, stage = p.stage, mode = p.mode, day = Now.Date });

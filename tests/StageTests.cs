@@ -57,7 +57,7 @@ public class StageTests
 
             Assert.Equal(60, r.base_reward.exp);
             Assert.Equal(150, r.base_reward.den);
-            Assert.Equal("dn", r.mission_reward.Single().type);
+            Assert.Equal(new object[] { "dn", 50 }, new object[] { r.mission_reward.Single().id, r.mission_reward.Single().qty_days });   // the won page adds it to the den line
             Assert.Equal(1, r.before.lvl);
             Assert.Equal(60, r.after.exp);
             Assert.Equal(60, NetManager.user.exp);   // the lobby shows the result's level and exp

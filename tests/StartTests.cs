@@ -200,6 +200,16 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIIdolStar/btn1"), "Canvas/Main/MainUIIdolStar/btn1");
             Run(() => Text("Canvas/Main/MainUIRanking/tab4/Text") == GameLib.NetTable.GetUITxt("gm_fam"));
             BackToLobby();
+            Assert.False(Main.Instance.topLeftLabel.gameObject.activeInHierarchy);   // the last page's title hides with the back button
+            // A mission tab chosen on the last visit opens with one tap on the next (the page turns its group off on leaving).
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/LC/btnMissionEvent");
+            TapWhen(() => Active("Canvas/Main/MainUIMissionEvent/tab2"), "Canvas/Main/MainUIMissionEvent/tab2");
+            Run(() => Text("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") == "Grow up");
+            BackToLobby();
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/LC/btnMissionEvent");
+            TapWhen(() => Active("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") && Text("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") != "Grow up", "Canvas/Main/MainUIMissionEvent/tab2");
+            Run(() => Text("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") == "Grow up");
+            BackToLobby();
             // The event story's ready page is left by its back button, after its COOLDOWN tab, for the event page (the
             // host's helper rows lacked the LayoutElement its leave resizes: the leave threw and the page stayed half left).
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnChallenge");
@@ -426,6 +436,9 @@ public class StartTests
             TapWhen(() => AlertSays("Co-op ticket"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
             lock (server.Sync) Assert.Equal(1, mina.money["tc"]);
+            // The Costume tab's empty rows show none of the Ticket tab's items.
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnCostume");
+            Run(() => !Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/txtTitle"));
             BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");

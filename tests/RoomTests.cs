@@ -1164,6 +1164,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Assert.Equal(den + 300, h.S.Me.money["dn"]);
                 Assert.Equal(new[] { 3, 1 }, new[] { tourn.Entry(h.S.Me.seq).score, tourn.Entry(other.Acc.seq).score });   // places 1 and 2 of two, at 150 %
                 Assert.Equal(1, tourn.Entry(h.S.Me.seq).wins);
+                tourn.end = h.S.Server.Now;   // the matches are over: the page offers the winner the reward
             }
 
             // The result leads back to the tournament page, which ranks the match's points (both rows, the
@@ -1176,6 +1177,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Session.Ok(cb => NetManager.ReqTournamentRank(1, (e, rk) => { rank = rk; cb((int)e); }));
             Assert.Equal(new[] { 3, 1 }, rank.ranking.Select(x => x.score));
             Assert.Equal(1, rank.my_rank);
+            Commands.Tap("Canvas/MainTournament/TournamentUIReady/btnEnter");     // Reward: the button hides, its text with it
+            Yes();
+            Assert.DoesNotMatch("TournamentUIReady/(btnEnter/)?txtEnter", Commands.Screen());
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();
         }

@@ -32,7 +32,6 @@ public static partial class Scenes
             pop.imgMarks = Row<Image>(pop, Names<FamHelper.MarkType>("mark"));
         });
         EngineHost.RegisterBlank<ItemFamFind>(row => row.imgMarks = Row<Image>(row, Names<FamHelper.MarkType>("mark")));
-        // A family's info made blank (the family pop-up's baseFam): its mark parts.
         // A family store row: the item's texts, picture, marks and Buy sit in objSlot, which an empty row hides (ItemFamStore.OnUpdate);
         // objNoItem is beside it. The level lock's text is in its mark.
         EngineHost.RegisterBlank<ItemFamStore>(row =>
@@ -41,6 +40,7 @@ public static partial class Scenes
             foreach (Transform part in row.transform)
                 if (part != row.objSlot.transform && part != row.objNoItem.transform) part.SetParent(row.objSlot.transform, false);
         });
+        // A family's info made blank (the family pop-up's baseFam): its mark parts.
         EngineHost.RegisterBlank<BaseFamInfo>(fam => fam.imgMarks = Row<Image>(fam, Names<FamHelper.MarkType>("mark")));
         // The history list's icons, one per LookFamHistory.HistoryIconType.
         EngineHost.RegisterBlank<ExtendScrollFamHistory>(grid => grid.sprIcons = new Sprite[Names<LookFamHistory.HistoryIconType>("").Length]);

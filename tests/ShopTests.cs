@@ -243,17 +243,21 @@ public class ShopTests
         using (Tables.Load())
         using (Tables.Loader())
         {
-            lock (s.Server.Sync) s.Me.money["rb"] = 150;
+            lock (s.Server.Sync) s.Me.money["rb"] = 250;
             LoadProducts();
             Assert.Equal("h", ShopHelper.ProductList.Find(p => p.costume_id == "fx0101").badge);
             Assert.Equal("fw0301", ShopHelper.BrandProductList.Find(p => p.costume_id.StartsWith("f")).costume_id);
             var brand = new ShopHelper.CostumeShopParam(NetTable.GetAvatarCostumeList().Find(r => r.ID == "fw0301"), true);
             int price = ShopHelper.GetItemPrice(ShopHelper.GetPriceType(brand.viewType), UIHelper.Period.i, brand.parts, brand.revalue, brand.sale_i);
             Assert.Equal(100, price);
-            Assert.Equal(0, Session.Call(cb => NetManager.BuyCostume(new List<string> { "fw0301" }, UIHelper.Period.i, price, 0, 0, price, false, -1,
-                new List<int> { 0 }, new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e))));
-            Assert.Equal(50, NetManager.monetary.rb);
-            lock (s.Server.Sync) Assert.Equal("infinity", s.Me.costumes["fw0301"]);
+            Func<int> buy = () => Session.Call(cb => NetManager.BuyCostume(new List<string> { "fw0301" }, UIHelper.Period.i, price, 0, 0, price, false, -1,
+                new List<int> { 0 }, new List<NetData.CostumeBasket>(), 0, 0, 0, false, e => cb((int)e)));
+            Assert.Equal(0, buy());
+            // Owned for good, it is not sold again: refused with its text, nothing paid.
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_COSTUME_ALREADY_INDEFINITE, buy());
+            Assert.True(NetTable.IsExistSystemText("ERROR_COSTUME_ALREADY_INDEFINITE"));
+            Assert.Equal(150, NetManager.monetary.rb);
+            lock (s.Server.Sync) { Assert.Equal("infinity", s.Me.costumes["fw0301"]); Assert.Equal(150, s.Me.money["rb"]); }
         }
     }
 }

@@ -11,7 +11,7 @@ namespace GameServer
     public static class ShopErr
     {
         public const int PRICE_DIFFERENT_0 = 20201, RUBY_LACK = 20202, PRICE_DIFFERENT_1 = 20203, DEN_LACK_1 = 20204;
-        public const int COSTUME_DIFFERENT_GENDER = 20211, COSTUME_NOT_BUY = 20213, COSTUME_NOTFOUND = 20501, COSTUME_NOT_ON = 20502;
+        public const int COSTUME_ALREADY_INDEFINITE = 20210, COSTUME_DIFFERENT_GENDER = 20211, COSTUME_NOT_BUY = 20213, COSTUME_NOTFOUND = 20501, COSTUME_NOT_ON = 20502;
         public const int COSTUME_CODY_LOT = 20801;
         public const int ITEM_NOT_RUBY_BUY = 130201, ITEM_RUBY_LACK = 130202, ITEM_NOT_DEN_BUY = 130203, ITEM_DEN_LACK = 130204;
         public const int VIPSHOP_00 = 82001, VIPSHOP_01 = 82002, CROWN_TYPE_00 = 180101, CROWN_TYPE_01 = 180102, CROWN_TYPE_02 = 180103;
@@ -251,6 +251,7 @@ namespace GameServer
                 if (row == null || !OnSale(row) && !brand && !tutorialGift) throw new Fail(ShopErr.COSTUME_NOT_BUY);
                 // Emoticon and motion rows have no gender: anyone may buy them (PopItemBuy.bBuyable).
                 if (S(row, "gender") != "" && S(row, "gender") != to.sex) throw new Fail(ShopErr.COSTUME_DIFFERENT_GENDER);
+                if (to.costumes.ContainsKey(id) && to.costumes[id] == Infinity) throw new Fail(ShopErr.COSTUME_ALREADY_INDEFINITE);
                 if (surprise && (to != a || !a.sur_draw.Contains(id))) throw new Fail(ShopErr.SURPRISEDISCOUNT_03);
                 if (brand && period != (Part(row) == "c" || Part(row) == "d" ? "q" : "i")) throw new Fail(ShopErr.PRICE_DIFFERENT_1);
                 int price = brand ? N(row, "revalue") : N(row, "revalue") * PeriodFactor(period, Part(row));

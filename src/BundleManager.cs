@@ -599,7 +599,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
     {
       FileStream fsSource =
         new FileStream(path,
-        FileMode.OpenOrCreate);
+        FileMode.Create);
 
       fsSource.BeginWrite(pBytes, 0, pBytes.Length,
           (IAsyncResult result) =>

@@ -71,6 +71,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 var bundles = SingletonWithMono<BundleManager>.Instance;
                 bundles.AllocateBasePath(S.Server.BaseUrl + "asset/" + S.Server.Options.BundleVersion + "/", GameServer.Server.BundleListFile);
                 DynamicEnvironment.ClientBundleVersion = S.Server.Options.BundleVersion;
+                // A kept bundle longer than the new one (all the shipped bundles in one), which the download replaces whole.
+                new ICSharpCode.SharpZipLib.Zip.FastZip().CreateZip(FileHelper.AppAllocatePath("gametable.ad"), Path.Combine(Session.Repo, "Resources", "Bundles"), true, null);
+                PlayerPrefsSerializer.Serialize("BundleManager", new Dictionary<string, string> { ["gametable.ad"] = "" });
                 bundles.StartCoroutine(LoadTable(bundles));
                 Run(() => NetTable.isLoadComplete);
             }

@@ -65,6 +65,10 @@ public static partial class Scenes
         stage.resultSuccessUI.txtJudgeResult = Parts<Text>(success, "judge", 6);
         stage.resultSuccessUI.objBuffIcons = Objects(success, false, "buffExp", "buffDen", "buffSp", "buffGem");
         foreach (GameObject icon in stage.resultSuccessUI.objBuffIcons) Child<Text>(icon.transform, "value");
+        // The mission's reward icon and value, in the tab shown for a met mission only.
+        stage.resultSuccessUI.missionReswardTab = Child<Image>(success, "missionReswardTab");
+        stage.resultSuccessUI.missionRewardIcon = Child<Image>(stage.resultSuccessUI.missionReswardTab.transform, "missionRewardIcon");
+        stage.resultSuccessUI.missionRewardValue = Child<Text>(stage.resultSuccessUI.missionReswardTab.transform, "missionRewardValue");
         // The won animation's one clip (sampled for 2.2 s) and the result pop-up.
         stage.resultSuccessUI.resultAnimation = Inactive<Animation>(success, "resultAnimation");
         stage.resultSuccessUI.resultAnimation.clip = new AnimationClip();

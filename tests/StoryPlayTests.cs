@@ -128,13 +128,16 @@ public class StoryPlayTests
             Answer("btnSelectOK");
 
             int score = 0;
+            bool missionShown = false;   // auto play meets no mission: once the den line is written, its reward stays hidden
             PlayFrames(120, () => Alert() == NetTable.GetUITxt("auto_notenough_eg"), m =>
             {
                 StoryStage stage = UnityEngine.Object.FindObjectOfType<StoryStage>();
                 if (stage != null && stage.resultSuccessUI.gameObject.activeSelf) score = stage.totalScore.RawValue;
+                if (stage != null && !string.IsNullOrEmpty(stage.resultSuccessUI.txtRewardDen.text)) missionShown |= stage.resultSuccessUI.missionRewardValue.gameObject.activeInHierarchy;
             });
             Says("auto_notenough_eg");
             Assert.Equal(row.resultscore1 + 100, score);
+            Assert.False(missionShown);
             Assert.False(DynamicEnvironment.IsStoryAuto);
             Assert.Null(UnityEngine.Object.FindObjectOfType<Story_AutoPanel>());
             Assert.Equal(1, NetManager.energyStatus.energy);

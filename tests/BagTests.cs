@@ -52,7 +52,12 @@ public class BagTests
         using (Tables.Loader())
         {
             lock (s.Server.Sync) s.Me.money["ta"] = 3;
+            var told = new List<CustomEvt>();   // the bar and the bag redraw, as after a gem sale
+            CustomEventManager.AddEventListener(CustomEvt.REFRESH_PROFILE, a => told.Add(CustomEvt.REFRESH_PROFILE));
+            CustomEventManager.AddEventListener(CustomEvt.REFRESH_BAG, a => told.Add(CustomEvt.REFRESH_BAG));
             Session.Ok(cb => NetManager.SellTicket("ta", 2, () => cb(0)));
+            CustomEventManager.ClearAllHandlers();
+            Assert.Equal(new[] { CustomEvt.REFRESH_PROFILE, CustomEvt.REFRESH_BAG }, told.ToArray());
             Assert.Equal(1, NetManager.monetary["ta"]);
             Assert.Equal(160, NetManager.monetary.dn);
             lock (s.Server.Sync) { Assert.Equal(160, s.Me.money["dn"]); Assert.Equal(1, s.Me.money["ta"]); }

@@ -96,6 +96,8 @@ namespace GameLib
                     // The sale answers the ticket count left ("ea") and the dn balance after it.
                     monetary[pKey] = pk[0].ConvertToInData<int>("ea");
                     monetary.dn = pk[0].ConvertToInData<int>("dn"); // 보유액 갱신
+                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
+                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_BAG, false);
                 }
 #endif
 

@@ -79,6 +79,21 @@ public static partial class Scenes
             fx.gemAni.AddClip(clip, clip.name);
             fx.gemAni.clip = clip;
         });
+        // The bag's item detail: a gem's (and ring item's) parts in objGemInfo, a ticket's in objTicketInfo with its count rows (one
+        // per ShopHelper.NEED_TICKET_COSTUME entry); a gem's stage list in objMoveBagGroup; the couple buttons in their groups, the
+        // store's group in the material one (ring items hide it).
+        EngineHost.RegisterBlank<PopItemDetail>(pop =>
+        {
+            foreach (Component part in new Component[] { pop.btnExchange, pop.btnSell, pop.btnSynthesis, pop.imgGemExchange, pop.txtGemExchange })
+                part.transform.SetParent(pop.objGemInfo.transform, false);
+            pop.btnTicketSell.transform.SetParent(pop.objTicketInfo.transform, false);
+            pop.btnStore.transform.SetParent(pop.objTicketInfo.transform, false);
+            pop.txtTicketCount = Row<Text>(pop.objTicketInfo.transform, Numbered("txtTicketCount", ShopHelper.NEED_TICKET_COSTUME.Length));
+            pop.grid.transform.SetParent(pop.objMoveBagGroup.transform, false);
+            pop.btnCoupleMission.transform.SetParent(pop.objMoveCpMaterialGroup.transform, false);
+            pop.btnCoupleStore.transform.SetParent(pop.objMoveCoupleStore.transform, false);
+            pop.objMoveCoupleStore.transform.SetParent(pop.objMoveCpMaterialGroup.transform, false);
+        });
         EngineHost.RegisterPrefab("UI/STORE_PAYMENT", root => PaymentStore(root.AddComponent<UIStore>()));   // its tabs are there before OnEnable wires them
         EngineHost.RegisterBlank<ItemIAPCash>(row =>
         {

@@ -238,6 +238,14 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
             TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
             Assert.False(Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"));
+            // A ticket's detail shows a count row per costume step and none of the gem's or couple's buttons.
+            GameLib.NetManager.monetary.tc = 3;
+            CustomEventManager.DispatchEvent(CustomEvt.REFRESH_BAG, false);
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect");
+            Assert.Equal("( 3 / 250 )", Text("PopupManager/PopItemDetail/objTicketInfo/txtTicketCount1"));
+            PopItemDetail detail = UnityEngine.Object.FindObjectOfType<PopItemDetail>();
+            Assert.False(detail.btnSell.gameObject.activeInHierarchy || detail.btnCoupleStore.gameObject.activeInHierarchy);
+            TapWhen(() => true, "PopupManager/PopItemDetail/btnClose");
             // The item tab, which hides the gem grid: an item without a notice (the experience boost) opens no alert.
             GameLib.NetManager.invenCostume.ItemsList.Insert(0, new GameLib.NetData.CostumeItem { item_id = "item_exp_up", expire_dt = DateTime.Now.AddDays(1) });
             TapWhen(() => true, "Canvas/Main/MainUIBag/btnItem");

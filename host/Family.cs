@@ -59,7 +59,7 @@ public static partial class Scenes
     // order), each button with its label.
     public static void FamSupportTab(FamSubPageInfo page)
     {
-        var tab = page.supportTab = Child<ElementFamSupport>(page.transform, "supportTab");
+        var tab = page.supportTab = Child<ElementFamSupport>(page.panelFamTab[(int)FamSubPageInfo.Tab.Support].transform, "supportTab");
         tab.subPageInfo = page;
         string[] kinds = Names<FamHelper.SupportType>("", FamHelper.SupportType.a);
         tab.btnSupports = Buttons(tab, kinds.Select(k => "btn" + k).ToArray());

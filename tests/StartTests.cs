@@ -411,7 +411,8 @@ public class StartTests
             Run(() => founded);
             Application.logMessageReceivedThreaded += log;     // its members' list draws each one's emoticon, the player's own too
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnFam");
-            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/infoTab/txtFamName") == "Stars");
+            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/panelInfo/infoTab/txtFamName") == "Stars");
+            Assert.DoesNotContain("/storeTab/", Commands.Screen());   // each tab's element shows in its own panel alone
             Application.logMessageReceivedThreaded -= log;
             Assert.Empty(thrown);
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
@@ -429,7 +430,7 @@ public class StartTests
             GameLib.NetManager.ReqSetFamDonate(3, e => gave = true);
             Run(() => gave);
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnEffect");
-            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking"), "Canvas/Main/MainUIFam/FamSubPageInfo/effectTab/btnFamDonateRanking");
+            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/panelEffect/effectTab/btnFamDonateRanking"), "Canvas/Main/MainUIFam/FamSubPageInfo/panelEffect/effectTab/btnFamDonateRanking");
             Run(() => Commands.Screen().Contains("/txtName: Ken11"));
             Assert.DoesNotContain("/txtName: Taken", Commands.Screen());
             Commands.Drag("PopupManager/PopFamDonateRank/grid", "500,1300 500,100");
@@ -438,15 +439,15 @@ public class StartTests
             // The store's Ticket tab lists the store level's tickets (a higher one locked); a member buys one for family coins.
             lock (server.Sync) mina.money["fc"] = 100;
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/btnStore");
-            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket"), "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnTicket");
-            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/txtTitle") == "Co-op ticket" && Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/1/objSlot/objLock/txtLock"));
-            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/btnBuy");
+            TapWhen(() => Active("Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/btnTicket"), "Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/btnTicket");
+            Run(() => Text("Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/grid/0/objSlot/txtTitle") == "Co-op ticket" && Active("Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/grid/1/objSlot/objLock/txtLock"));
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/grid/0/objSlot/btnBuy");
             TapWhen(() => AlertSays("Co-op ticket"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("PopupManager/PopGetItem/btnConfirm"), "PopupManager/PopGetItem/btnConfirm");
             lock (server.Sync) Assert.Equal(1, mina.money["tc"]);
             // The Costume tab's empty rows show none of the Ticket tab's items.
-            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/btnCostume");
-            Run(() => !Active("Canvas/Main/MainUIFam/FamSubPageInfo/storeTab/grid/0/objSlot/txtTitle"));
+            TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/btnCostume");
+            Run(() => !Active("Canvas/Main/MainUIFam/FamSubPageInfo/panelStore/storeTab/grid/0/objSlot/txtTitle"));
             BackToLobby();
             // The garden's free fertiliser shows no price, and its shop lists no storage rows.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnGarden");
@@ -479,6 +480,17 @@ public class StartTests
                 TapWhen(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase") && !Active("IAP_STORE/contentRUBY"), "IAP_STORE/tabRUBY");
             }
             TapWhen(() => true, "IAP_STORE/btnClose");
+            // A couple mission both partners cleared shows its clear without the open state's progress, rewards and claim.
+            lock (server.Sync)
+            {
+                Account taken = server.Accounts.Single(a => a.seq == 900);
+                mina.couple_seq = taken.seq; taken.couple_seq = mina.seq;
+                mina.mission_done.Add("cm01/mission_txt_1/1"); taken.mission_done.Add("cm01/mission_txt_1/1");
+            }
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/RC/btnCoupleMission"), "Canvas/Main/MainUIDefault/RC/btnCoupleMission");
+            Run(() => Text("Canvas/Main/MainUICoupleMission/txtClearCount") == "Cleared 1/1");
+            Assert.DoesNotContain("/btnGet", Commands.Screen());
+            BackToLobby();
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
             TapWhen(() => Active("PopupManager/PopOption/btnLogout"), "PopupManager/PopOption/btnLogout");

@@ -315,7 +315,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     // A room made in the hall sets no phase: its row's detail names the difficulty its stage plays (22), and the
     // tempo of the song it plays: a random band's, or a picked song's (song 2, 120 BPM); it lists the one player in a row alone,
-    // counts the room's observer, and its texts close with it.
+    // counts the room's observer, and its texts close with it; the player's leaving reaches the observer.
     [Fact]
     public void HallRowDetailNamesTheDifficultyTheRoomPlays()
     {
@@ -344,6 +344,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
                 Commands.Tap(Commands.PathOf(row.btnDetail.transform));   // closes the detail, its texts with it
                 Assert.DoesNotContain(Commands.Screen().Split('\n'), l => new[] { "/txtBpm:", "/txtDiff:", "/txtObCnt:", "/txtPlayerCnt:" }.Any(l.Contains));
                 other.Send("qLeave");
+                Assert.Equal(1, watcher.Recv("bQuit")[0]);   // the emptied room's observer sees seat 1 left
             }
         }
     }

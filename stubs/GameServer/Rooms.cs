@@ -153,7 +153,7 @@ namespace GameServer
             r.Slots[slot - 1] = null;
             r.State[slot - 1] = 0;
             r.Team[slot - 1] = 0;
-            if (!r.Members.Any()) { Rooms.Remove(r.Seq); return; }
+            if (!r.Members.Any()) { ToRoom(r, p.Acc.seq, "bQuit", (byte)slot, r.Master, (byte)0, r.Bg, r.Txt, r.GradeOff); Rooms.Remove(r.Seq); return; }   // the observers see the seat emptied
             if (slot == r.Master)
             {
                 r.Master = (byte)r.SlotOf(r.Members.First());

@@ -253,7 +253,7 @@ public class ChatTests
             Until(() => Global(mina) == 1 && Global(bob) == 1);
             var queue = (Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController).GetField("globalMessageQeue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mina.Ui);
             Assert.Equal(ChatNetHandler.CoupleSendResult.CLEAR, queue.Last().param[0]);
-            Assert.Equal("Bob", queue.Last().nick);
+            Assert.Equal("Mina", queue.Last().nick);
             lock (s.Server.Sync) other.ka = "signed in elsewhere";
             mina.Net.Request_CoupleSendMsg(true, "are you there");
             Until(() => Global(mina) == 2);

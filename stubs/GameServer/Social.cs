@@ -316,7 +316,7 @@ namespace GameServer
         }
 
         /// <summary>qCoupleChatTo(emoticon, text) → sCoupleChatFr(my nick, emoticon, text) to the partner's clients
-        /// and sCoupleChatTo(CoupleSendResult: 0 sent, 1 partner off, 2 no couple, partner's nick, emoticon, text) to the sender.</summary>
+        /// and sCoupleChatTo(CoupleSendResult: 0 sent, 1 partner off, 2 no couple, my nick, emoticon, text) to the sender.</summary>
         [Udp]
         void qCoupleChatTo(UdpMsg m)
         {
@@ -325,7 +325,7 @@ namespace GameServer
             List<Peer> targets = partner == null ? new List<Peer>() : LivePeers.Where(p => p.Acc == partner).ToList();
             foreach (Peer p in targets)
                 Send(p, me.seq, "sCoupleChatFr", me.nick, emot, text);
-            Send(m.Peer, 0, "sCoupleChatTo", partner == null ? (byte)2 : targets.Count == 0 ? (byte)1 : (byte)0, partner != null ? partner.nick : "", emot, text);
+            Send(m.Peer, 0, "sCoupleChatTo", partner == null ? (byte)2 : targets.Count == 0 ? (byte)1 : (byte)0, me.nick, emot, text);
         }
 
         /// <summary>qLobbyCoupleBreak(partner seq) → bLobbyCoupleBreak to the former partner if connected.</summary>

@@ -94,6 +94,13 @@ public static partial class Scenes
             pop.btnCoupleStore.transform.SetParent(pop.objMoveCoupleStore.transform, false);
             pop.objMoveCoupleStore.transform.SetParent(pop.objMoveCpMaterialGroup.transform, false);
         });
+        // Its gem pop-up: the combine's parts (material, target, their count and the need text) in objExchange, the sale's reward in objSell.
+        EngineHost.RegisterBlank<PopGemManage>(pop =>
+        {
+            foreach (string part in new[] { "matRewardBase", "targetRewardBase", "txtMatGemCount", "txtNeedCntDesc" })
+                pop.transform.Find(part).SetParent(pop.objExchange.transform, false);
+            pop.transform.Find("sellRewardBase").SetParent(pop.objSell.transform, false);
+        });
         EngineHost.RegisterPrefab("UI/STORE_PAYMENT", root => PaymentStore(root.AddComponent<UIStore>()));   // its tabs are there before OnEnable wires them
         EngineHost.RegisterBlank<ItemIAPCash>(row =>
         {

@@ -236,6 +236,11 @@ public class StartTests
             // The bag's ticket tab after its gem tab: the cell the gem had is emptied, label and button.
             GameLib.NetManager.monetary.a1 = 3;
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RB/btnBag"), "Canvas/Main/MainUIDefault/RB/btnBag");
+            // The gem's sale shows its own reward and none of the combine's parts.
+            TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect");
+            TapWhen(() => true, "PopupManager/PopItemDetail/objGemInfo/btnSell");
+            Assert.Equal(new[] { "sellRewardBase" }, UnityEngine.Object.FindObjectOfType<PopGemManage>().GetComponentsInChildren<RewardBase>().Select(r => r.name));
+            TapWhen(() => true, "PopupManager/PopGemManage/btnClose");
             TapWhen(() => Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"), "Canvas/Main/MainUIBag/btnTicket");
             Assert.False(Active("Canvas/Main/MainUIBag/objGemGrid/gridGem/0/btnSelect"));
             // A ticket's detail shows a count row per costume step and none of the gem's or couple's buttons.

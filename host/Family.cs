@@ -6,7 +6,7 @@ using UnityEngine.UI;
 // Family pop-ups and the supply tab.
 public static partial class Scenes
 {
-    // The family creation pop-up: one toggle per family category, in FamCategories order, each with its image.
+    // The family creation and category pop-ups: one toggle per family category, in FamCategories order, each with its image.
     private static void RegisterFamily()
     {
         RegisterCouple();
@@ -17,6 +17,7 @@ public static partial class Scenes
             pop.imgToggles = Each<Image>(pop.toggleCates);
             pop.inputName = Child<NInputFieldCtrl>(pop.transform, "inputName");   // its own (else the scene's one such field)
         });
+        EngineHost.RegisterBlank<PopFamCategorySet>(pop => Each<Image>(pop.toggleCates = Row<Toggle>(pop, Names<FamHelper.FamCategories>("tog"))));
         // The message board's three notices: a modify and a cancel button, a label and an input each.
         EngineHost.RegisterBlank<PopFamMessageBoard>(pop =>
         {

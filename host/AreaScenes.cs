@@ -280,7 +280,22 @@ public static partial class Scenes
             var net = main.gameObject.AddComponent<PVPUINetController>();
             EngineHost.KeepNull(net, "netHandler", "UILobby", "dateRoom");
             // The list's rows, a fixed set the page fills from the top (ten, a guess).
-            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page => page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10)));
+            var list = AddPage<TournamentUILobby>(main, Page.MAIN_PAGE_USER_TOURNAMENT, page =>
+            {
+                page.touranemnts = Row<ItemTournament>(page, Numbered("tournament", 10));
+                foreach (ItemTournament row in page.touranemnts) row.gameObject.AddComponent<FoldClip>();
+                // The detail a row's btnDetail opens (OnTournamentDetailInfo moves it under the row): the host's thumb, grade,
+                // nickname with its gradation, level and family, and the tier's rewards (three, a guess) or the empty mark.
+                Transform detail = (page.objRoomDetailInfo = Objects(page.transform, false, "objRoomDetailInfo")[0]).transform;
+                page.avatarThumbHost = Child<AvatarThumb>(detail, "avatarThumbHost");
+                page.imgHostGrade = Child<Image>(detail, "imgHostGrade");
+                page.txtHostNickName = Child<Text>(detail, "txtHostNickName");
+                page.gradationHostNickName = page.txtHostNickName.gameObject.AddComponent<Gradation>();
+                page.txtHostLvl = Child<Text>(detail, "txtHostLvl");
+                page.txtHostFamName = Child<Text>(detail, "txtHostFamName");
+                page.rewardBases = Row<RewardBase>(detail, Numbered("reward", 3));
+                page.objRewardEmpty = Objects(detail, false, "objRewardEmpty")[0];
+            });
             var ready = AddPage<TournamentUIReady>(main, Page.MAIN_PAGE_TOURNAMENT, page =>
             {
                 // One panel per tournament kind shown here (UIHelper.RegistType GM and USER).

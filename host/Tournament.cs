@@ -29,6 +29,8 @@ public static partial class Scenes
         });
         // The spawn pop-up's team dropdown is its own (blank, it would share the mode dropdown, the one of its kind made first).
         EngineHost.RegisterBlank<PopTournamentSpwanOption>(pop => pop.dropdownTeamType = Child<DropdownControllable>(pop.transform, "dropdownTeamType"));
+        // A tier's row in its reward list (ExtendScrollTournamentReward): the tier's rewards (three, a guess), or its empty mark.
+        EngineHost.RegisterBlank<ItemTournamentReward>(row => row.rewardBases = Row<RewardBase>(row, Numbered("reward", 3)));
     }
 
     // The ranking page: its backgrounds by UIHelper.CheckPage (the tournament and world tournament
@@ -59,5 +61,16 @@ public static partial class Scenes
         // The points a place earns, one row per place of TournamentHelper's tables (up to six).
         room.Status_UI.objObtainPointSlots = Objects(room.Status_UI.transform, false, Numbered("obtainPoint", 6));
         room.Status_UI.txtObtainPointSlots = Array.ConvertAll(room.Status_UI.objObtainPointSlots, o => Child<UnityEngine.UI.Text>(o.transform, "txtPoint"));
+    }
+}
+
+// A user tournament row shows its unfolding part (where the detail is moved) only while unfolded: folded (79 high,
+// ItemTournament.OnDetailInfo), the row's mask clips it.
+public class FoldClip : MonoBehaviour
+{
+    void LateUpdate()
+    {
+        ItemTournament row = GetComponent<ItemTournament>();
+        row.transDatailParent.gameObject.SetActive(row.layoutElementTm.preferredHeight > 79f);
     }
 }

@@ -289,9 +289,9 @@ public class TournamentUILobby : UIBaseState
         bool isActive = pTournamentId > 0;
         if (isActive)
         {
-            // Finds the previously opened tournament's slot by its list position and turns its
-            // detail state off. If that id is no longer in the list, nothing is reset.
-            if (0 < nowDetailID)
+            // Finds the previously opened tournament's slot (another one's) by its list position and
+            // turns its detail state off. If that id is no longer in the list, nothing is reset.
+            if (0 < nowDetailID && nowDetailID != pTournamentId)
             {
                 int prevSeq = -1;
                 for (int i = 0; i < tournamentList.Count; ++i)

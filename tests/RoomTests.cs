@@ -1128,6 +1128,19 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);   // the list page asks it, as after sign-in
             ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
             Run(() => Commands.Find("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter") != null);
+            // The row's detail lists its tier's rewards (ut_2) in the detail panel, which folding the row hides; it opens again.
+            // The opening pop-up lists each tier's rewards (ut_1 first).
+            const string L = "Canvas/MainTournament/TournamentUILobby/", detail = L + "tournament0/transDatailParent/objRoomDetailInfo/";
+            Commands.Tap(L + "tournament0/btnDetail");
+            Run(() => Commands.Screen().Contains(detail + "reward1/txtRewardName: Tournament ticket"));
+            Commands.Tap(L + "tournament0/btnDetail");
+            Run(() => !Commands.Screen().Contains("txtHostNickName"));
+            Commands.Tap(L + "tournament0/btnDetail");
+            Run(() => Commands.Screen().Contains(detail + "txtHostNickName: " + h.S.Me.nick));
+            Commands.Tap(L + "btnSpwan");
+            Run(() => Commands.Screen().Contains("PopupManager/PopTournamentSpwanOption/grid/0/reward0/txtRewardCount: 5,000"));
+            Commands.Tap("PopupManager/PopTournamentSpwanOption/btnClose");
+            Run(() => Commands.Find("PopupManager/PopTournamentSpwanOption") == null);
             Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");   // entered from the list's row
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_TOURNAMENT && Commands.Find("Canvas/MainTournament/TournamentUIReady/btnEnter") != null);
             h.Settle();

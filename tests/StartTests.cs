@@ -86,6 +86,9 @@ public class StartTests
                 if (!Main.Instance.IsInit) TapWhen(() => true, ClosablePopup());
             }
 
+            // The new dancer attendance's reminder names tomorrow's reward.
+            Assert.Equal("Your new dancer gift waits tomorrow: 10 rubies.", GameLib.NetManager.localPushes.Single(p => p.key == "BonusAttendPush").message);
+
             // The mail box lists each of the three attendance gifts in a row of its own. A note to an unknown
             // nickname is refused; one to "Taken" reaches that account with the text typed.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnMailBox");

@@ -93,7 +93,7 @@ public class LobbyTests
             Assert.Equal("n", day().this_time);
             lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
             Assert.Equal(2, day().attend);
-            lock (s.Server.Sync) s.Me.attend_new_at = DateTime.Now.AddDays(-1);
+            lock (s.Server.Sync) { s.Me.attend_new = 7; s.Me.attend_new_at = DateTime.Now.AddDays(-1); }   // the row's last day taken
             Assert.Equal("n", day().this_time);
             lock (s.Server.Sync) Assert.Equal(new[] { 100, 10 }, s.Me.gifts.Where(g => g.source1 == "natr").Select(g => g.gift_qty));
         }

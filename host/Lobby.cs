@@ -32,7 +32,8 @@ public static partial class Scenes
         EngineHost.RegisterBlank<PopBonusAttendReward>(pop =>
         {
             pop.rewardList = new List<AttendReward>(Array.ConvertAll(new[] { "day0", "day1", "day2", "day3", "day4", "day5" }, name => day(pop.transform, name)));
-            pop.lastReward = Array.ConvertAll(Objects(pop.transform, true, "last0", "last1"), o => day(o.transform, "day"));
+            pop.objLastItem = Objects(pop.transform, true, "last0", "last1");
+            pop.lastReward = Array.ConvertAll(pop.objLastItem, o => day(o.transform, "day"));
             pop.rectLine = Row<RectTransform>(pop, "line0", "line1");
             pop.rectCheck.gameObject.AddComponent<Animation>();
             Child<ParticleSystem>(pop.rectCheck, "effect");

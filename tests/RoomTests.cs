@@ -1122,13 +1122,19 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Session.Ok(cb => NetManager.ReqCreateUserTournament("Beat Cup", (int)UIHelper.PvpMode.TM_BEATUP, "s", "n", "", "ut_2", "rb", 30, (e, m, t) => { id = t; cb((int)e); }));
             Tourn tourn;
             // The other entrant is placed first, so the match changes the order.
-            lock (h.S.Server.Sync) (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
+            lock (h.S.Server.Sync)
+            {
+                (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
+                ((List<Family>)h.S.Server.Families).Add(new Family { seq = 901, name = "Moon Crew" });   // the host's family, named in the detail
+                h.S.Me.fam_seq = 901;
+            }
             DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
             Session.Ok(cb => NetManager.ReqUserTournamentList((e, info) => { NetManager.UserTournamentInfo = info; cb((int)e); }));
             GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);   // the list page asks it, as after sign-in
             ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
             Run(() => Commands.Find("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter") != null);
-            // The row's detail lists its tier's rewards (ut_2) in the detail panel, which folding the row hides; it opens again.
+            // The row's detail lists its tier's rewards (ut_2) in the detail panel, which folding the row hides; it opens again
+            // with the host's family.
             // The opening pop-up lists each tier's rewards (ut_1 first).
             const string L = "Canvas/MainTournament/TournamentUILobby/", detail = L + "tournament0/transDatailParent/objRoomDetailInfo/";
             Commands.Tap(L + "tournament0/btnDetail");
@@ -1137,6 +1143,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => !Commands.Screen().Contains("txtHostNickName"));
             Commands.Tap(L + "tournament0/btnDetail");
             Run(() => Commands.Screen().Contains(detail + "txtHostNickName: " + h.S.Me.nick));
+            Assert.Contains(detail + "txtHostFamName: Moon Crew", Commands.Screen());
+            lock (h.S.Server.Sync) h.S.Me.fam_seq = 0;
             Commands.Tap(L + "btnSpwan");
             Run(() => Commands.Screen().Contains("PopupManager/PopTournamentSpwanOption/grid/0/reward0/txtRewardCount: 5,000"));
             Commands.Tap("PopupManager/PopTournamentSpwanOption/btnClose");

@@ -274,18 +274,23 @@ public class ItemShopTests
     public void BuyingAnItemAddsTimeAtTheDataPrice()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         {
-            lock (s.Server.Sync) s.Me.money["rb"] = 25;
+            lock (s.Server.Sync) { s.Me.money["rb"] = 25; s.Me.money["dn"] = 1000; }
+            // item_den_up (type 2) is sold once for good: again, it is refused with its text, nothing paid.
+            Assert.Equal(0, Buy("", "item_den_up", (int)PopItemBuy.PurchaseType.ItemInf, 0, 800));
+            Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_TYPE_2_ALREADY_INDEFINITE, Buy("", "item_den_up", (int)PopItemBuy.PurchaseType.ItemInf, 0, 800));
+            Assert.True(NetTable.IsExistSystemText("ERROR_ITEM_TYPE_2_ALREADY_INDEFINITE"));
             // item_exp_up costs 10 rubies for 3 days, twice that for 7.
             Assert.Equal(0, Buy("7", "item_exp_up", (int)PopItemBuy.PurchaseType.ItemDay, 20, 0));
-            Assert.Equal("item_exp_up", NetManager.invenCostume.ItemsList[0].item_id);
+            Assert.Contains(NetManager.invenCostume.ItemsList, i => i.item_id == "item_exp_up");
             Assert.Equal(5, NetManager.monetary.rb);
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PURCHASE_RUBY_BUY, Buy("3", "item_exp_up", 2, 10, 0));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_NOT_RUBY_BUY, Buy("3", "item_exp_up", 2, 5, 0));
             Assert.Equal((int)NetManager.ErrorCode.ERROR_ITEM_PRICE_NOT_BUY, Buy("30", "item_exp_up", 2, 5, 0));
             lock (s.Server.Sync)
             {
-                Assert.Equal(5, s.Me.money["rb"]);
+                Assert.Equal(new[] { 5, 200 }, new[] { s.Me.money["rb"], s.Me.money["dn"] });
                 Assert.InRange((s.Me.items["item_exp_up"] - s.Server.Now).TotalDays, 6.9, 7);
             }
         }

@@ -28,6 +28,8 @@ public class StartTests
         {
             HostSettings.Parse(new[] { "--data", Path.Combine(dir, "client"), "--resources", Path.Combine(Repo, "Resources"),
                 "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
+            // A reminder the last leave saved (UISceneController.CheckLocalPush) waits for this sign-in.
+            PlayerPrefsSerializer.Serialize("LocalPushDataKey", new[] { new GameLib.NetData.LocalPush { key = "SavedPush", message = "Saved", AddHourTimeList = new List<int> { 20 } } });
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene("00.Splash");
             // The alert box is hidden until an alert opens (a second sign-in opens none).
@@ -54,6 +56,7 @@ public class StartTests
             // The lobby's page is entered and shows the new character.
             Run(() => UnityEngine.Object.FindObjectOfType<Main>() != null && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT && Text("Canvas/Main/panelUser/txtNick") == "Mina");
             Assert.Equal("Mina", server.Accounts.Single(a => a.seq >= 0 && a.seq != 900).nick);
+            Assert.Equal("Saved", GameLib.NetManager.localPushes.Single(p => p.key == "SavedPush").message);
 
             // The lobby's first-entry popups (attendance, bonus quest, ...) are closed as a player
             // would, until the lobby counts as started.
@@ -76,6 +79,9 @@ public class StartTests
                 // The surprise store's offer counts no stock (-1): its count is hidden with its holder.
                 PopSurpriseStore surprise = UnityEngine.Object.FindObjectOfType<PopSurpriseStore>();
                 if (surprise != null) Assert.False(surprise.txtRemainCnt.gameObject.activeInHierarchy);
+                // The new dancer attendance shows its own last day's box only.
+                if (UnityEngine.Object.FindObjectOfType<PopBonusAttendReward>() != null)
+                    Assert.Equal(new[] { true, false }, new[] { Active("PopupManager/PopBonusAttendReward/last0/day"), Active("PopupManager/PopBonusAttendReward/last1") });
                 if (Active("PACK_STORE/btnExit"))
                 {
                     // The plus store's refused buy (no rubies) asks on the store's own alert, which Cancel hides, text and all.

@@ -620,8 +620,11 @@ namespace GameLib
 
         public void CallAccountExist()
         {
-            // The stored user state starts empty at each login, as after a restart or logout.
+            // The stored user state starts empty at each login, as after a restart or logout; the reminders
+            // saved at the last leave stay for LoadLocalPush (a logout or restart has already erased them).
+            NetData.LocalPush[] saved = PlayerPrefsSerializer.DeSerialize<NetData.LocalPush[]>("LocalPushDataKey");
             NetManager.Clear();
+            if (saved != null) PlayerPrefsSerializer.Serialize("LocalPushDataKey", saved);
             NetManager.AccountExist(AccountConfiguration.Instance.ServerAccountType, AccountConfiguration.Instance.AccountID, (errorCode, exists) =>
             {
                 if (errorCode != NetManager.ErrorCode.SUCCESS)

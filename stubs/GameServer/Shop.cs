@@ -15,7 +15,7 @@ namespace GameServer
         public const int COSTUME_CODY_LOT = 20801;
         public const int ITEM_NOT_RUBY_BUY = 130201, ITEM_RUBY_LACK = 130202, ITEM_NOT_DEN_BUY = 130203, ITEM_DEN_LACK = 130204;
         public const int VIPSHOP_00 = 82001, VIPSHOP_01 = 82002, CROWN_TYPE_00 = 180101, CROWN_TYPE_01 = 180102, CROWN_TYPE_02 = 180103;
-        public const int ITEM_PRICE_NOT_BUY = 130206, ITEM_LV_NOTBUY = 130207, ITEM_GRADE_NOTBUY = 130208, ITEM_DIFFERENT = 130211;
+        public const int ITEM_PRICE_NOT_BUY = 130206, ITEM_LV_NOTBUY = 130207, ITEM_GRADE_NOTBUY = 130208, ITEM_DIFFERENT = 130211, ITEM_TYPE_2_ALREADY_INDEFINITE = 130212;
         public const int SURPRISEDISCOUNT_03 = 22006, SURPRISEDISCOUNT_04 = 22007, SURPRISEDISCOUNT_09 = 22009;
     }
 
@@ -404,7 +404,7 @@ namespace GameServer
         }
 
         /// <summary>Buys a period item (for oneself or a friend) at the data's price; time bought adds to
-        /// the time left.</summary>
+        /// the time left. An unlimited item the receiver owns for good is refused.</summary>
         [Tcp]
         Obj set_item_purchase(Call c)
         {
@@ -417,6 +417,8 @@ namespace GameServer
             int factor;
             TimeSpan span;
             if (!ItemPeriod(N(row, "item_type"), c.Str("period") ?? "", out factor, out span)) throw new Fail(ShopErr.ITEM_PRICE_NOT_BUY);
+            DateTime owned;
+            if (span == TimeSpan.MaxValue && to.items.TryGetValue(id, out owned) && owned == DateTime.MaxValue.Date) throw new Fail(ShopErr.ITEM_TYPE_2_ALREADY_INDEFINITE);
             if (a.lvl < N(row, "lvl")) throw new Fail(ShopErr.ITEM_LV_NOTBUY);
             if (a.grade < N(row, "grade")) throw new Fail(ShopErr.ITEM_GRADE_NOTBUY);
             bool dn = S(row, "revalue_type") == "dn";

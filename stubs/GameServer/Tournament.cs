@@ -147,7 +147,7 @@ namespace GameServer
             string w, f;
             a.wearing.TryGetValue("w", out w);
             a.wearing.TryGetValue("f", out f);
-            return new Obj { ["lvl"] = a.lvl, ["grade"] = a.grade, ["nickname"] = a.nick, ["sex"] = a.sex, ["fam_nm"] = "", ["w"] = w ?? "", ["f"] = f ?? "", ["deco"] = Deco() };
+            return new Obj { ["lvl"] = a.lvl, ["grade"] = a.grade, ["nickname"] = a.nick, ["sex"] = a.sex, ["fam_nm"] = FamilyOf(a)?.name ?? "", ["w"] = w ?? "", ["f"] = f ?? "", ["deco"] = Deco() };
         }
 
         /// <summary>NetData.TournamentInfo of a tournament as the calling player sees it.</summary>

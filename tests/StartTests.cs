@@ -219,6 +219,14 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") && Text("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") != "Grow up", "Canvas/Main/MainUIMissionEvent/tab2");
             Run(() => Text("Canvas/Main/MainUIMissionEvent/itemSlot/txtTitle") == "Grow up");
             BackToLobby();
+            // The story's ready page goes back to the story map, the lobby is the map's back.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnChallenge");
+            const string stage1 = "Canvas/Main/MainUISenarioSelect/grid/_RectTransform/map(Clone)/stage1/btnSlot";
+            TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot"), "Canvas/Main/MainUIDefault/Center/objPopup/grid/0/btnSlot");
+            TapWhen(() => Active(stage1) && !UISceneController.Instance.IsChanging, stage1);
+            TapWhen(() => Text("Canvas/Main/MainUISenarioReady/overlapSenarioR/txtStageNum") == "Normal 1-1" && !UISceneController.Instance.IsChanging, "Canvas/Main/LTBack");
+            Run(() => Active(stage1) && !Active("Canvas/Main/MainUISenarioReady"));
+            BackToLobby();
             // The event story's ready page is left by its back button, after its COOLDOWN tab, for the event page (the
             // host's helper rows lacked the LayoutElement its leave resizes: the leave threw and the page stayed half left).
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/btnChallenge");

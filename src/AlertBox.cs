@@ -216,18 +216,19 @@ public partial class AlertBox : UIBehaviour
         }
         else if (onInputCallback != null)
         {
+            OnCallBackUserInput pInputCallback = onInputCallback;
+            onInputCallback = null;
+
             OnBoxClose(() =>
             {
-                if (onInputCallback != null)
-                {
-                    onInputCallback(userInput, inputField.text);
-                }
+                string pText = inputField.text;
 
-                // Clears the input state after the callback has read the text, so the next box
+                // Clears the input state once the text has been read, so the next box
                 // does not start with the old text, hint or callback.
                 inputField.text = string.Empty;
                 inputField.Hint = string.Empty;
-                onInputCallback = null;
+
+                pInputCallback(userInput, pText);
             });
         }
         else
@@ -441,15 +442,15 @@ public partial class AlertBox : UIBehaviour
     }
 
     /// <summary>
-    /// Cancels any running tween so an earlier open or close cannot finish later and change the
-    /// state. It then snaps the box to zero scale over a very short tween, and only then redraws
+    /// Cancels any running tween so an earlier open cannot finish later and change the state; a
+    /// running close is finished at once so its callback still runs. It then snaps the box to zero scale over a very short tween, and only then redraws
     /// and opens.
     /// </summary>
     private void OnBoxReset(Action onCallbackResetComplete, AlertParam element)
     {
         if (LeanTween.isTweening(rectBG.gameObject))
         {
-            LeanTween.cancel(rectBG.gameObject);
+            LeanTween.cancel(rectBG.gameObject, currentState == State.CLOSING);
         }
 
         LeanTween.scale(rectBG.gameObject, new Vector3(0f, 0f, 0f), 0.01f).setOnComplete(() =>

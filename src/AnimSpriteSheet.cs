@@ -68,7 +68,7 @@ public class AnimSpriteSheet : MonoBehaviour {
         {
             UpdateUV();
             
-            if (repeatAmount <= 0 || nowRepeatAmount >= repeatAmount|| frameCurrent !=repeatEd)
+            if ((repeatAmount > 0 && nowRepeatAmount < repeatAmount) || frameCurrent < repeatEd)
             {
                 frameCounter += Time.deltaTime * framePerSecond;
                 // At 30 fps and 0.02 s per frame the counter reaches 0.6, which rounds to frame 1.

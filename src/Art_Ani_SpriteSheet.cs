@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class Art_Ani_SpriteSheet : MonoBehaviour {
 
-    float uvX;
-    float uvY;
-    float fps;
+    [SerializeField] float uvX;
+    [SerializeField] float uvY;
+    [SerializeField] float fps;
     private Renderer m_renderer;
 
     Renderer renderer
@@ -22,12 +22,12 @@ public class Art_Ani_SpriteSheet : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        float index = (Time.time * fps);
+        float index = Mathf.Floor(Time.time * fps);
         // Wraps to the cell count: a 4x2 sheet at time*fps of 12 shows index 4.
         index %= (uvX * uvY);
 
         float u = (float)index % uvX;
-        float v = (float)index / uvX;
+        float v = Mathf.Floor((float)index / uvX);
 
         Vector2 size = new Vector2(1.0f / uvX, 1.0f / uvY);
         // Rows count down from the top, so row 0 sits at 1 - size.y.

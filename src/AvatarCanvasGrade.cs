@@ -12,6 +12,7 @@ public class AvatarCanvasGrade : MonoBehaviour {
 
     GameObject objEffGrade1;
     GameObject objEffGrade2;
+    Material matFire;
 
     public void Show(int pGrade)
     {
@@ -91,6 +92,7 @@ public class AvatarCanvasGrade : MonoBehaviour {
         // old and new effects are therefore never both present during the same frame.
         if (objEffGrade1) DestroyImmediate(objEffGrade1);
         if (objEffGrade2) DestroyImmediate(objEffGrade2);
+        if (matFire) Destroy(matFire);
 
         // This cancels every LeanTween on this object, including a pending delayedCall, so the old
         // sweep loop cannot restart itself.
@@ -167,8 +169,9 @@ public class AvatarCanvasGrade : MonoBehaviour {
             // Both _TintColor and _Color are set so the tint applies whichever of the two
             // properties the flame's shader has. Using .material here works on a per-renderer
             // material copy, not the shared asset.
-            pMesh.material.SetColor("_TintColor", effect.fire);
-            pMesh.material.SetColor("_Color", effect.fire);
+            matFire = pMesh.material;
+            matFire.SetColor("_TintColor", effect.fire);
+            matFire.SetColor("_Color", effect.fire);
 
             pMesh.gameObject.SetActive(true);
         }
@@ -238,6 +241,11 @@ public class AvatarCanvasGrade : MonoBehaviour {
     void OnDisable()
     {
         StopEffect();
+    }
+
+    void OnDestroy()
+    {
+        if (matFire) Destroy(matFire);
     }
 
     /// <summary>

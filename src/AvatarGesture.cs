@@ -92,6 +92,7 @@ public class AvatarGesture : UnityEngine.EventSystems.EventTrigger, UnityEngine.
 		if (avatar == null)
 			return;
 		avatar.SetUIDefaultAvatarTransform();
+		pinchSum = avatar.transform.localScale.x;
 		// 180 matches the rotation restored by the default transform, so the next drag carries on
 		// from there.
 		toAngle = 180f;

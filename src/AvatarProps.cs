@@ -30,6 +30,7 @@ public class AvatarProps : MonoBehaviour
     public bool isScoreStarPvpEnable;
     private AvatarController avatarController;
     private Vector3 _eulerAngles;
+    private AvatarController coupleHeartPartner;
 
     /// <summary>
     /// Every other member reads avatarController, so Init must run before them.
@@ -58,6 +59,7 @@ public class AvatarProps : MonoBehaviour
         if (isCoupleHeartEnable)
             return;
         isCoupleHeartEnable = true;
+        coupleHeartPartner = pAvatarController2;
         StartCoroutine(ShowCoupleHeartRun(pAvatarController2));
     }
 
@@ -133,7 +135,11 @@ public class AvatarProps : MonoBehaviour
             DestroyImmediate(idoleStarEffect);
         var idolStarEffectObj = ResourceManager.LoadIdoleStarEffect(pRank, pSeasonStr);
 
-        if (idolStarEffectObj == null) return;
+        if (idolStarEffectObj == null)
+        {
+            isIdoleStartEffectEnable = false;
+            return;
+        }
         idoleStarEffect = ResourceManager.Instantiate(idolStarEffectObj, GetSetPos(), Quaternion.identity, transform);
         idoleStarEffect.transform.localScale = Vector3.one;
         isIdoleStartEffectEnable = true;
@@ -295,7 +301,7 @@ public class AvatarProps : MonoBehaviour
     /// <summary>
     /// Unity stops a component's coroutines when its object is disabled, so each follow loop ends
     /// without clearing its flag. This restarts the loops whose effects still exist. The costume
-    /// loop restarts whenever its object exists, while the star loops also need their flag to be
+    /// loop restarts whenever its object exists, while the other loops also need their flag to be
     /// set.
     /// </summary>
     private void OnEnable()
@@ -315,6 +321,26 @@ public class AvatarProps : MonoBehaviour
         if (scoreStarEffect != null && isScoreStarEffectEnable)
         {
             StartCoroutine(ShowScoreStarEffectRun());
+        }
+
+        if (scoreStarPVPEnter != null && isScoreStarPvpEnable)
+        {
+            StartCoroutine(ShowScoreStarPvpEnterEffectRun());
+        }
+
+        if (coupleHeartEffect != null && isCoupleHeartEnable && coupleHeartPartner != null)
+        {
+            StartCoroutine(ShowCoupleHeartRun(coupleHeartPartner));
+        }
+
+        if (avatarCircle != null && isCircleEnabled)
+        {
+            StartCoroutine(ShowCircleRun());
+        }
+
+        if (avatarOptionCircle != null && isOptionCircleEnabled)
+        {
+            StartCoroutine(ShowOptionCircleRun());
         }
     }
 
@@ -414,10 +440,10 @@ public class AvatarProps : MonoBehaviour
             return;
         if (isHandtailEnabled)
             return;
-        isHandtailEnabled = true;
         var handtailSrc = avatarController.avatarBase.THUMB_COSTUME;
         if (null == handtailSrc.param)
             return;
+        isHandtailEnabled = true;
 
         // Both trails are rebuilt when the right one was made for another costume. The two sides
         // are destroyed together because CreateHandTail always makes them as a pair.

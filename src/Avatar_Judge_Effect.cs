@@ -23,6 +23,7 @@ public class Avatar_Judge_Effect : MonoBehaviour
     public TextMesh comboCount;
     Transform avatarParent;
     GameObject bombEffect;
+    int showSerial;
 
     /// <summary>
     /// Always returns a new instance, even when no "Bip01 Head" is found; that copy has no skin
@@ -89,9 +90,12 @@ public class Avatar_Judge_Effect : MonoBehaviour
                 judgeTitles[i].SetActive(false);
         bombEffect.SetActive(pisBomb);
         gameObject.SetActive(true);
-        // Hides everything again after one timer interval; each call schedules its own hide.
+        // Hides everything again one timer interval after the latest call; an earlier call's hide is skipped.
+        int serial = ++showSerial;
         GameLib.GameTimer.Instance.Interval(this, 1, () =>
         {
+            if (serial != showSerial)
+                return;
             judgeTitles[(int)pJudgeIndex].SetActive(false);
             bombEffect.SetActive(false);
             gameObject.SetActive(false);

@@ -37,7 +37,7 @@ public class BagGemSlot : ScrollItem
         btnSelect.onClick.RemoveAllListeners();
         btnSelect.onClick.AddListener(() =>
         {
-            if (onSelectCallback != null)
+            if (onSelectCallback != null && bagItem != null)
                 onSelectCallback(bagItem.type, bagItem.key);
         });
 

@@ -309,11 +309,19 @@ public class BattlePartyStage : MultiStageBase
 					{
 						yield return WaitSecond.EndOfFrame;
 					}
+					yield break;
 				}
 				else if (LAST_TIMEOUT_PT < Time.realtimeSinceStartup)
 				{
 					SetState(MULTI_STATE.BEGIN_MUSIC);
 					yield break;
+				}
+				else
+				{
+					while (!_isBeginRecive && LAST_TIMEOUT_PT >= Time.realtimeSinceStartup)
+					{
+						yield return WaitSecond.Get(0.01f);
+					}
 				}
 			}
 			SetState(MULTI_STATE.BEGIN_MUSIC);

@@ -79,8 +79,15 @@ public class BattlePartyUI : MonoBehaviour
 
 	public IEnumerator InitUI (int pCntPlayer)
 	{
-		// The array is rebuilt here, so clones from an earlier round are no longer referenced and
-		// are cloned again on the next result.
+		// The array is rebuilt here; clones from an earlier round are destroyed first and are
+		// cloned again on the next result.
+		if(throwBalls != null)
+		{
+			for(int i = 1; i < throwBalls.Length; i++)
+			{
+				if(throwBalls[i] != null && throwBalls[i] != throwBallSrc) Destroy(throwBalls[i]);
+			}
+		}
 		throwBalls = new GameObject[]{throwBallSrc, null, null, null, null, null, null, null, null};
 
 		// score set

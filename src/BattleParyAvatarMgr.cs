@@ -541,7 +541,7 @@ public class BattleParyAvatarMgr : MonoBehaviour
                 // The height is fixed at 1.2 and x/z follow the root bone with an offset, so the
                 // mark tracks the dance without bouncing.
                 markers[i].transform.position = new Vector3( targets[i].avatarAnimator.aniRootBone.position.x + 0.2f, 1.2f, targets[i].avatarAnimator.aniRootBone.position.z + 1.7f);
-                markers[i].transform.rotation = Quaternion.AngleAxis( 180, Vector3.zero);
+                markers[i].transform.rotation = Quaternion.AngleAxis( 180, Vector3.up);
             }
         }
 

@@ -70,7 +70,7 @@ public class ButtonFxSound : ButtonFx
 
     public void PlaySound()
     {
-        // The clip always starts with no fade and a fade time of zero.
-        SoundManager.Instance.PlaySfx(playClipName, delayTime, isLoop, SoundManager.FadeState.None, 0f);
+        // The clip starts with the configured fade state and fade time.
+        SoundManager.Instance.PlaySfx(playClipName, delayTime, isLoop, fadeState, fadeTime);
     }
 }

@@ -40,7 +40,7 @@ public class ButtonGroup : UIBehaviour
             if (group[i] == null)
                 continue;
 
-            if (select_idx == i)
+            if (select_idx == i && group[i] == pBtn && !pIsFirstShow)
             {
                 ret = false;
                 continue;
@@ -49,7 +49,8 @@ public class ButtonGroup : UIBehaviour
             bool IsStart = group[i] == pBtn;
 
             group[i].SetActiveObject(IsStart);
-            select_idx = i;
+            if (IsStart)
+                select_idx = i;
 
             // The first show updates visuals without calling the callback.
             if (IsStart && callback != null && !pIsFirstShow)

@@ -129,7 +129,10 @@ public class PVPConfigPhase : UIBehaviour
         // button group.
         if (gameObject.activeInHierarchy || pisEnable)
         {
-            teamGroup.PressButtonEvent((int)lselectedTeam.Value, false);
+            // The group ignores a press on the team it already shows, which a reused pop-up may show
+            // for another room; the team is then written directly.
+            if (!teamGroup.PressButtonEvent((int)lselectedTeam.Value, false))
+                SetTeam((int)lselectedTeam.Value);
         }
         else
         {

@@ -20,7 +20,7 @@ public class CLUBBot : GameLib.ControllerBase<CLUBBOT_STATE>
     bool _isSendBotResult = false;
     public bool IsSendBotResult { get { return _isSendBotResult; } }
 
-    void Awake() { GameObject.DestroyImmediate(gameObject); }
+    void Awake() { Instance = this; }
 
     protected IEnumerator STATE_DEFAULT()
     {
@@ -239,7 +239,7 @@ public class CLUBBot : GameLib.ControllerBase<CLUBBOT_STATE>
         {
             var myGender = club.myPlayer.avatarController.avatarBase.GetGender().ToLower();
 
-            if (myGender == GameLib.AVATAR_GENDER.FEMALE)
+            if (myGender != GameLib.AVATAR_GENDER.FEMALE)
             {
                 int random = Random.Range(0, 10);
 

@@ -33,6 +33,7 @@ public class Capture : UIBehaviour
     OnProgressTick          onProgressTick;
 
     bool                    isComplete      = false;
+    Sprite                  lastSprite      = null;
 
     public void Shot(OnCompleteCaptureBytes _onResultBytes = null, OnProgressTick _onTick = null)
     {
@@ -75,6 +76,7 @@ public class Capture : UIBehaviour
 
         captureTex.Apply();
         byte[] captureStream = (svaeFormat == Format.png) ? captureTex.EncodeToPNG() : captureTex.EncodeToJPG(jpegQuaility);
+        Destroy(captureTex);
         // The starting size is replaced by the size of the decoded image.
         Texture2D captureSpriteTex = new Texture2D(width, height, TextureFormat.RGB24, true);
         captureSpriteTex.LoadImage(captureStream);
@@ -86,8 +88,16 @@ public class Capture : UIBehaviour
         {
             // The rect uses the captured width and height, which match the decoded image.
             Sprite result = Sprite.Create(captureSpriteTex, new Rect(0, 0, width, height), Vector2.zero);
+            if (lastSprite != null)
+            {
+                Destroy(lastSprite.texture);
+                Destroy(lastSprite);
+            }
+            lastSprite = result;
             preview.sprite = result;
         }
+        else
+            Destroy(captureSpriteTex);
         yield return new WaitForEndOfFrame();
 
         if(onResultBytes != null)
@@ -123,7 +133,7 @@ public class Capture : UIBehaviour
     string getCaptureName()
     {
         // The folder is created on first use, so saving never fails for a missing directory.
-        string dir = Application.dataPath + "/ScreenShot";
+        string dir = Application.persistentDataPath + "/ScreenShot";
         if (!Directory.Exists(dir))
             Directory.CreateDirectory(dir);
 

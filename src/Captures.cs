@@ -54,6 +54,9 @@ public class Captures : MonoBehaviour
         Texture2D result = new Texture2D(width, height, TextureFormat.RGBA32, true);
         result.Resize(width, height);
         result.ReadPixels(texR, 0, 0, true);
+        RenderTexture rtt = RenderTexture.active;
+        RenderTexture.active = null;
+        Destroy(rtt);
         return result;
     }
 

@@ -59,7 +59,7 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     //-----------------------------------------------------------------------
     void OnEnable()
     {
-        StartCoroutine(LoadMaterial());
+        StartCoroutine("LoadMaterial");
     }
 
     //-----------------------------------------------------------------------
@@ -150,6 +150,8 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         {
             SetString(logList[i]);
         }
+
+        VerticalFit();
     }
 
     //-----------------------------------------------------------------------
@@ -574,14 +576,14 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     string RemoveQuadPattern(string pStr)
     {
         var quadStartIndex = pStr.IndexOf(quadStartPattern);
-        var quadEndIndex = pStr.IndexOf(quadEndPattern);
+        var quadEndIndex = pStr.IndexOf(quadEndPattern, Mathf.Max(quadStartIndex, 0));
         var len = quadEndIndex - quadStartIndex + quadEndPattern.Length;
 
-        while((quadStartIndex != quadEndIndex))
+        while(quadStartIndex != -1 && quadEndIndex > quadStartIndex)
         {
             pStr = pStr.Remove(quadStartIndex, len);
             quadStartIndex = pStr.IndexOf(quadStartPattern);
-            quadEndIndex = pStr.IndexOf(quadEndPattern);
+            quadEndIndex = pStr.IndexOf(quadEndPattern, Mathf.Max(quadStartIndex, 0));
             len = quadEndIndex - quadStartIndex + quadEndPattern.Length;
         }
 

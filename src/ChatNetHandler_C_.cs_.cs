@@ -144,7 +144,8 @@ public class ChatNetHandler : NetUDPHandler
 
         // A keep-alive proves the connection is live, so the chat UI stops holding at this point
         // even when the packet also leads to an exit.
-        chat.FirstHold = false;
+        if (chat != null)
+            chat.FirstHold = false;
 
         // While keep-alive checks are off, or an exit is already pending, only the timestamp is
         // refreshed. This stops a second exit coroutine from being started and keeps the gap check
@@ -194,7 +195,7 @@ public class ChatNetHandler : NetUDPHandler
             // never triggers the check.
             float checkDiff = Time.realtimeSinceStartup - reciveKeepAliveTime;
             bool onFireStatus = checkDiff > 24f && checkDiff < 2400f;
-            if (onFireStatus && reciveKeepAliveTime != 0)
+            if (onFireStatus && reciveKeepAliveTime != 0 && chat != null)
             {
                 chat.SetFireCheck();
             }

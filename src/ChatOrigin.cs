@@ -390,7 +390,7 @@ public class ChatOrigin : ChatWindowBase
 	{
 		// Quiet mode is applied to the emoticon, macro and input controls on every tab press, even
 		// when the tab does not change.
-		UpdateQuietPlayeMode(chatRefer.IsQuiet && idx == ChatRefer.CHAT_TYPE.COMMON);
+		UpdateQuietPlayeMode(chatRefer.IsQuiet && nowChatType == ChatRefer.CHAT_TYPE.COMMON);
 
 		// A press on the tab already shown does nothing unless bForce is set, which
 		// OnChangeTabEnforce always sets.
@@ -433,6 +433,8 @@ public class ChatOrigin : ChatWindowBase
 		UpdateTabSprite((int)nowChatType, false);
 
 		nowChatType = idx;
+
+		UpdateQuietPlayeMode(chatRefer.IsQuiet && nowChatType == ChatRefer.CHAT_TYPE.COMMON);
 
 		chatRefer.SetChatType(this.nowChatType);
 		if(this.nowChatType == ChatRefer.CHAT_TYPE.COUPLE)

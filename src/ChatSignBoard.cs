@@ -125,16 +125,17 @@ public class ChatSignBoard : ChatPopBase
 
     void UpdatePictureData (bool pIsPicData)
     {
-        sendTexture = pIsPicData == false ? null : NPluginController.Instance.GetProfileTexture(false);
+        Texture2D tex = pIsPicData == false ? null : NPluginController.Instance.GetProfileTexture(false);
 
         // When a photo was requested but none is available, the alert is shown and the previous
         // picture state is kept unchanged.
-        if(pIsPicData && sendTexture == null)
+        if(pIsPicData && tex == null)
         {
             UISceneController.Instance.ShowAlertBox(AlertBox.AlertParam.alertParam_confirm_700_400.SetContentsByUIKey("chatting_billboard_photo_08"), null, null); 
             return;
         }
 
+        sendTexture = tex;
         isPicture = pIsPicData && sendTexture != null;
         imgPicture.texture = pIsPicData == false ? texDefault : sendTexture;
         UpdateBtns();

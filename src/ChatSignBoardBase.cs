@@ -129,6 +129,10 @@ public class ChatSignBoardBase : UIBehaviour
 				NetManager.BoardHistoryRefresh(
 					(pError, pList) =>
 					{
+						if (pError != NetManager.ErrorCode.Success)
+						{
+							return;
+						}
 						ChatViewPicture pClass = UISceneController.Instance.chatRefer.OpenChatPopup<ChatViewPicture>(ChatPopBase.PopAlign.Center);
 						if (pClass != null)
 						{

@@ -42,9 +42,10 @@ public class ChatSignBoardDeclaration : ChatPopBase
 			new Dropdown.OptionData(GameLib.NetTable.GetUITxt("chatting_billboard_report_reason5"))
 		});
 		btnReason.onValueChanged.RemoveAllListeners();
-		// Holds the zero-based dropdown index; it is only updated on change, so the value from a
-		// previous opening stays until the user picks again.
+		// Holds the zero-based dropdown index; it is synced to the shown value on each opening and
+		// updated on change.
 		btnReason.onValueChanged.AddListener((int pSelected) => { reportReason = pSelected; });
+		reportReason = btnReason.value;
 	}
 	
 	public override void OnLeave()

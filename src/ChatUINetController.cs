@@ -408,12 +408,11 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	/// <summary>
 	/// Each timeout retries by starting a fresh coroutine that sends the request again. doAccAmount
-	/// is reset at every start, so the retry limit is not cumulative across restarts.
+	/// is reset by the caller and by the dialog retry, so the retry limit counts across restarts.
 	/// </summary>
 	private IEnumerator DoFunCheckTimeOut(System.Action pFunRequest)
 	{
 		UISceneController.Instance.UDPLoader(true);
-		doAccAmount = 0;
 		float mTime = 0.0f;
 		pFunRequest();
 
@@ -438,6 +437,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 					ShowMsgSelectAble(NetTable.GetSystemTxt("ERROR_NET_SOCKET_TIMEOUT"),
 					delegate()
 					{
+						doAccAmount = 0;
 						StartCoroutine(DoFunCheckTimeOut(pFunRequest));
 					},
 
@@ -459,7 +459,6 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	/// </summary>
 	private IEnumerator DoHideFuncCheckTimeOut(System.Action pFunRequest)
 	{
-		doHideAccAmount = 0;
 		float mTime = 0.0f;
 		pFunRequest();
 
@@ -479,6 +478,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 					ShowMsgSelectAble(NetTable.GetSystemTxt("ERROR_NET_SOCKET_TIMEOUT"),
 					delegate()
 					{
+						doHideAccAmount = 0;
 						StartCoroutine(DoHideFuncCheckTimeOut(pFunRequest));
 					},
 
@@ -681,6 +681,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		}
 
 		isDoLogic = true;
+		doAccAmount = 0;
 
 		StartCoroutine(DoFunCheckTimeOut(delegate()
 		{
@@ -782,6 +783,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		}
 
 		isDoHideLogic = true;
+		doHideAccAmount = 0;
 
 		StartCoroutine(DoHideFuncCheckTimeOut(delegate()
 		{
@@ -872,6 +874,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		}
 
 		isDoHideLogic = true;
+		doHideAccAmount = 0;
 
 		StartCoroutine(DoHideFuncCheckTimeOut(delegate()
 		{

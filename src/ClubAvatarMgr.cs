@@ -589,11 +589,12 @@ public partial class ClubAvatarMgr : MonoBehaviour
         club.myPlayer.gameCouple = _dashManTouch[capture].player.user_seq;
         _dashManTouch[capture].player.group = (NET_PLAYER_GROUP) Mathf.Max(0, club.GetNowParthnerIdx - 1);
         _dashManTouch[capture].player.gameCouple = club.myPlayer.user_seq;
+        NetPlayer chosenMan = _dashManTouch[capture].player;
 
         DEACTIVATE_DASHMAN_SELECTBTN();
-        StartCoroutine(OnSendRequestDashManSelect(_dashManTouch[capture].player.user_seq));
+        StartCoroutine(OnSendRequestDashManSelect(chosenMan.user_seq));
         StartCoroutine(club.uiCtrl.SHOW_FX_COUPLECOMPLETE());
-        StartCoroutine(COMPLETE_GAMECOUPLE(club.GetNowParthnerIdx, club.nowLadySeq, _dashManTouch[capture].player.user_seq));
+        StartCoroutine(COMPLETE_GAMECOUPLE(club.GetNowParthnerIdx, club.nowLadySeq, chosenMan.user_seq));
       });
     }
   }
@@ -636,13 +637,14 @@ public partial class ClubAvatarMgr : MonoBehaviour
   /// </summary>
   public void DEACTIVATE_DASHMAN_SELECTBTN ()
   {
-    // Buttons are only hidden; _dashManTouch is never cleared here, so later calls rebind and
-    // track the old entries too.
+    // Buttons are destroyed and _dashManTouch is cleared, so later calls start from an empty list.
     for (int i = 0; i < _dashManTouch.Count; i++) {
       if (_dashManTouch[i].touch != null) {
         _dashManTouch[i].touch.SetActive(false);
+        UnityEngine.Object.DestroyImmediate(_dashManTouch[i].touch);
       }
     }
+    _dashManTouch.Clear();
     StopCoroutine("OnSyncDashManBtn");
   }
 

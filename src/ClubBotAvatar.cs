@@ -28,7 +28,7 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 
 	void Awake() 
 	{
-		DestroyImmediate(this.gameObject);
+		Instance = this;
 	}
 
 	/// <summary>
@@ -80,7 +80,14 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 			IPHostEntry iph = Dns.GetHostEntry(DynamicEnvironment.NowGameServer.host);
 			serverEP = new IPEndPoint(iph.AddressList[0], DynamicEnvironment.NowGameServer.PortPlayServer() );
 		}
-		catch(System.Exception ){}
+		catch(System.Exception e)
+		{
+			Debug.LogException(e);
+		}
+		if( serverEP == null )
+		{
+			yield break;
+		}
 
 		// A leave for this id is sent first, and the join follows two seconds later.
 		NetMessage msg = new NetMessage();
@@ -149,6 +156,7 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 		 
 		udpSocket.SendTo(buff, buff.Length , SocketFlags.None, serverEP );	
 		StopCoroutine( "KeepAlive");
+		udpSocket.Close();
 		// This destroys only this component, not the GameObject.
 		DestroyImmediate( this);
 	}
@@ -361,6 +369,10 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 						// another dasher is drawn for the next try.
 						dashManList = club.GetDashMans.FindAll( dashMans=>dashMans.index == club.GetNowParthnerIdx && dashMans.toSeq == botIds);
 						idx = UnityEngine.Random.Range(0, dashManList.Count );
+						if( dashManList.Count == 0 )
+						{
+							break;
+						}
 					}
 					yield  return WaitSecond.Get(0.3f);
 				}

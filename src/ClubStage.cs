@@ -998,8 +998,8 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
 
     public void OnResultTotalVote(long[] fromUserSeqs, long[] toUserSeqs)
     {
-        // Only the first vote result is kept while the request is retried, and one vote per voter
-        // is kept, using the first entry for each fromSeq.
+        // Only the first complete vote result (four voters) is kept while the request is retried,
+        // and one vote per voter is kept, using the first entry for each fromSeq.
         if (_isResultVote)
             return;
 
@@ -1032,6 +1032,9 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             }
             this._rec_VOTE_RESULT.Add(new ChoiceResult(fromUserSeqs[i], toUserSeqs[i]));
         }
+
+        if (this._rec_VOTE_RESULT.Count < 4)
+            _isResultVote = false;
     }
 
     public void SetShareDashToLady(int pIdx, long pManSeq)
@@ -1274,6 +1277,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
         catch (System.Exception)
         {
             ForceExit(0);
+            return;
         }
 
         StartCoroutine(this.SHOW_RESULT(lMyRank, pResult, lNetPlayers.ToArray()));

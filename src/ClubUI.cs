@@ -57,6 +57,7 @@ public class ClubUI : MonoBehaviour
 
     ClubStage club;
     public StageCameraController stageCamera;
+    private int voteMsgSerial;
 
     /// <summary>
     /// The camera is looked up lazily, and only while the stageCamera field is null.
@@ -236,6 +237,7 @@ public class ClubUI : MonoBehaviour
         int pPrvSec = (int)pWaitForTime;
         float pRemainTime = 0;
         int pRemainSec = 0;
+        int pSerial = voteMsgSerial;
 
         Text pText = voteCountDown.GetComponent<Text>();
         pText.text = string.Format("{0}", (int)pWaitTime);
@@ -246,6 +248,10 @@ public class ClubUI : MonoBehaviour
 
         while (true)
         {
+            if (pSerial != voteMsgSerial)
+            {
+                yield break;
+            }
             if ((Time.realtimeSinceStartup - pPrvTime) > pWaitTime)
             {
                 voteSpr.SetActive(false);
@@ -271,9 +277,10 @@ public class ClubUI : MonoBehaviour
 
     public void HIDE_ALL_VOTEMSG()
     {
-        // This stops coroutines started by name only, so it cannot end a SHOW_DO_VOTEMSG countdown
-        // started through an IEnumerator.
+        // This stops coroutines started by name only; a running SHOW_DO_VOTEMSG countdown ends
+        // when it sees the serial change.
         StopCoroutine("ShowAlertVoteMsg");
+        voteMsgSerial++;
         voteSpr.SetActive(false);
         voteWaitObj.SetActive(false);
         voteCountDown.SetActive(false);
@@ -361,9 +368,9 @@ public class ClubUI : MonoBehaviour
         int pRandIdx;
         yield return WaitSecond.Get(3.2f);
 
-        // Random.Range with int arguments excludes the upper bound, so the last texture in
-        // flowerTextTexture is never picked. An array of one element makes Range(0,0) return 0.
-        pRandIdx = UnityEngine.Random.Range(0, flowerTextTexture.Length - 1);
+        // Random.Range with int arguments excludes the upper bound, so every texture in
+        // flowerTextTexture can be picked. An array of one element makes Range(0,1) return 0.
+        pRandIdx = UnityEngine.Random.Range(0, flowerTextTexture.Length);
         flowerRender.material.mainTexture = flowerTextTexture[pRandIdx];
         flowerText.SetActive(true);
         yield return WaitSecond.Get(2.8f);

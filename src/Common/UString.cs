@@ -247,8 +247,8 @@ namespace Common
             }
             do
             {
-                text[offset + cnt++] = (char)(48 + n % 10);
-            } while ((n = (sbyte)(n / 10)) > 0);
+                text[offset + cnt++] = (char)(48 + Math.Abs(n % 10));
+            } while ((n = (sbyte)(n / 10)) != 0);
             _reverse(text, offset, cnt);
             return is_negative ? cnt + 1 : cnt;
         }
@@ -283,8 +283,8 @@ namespace Common
             }
             do
             {
-                text[offset + cnt++] = (char)(48 + n % 10);
-            } while ((n = (int)(n / 10)) > 0);
+                text[offset + cnt++] = (char)(48 + Math.Abs(n % 10));
+            } while ((n = (int)(n / 10)) != 0);
             _reverse(text, offset, cnt);
             return is_negative ? cnt + 1 : cnt;
         }
@@ -550,7 +550,7 @@ namespace Common
                 cnt++;
                 n *= -1;
             }
-            do { cnt++; } while ((n = (sbyte)(n / 10)) > 0);
+            do { cnt++; } while ((n = (sbyte)(n / 10)) != 0);
             return cnt;
         }
 
@@ -576,7 +576,7 @@ namespace Common
                 cnt++;
                 n *= -1;
             }
-            do { cnt++; } while ((n = n / 10) > 0);
+            do { cnt++; } while ((n = n / 10) != 0);
             return cnt;
         }
 

@@ -149,6 +149,7 @@ public class CoupleSubPageInfo : UIBaseState
         // hidden.
         LeanTween.cancel(imgTouch.gameObject);
         overlapCouple.prevent.SetActive(false);
+        UISceneController.Instance.IsAllowMoveBack = true;
     }
 
     /// <summary>
@@ -373,6 +374,7 @@ public class CoupleSubPageInfo : UIBaseState
                         }
                         else
                         {
+                            btnHearts[captured].interactable = true;
                             ShowErrorCode(errorCode, AlertBox.AlertType.CONFIRM, delegate (AlertBox.UserSelect pSelect)
                             {
                                 if (pSelect == AlertBox.UserSelect.CONFIRM)

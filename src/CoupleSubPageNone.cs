@@ -46,7 +46,7 @@ public class CoupleSubPageNone : UIBaseState
     public GameObject[] objPanels = new GameObject[2];
     
     public ExtendScrollCoupleRequest grid;
-    List<Friend> coupleRequestList;
+    List<Friend> coupleRequestList = new List<Friend>();
 
     int nowPage = 0;
     bool bLastPage = false;

@@ -233,6 +233,7 @@ public class CoupleSubPageRing : UIBaseState
                     // pCoupleList is always taken as this couple's info.
                     coupleInfo = bExistData ? pCoupleList[0] : null;
                     ownRingList = pOwnList;
+                    nowGradeParam = CoupleHelper.GetCoupleGradeParam(coupleInfo.couple_lvl);
 
                     //커플 등급, 링 아이디, 강화가 정상적으로 갱신되었으면 MainSceneCharacterInfo의 coupleInfo 갱신.
                     if( onChangeCoupleInfoCallback != null )

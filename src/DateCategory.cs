@@ -52,8 +52,9 @@ public class DateCategory : MonoBehaviour
 			dropdown.AddOptions(categoryDropdown);
 			dropdown.value = pSelectIdx;
 
-			// Listeners are added, never removed, so each call stacks another handler on the
+			// Earlier listeners are cleared first, so each call leaves only one handler on the
 			// dropdown.
+			dropdown.onValueChanged.RemoveAllListeners();
 			dropdown.onValueChanged.AddListener(pAction);
 		}
 	}

@@ -98,8 +98,8 @@ public class DateRoom : UIBaseState
             if(NetUDPController.Instance.mainHandler != null)
                 NetUDPController.Instance.mainHandler.SendKeepAlive();
 
-            // Stopping everything also kills WaitBackTime; if the app pauses within two seconds of
-            // entering, backable stays false until OnDateRommLeave is called.
+            // Stopping everything also kills WaitBackTime; it is started again on resume while
+            // backable is still false.
             StopAllCoroutines();
         }
         else
@@ -108,6 +108,9 @@ public class DateRoom : UIBaseState
                 NetUDPController.Instance.mainHandler.SendKeepAlive();
 
             StartCoroutine(CheckWhereAmI());
+
+            if (backable == false)
+                StartCoroutine("WaitBackTime");
         }
     }
     #endregion

@@ -162,16 +162,28 @@ public class ElementFamEffect : UIBehaviour
 
         txtMissionCnt[pIdx].text = string.Format(NetTable.GetUITxt("fam_benefit_buff_upgrade_terms"), pCurrNum, pMaxNum);
         txtRewardPoint[pIdx].text = string.Format(NetTable.GetUITxt("common_number3"), pMissionPoint);
-        // With pMaxNum of 0 this is a float division giving NaN or infinity rather than an
-        // exception; 3 of 4 gives 0.75.
-        sliderMission[pIdx].value = pCurrNum / (float)pMaxNum;
+        // With pMaxNum of 0 the bar is shown empty; 3 of 4 gives 0.75.
+        sliderMission[pIdx].value = pMaxNum > 0 ? pCurrNum / (float)pMaxNum : 0f;
 
         objMissionClear[pIdx].SetActive(pIsComplete);
 
-        // A countdown already running for this row is not stopped here and keeps updating the
+        // A countdown already running for this row is stopped here so it cannot overwrite the
         // text.
         if (pRemainSec <= 0)
+        {
+            if (pIdx == 0 && coroutineDayRemainTime != null)
+            {
+                StopCoroutine(coroutineDayRemainTime);
+                coroutineDayRemainTime = null;
+            }
+            else if (pIdx != 0 && coroutineWeekRemainTime != null)
+            {
+                StopCoroutine(coroutineWeekRemainTime);
+                coroutineWeekRemainTime = null;
+            }
+
             txtRemainTime[pIdx].text = string.Format(NetTable.GetUITxt("fam_benefit_mission_time_02"), 0, 0);
+        }
         else
         {
             // The end time is fixed once from server time; e.g. 90000 seconds becomes now plus 1

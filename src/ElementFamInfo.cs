@@ -545,6 +545,8 @@ public class ElementFamInfo : BaseFamInfo {
 				}
 
 				ShowAlertBox(NetTable.GetUITxt("fam_info_set_category_complete"));
+			} else {
+				ShowErrorCode(errCode);
 			}
 		});
 	}

@@ -124,7 +124,7 @@ public class ElementFamStore : UIBehaviour {
 			case Tab.Gem:
 				for( int i=0; i<obtainList.Count; i++ ) {
 					UIHelper.ObtainType type = UIHelper.ToEnumObtain(obtainList[i].type);
-					if( type == UIHelper.ObtainType.gem || type == UIHelper.ObtainType.box ) {
+					if( type == UIHelper.ObtainType.gem || type == UIHelper.ObtainType.box || type == UIHelper.ObtainType.sbox ) {
 						itemList.Add(obtainList[i]);
 					}
 				}

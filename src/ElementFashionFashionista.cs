@@ -159,11 +159,10 @@ public class ElementFashionFashionista : BaseElementFashion
 
             User userInfo = null;
             bool hasRankerSeq = (rankInfo != null);
+            // A slot with no rank gets 0, which leaves its button inert.
+            rankerSeqs[i] = hasRankerSeq ? rankInfo.user_seq : 0L;
             if (hasRankerSeq)
             {
-                // The seq is written only when the rank exists, so a slot with no rank keeps
-                // whatever value it held before.
-                rankerSeqs[i] = rankInfo.user_seq;
                 for (int j = 0; j < rankerList.Count; j++)
                 {
                     if (rankerList[j].user_seq == rankInfo.user_seq)
@@ -190,9 +189,8 @@ public class ElementFashionFashionista : BaseElementFashion
     }
 
     /// <summary>
-    /// Avatars are appended in fill order, so the rank passed to ReadyRankingMode is the count of
-    /// filled slots, not the slot's own rank. For example, if rank 2 is empty, the rank-3 avatar
-    /// gets 2.
+    /// Avatars are appended in fill order, and the rank passed to ReadyRankingMode is the slot's
+    /// own rank. For example, if rank 2 is empty, the rank-3 avatar still gets 3.
     /// </summary>
     private void UpdateRankerInfo(int pRankerIdx, User pUserInfo)
     {
@@ -208,7 +206,7 @@ public class ElementFashionFashionista : BaseElementFashion
         // Applies the ride pose for the costume's v value before showing the avatar.
         rankers[lastRankerIdx].RideMotion(rankers[lastRankerIdx].avatarBase.costume.v);
         rankers[lastRankerIdx].Show();
-        rankers[lastRankerIdx].ReadyRankingMode(RANKING_MODE.NICE, new AvatarController[] { rankers[lastRankerIdx] }, lastRankerIdx + 1, string.Empty, true);
+        rankers[lastRankerIdx].ReadyRankingMode(RANKING_MODE.NICE, new AvatarController[] { rankers[lastRankerIdx] }, pRankerIdx + 1, string.Empty, true);
         // The star effects are cleared after ReadyRankingMode, which runs first.
         rankers[lastRankerIdx].UnsetIdoleStarEffect(); 
         rankers[lastRankerIdx].UnsetScoreStarEffect();

@@ -126,7 +126,7 @@ public class ElementMainAvatar : UIBehaviour
 
 
 
-		if(coupleAvatar != null)
+		if(coupleAvatar != null || myAvatar == null)
 
 			return;
 

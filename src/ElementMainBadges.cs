@@ -34,6 +34,7 @@ public class ElementMainBadges : UIBehaviour
     public GameObject coupleState_Off;              // 커플 활동상태 off
     public GameObject mainPop;
     public GameObject mainItems;
+    private bool isCoupleCheckStarted;
     /// <summary>
     /// 핫타임 당 어떤 보너스가 붙는지.
     /// </summary>
@@ -53,6 +54,11 @@ public class ElementMainBadges : UIBehaviour
         // The popup and item objects sit outside this component and follow its enabled state.
         mainPop.SetActive(true);
         mainItems.SetActive(true);
+        if(isCoupleCheckStarted)
+        {
+            base.StopCoroutine("CheckCoupleStatus");
+            base.StartCoroutine("CheckCoupleStatus");
+        }
     }
 
     protected override void OnDisable()
@@ -61,7 +67,7 @@ public class ElementMainBadges : UIBehaviour
         mainItems.SetActive(false);
         // The chat handler may not exist yet if the screen closes before the chat connection is
         // made.
-        if(GameLib.NetUDPController.Instance.chatHandler != null)
+        if(GameLib.NetUDPController.Instance.chatHandler != null && GameLib.NetUDPController.Instance.chatHandler.chat != null)
         {
             GameLib.NetUDPController.Instance.chatHandler.chat.ClearOnListenner();
         }
@@ -75,7 +81,9 @@ public class ElementMainBadges : UIBehaviour
     {
         UpdateLockFlag();
         DisableHotTimeBadges();
-        base.StartCoroutine(CheckCoupleStatus());
+        isCoupleCheckStarted = true;
+        base.StopCoroutine("CheckCoupleStatus");
+        base.StartCoroutine("CheckCoupleStatus");
     }
 
     /// <summary>

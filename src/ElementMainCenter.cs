@@ -534,6 +534,7 @@ public class ElementMainCenter : UIBehaviour {
 					}
 				}
 				else {
+					UISceneController.Instance.TCPLoader(false);
 					ShowErrorCode(errCode);
 				}
 			});

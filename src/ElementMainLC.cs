@@ -192,7 +192,7 @@ public class ElementMainLC : UIBehaviour
             // opens.
             case Pop.Notice:
                 FirebaseLogEvnet.Instance.FirebaseLogEvent("NOTICE_BUTTON_TOUCH");
-                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) return;
+                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) { this.defaultPage.IsChanging = false; return; }
                 base.StartCoroutine(ShowNoticeOnWebView());
                 break;
 
@@ -216,12 +216,12 @@ public class ElementMainLC : UIBehaviour
                 break;
 
             case Pop.Event:
-                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) return;
+                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) { this.defaultPage.IsChanging = false; return; }
                 base.StartCoroutine(ShowEventPage());
                 break;
 
             case Pop.SpecialEvent:
-                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) return;
+                if (UISceneController.Instance.IsSpawnIAP() || UISceneController.Instance.IsSpawnPackage()) { this.defaultPage.IsChanging = false; return; }
                 base.StartCoroutine(ShowSpecialEventOnWebView());
                 break;
 

@@ -154,7 +154,10 @@ public class ElementMainRB : UIBehaviour
                 if (errCode == ErrorCode.NONE)
                 {
                     if (season.top_rankers == null || week.top_rankers == null || honor.top_rankers == null)
+                    {
+                        defaultPage.IsChanging = false;
                         return;
+                    }
 
                     UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_RANKING);
                     (UISceneController.Instance.current as MainUIRanking).InitData(UIHelper.CheckPage.RANKING, season, week, honor);

@@ -189,14 +189,17 @@ public class ElementMainRC : UIBehaviour {
             }
             objMagicGacha.SetActive(activate);
 
-            // The loop stops as soon as any one window has ended, even if another window is still
-            // open.
+            // The loop stops once every window has ended.
+            bool anyRemain = false;
             for (int i = 0; i < toDt.Count; i++) {
                 TimeSpan remainTime = toDt[i] - NetManager.ServerTime;
-                if (remainTime.TotalSeconds < 0) {
-                    objMagicGacha.SetActive(false);
-                    yield break;
+                if (remainTime.TotalSeconds >= 0) {
+                    anyRemain = true;
                 }
+            }
+            if (toDt.Count > 0 && !anyRemain) {
+                objMagicGacha.SetActive(false);
+                yield break;
             }
             yield return WaitSecond.Get(1f);
         }

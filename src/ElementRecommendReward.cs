@@ -14,7 +14,7 @@ public class ElementRecommendReward : BaseElementFriends
     public ExtendScrollRecommendFriends gridFriend = null;
     public MainUIFriends friendPage = null;
 
-    private List<FriendRecommend> recommendList;
+    private List<FriendRecommend> recommendList = new List<FriendRecommend>();
     private List<RecommendStatus> recQuestStatus = null;
     private bool bReqRecommend = false;
 
@@ -94,6 +94,7 @@ public class ElementRecommendReward : BaseElementFriends
             {
                 recommendList = recList;
                 totalCount = pTotal;
+                bLastPage = ((totalCount - 1) / 10 + 1) == nowPage;
             }
             else
             {
@@ -277,9 +278,9 @@ public class ElementRecommendReward : BaseElementFriends
             if (err == NetManager.ErrorCode.OK)
             {
                 totalCount = pTotal;
-                // A page holds ten entries, so the last page is totalCount / 10 + 1; with 25
-                // entries that is page 3. At exactly 30 entries the last page counts as 4.
-                bLastPage = (totalCount / 10 + 1) == reqPage;
+                // A page holds ten entries, so the last page is (totalCount - 1) / 10 + 1; with 25
+                // entries that is page 3, and with exactly 30 entries it is also page 3.
+                bLastPage = ((totalCount - 1) / 10 + 1) == reqPage;
                 recommendList = recList;
                 prevPage = reqPage;
                 UpdateRecommendGrid();

@@ -65,18 +65,31 @@ public class EventStoryInit : ControllerBase<EVENT_STORY_INIT>
         UISceneController.Instance.gameObject.GetComponent<Transform>().SetAsLastSibling();
         yield return null;
 
-        // The background map comes from GetParam(), so eventParams is filled here first, falling
-        // back to the jessi stage 1 "n" rows when nothing was set before entering.
+        // The background map comes from GetParam(), so eventParams is filled here first from the
+        // chosen heroine, stage and difficulty, falling back to the jessi stage 1 "n" rows when
+        // none match.
         if (EventStoryForm.EnterTo.eventParams == null)
         {
             EventStoryForm.EnterTo.eventParams = new List<EventStoryParam>();
             List<EventStoryParam> eventParams = NetTable.GetEventStoryList();
+            var diff = UIHelper.ConvertScenarioShort(EventStoryForm.EnterTo.difficulty_mode);
             for (int i = 0; i < eventParams.Count; i++)
             {
                 EventStoryParam esp = eventParams[i];
-                if (esp.heroine.Equals("jessi") && esp.stage == 1 && esp.mode.Equals("n"))
+                if (esp.heroine.Equals(EventStoryForm.EnterTo.heroine) && esp.stage == EventStoryForm.EnterTo.stageIndex && esp.mode.Equals(diff.ToString()))
                 {
                     EventStoryForm.EnterTo.eventParams.Add(esp);
+                }
+            }
+            if (EventStoryForm.EnterTo.eventParams.Count == 0)
+            {
+                for (int i = 0; i < eventParams.Count; i++)
+                {
+                    EventStoryParam esp = eventParams[i];
+                    if (esp.heroine.Equals("jessi") && esp.stage == 1 && esp.mode.Equals("n"))
+                    {
+                        EventStoryForm.EnterTo.eventParams.Add(esp);
+                    }
                 }
             }
         }

@@ -105,7 +105,14 @@ public class EventStoryResult_SuccessUI : MonoBehaviour {
         btnMain.onClick.AddListener(() => { GotoMain(); });
 
 		// Must run first: everything after reads _resultGame, which only the server callback sets.
+		_resultGame = null;
 		yield return StartCoroutine(OnSendServerGameResult(pAutoPanel));
+
+		if (_resultGame == null)
+		{
+			btnMain.enabled = btnStageMap.enabled = btnRetry.enabled = true;
+			yield break;
+		}
 
 		yield return StartCoroutine(OnWinResultAnimation(stage));
 
@@ -146,7 +153,7 @@ public class EventStoryResult_SuccessUI : MonoBehaviour {
 
 		_ResultState = State.MOVEABLE;
 
-		// Only now can the player leave the screen.
+		// With a result, only now can the player leave the screen.
 		btnMain.enabled = btnStageMap.enabled = btnRetry.enabled = true;
 
 		btnNextMap.interactable = (_nextParam != null);
@@ -518,8 +525,8 @@ public class EventStoryResult_SuccessUI : MonoBehaviour {
     private void ShowGaugeFx(int pAfterGauge, int pVsGauge)
     {
 		// Tweens from the InitShowResult widths to pure shares without the 80 base. Two zero
-		// scores make this ratio NaN.
-		float ownGaugeTotal =(float)pAfterGauge/(pVsGauge+pAfterGauge);
+		// scores give each side half.
+		float ownGaugeTotal = (pVsGauge + pAfterGauge) == 0 ? 0.5f : (float)pAfterGauge/(pVsGauge+pAfterGauge);
 		float emGaugeTotal = 1f - ownGaugeTotal;//다른 음수가 나올 수 없으니 작은 걸 연산하지만 이 작업 필요함
 		Vector2 gaugeRedResult = new Vector2 (GAUGE_BASE.x * ownGaugeTotal, GAUGE_BASE.y);
 		Vector2 gaugeblueResult = new Vector2 (GAUGE_BASE.x * emGaugeTotal, GAUGE_BASE.y);

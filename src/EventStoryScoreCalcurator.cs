@@ -51,7 +51,7 @@ public class EventStoryScoreCalcurator: MonoBehaviour
                 var comboCnt = 0;
                 // Counts the trailing PERFECTs over the last pEnemyCombo + 1 entries at most.
                 // Indexes below zero are skipped by the guard inside the loop.
-                for(var j = enemyChabo.Count - 1; j > enemyChabo.Count - (pEnemyCombo + 1) ; j --)
+                for(var j = enemyChabo.Count - 1; j > enemyChabo.Count - (pEnemyCombo + 2) ; j --)
                 {
                     if(0 <= j && enemyChabo[j] == MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT)
                     {
@@ -237,7 +237,7 @@ public class EventStoryScoreCalcurator: MonoBehaviour
         var lastIndex = stage.musicStation.currentCHABO -1;
         // Pads the list with PERFECT up to the current beat, so the backward scan below never
         // indexes past the end.
-        var comboAddCnt = lastIndex - enemyChabo.Count;
+        var comboAddCnt = lastIndex + 1 - enemyChabo.Count;
         if(0 <= comboAddCnt){
             for(var i=0; i < comboAddCnt; i ++){
                 enemyChabo.Add(pJudge);

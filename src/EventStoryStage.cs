@@ -350,7 +350,8 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         musicStation.sfxPlayer.clip = sfxClips[0];
         musicStation.sfxPlayer.Play();
 
-        StartCoroutine(CheckInputBack());
+        StopCoroutine("CheckInputBack");
+        StartCoroutine("CheckInputBack");
 
         ingameHelper.GetStageCam.ShowIntro();
         yield return WaitSecond.Get(2.0f);

@@ -96,6 +96,7 @@ public class EventStorySubPageFriend : UIBaseState
             btnTabs[i].onClick.AddListener(() => { UpdateTab(tab); });
         }
 
+        scrollRect.onValueChanged.RemoveListener(ScrollValueListener);
         scrollRect.onValueChanged.AddListener(ScrollValueListener);
     }
 
@@ -527,7 +528,7 @@ public class EventStorySubPageFriend : UIBaseState
         for (int i = 0; i < friends.Count; i++)
         {
             long detailAndNotDelete = friends [i].SeqFriend;
-            if (detailAndNotDelete == detailSeqCheck)
+            if (detailAndNotDelete == detailSeqCheck && detailSeqCheck == detailFriendSeq)
             {
                 friends[i].OnDetailInfo(false);
                 // DeactiveDetailInfo resets detailFriendSeq to -1, so the next tap on this helper
@@ -537,10 +538,7 @@ public class EventStorySubPageFriend : UIBaseState
             }
             else
             {
-                if (detailAndNotDelete == detailFriendSeq)
-                {
-                    friends[i].OnDetailInfo(true);
-                }
+                friends[i].OnDetailInfo(detailAndNotDelete == detailFriendSeq);
             }
         }
 

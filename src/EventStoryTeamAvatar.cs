@@ -35,6 +35,7 @@ public class EventStoryTeamAvatar : UIBehaviour
 	public void SetMainAvatar(User mainAvatar)
 	{
 		ResetTeam(mainAvatar);
+		if( EventStoryForm.EnterTo == null || EventStoryForm.EnterTo.myTeam == null ) return;
 		ShowAvatar(UIHelper.Avatar.Leader);
 	}
 	
@@ -106,8 +107,7 @@ public class EventStoryTeamAvatar : UIBehaviour
 	
 	public void ResetTeam(User mainAvatar)
 	{
-		// Does nothing while no event story form or team exists, so a later ShowAvatar would find
-		// no member.
+		// Does nothing while no event story form or team exists; SetMainAvatar then shows no avatar.
 		if( EventStoryForm.EnterTo == null || EventStoryForm.EnterTo.myTeam == null ) return;
 		AvatarBase avatarBase = new AvatarBase(mainAvatar);
 

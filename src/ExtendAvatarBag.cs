@@ -40,13 +40,13 @@ public class ExtendAvatarBag : BaseAvatarWindow {
 	}
 	
 	/// <summary>
-	/// Destroys any avatar held before and takes the shared player avatar instead.
+	/// Destroys any other avatar held before and takes the shared player avatar instead.
 	/// </summary>
 	protected override void SetAvatarObject(AvatarBase baseAvatar = null)
 	{
 		SetPreventGesture(true);
 		
-		if (avatarController != null)
+		if (avatarController != null && avatarController != NetManager.MyAvatar)
 		{
 			DestroyImmediate(avatarController.gameObject);
 			avatarController = null;

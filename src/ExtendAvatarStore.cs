@@ -58,6 +58,8 @@ public class ExtendAvatarStore : BaseAvatarWindow
 
     bool bFashionista = false;
 
+    Quaternion? rotBeforeDJBox = null;
+
     public void SetUnequipListener(OnUnequipCallback pCallback)
     {
         onUnequipCallback = pCallback;
@@ -770,6 +772,12 @@ public class ExtendAvatarStore : BaseAvatarWindow
         // Y.
         gesture.SetPrevent(showingMode == Mode.DJBox);
 
+        if (showingMode != Mode.DJBox && rotBeforeDJBox.HasValue)
+        {
+            avatarController.transform.localRotation = rotBeforeDJBox.Value;
+            rotBeforeDJBox = null;
+        }
+
         switch (showingMode)
         {
             case Mode.Costume:
@@ -797,8 +805,9 @@ public class ExtendAvatarStore : BaseAvatarWindow
                 HideDjBox();
                 break;
             case Mode.DJBox:
-                // The rotation is not reset when leaving DJ-box mode, so later modes keep this
-                // facing until the avatar is rebuilt.
+                // The rotation before DJ-box mode is kept and restored when another mode is
+                // built.
+                if (!rotBeforeDJBox.HasValue) rotBeforeDJBox = avatarController.transform.localRotation;
                 avatarController.transform.localRotation = Quaternion.AngleAxis(180f, new Vector3(0f, 1f, 0f));
 
                 avatarController.HideHandtail();

@@ -23,6 +23,9 @@ public class ExtendScrollAutoClear : ScrollLimitedController
     int bonusExp;
     int bonusSp;
 
+    Coroutine autoClearRoutine;
+    Coroutine sfxRoutine;
+
     protected override void OnDisable()
     {
         LeanTween.cancel(gameObject);
@@ -62,7 +65,7 @@ public class ExtendScrollAutoClear : ScrollLimitedController
 
 	public void StartAnimation()
 	{
-        StartCoroutine(AutoClearSfx());
+        autoClearRoutine = StartCoroutine(AutoClearSfx());
 	}
 
     /// <summary>
@@ -71,7 +74,9 @@ public class ExtendScrollAutoClear : ScrollLimitedController
     /// </summary>
     public void SkipAnimation()
     {
-        StopCoroutine(AutoClearSfx());
+        if (autoClearRoutine != null) StopCoroutine(autoClearRoutine);
+        if (sfxRoutine != null) StopCoroutine(sfxRoutine);
+        sfxResult.gameObject.SetActive(false);
 
         StopCoroutine("ShowSfx");
 
@@ -100,10 +105,11 @@ public class ExtendScrollAutoClear : ScrollLimitedController
         
         // ShowSfx is started before showIdx moves to the end. The pop-up and the fully revealed
         // list appear together.
-        StartCoroutine(ShowSfx(bLvUp, pLv, bEpiOpen, pEpi));
+        sfxRoutine = StartCoroutine(ShowSfx(bLvUp, pLv, bEpiOpen, pEpi));
         showIdx = resultList.Count;
 
         UpdateItems();
+        UISceneController.Instance.IsAllowMoveBack = true;
     }
 
     IEnumerator AutoClearSfx()
@@ -154,7 +160,8 @@ public class ExtendScrollAutoClear : ScrollLimitedController
                 var bLvUp = resultList[i].before.lvl < resultList[i].after.lvl;
                 var bEpiOpen = resultList[i].before.episode < resultList[i].after.episode;
 
-                yield return StartCoroutine(ShowSfx(bLvUp, resultList[i].after.lvl, bEpiOpen, resultList[i].after.episode));
+                sfxRoutine = StartCoroutine(ShowSfx(bLvUp, resultList[i].after.lvl, bEpiOpen, resultList[i].after.episode));
+                yield return sfxRoutine;
             }
         }
 

@@ -52,7 +52,7 @@ public class ExtendScrollBagItem : ScrollLimitedController
                 return x.reg_dt.CompareTo(y.reg_dt);
             }
             else{
-                return -1;
+                return 0;
             }
         });
 

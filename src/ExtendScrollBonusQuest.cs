@@ -66,6 +66,7 @@ public class ExtendScrollBonusQuest : ScrollLimitedController
     {
         // Marks only the last entry complete locally, and throws on an empty list.
         questList[questList.Count - 1].complete = "y";
+        nowQuestIdx = GetNowQuestIdx();
         UpdateItems();
     }
 }

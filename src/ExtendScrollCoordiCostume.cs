@@ -20,7 +20,7 @@ public class ExtendScrollCoordiCostume : ScrollLimitedController
         onBuyCallback = pCallback;
     }
 
-    List<AvatarCostumeParam> viewList;
+    List<AvatarCostumeParam> viewList = new List<AvatarCostumeParam>();
 
     string strSelectID;
     int itemCnt;
@@ -222,9 +222,8 @@ public class ExtendScrollCoordiCostume : ScrollLimitedController
             ItemShopCoordi item = gridItemList[itemIdx].GetComponent<ItemShopCoordi>();
             if (item != null)
             {
-                // This is a substring test on the selected id, and an empty selection contains
-                // every empty ItemID.
-                item.UpdateSelected(strSelectID.Contains(item.ItemID));
+                // Only a cell whose non-empty id equals the selected id is marked.
+                item.UpdateSelected(string.IsNullOrEmpty(item.ItemID) == false && item.ItemID == strSelectID);
             }
         }
     }

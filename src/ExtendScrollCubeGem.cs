@@ -39,7 +39,7 @@ public class ExtendScrollCubeGem : ScrollLimitedController
         var remainCount = viewCount % 5;
 
         // 라인에 꽉차있는 경우
-        if (remainCount == 0 && viewCount > 0)
+        if (remainCount == 0 && viewCount >= 20)
             return;
 
         // At least 20 slots, four rows of five, are always shown: 7 gems add 13; 23 gems add 2 to

@@ -9,8 +9,8 @@ using static GameLib.NetData;
 /// </summary>
 public class ExtendScrollFamMark : ScrollLimitedController
 {
-    private Color colorOwn;
-    private Color colorNotOwn;
+    private Color colorOwn = Color.white;
+    private Color colorNotOwn = Color.gray;
     private int famMarkLv;
 
     private List<FamMarkParam> showList = new List<FamMarkParam>();

@@ -47,11 +47,16 @@ public class ExtendScrollGardenShop : ScrollLimitedController
     {
         GardenShopSlot slot = obj.GetComponent<GardenShopSlot>();
 
-        // The owned box is matched to this row by comparing acc_id with item_id. The first match
+        // In owned-items mode each row uses the box at its own index. Otherwise the owned box is
+        // matched to this row by comparing acc_id with item_id. The first match
         // wins, and null means the item is not owned. This is a linear search on every row
         // refresh.
         FlowerBox box = null;
-        for(int i=0; i<ownList.Count; ++i)
+        if (itemIdx < ownList.Count)
+        {
+            box = ownList[itemIdx];
+        }
+        for(int i=0; box == null && i<ownList.Count; ++i)
         {
             if(ownList[i].acc_id.Equals(showList[itemIdx].item_id))
             {

@@ -10,8 +10,8 @@ public class ExtendScrollGrowth : ScrollLimitedController
     List<GrowthPackageItemParam> _iapProducts = new List<GrowthPackageItemParam>();
 
     /// <summary>
-    /// Stays null until the status request succeeds with a result, and the rows read it without
-    /// checking.
+    /// Stays null until the status request succeeds with a result; rows built without it show no
+    /// claimable reward.
     /// </summary>
     GrowthStatus _reciveStatus;
 
@@ -81,7 +81,7 @@ public class ExtendScrollGrowth : ScrollLimitedController
 		// A status entry matches a product when its required level equals the product's
 		// qualification; if none matches, the first matching one wins and otherwise pStatus stays
 		// null.
-		for(int i = 0; i < _reciveStatus.status.Count; i++)
+		for(int i = 0; _reciveStatus != null && i < _reciveStatus.status.Count; i++)
 		{
 			if(_reciveStatus.status[i].require_lvl == _iapProducts[itemIdx].qualification)
 			{

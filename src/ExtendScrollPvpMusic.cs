@@ -279,14 +279,14 @@ public class ExtendScrollPvpMusic : ScrollLimitedController
                 tempInvenMusicList.Sort((x, y) => {
                     int xComp = 0;
                     int yComp = 0;
-                    // An artist match scores 100. A title match (10) is checked only when the
-                    // artist scores are equal, and x is tested before y. The return then sorts
+                    // An artist match scores 100. A title match adds 10 and is checked for both
+                    // songs only when the artist scores are equal. The return then sorts
                     // higher scores first.
                     if(x.artist.ToLower().Contains (findTxt)) xComp = 100;
                     if(y.artist.ToLower().Contains (findTxt)) yComp = 100;
                     if(xComp == yComp) {
-                        if(x.songname.ToLower().Contains (findTxt)) xComp = 10;
-                        else if(y.songname.ToLower().Contains (findTxt)) yComp = 10;
+                        if(x.songname.ToLower().Contains (findTxt)) xComp += 10;
+                        if(y.songname.ToLower().Contains (findTxt)) yComp += 10;
                     }
                     return yComp.CompareTo(xComp);
                 });

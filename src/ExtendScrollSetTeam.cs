@@ -94,8 +94,8 @@ public class ExtendScrollSetTeam : ScrollLimitedController
 		isControl = true;
 		
 		
-		// This fills both slots from the first two entries, so it needs at least two candidates in
-		// the list.
+		// This fills the slots from the first two entries, as far as the list has candidates for
+		// them.
 		SetAutoSelectFriend ();
 	}
 	
@@ -208,8 +208,10 @@ public class ExtendScrollSetTeam : ScrollLimitedController
 		// Both slots start empty so that IndexOf(null) finds a free position.
 		SelectFriendIndexList = new List<long?>(new long?[2]);
 		
-		OnCallback(ItemSetTeam.Act.Add,friendList[0]) ;
-		OnCallback(ItemSetTeam.Act.Add, friendList [1]);
+		if(friendList.Count > 0)
+			OnCallback(ItemSetTeam.Act.Add,friendList[0]) ;
+		if(friendList.Count > 1)
+			OnCallback(ItemSetTeam.Act.Add, friendList [1]);
 	}
 	
 	#region ScrollLimitedController

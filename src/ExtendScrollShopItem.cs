@@ -103,9 +103,12 @@ public class ExtendScrollShopItem : ScrollLimitedController
             if (pSort == true)
             {
                 // This sorts nowShowList in place, which here is the caller's list or findList, so
-                // the original order is lost.
+                // a later search that does not sort keeps this order.
                 this.SortList(this.sortType, false, true);
             }
+
+            // The tutorial item and the padding go into a copy, so the given list never holds them.
+            nowShowList = new List<CostumeShopParam>(nowShowList);
 
             //맨 처음 무료 미스터리 아이템 추가, 최초 실행후 바로 변수값 변경
             AddTutoItem();
@@ -415,8 +418,8 @@ public class ExtendScrollShopItem : ScrollLimitedController
 
             //리스트 맨 앞에 넣어줌
             var shopParam = new CostumeShopParam(param, 0, UIHelper.Money.rb.ToString());
-            // Placed before the padding is added, so the padding count includes this item. No
-            // check stops a second call from inserting it again.
+            // Placed before the padding is added, so the padding count includes this item. Each
+            // rebuild inserts it into a fresh copy of the list.
             nowShowList.Insert(0, shopParam);
 
         }

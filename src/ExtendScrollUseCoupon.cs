@@ -105,7 +105,7 @@ public class ExtendScrollUseCoupon : ScrollLimitedController
             return x.possession_dt < GameLib.NetManager.ServerTime ? true : canWear;
         });
         // 獲得時間が古い順
-        couponList.Sort((x, y) => x.possession_dt.CompareTo(y.possession_dt) != 0 ? x.possession_dt.CompareTo(y.possession_dt) : -1);
+        couponList.Sort((x, y) => x.possession_dt.CompareTo(y.possession_dt) != 0 ? x.possession_dt.CompareTo(y.possession_dt) : 0);
 
         // Set the row count before the grid is built or refreshed, so the grid sizes itself to the
         // filtered list.

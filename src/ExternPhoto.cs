@@ -51,6 +51,10 @@ public class ExternPhoto : MonoBehaviour
     {
         if (this.loader != null)
         {
+            if (this.rawTexture.texture != null)
+            {
+                UnityEngine.Object.Destroy(this.rawTexture.texture);
+            }
             this.loader.Dispose();
             this.loader = null;
         }

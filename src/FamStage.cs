@@ -657,6 +657,9 @@ public class FamStage : GameLib.ControllerBase<FAM_STATE>
         // 만약 종료 플래그가 세워져있을 때는 여기서 끝냄
         if (this.isFinishGame)
         {
+            this.musicStation.sfxPlayer.Stop();
+            this.musicStation.sfxPlayer.loop = false;
+            this.musicStation.sfxPlayer.clip = null;
             this.isShowCutScene = false;
             yield break;
         }

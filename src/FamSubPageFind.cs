@@ -112,6 +112,8 @@ public class FamSubPageFind : UIBaseState
             {
                 // Both grids are redrawn because the family leaves one list and enters the other.
                 recommendList.Remove(reccomendFam);
+                if (pendList == null)
+                    pendList = new List<Fam>();
                 pendList.Add(reccomendFam);
 
                 UpdatePendingList();

@@ -143,7 +143,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Removes any earlier copy of pID, appends it at the end, then keeps only the first three
+        /// Removes any earlier copy of pID, appends it at the end, then keeps only the last three
         /// entries in list order.
         /// </summary>
         public void RecentAddAccountID(string pID)
@@ -159,7 +159,7 @@ namespace GameLib
             if (temp.Contains(pID)) temp.Remove(pID);
             temp.Add(pID);
 
-            if (temp.Count > 3) RecentAccountID = temp.GetRange(0, 3);
+            if (temp.Count > 3) RecentAccountID = temp.GetRange(temp.Count - 3, 3);
             else RecentAccountID = temp;
         }
 

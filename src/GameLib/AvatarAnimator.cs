@@ -332,7 +332,7 @@ namespace GameLib
                 // On any failure an empty GameObject is recorded under the param's thumb. The slot
                 // then counts as loaded, so CheckCostume will not retry the same thumb. If pParam
                 // itself is null, this line throws again.
-                partsObjectList.Add(targetPartsInfo = new AvatarPartsObject(pParam.parts, pParam.thumbs, new GameObject()));
+                targetPartsInfo = SetTargetPartsInfo(pParam, GetPartsObject(pParam.parts), new GameObject());
             }
 
             return targetPartsInfo;

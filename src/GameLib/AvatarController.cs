@@ -744,7 +744,7 @@ namespace GameLib
 			// At lossyScale 1, a male avatar at x=0 moves to -0.35 and the partner is placed at
 			// +0.35. For a female avatar both offsets flip.
 			this.transform.position += new Vector3(-0.35f, 0, 0) * transform.lossyScale.x * pSex;
-			pAvatarController.transform.position = this.transform.position + new Vector3(0.7f, 0.05f, 0) * pSex;
+			pAvatarController.transform.position = this.transform.position + new Vector3(0.7f, 0.05f, 0) * pSex * transform.lossyScale.x;
 			this.avatarProps.ShowCoupleHeart(pAvatarController);
 
 			float pMotionLength = 0;
@@ -967,7 +967,7 @@ namespace GameLib
 					}
 					else
 					{
-						string pNiceMotionName = string.Format("animation_NiceRank_{0:00}", pMotionSerial[pRankPar.intValue1 - 1]);
+						string pNiceMotionName = string.Format("animation_NiceRank_{0:00}", pMotionSerial[Mathf.Min(pRankPar.intValue1, pMotionSerial.Count) - 1]);
 						avatarAnimator.CrossFade(AvatarAnimationType.Basic, pNiceMotionName, 1f, WrapMode.Once, false, false);
 						// After the one-shot rank clip, its paired idle clip loops.
 						avatarAnimator.CrossFadeQueued(AvatarAnimationType.Basic, AvatarAnimationKey.GetAnimationIdleKey(pNiceMotionName), 1f, WrapMode.Loop, false);
@@ -1359,7 +1359,8 @@ namespace GameLib
 							costumeFromCostumeEquipItem = new NetData.Costume(pID);
 						}
 						// Converts the id into a Costume and rides the costume id from its param.
-						this.RideMotion(costumeFromCostumeEquipItem.param.costume_id);
+						if (costumeFromCostumeEquipItem != null)
+							this.RideMotion(costumeFromCostumeEquipItem.param.costume_id);
 						break;
 					default:
 						NetData.Costume costumeFromClass = null;

@@ -329,7 +329,7 @@ namespace GameLib
 
         public string NICKNAME_COLOR {
             get {
-                return "#FFFFFFF";
+                return "#FFFFFF";
             }
         }
 

@@ -30,7 +30,7 @@ namespace GameLib
                 if (_attendDate != null)
                 {
                     DateTime savedDate = (DateTime)_attendDate;
-                    return (savedDate.Day != NetManager.ServerTime.Day);   //  출석을 체크한것과 지금이 다른것..
+                    return (savedDate.Date != NetManager.ServerTime.Date);   //  출석을 체크한것과 지금이 다른것..
                 }
                 return true;
             }

@@ -131,7 +131,26 @@ namespace GameLib
 			
 			// The path is joined with a forward slash, so pSavePath should not already end in one.
 			string __fullPath  = pSavePath + "/" + pSaveName;
-			using (FileStream fileStream = new FileStream(__fullPath, FileMode.Create, FileAccess.Write))
+			FileStream __openedStream;
+			try
+			{
+				__openedStream = new FileStream(__fullPath, FileMode.Create, FileAccess.Write);
+			}
+			catch(UnauthorizedAccessException )
+			{
+				if(pResultCallback != null)
+					pResultCallback(WRITE_STATE.STORAGE_AUTHORITY_LACK);	
+				
+				yield break;
+			}
+			catch(Exception )
+			{
+				if(pResultCallback != null)
+					pResultCallback(WRITE_STATE.STORAGE_EXCEPTION);	
+				
+				yield break;
+			}
+			using (FileStream fileStream = __openedStream)
 			{
 				using (MemoryStream memoryStream = new MemoryStream(pBytes))
 				{

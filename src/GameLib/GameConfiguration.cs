@@ -71,7 +71,7 @@ namespace GameLib
 				// Recreates the instance from the cleared key, which leaves defaults, then saves
 				// them at once.
 				Create(save_key);
-				Update();
+				m_Instance.Update();
 			}
 		}
 

@@ -484,7 +484,7 @@ namespace GameLib {
 
         /// <summary>
         /// Queries package products, with one request per entry in pPackageProduct and indexes 0 to
-        /// n-1. Only block 0 is parsed, so only the first package's products reach the callback. An
+        /// n-1. Every block is parsed, so the products of all packages reach the callback. An
         /// empty input sends an empty batch.
         /// </summary>
         public void GetTSProductList(string pIdx, List<NetData.TS_Product> pPackageProduct, OnResultTsProductList pCallback) {
@@ -510,7 +510,9 @@ namespace GameLib {
                 List<NetData.TS_Product> tProductList = new List<NetData.TS_Product>();
 
                 if(pErCode == NetManager.ErrorCode.NONE) {
-                    tProductList = new List<NetData.TS_Product>(pCmdList[0].ConvertToInData<NetData.TS_Product[]>("prod_list"));
+                    for(int i = 0; i < tIdxList.Count; i++) {
+                        tProductList.AddRange(pCmdList[i].ConvertToInData<NetData.TS_Product[]>("prod_list"));
+                    }
                 }
                 pCallback(pErCode, tProductList);
             });

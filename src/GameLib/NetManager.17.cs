@@ -796,7 +796,7 @@ namespace GameLib
         {
           if (pErCode == ErrorCode.ERROR_CODE_SUCCESS)
           {
-            ApplyReciveResultByGetCMD(pCmdList[1]);
+            ApplyReciveResultByGetCMD(pCmdList[0]);
           }
 
           pCallback(pErCode);

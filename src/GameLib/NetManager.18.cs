@@ -220,7 +220,7 @@ namespace GameLib
 		{
 			if (pErcode == ErrorCode.NONE)
 			{
-				ApplyReciveResultByGetCMD(pCmdList[1]);
+				ApplyReciveResultByGetCMD(pCmdList[0]);
 			}
 
 			pCallback.Invoke(pErcode);
@@ -234,7 +234,7 @@ namespace GameLib
 		{
 			if (pErcode == ErrorCode.NONE)
 			{
-				ApplyReciveResultByGetCMD(pCmdList[1]);
+				ApplyReciveResultByGetCMD(pCmdList[0]);
 				// The ticket popup comes after the result is applied, so it compares the updated
 				// monetary.to with prevTicket.
 				GameUtil.PopRouletteTicket(NetManager.monetary.to, GameConfiguration.Instance.prevTicket);

@@ -40,7 +40,13 @@ namespace GameLib
             pReq.Add(pReq_send_account_stamp);
             pReq.Add(get_success_collectres_req());
 
-            Send(pReq, OnCompleteLogin);
+            Send(pReq, delegate (ErrorCode pErrCode, List<NetMsgRes.NetMsgResBlock> pCmdList) {
+
+                if (pCallback != null)
+                {
+                    pCallback(pErrCode);
+                }
+            });
         }
         /// <summary>
         /// 화폐 구매 가능한 달력 정보
@@ -481,7 +487,8 @@ namespace GameLib
 
                 if (pErrCode == ErrorCode.Success)
                 {
-                    ApplyReciveResultByGetCMD(pCmdList[2]);
+                    if (pCmdList.Count > 2)
+                        ApplyReciveResultByGetCMD(pCmdList[2]);
                     ApplyReciveResultByGetCMD(pCmdList[1]);
                     pResultDeco = pCmdList[0].ConvertToInData<NetData.Deco>("deco");
                 }
@@ -542,7 +549,8 @@ namespace GameLib
                 {
                     pResultDeco = new NetData.Deco();
                 }
-                NetManager.user.deco.Copy(pResultDeco);
+                if (pErCode == ErrorCode.Success)
+                    NetManager.user.deco.Copy(pResultDeco);
                 pCallback(pErCode, pResultDeco);
             });
         }

@@ -326,6 +326,11 @@ namespace GameLib {
                 }
             
                 // 결과 반환
+                if(null == tRubyInfo)
+                {
+                    pCallback(false, 0, 0);
+                    return;
+                }
                 pCallback(pSuccess, tRubyInfo.ruby, tRubyInfo.ruby_free);
             });
 #else

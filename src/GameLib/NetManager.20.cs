@@ -566,7 +566,7 @@ namespace GameLib
         /// </summary>
         public static void Send_CMD_COUPLEMISSION_MIN_REWARD(OnResultCoupleMissionReward pCallback)
         {
-            NetMsgReq NetMsgCheckReq = new NetMsgReq(NetCommand.CMD_COUPLEMISSION_REWARD);
+            NetMsgReq NetMsgCheckReq = new NetMsgReq(NetCommand.CMD_COUPLEMISSION_MIN_REWARD);
             List<NetData.ObtainObj> result = new List<ObtainObj>();
             NetData.CoupleMissionStatus rewardStatus = null;
 

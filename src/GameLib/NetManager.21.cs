@@ -661,8 +661,10 @@ namespace GameLib
 
             //
             NetManager.NetResult result = new NetManager.NetResult();
+            bool isReceived = false;
             NetTCPClient.Send(sendPackData, pData =>
             {
+                isReceived = true;
                 if (pData == null)
                 {
                     result.resultCode = (int)NetManager.ErrorCode.ERROR_UNKNOWN;
@@ -677,10 +679,10 @@ namespace GameLib
             //
             float elapsedTime = 0f;
             // Loops while the result code is at or below -99991. This relies on a fresh NetResult
-            // starting in that range; the Send callback sets the code to 0 or -99999. A -99999
-            // still keeps the loop running, so a failed send ends only through the timeout branch
-            // with -99992.
-            while (result.resultCode <= -99991)
+            // starting in that range; the Send callback sets the code to 0 or -99999. The loop
+            // also ends as soon as the Send callback has run, so a failed send is reported with
+            // -99999 at once.
+            while (!isReceived && result.resultCode <= -99991)
             {
                 elapsedTime += Time.deltaTime;
                 if (elapsedTime > BuildConfiguration.TIMEOUT_LIMIT)
@@ -754,6 +756,7 @@ namespace GameLib
             {
                 // ResultDat....
                 NetManager.NetResult mesultSet = new NetManager.NetResult();
+                bool isReceived = false;
 
                 // Query
                 string QueryStr = string.Empty;
@@ -792,12 +795,13 @@ namespace GameLib
 
                         mesultSet.resultCode = result.resultCode;
                         mesultSet.data = decodeResultStr;
+                        isReceived = true;
                     }), 
                     "웹 서버 로그인 중...", 0.5f, 
                     PreventLoader.Type.UTILITY_LOGON);
                 
                 //
-                yield return null;
+                while (!isReceived) yield return null;
             }
             else {
                 // The synthetic reply carries ServerInvalid as errcode, so the normal reply

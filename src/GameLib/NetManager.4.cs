@@ -87,9 +87,9 @@ namespace GameLib
 #if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
 			BeginNCustomApply(msg, (rspIfno) =>
 			{
-				// The type check is against get_my_tourn_utourn_rank. A reply that does not match
+				// The type check is against get_achiev_success. A reply that does not match
 				// this type returns without calling pCallback.
-				if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_my_tourn_utourn_rank)) return;
+				if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_achiev_success)) return;
 				if (null != pCallback)
 					pCallback(new RspStructAchievement.AchievementComplete(rspIfno.objMsgRead.Root, rspIfno.Status));
 			});

@@ -79,7 +79,7 @@ namespace GameLib
 							List<NetData.ProfileVO> followingVO = null, followerVO = null, friendList = null;
 							followingVO = Util.ParseLst<NetData.ProfileVO>("seq_id_followinglist", body);
 							followerVO = Util.ParseLst<NetData.ProfileVO>("seq_id_followerlist", body);
-							friendList = Util.ParseLst<NetData.ProfileVO>("seq_id_friendlist", body);
+							friendList = Util.ParseLst<NetData.ProfileVO>("seq_id_friendlist", body) ?? new List<NetData.ProfileVO>();
 
                             // ret1 collects following ids and ret2 follower ids, each minus mutual
                             // friends; a missing following or follower list yields an empty result
@@ -89,8 +89,7 @@ namespace GameLib
                             {
 								// Only one-way follows are kept: a profile that also appears in
 								// the friend list is mutual and is left out here. If the server
-								// omits the friend list, friendList is null and this Exists call
-								// throws.
+								// omits the friend list, it is treated as empty.
 								if (friendList.Exists(x => x.seq_id == profile.seq_id) == false)
                                 {
 								    // Ids that CompatibilityMap reports true for are dropped, so
@@ -487,14 +486,14 @@ namespace GameLib
 							List<NetData.ProfileVO> followingVO = null, followerVO = null, friendList = null;
 							followingVO = Util.ParseLst<NetData.ProfileVO>("seq_id_followinglist", body);
 							followerVO = Util.ParseLst<NetData.ProfileVO>("seq_id_followerlist", body);
-							friendList = Util.ParseLst<NetData.ProfileVO>("seq_id_friendlist", body);
+							friendList = Util.ParseLst<NetData.ProfileVO>("seq_id_friendlist", body) ?? new List<NetData.ProfileVO>();
 
                             List<long> ret1 = new List<long>();
 							foreach (NetData.ProfileVO profile in followingVO ?? new List<NetData.ProfileVO>())
 							{
 								// Same filtering as FriendsRefresh: mutual friends and
 								// CompatibilityMap-matched ids are left out, and a missing friend
-								// list throws here.
+								// list is treated as empty.
 								if (friendList.Exists(x => x.seq_id == profile.seq_id) == false)
                                 {
                                     if (Protocol.CompatibilityMap(Protocol.MapType.Friend, profile.seq_id) == false)

@@ -49,7 +49,10 @@ namespace GameLib
                 // always receives a non-null record, including on failure.
                 pRecord = pRecord != null ? pRecord : new EventStoryRecord();
 
-                pCallback(pErrCode, pRecord);
+                if (pCallback != null)
+                {
+                    pCallback(pErrCode, pRecord);
+                }
             });
         }
 

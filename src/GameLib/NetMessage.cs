@@ -223,6 +223,13 @@ namespace GameLib
          set
          {
             byte[] bytes = global::System.Text.Encoding.UTF8.GetBytes(value);
+            if (bytes.Length > 255)
+            {
+               int count = 255;
+               while ((bytes[count] & 0xC0) == 0x80)
+                  --count;
+               Array.Resize(ref bytes, count);
+            }
             UInt8 = (byte) bytes.Length;
             SetBytes(bytes);
          }
@@ -255,6 +262,11 @@ namespace GameLib
          }
          set
          {
+            if (value.Length < 20)
+            {
+               isAvaliable = false;
+               return;
+            }
             byte[] numArray = new byte[20];
             Buffer.BlockCopy(value, 0, numArray, 0, 20);
             Buffer.BlockCopy(value, 20, buffer, 0, maxPos = UnityEngine.Mathf.Clamp(value.Length - 20, 0, 1024));

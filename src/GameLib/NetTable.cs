@@ -295,7 +295,7 @@ namespace GameLib
 			fashionistasList.Clear();
 			missionEventList.Clear();
 			gardenItemList.Clear();
-			gardenItemList.Clear();
+			growthItemList.Clear();
 			eventBoxDictionary.Clear();
 			famEffectBuffList.Clear();
 			decoNickDictionary.Clear();
@@ -409,9 +409,9 @@ namespace GameLib
 			#region 아바타 의상
 			avatarCostumeList = lvTable.avatarCostumeList;
 
-			// avatarCostumeDictionary is not cleared first, unlike the other dictionaries below. A
-			// reload therefore relies on Clear having run, or duplicate costume_id keys make Add
-			// throw.
+			// avatarCostumeDictionary is cleared first, like the other dictionaries below, so a
+			// reload after a failed attempt starts from an empty dictionary.
+			avatarCostumeDictionary.Clear();
 			for (int i = 0; i < avatarCostumeList.Count; i++)
 			{
 				avatarCostumeDictionary.Add(avatarCostumeList[i].costume_id, avatarCostumeList[i]);

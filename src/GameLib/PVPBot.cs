@@ -87,8 +87,8 @@ namespace GameLib{
             
             int roomseq = FindObjectOfType<PVPRoom>().GetSeq;
             IPHostEntry iphost = Dns.GetHostEntry(DynamicEnvironment.NowGameServer.host);
-            // Only the first address the host name resolves to is used.
-            EndPoint ep = (EndPoint)new IPEndPoint(iphost.AddressList[0], DynamicEnvironment.NowGameServer.PortPlayServer());
+            // Only the first IPv4 address the host name resolves to is used.
+            EndPoint ep = (EndPoint)new IPEndPoint(System.Array.Find(iphost.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), DynamicEnvironment.NowGameServer.PortPlayServer());
         
             NetMessage NM = new NetMessage();
             NM.SetParam(pIdx);
@@ -105,6 +105,7 @@ namespace GameLib{
             NM.SetParam(roomseq);
             NM.SetParam(string.Empty);
             sendb = NM.MSG;
+            sendSok.SendTo(sendb, sendb.Length, SocketFlags.None, ep);
             yield return WaitSecond.Get(1f);
 
             while (this.currentState == PVPBOT_STATE.ENTER)
@@ -113,6 +114,7 @@ namespace GameLib{
                 NM.SetParam(pIdx);
                 NM.SetParam("keepalive");
                 sendb = NM.MSG;
+                sendSok.SendTo(sendb, sendb.Length, SocketFlags.None, ep);
                 yield return WaitSecond.Get(1f);
                 this.currentState = PVPBOT_STATE.READY;
             }
@@ -122,6 +124,7 @@ namespace GameLib{
             NM.SetParam("qReady");
             NM.SetParam((int)2);
             sendb = NM.MSG;
+            sendSok.SendTo(sendb, sendb.Length, SocketFlags.None, ep);
 
             // Checks every 3 seconds. The keepalive goes out before the stage check, so one is
             // sent even on the pass that leaves the loop.
@@ -255,7 +258,7 @@ namespace GameLib{
             NM.SetParam((byte)pScore.Length);
             for (int i = 0 ; i < pScore.Length ; i ++)
             {
-                while (pScore[i].score != null)
+                if (pScore[i].score != null)
                 {
                     yield return WaitSecond.Get(1f);
                     NM.SetParam(pScore[i].user_seq);
@@ -263,6 +266,8 @@ namespace GameLib{
                 }
             }
             sendb = NM.MSG;
+            sendSok.SendTo(sendb, sendb.Length, SocketFlags.None, ep);
+            sendSok.Close();
             
         }
     }

@@ -355,11 +355,11 @@ namespace GameLib
         {
             SurpriseShopProduct item = null;
 
-            for(int i = 0; i < surpriseProductList.Count; i++)
+            for(int i = 0; i < surpriseCoupleProductList.Count; i++)
             {
-                if(surpriseProductList[i].costumeId.Equals(pId) == true)
+                if(surpriseCoupleProductList[i].costumeId.Equals(pId) == true)
                 {
-                    item = surpriseProductList[i];
+                    item = surpriseCoupleProductList[i];
                     break;
                 }
             }
@@ -1292,7 +1292,7 @@ namespace GameLib
             [System.Runtime.CompilerServices.MethodImpl ( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             public void OnBuyItem()
             {
-                OnBuyItem(false, true, null);
+                OnBuyItem(false, false, null);
             }
 
             [System.Runtime.CompilerServices.MethodImpl ( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]

@@ -116,6 +116,7 @@ namespace GameLib
 
             if (state == null)
             {
+                currentState.childState = null;
                 childState = null;
                 return;
             }

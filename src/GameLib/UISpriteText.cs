@@ -80,6 +80,10 @@ namespace GameLib
                         charImages[i].rectTransform.localPosition = new Vector3(-i * CHAR_PADDING, 0, 0);
                         charImages[i].gameObject.SetActive(true);
                     }
+                    else
+                    {
+                        charImages[i].gameObject.SetActive(false);
+                    }
                 }
             }
         }

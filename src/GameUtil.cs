@@ -161,8 +161,8 @@ public class GameUtil
 
             if (pFilterMode == ImageFilterMode.Nearest)
             {
-                point.x = Mathf.Round(point.x);
-                point.y = Mathf.Round(point.y);
+                point.x = Mathf.Min(Mathf.Round(point.x), source.x - 1);
+                point.y = Mathf.Min(Mathf.Round(point.y), source.y - 1);
                 int nearestPixel = (int)(point.y * source.x + point.x);
                 nPixels[i] = pixel[nearestPixel];
             }
@@ -172,9 +172,9 @@ public class GameUtil
                 float yRatio = point.y - Mathf.Floor(point.y);
 
                 int topLeft = (int)(Mathf.Floor(point.y) * source.x + Mathf.Floor(point.x));
-                int topRight = (int)(Mathf.Floor(point.y) * source.x + Mathf.Ceil(point.x));
-                int bottomLeft = (int)(Mathf.Ceil(point.y) * source.x + Mathf.Floor(point.x));
-                int bottomRight = (int)(Mathf.Ceil(point.y) * source.x + Mathf.Ceil(point.x));
+                int topRight = (int)(Mathf.Floor(point.y) * source.x + Mathf.Min(Mathf.Ceil(point.x), source.x - 1));
+                int bottomLeft = (int)(Mathf.Min(Mathf.Ceil(point.y), source.y - 1) * source.x + Mathf.Floor(point.x));
+                int bottomRight = (int)(Mathf.Min(Mathf.Ceil(point.y), source.y - 1) * source.x + Mathf.Min(Mathf.Ceil(point.x), source.x - 1));
 
                 nPixels[i] = Color.Lerp(Color.Lerp(pixel[topLeft], pixel[topRight], xRatio), Color.Lerp(pixel[bottomLeft], pixel[bottomRight], xRatio), yRatio);
             }

@@ -606,9 +606,11 @@ public class GardenTileItem : UIBehaviour
 		{
 			this.HideDnTreeEffect();
 			this.HideRbTreeEffect();
-			// Both timers start on every status update and none is stopped here, so repeated calls
-			// can run several copies. The existing tree effects are hidden first so the timer
+			// Any running timers are stopped before both start again, so repeated calls run one
+			// copy of each. The existing tree effects are hidden first so the timer
 			// decides when they reappear.
+			base.StopCoroutine("TreeTimer");
+			base.StopCoroutine("DestoryTimer");
 			base.StartCoroutine("TreeTimer", skillType == GardenHelper.SkillType.GET_RB);
 			base.StartCoroutine("DestoryTimer");
 		}
@@ -654,8 +656,8 @@ public class GardenTileItem : UIBehaviour
 
 	public void UpdateToolAction(GardenTileItem.BubbleMode pBubbleMode)
 	{
-		// Tool modes apply only to products of type 1. Other products keep their current bubble.
-		if (this.product == null || this.product.type != 1)
+		// Tool modes apply to empty tiles and to products of type 1. Other products keep their current bubble.
+		if (this.product != null && this.product.type != 1)
 		{
 			return;
 		}

@@ -31,6 +31,7 @@ public class GardenToolItem : MonoBehaviour
 		
 		
 		bool bRevaluable = pParam.revalue > 0;
+		bUseTicket = false;
 		objBuy.SetActive(bRevaluable);
 
 		if(bRevaluable)

@@ -407,8 +407,9 @@ public class Gradation : BaseMeshEffect
         }
         else
         {
-            // Only the left offset is reset here, so add_right_pos keeps its last value.
+            // Both offsets are reset here.
             add_left_pos = Vector3.zero;
+            add_right_pos = Vector3.zero;
         }
 
         // Without a scroll check the travel range is halved toward the text centre.
@@ -433,7 +434,7 @@ public class Gradation : BaseMeshEffect
 
         // Floor instead of truncation, with the sign fix below, keeps the index in range when
         // m_Add_pos is negative. Example with 3 bundles and m_Add_pos = -1.3: add = -2, -2 % 3 =
-        // -2, corrected to 1. The next index is 0, because the offset runs backwards. The blend is
+        // -2, corrected to 1. The next index is 2, the bundle above. The blend is
         // |-1.3 - -2| = 0.7.
         int add = Mathf.FloorToInt(switching_move.m_Add_pos);
 
@@ -442,9 +443,9 @@ public class Gradation : BaseMeshEffect
         if (m_bundle_color_idx < 0)
             m_bundle_color_idx += listColorBundle.Count;
 
-        // The next bundle follows the direction of travel: forward when m_Add_pos is positive,
-        // backward otherwise.
-        m_bundle_color_next_idx = (switching_move.m_Add_pos > 0 ? m_bundle_color_idx + 1 : m_bundle_color_idx - 1) % listColorBundle.Count;
+        // The next bundle is always the one above, because the blend weight is measured upward
+        // from the floored offset.
+        m_bundle_color_next_idx = (m_bundle_color_idx + 1) % listColorBundle.Count;
 
         if (m_bundle_color_next_idx < 0)
         {
@@ -589,7 +590,7 @@ public class Gradation : BaseMeshEffect
 
             // When isRevers is set the x coordinate is mirrored, which turns the sweep the other
             // way.
-            float add_pos_x = ( isRevers ? -1 : 1 ) * vertex.position.x - minX + base_Move.m_Add_pos * width;
+            float add_pos_x = ( isRevers ? maxX - vertex.position.x : vertex.position.x - minX ) + base_Move.m_Add_pos * width;
 
             var   per_x     = (add_pos_x % width);
 

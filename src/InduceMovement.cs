@@ -212,6 +212,7 @@ public class InduceMovement : UIBehaviour
                     {
                         if(NetManager.ErrorCode.NO_ERROR == err)
                         {
+                            UISceneController.Instance.TCPLoader(false);
                             Close();
                             UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM, false, true, false);
                             UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(pInfo[0], pList, pAttend, pTodayInfo);
@@ -222,7 +223,14 @@ public class InduceMovement : UIBehaviour
                         UISceneController.Instance.ErrorAlertBox(err);
                     });
                 }
+                else
+                {
+                    UISceneController.Instance.TCPLoader(false);
+                }
+                return;
             }
+            UISceneController.Instance.TCPLoader(false);
+            UISceneController.Instance.ErrorAlertBox(errCode);
         });
     }
 

@@ -44,6 +44,7 @@ public class IntroBundleSelect : IntroBundleBase {
 		// Stops typing mid-message if the page is left, so later frames do not write to hidden
 		// text.
 		StopAllCoroutines();
+		LeanTween.cancel(tweenImage.gameObject);
 		labelRBG.SetActive(false);
 		txtRName.SetActive(false);
 		base.OnLeave();
@@ -95,8 +96,8 @@ public class IntroBundleSelect : IntroBundleBase {
 		
 		int maxCount = strMsg.Length;
 		
-		// Reveals three characters per frame. Because i runs up to maxCount inclusive, the full
-		// string shows on the last pass.
+		// Reveals three characters per frame. The loop can stop short of the last one or two
+		// characters, so the full string is set once it ends.
 		for (int i = 0; i <= maxCount; i += 3)
 		{
 			txtDialogue.text = strMsg.Substring(0, i);
@@ -115,6 +116,7 @@ public class IntroBundleSelect : IntroBundleBase {
 			
 			yield return null;
 		}
+		txtDialogue.text = strMsg;
 
 		//버튼 애니메이션
 		float dot = 0.35f;

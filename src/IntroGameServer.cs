@@ -119,19 +119,21 @@ public class IntroGameServer : UIBaseState {
     Connecter.WorldServerResult.WorldInformation topServerResult = null;
 
     // With no match for RecentServer, prev stays -1 and the first server is shown as the
-    // recommended one; an empty server_list would throw here.
+    // recommended one; an empty server_list leaves the top server unset.
     int prev_value = prev <= -1 ? 0 : prev;
 
     string topText = prev <= -1 ? "server_login_recommend" : "server_login_lately";
     txtTop.text = NetTable.GetUITxt(topText);
-    topServerResult = pResult.server_list[prev_value];
+    if (pResult.server_list.Count > 0) {
+      topServerResult = pResult.server_list[prev_value];
 
-    // A server with a non-empty closed text always shows the last status sprite; otherwise the
-    // index comes from SERVER_PHASE(ccu, max), which must stay within patternStatus.
-    int topType = string.IsNullOrEmpty(topServerResult.closed) ? BuildConfiguration.SERVER_PHASE(topServerResult.ccu, topServerResult.max) : patternStatus.Length - 1;
+      // A server with a non-empty closed text always shows the last status sprite; otherwise the
+      // index comes from SERVER_PHASE(ccu, max), which must stay within patternStatus.
+      int topType = string.IsNullOrEmpty(topServerResult.closed) ? BuildConfiguration.SERVER_PHASE(topServerResult.ccu, topServerResult.max) : patternStatus.Length - 1;
 
-    topStatusICO.sprite = patternStatus[topType];
-    topServer.text = topServerResult.name;
+      topStatusICO.sprite = patternStatus[topType];
+      topServer.text = topServerResult.name;
+    }
 
     rootUI.gameObject.SetActive(true);
     rootOwnUI.gameObject.SetActive(true);
@@ -142,6 +144,9 @@ public class IntroGameServer : UIBaseState {
     // top button.
     btnTop.onClick.RemoveAllListeners();
     btnTop.onClick.AddListener(() => {
+      if (topServerResult == null) {
+        return;
+      }
       Connecter.Instance.OnCallbackSelectServer(topServerResult, true);
     });
     #endregion

@@ -39,10 +39,15 @@ public class ItemAutoClear : ScrollItem
 
     protected override void OnDisable()
     {
-        // Stops the level bar animation by name, which matches only because it was started from
-        // the ExpTween enumerator.
-        StopCoroutine("ExpTween");
+        // Stops the level bar animation through the handle kept when it was started.
+        if (expTweenRoutine != null)
+        {
+            StopCoroutine(expTweenRoutine);
+            expTweenRoutine = null;
+        }
     }
+
+    private Coroutine expTweenRoutine;
 
     public void OnUpdate(int pCount, GameLib.NetData.ImmediateGameResult.StoryHistory pHistory, bool pCompleteEft, int pBonusDn = 0, int pBonusExp = 0, int pBonusSp = 0)
     {
@@ -105,7 +110,7 @@ public class ItemAutoClear : ScrollItem
         if (!pCompleteEft)
         {	//レベルアップ演出
             UpdateUserInfo(pResult.before.lvl);
-            StartCoroutine(ExpTween(pResult));
+            expTweenRoutine = StartCoroutine(ExpTween(pResult));
         }
         else
         {

@@ -35,6 +35,7 @@ public class ItemChatSignBoardColor : ScrollItem
 		// Reapplies the selection when a pooled item is reused for the selected index, after
 		// scrollview is set.
 		if (pIdx == scrollview.selectedIdx) BtnClickEvent();
+		else objDeselected.SetActive(true);
 	}
 
 	private void BtnClickEvent()

@@ -156,11 +156,15 @@ public class ItemCubeCos : ScrollItem {
 					break;
 			}
 		
-		// An item missing from the inventory, or an unknown type, returns early and leaves the
-		// previous text and ribbon unchanged.
+		// An item missing from the inventory, or an unknown type, clears the text and hides the
+		// ribbon before returning early.
 		if (string.IsNullOrEmpty(expireDT)) {
+			txtRemain.text = string.Empty;
+			imgRibbon.enabled = false;
 			return;
 		}
+
+		imgRibbon.enabled = true;
 
 		//무기한
 		if (!DateTime.TryParse(expireDT, out today)) {
@@ -184,7 +188,7 @@ public class ItemCubeCos : ScrollItem {
 		if (timeSpan.TotalHours >= 1) {
 			// Below one day only the Hours component is shown, so 5h40m shows as 5.
 			txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_time"), timeSpan.Hours);
-		} else if (timeSpan.TotalSeconds >= 1 && timeSpan.TotalHours < 1) {
+		} else if (timeSpan.TotalSeconds > 0 && timeSpan.TotalHours < 1) {
 			txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_minute"), timeSpan.Minutes);
 		} else if (timeSpan.TotalSeconds <= 0) {
 			txtRemain.text = NetTable.GetUITxt("costume_period_over");

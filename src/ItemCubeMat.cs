@@ -225,6 +225,6 @@ public class ItemCubeMat : MonoBehaviour {
 
 		// Grade 2 and above pays fc, and lower grades pay cs; if parsing fails, idx stays 0 and
 		// shows 0 in cs.
-		UpdateEstimate(idx >= MAX_GEM_GRADE_PASSION ? UIHelper.Money.fc : UIHelper.Money.cs, estimateValue);
+		UpdateEstimate(idx + 1 >= MAX_GEM_GRADE_PASSION ? UIHelper.Money.fc : UIHelper.Money.cs, estimateValue);
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's servers: the secret cube trade-in (set_secret_exchange). Costumes and gems
 // are taken and paid for at the values the client's estimate shows (ItemCubeMat): a costume pays
 // cs (6000 x rate) when kept for ever, or ct (3000 x rate x days left) when timed, the rate coming
-// from its data row's revalue_type; a gem pays cs at 200 or 500 a piece by its grade digit.
+// from its data row's revalue_type; a gem pays 200 cs a piece at grade 1, or 500 fc at grade 2.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,7 +47,7 @@ namespace GameServer
                 {
                     Add(gems, id, qty);
                     if (Money(a, id) < gems[id]) throw new Fail(CubeGemLack);
-                    Add(pay, "cs", (grade == 1 ? 200 : 500) * qty);
+                    Add(pay, grade == 1 ? "cs" : "fc", (grade == 1 ? 200 : 500) * qty);
                 }
                 else throw new Fail(Err.FIELD_MISSING);
             }

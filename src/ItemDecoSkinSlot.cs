@@ -53,14 +53,20 @@ public class ItemDecoSkinSlot : ScrollItem
 		toggleItem.group = pTargetToggleGroup;
 
 		toggleItem.onValueChanged.RemoveAllListeners();
-		// A part with no entry, or a null entry, leaves the toggle and outline as the recycled
-		// slot last had them.
+		// A part with no entry, or a null entry, shows the slot as unselected.
 		if (shop.partIdList.ContainsKey(pParam.parts) && shop.partIdList[pParam.parts] != null)
 		{
 			toggleItem.group.allowSwitchOff = true;
 			toggleItem.isOn = shop.partIdList[pParam.parts].deco_id.Equals(pParam.deco_id);
 			toggleItem.group.allowSwitchOff = false;
 			UpdateSlotEdgeColor(toggleItem.isOn);
+		}
+		else
+		{
+			toggleItem.group.allowSwitchOff = true;
+			toggleItem.isOn = false;
+			toggleItem.group.allowSwitchOff = false;
+			UpdateSlotEdgeColor(false);
 		}
 
 		toggleItem.onValueChanged.AddListener(pressBtn);

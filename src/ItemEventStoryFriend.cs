@@ -143,7 +143,6 @@ public class ItemEventStoryFriend : EventSystems.UIBehaviour
         // times on the same item.
         btnSelect.onClick.AddListener(() => {
             if (selectCallback != null) {
-                bExpand = !bExpand;
                 selectCallback(SeqFriend);
                 OnSelectFriend(false);
             }

@@ -74,7 +74,8 @@ public class ItemFamAttendReward : ScrollItem
 				imgRewards[i].sprite = SprRefer.Instance.GetEnergySprite(true);
 				break;
 			}
-			string arg = string.Format(NetTable.GetUITxt("common_number3"), reward_qty[i]);
+			long qty;
+			string arg = string.Format(NetTable.GetUITxt("common_number3"), long.TryParse(reward_qty[i], out qty) ? qty.ToString("N0") : reward_qty[i]);
 			stringBuilder.AppendFormat("{0} {1:N0} ", title, arg);
 		}
 		txtCondition.text = string.Format(NetTable.GetUITxt("fam_info_attend_reward_text_01"), pParam.check_fr);

@@ -46,9 +46,9 @@ public class ItemFamMark : ScrollItem {
             imgMark.transform.localScale = Vector3.one;
         }
         else {
-            // The scale is left as it was here, so an unknown type can keep a previous row's 1.3
-            // scale.
+            // An unknown type also resets the scale to one, so a previous row's 1.3 scale is not kept.
             txtDesc.text = string.Empty;
+            imgMark.transform.localScale = Vector3.one;
         }
     }
 

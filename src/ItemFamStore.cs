@@ -160,10 +160,12 @@ public class ItemFamStore : MonoBehaviour
 
         bool hasThumb = thumb != null;
 
-        // An empty name leaves the title untouched, so a reused slot can still show the previous
+        // An empty name clears the title, so a reused slot does not show the previous
         // item's title.
         if (false == string.IsNullOrEmpty(name))
             txtTitle.text = NetTable.GetObjTxtTitle(name);
+        else
+            txtTitle.text = string.Empty;
 
         // A null thumb hides the image instead of showing a blank sprite.
         imgItem.sprite = thumb;

@@ -164,8 +164,10 @@ public class ItemFamUser : ScrollItem
 	#region UpdateTodayInfo
 	private void UpdateTodayInfo(GameLib.NetData.FamWeekUserInfo pWeekInfo)
 	{
-		// If week info is null or has user_seq 0, the week texts and attend mark keep whatever the
-		// previous member on this reused row had.
+		// If week info is null or has user_seq 0, the week texts and attend mark are left cleared.
+		txtWeekBattle.text = string.Empty;
+		txtWeekSupport.text = string.Empty;
+		objAttend.SetActive(false);
 		if(pWeekInfo == null)
 			return;
 
@@ -305,10 +307,11 @@ public class ItemFamUser : ScrollItem
 	#region ResetInteraction
 	private void ResetInteraction()
 	{
-		// btnCoMaster and btnManager are not cleared here, so every OnUpdate stacks another
-		// listener on them, and one click then calls back once per update.
+		// Every button and the toggle are cleared so each OnUpdate leaves exactly one listener.
 		btnConfirm.onClick.RemoveAllListeners();
 		btnCancel.onClick.RemoveAllListeners();
+		btnCoMaster.onClick.RemoveAllListeners();
+		btnManager.onClick.RemoveAllListeners();
 		tgSelect.onValueChanged.RemoveAllListeners();
 	}
 	#endregion

@@ -122,13 +122,14 @@ public class ItemFashionDressCode : ScrollItem
         {
             objPossession.SetActive(true);
             isPossessionAndInfinity = iPart.isInfinity;
+            BuyButtonLock(false);
         }
         else
         {
             objPossession.SetActive(false);
             isPossessionAndInfinity = false;
-            // The grade is checked only for unowned items. An owned item leaves the button in
-            // whatever lock state it already had.
+            // The grade is checked only for unowned items. An owned item always has the button
+            // unlocked.
             CheckGrade();
         }
     }

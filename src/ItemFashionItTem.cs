@@ -103,6 +103,8 @@ public class ItemFashionItTem : ScrollItem {
     void UpdateBtns() {
         // activeInHierarchy also depends on objItem, which OnUpdate has already activated, so this
         // reflects the gender check just made.
+        btnCart.onClick.RemoveAllListeners();
+        btnBuy.onClick.RemoveAllListeners();
         if (btnCart.gameObject.activeInHierarchy) {
             btnCart.onClick.AddListener(delegate {
                 //사용할 레벨보다 낮으면 담을 수 없음
@@ -150,6 +152,10 @@ public class ItemFashionItTem : ScrollItem {
         string szTitle = string.Empty;
         string szKeyString = string.Empty;
         ObjectTextParam objTextParam = null;
+
+        for (var i = 0; i < objSetParts.Length; ++i) {
+            objSetParts[i].SetActive(false);
+        }
 
         // Costumes look up their title by a type-and-ID key, and motions combine title and
         // description. Any type not listed leaves the name empty.

@@ -67,11 +67,12 @@ public class ItemIAPGrowth : ScrollItem
                     }
                 }
 
-                // With no status for this level, the method returns here, leaving rewards, text
-                // and the button listener from the previous binding.
+                // With no status for this level, the row is drawn as neither reached nor claimed.
                 if (status == null)
                 {
-                    return;
+                    border.sprite = sprBorder[0];
+                    highlight.color = highLightColor[0];
+                    button.sprite = sprBtn[1];
                 }
                 else
                 {
@@ -82,7 +83,7 @@ public class ItemIAPGrowth : ScrollItem
                     button.sprite = status.complete.Equals("y") ? sprBtn[1] : status.success.Equals("y") ? sprBtn[0] : sprBtn[1];
                 }
 
-                if (status.complete.Equals("y"))
+                if (status != null && status.complete.Equals("y"))
                     objComplete.SetActive(true);
                 else
                     objComplete.SetActive(false);

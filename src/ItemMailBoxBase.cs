@@ -52,11 +52,11 @@ public class ItemMailBoxBase : ScrollItem, IPointerClickHandler {
 	}
 
 	/// <summary>
-	/// The marker is active while the row is unselected in remove mode, so it is hidden once
-	/// selected and always hidden outside remove mode.
+	/// The marker is active while the row is selected in remove mode, so it is hidden while
+	/// unselected and always hidden outside remove mode.
 	/// </summary>
 	public void UpdateSelectedObj() {
-		objSelected.SetActive(!bSelected && removeMode);
+		objSelected.SetActive(bSelected && removeMode);
 	}
 
 	public void SetSelectCallBack(OnSelectRemoveCallBack callback) {

@@ -53,7 +53,9 @@ public class ItemMailBoxGift : UIBehaviour
 
 		giftType = UIHelper.ToEnumObtain(giftItem.gift_type);
 
-		// Any type not listed here leaves txtDesc.text as it was before this call.
+		baseItem.txtDesc.text = string.Empty;
+
+		// Any type not listed here leaves txtDesc.text empty.
 		switch (giftType)
 		{
 			case ObtainType.costume:
@@ -192,7 +194,7 @@ public class ItemMailBoxGift : UIBehaviour
 	{
 		RewardData rewardData = baseItem.rewardBase.rewardData;
 		// gift_qty is read as hours. For example, 50 becomes 2 days and 2 hours, and only "2" days
-		// is shown. Below one hour (0 or less), txtDesc is left unchanged.
+		// is shown. Below one hour (0 or less), txtDesc is left empty.
 		TimeSpan span = new TimeSpan(giftItem.gift_qty, 0, 0);
 
 		if (span.Days > 0)
@@ -214,7 +216,7 @@ public class ItemMailBoxGift : UIBehaviour
 		// A gift_qty of 0 or less shows the text under store_costume_purchase_365 instead of a
 		// number.
 		string strPeriod = giftItem.gift_qty <= 0 ? NetTable.GetUITxt("store_costume_purchase_365") : giftItem.gift_qty.ToString();
-		// Item types other than the three listed leave txtDesc unchanged.
+		// Item types other than the three listed leave txtDesc empty.
 		switch ((GameLib.ShopHelper.ItemType)param.item_type)
 		{
 			case ShopHelper.ItemType.ItemDay:
@@ -255,7 +257,7 @@ public class ItemMailBoxGift : UIBehaviour
 
 	void SetGoodsItem()
 	{
-		// A gift_id that matches none of these ids leaves txtDesc unchanged.
+		// A gift_id that matches none of these ids leaves txtDesc empty.
 		if (giftItem.gift_id.Equals(Money.dn.ToString()))
 		{
 			baseItem.txtDesc.text = string.Format(NetTable.GetUITxt("mailbox_den"), giftItem.gift_qty);

@@ -115,8 +115,10 @@ public class ItemObtainInfo : ScrollItem
         rewardBase.imgReward.sprite = ResourceManager.LoadSpriteICO(param.iconPath);
         rewardBase.txtRewardName.text = param.itemName;
 
-        // Magic and brand views change the background; other views keep the background from the
-        // previous row, since nothing here resets it for them.
+        imgBg.sprite = SprRefer.Instance.GetCostumeBg(SprRefer.Slot_BG.BASIC);
+
+        // Magic and brand views change the background; other views keep the basic background
+        // set above.
         switch ((ShopHelper.ViewType)param.view)
         {
             // 특별 효과 코스튬

@@ -54,11 +54,14 @@ public class ItemPvpInvite : ScrollItem
 			_pSearchKey = data.costume.e;
 
 			GameLib.EmoticonParam param = NetTable.GetEmoticonParamKey ( _pSearchKey );
-			Texture tEmotion = ResourceManager.LoadTextureICO(UIHelper.GetIconPath(UIHelper.ICO.emoticon, param.value));
-			string strMessage = NetTable.GetObjectTextParam ( param.key ).des;
+			if (param != null)
+			{
+				Texture tEmotion = ResourceManager.LoadTextureICO(UIHelper.GetIconPath(UIHelper.ICO.emoticon, param.value));
+				string strMessage = NetTable.GetObjectTextParam ( param.key ).des;
 
-			UpdateTexture ( tEmotion );
-			UpdateMentTxt ( strMessage );
+				UpdateTexture ( tEmotion );
+				UpdateMentTxt ( strMessage );
+			}
 		}
 
 		string pKeyPeer = string.Empty;

@@ -71,6 +71,7 @@ public class ItemPvpRoom : UnityEngine.EventSystems.UIBehaviour
 		this.SeqRoom = pRoomSeq;
 		this.bExpand = false;
 		this.rtExpand.sizeDelta = this.vecOrigin;
+		this.gameObject.GetComponent< UnityEngine.UI.LayoutElement >().preferredHeight = this.vecOrigin.y;
 		this.rectTransfModeMark = this.objModeMark.GetComponent< RectTransform >();
 		this.rectTransfTitle = this.txtTitle.GetComponent< RectTransform >();
 		this.updateCallback = pCallbackUpdate;

@@ -64,7 +64,7 @@ public class ItemSetTeam : ScrollItem
 
         string key = friend.costume.e;
         EmoticonParam emoticonParamKey = NetTable.GetEmoticonParamKey(key);
-        textureEmoticon.texture = ResourceManager.LoadTextureICO(UIHelper.GetIconPath(UIHelper.ICO.emoticon, emoticonParamKey.value));
+        textureEmoticon.texture = (emoticonParamKey != null) ? ResourceManager.LoadTextureICO(UIHelper.GetIconPath(UIHelper.ICO.emoticon, emoticonParamKey.value)) : null;
 
         string text = friend.ment;
         if (string.IsNullOrEmpty(text))
@@ -114,7 +114,7 @@ public class ItemSetTeam : ScrollItem
         // Negative user_seq marks a helper without social points; they show the no-social icon
         // instead.
         bool flag2 = friend.user_seq < 0;
-		txtNick.text = ((flag2 && friend.nickname.StartsWith("npc0")) ? NetTable.GetObjTxtTitle(friend.nickname) : string.Format(friend.nickname));
+		txtNick.text = ((flag2 && friend.nickname.StartsWith("npc0")) ? NetTable.GetObjTxtTitle(friend.nickname) : friend.nickname);
 		imgNoSocial.gameObject.SetActive(flag2);
 		txtSocialPoint.gameObject.SetActive(!flag2);
 		bool flag3 = friend.friendship == GameLib.UIHelper.FriendType.f;

@@ -73,6 +73,7 @@ public class ItemTournament : ScrollItem
              TournamentUILobby.OnTournemantEndCallback pEndCallback)
     {
         this.userTournament = pUserTournament;  // data(유지해야할 데이터)
+        spwanParam = null;
 
         // There is no break, so if several spawn entries match winner_reward_no, the last one
         // wins.
@@ -84,25 +85,15 @@ public class ItemTournament : ScrollItem
             }
         }
 
-        // Without a spawn entry, nothing below runs, because j_user and ut_id come from it.
-        if (spwanParam == null)
-        {
-            return;
-        }
-
         txtMode.text = TournamentHelper.GetModeToString(pUserTournament.mode);
-        txtEnterCnt.text = string.Format(NetTable.GetUITxt("user_tournament_information_13"), pUserTournament.entry_cnt, spwanParam.j_user);   // number of entering(현재 온라인으로 신청한 인원수)
+        // Without a spawn entry there is no join limit (j_user), so only the entry count is shown.
+        txtEnterCnt.text = spwanParam == null ? pUserTournament.entry_cnt.ToString() : string.Format(NetTable.GetUITxt("user_tournament_information_13"), pUserTournament.entry_cnt, spwanParam.j_user);   // number of entering(현재 온라인으로 신청한 인원수)
         imgMode.sprite = pSprMode;   // mode image(모드 이미지)
         bExpand = false;   // the state of expanding(펼쳐진 상태가 아님)
 
         // This resets both the height and the title to their collapsed form, and sets bExpand
         // again.
         OnDetailInfo(false);   // close the expanding area(펼쳐진 상태에 대해 펼치지 않은 상태 설정)
-
-        // The coroutine is stopped and started by name, so a reused item drops the countdown of
-        // its earlier binding before starting a new one.
-        StopCoroutine("CalcRemainTime");   // stop calculating the remain time(남은 시간 계산하기 멈춤)
-        StartCoroutine("CalcRemainTime");     // start calculating the remain time(남은 시간 계산하기 시작)
 
         // Items are recycled, so old click handlers are cleared to keep them from stacking across
         // bindings.
@@ -117,9 +108,8 @@ public class ItemTournament : ScrollItem
                 {
                     OnDetailInfo(true);    // open the expanding area(펼쳐진 상태에 대해 펼쳤단 상태로 설정)
 
-                    string spwanId = spwanParam.ut_id;
-                    TournamentRewardParam tmRewardParam = NetTable.GetTournamentRewardParam(spwanId);
-                    // A missing reward entry is passed on as an empty list, never null.
+                    // A missing spawn or reward entry is passed on as an empty list, never null.
+                    TournamentRewardParam tmRewardParam = spwanParam == null ? null : NetTable.GetTournamentRewardParam(spwanParam.ut_id);
                     pDetailCallback(transDatailParent, pUserTournament.utourn_id, pUserTournament.host_user, tmRewardParam == null ? new List<ObtainQtyObj>() : tmRewardParam.rewards);
                 }
                 else
@@ -147,6 +137,13 @@ public class ItemTournament : ScrollItem
         });
 
         endCallback = pEndCallback;
+
+        // The coroutine is stopped and started by name, so a reused item drops the countdown of
+        // its earlier binding before starting a new one. It starts last: for a tournament that has
+        // already ended it calls endCallback at once, which rebuilds the list and may rebind this
+        // item.
+        StopCoroutine("CalcRemainTime");   // stop calculating the remain time(남은 시간 계산하기 멈춤)
+        StartCoroutine("CalcRemainTime");     // start calculating the remain time(남은 시간 계산하기 시작)
     }
 
     /// <summary>
@@ -175,12 +172,12 @@ public class ItemTournament : ScrollItem
     /// <returns>coroutine callbak function</returns>
     IEnumerator CalcRemainTime()
     {
-        // Before the start, only minutes and seconds are shown, so the hours are dropped: 1 h 05 m
-        // left shows as 05:00.
+        // Before the start, only minutes and seconds are shown, so the hours are counted in the
+        // minutes: 1 h 05 m left shows as 65:00.
         while (NetManager.ServerTime < userTournament.start_dt)   // not started status yet(미시작 상태) - start 시간이 되면 게임이 시작됨.
         {
             TimeSpan remain = userTournament.start_dt - NetManager.ServerTime;
-            txtRemainTime.text = string.Format(NetTable.GetUITxt("user_tournament_information_14"), remain.Minutes, remain.Seconds);
+            txtRemainTime.text = string.Format(NetTable.GetUITxt("user_tournament_information_14"), (int)remain.TotalMinutes, remain.Seconds);
             // The text refreshes every 0.1 s until the start time is reached.
             yield return WaitSecond.Get(0.1f);
         }

@@ -57,12 +57,12 @@ public class LockSlotBtn : UIBehaviour {
     {
         // StartCoroutine cannot run on an inactive object, so the call is skipped and no cooldown
         // bar shows.
+        mark.gameObject.SetActive (isLock);
         if (!gameObject.activeSelf)
         {
             return;
         }
         StartCoroutine ("OnTimer");
-        mark.gameObject.SetActive (isLock);
     }
 
     System.Collections.IEnumerator OnTimer ()
@@ -72,14 +72,13 @@ public class LockSlotBtn : UIBehaviour {
 
         float capture = 0;
 
-        // Each pass waits about a second but adds only one frame's deltaTime, so the bar advances
-        // slowly and can stay up far longer than limitTime.
+        // Each pass waits one frame and adds that frame's deltaTime, so the bar fills over limitTime.
         while (capture <= limitTime)
         {
             capture += Time.deltaTime;
             timer.value = capture / limitTime;
 
-            yield return WaitSecond.Get (1.0f);
+            yield return null;
         }
         timer.gameObject.SetActive (false);
     }

@@ -44,11 +44,20 @@ public partial class LogReporter : MonoBehaviour
         private void OnCallbackRequstStream(IAsyncResult pSyncResult)
         {
             var request = (System.Net.HttpWebRequest)pSyncResult.AsyncState;
-            using (var stream = request.EndGetRequestStream(pSyncResult))
+            try
             {
-                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(param);
-                stream.Write(bytes, 0, bytes.Length);
-                stream.Close();
+                using (var stream = request.EndGetRequestStream(pSyncResult))
+                {
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(param);
+                    stream.Write(bytes, 0, bytes.Length);
+                    stream.Close();
+                }
+            }
+            catch (System.Net.WebException)
+            {
+                // An unreachable server fails here, before any response; the log is dropped.
+                IsDone = true;
+                return;
             }
 
             // The response is requested only after the body is written and the stream is closed.
@@ -58,11 +67,23 @@ public partial class LogReporter : MonoBehaviour
 		private void OnCallbackResultResponse(IAsyncResult pSyncResult)
         {
             var request = (System.Net.HttpWebRequest)pSyncResult.AsyncState;
-            var response = (System.Net.HttpWebResponse)request.EndGetResponse(pSyncResult);
-            response.Close();
-            request.Abort();
-
-            IsDone = true;
+            try
+            {
+                var response = (System.Net.HttpWebResponse)request.EndGetResponse(pSyncResult);
+                response.Close();
+            }
+            catch (System.Net.WebException e)
+            {
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
+            }
+            finally
+            {
+                request.Abort();
+                IsDone = true;
+            }
         }
 
         static bool MyRemoteCertificateValidationCallback(System.Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
@@ -91,8 +112,13 @@ public partial class LogReporter : MonoBehaviour
 		// Sends one log at a time and does not dequeue the next until the current send reports
 		// IsDone.
 		while (true) {
-			if (recivedLogs.Count > 0) {
-				string logFormat = recivedLogs.Dequeue ();
+			string logFormat = null;
+			lock (recivedLogs) {
+				if (recivedLogs.Count > 0) {
+					logFormat = recivedLogs.Dequeue ();
+				}
+			}
+			if (logFormat != null) {
 				var log = new LogSender(logFormat);
 				const float nWaitingTime = 1.0f;
 				while (log.IsDone == false) {
@@ -116,7 +142,7 @@ public partial class LogReporter : MonoBehaviour
 			StringBuilder logReport = new StringBuilder ();
 
 			if (GameLib.NetManager.user != null && !string.IsNullOrEmpty(GameLib.NetManager.user.nickname)) {
-				logReport.AppendFormat ("NICK : {0}, USER SEQ :{1}", WWW.EscapeURL(GameLib.NetManager.user.nickname), GameLib.NetManager.user.user_seq);
+				logReport.AppendFormat ("NICK : {0}, USER SEQ :{1}", GameLib.NetManager.user.nickname, GameLib.NetManager.user.user_seq);
 				logReport.AppendLine ();
 			}
 
@@ -134,10 +160,12 @@ public partial class LogReporter : MonoBehaviour
 			logReport.AppendLine ();
 			StringBuilder logData = new StringBuilder ();
 			logData.AppendFormat ("proj={0}&ver={1}", "Audition", GameLib.BuildConfiguration.BUILD_VERSION);
-			// The report is appended to the form data as is, so any '&' or '=' inside it will
-			// split the log field.
-			logData.AppendFormat ("&pub={0}&log={1}", "Obsanor", logReport);
-			recivedLogs.Enqueue (logData.ToString ());
+			// The report is URL-escaped before it is appended to the form data, so it stays one
+			// log field.
+			logData.AppendFormat ("&pub={0}&log={1}", "Obsanor", WWW.EscapeURL (logReport.ToString ()));
+			lock (recivedLogs) {
+				recivedLogs.Enqueue (logData.ToString ());
+			}
 		}
 	}
 }

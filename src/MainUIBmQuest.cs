@@ -280,6 +280,11 @@ public class MainUIBmQuest : UIBaseState
         {
             // Reads the current tab's end time every frame, so switching tabs switches the
             // countdown at once.
+            if(nowTab >= remainTimeList.Count)
+            {
+                yield return WaitSecond.EndOfFrame;
+                continue;
+            }
             DateTime curTime = remainTimeList[nowTab];
             TimeSpan restTime = curTime - NetManager.ServerTime;
 

@@ -161,7 +161,7 @@ public class MainUICostumeAudition : UIBaseState
                     // when it matches the last applied term.
                     if (strFind.Equals(findInput.text)) return;
                     strFind = findInput.text;
-                    bFound = grid.FindList(findInput.text, !strFind.Equals(findInput.text));
+                    bFound = grid.FindList(findInput.text, !string.IsNullOrEmpty(strFind));
                 }
 
                 UpdateFindBtn();

@@ -808,7 +808,7 @@ public class MainUICouple : UIBaseState
         overlapCouple.objEnchantFail.SetActive(!isEnchantSuccess);
         if(isEnchantSuccess == true)
         {
-            enchantSuccAnimation[this.enchantAnimation.clip.name].normalizedTime = 1.0f;
+            enchantSuccAnimation[this.enchantSuccAnimation.clip.name].normalizedTime = 1.0f;
         }
         this.OnEnchantResult();
     }

@@ -354,7 +354,7 @@ public partial class MainUICoupleMission : UIBaseState
                 rt.localPosition.y);
             bool isSuccesHeart = RewardHelper.GetStatus(myHeartStamp.success) == RewardHelper.RewardStatus.CLEAR;
             bool isWithComplete = isSuccesHeart && RewardHelper.GetStatus(myHeartStamp.complete) != RewardHelper.RewardStatus.CLEAR &&
-                !(RewardHelper.GetStatus(cpHeartStamp.complete) == RewardHelper.RewardStatus.CLEAR);
+                !(cpHeartStamp != null && RewardHelper.GetStatus(cpHeartStamp.complete) == RewardHelper.RewardStatus.CLEAR);
             itemBtnClearReward[index].SetStatus(myHeartStamp, dicMissionList[tabIdx].GetClearCoupleMissionParam(index + 1)
                 , isSuccesHeart, isWithComplete, OnGetClearReward);
         }

@@ -188,7 +188,8 @@ public class MainUICrown : UIBaseState
         imgNextSilder.gameObject.SetActive(!IsMax);
 
         // The level lock is only checked while a next level and its material row exist; otherwise
-        // objLock keeps its last state.
+        // objLock is hidden.
+        objLock.SetActive(false);
         if (material_info == null || IsMax)
             return;
 
@@ -221,7 +222,7 @@ public class MainUICrown : UIBaseState
     private void reqReinforce()
     {
         // Back navigation and the hide button stay blocked until the one-second timer in the
-        // coroutine ends, so the animation cannot be cut short.
+        // coroutine ends, or the request fails, so the animation cannot be cut short.
         UISceneController.Instance.IsAllowMoveBack = false;
 
         overlapCrown.objPageLock.SetActive(true);
@@ -231,6 +232,8 @@ public class MainUICrown : UIBaseState
         // coroutine.
         NetManager.ReqSetCrownUP(cur_type, next_step, ReinforceEvent, () => {
             overlapCrown.objPageLock.SetActive(false);
+            UISceneController.Instance.IsAllowMoveBack = true;
+            overlapCrown.btnUpgradeHide.interactable = true;
     });
     }
 
@@ -306,7 +309,7 @@ public class MainUICrown : UIBaseState
         overlapCrown.objUpgradeNext.SetActive(isNewGetType);
         // A new crown shifts the base crown left to make room beside it; otherwise it stays
         // centred.
-        overlapCrown.imgUpgradeBaseCrown.rectTransform.anchoredPosition = vecUpgradeCrownPos[isNewGetType ? 1 : 0];
+        overlapCrown.imgUpgradeBaseCrown.rectTransform.anchoredPosition = vecUpgradeCrownPos[isNewGetType ? 0 : 1];
     }
 
     private void ReinforceEvent()

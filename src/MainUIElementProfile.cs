@@ -205,7 +205,9 @@ public class MainUIElementProfile : UIBehaviour
         string strVip = UIHelper.GetAvatarHeadIconPath(UIHelper.AvatarHeadIcon.vip, NetManager.vipStatus.vip);
         imgVip.sprite = ResourceManager.LoadSpriteICO(strVip);
 
-        // Below VIP_EFF_MIN_LVL only the icon changes. An effect created earlier is left in place.
+        // Below VIP_EFF_MIN_LVL only the icon is shown. An effect created earlier is removed.
+        if (NetManager.vipStatus.vip < VipHelper.VIP_EFF_MIN_LVL && objVipEffect != null)
+            DestroyImmediate(objVipEffect);
         if (NetManager.vipStatus.vip >= VipHelper.VIP_EFF_MIN_LVL)
         {
             // Destroy the previous effect before creating a new one, so repeated refreshes never

@@ -211,9 +211,13 @@ public class MainUIFam : UIBaseState
 
   private void OnRefreshPageResult(NetManager.ErrorCode errCode, List<FamInfo> pInfo, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)
   {
-    // On failure nothing is shown and the loader started by RefreshPage is not turned off here.
+    // On failure the error is shown and the loader started by RefreshPage is turned off here.
     if (errCode != NetManager.ErrorCode.SUCCESS)
+    {
+      UISceneController.Instance.TCPLoader(false);
+      this.ShowErrorCode(errCode);
       return;
+    }
     // An empty result means the player has no guild; the cached membership is reset to "no guild,
     // Normal rank" and the screen drops back to the browse page.
     if (pInfo == null || pInfo.Count == 0)
@@ -224,6 +228,7 @@ public class MainUIFam : UIBaseState
       NetManager.user.fam_mark = string.Empty;
       NetManager.user.fam_color = string.Empty;
       NetManager.user.contribute = 0;
+      UISceneController.Instance.TCPLoader(false);
       this.SetMyFamInfo((FamInfo) null, (List<Friend>) null, (FamAttendStatus) null, (List<FamWeekUserInfo>) null);
     }
     else if (pInfo.Count == 1)

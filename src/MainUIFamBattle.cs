@@ -200,17 +200,20 @@ public class MainUIFamBattle : UIBaseState
         int minute;
 
         // Ticks once a minute while the page is visible, so the display can lag up to 59 seconds.
-        // remainTime is not clamped and goes negative once it passes zero.
+        // The shown time stops at zero, and the countdown ends there.
         while(gameObject.activeInHierarchy == true)
         {
             // The variable first holds total seconds. For example, 7,500 s gives hour 2, leftover
             // 300 s, minute 5.
-            minute = remainTime;
+            minute = Mathf.Max(remainTime, 0);
 
             hour = minute / 3600;
             minute -= hour * 3600;
             minute = Mathf.FloorToInt(minute / 60f);
             txtRemainTime.text = string.Format(NetTable.GetUITxt("fam_battle_start_result_recommend"), hour, minute);
+
+            if (remainTime <= 0)
+                yield break;
 
             yield return WaitSecond.Get(60f);
 

@@ -248,10 +248,9 @@ public class MainUIFamBattleReady : UIBaseState
         }
 
         // Random.Range with int bounds excludes the upper bound, so idx always falls in
-        // 0..Count-1. If no song fits the stage's tempo range, Count is 0 and the indexing on the
-        // next line throws.
+        // 0..Count-1. If no song fits the stage's tempo range, Count is 0 and no song is chosen.
         int idx = UnityEngine.Random.Range(0, availableMusicList.Count);
-        musicInfo = availableMusicList[idx];
+        musicInfo = availableMusicList.Count > 0 ? availableMusicList[idx] : null;
         txtMode.text = NetTable.GetUITxt(UIHelper.STAGEMODE_KEY(stageParam.mode));
 
         // A range that starts at the global minimum is shown as "up to max". A range that ends at
@@ -401,6 +400,11 @@ public class MainUIFamBattleReady : UIBaseState
     {
         // Play stops here when the bundle check reports false.
         if (!DynamicEnvironment.CheckBundleMsgRestart())
+        {
+            return;
+        }
+
+        if (musicInfo == null)
         {
             return;
         }

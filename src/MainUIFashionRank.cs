@@ -250,6 +250,7 @@ public class MainUIFashionRank : UIBaseState
 		}
 		else
 		{
+			UISceneController.Instance.TCPLoader(false);
 			this.ShowErrCode(pErrCode);
 		}
 	}

@@ -733,16 +733,17 @@ public class MainUIGarden : GameLib.UIBaseState
     }
 
     /// <summary>
-    /// A new item is appended to tileList, so the last index is the new dummy. It starts at (0,0),
-    /// is then moved to (10,10) for the drag, and only becomes real after purchase.
+    /// The new dummy is the one tile not in tileList before it was made (the sort may move it off
+    /// the end). It starts at (0,0), is then moved to (10,10) for the drag, and only becomes real after purchase.
     /// </summary>
     private void OnPlacementItem(bool pOwn, GameLib.GardenItemParam pItem)
     {
         if (!this.CheckTree(pItem))
         {
+            List<GardenTileItem> before = new List<GardenTileItem>(this.tileList);
             this.CreateObject(0, 0, pItem.item_id);
-            int idx = this.tileList.Count - 1;
-            this.OnBeginGesture(true, pOwn, this.tileList[idx]);
+            GardenTileItem added = this.tileList.Find(t => !before.Contains(t));
+            this.OnBeginGesture(true, pOwn, added);
 
             this.UpdateGesturePosition(10, 10);
         }
@@ -1849,11 +1850,11 @@ public class MainUIGarden : GameLib.UIBaseState
                     var popGetItem = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGetItem>();
                     popGetItem.SetItem(pObtains);
 
-                    // The reward popup needs back navigation while it is open. It turns navigation
-                    // off again when closed, because tool flows expect it off.
+                    // The reward popup needs back navigation while it is open. When closed,
+                    // navigation follows whether a tool is still selected.
                     UISceneController.Instance.IsAllowMoveBack = true;
                     popGetItem.SetCompleteListener(delegate {
-                        UISceneController.Instance.IsAllowMoveBack = false;
+                        UISceneController.Instance.IsAllowMoveBack = (this.toolAction == ToolAction.NONE);
                     });
                 }
                 else

@@ -91,11 +91,11 @@ public class MainUIIdolStar : UIBaseState
 		{
 			PageButton pageButton2 = new PageButton();
 			pageButton2.page = pageButton.page;
-			// Both arrays shrink by exactly one, so this copy assumes only one of the two
-			// tournament flags is set; with both set, two entries are skipped but only one slot
-			// was removed, and the copy runs past the end.
-			pageButton2.strElementContents = new string[pageButton.strElementContents.Length - 1];
-			pageButton2.btns = new Sprite[pageButton.btns.Length - 1];
+			// Both arrays shrink by one slot for each tournament flag that is set, matching the
+			// number of entries the copy below skips.
+			int num5 = (NetManager.DisableTournamentRank && NetManager.DisableWorldTournamentRank) ? 2 : 1;
+			pageButton2.strElementContents = new string[pageButton.strElementContents.Length - num5];
+			pageButton2.btns = new Sprite[pageButton.btns.Length - num5];
 			int num3 = 0;
 			int num4 = 0;
 			// Index 1 is the tournament entry and index 2 the world tournament entry; the

@@ -103,6 +103,7 @@ public class MainUIMagicCard : UIBaseState
 
         txtTitle.text = NetTable.GetUITxt(string.Format("magic_{0}", nowType));
 
+        pivotDt.Clear();
         for (int i = 0; NetManager.hotTimeStatus.magic_gacha_list.Count > i; ++i)
             pivotDt.Add(NetManager.hotTimeStatus.magic_gacha_list[i].to_dt);
 
@@ -119,6 +120,7 @@ public class MainUIMagicCard : UIBaseState
         // Converts the prize type back to a tab index; "none" clamps to tab 0.
         SetSelectTab((int)Mathf.Max(0, (int)nowType - 1));
 
+        StopCoroutine("UpdateRemainTime");
         StartCoroutine("UpdateRemainTime");
     }
 

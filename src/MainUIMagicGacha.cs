@@ -353,7 +353,7 @@ public partial class MainUIMagicGacha : UIBaseState
     /// </summary>
     protected override void OnDisable()
     {
-        StopCoroutine("ShowAnimation");
+        StopCoroutine("StartAnimation");
         StopCoroutine("ShowHatAnimation");
         StopCoroutine("ShowFaderAnimation");
         StopCoroutine("ShowCardAnimation");

@@ -337,11 +337,11 @@ public class MainUIMissionEvent : UIBaseState
             if(!bEnforce) return;
         }
 
-        if (tabIdx == -1) return;
+        if (idx == -1) return;
 
         // The old tab's animation must stop before tabIdx is overwritten, or two tabs keep
         // playing.
-        itemBtnTab[tabIdx].StopAni(false);
+        if (tabIdx > -1) itemBtnTab[tabIdx].StopAni(false);
 
         tabIdx = idx;
 

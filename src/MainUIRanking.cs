@@ -202,7 +202,8 @@ public class MainUIRanking : UIBaseState
                 }
             }
 
-            rankAllData[i].tabRewards = pRankingDatas[i].reward_data;
+            if (i < pRankingDatas.Length && pRankingDatas[i] != null)
+                rankAllData[i].tabRewards = pRankingDatas[i].reward_data;
         }
     }
 
@@ -230,7 +231,8 @@ public class MainUIRanking : UIBaseState
                 }
 
             }
-            rankAllData[i].tabRewards = pRankingDatas[i].reward_data;
+            if (i < pRankingDatas.Length && pRankingDatas[i] != null)
+                rankAllData[i].tabRewards = pRankingDatas[i].reward_data;
         }
     }
 

@@ -1273,13 +1273,21 @@ public class MainUIScoreBattle : UIBaseState
         if (pAtFront)
         {
             mainScript.SetActiveCam3dFromPopEnter(UIHelper.Cam3dDepth.OVERLAYPOP, 0f, 0f, -21.075f, 0f, 0f, 0f);
-            avatarTop1.ExitCommonMode();
+            if (avatarTop1 != null)
+            {
+                avatarTop1.ExitCommonMode();
 
-            avatarTop1.Hide();
+                avatarTop1.Hide();
+            }
         }
         else
         {
             mainScript.SetActiveCam3dFromPopLeave(true, 0f, 0f, -8.43f, 0f, 0f, 0f);
+
+            if (avatarTop1 == null)
+            {
+                return;
+            }
 
             avatarTop1.Show();
             if (!string.IsNullOrEmpty(avatarTop1.avatarBase.costume.v))

@@ -354,6 +354,14 @@ public class MainUISenarioSelect : UIBaseState
 			return Playable.BEFORE_STAGE;
 		}
 
+		// 하루에 최대한 계산할 수 있는 량보다 더한 경우
+		if (mode.ContainEqualss(UIHelper.Scenario.ELITE, UIHelper.Scenario.MASTER))
+		{
+			NetData.SenarioRecord clearRecord = NetManager.GetSenarioRecord(pEpisode, pStage, str_scenarioMode);
+			if (null != clearRecord && clearRecord.today_clear >= UIHelper.ScenarioMaxClearCount(mode))
+				return Playable.TODAY_LIMIT;
+		}
+
 		return Playable.CLEAR;
 	}
 
@@ -766,7 +774,7 @@ public class MainUISenarioSelect : UIBaseState
 	{
 		// Whether an episode is restricted is judged by its first stage only.
 		var playable = IsPlayable(mode, nowEpisodeIdx, 1);
-		bool isRestrict = playable != Playable.CLEAR;
+		bool isRestrict = playable != Playable.CLEAR && playable != Playable.TODAY_LIMIT;
 		overlapSenario.btnClearTicket.gameObject.SetActive(!isRestrict);
 		overlapSenario.objPreventLevel.SetActive(isRestrict);
 		grid.UpdatePreventEpisode(isRestrict, nowEpisodeIdx);

@@ -367,6 +367,7 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
 					catch(Exception)
 					{
 						ForceExit(0L);
+						return;
 					}
 
 					///음악정지체크
@@ -449,10 +450,10 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
 				resultChabo += (i % 2 == 0) ? 1 : 0;
 			else if (i > 45)
 			{
-				int remainder = i % 37;
+				int remainder = i % 45;
 
-				if (remainder > 32)
-					resultChabo += (remainder == 33) ? 1 : 0;
+				if (remainder > 40)
+					resultChabo += (remainder == 41) ? 1 : 0;
 				else
 					resultChabo += (remainder % 2 == 0) ? 1 : 0;
 			}

@@ -1074,7 +1074,7 @@ public partial class MusicStation : MonoBehaviour
                         }
 
                         LogJudge();
-                        endCahboCallback(prop_TouchTempo.latestJudge, showtimeKeynoteParams[Mathf.Clamp(remainShowtimeChabo, 1, showtimeKeynoteParams.Length) - 1].level, currentCHABO, isFinish);
+                        endCahboCallback(prop_TouchTempo.latestJudge, showtimeKeynoteParams[Mathf.Clamp(showtimeStep, 1, showtimeKeynoteParams.Length) - 1].level, currentCHABO, isFinish);
                         remainShowtimeChabo--;
                         showtimeToggleStep = 0;
                         currentCHABO++;

@@ -115,6 +115,7 @@ public class MusicStationPVP : MusicStation
         if (!Extension.ContainEqualss(NetStageForm.EnterTo.stageMode, new NetStageForm.STAGE_MODE[] {
                 NetStageForm.STAGE_MODE.BATTLE_PARTY,
                 NetStageForm.STAGE_MODE.FAM_BATTLE_PARTY,
+                NetStageForm.STAGE_MODE.COUPLE_BATTLE_PARTY,
                 NetStageForm.STAGE_MODE.CLUB }))
         {
             base.InsertDisc(pMusicStationDisc, pRandomGenerator);

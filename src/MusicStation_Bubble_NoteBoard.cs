@@ -391,7 +391,7 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
         // A stored count of n means n + 1 notes, so a run of 3 adds 3 to the total.
         totalComboCount += comboCount + 1;   //콤보삭 카운트 중앙으로 감
         // The combo label sits midway between the first and last note of the run.
-        var _pos = (bubbleNoteSockets[i].note.transform.position + bubbleNoteSockets[i - comboCount + 1].note.transform.position) / 2;
+        var _pos = (bubbleNoteSockets[i].note.transform.position + bubbleNoteSockets[i - comboCount].note.transform.position) / 2;
         // Each closed run uses the next combo and last-pang slot. Only 4 exist, so more than 4
         // runs in one measure overflow the arrays.
         bubbleNoteCombos[comboSeq++].Show(bubbleNoteSockets[i].note.noteKeyImage.sprite, comboCount + 1,

@@ -96,16 +96,17 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
         // showing.
         preLatestJudge = latestJudge;
         latestJudge = MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE;
-        // Triggers come back one second after enabling, so taps in that first second are not
-        // accepted.
+        // Triggers come back one second after enabling (not while auto notes are on), so taps in
+        // that first second are not accepted.
         StartCoroutine(new GameTimer().Interval(1f, delegate
         {
-            eventTrigger[0].enabled = true;
-            eventTrigger[1].enabled = true;
-            eventTrigger[2].enabled = true;
-            eventTrigger[3].enabled = true;
-            eventTrigger[4].enabled = true;
-            eventTrigger[5].enabled = true;
+            bool on = musicStation == null || !musicStation.isCrownAutoNote;
+            eventTrigger[0].enabled = on;
+            eventTrigger[1].enabled = on;
+            eventTrigger[2].enabled = on;
+            eventTrigger[3].enabled = on;
+            eventTrigger[4].enabled = on;
+            eventTrigger[5].enabled = on;
         }));
         keypar.Clear();
     }
@@ -113,7 +114,9 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Show()
     {
-        preLatestJudge = latestJudge;
+        MUSICSTATION_TOUCH_TEMPO_JUDGE savedJudge = latestJudge;
+        base.gameObject.SetActive(true);
+        preLatestJudge = savedJudge;
         latestJudge = MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE;
         // Triggers stay disabled while auto notes are active, because the auto skill does the
         // judging then.
@@ -126,7 +129,6 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
             eventTrigger[4].enabled = !musicStation.isCrownAutoNote;
             eventTrigger[5].enabled = !musicStation.isCrownAutoNote;
         }));
-        base.gameObject.SetActive(true);
         keypar.Clear();
     }
 

@@ -180,10 +180,9 @@ public class NInputFieldCtrl : Selectable, IPointerClickHandler
 
 		this.inputText.text = !string.IsNullOrEmpty(str) ? str : string.Empty;
 
-		// The listener gets the raw keyboard text, not the filtered string written to the field
-		// above.
+		// The listener gets the same filtered string written to the field above.
 		if (this.completeCallback != null)
-            completeCallback(pMsg);
+            completeCallback(str);
 	}
 
 	private void OnKeyboardOpen()

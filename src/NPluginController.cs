@@ -656,6 +656,15 @@ public class NPluginController : SingletonWithMono<NPluginController>
     { 
         string profilePhoto = GetProfilePhoto();
 
+        if (string.IsNullOrEmpty(profilePhoto))
+        {
+            if (null != _ProfileManager.callback)
+                _ProfileManager.callback(false);
+
+            UISceneController.Instance.TCPLoader(false);
+            return;
+        }
+
         // The network image cache is cleared so the new photo is fetched fresh rather than from
         // the cache.
         SimpleSingletonWithMono<NetImagePool>.Instance.Clear(true);
@@ -679,8 +688,7 @@ public class NPluginController : SingletonWithMono<NPluginController>
         }
         catch (Exception e)
         {
-            // Any read or decode failure yields an empty string, which is still sent to
-            // ChangePhoto.
+            // Any read or decode failure yields an empty string.
             return string.Empty;
         }
     }

@@ -13,6 +13,7 @@ public class NetImagePool : SimpleSingletonWithMono<NetImagePool>
     Dictionary<string, Texture> urlTextureDic = new Dictionary<string, Texture>();
     Queue<ImagePool> urlQueue = new Queue<ImagePool>();
     bool isIEnumerator;
+    UnityWebRequest currentRequest;
 
     /// <summary>
     /// 유니크한 URL명 변경
@@ -43,6 +44,7 @@ public class NetImagePool : SimpleSingletonWithMono<NetImagePool>
             }
 
 			var request = UnityWebRequestTexture.GetTexture(imagePool.url);
+			currentRequest = request;
 			request.SetRequestHeader ("Cache-Control", "no-cache");
 			yield return request.SendWebRequest ();
 			if (!(request.isDone && !string.IsNullOrEmpty(request.error)) && request.responseCode == 200)
@@ -59,6 +61,8 @@ public class NetImagePool : SimpleSingletonWithMono<NetImagePool>
 					urlQueue.Enqueue(imagePool);
 				}
 			}
+			request.Dispose();
+			currentRequest = null;
         }
         isIEnumerator = false;
     }
@@ -101,6 +105,11 @@ public class NetImagePool : SimpleSingletonWithMono<NetImagePool>
             urlTextureDic.Clear();
         }
         StopCoroutine("DownloadImage");
+        if (currentRequest != null)
+        {
+            currentRequest.Dispose();
+            currentRequest = null;
+        }
     }
 
     public void AddQueue(string pUrl, bool useBigProfile, Action<Texture> pCallback)

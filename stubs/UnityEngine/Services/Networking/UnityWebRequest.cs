@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         internal readonly HttpTransfer transfer;
         private bool sent;
@@ -48,6 +48,12 @@ namespace UnityEngine.Networking
                 if (transfer.ResponseCode >= 400) return "HTTP/1.1 " + transfer.ResponseCode + " " + transfer.StatusText;
                 return null;
             }
+        }
+
+        // Stops a transfer still running; a finished one holds nothing else to release.
+        public void Dispose()
+        {
+            if (sent && !transfer.IsDone) transfer.Abort();
         }
     }
 

@@ -237,8 +237,8 @@ public class PVPStages : MultiStageBase
 				}
 			}
 
-			// No begin event within 8 s: a dead connection exits the round, and every other case
-			// still moves on to BEGIN_MUSIC, so a live joiner never stays stuck in READY.
+			// No begin event within 8 s: a dead connection exits the round, and a live joiner waits for
+			// it until the init deadline and then moves on to BEGIN_MUSIC, so it never stays stuck in READY.
 			if( _isBeginRecive == false )
 			{
 				if( !netHandler.isNetAlive )
@@ -249,11 +249,19 @@ public class PVPStages : MultiStageBase
 					{
 						yield return WaitSecond.EndOfFrame;
 					}
+					yield break;
 				}
 				else if( LAST_TIMEOUT_PT < Time.realtimeSinceStartup )
 				{
 					SetState(MULTI_STATE.BEGIN_MUSIC);
 					yield break;
+				}
+				else
+				{
+					while (!_isBeginRecive && LAST_TIMEOUT_PT >= Time.realtimeSinceStartup)
+					{
+						yield return WaitSecond.Get(0.01f);
+					}
 				}
 			}
 

@@ -245,8 +245,8 @@ public class WeddingStage : MultiStageBase
                 }
             }
 
-            // With no begin signal, a dead connection force-exits. A live connection starts the
-            // music anyway, either here or through the SetState below.
+            // With no begin signal, a dead connection force-exits. A live connection waits for it
+            // until the deadline, then starts the music anyway.
             if (_isBeginRecive == false)
             {
                 if (netHandler.isNetAlive)
@@ -256,6 +256,9 @@ public class WeddingStage : MultiStageBase
                         SetState(MULTI_STATE.BEGIN_MUSIC);
                         yield break;
                     }
+
+                    while (!_isBeginRecive && LAST_TIMEOUT_PT >= UnityEngine.Time.realtimeSinceStartup)
+                        yield return WaitSecond.Get(0.01f);
                 }
                 else
                 {
@@ -263,6 +266,7 @@ public class WeddingStage : MultiStageBase
 
                     while (currentState == MULTI_STATE.READY)
                         yield return WaitSecond.EndOfFrame;
+                    yield break;
                 }
             }
 

@@ -651,6 +651,21 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
     }
 
+    // A player says yes to an alert and another opens while the first is still closing: the yes still
+    // reaches the first one's caller, and the new one shows.
+    [Fact]
+    public void AnAlertOpenedWhileTheAnsweredOneClosesKeepsTheAnswer()
+    {
+        AlertBox.UserSelect? answer = null;
+        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(700f, 400f), "Join?", 32), select => answer = select);
+        Yes();
+        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), "Notice", 32), null);
+        Run(() => answer != null);
+        Assert.Equal(AlertBox.UserSelect.OK, answer);
+        Run(() => Alert() == "Notice");
+        Dismiss();
+    }
+
     [Fact]
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {

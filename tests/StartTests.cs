@@ -120,6 +120,7 @@ public class StartTests
             lock (server.Sync)
             {
                 server.Accounts.Single(a => a.seq == 900).signboards.Add(new Signboard { sb_seq = 1, message = "Dance tonight", send_dt = DateTime.Now });
+                server.Accounts.Single(a => a.seq == 900).signboards.Add(new Signboard { sb_seq = 2, message = "Dance again", send_dt = DateTime.Now });
                 foreach (Peer p in server.LivePeers.ToList()) server.Send(p, 900, "bSignboard", "Taken", "Dance tonight", (byte)1, (byte)0);
             }
             Run(() => Text("UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/txtBillBoard") == "Taken : Dance tonight");
@@ -129,6 +130,31 @@ public class StartTests
             Assert.Equal(GameLib.NetTable.GetSystemTxt("ERROR_CHATTING_BILLBOARD_REPORT_FAIL_02"), Text("UISceneController/compAlert/textContents"));
             TapWhen(() => true, "UISceneController/compAlert/btnConfirm");
             TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/btnClose");
+            // From level 10 a report sends the reason picked; the next report's pop-up shows the first reason again
+            // and sends that one.
+            int lvl = GameLib.NetManager.user.lvl;
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").lvl = 10;
+            GameLib.NetManager.user.lvl = 10;
+            const string report = "UISceneController/ChatRefer/canvasPop/ChatSignBoardDeclaration/";
+            foreach (int row in new[] { 0, 1 })
+            {
+                TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/billBoardRect/baseSignBoard/btnSignBoard");
+                TapWhen(() => true, "UISceneController/ChatRefer/canvasPop/ChatSignBoard/btnReview");
+                TapWhen(() => Active("UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/" + row + "/btnDeclaration"), "UISceneController/ChatRefer/canvasPop/ChatSignBoardReview/grid/" + row + "/btnDeclaration");
+                if (row == 0)
+                {
+                    TapWhen(() => Active(report + "btnReason"), report + "btnReason");
+                    TapWhen(() => true, report + "btnReason/Dropdown List/Item 2");
+                }
+                TapWhen(() => Active(report + "btnConfirm"), report + "btnConfirm");
+                TapWhen(() => AlertSays("reported"), "UISceneController/compAlert/btnConfirm");
+            }
+            lock (server.Sync)
+            {
+                Assert.Equal(new[] { 3, 1 }, server.Accounts.Single(a => a.seq == 900).signboards.OrderByDescending(p => p.sb_seq).Select(p => p.reasons.Single()));
+                server.Accounts.Single(a => a.nick == "Mina").lvl = lvl;
+            }
+            GameLib.NetManager.user.lvl = lvl;
             // The big chat window opens from the lobby itself: a line typed on the device keyboard is sent and
             // comes back to the log; the macro pop-up opens its own object and lists its phrase slots.
             TapWhen(() => true, "UISceneController/ChatRefer/chatSmall/btnZoom");

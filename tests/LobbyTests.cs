@@ -135,16 +135,20 @@ public class LobbyTests
     }
 
     // The sign-in's user data carries the account's settings, which the photos read (AvatarThumb: PushProfile)
-    // before any settings page is opened.
+    // before any settings page is opened. Signing out clears them (ElementMainExpand), for the next start's load too.
     [Fact]
     public void SignInLoadsTheSettings()
     {
         using (new Session("Mina"))
         {
-            GameConfiguration.Create("signin-" + Guid.NewGuid().ToString("N"));   // a new install's, as UISceneController makes it
+            string key = "signin-" + Guid.NewGuid().ToString("N");
+            GameConfiguration.Create(key);   // a new install's, as UISceneController makes it
             Session.Ok(cb => NetManager.ApplyConfig("f", "a", "a", true, true, true, true, false, e => cb((int)e)));
             Session.Ok(cb => NetManager.InqueryUserInformation(e => cb((int)e)));
             Assert.Equal(new[] { "f", "n" }, new[] { GameConfiguration.Instance.RecvWhisper, GameConfiguration.Instance.PushProfile });
+            GameConfiguration.Instance.Clear();
+            GameConfiguration.Create(key);
+            Assert.Null(GameConfiguration.Instance.RecvWhisper);
         }
     }
 

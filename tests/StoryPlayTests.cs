@@ -66,6 +66,7 @@ public class StoryPlayTests
                 }
             });
             Assert.Equal(4, tapped);
+            Assert.Equal(Color.white, NetManager.MyAvatar.avatarCanvas.txtNickName.color);   // the nickname over the player's avatar
             Assert.Equal(expected, stage.totalScore.RawValue);
             Assert.Equal(state == "won", stage.isMissionComplete);   // the stage mission (3 perfects) is met by the third chabo on the beat
             lock (s.Server.Sync)

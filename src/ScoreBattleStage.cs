@@ -361,6 +361,9 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 		// stage.
 		if(isFinishGame)
 		{
+			musicStation.sfxPlayer.Stop();
+			musicStation.sfxPlayer.loop = false;
+			musicStation.sfxPlayer.clip = null;
 			isShowCutScene = false;
 			yield break;
 		}

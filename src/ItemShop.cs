@@ -428,13 +428,12 @@ public class ItemShop : ScrollItem, IPointerClickHandler
             else
             {
                 // Under one day, the text shows whole hours, or minutes when under an hour, or
-                // "over" at zero or less. Between 0 and 1 second none of these branches matches,
-                // and the previous text stays.
+                // "over" at zero or less.
                 if (remainTime.TotalHours >= 1)
                 {
                     txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_time"), remainTime.Hours);
                 }
-                else if (remainTime.TotalSeconds >= 1 && remainTime.TotalHours < 1)
+                else if (remainTime.TotalSeconds > 0 && remainTime.TotalHours < 1)
                 {
                     txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_minute"), remainTime.Minutes);
                 }

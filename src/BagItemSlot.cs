@@ -83,13 +83,12 @@ public class BagItemSlot : ScrollItem
         }
 
         // Below one hour only minutes are shown, so 30 seconds shows 0.
-        if (deltaTime.TotalSeconds >= 1 && deltaTime.TotalHours < 1)
+        if (deltaTime.TotalSeconds > 0 && deltaTime.TotalHours < 1)
         {
             txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_minute"), deltaTime.Minutes);
         }
 
-        // At or past expiry this replaces any text set above. Between 0 and 1 second none of the
-        // three branches set text, so the previous text stays.
+        // At or past expiry this replaces any text set above.
         if (deltaTime.TotalSeconds <= 0)
         {
             txtRemain.text = NetTable.GetUITxt("costume_period_over");

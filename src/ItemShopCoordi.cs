@@ -158,7 +158,7 @@ public class ItemShopCoordi : ScrollItem, IPointerClickHandler
                     {
                         txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_time"), diff.Hours);
                     }
-                    else if (diff.TotalSeconds >= 1f)
+                    else if (diff.TotalSeconds > 0f)
                     {
                         txtRemain.text = string.Format(NetTable.GetUITxt("costume_period_minute"), diff.Minutes);
                     }

@@ -407,7 +407,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
             else {
                 if (strFind.Equals(findInput.text)){ return; }
                 strFind = findInput.text;
-                bFound = grid.FindList(findInput.text, !strFind.Equals(findInput.text));
+                bFound = grid.FindList(findInput.text, !string.IsNullOrEmpty(strFind));
             }
             UpdateFindBtn();
         });

@@ -267,7 +267,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
 
                 strFind = findInput.text;
 
-                bFound = grids.FindList(findInput.text, strFind.Equals(findInput.text) == false);
+                bFound = grids.FindList(findInput.text, string.IsNullOrEmpty(strFind) == false);
             }
             UpdateFindBtn();
         });

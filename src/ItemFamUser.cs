@@ -128,9 +128,7 @@ public class ItemFamUser : ScrollItem
 		imgGrade.sprite = GameLib.ResourceManager.LoadSpriteICO(gradePath);
 
 		GameLib.EmoticonParam emoticon = GameLib.NetTable.GetEmoticonParamKey(pUserInfo.costume.e);
-		// The emoticon lookup result is dereferenced without a null check, so a costume emoticon
-		// key missing from the table throws here.
-		imgEmot.sprite = GameLib.ResourceManager.LoadSpriteICO(GameLib.UIHelper.GetIconPath(GameLib.UIHelper.ICO.emoticon, emoticon.value));
+		imgEmot.sprite = (emoticon != null) ? GameLib.ResourceManager.LoadSpriteICO(GameLib.UIHelper.GetIconPath(GameLib.UIHelper.ICO.emoticon, emoticon.value)) : null;
 
 		// Ranks are ordered so that values below Normal are the officer ranks. Only those get a
 		// ribbon, and the text is reset first so a reused row never keeps an old label.

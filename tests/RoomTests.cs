@@ -1140,6 +1140,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             lock (h.S.Server.Sync)
             {
                 (tourn = h.S.Server.Tourns.Single(t => t.id == id)).entries.Insert(0, new TournEntry { seq = other.Acc.seq });
+                tourn.start = tourn.start.AddMinutes(30);   // starts in 90 minutes, more than an hour away
+                tourn.end = tourn.end.AddMinutes(30);
                 ((List<Family>)h.S.Server.Families).Add(new Family { seq = 901, name = "Moon Crew" });   // the host's family, named in the detail
                 h.S.Me.fam_seq = 901;
             }
@@ -1148,6 +1150,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             GameConfiguration.Instance.SetTutoProgress(h.S.Me.tutorial);   // the list page asks it, as after sign-in
             ViaMain(Page.MAIN_PAGE_USER_TOURNAMENT);
             Run(() => Commands.Find("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter") != null);
+            // The row counts down to the start in minutes, the hour counted in them (89:59, not 29:59).
+            Run(() => Commands.Screen().Contains("Canvas/MainTournament/TournamentUILobby/tournament0/txtRemainTime: Starts in 8"));
             // The row's detail lists its tier's rewards (ut_2) in the detail panel, which folding the row hides; it opens again
             // with the host's family.
             // The opening pop-up lists each tier's rewards (ut_1 first).

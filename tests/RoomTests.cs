@@ -1815,6 +1815,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
             // Won: the crew's base_reward 80 times 7 for a first clear (a third without energy), shown and kept.
             var stage = UnityEngine.Object.FindObjectOfType<BattlePartyStage>();
+            // The song is played on the battle party chart (its levels for mode level 2), not the plain one.
+            Assert.Equal(new[] { 5, 5, 6, 6 }, stage.musicStation.keynoteParams.Select(k => k.level));
             int won = BaseStageForm<NetStageForm>.EnterTo.rankPT == 1 ? 560 : 560 / 3;
             Run(() => stage.currentState == MultiStageBase.MULTI_STATE.GAME_RESULT && NetManager.monetary.dn == den + won);
             Run(() => stage.uiCtrl.resultMent.text == NetTable.GetUITxt("battleparty_ingame_result_win"));

@@ -313,8 +313,8 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             }
         }
 
-        // Without a begin signal, exit only if the network is dead; otherwise voting starts
-        // anyway.
+        // Without a begin signal, exit only if the network is dead; otherwise wait for it until the
+        // init deadline, then voting starts.
         if (this._isBeginRecive == false)
         {
             if (netHandler.isNetAlive == false)
@@ -327,6 +327,8 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
                 SetState(CLUB_STATE.VOTE);
                 yield break;
             }
+            while (!this._isBeginRecive && LAST_TIMEOUT_PT >= Time.realtimeSinceStartup)
+                yield return WaitSecond.Get(0.01f);
         }
 
         SetState(CLUB_STATE.VOTE);
@@ -1460,6 +1462,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             catch (Exception)
             {
                 this.ForceExit(0);
+                return;
             }
 
             // If the seek left the player stopped, the match cannot be resumed and the game exits.

@@ -908,8 +908,7 @@ public partial class ClubAvatarMgr : MonoBehaviour
         particles[i].SetActive(true);
         Vector3 rootPos = pins[i].avatarAnimator.aniRootBone.position;
         particles[i].transform.position = new Vector3(rootPos.x + 0.2f, 1.2f, rootPos.z + 1.7f);
-        // AngleAxis with a zero axis gives the identity rotation, so the angle has no effect.
-        particles[i].transform.rotation = Quaternion.AngleAxis(180f, Vector3.zero);
+        particles[i].transform.rotation = Quaternion.AngleAxis(180f, Vector3.up);
       }
     }
     yield return WaitSecond.EndOfFrame;

@@ -75,10 +75,10 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 		 
 		try
 		{
-			// The first resolved address is used. If the lookup throws, serverEP keeps whatever
+			// The first resolved IPv4 address is used. If the lookup throws, serverEP keeps whatever
 			// value it had before.
 			IPHostEntry iph = Dns.GetHostEntry(DynamicEnvironment.NowGameServer.host);
-			serverEP = new IPEndPoint(iph.AddressList[0], DynamicEnvironment.NowGameServer.PortPlayServer() );
+			serverEP = new IPEndPoint(System.Array.Find(iph.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), DynamicEnvironment.NowGameServer.PortPlayServer() );
 		}
 		catch(System.Exception e)
 		{

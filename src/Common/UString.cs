@@ -265,8 +265,8 @@ namespace Common
             }
             do
             {
-                text[offset + cnt++] = (char)(48 + n % 10);
-            } while ((n = (short)(n / 10)) > 0);
+                text[offset + cnt++] = (char)(48 + Math.Abs(n % 10));
+            } while ((n = (short)(n / 10)) != 0);
             _reverse(text, offset, cnt);
             return is_negative ? cnt + 1 : cnt;
         }
@@ -301,8 +301,8 @@ namespace Common
             }
             do
             {
-                text[offset + cnt++] = (char)(48 + n % 10);
-            } while ((n = (long)(n / 10)) > 0);
+                text[offset + cnt++] = (char)(48 + Math.Abs(n % 10));
+            } while ((n = (long)(n / 10)) != 0);
             _reverse(text, offset, cnt);
             return is_negative ? cnt + 1 : cnt;
         }
@@ -563,7 +563,7 @@ namespace Common
                 cnt++;
                 n *= -1;
             }
-            do { cnt++; } while ((n = (short)(n / 10)) > 0);
+            do { cnt++; } while ((n = (short)(n / 10)) != 0);
             return cnt;
         }
 
@@ -589,7 +589,7 @@ namespace Common
                 cnt++;
                 n *= -1;
             }
-            do { cnt++; } while ((n = (long)(n / 10)) > 0);
+            do { cnt++; } while ((n = (long)(n / 10)) != 0);
             return cnt;
         }
 

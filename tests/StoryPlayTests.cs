@@ -352,7 +352,7 @@ public class StoryPlayTests
             stage.resultFailUI.btnRetry.onClick.Invoke();
             Assert.True(Until(() => { lock (s.Server.Sync) return s.Me.plays.Single().state == "open"; }, true));
 
-            stage = PlayEventStory(s, true, "won");
+            stage = PlayEventStory(s, true, "won", true);
             Assert.Equal(EventStoryForm.EnterTo.myMemberScores.Sum(), stage.uiMgr.myTeamScore);
             Assert.Equal(EventStoryForm.EnterTo.enemyMemberScores.Sum(), stage.uiMgr.enemyTeamScore);
             Assert.True(stage.uiMgr.myTeamScore > stage.uiMgr.enemyTeamScore);
@@ -374,10 +374,11 @@ public class StoryPlayTests
     // Plays the event stage to its result (the server's play closed): the leader picked as ace, the first
     // mode button shown picked at a player change; on the beat, each chabo's keys and the beat bar on the light.
     // The music station throws nothing (a fever battle drawn first ends on its last chart, counted as its
-    // chabos: the player change waits for it).
-    static EventStoryStage PlayEventStory(Session s, bool onBeat, string state)
+    // chabos: the player change waits for it). With escape (a retried play), Escape during play opens the
+    // pause screen: no second input watcher left by the retry presses its Continue in the same frame.
+    static EventStoryStage PlayEventStory(Session s, bool onBeat, string state, bool escape = false)
     {
-        int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0;
+        int pressed = -1, tapped = -1, chabos = 0, fourKeys = 0, escaped = 0;
         EventStoryStage stage = null;
         var thrown = new System.Collections.Generic.List<string>();
         Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception && trace.Contains("MusicStation")) thrown.Add(text + trace); };
@@ -390,6 +391,17 @@ public class StoryPlayTests
             if (onBeat && ui.panelAce.gameObject.activeSelf && ui.aceIdx == -1) ui.btnAceChoice[0].onClick.Invoke();
             if (onBeat && ui.panelMode.gameObject.activeSelf && ui.modeIdx == -1)
                 ui.btnModeChoice.First(b => b.transform.parent.gameObject.activeSelf && b.enabled).onClick.Invoke();
+            // Escape after a chabo, twice (the second time its Continue has a listener): the pause screen opens and
+            // stays open, not closing, until its Continue is pressed a frame later.
+            if (escaped % 3 == 1) { Assert.True(stage.pauseUI.gameObject.activeSelf && !stage.pauseUI.IsClosing); escaped++; return; }
+            if (escaped % 3 == 2) { stage.pauseUI.btnContinue.onClick.Invoke(); escaped++; return; }
+            if (escape && escaped < 6 && chabos > escaped / 3 && tapped == m.currentCHABO && m.isPlaying && !m.isPaused && ui.pauseButton.gameObject.activeSelf && ui.pauseButton.interactable)
+            {
+                escaped++;
+                UnityEngine.EngineHost.PressKey(KeyCode.Escape);
+                UnityEngine.EngineHost.ReleaseKey(KeyCode.Escape);
+                return;
+            }
             if (!onBeat || !m.isPlaying || !m.standard_NoteBoard.gameObject.activeSelf) return;
             MusicStation_Prop_NoteBoard board = m.standard_NoteBoard;
             if (tapped != m.currentCHABO && board.totalNoteCount > 0 && !board.isComplete)
@@ -417,6 +429,7 @@ public class StoryPlayTests
         lock (s.Server.Sync) Assert.Equal(state, s.Me.plays.Single().state);
         Assert.True(!onBeat || (chabos >= 3 && chabos == tapped));   // every chabo shown is played: none falls in a player change
         Assert.True(!onBeat || fourKeys > 0);   // every run draws KEY4 for one battle: its four-key board comes and scores
+        Assert.True(!escape || escaped == 6);
         return stage;
     }
 

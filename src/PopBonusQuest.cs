@@ -486,6 +486,11 @@ public class PopBonusQuest : UIBasePopup
 					});
 				}
 			}
+			else
+			{
+				UISceneController.Instance.TCPLoader(false);
+				this.ShowErrorCode(errCode);
+			}
 		});
 	}
 

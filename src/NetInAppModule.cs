@@ -64,7 +64,7 @@ public partial class NetInAppModule : MonoBehaviour
                         (AlertBox.UserSelect pInputResult) =>
                         {
                                             // 구매한도초과일때만
-                                    _allowExit = false;
+                                    _allowExit = true;
                         }
 
                     );
@@ -84,7 +84,7 @@ public partial class NetInAppModule : MonoBehaviour
                         ),
                         (AlertBox.UserSelect pInputResult) =>
                         {
-                                    _allowExit = false;
+                                    _allowExit = true;
                         }
 
                     );

@@ -69,6 +69,7 @@ public class NoticeBox : UIBehaviour
     {
         isShowing = false;
         StopCoroutine("CheckStatus");
+        StopCoroutine("ShowContents");
         LeanTween.cancel(gameObject);
         // A zero-length move snaps the box to its hidden position, y 90, at once.
         if (caching != null) LeanTween.move(caching, new Vector2(0, 90), 0f);
@@ -112,7 +113,7 @@ public class NoticeBox : UIBehaviour
                 yield return WaitSecond.Get(0.5f);
                 // Waiting here keeps the loop from dequeuing the next notice until this one has
                 // slid back out.
-                yield return StartCoroutine(ShowContents(mb.duration));
+                yield return StartCoroutine("ShowContents", mb.duration);
             }
             yield return null;
         }

@@ -148,7 +148,7 @@ public abstract class ObjectDictionaryModule<K, T, M> : SingletonWithMono<M>
             {
                 if (null != pKey.Value)
                 {
-                    UnityEngine.Object.DestroyImmediate(pKey.Value);
+                    UnityEngine.Object.DestroyImmediate(pKey.Value.gameObject);
                 }
             }
 

@@ -19,8 +19,10 @@ public abstract class ObjectPoolModule<K, T, M> : SingletonWithMono<M> where T :
 	*************************************************/
 	public bool CheckActive(K pKey)
 	{
-		// Throws if nothing has been registered or popped yet, because m_activeList is still null
-		// then.
+		// m_activeList is still null if nothing has been registered or popped yet.
+		if(m_activeList == null)
+			return false;
+
 		for(int i=0; i<m_activeList.Count; ++i)
 		{
 			if(GetKey(m_activeList[i]).Equals(pKey))
@@ -56,6 +58,9 @@ public abstract class ObjectPoolModule<K, T, M> : SingletonWithMono<M> where T :
 	*************************************************/
 	public void PushAllKey(K pKey)
 	{
+		if(m_activeList == null)
+			return;
+
 		//nTempObjList 변수를, 리스트형으로 선언했다.
 		List<T> nTempObjList = new List<T>();
 
@@ -246,7 +251,8 @@ public abstract class ObjectPoolModule<K, T, M> : SingletonWithMono<M> where T :
 			for(int i=0; i<m_activeList.Count; ++i)
 			{
 				T removeObj = m_activeList[i];
-				DestroyImmediate(removeObj.gameObject);
+				if(removeObj != null)
+					DestroyImmediate(removeObj.gameObject);
 			}
 
 			m_activeList.Clear();

@@ -51,6 +51,6 @@ public class ObjectPositionTracker : MonoBehaviour
 
 		// On a followed axis this is target plus offset. For example, target x 3 with offSet.x 1
 		// gives x 4.
-		_myTransform.position	= self + offSet;
+		_myTransform.position	= self + new Vector3( freezeX ? 0f : offSet.x, freezeY ? 0f : offSet.y, freezeZ ? 0f : offSet.z );
 	}
 }

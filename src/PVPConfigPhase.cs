@@ -119,8 +119,8 @@ public class PVPConfigPhase : UIBehaviour
                 break;
             default:
                 // Other modes keep the current team unless it is club or party, which they cannot
-                // use, or unless this call comes from a fresh build. In both of those cases the
-                // team falls back to solo.
+                // use, or unless this call comes from a mode change rather than a build. In both of
+                // those cases the team falls back to solo.
                 lselectedTeam = (parentPop.TeamMode.ContainEqualss(TeamMode.CLUB, TeamMode.BATTLE_PARTY) || !pisEnable) ? TeamMode.SOLO : parentPop.TeamMode;
                 break;
         }

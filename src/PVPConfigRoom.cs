@@ -89,6 +89,7 @@ public class PVPConfigRoom : UnityEngine.EventSystems.UIBehaviour {
     private UnityEngine.RectTransform rectTransfInputCaret;
     private UnityEngine.RectTransform rectTransfTitle;
     private UnityEngine.RectTransform rectTransfPlaceHolder;
+    private UnityEngine.Transform notObserverParent;
 
     private PopPvpRoomConfig parentPop;
 
@@ -98,6 +99,7 @@ public class PVPConfigRoom : UnityEngine.EventSystems.UIBehaviour {
     private     bool? isPreQuietMode;
 
     protected override void Awake() {
+        notObserverParent = rectNotObserver.parent;
         for (int idx = 0; idx < tgObservers.Length; idx++) {
             // A copy for the lambda, so each listener keeps its own index.
             int observerIdx = idx;
@@ -447,7 +449,7 @@ public class PVPConfigRoom : UnityEngine.EventSystems.UIBehaviour {
             rectNotObserver.localScale = UnityEngine.Vector3.one;
             rectNotObserver.anchoredPosition = new UnityEngine.Vector2(-10f, -10f);
         } else {
-            rectNotObserver.SetParent(rectNotObserver);
+            rectNotObserver.SetParent(notObserverParent);
         }
     }
 

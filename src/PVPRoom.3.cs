@@ -241,7 +241,7 @@ public partial class PVPRoom : BaseRoom
 
             // 데이터를 갱신하고, 화면 출력.
             if (info.CheckSet(pRoomMode, pRoomCategory, pRoomName, pIsLockDown, pBGColor, pTxtColor, pObSet, pIsQuiet, pStage, pMusic, pPhase, pTeamMode, pPasswordLock) == false
-                || battlePartyInfo.Equals(pCrewGroup, pCrew) == false
+                || (battlePartyInfo != null && battlePartyInfo.Equals(pCrewGroup, pCrew) == false)
                 || CheckSlotTeam(pSlot) == false)
             {
                 // 맴버중 한명이라도 팀 갱신 데이터와 다를경우 체크

@@ -418,14 +418,16 @@ public partial class PVPRoom : BaseRoom
 		// Updates aimed at the local player, or at a slot whose player does not match pSeq, are
 		// acknowledged without being applied.
 		if (vpTarget == null || vpTarget == vpOwnInfo){
-			pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
+			if (vpOwnInfo != null)
+				pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
 			return;
 		}
 
 		List<Costume> vlCostume = PVPRoomHelper.GeConvertStrToCB(pUpdateCostumeIDs);
 		bool isEqual = PVPRoomHelper.IsEqualCody(PVPRoomHelper.GetEquippedOwnCB(vpTarget.GetAvatar().avatarBase), vlCostume);
 		if (isEqual == true){
-			pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
+			if (vpOwnInfo != null)
+				pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
 			return;
 		}
 
@@ -452,7 +454,10 @@ public partial class PVPRoom : BaseRoom
 		bool isEqual = PVPRoomHelper.IsEqualCody(PVPRoomHelper.GetEquippedOwnCB(vpTarget.GetAvatar().avatarBase), vlCostume);
 
 		if (isEqual == true)
-			pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
+		{
+			if (vpOwnInfo != null)
+				pvpNet.RequestHideP2PCompleteCostume(vpOwnInfo.Slot, vpOwnInfo.Seq);
+		}
 		else
 			AddPool_ChangePlayerCostume(false, vpTarget, vlCostume, null);
 	}

@@ -21,14 +21,14 @@ public partial class PVPRoom : BaseRoom
 				base.StartCoroutine(this.BeginGameSync());
 				break;
 			}
-			// About 9 seconds of accumulated frame time without ALREADY_PLAY or a member change
+			// About 9 seconds of waiting without ALREADY_PLAY or a member change
 			// reopens the room instead of starting sync.
 			if (delaySendPlayingNotify > 9f)
 			{
 				base.StartCoroutine(this.OnAllowEnterRoom());
 				break;
 			}
-			delaySendPlayingNotify += Time.deltaTime;
+			delaySendPlayingNotify += 0.1f;
 			yield return WaitSecond.Get(0.1f);
 			// The notify is resent after each wait, so the server keeps hearing it until the loop
 			// ends.
@@ -57,7 +57,7 @@ public partial class PVPRoom : BaseRoom
 				});
 				yield break;
 			}
-			num += Time.deltaTime;
+			num += 0.1f;
 			yield return WaitSecond.Get(0.1f);
 			this.pvpNet.RequestHidePreventEnterRoom(true);
 		}

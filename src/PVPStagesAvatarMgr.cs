@@ -494,9 +494,10 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 		if (DynamicEnvironment.isQualityTypeCheck(this.stage.myPlayer.group == pCouple[0].group)) return;
 		// COUPLE_FX holds the counts at which the circle effect changes. Index i selects the
 		// matching effect, so it changes only on the beat a threshold is reached exactly.
+		int coupleCnt = pCouple[0].group == NET_PLAYER_GROUP.TEAM_A ? perfectCnt_CoupleA : (pCouple[0].group == NET_PLAYER_GROUP.TEAM_B ? perfectCnt_CoupleB : perfectCnt_CoupleC);
 		for (int i = 0; i < COUPLE_FX.Length; i++)
 		{
-			if (perfectCnt_CoupleA == COUPLE_FX[i])
+			if (coupleCnt == COUPLE_FX[i])
 			{
 				if (pCouple[0] != null && pCouple[0].avatarController != null)
 				{

@@ -506,9 +506,8 @@ public class PVPSubPageRoomList : PvpSubPageBase
                 // 상세 정보 갱신
                 int curRoomSeq = rooms[i].SeqRoom;
                 // The slot that was expanded before is collapsed first. If the same room is
-                // received again, this branch matches first, so that slot collapses instead of
-                // staying open.
-                if (curRoomSeq == prevRoomSeq)
+                // received again, that slot stays open and is refreshed.
+                if ((curRoomSeq == prevRoomSeq) && (curRoomSeq != detailRoomSeq))
                 {
                     rooms[i].OnDetailInfo(false);
                 }

@@ -379,6 +379,7 @@ public class PVPUILobby : UIBaseState
         UISceneController.Instance.UDPLoader(true);
         // Started by name so it can be stopped by name. It ends when a reply handler clears
         // isReqDuringCommand.
+        StopCoroutine("DoReqCommand");
         StartCoroutine("DoReqCommand");
     }
     

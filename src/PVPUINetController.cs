@@ -129,8 +129,9 @@ public class PVPUINetController : UnityEngine.MonoBehaviour
         if (popup == null)
         {
             OnReceiveDateWaiting();
-            OnReceiveDateSuccessMatching(pUserSeq);
-            return;
+            popup = SingletonWithMono<PopupManager>.Instance.GetCurrentPopup<PopDateSearch>();
+            if (popup == null)
+                return;
         }
         popup.ReceiveSomethingUser(pUserSeq);
     }

@@ -48,6 +48,7 @@ public class PingTest : MonoBehaviour
 				Debug.Break();
 			}
 
+			www.Dispose();
 			yield return WaitSecond.Get(0.1f);
 		}
 	}

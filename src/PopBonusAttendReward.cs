@@ -202,9 +202,9 @@ public class PopBonusAttendReward : UIBasePopup {
 
     private void RegisterAlarm(int pType, int pAttend) //푸시알림
     {
-        // The last reward day equals the list size after UpdateRewardList appended the last-item
-        // slot, so Init must run that first.
-        int	lastAttend = rewardList.Count;
+        // The last reward day is the smaller of the table size and the list size after
+        // UpdateRewardList appended the last-item slot, so Init must run that first.
+        int	lastAttend = Math.Min(rewardList.Count, paramList.Count);
         // Any earlier reminder with this key is dropped first, so at most one bonus reminder is
         // queued, and none once the last day is reached.
         NetManager.localPushes.RemoveAll(x => x.key.Equals("BonusAttendPush"));

@@ -155,10 +155,9 @@ public class PopChangeName : UIBasePopup
         btnConfirm.onClick.AddListener(() =>
         {
             // The balance check runs before any name validation, so a short balance shows the
-            // charge popup even for an empty or invalid name. For nickTicket the nickname price of
-            // 100 is still checked here, although the request for that type goes through the
-            // ticket call.
-            if (NetManager.monetary.rb < GetNameChangePrice())
+            // charge popup even for an empty or invalid name. For nickTicket no balance is
+            // checked here, because the request for that type goes through the ticket call.
+            if (nowType != Name_Type.nickTicket && NetManager.monetary.rb < GetNameChangePrice())
             {
                 ShowChargePopup();
                 return;
@@ -273,9 +272,8 @@ public class PopChangeName : UIBasePopup
                     }
                     else
                     {
-                        // This shows the text for the original change result, which is
-                        // ERROR_SUCCESS here, and not the text for the refresh error err.
-                        ShowAlertBox(NetTable.GetSystemTxt(pErrCode.ToString()));
+                        // This shows the text for the refresh error err.
+                        ShowAlertBox(NetTable.GetSystemTxt(err.ToString()));
                         return;
                     }
                     if (onRefreshNameCallback != null)

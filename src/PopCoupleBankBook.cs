@@ -27,6 +27,7 @@ public class PopCoupleBankBook : GameLib.UIBasePopup
     private int nowPage = 0;
     private bool bShowFirstItem = false;
     private bool bLastPage = false;
+    private bool bWaitRequest = false;
 
     /// <summary>
     /// 커맨드 팝업창 진입.
@@ -198,6 +199,12 @@ public class PopCoupleBankBook : GameLib.UIBasePopup
 
     IEnumerator WaitForRequest(int page)
     {
+        if (bWaitRequest)
+        {
+            yield break;
+        }
+        bWaitRequest = true;
+
         // The loader is shown for half a second before the request, which also spaces out repeated
         // scroll-triggered requests.
         UISceneController.Instance.CompueteLoader(true, false);
@@ -215,6 +222,7 @@ public class PopCoupleBankBook : GameLib.UIBasePopup
         GameLib.NetManager.ReqGetCoupleBankBookHistory(strOrderGender, strOrderDate, reqPage, delegate (GameLib.NetManager.ErrorCode errCode, CoupleBankBookData pList)
         {
             UISceneController.Instance.TCPLoader(false);
+            bWaitRequest = false;
 
             if (NetManager.ErrorCode.Success == errCode)
             {

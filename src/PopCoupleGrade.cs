@@ -84,7 +84,7 @@ public class PopCoupleGrade : UIBasePopup
         // the list to its end, so there is no empty space after the last item.
         if (pNowGradeIdx < forceMoveCount)
         {
-            girdRt.anchoredPosition = new Vector2(-pNowGradeIdx * grid.gridItemScale.x, girdRt.anchoredPosition.y);
+            girdRt.anchoredPosition = new Vector2(-Mathf.Max(0, pNowGradeIdx) * grid.gridItemScale.x, girdRt.anchoredPosition.y);
         }
         else
         {

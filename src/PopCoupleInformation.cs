@@ -329,7 +329,7 @@ public class PopCoupleInformation : UIBasePopup
             for (var i = 0; i < this.imgCoupleBgDecos.Length; i++)
             {
                 imgCoupleBgDecos[i].sprite = ResourceManager.LoadCoupleDecoSprite(pRingId, "Couple_Bg05");
-                imgCoupleTitleDeco.SetNativeSize();
+                imgCoupleBgDecos[i].SetNativeSize();
             }
         }
         #endregion

@@ -80,8 +80,8 @@ public class PopCoupleRingEnchant : UIBasePopup
 
     /// <summary>
     /// Entry point for the popup. A "special" ring shows only the special upgrade button; any other
-    /// ring shows confirm and cancel. The storage list may be null, but UpdateMaterial reads it
-    /// whenever a material is a ring material or ring object.
+    /// ring shows confirm and cancel. The storage list may be null, in which case UpdateMaterial
+    /// counts ring materials and ring objects as 0 owned.
     /// </summary>
     public void InitData(GameLib.NetData.CoupleRing pCoupleRing, List<CoupleStorageData> pCoupleStorages = null)
     {
@@ -165,7 +165,7 @@ public class PopCoupleRingEnchant : UIBasePopup
             isOwnable = _list[_matIndx].type.Equals(UIHelper.ObtainType.ringmt.ToString()) || _list[_matIndx].type.Equals(UIHelper.ObtainType.ringob.ToString());
 
             CoupleStorageData nfo = null;
-            if (isOwnable)
+            if (isOwnable && coupleStorageList != null)
             {
                 for (int i = 0; i < coupleStorageList.Count; i++)
                 {

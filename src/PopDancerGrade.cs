@@ -52,12 +52,8 @@ public class PopDancerGrade : UIBasePopup
     // --------------------------------
     private void UpdateGrade()
     {
-        // The grade is looked up only once and kept; later entries reuse the cached value even if
-        // the user's grade changed.
-        if (nowGrade == null)
-        {
-            nowGrade = NetTable.GetAvatarGradeParam(NetManager.user.grade);
-        }
+        // The grade is looked up again on every entry so a changed user grade is shown.
+        nowGrade = NetTable.GetAvatarGradeParam(NetManager.user.grade);
 
         if (nowGrade == null)
         {
@@ -70,8 +66,12 @@ public class PopDancerGrade : UIBasePopup
 
     private void UpdateGrid()
     {
-        // Assumes nowGrade was found; UpdateGrade returns early when null, but this still
-        // dereferences it.
+        // Skips the grid when no grade entry was found, as UpdateGrade does.
+        if (nowGrade == null)
+        {
+            return;
+        }
+
         grid.SetCondition(nowGrade.grade, UpdateHelpBtnActive);
         grid.Init(true, null);
     }

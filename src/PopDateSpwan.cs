@@ -51,9 +51,13 @@ public class PopDateSpwan : UIBasePopup
 		this.dateCategories = new List<DateCategory>();
 		DateHelper.DateRoomCategory[] array = (DateHelper.DateRoomCategory[])Enum.GetValues(typeof(DateHelper.DateRoomCategory));
 		this.dateCategoriesCount = array.Length;
-		// A saved array whose length differs from the category count would index out of range or
-		// skip categories below.
+		// A saved array shorter than the category count is padded with zero choices so every
+		// category below has a slot.
 		this.dateCategoryData = (NJson.Decode<int[]>(PlayerPrefs.GetString("DateCategorySaveKey")) ?? new int[this.dateCategoriesCount]);
+		if (this.dateCategoryData.Length < this.dateCategoriesCount)
+		{
+			Array.Resize<int>(ref this.dateCategoryData, this.dateCategoriesCount);
+		}
 		for (int i = 0; i < this.dateCategoriesCount; i++)
 		{
 			// idx is copied per pass so each callback writes to its own slot, not the final loop

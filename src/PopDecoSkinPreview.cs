@@ -804,7 +804,7 @@ public class PopDecoSkinPreview : UIBasePopup
             // The marker sweeps 390 units per bar, offset by 415.5 and wrapped into 0..390, then
             // shifted by -190. At the start of a bar, 415.5 wraps to 25.5 and gives x = -164.5.
             // Halfway through, 610.5 wraps to 220.5 and gives x = 30.5.
-            targetPos = new Vector3(Mathf.Repeat(390 * (pCheckTempoTime % pMadiTime) / pMadiTime + 415.5f, 390) - 190, rectTransform.localPosition.y, rectTransform.localPosition.z);
+            targetPos = new Vector3(Mathf.Repeat(390 * (pCheckTempoTime % pMadiTime) / pMadiTime + 415.5f, 390) - 190, pTempoRectTransf.localPosition.y, pTempoRectTransf.localPosition.z);
 
             CheckTempo(pTempoRectTransf, touchEffect, targetPos, pCheckTempoTime % pMadiTime, pCheckTempoTime / pCheckTempoBeat, pCheckTempoTime % pCheckTempoBeat, pTempoTiming, out pTempoTiming);
 

@@ -166,8 +166,8 @@ public class PopExchangeStore : UIBasePopup
 
     private void UpdateMonetary()
     {
-        txtCT.text = string.Format(NetTable.GetUITxt("common_number3"), NetManager.monetary.cs);
-        txtCS.text = string.Format(NetTable.GetUITxt("common_number3"), NetManager.monetary.ct);
+        txtCT.text = string.Format(NetTable.GetUITxt("common_number3"), NetManager.monetary.ct);
+        txtCS.text = string.Format(NetTable.GetUITxt("common_number3"), NetManager.monetary.cs);
         // This field shows the local haveGoods, not a NetManager balance. The Fam purchase path
         // updates it itself.
         txtFC.text = string.Format(NetTable.GetUITxt("common_number3"), haveGoods);

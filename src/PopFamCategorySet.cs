@@ -61,11 +61,14 @@ public class PopFamCategorySet : UIBasePopup {
 		onCompleteCallback = pCallback;
 		ResetAllToggles();
 		// Setting isOn here fires no handler yet, because SetInteraction runs after this loop;
-		// categoryList therefore stays empty until the player touches a toggle.
+		// categoryList is therefore filled with the preset choices directly.
 		for(int i = 0; i < toggleCates.Length; i++) {
 			int n = i;
 			bool found = list.Contains(n);
 			toggleCates[n].isOn = found;
+			if(found && !categoryList.Contains(n)) {
+				categoryList.Add(n);
+			}
 			if(!found) {
 				toggleCates[n].transform.GetComponent<Image>().sprite = sprToggleOff;
 			}

@@ -58,11 +58,12 @@ public class PopFamCreate : UIBasePopup {
 		}
 
 		// When toggleAllow is already on, setting it again fires no handler, so bAllowFreeJoin
-		// keeps whatever value it last had.
+		// is set directly below.
 		toggleAllow.isOn = true;
         toggleAllow.transform.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(SprRefer.BUTTON_BG.BLUE);
 		toggleDeny.isOn = false;
         toggleDeny.transform.GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg(SprRefer.BUTTON_BG.GRAY);
+		bAllowFreeJoin = true;
 	}
 	#endregion
 

@@ -122,7 +122,9 @@ public class PopGardenItemSell : UIBasePopup
         // Truncates toward zero, so a bar that is only partly moved can still give 0; with amount
         // 10 and value 0.35, sellCnt is 3. The Sell button stays disabled until the count is at
         // least 1.
-        sellCnt = (int)(boxItem.amount * pValue);
+        float scaled = boxItem.amount * pValue;
+        int rounded = Mathf.RoundToInt(scaled);
+        sellCnt = Mathf.Approximately(scaled, rounded) ? rounded : (int)scaled;
         txtCnt.text = string.Format(NetTable.GetUITxt("common_number3"), sellCnt);
         txtPrice.text = string.Format(NetTable.GetUITxt("common_number3"), sellPrice * sellCnt);
         btnSell.interactable = sellCnt > 0;

@@ -357,9 +357,9 @@ public class PopGemManage : UIBasePopup
         int gemCount = bUpgradeMode ? maxGemCnt / stepCount : maxGemCnt;
 
         // This inverts the slider mapping. With gemCount 4 and value 0.5, RoundToInt(1.5) rounds
-        // to even and gives 2, so the count is 3. The result is always at least 1. If gemCount is
-        // 0, it can only come out as 1 at value 0.
-        modifyCount = Mathf.RoundToInt((gemCount-1) * pValue) + 1;
+        // to even and gives 2, so the count is 3. The result is at least 1 when gemCount is at
+        // least 1. If gemCount is 0, the count is 0.
+        modifyCount = gemCount > 0 ? Mathf.RoundToInt((gemCount-1) * pValue) + 1 : 0;
 
         if (bUpgradeMode)
         {

@@ -143,7 +143,7 @@ public class PopGetItem : UIBasePopup
         }
 
         // Entries from the original list missing from the obtained list are appended as not
-        // obtained; matching needs both id and type, and assumes no null id or type in pList.
+        // obtained; matching needs both id and type.
         if (pOriginObtainList != null)
         {
             for (int i = 0; i < pOriginObtainList.Count; i++)
@@ -153,7 +153,7 @@ public class PopGetItem : UIBasePopup
                 for (int j = 0; j < pList.Count; j++)
                 {
                     ObtainObj cObtain = pList[j];
-                    if (cObtain.id.Equals(cOriginObtained.id) && cObtain.type.Equals(cOriginObtained.type))
+                    if (Equals(cObtain.id, cOriginObtained.id) && Equals(cObtain.type, cOriginObtained.type))
                     {
                         bCheckObtained = true;
                         break;

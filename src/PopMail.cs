@@ -404,6 +404,7 @@ public class PopMail : UIBasePopup
             badgeType = default(ShopHelper.BadgeType);
 
             objLic.SetActive(false);
+            objMotion.SetActive(false);
 
             var storeItem = ShopHelper.GetItemProduct(itemID);
             if (storeItem != null)

@@ -518,12 +518,13 @@ public class PopMyCoordi : UIBasePopup
 
         // Edits the entry in place inside coordiList, which may be the same list object as
         // NetManager.invenCodies. The fields are overwritten before the server call, so on failure
-        // the local entry still holds the new values.
+        // the previous values are put back.
         int idx = coordiList.IndexOf(coord);
         if (-1 < idx)
         {
             // 아바타 뷰어 값을 코디 데이터에 복제
             List<string> equipList = avatarViewer.GetEquipItemList();
+            string[] prevParts = new string[7] { coord.w, coord.x, coord.y, coord.z, coord.f, coord.a, coord.b };
             // equipList indexes follow the w, x, y, z, f, a, b order used by PreviewCoordi.
             coordiList[idx].w = equipList[0];
             coordiList[idx].x = equipList[1];
@@ -556,6 +557,13 @@ public class PopMyCoordi : UIBasePopup
                                         }
                                         else
                                         {
+                                            coord.w = prevParts[0];
+                                            coord.x = prevParts[1];
+                                            coord.y = prevParts[2];
+                                            coord.z = prevParts[3];
+                                            coord.f = prevParts[4];
+                                            coord.a = prevParts[5];
+                                            coord.b = prevParts[6];
                                             ShowErrCode(errCode);
                                         }
 

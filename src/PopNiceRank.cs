@@ -22,10 +22,15 @@ public class PopNiceRank : UIBasePopup {
 
     private bool bShowFirstItem;
     private bool bLastPage;
+    private bool bComputeLoaderShown;
 
     protected override void OnDisable() {
         // Stops a pending page request so no server call starts after the popup is hidden.
         StopCoroutine("WaitForRequest");
+        if (bComputeLoaderShown) {
+            bComputeLoaderShown = false;
+            UISceneController.Instance.CompueteLoader(false, false);
+        }
     }
 
     /// <summary>
@@ -116,7 +121,9 @@ public class PopNiceRank : UIBasePopup {
                 yield return null;
             } else {
                 UISceneController.Instance.CompueteLoader(true, false);
+                bComputeLoaderShown = true;
                 yield return WaitSecond.Get(0.5f);
+                bComputeLoaderShown = false;
                 UISceneController.Instance.CompueteLoader(false, false);
 
                 ReqRankList(pReqPage);

@@ -586,6 +586,8 @@ public class PopOption : UIBasePopup
                 UISceneController.Instance.IsAllowMoveBack = false;
                 OnOpenConfirm();
             }
+            else
+                UISceneController.Instance.IsAllowMoveBack = true;
         });
     }
 
@@ -633,16 +635,21 @@ public class PopOption : UIBasePopup
                             });
                         }
                         else
+                        {
+                            UISceneController.Instance.IsAllowMoveBack = true;
                             ShowErrCode(errCode);
+                        }
                     });
                 }
                 else
                 {
-                    // A mismatched word only shows a notice. Back navigation stays disabled from
-                    // the earlier steps.
+                    // A mismatched word shows a notice and turns back navigation on again.
+                    UISceneController.Instance.IsAllowMoveBack = true;
                     ShowAlertBox("out_miss");
                 }
             }
+            else
+                UISceneController.Instance.IsAllowMoveBack = true;
         });
     }
 

@@ -310,11 +310,10 @@ public class PopPeerDetail : UIBasePopup
 				{
 					param = NetTable.GetAvatarCostumeParam(path);
 					is_equip = param != null;
-					// An unknown costume path stops the whole loop, so later slots keep whatever
-					// they showed before.
-					if(!is_equip) break;
+					// An unknown costume path leaves this slot shown as empty and the loop goes on
+					// to the later slots.
 
-					is_set = param.set_id > 0;
+					is_set = is_equip && param.set_id > 0;
 					if(is_set)
 					{
 						var top = ShopHelper.GetSetItemTopParts(param.set_id);
@@ -332,7 +331,7 @@ public class PopPeerDetail : UIBasePopup
 
 						is_brand = ((param != null) && ShopHelper.IsBrandProduct(param.view));
 					} else {
-						is_brand = ShopHelper.IsBrandProduct(param.view);
+						is_brand = is_equip && ShopHelper.IsBrandProduct(param.view);
 					}
 
 					if(is_equip)
@@ -936,8 +935,8 @@ public class PopPeerDetail : UIBasePopup
 	{
 		if(pErorCode == NetManager.ErrorCode.SUCCESS)
 		{
-			// Exactly one friend entry is expected, the partner for couple_seq; otherwise nothing
-			// happens.
+			// Exactly one friend entry is expected, the partner for couple_seq; otherwise only the
+			// loader is hidden.
 			if(pResultAvatarCouple != null && pResultAvatarCouple.Count == 1 && pResultAvatarCouple[0] != null)
 			{
 				AvatarBase coupleBase1 = new AvatarBase(userInfo);
@@ -946,8 +945,8 @@ public class PopPeerDetail : UIBasePopup
 				NetManager.CoupleInformation(userInfo.couple_seq,
 					(pErorCodeInfo, pResultCoupleInfo) => {
 
-					// The UDP loader is hidden only in this inner callback, so on the path with no
-					// single partner it is not hidden here.
+					// The UDP loader is hidden in this inner callback; on the path with no single
+					// partner it is hidden in the outer else.
 					UISceneController.Instance.UDPLoader(false);
 
 					if(pErorCodeInfo == NetManager.ErrorCode.SUCCESS)
@@ -968,6 +967,10 @@ public class PopPeerDetail : UIBasePopup
 						UISceneController.Instance.ErrorAlertBox(pErorCodeInfo);
 					}
 				});            
+			}
+			else
+			{
+				UISceneController.Instance.UDPLoader(false);
 			}
 		}
 		else

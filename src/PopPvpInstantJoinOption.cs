@@ -108,7 +108,10 @@ public class PopPvpInstantJoinOption : UIBasePopup
         // Setting isOn to a value it already has fires no onValueChanged, so the visuals and the
         // mode are applied by hand when toggle 2 is already on.
         if (true == tgEnterSetting[2].isOn)
+        {
+            pvpQuietMode = (PvpRoomQuiteMode)2;
             UpdateTgEnterSetting(2);
+        }
         else
             tgEnterSetting[2].isOn = true;
 

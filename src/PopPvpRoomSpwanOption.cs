@@ -760,13 +760,13 @@ public class PopPvpRoomSpwanOption : UIBasePopup
 
         if(Mathf.Abs( absSum ) < 80f)    return;
 
-        // Any value of 1 or more moves exactly one step. The count only gates the move, and the
-        // next step needs a new 80-unit run after the reset.
-        this.preveModeIdx   = (int)Mathf.Abs( absSum / 80f );
-        if( this.preveModeIdx > 0 && !LeanTween.isTweening( showModeList[0].gameObject ) )
+        // Each new 80-unit run moves exactly one step. The count holds the runs already used in
+        // this drag, so the next step needs a new 80-unit run.
+        int steps   = (int)Mathf.Abs( absSum / 80f );
+        if( steps > this.preveModeIdx && !LeanTween.isTweening( showModeList[0].gameObject ) )
         {
             this.OnMoveDisc( pDir );
-            this.preveModeIdx   = 0;
+            this.preveModeIdx   = steps;
         }
     }
 
@@ -864,7 +864,7 @@ public class PopPvpRoomSpwanOption : UIBasePopup
             if(this.bEnforceFixCategory)
             {
                 int idx     = this.GetCategoryIdx(UIHelper.PvpCategory.Couple);
-                if(this.optionCateIndex != idx)
+                if(this.optionCateIndex != (int)UIHelper.PvpCategory.Couple)
                 {
                     // Turning the Couple toggle on fires its listener, which stores the current
                     // category in prevCate for later restore.

@@ -141,7 +141,7 @@ public class PopRidingReinforceInfo : UIBasePopup
 
 	private void UpdateGender(string pGender, bool pEnforce = false)
 	{
-		if (nowGender.Equals(pGender) && pEnforce == false)
+		if (string.Equals(nowGender, pGender) && pEnforce == false)
 		{
 			return;
 		}

@@ -127,6 +127,7 @@ public class PopSurpriseStore : UIBasePopup {
 		btnBuy.interactable = IsBuyable();
 
 		// 만기 시간 체크 및 업데이트 루틴
+		StopCoroutine("UpdateRemainTime");
 		StartCoroutine("UpdateRemainTime");
 
 		// 구매 재화 아이콘

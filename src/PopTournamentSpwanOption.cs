@@ -209,7 +209,7 @@ public class PopTournamentSpwanOption : UIBasePopup {
         // otherwise the tier's listed price and currency apply. Example: need_ticket 2 with tt 1
         // falls back to the price.
         bBuyTicket = nowSpwanInfo.need_ticket > 0 && NetManager.monetary.tt >= nowSpwanInfo.need_ticket;
-        txtSpwanPrice.text = !bBuyTicket ? string.Format(NetTable.GetUITxt("common_number3"), nowSpwanInfo.price) : string.Format(NetTable.GetUITxt("common_number1"), NetManager.monetary.tt);
+        txtSpwanPrice.text = !bBuyTicket ? string.Format(NetTable.GetUITxt("common_number3"), nowSpwanInfo.price) : string.Format(NetTable.GetUITxt("common_number1"), nowSpwanInfo.need_ticket);
         imgSpwanMonetary.sprite = bBuyTicket ? UIHelper.GetIconSprite(UIHelper.ICO.ticket, UIHelper.Ticket.tt.ToString()) : SprRefer.Instance.GetMoneySprite(nowSpwanInfo.monetary, false);
 
         btnSpwan.interactable = true;

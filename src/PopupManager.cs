@@ -34,6 +34,8 @@ public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManag
     private void OnDisable()
     {
         StopAllCoroutines();
+        if (null != waitPopupList)
+            waitPopupList.Clear();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -41,6 +43,8 @@ public class PopupManager : ObjectDictionaryModule<Type, UIBasePopup, PopupManag
     {
         // Cancels any queued waits from the previous scene before swapping the prefab table.
         StopAllCoroutines();
+        if (null != waitPopupList)
+            waitPopupList.Clear();
         switch (UISceneController.Instance.MoveToScne)
         {
             case UISceneController.Scene.Main:

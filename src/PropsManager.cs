@@ -150,9 +150,13 @@ public class PropsManager : MonoBehaviour
 
         emoticon.Show(pEmoticonKey, pAvatarController, pTime);
         // Showing an emoticon hides that avatar's speech bubble, so only one pop-up shows per
-        // avatar. GetSpeechBubble may hand back a free or taken-over bubble, which is then hidden
-        // too.
-        GetSpeechBubble(pAvatarController).Hide();
+        // avatar. Only a bubble this avatar already holds is hidden; other avatars' bubbles stay
+        // up.
+        for (int i = 0; i < mSpeechBubbleSrc.Length; i++)
+        {
+            if (mSpeechBubbleSrc[i].avatarController == pAvatarController)
+                mSpeechBubbleSrc[i].Hide();
+        }
     }
     #endregion  //  Speech
 
@@ -174,7 +178,11 @@ public class PropsManager : MonoBehaviour
                 Props_Speech_Emoticon emoticon = GetEmoticonBubble(avatars[i]);
                 // Emoticons received from the network stay up for 10 seconds.
                 emoticon.Show(pEmoticonKey, avatars[i], 10);
-                GetSpeechBubble(avatars[i]).Hide();
+                for (int j = 0; j < mSpeechBubbleSrc.Length; j++)
+                {
+                    if (mSpeechBubbleSrc[j].avatarController == avatars[i])
+                        mSpeechBubbleSrc[j].Hide();
+                }
                 // Only the first avatar with a matching nickname gets the emoticon.
                 break;
             }

@@ -74,7 +74,9 @@ public class Props_Speech_Emoticon : MonoBehaviour
     {
         // Show is called before the avatar is set, so the picture appears even if no head bone is
         // found.
+        gameObject.SetActive(false);
         Show(pEmoticonKey);
+        if (!gameObject.activeSelf) return;
 
         avatarController = pAvatarController;
         Transform[] tfs = avatarController.transform

@@ -30,6 +30,6 @@ public class RandomIndexGenerator
         return URandom.Range(0, pMax);
       // Each call advances lotation, stepping through genKey. Example: offset 3, key 9, pMax 10
       // gives 12 wrapped to 2.
-      return this.latestOffset = (int) Mathf.Repeat(pOffest + this.genKey[(int) Mathf.Repeat(this.lotation++, this.genKey.Length - 1)], pMax);
+      return this.latestOffset = (int) Mathf.Repeat(pOffest + this.genKey[(int) Mathf.Repeat(this.lotation++, this.genKey.Length)], pMax);
     }
 }

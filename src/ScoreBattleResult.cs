@@ -139,6 +139,7 @@ public class ScoreBattleResult : MonoBehaviour
     private IEnumerator OnSendServerGameResult(long pGameSeq, string pMusicID, int pScore, bool pIsCrazyTime)
     {
         int _msgReqStatus = 0;
+        result = null;
 
         GameLib.NetManager.ScoreBattleFinish(pGameSeq, pMusicID, pScore, pIsCrazyTime, (GameLib.NetManager.ErrorCode pErorCode, GameLib.NetData.ScoreBattleDone pResult) =>
         {
@@ -287,7 +288,7 @@ public class ScoreBattleResult : MonoBehaviour
                 {
                     imgLevelAfterProgress.value = updateSize;
                     txtExpRatio.text = string.Format("({0:P2})", updateSize);
-                }, (float)result.before.exp / (float)result.before.max_exp
+                }, imgLevelAfterProgress.value
                 , 1, 0.2f);
 
                 yield return WaitSecond.Get(0.21f);

@@ -33,7 +33,7 @@ public class ScreenFader : UIBehaviour
         LeanTween.cancel(gameObject);
         if (pDelay > 0)
         {
-            LeanTween.delayedCall(pDelay, () =>
+            LeanTween.delayedCall(gameObject, pDelay, () =>
             {
                 SetColor(pType, pColor);
                 DoFx(pType, pDuration, pKeep);

@@ -98,7 +98,7 @@ public class ScrollGrid : UIBehaviour
 				{
 					anchoredPos.x = thisLoopIdx * itemScale.x;
 				}
-				anchoredPos.y = -(ItemScale.y * itemRows + itemScale.y * (currentItemNo / loopCnt));
+				anchoredPos.y = (direction == Direction.Horizontal) ? -thisLoopIdx * ItemScale.y : -(ItemScale.y * itemRows + itemScale.y * (currentItemNo / loopCnt));
 
 				item.anchoredPosition = anchoredPos;
 
@@ -135,7 +135,7 @@ public class ScrollGrid : UIBehaviour
 				{
 					anchoredPos.x = ItemScale.x * (loopCnt - (thisLoopIdx + 1));
 				}
-				anchoredPos.y = -ItemScale.y * (currentItemNo / loopCnt);
+				anchoredPos.y = (direction == Direction.Horizontal) ? -(loopCnt - (thisLoopIdx + 1)) * ItemScale.y : -ItemScale.y * (currentItemNo / loopCnt);
 				item.anchoredPosition = anchoredPos;
 
 				if (OnCallbackChangePosition != null)
@@ -224,7 +224,7 @@ public class ScrollGrid : UIBehaviour
 			RectTransform item;
 			// Reuses existing views where the pool is already large enough and makes clones only
 			// for the shortfall.
-			if (itemList.Count < this.showingAmount)
+			if (cnt >= itemList.Count)
 			{
 				item = Instantiate<RectTransform>(instatiateTrs);
 				item.SetParent(base.transform, false);
@@ -288,6 +288,7 @@ public class ScrollGrid : UIBehaviour
 		if (scRect != null)
 			scRect.StopMovement();
 
+		isCompleteInit = false;
 		currentItemNo = 0;
 		prevFrameMoved = 0;
 

@@ -114,6 +114,15 @@ public class SenarioPlayer : UISenario
                 DestroyImmediate(tempAvatar.gameObject);
                 DestroyImmediate(tempAvatar);
             }
+
+            if (direction == Direction.LEFT)
+            {
+                isLComplete = true;
+            }
+            else
+            {
+                isRComplete = true;
+            }
         });
     }
 

@@ -112,8 +112,9 @@ public class SoundPlayer : MonoBehaviour
 
     private void SetFade(bool bFadeIn, float fadeTime, System.Action callback = null)
     {
-        // Fades run between 0.05 and 1, never down to silence.
-        LeanTween.value(gameObject, UpdateVolume, bFadeIn ? 0.05f : 1.0f, bFadeIn ? 1.0f : 0.05f, fadeTime).setOnComplete(callback);
+        // Fades run between 5% and 100% of the configured SFX volume, never down to silence.
+        float maxVolume = GameConfiguration.IsInit() ? GameConfiguration.Instance.GetSfxVolume(true) : 1.0f;
+        LeanTween.value(gameObject, UpdateVolume, bFadeIn ? 0.05f * maxVolume : maxVolume, bFadeIn ? maxVolume : 0.05f * maxVolume, fadeTime).setOnComplete(callback);
     }
 
     void UpdateVolume (float value)

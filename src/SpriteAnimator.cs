@@ -44,6 +44,12 @@ public class SpriteAnimator : UIBehaviour
 
 				if(frameCurrent >= frameList.Length)
 				{
+					if(!loop)
+					{
+						frameCurrent = frameList.Length - 1;
+						UpdateHolder();
+						yield break;
+					}
 					frameCurrent = 0;
 					frameCounter = 0;
 				}

@@ -137,15 +137,17 @@ public class SpriteText : MonoBehaviour
         {
             text = value;
             char[] chars = text.ToCharArray();
+            int shown = Mathf.Min(chars.Length, charImages.Length);
             for (int i = 0; i < charImages.Length; i++)
             {
                 if(chars.Length > i)
                 {
+                    int c = align == SPRITE_TEXT_ALIGN.LEFT ? chars.Length - shown + i : chars.Length - i - 1;
                     // A character with no sprite hides its slot, and slots past the text are
                     // hidden. Longer text shows only its last charImages.Length characters.
-                    if (sprites.ContainsKey(chars[chars.Length - i - 1].ToString()))
+                    if (sprites.ContainsKey(chars[c].ToString()))
                     {
-                        charImages[i].sprite = sprites[chars[chars.Length - i - 1].ToString()];
+                        charImages[i].sprite = sprites[chars[c].ToString()];
                         charImages[i].gameObject.SetActive(true);
                     }
                     else

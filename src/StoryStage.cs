@@ -281,6 +281,7 @@ public class StoryStage : StageBase
 
         for (int i = 0; i < EnterTo.enemyTeam.member.Length; i++)
         {
+            if (EnterTo.enemyTeam.member[i] == null) continue;
             EnterTo.enemyTeam.member[i].gameObject.transform.rotation = Quaternion.identity;
             EnterTo.enemyTeam.member[i].Show();
         }

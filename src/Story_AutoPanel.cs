@@ -105,7 +105,7 @@ public class Story_AutoPanel : GameLib.ControllerBase<AUTO_STATE>
 		btnExit.onClick.AddListener(()=>
 			{
 				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.SELECTABLE, new Vector2(900.0f, 400.0f), NetTable.GetUITxt("auto_msg_cancel"), 32,"message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), 
-					pInputResult => OnStateCallback(STATE.COUNT_CANCLE));
+					pInputResult => { if (pInputResult == 0) OnStateCallback(STATE.COUNT_CANCLE); });
 			});
 
 		numberCnt.sprite = numbers[0];

@@ -139,7 +139,7 @@ public class Story_ChaboPreviewBoard : MonoBehaviour
         }
 
         lastValue = 90;
-        while(lastValue > 0)
+        while(lastValue >= 0)
         {
             rt.rotation = Quaternion.Euler(lastValue, 0, 0);            
             lastValue -= 5f;

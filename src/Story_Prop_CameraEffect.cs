@@ -33,6 +33,7 @@ public class Story_Prop_CameraEffect : MonoBehaviour
 			yield return WaitSecond.EndOfFrame;
 			lTime = lTime + 0.1f;
 		}
+		fadeImage.color = new Color (0f, 0f, 0f, 0f);
 	}
 
 	public IEnumerator FadeLight(Color pColor)
@@ -58,6 +59,7 @@ public class Story_Prop_CameraEffect : MonoBehaviour
 			yield return WaitSecond.EndOfFrame;
 			lTime = lTime + 0.1f;
 		}
+		fadeImage.color = new Color (0f, 0f, 0f, 1f);
 	}
 
 	public IEnumerator FadeOut()

@@ -46,6 +46,7 @@ public class Story_Result_Popup : MonoBehaviour
 
         if (pIsNewEpi)  //다음 에피소드 오픈
         {
+            isPopupNext = false;
             this.Show(Story_Result_Popup.STORYMODE_RESULT_POPUP_STATE.NEW_EPISODE_OPEN, pAfterEpi, delegate ()
             {
                 isPopupNext = true;

@@ -475,7 +475,7 @@ public class Story_Result_Success_UI : MonoBehaviour
                     imgLevelAfterProgress.value = updateSize;
                     txtExpRatio.text = string.Format("({0:P2})", updateSize);
                 },
-                (float)_resultGame.before.exp / (float)_resultGame.before.max_exp, 1, 0.2f);
+                imgLevelAfterProgress.value, 1, 0.2f);
 
                 yield return WaitSecond.Get(0.21f);
 
@@ -715,12 +715,12 @@ public class Story_Result_Success_UI : MonoBehaviour
             storyList.Clear();
 
             // After the last reachable stage, the next stage is stage 1 of the next episode. This
-            // search does not filter by storytype.
+            // search keeps only the same storytype.
             int episode = pStoryParam.episode + 1;
             for (tickStory = 0; tickStory < infinityStoryList.Count; tickStory++)
             {
                 sameStory = infinityStoryList[tickStory];
-                if (sameStory.episode != episode) continue;
+                if (!sameStory.storytype.Equals(pStoryParam.storytype) || sameStory.episode != episode) continue;
                 if (sameStory.level > GameLib.NetManager.user.GetLevel()) continue;
                 storyList.Add(sameStory);
             }

@@ -20,6 +20,7 @@ public abstract class SwipeController : MonoBehaviour
 
 	void OnDisable()
 	{
+        if (!bInitComplete) return;
         SpawnItems();
 	}
 

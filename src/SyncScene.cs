@@ -141,8 +141,8 @@ public class SyncScene : UIBehaviour
 	public void Delete()
 	{
 		// The mode set up on avatar[0] is undone first, then every created avatar is destroyed.
-		// bAvatarRankingMode is never set to true in this class, so ExitCoupleMode is the branch
-		// taken here.
+		// bAvatarRankingMode is set when the winner avatars enter ranking mode, and selects which
+		// mode is exited here.
 		if (avatar.Count > 0)
 		{
 			if (bAvatarRankingMode == true)
@@ -627,6 +627,7 @@ public class SyncScene : UIBehaviour
 			UIHelper.ChangeLayer(avatar[i].transform, nSyncSceneLayer);
 		}
 
+		bAvatarRankingMode = true;
 		switch (pSyncType)
 		{
 			case SyncType.story:

@@ -43,12 +43,12 @@ public struct TextGradationMove
             return false;
         }
         this.m_Add_pos += this.m_MoveSpeed * Time.deltaTime;
-        // Once the position passes one unit beyond the base, base and position snap to the floor
-        // and the wait starts again. For example, base 0 and position 1.03 both become 1.
-        if (Mathf.Abs(this.m_Add_pos) >= this.m_PBasePos + 1f)
+        // Once the position passes one unit beyond the base, base and position snap to the whole
+        // unit reached and the wait starts again. For example, base 0 and position 1.03 both become 1.
+        if (Mathf.Abs(this.m_Add_pos - this.m_PBasePos) >= 1f)
         {
             this.m_BreakTime = 0f;
-            float num2 = Mathf.Floor(this.m_Add_pos);
+            float num2 = (this.m_MoveSpeed > 0f) ? Mathf.Floor(this.m_Add_pos) : Mathf.Ceil(this.m_Add_pos);
             this.m_PBasePos = num2;
             this.m_Add_pos = num2;
         }

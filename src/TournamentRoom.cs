@@ -198,6 +198,7 @@ public class TournamentRoom : BaseRoom {
         // The reserved order and the play flag are cleared so a later room starts clean.
         _reserveOrder = 0;
         bRecvPlay = false;
+        playerList.Clear();
 
         gameObject.SetActive(false);
         // Reset the room info so the next entry starts without data from this room.
@@ -337,7 +338,7 @@ public class TournamentRoom : BaseRoom {
         PlayerInfo pMyUser = PVPRoomHelper.GetMyPlayerInfo<PlayerInfo>(playerList);
         // In a team tournament, a teammate leaving makes this client leave too and re-enter
         // tournament matching.
-        if (DynamicEnvironment.TournamentTeamIdx != 0 && pPulltoSeq.team == pMyUser.team) {
+        if (DynamicEnvironment.TournamentTeamIdx != 0 && pMyUser != null && pPulltoSeq.team == pMyUser.team) {
             pvpNet.RequestHideExitRoom();
             UISceneController.Instance.TCPLoader(true);
             int pStageType = 1;
@@ -493,7 +494,7 @@ public class TournamentRoom : BaseRoom {
 
         // The sync answer is sent on every call, but the countdown UI and chat only react when the
         // remaining time actually changes, so a repeated value posts no duplicate message.
-        if (_remainSyncTime == pRemainTime) return;
+        if (_remainSyncTime == Math.Max(pRemainTime, 0)) return;
         _remainSyncTime = pRemainTime;
 
         // The displayed time is offset by SYNC_TIME. With SYNC_TIME at 5, a remaining time of 15
@@ -516,7 +517,7 @@ public class TournamentRoom : BaseRoom {
         }
         else {
             UISceneController.Instance.chatRefer.AddNotifyMsg(NetTable.GetUITxt("chatting_room_start"), false, ChatRefer.CHAT_TYPE.ALL);
-            // Clamp to 0 so that a later negative value counts as a change and is handled once.
+            // Clamp to 0 so that later values at or below zero count as no change and are ignored.
             _remainSyncTime = 0;
         }
     }

@@ -93,9 +93,9 @@ public class TournamentRoom_Status_UI : BaseRoomStatus
         cur_mode = pInfo.GetMode;
 
         UpdateUI_BG();
+        UpdateUI_TournamentObtainPoint(pInfo.tournType == 0u);
         UpdateUI_Info(pInfo.teamMode, pInfo.stage, pInfo.music, (GameLib.UIHelper.Phase)pInfo.Phase, pInfo.Mode);
         UpdateUI_TeamBTN(pInfo.teamMode, pInfo.Mode);
-        UpdateUI_TournamentObtainPoint(pInfo.tournType == 0u);
         StartCoroutine(OnWaitAvatarRefreshROOM());
     }
 
@@ -186,8 +186,8 @@ public class TournamentRoom_Status_UI : BaseRoomStatus
             else if (bgZ <= 0f)
                 bgZ += maxAddAngle;
 
-            rectSearch.localEulerAngles.SetZ(bgZ);
-            rectSpinParent.localEulerAngles.SetZ(z);
+            rectSearch.localEulerAngles = new Vector3(rectSearch.localEulerAngles.x, rectSearch.localEulerAngles.y, bgZ);
+            rectSpinParent.localEulerAngles = new Vector3(rectSpinParent.localEulerAngles.x, rectSpinParent.localEulerAngles.y, z);
 
             // Keeps the search object pinned to the spinner's world position every frame.
             objSearch.transform.position = objSpin.transform.position;
@@ -345,11 +345,14 @@ public class TournamentRoom_Status_UI : BaseRoomStatus
 
     #region local btn
     /// <summary>
-    /// Only these listeners are cleared; macro, emoticon and hot-chat listeners are added again on
-    /// every Init without being removed first.
+    /// These listeners are cleared; for macro, emoticon and hot-chat only this panel's own handlers
+    /// are removed before being added again on every Init.
     /// </summary>
     private void SetBtn_Clear()
     {
+        btnMacro.onClick.RemoveListener(OnClickMacroBtn);
+        btnEmot.onClick.RemoveListener(OnClickEmotBtn);
+        btnHotChat.onClick.RemoveListener(OnClickHotChatBtn);
         btnQuality.onClick.RemoveAllListeners();
         btnObtainPointList.onClick.RemoveAllListeners();
         preventTopPanel.GetComponent<Button>().onClick.RemoveAllListeners();

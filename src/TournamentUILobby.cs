@@ -40,6 +40,7 @@ public class TournamentUILobby : UIBaseState
     private Coroutine coroutineInviteMsg;
     private int nowDetailID;
     private Queue<InviteMsg> msgInviteList = new Queue<InviteMsg>();
+    private bool isLeaving;
 
     public override void OnEnter()
     {
@@ -62,6 +63,12 @@ public class TournamentUILobby : UIBaseState
 
     public override void OnLeave()
     {
+        if (isLeaving)
+        {
+            return;
+        }
+        isLeaving = true;
+
         StopCheckTournamentLobbyKeep();
 
         if (null != coroutineInviteMsg)
@@ -71,6 +78,7 @@ public class TournamentUILobby : UIBaseState
 
         SingletonWithMono<PopupManager>.Instance.ClosePopup();
         gameObject.SetActive(false);
+        isLeaving = false;
     }
 
     /// <summary>

@@ -1294,8 +1294,8 @@ public class TournamentUIReady : UIBaseState
                     tmParam = new TournamentHelper.TournamentParam(tmInfo);
                     bHost = (!bGmTournament && tmInfo.is_host.Equals("y"));
 
-                    coroutineCalcRemainTime = StartCoroutine(CalcRemainTime());
                     UpdateReqTmRankList(pReqPage, pTab, NetManager.TournamentRank);
+                    coroutineCalcRemainTime = StartCoroutine(CalcRemainTime());
                     bRefreshWaiting = false;
                     break;
                 default:
@@ -1710,6 +1710,8 @@ public class TournamentUIReady : UIBaseState
                 bRefreshWaiting = false;
                 // RefreshPage and the regist/start paths stop or skip the countdown. The fallback
                 // error path restarts it so the timer keeps running.
+                if (coroutineCalcRemainTime != null)
+                    StopCoroutine(coroutineCalcRemainTime);
                 coroutineCalcRemainTime = StartCoroutine(CalcRemainTime());
                 ShowErrCode(pErrCode);
                 break;

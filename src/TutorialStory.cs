@@ -276,6 +276,7 @@ public class TutorialStory : ControllerBase<TUTORIAL_STORYMODE>
                 (float pRatio) => {
                     progress.value = 0.25f + pRatio * 0.25f;
                 }));
+            isOwnBundle = true;
         }
         else
         {

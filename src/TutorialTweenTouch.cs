@@ -37,11 +37,11 @@ public class TutorialTweenTouch : UITween
 
     public override void Begin()
     {
-        // Resets to fromAngle first, so the relative rotateAround by toAngle - fromAngle ends
-        // exactly at toAngle. With the defaults that is 0 to 10 degrees.
-        gameObject.transform.localRotation = Quaternion.AngleAxis(fromAngle, direction);
+        // Resets to fromAngle first; the tween, kept on this object so OnDisable cancels it, turns
+        // target from fromAngle to toAngle through UpdateRotate. With the defaults that is 0 to 10 degrees.
+        target.localRotation = Quaternion.AngleAxis(fromAngle, direction);
         
-        LTDescr descr = LeanTween.rotateAround(this.gameObject, direction, toAngle - fromAngle, duration)
+        LTDescr descr = LeanTween.value(gameObject, UpdateRotate, fromAngle, toAngle, duration)
             .setIgnoreTimeScale(true)
             .setOnCompleteOnRepeat(true);
 

@@ -45,6 +45,7 @@ public class Tutorial_UI : MonoBehaviour
     private GameObject findObj;
     public GameObject TargetObj => findObj;
     private GameObject findArrowObj;
+    private Vector2? btSkipBasePos;
 
 
     protected void OnEnable()
@@ -65,9 +66,11 @@ public class Tutorial_UI : MonoBehaviour
         if (GameUtil.IsIPhoneX)
         {
             var _rt = btSkip.GetComponent<RectTransform>();
+            if (!btSkipBasePos.HasValue)
+                btSkipBasePos = _rt.anchoredPosition;
             // The skip button is shifted left by half the width reported by GetIPhoneHideWidth on
             // devices flagged as iPhone X.
-            _rt.anchoredPosition = new Vector2(_rt.anchoredPosition.x - GameUtil.GetIPhoneHideWidth(true) / 2, _rt.anchoredPosition.y);
+            _rt.anchoredPosition = new Vector2(btSkipBasePos.Value.x - GameUtil.GetIPhoneHideWidth(true) / 2, btSkipBasePos.Value.y);
         }
     }
 
@@ -380,8 +383,14 @@ public class Tutorial_UI : MonoBehaviour
         {
             findArrowObj = GameObject.Find(pName);
 
-            // This branch waits only for the object to become active and does not poll for it to
-            // exist.
+            // This branch polls once per frame until the object exists, then waits for it to
+            // become active.
+            while (findArrowObj == null)
+            {
+                findArrowObj = GameObject.Find(pName);
+                yield return WaitSecond.EndOfFrame;
+            }
+
             while (!findArrowObj.activeInHierarchy)
             {
                 yield return WaitSecond.EndOfFrame;
@@ -389,8 +398,8 @@ public class Tutorial_UI : MonoBehaviour
         }
         else
         {
-            // The empty-name branch clears findObj, not findArrowObj.
-            findObj = null;
+            // The empty-name branch clears findArrowObj.
+            findArrowObj = null;
         }
     }
 
@@ -570,14 +579,14 @@ public class Tutorial_UI : MonoBehaviour
                 // With a non-centred pivot the parent-relative position marks an edge or corner,
                 // so it is shifted to the centre before the pivot is forced to (0.5, 0.5). For a
                 // pivot of 0 and a width of 200 at scale 1, x moves right by 100. Any other
-                // non-centred pivot multiplies half the scaled size by the negated pivot, so a
+                // non-centred pivot multiplies the scaled size by (0.5 - pivot), so a
                 // pivot of 1 with the same width moves x left by 100.
-                _tmpPosition.x = _tmpPosition.x + (_changeTarget.pivot.x == 0 ? 1f : -_changeTarget.pivot.x) * (_changeTarget.sizeDelta.x / 2 * _changeTarget.localScale.x);
+                _tmpPosition.x = _tmpPosition.x + (0.5f - _changeTarget.pivot.x) * (_changeTarget.sizeDelta.x * _changeTarget.localScale.x);
             }
 
             if (_changeTarget.pivot.y != 0.5f)
             {
-                _tmpPosition.y = _tmpPosition.y + (_changeTarget.pivot.y == 0 ? 1f : -_changeTarget.pivot.y) * (_changeTarget.sizeDelta.y / 2 * _changeTarget.localScale.y);
+                _tmpPosition.y = _tmpPosition.y + (0.5f - _changeTarget.pivot.y) * (_changeTarget.sizeDelta.y * _changeTarget.localScale.y);
             }
 
             _changeTarget.pivot = new Vector2(0.5f, 0.5f);

@@ -18,8 +18,8 @@ public class TweenObjAlpha : UITween
         currentIdx = 0;
         target = grphics[currentIdx];
 
-        // Fallback applies only to the first slot; later null entries from NextTween are used as
-        // they are.
+        // Fallback applies to the first slot here; later null entries are handled the same way in
+        // NextTween.
         if (target == null)
             target = GetComponent<Graphic>();
     }
@@ -53,6 +53,8 @@ public class TweenObjAlpha : UITween
     protected override void NextTween()
     {
         target = grphics[currentIdx];
+        if (target == null)
+            target = GetComponent<Graphic>();
 
         Begin();
     }

@@ -25,7 +25,7 @@ public class UIAccumulateReward : MonoBehaviour
 
                 if (pCur <= 5.0f)
                 {
-                    slProgress[1].value = 1.0f;
+                    slProgress[1].value = pCur / 5.0f;
                     slProgress[2].value = 0.0f;
                     break;
                 }

@@ -235,6 +235,7 @@ public class UIPackage : MonoBehaviour {
 
         // 오류 발생하면 닫기
         if ( occurError ) {
+            UISceneController.Instance.CompueteLoader(false, false);
             this.Exit();
             yield break;
         }
@@ -325,6 +326,7 @@ public class UIPackage : MonoBehaviour {
         );
 
         if ( loadedPackage == null || loadedPackage.Count == 0 ) {
+            UISceneController.Instance.CompueteLoader(false, false);
             this.Exit();
             yield break;
         }
@@ -414,8 +416,8 @@ public class UIPackage : MonoBehaviour {
 
             // medalCount counts every "m" entry in the package list, and activeCount counts this
             // prefab's "m" products with remain_days above -1. Reaching that count hides the
-            // prefab, so when the server sends no "m" entries, 0 >= 0 hides every prefab.
-            if ( activeCount >= medalCount ) {
+            // prefab; when the server sends no "m" entries, this rule is skipped.
+            if ( medalCount > 0 && activeCount >= medalCount ) {
                 IsSoldOut = true;
             }
 
@@ -482,6 +484,7 @@ public class UIPackage : MonoBehaviour {
         );
 
         if ( loadedPackage == null || loadedPackage.Count == 0 ) {
+            UISceneController.Instance.CompueteLoader(false, false);
             this.Exit();
             yield break;
         }
@@ -596,7 +599,7 @@ public class UIPackage : MonoBehaviour {
 
             // Any sold-out "a", "u", "n", "t" or "c" product, or a missing couple for "c", sets
             // IsLimited and hides the prefab, like the medal-count rule.
-            if ( activeCount >= medalCount || IsLimited ) {
+            if ( ( medalCount > 0 && activeCount >= medalCount ) || IsLimited ) {
                 IsSoldOut = true;
             }
 
@@ -643,6 +646,7 @@ public class UIPackage : MonoBehaviour {
         );
 
         if ( loadedRoulette == null || loadedRoulette.Count == 0 ) {
+            UISceneController.Instance.CompueteLoader(false, false);
             this.Exit();
             yield break;
         }
@@ -806,6 +810,7 @@ public class UIPackage : MonoBehaviour {
             return;
         }
 
+        if ( current != null ) current.gameObject.SetActive(false);
         current = productsQueu.Dequeue();
         current.gameObject.SetActive(true);
         btnActivate.gameObject.SetActive(true);
@@ -908,9 +913,8 @@ public class UIPackage : MonoBehaviour {
     /// 지정한 이벤트를 보여줘야 하는지를 반환합니다.
     /// </summary>
     public bool IsPreventShow (string pKey) {
-        // The end time is compared with the start of today's hour and minute. An entry saved
-        // yesterday for midnight tonight stays hidden until today's start passes it, which is the
-        // next day.
+        // The end time and today are compared by date only. An entry saved yesterday for
+        // midnight tonight shows again from today on.
         DateTime dt = NetManager.ServerTime;
         dt = dt.AddHours(-dt.Hour);
         dt = dt.AddMinutes(-dt.Minute);
@@ -919,7 +923,7 @@ public class UIPackage : MonoBehaviour {
         if ( dtList.ContainsKey(pKey) ) {
             // An expired entry is deleted and the prefs are saved again, so old keys do not pile
             // up.
-            if ( dtList[pKey] < dt ) {
+            if ( dtList[pKey].Date <= dt.Date ) {
                 dtList.Remove(pKey);
                 PlayerPrefsSerializer.Serialize(PREFS_KEY, dtList);
                 return false;

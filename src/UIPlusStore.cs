@@ -97,8 +97,12 @@ public class UIPlusStore : MonoBehaviour
         bool bFreeProduct = false;
 
         txtMyBuyCnt.text = string.Format(NetTable.GetUITxt("plusstore_number"), plusStoreInfo.my_buy_cnt, plusStoreInfo.buy_max_cnt);
-        // Each call starts a new timer coroutine; RefreshPlusProductList calls this again after a
+        // Each call replaces the timer coroutine; RefreshPlusProductList calls this again after a
         // purchase.
+        if (coroutineRemainTime != null)
+        {
+            StopCoroutine(coroutineRemainTime);
+        }
         coroutineRemainTime = StartCoroutine(UpdateRemainTime(plusStoreInfo.to_dt));
         // The exception pay type marks a store-priced offer: no currency icon, price text moved to
         // x 0 and shown with the store price format.
@@ -182,6 +186,10 @@ public class UIPlusStore : MonoBehaviour
                 bLastPage = pPlusList.Count == 0;
                 if (bLastPage == true)
                 {
+                    if (bWaitFoundSlot == true)
+                    {
+                        UpdatePlusGrid();
+                    }
                     return;
                 }
 
@@ -212,7 +220,7 @@ public class UIPlusStore : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdatePlusGrid()
     {
-        if (bLastPage == true)
+        if (bLastPage == true && plusProductList.Count == 0)
         {
             return;
         }

@@ -565,9 +565,9 @@ public bool rightActive;
             // 강조 문구를 감지했고 폰트효과 중 강조문구에 도달했을 때 색깔 삼 자리를 추가해서 현재까지 텍스트를 보여준다...
             if (st > -1 && pos >= Mathf.Max(0, st - 3))
             {
-                // If no closing tag follows, ed is -1 and cut becomes HIGHLIGHT_ED.Length - 1, so
-                // only a short prefix is shown before pos moves past it.
-                int cut = Mathf.Min(fullTxt.Length, ed + HIGHLIGHT_ED.Length);
+                // If no closing tag follows, ed is -1 and the rest of the line is shown at once,
+                // which moves pos past the end.
+                int cut = ed < 0 ? fullTxt.Length : Mathf.Min(fullTxt.Length, ed + HIGHLIGHT_ED.Length);
                 tempTxt = fullTxt.Substring(0, cut);
                 txtDialogue.text = tempTxt;
 

@@ -123,13 +123,14 @@ public abstract class UITween : UIBehaviour
         }
         else
         {
-            // Once mode never advances, so a multi-target Once run stops after the first target.
-            if (loopType == TweenLoopType.Once)
-                return;
-
+            // Once mode advances through the targets and stops after the last one.
             currentIdx++;
             if (currentIdx > lastIdx)
+            {
                 currentIdx = 0;
+                if (loopType == TweenLoopType.Once)
+                    return;
+            }
         }
 
         NextTween();

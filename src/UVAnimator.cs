@@ -27,7 +27,8 @@ public class UVAnimator : MonoBehaviour {
     [MethodImpl(MethodImplOptions.NoInlining)]
     void OnDisable()
     {
-        StopCoroutine(routine);
+        if (routine != null)
+            StopCoroutine(routine);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -83,6 +84,7 @@ public class UVAnimator : MonoBehaviour {
         {
             sTime += second;
             SetUVRect();
+            nowFrame++;
             // Set Next
             uvX += width;
             if (uvX >= 1)
@@ -94,7 +96,6 @@ public class UVAnimator : MonoBehaviour {
                     ResetUVPos();
                 }
             }
-            nowFrame++;
             // The animation wraps after maxFrame frames, so 14 frames on a 4x4 sheet skip the last
             // two cells.
             if (nowFrame >= maxFrame)

@@ -15,9 +15,9 @@ public class WebViewTest : MonoBehaviour
             if (WView != null)
             {
                 WView.SetVisibility(false);
-                // Destroys only the WebViewObject component, so the "WebView" GameObject and its
-                // RectTransform stay, and a fresh object is created on every Escape.
-                DestroyImmediate(WView);
+                // Destroys the whole "WebView" GameObject, including its RectTransform, before a
+                // fresh object is created on every Escape.
+                DestroyImmediate(WView.gameObject);
                 ShowWebA("http://webview-host.example:20831/file/movie.html", 50, 50, 50, 50);
 
             }

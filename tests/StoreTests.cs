@@ -216,6 +216,17 @@ public class StoreTests
                 Assert.Single(s.Me.iap_orders);
                 Assert.Equal(0, s.Server.Money(s.Me, "rb"));
             }
+
+            // An order the server refuses shows its error; once closed, the store's back key works again.
+            Run(() => module._alert.STATEPOP == AlertBox.State.OPENED);
+            module._alert.btnConfirm.onClick.Invoke();
+            Run(() => module._alert.STATEPOP == AlertBox.State.IDLE);
+            module.DoIAPObsanor(BuildConfiguration.StoreType.Google, "ruby_100", 0.5f, -1);
+            Run(() => module._alert.STATEPOP == AlertBox.State.OPENED);
+            Assert.Equal(NetTable.GetSystemTxt("ERROR_INAPP_PURCHASE_NOT_FIND"), module._alert.textContents.text);
+            module._alert.btnConfirm.onClick.Invoke();
+            Run(() => module._alert.STATEPOP == AlertBox.State.IDLE);
+            Assert.True(module._allowExit);
         }
     }
 

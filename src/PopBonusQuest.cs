@@ -485,6 +485,10 @@ public class PopBonusQuest : UIBasePopup
 						UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(pInfo2[0], pList2, pAttend, pTodayInfo2);
 					});
 				}
+				else
+				{
+					UISceneController.Instance.TCPLoader(false);
+				}
 			}
 			else
 			{

@@ -532,6 +532,9 @@ public class ElementMainCenter : UIBehaviour {
 							}
 						});
 					}
+					else {
+						UISceneController.Instance.TCPLoader(false);
+					}
 				}
 				else {
 					UISceneController.Instance.TCPLoader(false);

@@ -269,6 +269,8 @@ public class MainUIFam : UIBaseState
           this.ShowErrorCode(err);
       }));
     }
+    else
+      UISceneController.Instance.TCPLoader(false);
   }
 
   private void OnRefreshUserListResult(NetManager.ErrorCode errCode, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)

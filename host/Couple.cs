@@ -25,6 +25,8 @@ public static partial class Scenes
                 ani.AddClip(clip, clip.name);
                 ani.clip = clip;
             });
+        // A couple grade row shows its den, EXP and CP bonuses (the code's three texts).
+        EngineHost.RegisterBlank<ItemCoupleGradeSlot>(row => row.txtBenefit = Row<Text>(row, "txtDen", "txtExp", "txtCp"));
         EngineHost.RegisterPrefab("UI/Pop/PopCoupleRingEnchant", root =>
         {
             var pop = root.AddComponent<PopCoupleRingEnchant>();

@@ -302,9 +302,17 @@ public class StartTests
             Assert.False(UnityEngine.Object.FindObjectOfType<MainUIBag>().gridGem.gameObject.activeInHierarchy);
             BackToLobby();
             // The cube store's rows each draw their own reward: a costume, then den.
+            lock (server.Sync)
+            {
+                Account cuber = server.Accounts.Single(a => a.nick == "Mina");
+                cuber.money["ct"] = GameLib.NetManager.monetary.ct = 7;
+                cuber.money["cs"] = GameLib.NetManager.monetary.cs = 3;
+            }
             TapWhen(() => true, "Canvas/Main/MainUIDefault/RC/btnSecretCube");
             TapWhen(() => Active("Canvas/Main/MainUISecretCube/btnStore"), "Canvas/Main/MainUISecretCube/btnStore");
             Run(() => !string.IsNullOrEmpty(Text("PopupManager/PopExchangeStore/grid/1/txtPrice")));
+            // Each cube currency shows its own balance.
+            Assert.Equal(new[] { "7", "3" }, new[] { Text("PopupManager/PopExchangeStore/txtCT"), Text("PopupManager/PopExchangeStore/txtCS") });
             Assert.Equal("Braided hair", Text("PopupManager/PopExchangeStore/grid/0/rewardBase/txtRewardName"));
             Assert.Equal("den", Text("PopupManager/PopExchangeStore/grid/1/rewardBase/txtRewardName"));
             TapWhen(() => true, "PopupManager/PopExchangeStore/btnClose");
@@ -544,6 +552,17 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIDefault/RC/btnCoupleMission"), "Canvas/Main/MainUIDefault/RC/btnCoupleMission");
             Run(() => Text("Canvas/Main/MainUICoupleMission/txtClearCount") == "Cleared 1/1");
             Assert.DoesNotContain("/btnGet", Commands.Screen());
+            BackToLobby();
+            // A nickname ticket from the mail box renames with no rubies in hand: its request takes none.
+            lock (server.Sync) { server.Give(mina, "ticket", "ni", 1, "op"); mina.money["rb"] = GameLib.NetManager.monetary.rb = 0; }
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/RB/btnMailBox");
+            TapWhen(() => Text("Canvas/Main/MainUIMailBox/gridMailBox/0/txtDesc") == "Nickname ticket x1", "Canvas/Main/MainUIMailBox/gridMailBox/0/btnGet");
+            Run(() => Active("PopupManager/PopChangeName/inputName/inputText"));
+            Commands.Type("PopupManager/PopChangeName/inputName/inputText", "Nina"); Run(Wait(5));
+            TapWhen(() => true, "PopupManager/PopChangeName/btnConfirm");
+            TapWhen(() => AlertSays("to Nina?"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => AlertSays("now Nina"), "UISceneController/compAlert/btnConfirm");
+            lock (server.Sync) Assert.Equal("Nina", mina.nick);
             BackToLobby();
             // The options' logout returns to the intro (the guest's id is cleared), where a guest logs in again.
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");

@@ -266,8 +266,8 @@ public class PopCoupleRingInfo : UIBasePopup
 	/// </summary>
 	void OnRequestCoupleInQuery( string pTargetRingId, int pEnchantUpgradeNum )
 	{
-		// This loader is turned off only inside the second callback. The early returns on an error
-		// or a bad partner result leave it for ErrorAlertBox or leave it on.
+		// This loader is turned off inside the second callback. The early return on an error
+		// leaves it for ErrorAlertBox; a bad partner result turns it off.
 		UISceneController.Instance.UDPLoader( true );
 
 		// 1) 상대방 아바타 커플정보를 가지고온다.
@@ -283,6 +283,7 @@ public class PopCoupleRingInfo : UIBasePopup
 			// Exactly one partner record is expected, since only couple_seq was sent in the
 			// request.
 			if ( pResultAvatarCouple.Count != 1 || pResultAvatarCouple[0] == null ) {
+				UISceneController.Instance.UDPLoader( false );
 				return;
 			}
 

@@ -37,6 +37,7 @@ public class PopMyFan : UIBasePopup
     int curPage;
     bool bShowFirstItem;
     bool bLastPage = false;
+    bool bComputeLoaderShown;
 
     public void SetDetailListener(MainUINiceRank.OnReqDetailCallback pCallback)
     {
@@ -49,6 +50,11 @@ public class PopMyFan : UIBasePopup
         // name may not halt a pending WaitForLoad; a page load can still fire after the popup is
         // disabled.
         StopCoroutine("WaitForLoad");
+        if (bComputeLoaderShown)
+        {
+            bComputeLoaderShown = false;
+            UISceneController.Instance.CompueteLoader(false, false);
+        }
     }
 
     void SetInteraction()
@@ -194,7 +200,9 @@ public class PopMyFan : UIBasePopup
     IEnumerator WaitForLoad(int pReqPage)
     {
         UISceneController.Instance.CompueteLoader(true, false);
+        bComputeLoaderShown = true;
         yield return WaitSecond.Get(0.5f);
+        bComputeLoaderShown = false;
         UISceneController.Instance.CompueteLoader(false, false);
 
         ReqFanInfos(pReqPage);

@@ -472,12 +472,12 @@ public class StartTests
             Application.logMessageReceivedThreaded -= log;
             Assert.Empty(thrown);
             Assert.False(UISceneController.Instance.compLoader.IsShowing(PreventLoader.Type.TCP));
-            // The master changes the family's categories on the category pop-up's toggles.
+            // The master changes the family's categories on the category pop-up's toggles; the category it had stays chosen.
             TapWhen(() => true, "Canvas/Main/MainUIFam/FamSubPageInfo/panelInfo/infoTab/btnModiCate");
             TapWhen(() => true, "PopupManager/PopFamCategorySet/togfam_info_set_category_5");
             TapWhen(() => true, "PopupManager/PopFamCategorySet/btnConfirm");
             TapWhen(() => AlertSays("saved"), "UISceneController/compAlert/btnConfirm");
-            lock (server.Sync) Assert.Equal(new[] { 4 }, server.Families.Single(f => f.name == "Stars").ctg);
+            lock (server.Sync) Assert.Equal(new[] { 2, 4 }, server.Families.Single(f => f.name == "Stars").ctg);
             // Its donation ranking of fourteen donors, more than its view holds, opens at its end; a drag reaches the first place.
             lock (server.Sync)
             {

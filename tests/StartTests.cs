@@ -178,6 +178,13 @@ public class StartTests
                 Run(Wait(30));
                 Assert.Equal(option == "" ? "a" : option, whisp());
             }
+            // The account deletion left at its second warning gives the back key back: it closes the options.
+            TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnOption");
+            TapWhen(() => Active("PopupManager/PopOption/btnSecede"), "PopupManager/PopOption/btnSecede");
+            TapWhen(() => AlertSays("Withdraw your account?"), "UISceneController/compAlert/btnSelectOK");
+            TapWhen(() => AlertSays("kept for a while"), "UISceneController/compAlert/btnSelectCancle");
+            Commands.Key("Escape");
+            Run(() => !Active("PopupManager/PopOption/btnClose"));
             // The help guide opens on its story page; the last category button (the tournament's) turns it to that page.
             List<GameLib.ScriptableData.GuideInfo> guides = GameLib.ResourceManager.LoadScriptableObject<GuideObjAsset>("FixGuide").guideList;
             TapWhen(() => true, "Canvas/Main/MainUIDefault/eleExpand/btnHelp");

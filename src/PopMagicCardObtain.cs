@@ -210,7 +210,7 @@ public class PopMagicCardObtain : UIBasePopup {
 	{
 		// When the gender is unchanged, nothing is refreshed unless pEnforce is set; ResetList
 		// sets it so the first fill always runs.
-		if(!nowGender.Equals(pGender) || pEnforce)
+		if(!string.Equals(nowGender, pGender) || pEnforce)
 		{
 			nowGender = pGender;
 			UpdateBtnImg();

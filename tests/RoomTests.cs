@@ -722,6 +722,22 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.Equal("Open", MyRoom().Title);
             h.Settle();
             h.BackToLobby();
+
+            // The quick-join pop-up: a search for quiet rooms (tgON) finds none; opened again on "Any" (tgIGNORE),
+            // it asks for any room and takes an open one.
+            const string list = "Canvas/MainPvp/PVPUILobby/PVPSubPageRoomList/", pop = "PopupManager/PopPvpInstantJoinOption/";
+            Commands.Tap(list + "btnImmedtlyJoin");
+            Run(() => Commands.Find(pop + "tgON") != null);
+            Commands.Tap(pop + "tgON");
+            Commands.Tap(pop + "btnConfirm");
+            Run(() => Alert() == NetTable.GetSystemTxt("UDP_PVP_SEARCHROOM_EMPTY"));
+            Dismiss();
+            Commands.Tap(list + "btnImmedtlyJoin");
+            Run(() => Commands.Find(pop + "tgIGNOREHl") != null);
+            Commands.Tap(pop + "btnConfirm");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
+            h.Settle();
+            h.BackToLobby();
         }
     }
 
@@ -1164,8 +1180,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => Commands.Screen().Contains(detail + "txtHostNickName: " + h.S.Me.nick));
             Assert.Contains(detail + "txtHostFamName: Moon Crew", Commands.Screen());
             lock (h.S.Server.Sync) h.S.Me.fam_seq = 0;
+            NetManager.monetary.tt = 3;   // three tournament tickets held
             Commands.Tap(L + "btnSpwan");
             Run(() => Commands.Screen().Contains("PopupManager/PopTournamentSpwanOption/grid/0/reward0/txtRewardCount: 5,000"));
+            // The ticket tier (ut_2) costs the one ticket it needs, not the three held.
+            Commands.Tap("PopupManager/PopTournamentSpwanOption/btnRewardR");
+            Run(() => Commands.Screen().Contains("PopupManager/PopTournamentSpwanOption/txtNeedTicket: Tickets needed: 1"));
+            Assert.Equal("1", Commands.Find("PopupManager/PopTournamentSpwanOption/txtSpwanPrice").GetComponent<UnityEngine.UI.Text>().text);
+            NetManager.monetary.tt = 0;
             Commands.Tap("PopupManager/PopTournamentSpwanOption/btnClose");
             Run(() => Commands.Find("PopupManager/PopTournamentSpwanOption") == null);
             Commands.Tap("Canvas/MainTournament/TournamentUILobby/tournament0/btnEnter");   // entered from the list's row

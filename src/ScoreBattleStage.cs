@@ -676,7 +676,7 @@ public class ScoreBattleStage : ControllerBase<SCORE_BATTLE_STATE>
 				}
 				else
 				{
-					if (passedMadi % 45 <= 40)
+					if (passedMadi % 45 != 0 && passedMadi % 45 <= 40)
 					{
 						totalPassed += (passedMadi % 45) % 2 == 0 ? 1 : 0;
 					}

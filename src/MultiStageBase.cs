@@ -424,7 +424,7 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
             {
                 int remainder = i % 37;
 
-                if (remainder > 32)
+                if (remainder > 32 || remainder == 0)
                     resultChabo += (remainder == 33) ? 1 : 0;
                 else
                     resultChabo += (remainder % 2 == 0) ? 1 : 0;
@@ -452,7 +452,7 @@ public class MultiStageBase : ControllerBase<MultiStageBase.MULTI_STATE> {
 			{
 				int remainder = i % 45;
 
-				if (remainder > 40)
+				if (remainder > 40 || remainder == 0)
 					resultChabo += (remainder == 41) ? 1 : 0;
 				else
 					resultChabo += (remainder % 2 == 0) ? 1 : 0;

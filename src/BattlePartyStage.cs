@@ -731,8 +731,7 @@ public class BattlePartyStage : MultiStageBase
 		StartCoroutine(uiCtrl.SHOW_RESULT_MSG(pResult.isWinState));
 		resultWindow.Show(pMyRank, pResult.den, pResult.bonus_den, pResult.exp, pResult.bonus_exp, pResult.before_lev, pResult.before_exp, pResult.before_maxExp, pResult.after_lev, pResult.after_exp, pResult.after_maxExp, myPlayer, pNetPlayers, pResult.bp, pResult.cp, pResult.petOn, pResult.djBoxOn, pResult.kissOn, pResult.syncPerfectOn, pResult.bonus_cp, pResult.buff_exp, pResult.buff_den, pResult.buff_Gem, pResult.buff_cp, pResult.buff_bp, pResult.bonus_bp, pResult.vipOn);
 		yield return WaitSecond.Get(3f);
-		// The level-up and episode pop-ups are skipped when no popup is assigned. isPopupNext is
-		// not reset between the two pop-ups, so the episode wait ends at once after a level-up.
+		// The level-up and episode pop-ups are skipped when no popup is assigned.
 		if (storyResultPopup == null)
 		{
 			yield break;
@@ -752,6 +751,7 @@ public class BattlePartyStage : MultiStageBase
 		}
 		if (pResult.before_epi != pResult.after_epi)
 		{
+			isPopupNext = false;
 			storyResultPopup.Show(Story_Result_Popup.STORYMODE_RESULT_POPUP_STATE.NEW_EPISODE_OPEN, pResult.after_epi, delegate ()
 			{
 				isPopupNext = true;

@@ -127,6 +127,10 @@ public class StoryPlayTests
             StageHelper.OnAutoPlay(row, NetManager.GetSenarioRecord(1, 1, "n"), toggle);
             Says("auto_ready");
             Answer("btnSelectOK");
+            Until(() => Commands.Find("AutoPanel/root/btnExit") != null);
+            Commands.Tap("AutoPanel/root/btnExit");   // the countdown's exit, then No: auto play goes on
+            Says("auto_msg_cancel");
+            Answer("btnSelectCancle");
 
             int score = 0;
             bool missionShown = false;   // auto play meets no mission: once the den line is written, its reward stays hidden

@@ -260,8 +260,8 @@ public class PopTournamentMatching : UIBasePopup
                     }
                 }
 
-                this.rectSearch.localEulerAngles.SetZ(setRotAngle);
-                this.rectSpinParent.localEulerAngles.SetZ(posMove);
+                this.rectSearch.localEulerAngles = this.rectSearch.localEulerAngles.SetZ(setRotAngle);
+                this.rectSpinParent.localEulerAngles = this.rectSpinParent.localEulerAngles.SetZ(posMove);
                 // Keeps the search icon fixed on the spinning object each frame.
                 this.objSearch.transform.position = this.objSpin.transform.position;
             }

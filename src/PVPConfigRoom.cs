@@ -365,14 +365,14 @@ public class PVPConfigRoom : UnityEngine.EventSystems.UIBehaviour {
         // One disc step per 80 units of horizontal drag since the drag began. Only one step is
         // taken per callback, and none while slot 0 is still tweening, so a fast drag does not
         // skip modes mid-animation.
-        preveModeIdx = (int)UnityEngine.Mathf.Abs(dragDelta / 80f);
+        int steps = (int)UnityEngine.Mathf.Abs(dragDelta / 80f);
 
-        if (preveModeIdx > 0 ) {
+        if (steps > preveModeIdx ) {
             if (LeanTween.isTweening(showModeList[0].gameObject)) {
                 return;
             }
             OnMoveDisc(pDir);
-            preveModeIdx = 0;
+            preveModeIdx = steps;
         }
     }
 

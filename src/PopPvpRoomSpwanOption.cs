@@ -76,6 +76,7 @@ public class PopPvpRoomSpwanOption : UIBasePopup
     public  Image               crownSpr;
 
     public  RectTransform       rtNotObserver;
+    private Transform           notObserverParent;
     public  GameObject          objFreshMan;
     public  GameObject          objBeginner;
     public  GameObject[]        objObserverHls;
@@ -651,6 +652,8 @@ public class PopPvpRoomSpwanOption : UIBasePopup
     private void UpdateTransformNotAvailableObserver(Transform pParents)
     {
         bool active = pParents != null;
+        if( notObserverParent == null )
+            notObserverParent = rtNotObserver.parent;
 
         rtNotObserver.gameObject.SetActive( active );
         if( active )
@@ -662,7 +665,7 @@ public class PopPvpRoomSpwanOption : UIBasePopup
         else
         {
             // The badge is hidden in this branch.
-            rtNotObserver.SetParent( rtNotObserver );
+            rtNotObserver.SetParent( notObserverParent );
         }
     }
 

@@ -667,8 +667,7 @@ public class PVPStages : MultiStageBase
 			yield break;
 		}
 
-		// One flag serves both popups. After a level-up it stays true, so the episode popup's wait
-		// ends at once.
+		// One flag serves both popups; it is reset before each wait.
 		bool isPopupNext = false;
 
 		if (pResult.before_lev != pResult.after_lev)
@@ -681,6 +680,7 @@ public class PVPStages : MultiStageBase
 
 		if(pResult.before_epi != pResult.after_epi)
 		{
+			isPopupNext = false;
 			storyResultPopup.Show(Story_Result_Popup.STORYMODE_RESULT_POPUP_STATE.NEW_EPISODE_OPEN, pResult.after_epi, () => { isPopupNext = true; });
 			while (isPopupNext == false) { yield return WaitSecond.EndOfFrame; }
 		}

@@ -152,11 +152,9 @@ public class PropsManager : MonoBehaviour
         // Showing an emoticon hides that avatar's speech bubble, so only one pop-up shows per
         // avatar. Only a bubble this avatar already holds is hidden; other avatars' bubbles stay
         // up.
-        for (int i = 0; i < mSpeechBubbleSrc.Length; i++)
-        {
-            if (mSpeechBubbleSrc[i].avatarController == pAvatarController)
-                mSpeechBubbleSrc[i].Hide();
-        }
+        Props_Speech_Bubble bubble = GetSpeechBubble(pAvatarController);
+        if (bubble.avatarController == pAvatarController)
+            bubble.Hide();
     }
     #endregion  //  Speech
 
@@ -178,11 +176,9 @@ public class PropsManager : MonoBehaviour
                 Props_Speech_Emoticon emoticon = GetEmoticonBubble(avatars[i]);
                 // Emoticons received from the network stay up for 10 seconds.
                 emoticon.Show(pEmoticonKey, avatars[i], 10);
-                for (int j = 0; j < mSpeechBubbleSrc.Length; j++)
-                {
-                    if (mSpeechBubbleSrc[j].avatarController == avatars[i])
-                        mSpeechBubbleSrc[j].Hide();
-                }
+                Props_Speech_Bubble bubble = GetSpeechBubble(avatars[i]);
+                if (bubble.avatarController == avatars[i])
+                    bubble.Hide();
                 // Only the first avatar with a matching nickname gets the emoticon.
                 break;
             }

@@ -81,7 +81,7 @@ namespace GameLib
 
                 // The caller's Action takes no result, so it runs on success and failure alike and
                 // cannot tell which happened.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
                 if (te == NetProtocols.NP_RES_DAT_SUCCESS)
                 {
                     // This runs only on data success and before DataRenewal, so the renewal below
@@ -198,7 +198,7 @@ namespace GameLib
                 // The caller's callback runs before the local refresh, so it reads the user data
                 // from before DataRenewal. Only a success result inside a data-success packet
                 // marks the costume info stale and renews it.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
                 switch(te)
                 {
                     case NetProtocols.NP_RES_DAT_SUCCESS:

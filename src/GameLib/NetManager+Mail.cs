@@ -20,7 +20,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // Each query takes a fresh holder from GetMsgHolder before commands are added to it.
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceRankTop5(pNowSeason));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             // Each CustomApply pairs an assign type with the command whose result it reads; the
             // two must match the command put in the batch.
@@ -41,7 +41,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceRank(pReqPage, pNowSeason));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.NICE_RANKING, CMD.get_nice_rank);
         });
@@ -60,7 +60,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_my_nice.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.OWN_NICE, CMD.get_my_nice);
         });
@@ -80,7 +80,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructRank.InQueryNiceFan(pReqPage));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.NICE_FANS , CMD.get_my_fan);
         });
@@ -119,7 +119,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		//재화 갱신
 		lMsg.cmd_list.Add(new Request.ReqStructUser.Monetary(true, true, true, true, true));		//코인, 아이템 갱신
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.FAN_SERVICE_ALL, CMD.set_my_fan_service_bulk);
 		});
@@ -146,7 +146,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // The costume id goes with the note, so a mail can carry an attached costume.
         lMsg.cmd_list.Add(new Request.ReqStructMail.Send(pToNick, pContents, pCostumeID));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.SEND_MAIL, CMD.set_note_send);
         });
@@ -171,7 +171,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // and assign type tell them apart.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_note_send_list, pLastSeq));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MAIL_SEND_BOX, CMD.get_note_send_list);
         });
@@ -194,7 +194,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg.cmd_list.Add(new Request.ReqStructItem.LIST(pType, pReqItemList));
         lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_fashion_sale.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             Response.Custom.CMResultMailProducts lRes = (Response.Custom.CMResultMailProducts)pResult.res_cmd;
 
@@ -228,7 +228,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // pLastSeq is passed so the server returns mail following the last one the client holds.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_note_recv_list, pLastSeq));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MAIL_RECV_BOX, CMD.get_note_recv_list);
         });
@@ -250,7 +250,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         // normal mail.
         lMsg.cmd_list.Add(new Request.ReqStructMail.MailList(CMD.get_fam_note_recv_list, pLastSeq));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.FAM_RECV_BOX, CMD.get_fam_note_recv_list);
         });
@@ -276,7 +276,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
             lMsg.cmd_list.Add(new Request.ReqStructConfig.ApplyTuto(GameConfiguration.Instance.TutoProgress));
         }
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
         BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
             CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.GIFT_BOX, CMD.get_gift_list);
         });
@@ -338,7 +338,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		// 쿠폰 갱신 처리.
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_coupons));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			Response.Custom.CMResultObtain lRes = (Response.Custom.CMResultObtain)pResult.res_cmd;
 			
@@ -389,7 +389,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		// Energy is fetched as well, since an exchange can change it along with the currencies.
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_energy.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			// The result is matched on set_exchange_monetary, the command ExchangeMonetary sends.
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.MONETARY_EXCHANGE, CMD.set_exchange_monetary);
@@ -410,7 +410,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_ts_price.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.PRODUCT_TSPRICE, CMD.get_ts_price);
 		});
@@ -437,7 +437,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_user_energy.ToString()));
 
 		// The parsed result is not assigned here; the callback only receives the request id.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			pCallback((int)pResult.pID);
 		});
@@ -461,7 +461,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		//재화 갱신
 		lMsg.cmd_list.Add(new Request.ReqStructUser.Monetary(true,true,true,true,true));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.INAPP_SURPRICE_PRODUCT_PURCHASE, CMD.set_surprise_purchase);
 		});
@@ -476,7 +476,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 	{
 		Msg lMsg = GetMsgHolder();
 		lMsg.cmd_list.Add(new Request.NoParam.Command(CMD.get_surprise_list.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			CustomApply(pResult, pCallback, CUSTOM_ASSIGN_TYPE.INAPP_SURPRISE_PRODUCT_LIST, CMD.get_surprise_list);
 		});
@@ -507,7 +507,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
 		
 		// Like the secret box purchase, only the request id is passed on and nothing is stored
 		// here.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			pCallback((int)pResult.pID);
 		});
@@ -548,7 +548,7 @@ public partial class NetManager : SingletonWithMono<NetManager>
         lMsg = GetMsgHolder();
         lMsg.cmd_list.Add(new Request.ReqStructInApp.GrowthPackageStatus(pProductID));
 		
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 		BeginNCustomApply(lMsg, delegate (CheckResult pResult) {
 			Response.Custom.CMResultPackageStatus lRes = (Response.Custom.CMResultPackageStatus)pResult.res_cmd;
 

@@ -61,7 +61,7 @@ namespace GameLib {
 			NetMsg.Request.Msg tMsg = GetMsgHolder(false);
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.AccountExists((int)pAccountType, pAccountID));
 			// pCallback gets the code too; the reply's "exists" is read only on success.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(tMsg, (NetData.lResult result) =>{
 				if(result.nErrorCode == NetMsg.RESULT_SUCCESS_CODE)
 				{
@@ -136,7 +136,7 @@ namespace GameLib {
 		{
 			// This runs on the singleton's MonoBehaviour, so the coroutine stops if that object is
 			// disabled or destroyed.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			SingletonWithMono<NetManager>.Instance.StartCoroutine(RequestInqueryUserInformation(
 				(int nErrorCode, NetMsg.lResultRecv recv) => {
 					pCallback(nErrorCode, recv);
@@ -145,7 +145,7 @@ namespace GameLib {
 #else
 			// The account and money first (as RequestInqueryUserInformation below asks them) with the settings
 			// the lobby reads (GameConfiguration: the photo and push options), then the secondary user data of
-			// RefreshEnumerator (NetManager.12.cs); pCallback gets the first failure.
+			// RefreshEnumerator (NetManager.UserData.cs); pCallback gets the first failure.
 			NetMsg.Request.Msg tMsg = GetMsgHolder(true);
 			tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_account.ToString()));
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
@@ -293,7 +293,7 @@ namespace GameLib {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_ruby.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(tMsg, (NetData.lResult temp) => {
                 if(lFunc.IsNULL(pCallback)) return;
 
@@ -364,7 +364,7 @@ namespace GameLib {
 		{
 			NetMsg.Request.Msg tMsg = GetMsgHolder(true);
 			tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Comment(pMent));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) => {
 
 				pCallback(recv.nErrorCode, recv);
@@ -386,7 +386,7 @@ namespace GameLib {
 				tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Comment(pMent));
             }
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(tMsg, (NetData.lResult result) => {
                 ResultCheck tInvalidCheck = result.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
@@ -453,7 +453,7 @@ namespace GameLib {
         {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.MarkVIP(pShow));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) => {
                 ResultCheck tInvalidCheck = recv.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();
@@ -475,7 +475,7 @@ namespace GameLib {
         {
             NetMsg.Request.Msg tMsg = GetMsgHolder(true);
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.NickColor(pColorIdx));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNResultApply(tMsg, (int nErrorCode, NetMsg.lResultRecv recv) =>
             {
                 ResultCheck tInvalidCheck = recv.GetAllResultCheck();
@@ -500,7 +500,7 @@ namespace GameLib {
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Nickname(pNick));
             // 닉네님 변경후 돈업데이트
             tMsg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(tMsg, (NetData.lResult result) => {
                 ResultCheck tInvalidCheck = result.GetAllResultCheck();
                 tInvalidCheck.CheckWithAlert();

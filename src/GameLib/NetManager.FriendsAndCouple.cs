@@ -21,7 +21,7 @@ namespace GameLib
 			// The loader shown here is removed only inside the result callback, on both branches;
 			// every path through the switch must reach the removal or the loader stays up.
 			UISceneController.Instance.TCPLoader(true);
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (List<NetMsg.Response.Msg> pResultData) =>
 				InvalidCheck(pResultData, (code, cmd, body) =>
 				{
@@ -68,7 +68,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.f));   //following
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -143,7 +143,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.q));	//requestd
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -183,7 +183,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.s));    //waiting
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -221,7 +221,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByRecommand(pGradeLimit, pSex, pIsSingle));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -256,7 +256,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByNickName(pNick));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -290,7 +290,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(pSeqIDs));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -340,7 +340,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.RecommendMeList(pPage));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -383,7 +383,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.RecommendQuestStatus());
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -423,7 +423,7 @@ namespace GameLib
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ReceiveRecommendReward(pIndex, pSboxList));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
 			param.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -475,7 +475,7 @@ namespace GameLib
             NetMsg.Request.Msg param = GetMsgHolder();
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.UnFollow(pSeqIDs));
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.ListByType(UIHelper.FriendType.f));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -550,7 +550,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.SendSocial(pSeqIDs));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -588,7 +588,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			// Sends to every eligible friend at once; unlike FriendSendSC it takes no target id.
 			param.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_friend_gift_bulk.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -633,7 +633,7 @@ namespace GameLib
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(new List<long>() {
 				user.couple_seq}));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.CoupleInQuery(pOtherSeq));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -673,7 +673,7 @@ namespace GameLib
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryInformation(new List<long>() {
 					user.couple_seq}));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -716,7 +716,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.CoupleInQuery(pOtherSeq));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -805,7 +805,7 @@ namespace GameLib
             // pAccountType is sent as its integer value, so reordering the enum changes what the
             // server receives.
             param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.PlatformFriends((int)pAccountType, pAccountIDs.ToArray()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -867,7 +867,7 @@ namespace GameLib
 			// Monetary follows the exchange so the updated balance comes back in the same reply.
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.ExchangeTrashBox(pExchangeItems));
 			param.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary());
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>
@@ -901,7 +901,7 @@ namespace GameLib
 		{
 			NetMsg.Request.Msg param = GetMsgHolder();
 			param.cmd_list.Add(new NetMsg.Request.ReqStructFriend.InQueryRecCoupleMe(pPage));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(param, (pResultData) =>
 			{
 				InvalidCheck(pResultData, (code, cmd, body) =>

@@ -27,7 +27,7 @@ namespace GameLib
 				                            );
             // If the reply's type is not get_daily_list, the handler returns without calling
             // pCallback, so the caller never hears back.
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_daily_list)) return;
@@ -57,7 +57,7 @@ namespace GameLib
                                                 string.IsNullOrEmpty(pID) ? string.Empty : pID,
                                                 string.Empty,
                                                 pCondition != UIHelper.PeriodQuestCondition.all ? pCondition.ToString() : string.Empty));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_regular_list, the handler returns without calling
@@ -84,7 +84,7 @@ namespace GameLib
 			// Sends get_achiev_success with no parameters.
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_achiev_success));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(msg, (rspIfno) =>
 			{
 				// The type check is against get_achiev_success. A reply that does not match
@@ -118,7 +118,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PermanentList(String.Empty, String.Empty));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 List<RspStructAchievement.PermanentQuest> resultQuestList = new List<RspStructAchievement.PermanentQuest>();
@@ -211,7 +211,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.PeriodList(String.Empty, String.Empty, String.Empty));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 List<RspStructAchievement.PeriodQuest> resultQuestList = new List<RspStructAchievement.PeriodQuest>();
@@ -290,7 +290,7 @@ namespace GameLib
             // Sends get_bm_mission_status with no parameters.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_bm_mission_status));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_bm_mission_status, the handler returns without
@@ -319,7 +319,7 @@ namespace GameLib
 		    msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.SpecialReward(pMissionID, pMissionNo, pSboxList));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //bm_id, reward, get_user_coupons
@@ -396,7 +396,7 @@ namespace GameLib
 			// Queries beginner quest status. The command name is passed as a string.
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_quest_status.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(msg, (rspInfo) =>
 			{
 				//safe code
@@ -435,7 +435,7 @@ namespace GameLib
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.NewbieQuestComplete(pQuestID));
 			msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_quest_status.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
 			BeginNCustomApply(msg, (rspInfo) =>
 			{
 				//safe code
@@ -472,7 +472,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtStatus(pMissionID));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtClearStatus(pMissionID));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {                
                 // There is no type or result check. The callback always gets the raw root, even on
@@ -503,7 +503,7 @@ namespace GameLib
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtReward(pMissionID, pMissionNo, pSboxList));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {                
                 //done_BMREWARD
@@ -565,7 +565,7 @@ namespace GameLib
 			Msg msg = GetMsgHolder();
 			msg.cmd_list.Add(new NetMsg.Request.ReqStructAchievement.MissionEvtClearReward(pMissionID, pClearCnt, pSboxList));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //done_BMREWARD
@@ -628,7 +628,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.gm_fam));
             if (!bWorld) msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.user_open));
             if (!bWorld) msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTournamentTopRanker(UIHelper.RankTournament.user_person));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // The type check is against get_my_tourn_utourn_rank. A reply that does not match
@@ -654,7 +654,7 @@ namespace GameLib
             // Sends get_my_tourn_utourn_rank with no parameters.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_my_tourn_utourn_rank)) return;
@@ -678,7 +678,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryTournamentRank(pType, pIsAll, pCurPage));
             if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks, including the own-rank
@@ -709,7 +709,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryTournamentRank(pType, pIsAll, pCurPage));
             if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_tourn_utourn_rank));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks.
@@ -739,7 +739,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.season));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.week));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InQueryTopRanker(UIHelper.RankSeason.honor));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // If the reply's type is not get_href_rank, the handler returns without calling
@@ -765,7 +765,7 @@ namespace GameLib
             // Sends get_my_rank with no parameters.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_rank));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_my_rank)) return;
@@ -788,7 +788,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.InqueryRank(pSeason, pType, pIsAll, pCurPage));
             if (pIncludeOwn) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_my_rank));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 // A reply whose type is not get_rank skips both callbacks.
@@ -815,7 +815,7 @@ namespace GameLib
             // Claims the ranking reward for the given season and type.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructRank.ObtainReward(pSeason, pType));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 if (!rspIfno.objMsgRead.isValidType(rspIfno.Type, ProtoString.CMD.get_rank_reward)) return;
@@ -848,7 +848,7 @@ namespace GameLib
             // Sends get_nice_season with no parameters.
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_nice_season));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (rspIfno) =>
             {
                 //safe code

@@ -28,7 +28,7 @@ namespace GameLib
             // Their results sit at li[1] and li[2] and are not passed to pCallback.
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_energy.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // li[0] is the score battle result, because it was queued first.
@@ -50,7 +50,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_score_charge.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -74,7 +74,7 @@ namespace GameLib
             // The monetary query follows the charge so its result never shifts li[0] away from the
             // charge result.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // Unlike most helpers here, the callback is not null-checked, so a null pCallback
@@ -94,7 +94,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_score_valid_check.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -115,7 +115,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.ReqStructScoreBattle.ReqScoreBattleRewardInfo(pMode));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -140,7 +140,7 @@ namespace GameLib
             // The coupon list is queued after the reward so it sits at li[1], and the callback
             // ignores it.
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_user_coupons));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -168,7 +168,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // The vote is the only command, so the conversion below sees just its result.
             msg.cmd_list.Add(new NetMsg.Request.ReqLocalizePlanS.VOTE(pChoice));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // The whole response list is handed to the converter, not only li[0], unlike the
@@ -195,7 +195,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_plans.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 var newIl = ConvertPlansVoteInquery(li);
@@ -218,7 +218,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_plans_t1.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -258,7 +258,7 @@ namespace GameLib
                 msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryJoinedFashion(user.user_seq));
             }
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -286,7 +286,7 @@ namespace GameLib
 
             // pFlag selects the ranking kind. The param doc gives "hot" for Grand Touch.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryFashionRanker(pPage, pFlag));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -314,7 +314,7 @@ namespace GameLib
             msg.cmd_list.Add(new NetMsg.Request.ReqStructUser.Monetary(true, true, true, true, true));
 
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // No null check: a null pCallback throws inside the response handler.
@@ -343,7 +343,7 @@ namespace GameLib
             if (pIsAll) msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.set_fashion_match.ToString()));
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_vote.ToString()));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -368,7 +368,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_id.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -397,7 +397,7 @@ namespace GameLib
             // Both seqs go in one command. The param docs describe pLoseSeq as either the losing
             // user or one outside the given pair.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.ReqVoteUser(pWinSeq, pLoseSeq));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -424,7 +424,7 @@ namespace GameLib
             // The loader is shown before the request is sent; the #else answer below closes it.
             UISceneController.Instance.TCPLoader(true);
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 // A fresh data object is filled for each response, so earlier results handed to
@@ -456,7 +456,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // pWeek is passed through unchanged, and the server decides how it is interpreted.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryFashionistas(pWeek));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -481,7 +481,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_best_costume.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -508,7 +508,7 @@ namespace GameLib
             // Unlike FashionEnterRequest, this takes the user seq from the caller, so it can check
             // users other than the current one.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.InqueryJoinedFashion(pUserSeq));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -532,7 +532,7 @@ namespace GameLib
             Msg msg = GetMsgHolder();
             // pRewardNum is sent as given, with no range check on the client.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructFashion.ReqGetFashionReward(pRewardNum));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -553,7 +553,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_fashion_valid_check.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -579,7 +579,7 @@ namespace GameLib
             // pSeq is passed straight into the status query. The result goes back as a plain
             // ApiResults through OnCompleteResult.
             msg.cmd_list.Add(new NetMsg.Request.ReqStructGarden.InqueryGardenStatus(pSeq));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));
@@ -598,7 +598,7 @@ namespace GameLib
         {
             Msg msg = GetMsgHolder();
             msg.cmd_list.Add(new NetMsg.Request.NoParam.Command(CMD.get_garden_acc_box.ToString()));
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             BeginNCustomApply(msg, (li) =>
             {
                 pCallback?.Invoke(new ApiResults(li[0]));

@@ -1,6 +1,6 @@
 // Part of the request path of NetManager that no kept file held: the send coroutine that
-// SendAndRecieve (NetManager.11.cs) starts, ported from TCPSendCo in NetManager.21.cs (a file left out
-// of the build), and the step that applies a checked reply before the caller's callback runs.
+// SendAndRecieve (NetManager.Receive.cs) starts, ported from TCPSendCo in NetManager.NetworkIO.cs
+// (a file left out of the build), and the step that applies a checked reply before the caller's callback runs.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,7 +15,7 @@ namespace GameLib
         /// </summary>
         static int networkTryOut { get { return (int)(BuildConfiguration.TIMEOUT_LIMIT * 60); } }
 
-        /// <summary> Cached block-info handler of AccountBlockInfo (NetManager.2.cs). </summary>
+        /// <summary> Cached block-info handler of AccountBlockInfo (NetManager.Account.cs). </summary>
         static OnInvalidCheckCompleteList cne;
 
         /// <summary>

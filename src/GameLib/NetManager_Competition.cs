@@ -29,7 +29,7 @@ namespace GameLib {
         /// because each assignment overwrites the previous.
         /// </summary>
         private static void OnResultSetCrownUP (TcpResult config, CrownHelper.CrownType pCrown_type,  Action pSuccessCallback, Action pFailCallback) {
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             var z_List = config.GetResultList<ResultTrainer.SetCrownUP> ();
             foreach (var z_Data in z_List) {
                 Datas.Instance().SetCrownUP = z_Data.get_info.GetResultList();
@@ -82,7 +82,7 @@ namespace GameLib {
         /// </summary>
         private static void OnResultSetDecoScoreMark (TcpResult config, OnResultSetScoreMarkItem pCallback) {
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             var z_List = config.GetResultList<ResultDeco.SetScoreMark> ();
             foreach (var z_Data in z_List) {
                 pCallback (z_Data.deco);

@@ -45,7 +45,7 @@ namespace GameLib
 			z_Msg.cmd_list.Add (new Command (CMD.get_user_coupons));
 			z_Msg.cmd_list.Add (new Command (CMD.get_couple_mission_statuses));
 
-#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.10.cs
+#if FOREIGN_REQUEST_LAYER // these lines call a request layer found nowhere in src/; the #else lines go through NetManager.RequestHelpers.cs
             // Wraps the caller's callback to record analytics for each reward result before
             // handing over the whole response.
             OnInvalidCheckCompleteList tempCallcack = (config) =>

@@ -3898,7 +3898,7 @@ namespace GameLib
             #endregion
 
             #region ReqStructCheck
-            // Written for NetManager.12.cs's Id_exist, whose reply is read for "exists".
+            // Written for NetManager.UserData.cs's Id_exist, whose reply is read for "exists".
             public class ReqStructCheck : NetMsg.NetMsgReq
             {
                 public class DateUserExsist : NetMsg.NetMsgReq.NetMsgCmdBlock

@@ -138,7 +138,7 @@ public class QuestTests
         }
     }
 
-    // Issue 49: sr01 counts the stars the story's records hold; a step is paid once, on the quests page or the story page.
+    // sr01 counts the stars the story's records hold; a step is paid once, on the quests page or the story page.
     [Fact]
     public void StoryStarsQuestCountsTheStoryRecords()
     {

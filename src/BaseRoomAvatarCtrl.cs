@@ -404,7 +404,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
         if (pAvatar == null) { _mCircle.SetActive(false); return; }
 
         _mCircle.transform.parent = pivot[pSlot].transform;
-        _mCircle.transform.localScale = new Vector3(115f, 115f, 115f);            // 115 from GW-2247
+        _mCircle.transform.localScale = new Vector3(115f, 115f, 115f);
         _mCircle.transform.localPosition = new Vector3(CIRCLE_POSX[pSlot], CIRCLE_POSY[pSlot] + reviseOverCanvasHeight, pAvatar.transform.localPosition.z);
         _mCircle.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
 

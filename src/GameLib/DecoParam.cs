@@ -49,12 +49,12 @@ namespace GameLib
 
         public int effect_Rotation;
 
-        //#403 색상 리스트
-        //#403 Color List ( Line or hit )
+        // 색상 리스트
+        // Color List ( Line or hit )
         private List<List<Color>> color_list;
 
-        //#403 그라데이션 패턴 타입
-        //#403 Gradation pattern type
+        // 그라데이션 패턴 타입
+        // Gradation pattern type
         private GradationPattern? gradation_type;
 
         //#FirstChallenge 색상 리스트

@@ -90,7 +90,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         }
 
         /// <summary>Another character, on its own socket.</summary>
-        public Peer2 Other() { return new Peer2(S.Server, "Other" + ++others, 5000 + others); }
+        public UdpPeer Other() { return new UdpPeer(S.Server, "Other" + ++others, 5000 + others); }
 
         public bool InRoom(long seq) { lock (S.Server.Sync) return S.Server.Rooms.Values.Any(r => r.Members.Any(p => p.Acc.seq == seq)); }
 
@@ -136,14 +136,14 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     /// <summary>A second signed-in character on a bare UDP socket: sends commands, keeps what comes back.</summary>
-    public sealed class Peer2 : IDisposable
+    public sealed class UdpPeer : IDisposable
     {
         readonly UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         readonly IPEndPoint server;
         public readonly Account Acc;
         public readonly List<string> Got = new List<string>();
 
-        public Peer2(Server s, string nick, long seq)
+        public UdpPeer(Server s, string nick, long seq)
         {
             Acc = new Account { seq = seq, nick = nick, sex = "m", ka = "ka-" + nick };
             lock (s.Sync) ((List<Account>)s.Accounts).Add(Acc);
@@ -236,7 +236,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     // The other joins my room and readies; its avatar is up on my room page.
-    void JoinReady(Peer2 other, GameServer.Room r)
+    void JoinReady(UdpPeer other, GameServer.Room r)
     {
         other.Send("qJoinRoom", r.Seq, "");
         other.Recv("sJoinRoom");
@@ -266,7 +266,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void CreateARoomThenAnotherFindsAndJoinsIt()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             // Create: the room page opens with Mina as master in slot 1.
             Create("Dance!");
@@ -292,7 +292,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void HallListShowsTheOthersRoomInARowUnlessTheFilterLeavesItsModeOut()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Listed", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             other.Recv("sJoinRoom");
@@ -319,8 +319,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void HallRowDetailNamesTheDifficultyTheRoomPlays()
     {
-        using (Peer2 other = h.Other())
-        using (Peer2 watcher = h.Other())
+        using (UdpPeer other = h.Other())
+        using (UdpPeer watcher = h.Other())
         {
             foreach (string music in new[] { "RND_2", "2" })
             {
@@ -353,7 +353,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void HallRowDetailOfAGoneRoomSaysItNoLongerExists()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Gone", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             other.Recv("sJoinRoom");
@@ -372,7 +372,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void HallRowStillLoadingTakesNoTapThenEntersOnceLoaded()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.CLASSIC, (byte)0, "Loading", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             other.Recv("sJoinRoom");
@@ -395,7 +395,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     }
 
     /// <summary>Mina and the other on a date (the other waiting first, with all six choices).</summary>
-    DateRoom Date(Peer2 other)
+    DateRoom Date(UdpPeer other)
     {
         other.Send("qDateMatching", (byte)2, (byte)3, (byte)1, (byte)1, (byte)1, (byte)4);
         other.Recv("sDateWaiting");
@@ -410,7 +410,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void DateProfileGiftsAndPhotos()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             DateRoom room = Date(other);
             lock (h.S.Server.Sync) h.S.Me.money["rb"] = 105;
@@ -474,7 +474,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void DateMatchingThenACoupleProposalTheOtherAccepts()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             // The other waits for a date; Mina's request matches them and both enter the date room.
             DateRoom room = Date(other);
@@ -509,7 +509,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void CoupleEffectOnThePartnersSeatReachesBothSeats()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) { h.S.Me.couple_seq = other.Acc.seq; other.Acc.couple_seq = h.S.Me.seq; h.S.Me.couple_lvl = other.Acc.couple_lvl = 4; }
             Create("Effect");
@@ -529,7 +529,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void IdleMasterIsCountedDownThenSentBackToTheHall()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Func<string, bool> lastSaid = text => Commands.Screen().Split('\n').Any(l => l.TrimEnd().EndsWith(text));   // the chat's newest line
             Create("Idle");
@@ -548,7 +548,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void IdlePlayerInAQuietRoomIsCountedDownThenSentBackToTheHall()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.BUBBLE, (byte)0, "Quiet", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)1, "RND_2", (byte)3);
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
@@ -563,7 +563,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void InviteAFriendWhoTakesInvitations()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
             other.Send("qInvitedOn");
@@ -588,7 +588,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void FriendsPanelRowJoinsTheFriendsLockedRoom()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) { h.S.Me.follows.Add(other.Acc.seq); other.Acc.follows.Add(h.S.Me.seq); }
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Friends", (byte)1, "1234", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
@@ -614,8 +614,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void HistoryCardLikesAndPlaysWithAPlayerMet()
     {
-        using (Peer2 other = h.Other())
-        using (Peer2 third = h.Other())
+        using (UdpPeer other = h.Other())
+        using (UdpPeer third = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Played", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
@@ -623,7 +623,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             third.Recv("sJoinRoom");
             third.Send("qReady", (byte)2);
             other.Send("qPlay", "1", "1");
-            foreach (Peer2 p in new[] { other, third })
+            foreach (UdpPeer p in new[] { other, third })
                 p.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, p.Acc.seq, 5000, (byte)0, (short)0);
             other.Recv("Net_PVP_PlayEnd");
             other.Send("qUserHist");
@@ -669,7 +669,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void JoinByNumberAndQuickJoinWithTheirRefusals()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             // No open room of the mode: quick-join finds none, with the code's message.
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_RAN, UIHelper.PvpMode.BUBBLE, UIHelper.PvpRoomQuiteMode.IGNORE, (byte)0);
@@ -744,7 +744,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MatchLeftEarlyByOnePlayer()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Early");
             GameServer.Room r = MyRoom();
@@ -778,7 +778,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MasterConfiguresTheRoomAndTheReadyWaitAgain()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Config");
             GameServer.Room r = MyRoom();
@@ -811,7 +811,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MasterGoneSilentAMinuteLeavesTheRoomToTheNextPlayer()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Silent", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_NUM, BitConverter.ToInt32(other.Recv("sJoinRoom"), 0), "");
@@ -827,7 +827,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void OutfitFromThePresetsIsWornAndSharedWithTheRoom()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync)
             {
@@ -865,7 +865,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void OthersRideWornInTheRoomShowsOnMyRoomPage()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) other.Acc.costumes["va0002"] = GameServer.Server.Infinity;
             Create("Ride");
@@ -907,7 +907,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MasterHandsTheRoomToAnotherPlayer()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Yield");
             GameServer.Room r = MyRoom();
@@ -935,7 +935,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MasterSwitchesGradeOffForTheRoom()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Grade");
             GameServer.Room r = MyRoom();
@@ -955,7 +955,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void MasterSetsTeamsOnTheSettingsPhasePanel()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Teams");
             GameServer.Room r = MyRoom();
@@ -996,9 +996,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayATeamMatchOfTwoASideWithItsTeamScores()
     {
-        using (Peer2 joe = h.Other())
-        using (Peer2 ann = h.Other())
-        using (Peer2 bob = h.Other())
+        using (UdpPeer joe = h.Other())
+        using (UdpPeer ann = h.Other())
+        using (UdpPeer bob = h.Other())
         {
             Create("Teams");
             GameServer.Room r = MyRoom();
@@ -1011,15 +1011,15 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Run(() => h.Room.Status_UI.GetRoomInfo().teamMode == PVPLobby_NetHandler.PVPDataRoom.TeamMode.TEAM);
             var others = new[] { joe, ann, bob };
             byte team = 0;
-            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qTeam", team = (byte)(team == 0 ? 1 : 2)); o.Send("qReady", (byte)2); }
+            foreach (UdpPeer o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qTeam", team = (byte)(team == 0 ? 1 : 2)); o.Send("qReady", (byte)2); }
             Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
             h.Net.RequestGameBegin("1", "1");
-            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            foreach (UdpPeer o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            foreach (UdpPeer o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
             Assert.Empty(Thrown(() => Run(() => { lock (h.S.Server.Sync) return r.Ends.ContainsKey(h.S.Me.seq); }, 90)));
             Assert.Equal(2, Commands.Screen().Split('\n').Count(l => l.StartsWith("PVPStages(Clone)/panel_TeamScore/txtTeamScore")));
-            foreach (Peer2 o in others)
+            foreach (UdpPeer o in others)
                 o.Send("Net_PVP_PlayEnd", (short)0, (short)9, (short)0, (short)0, (short)0, (short)0, (short)0, (byte)1, o.Acc.seq, 5000, (byte)0, (short)0);
             Run(() => UnityEngine.Object.FindObjectOfType<PVPStages>().currentState == MultiStageBase.MULTI_STATE.GAME_RESULT);
             UnityEngine.Object.FindObjectOfType<PVPStage_Result>().OnExit();
@@ -1036,7 +1036,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayABubbleMatchPoppingItsBubblesOnTheBeat()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Bubble", UIHelper.PvpMode.BUBBLE);
             GameServer.Room r = MyRoom();
@@ -1104,7 +1104,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayABeatupMatchHittingItsNotesOnTheBeat()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Beatup", UIHelper.PvpMode.BEATUP);
             GameServer.Room r = MyRoom();
@@ -1146,7 +1146,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayATournamentBeatupMatchFromItsPageToItsPoints()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) { h.S.Me.money["rb"] = 30; h.S.Server.TournCountdown = 3; }
             int id = 0;
@@ -1256,8 +1256,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void WatchATournamentMatchFromItsPage()
     {
-        using (Peer2 a = h.Other())
-        using (Peer2 b = h.Other())
+        using (UdpPeer a = h.Other())
+        using (UdpPeer b = h.Other())
         {
             Tourn t;
             lock (h.S.Server.Sync)
@@ -1301,7 +1301,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void FamilyTournamentPageDrawsEveryRowAndTheFamilyMark()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync)
             {
@@ -1386,8 +1386,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void ObserverButtonWatchesThenPlaysOnTheSeatALeaverFrees()
     {
-        using (Peer2 other = h.Other())
-        using (Peer2 third = h.Other())
+        using (UdpPeer other = h.Other())
+        using (UdpPeer third = h.Other())
         {
             Create("Watch");
             GameServer.Room r = MyRoom();
@@ -1438,7 +1438,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void ObserverComingInDuringAMatchJoinsItWithJoinIn()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Running", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_3", (byte)3);
             int seq = BitConverter.ToInt32(other.Recv("sJoinRoom"), 0);
@@ -1468,8 +1468,8 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void ObserverOfAWeddingGetsBothPlayersRecordsThenTheStage()
     {
-        using (Peer2 groom = h.Other())
-        using (Peer2 bride = h.Other())
+        using (UdpPeer groom = h.Other())
+        using (UdpPeer bride = h.Other())
         {
             lock (h.S.Server.Sync) { bride.Acc.sex = "f"; bride.Acc.items["p0001"] = DateTime.MaxValue.Date; }   // a ticket of her own lets her in
             groom.Send("qMakeRoom", (byte)UIHelper.PvpMode.WEDDING, (byte)0, "Wedding", (byte)0, "", (byte)1, (byte)1, (byte)1, (byte)0, "RND_2", (byte)3);
@@ -1503,7 +1503,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void ObserverWatchesTheMatchAndLeaves()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             // A room that shuts out observers refuses with the code's message.
             other.Send("qMakeRoom", (byte)UIHelper.PvpMode.MOTION, (byte)0, "Closed", (byte)0, "", (byte)1, (byte)1, (byte)0, (byte)0, "RND_3", (byte)3);
@@ -1542,7 +1542,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayAWeddingWithTheMastersTicketToItsClear()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.WEDDING, UIHelper.PvpCategory.ALL, "Wedding", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
             Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && h.InRoom(h.S.Me.seq));
@@ -1579,7 +1579,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
 
     // A wedding or love party begun by the master on its band's song ('Wedding Waltz', 3): both play it out, the other
     // reports the pair's result, and both get the clear.
-    void PlayWpLpToItsEnd(Peer2 other, GameServer.Room r, string song)
+    void PlayWpLpToItsEnd(UdpPeer other, GameServer.Room r, string song)
     {
         Assert.Empty(Thrown(() =>
         {
@@ -1598,7 +1598,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayALovePartyWithTheTicketFromTheItemShopToItsClear()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) h.S.Me.money["dn"] = 1000;
             Session.Ok(cb => NetManager.CostumeItemPurchase("", "p0002", (int)PopItemBuy.PurchaseType.ItemInf, 0, 1000, -1, (e, list) => cb((int)e)));
@@ -1629,7 +1629,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayAMatchWithEnergyOnSpendsItsEnergy()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Energy");
             GameServer.Room r = MyRoom();
@@ -1662,7 +1662,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void ReadyChatStartAndPlayTheMatchToItsResult()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             Create("Start");
             GameServer.Room r = MyRoom();
@@ -1678,7 +1678,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Room.OneGameStartSetting = false;
 
             // A line said in the hall reaches its channel's players outside rooms, not the room's members; the room's own line does.
-            using (Peer2 hall = h.Other())
+            using (UdpPeer hall = h.Other())
             {
                 lock (h.S.Server.Sync) { int ch = h.S.Server.LivePeers.First(p => p.Acc.seq == h.S.Me.seq).Channel; foreach (var p in h.S.Server.LivePeers) p.Channel = ch; }
                 hall.Send("qChat", "", "in the hall");
@@ -1739,9 +1739,9 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayAClubMatchOfFourThroughItsPartnerPickAndDanceToItsRankedResult()
     {
-        using (Peer2 joe = h.Other())
-        using (Peer2 ann = h.Other())
-        using (Peer2 bob = h.Other())
+        using (UdpPeer joe = h.Other())
+        using (UdpPeer ann = h.Other())
+        using (UdpPeer bob = h.Other())
         {
             lock (h.S.Server.Sync) ann.Acc.sex = "f";
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.CLUB, UIHelper.PvpCategory.ALL, "Club", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);
@@ -1749,12 +1749,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             h.Settle();
             GameServer.Room r = MyRoom();
             var others = new[] { joe, ann, bob };
-            foreach (Peer2 o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
+            foreach (UdpPeer o in others) { o.Send("qJoinRoom", r.Seq, ""); o.Recv("sJoinRoom"); o.Send("qReady", (byte)2); }
             Run(() => h.Room.Avatar_UI.GetPlayers().Count(p => p.state == BaseRoom.UserState.READY && p.GetAvatar() != null) == 3);
             h.Net.RequestGameBegin("4", "1");
-            foreach (Peer2 o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
+            foreach (UdpPeer o in others) Assert.Equal(1, o.Recv("bPlay")[0]);
             Run(() => { lock (h.S.Server.Sync) return r.Data.ContainsKey(1); });
-            foreach (Peer2 o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
+            foreach (UdpPeer o in others) o.Send("Net_EnterPlayer", (byte)1, (byte)0);
 
             // The others vote; Mina votes with the touch over Bob (each vote touch is named by its player).
             joe.Send("qVote", h.S.Me.seq); ann.Send("qVote", bob.Acc.seq); bob.Send("qVote", ann.Acc.seq);
@@ -1812,7 +1812,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
     [Fact]
     public void PlayACoupleBattlePartyAgainstTheCrewsBossToItsRewardAndBackToTheRoom()
     {
-        using (Peer2 other = h.Other())
+        using (UdpPeer other = h.Other())
         {
             lock (h.S.Server.Sync) h.S.Me.couple_seq = other.Acc.seq;     // the partner joins
             h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.SPWAN, UIHelper.PvpMode.COUPLE_BATTLE_PARTY, UIHelper.PvpCategory.ALL, "Party", "", 1u, 1u, 1u, UIHelper.PvpRoomQuiteMode.OFF);

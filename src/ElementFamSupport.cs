@@ -135,12 +135,12 @@ public class ElementFamSupport : UIBehaviour
 	/// </summary>
 	private void SetButtonEnable(FamHelper.SupportType pType, bool pEnable)
 	{
-		int num = (int)pType;
-		if (num >= 0 && num < this.btnSupports.Length)
+		int typeIndex = (int)pType;
+		if (typeIndex >= 0 && typeIndex < this.btnSupports.Length)
 		{
-			this.btnSupports[num].enabled = pEnable;
-			this.btnSupports[num].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((!pEnable) ? SprRefer.BUTTON_BG.GRAY : SprRefer.BUTTON_BG.GREEN);
-			this.btnSupports[num].transform.GetComponentInChildren<Text>().color = ((!pEnable) ? Color.gray : Color.white);
+			this.btnSupports[typeIndex].enabled = pEnable;
+			this.btnSupports[typeIndex].GetComponent<Image>().sprite = SprRefer.Instance.GetButtonBg((!pEnable) ? SprRefer.BUTTON_BG.GRAY : SprRefer.BUTTON_BG.GREEN);
+			this.btnSupports[typeIndex].transform.GetComponentInChildren<Text>().color = ((!pEnable) ? Color.gray : Color.white);
 		}
 	}
 
@@ -159,19 +159,18 @@ public class ElementFamSupport : UIBehaviour
 	/// </summary>
 	private void UpdateSlider(FamHelper.SupportType pType, float pValue, int pSupportLv, bool pMaxLv, bool pLimit, int pReleaseLv)
 	{
-		int num = (int)pType;
-		int num2 = (int)pType;
-		if (num >= 0 && num2 >= 0 && num < this.sliderExps.Length && num2 < this.txtSliders.Length)
+		int typeIndex = (int)pType;
+		if (typeIndex >= 0 && typeIndex < this.sliderExps.Length && typeIndex < this.txtSliders.Length)
 		{
 			if (pMaxLv)
 			{
-				this.sliderExps[num].value = 1f;
-				this.txtSliders[num2].text = NetTable.GetUITxt("fam_Support_MaxLv");
+				this.sliderExps[typeIndex].value = 1f;
+				this.txtSliders[typeIndex].text = NetTable.GetUITxt("fam_Support_MaxLv");
 			}
 			else
 			{
-				this.sliderExps[num].value = ((!pLimit) ? pValue : 1f);
-				this.txtSliders[num2].text = ((!pLimit) ? string.Format(NetTable.GetUITxt("common_level"), pSupportLv) : string.Format(NetTable.GetUITxt("fam_Support_LimitLv"), pReleaseLv));
+				this.sliderExps[typeIndex].value = ((!pLimit) ? pValue : 1f);
+				this.txtSliders[typeIndex].text = ((!pLimit) ? string.Format(NetTable.GetUITxt("common_level"), pSupportLv) : string.Format(NetTable.GetUITxt("fam_Support_LimitLv"), pReleaseLv));
 			}
 		}
 	}
@@ -208,11 +207,11 @@ public class ElementFamSupport : UIBehaviour
 	{
 		// A support level is capped either by reaching its table max or by the guild level being
 		// below the release level. Either one disables the donate button.
-		bool flag = pSupportLv == pMaxSupportLv;
+		bool isMaxLv = pSupportLv == pMaxSupportLv;
 		int releaseFamLv = FamHelper.GetReleaseFamLv(pType, pSupportLv);
 		bool pLimit = this.famLv < releaseFamLv;
-		this.SetButtonEnable(pType, !flag && !pLimit);
-		this.UpdateSlider(pType, pSliderValue, pSupportLv, flag, pLimit, releaseFamLv);
+		this.SetButtonEnable(pType, !isMaxLv && !pLimit);
+		this.UpdateSlider(pType, pSliderValue, pSupportLv, isMaxLv, pLimit, releaseFamLv);
 	}
 
 	private void UpdateMarkBenefit()
@@ -249,15 +248,15 @@ public class ElementFamSupport : UIBehaviour
 		}
 		// At max level the next-level column and arrow are hidden. Rates are rounded up to whole
 		// percents, so 12.1 shows as 13%.
-		bool flag = supportInfo.lvl == this.buffMaxLv;
-		this.objArrow.SetActive(!flag);
+		bool isMaxLv = supportInfo.lvl == this.buffMaxLv;
+		this.objArrow.SetActive(!isMaxLv);
 		float[] buffRate = FamHelper.GetBuffRate(supportInfo.lvl);
 		// This assumes GetBuffRate returns at least as many rates as there are text fields.
 		for (int i = 0; i < this.txtScoreBefores.Length; i++)
 		{
 			this.txtScoreBefores[i].text = string.Format("{0}%", Mathf.CeilToInt(buffRate[i]));
 		}
-		if (flag)
+		if (isMaxLv)
 		{
 			for (int j = 0; j < this.txtScoreAfters.Length; j++)
 			{
@@ -265,10 +264,10 @@ public class ElementFamSupport : UIBehaviour
 			}
 			return;
 		}
-		float[] buffRate2 = FamHelper.GetBuffRate(supportInfo.lvl + 1);
+		float[] nextBuffRate = FamHelper.GetBuffRate(supportInfo.lvl + 1);
 		for (int k = 0; k < this.txtScoreAfters.Length; k++)
 		{
-			this.txtScoreAfters[k].text = string.Format("{0}%", Mathf.CeilToInt(buffRate2[k]));
+			this.txtScoreAfters[k].text = string.Format("{0}%", Mathf.CeilToInt(nextBuffRate[k]));
 		}
 	}
 
@@ -281,36 +280,36 @@ public class ElementFamSupport : UIBehaviour
 		{
 			return;
 		}
-		FamStoreParam.Obtain[] array = null;
+		FamStoreParam.Obtain[] obtainList = null;
 		// The sample reward comes from the next store level, so when no next level exists the
 		// panel shows the no-item placeholder.
-		FamStoreParam famStoreParam = NetTable.GetFamStoreParam(supportInfo.lvl + 1);
-		FamStoreParam famStoreParam2 = NetTable.GetFamStoreParam(supportInfo.lvl);
-		if (famStoreParam2 != null)
+		FamStoreParam nextStoreParam = NetTable.GetFamStoreParam(supportInfo.lvl + 1);
+		FamStoreParam currentStoreParam = NetTable.GetFamStoreParam(supportInfo.lvl);
+		if (currentStoreParam != null)
 		{
-			this.UpdateBaseSupportInfo(FamHelper.SupportType.s, supportInfo.lvl, this.storeMaxLv, (float)supportInfo.exp / (float)famStoreParam2.store_exp);
+			this.UpdateBaseSupportInfo(FamHelper.SupportType.s, supportInfo.lvl, this.storeMaxLv, (float)supportInfo.exp / (float)currentStoreParam.store_exp);
 		}
-		if (famStoreParam == null)
-		{
-			this.imgStoreItem.gameObject.SetActive(false);
-			this.objNoItem.SetActive(true);
-			return;
-		}
-		array = famStoreParam.GetObtainList();
-		if (array == null)
+		if (nextStoreParam == null)
 		{
 			this.imgStoreItem.gameObject.SetActive(false);
 			this.objNoItem.SetActive(true);
 			return;
 		}
-		int num = -1;
-		int num2 = 0;
+		obtainList = nextStoreParam.GetObtainList();
+		if (obtainList == null)
+		{
+			this.imgStoreItem.gameObject.SetActive(false);
+			this.objNoItem.SetActive(true);
+			return;
+		}
+		int pickIndex = -1;
+		int tryCount = 0;
 		// Picks a random reward, at most 5 tries. Costumes and sets are rerolled unless their
 		// gender is empty, "a", or the player's sex. Other types are accepted at once.
-		while (num == -1 && num2 < 5)
+		while (pickIndex == -1 && tryCount < 5)
 		{
-			num = UnityEngine.Random.Range(0, array.Length);
-			UIHelper.ObtainType obtainType = UIHelper.ToEnumObtain(array[num].obtainType);
+			pickIndex = UnityEngine.Random.Range(0, obtainList.Length);
+			UIHelper.ObtainType obtainType = UIHelper.ToEnumObtain(obtainList[pickIndex].obtainType);
 			if (obtainType != UIHelper.ObtainType.costume && obtainType != UIHelper.ObtainType.set)
 			{
 				break;
@@ -318,31 +317,31 @@ public class ElementFamSupport : UIBehaviour
 			AvatarCostumeParam avatarCostumeParam = null;
 			if (obtainType == UIHelper.ObtainType.costume)
 			{
-				avatarCostumeParam = NetTable.GetAvatarCostumeParam(array[num].obtainID);
+				avatarCostumeParam = NetTable.GetAvatarCostumeParam(obtainList[pickIndex].obtainID);
 			}
 			else if (obtainType == UIHelper.ObtainType.set)
 			{
-				int num3 = 0;
-				if (int.TryParse(array[num].obtainID, out num3))
+				int setId = 0;
+				if (int.TryParse(obtainList[pickIndex].obtainID, out setId))
 				{
-					avatarCostumeParam = NetTable.GetAvatarCostumeParamSetID(num3);
+					avatarCostumeParam = NetTable.GetAvatarCostumeParamSetID(setId);
 				}
 			}
-			bool flag = avatarCostumeParam != null && (string.IsNullOrEmpty(avatarCostumeParam.gender) || avatarCostumeParam.gender.Equals(NetManager.user.sex) || avatarCostumeParam.gender.Equals("a"));
-			if (flag)
+			bool genderMatches = avatarCostumeParam != null && (string.IsNullOrEmpty(avatarCostumeParam.gender) || avatarCostumeParam.gender.Equals(NetManager.user.sex) || avatarCostumeParam.gender.Equals("a"));
+			if (genderMatches)
 			{
 				break;
 			}
-			num2++;
-			// On the fifth failed try the loop exits with num still set, so the last rejected pick
+			tryCount++;
+			// On the fifth failed try the loop exits with pickIndex still set, so the last rejected pick
 			// is shown anyway.
-			if (num2 >= 5)
+			if (tryCount >= 5)
 			{
 				break;
 			}
-			num = -1;
+			pickIndex = -1;
 		}
-		this.UpdateStoreItemImg(array[num]);
+		this.UpdateStoreItemImg(obtainList[pickIndex]);
 	}
 
 	/// <summary>
@@ -352,14 +351,14 @@ public class ElementFamSupport : UIBehaviour
 	private void UpdateStoreItemImg(FamStoreParam.Obtain pObtain)
 	{
 		UIHelper.ObtainType obtainType = UIHelper.ToEnumObtain(pObtain.obtainType);
-		string text = string.Empty;
+		string iconPath = string.Empty;
 		Sprite sprite = null;
 		switch (obtainType)
 		{
 		case UIHelper.ObtainType.gem:
 		case UIHelper.ObtainType.box:
-			text = UIHelper.GetIconPath(UIHelper.ICO.gem, pObtain.obtainID);
-			sprite = ResourceManager.LoadSpriteICO(text);
+			iconPath = UIHelper.GetIconPath(UIHelper.ICO.gem, pObtain.obtainID);
+			sprite = ResourceManager.LoadSpriteICO(iconPath);
 			break;
 		case UIHelper.ObtainType.costume:
 		{
@@ -376,9 +375,9 @@ public class ElementFamSupport : UIBehaviour
 			AvatarCostumeParam avatarCostumeParam = NetTable.GetAvatarCostumeParam(pObtain.obtainID);
 			if (avatarCostumeParam != null)
 			{
-				text = UIHelper.GetIconPath(UIHelper.ICO.item, avatarCostumeParam.thumbs);
+				iconPath = UIHelper.GetIconPath(UIHelper.ICO.item, avatarCostumeParam.thumbs);
 			}
-			sprite = ResourceManager.LoadSpriteICO(text);
+			sprite = ResourceManager.LoadSpriteICO(iconPath);
 			break;
 		}
 		case UIHelper.ObtainType.energy:
@@ -389,10 +388,10 @@ public class ElementFamSupport : UIBehaviour
 			break;
 		case UIHelper.ObtainType.set:
 		{
-			int num = 0;
-			if (int.TryParse(pObtain.obtainID, out num))
+			int setId = 0;
+			if (int.TryParse(pObtain.obtainID, out setId))
 			{
-				AvatarCostumeParam avatarCostumeParamSetID = NetTable.GetAvatarCostumeParamSetID(num);
+				AvatarCostumeParam avatarCostumeParamSetID = NetTable.GetAvatarCostumeParamSetID(setId);
 				if (avatarCostumeParamSetID != null)
 				{
 					sprite = ResourceManager.LoadSpriteICO(avatarCostumeParamSetID.iconPath);
@@ -401,14 +400,14 @@ public class ElementFamSupport : UIBehaviour
 			break;
 		}
 		case UIHelper.ObtainType.ticket:
-			text = UIHelper.GetIconPath(UIHelper.ICO.ticket, pObtain.obtainID);
-			sprite = ResourceManager.LoadSpriteICO(text);
+			iconPath = UIHelper.GetIconPath(UIHelper.ICO.ticket, pObtain.obtainID);
+			sprite = ResourceManager.LoadSpriteICO(iconPath);
 			break;
 		}
-		bool flag = sprite != null;
+		bool hasSprite = sprite != null;
 		this.imgStoreItem.sprite = sprite;
-		this.imgStoreItem.gameObject.SetActive(flag);
-		this.objNoItem.SetActive(!flag);
+		this.imgStoreItem.gameObject.SetActive(hasSprite);
+		this.objNoItem.SetActive(!hasSprite);
 	}
 
 	private void OnSupport(FamHelper.SupportType pType)

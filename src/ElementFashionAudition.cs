@@ -113,11 +113,11 @@ public class ElementFashionAudition : BaseElementFashion
 		bShowFirstItem = true;
 		// This view opens on tab m. The empty check on the player's own seq decides both the empty
 		// view and bLastPage.
-		bool flag = pRankerInfo.IsEmptyRankerInfo(NetManager.user.user_seq);
-		bLastPage = flag;
+		bool isEmpty = pRankerInfo.IsEmptyRankerInfo(NetManager.user.user_seq);
+		bLastPage = isEmpty;
 		UpdateAuditionInfo(pRankerInfo.list);
 		UpdateBtnStates();
-		UpdateGrid(pRankerInfo.list, flag);
+		UpdateGrid(pRankerInfo.list, isEmpty);
 		UpdateRankTabBtnSprite();
 		InitAvatar(pUser);
 	}
@@ -154,27 +154,27 @@ public class ElementFashionAudition : BaseElementFashion
 		txtPeriod.text = (strPeriod = ((missionTxtParam != null) ? missionTxtParam.des : string.Empty));
 		// The player's vote count is their own entry's fashion value, or 0 when they are not in
 		// the list.
-		int num = -1;
+		int myIndex = -1;
 		for (int i = 0; i < pRankerList.Count; i++)
 		{
 			if (pRankerList[i].user_seq == NetManager.user.user_seq)
 			{
-				num = i;
+				myIndex = i;
 				break;
 			}
 		}
-		txtVoteCnt.text = string.Format(NetTable.GetUITxt("common_number3"), (num >= 0) ? pRankerList[num].fashion : 0);
+		txtVoteCnt.text = string.Format(NetTable.GetUITxt("common_number3"), (myIndex >= 0) ? pRankerList[myIndex].fashion : 0);
 		txtRegist.text = ((!auditionInfo.enter_yn.Equals("y")) ? NetTable.GetUITxt("fashionista_audition_button_00") : NetTable.GetUITxt("fashionista_audition_button_01"));
 	}
 
 	private void UpdateBtnStates()
 	{
-		bool flag = auditionInfo.enter_yn.Equals("y");
-		bool flag2 = auditionInfo.vote_yn.Equals("y");
+		bool isEntered = auditionInfo.enter_yn.Equals("y");
+		bool isVoteOpen = auditionInfo.vote_yn.Equals("y");
 		// Voting is enabled only when the player has entered and voting is open.
-		btnVote.interactable = (flag && flag2);
-		outlineVote.enabled = (flag && flag2);
-		objRegistNew.SetActive(!flag);
+		btnVote.interactable = (isEntered && isVoteOpen);
+		outlineVote.enabled = (isEntered && isVoteOpen);
+		objRegistNew.SetActive(!isEntered);
 		objVoteNew.SetActive(NetManager.checkNew != null && NetManager.checkNew.fashion_cnt > 0);
 	}
 
@@ -233,16 +233,16 @@ public class ElementFashionAudition : BaseElementFashion
 		{
 			// Page 0 is only requested for the first tab (m); the other tabs start at page 1, and
 			// page 0 alone gets the IsEmptyRankerInfo check.
-			int pReqPage = (pTab != 0) ? 1 : 0;
+			int pReqPage = (pTab != RANK_TAB.m) ? 1 : 0;
 			ReqFashionRankList(pReqPage, pTab);
 		}
 	}
 
 	private void ReqFashionRankList(int pReqPage, RANK_TAB pTab = RANK_TAB.none)
 	{
-		string text = (pTab == RANK_TAB.none) ? nowRankTab.ToString() : pTab.ToString();
+		string tabName = (pTab == RANK_TAB.none) ? nowRankTab.ToString() : pTab.ToString();
 		UISceneController.Instance.TCPLoader(true);
-		NetManager.ReqInqueryFashionRanker(text, pReqPage, delegate(NetManager.ErrorCode pError, FashionRanker pRankerInfo)
+		NetManager.ReqInqueryFashionRanker(tabName, pReqPage, delegate(NetManager.ErrorCode pError, FashionRanker pRankerInfo)
 		{
 			UISceneController.Instance.TCPLoader(false);
 			if (NetManager.ErrorCode.OK != pError)
@@ -253,11 +253,11 @@ public class ElementFashionAudition : BaseElementFashion
 			bLastPage = (pRankerInfo.list.Count == 0);
 			// A page past 1 that comes back empty only marks the last page and keeps the current
 			// grid. The empty view is shown only when page 0 or 1 has no entries.
-			bool flag = pReqPage <= 1 && bLastPage;
+			bool isEmpty = pReqPage <= 1 && bLastPage;
 			if (pReqPage == 0)
 			{
-				flag = pRankerInfo.IsEmptyRankerInfo(NetManager.user.user_seq);
-				bLastPage = flag;
+				isEmpty = pRankerInfo.IsEmptyRankerInfo(NetManager.user.user_seq);
+				bLastPage = isEmpty;
 			}
 			// nowPage moves only when the reply has entries, so paging past the end never leaves
 			// it on an empty page number.
@@ -273,7 +273,7 @@ public class ElementFashionAudition : BaseElementFashion
 				nowRankTab = pTab;
 				UpdateRankTabBtnSprite();
 			}
-			UpdateGrid(pRankerInfo.list, flag);
+			UpdateGrid(pRankerInfo.list, isEmpty);
 		});
 	}
 
@@ -283,7 +283,7 @@ public class ElementFashionAudition : BaseElementFashion
 		objNotRank.SetActive(pIsEmpty);
 		if (pIsEmpty)
 		{
-			txtNotRank.text = ((nowRankTab != 0) ? NetTable.GetUITxt("fashionista_audition_notrank") : NetTable.GetUITxt("fashionista_audition_notjoin"));
+			txtNotRank.text = ((nowRankTab != RANK_TAB.m) ? NetTable.GetUITxt("fashionista_audition_notrank") : NetTable.GetUITxt("fashionista_audition_notjoin"));
 		}
 		// On the last page the grid keeps its previous contents, and the detail listener and list
 		// are not replaced.
@@ -324,18 +324,18 @@ public class ElementFashionAudition : BaseElementFashion
 			// is longer than the view holds.
 			if (pRankingList.Count > grid.gridMinViewAmount && nowRankTab == RANK_TAB.m)
 			{
-				int num = -1;
+				int myIndex = -1;
 				for (int i = 0; i < pRankingList.Count; i++)
 				{
 					if (pRankingList[i].user_seq == NetManager.user.user_seq)
 					{
-						num = i;
+						myIndex = i;
 						break;
 					}
 				}
-				if (num >= 0)
+				if (myIndex >= 0)
 				{
-					grid.MoveGridItems(num, true);
+					grid.MoveGridItems(myIndex, true);
 				}
 			}
 		}
@@ -365,20 +365,20 @@ public class ElementFashionAudition : BaseElementFashion
 
 	private void UpdateRankTabBtnSprite()
 	{
-		int num = (int)nowRankTab;
+		int tabIndex = (int)nowRankTab;
 		for (int i = 0; i < btnRankTabs.Length; i++)
 		{
-			bool flag = i == num;
-			btnRankTabs[i].GetComponent<Image>().sprite = ((!flag) ? sprDisbale : sprEnable);
+			bool isSelected = i == tabIndex;
+			btnRankTabs[i].GetComponent<Image>().sprite = ((!isSelected) ? sprDisbale : sprEnable);
 		}
 	}
 
 	private void InitAvatar(List<GameLib.NetData.User> pUser)
 	{
-		bool flag = pUser != null && pUser.Count > 0 && null != pUser[0];
-		objDummyAvatar.SetActive(!flag);
-		myCostume = (flag ? pUser[0].costume : null);
-		UpdateAvatar(flag ? pUser[0] : null);
+		bool hasUser = pUser != null && pUser.Count > 0 && null != pUser[0];
+		objDummyAvatar.SetActive(!hasUser);
+		myCostume = (hasUser ? pUser[0].costume : null);
+		UpdateAvatar(hasUser ? pUser[0] : null);
 	}
 
 	private void UpdateAvatar(GameLib.NetData.User pUser)

@@ -564,11 +564,11 @@ public class BattlePartyStage : MultiStageBase
 
 	private void OnMusicStation_UpdateMadi(int pCurrentMadi, int pCurrentAni)
 	{
-		// Modes switch on a 37-madi cycle starting one madi before startMADI. flag2 fires one madi
+		// Modes switch on a 37-madi cycle starting one madi before startMADI. isBeforeSwitchMadi fires one madi
 		// earlier still, so the ace order and the first notice are ready before ACE_BATTLE begins.
-		bool flag = (pCurrentMadi - (musicStation.musicInfo.startMADI - 1)) % 37 == 0;
-		bool flag2 = (pCurrentMadi - (musicStation.musicInfo.startMADI - 2)) % 37 == 0;
-		if (flag)
+		bool isSwitchMadi = (pCurrentMadi - (musicStation.musicInfo.startMADI - 1)) % 37 == 0;
+		bool isBeforeSwitchMadi = (pCurrentMadi - (musicStation.musicInfo.startMADI - 2)) % 37 == 0;
+		if (isSwitchMadi)
 		{
 			BattlePartyStage.DanceState danceState = nowMode;
 			if (danceState == BattlePartyStage.DanceState.NONE || danceState == BattlePartyStage.DanceState.PERFECT_BATTLE)
@@ -582,7 +582,7 @@ public class BattlePartyStage : MultiStageBase
 		}
 		// A new ace order is drawn only when ACE_BATTLE is about to start, that is when the
 		// current mode is NONE or PERFECT_BATTLE.
-		if (flag2 && (nowMode == BattlePartyStage.DanceState.NONE || nowMode == BattlePartyStage.DanceState.PERFECT_BATTLE))
+		if (isBeforeSwitchMadi && (nowMode == BattlePartyStage.DanceState.NONE || nowMode == BattlePartyStage.DanceState.PERFECT_BATTLE))
 		{
 			aceOrderGroup = GetAceOrdering();
 			SHOW_NOTIFIATION_ACE();
@@ -885,21 +885,21 @@ public class BattlePartyStage : MultiStageBase
 	/// </summary>
 	private int[] GetAceOrdering()
 	{
-		int[] array = inPlayers
+		int[] slots = inPlayers
 			.Where((NetPlayer x) => x.user_seq != BattleParyAvatarMgr.BOSS_SEQ)
 			.Select((NetPlayer x) => x.slot)
 			.ToArray();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < slots.Length; i++)
 		{
 			// Mathf.Max guards against a negative value from the indexer before it is used as an
 			// array index.
-			int num = Mathf.Max(0, randomIndexer.GetValue(randomIndexer.latestOffset, array.Length));
-			int num2 = array[0];
-			array[0] = array[num];
-			array[num] = num2;
+			int swapIndex = Mathf.Max(0, randomIndexer.GetValue(randomIndexer.latestOffset, slots.Length));
+			int firstSlot = slots[0];
+			slots[0] = slots[swapIndex];
+			slots[swapIndex] = firstSlot;
 		}
 		
-		return array;
+		return slots;
 	}
 
 	/// <summary>

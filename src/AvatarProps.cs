@@ -52,15 +52,15 @@ public class AvatarProps : MonoBehaviour
         return new Vector3(p.x, transform.position.y + pAddPosY, avatarController.avatarAnimator.aniRootBone.position.z);
     }
 
-    public void ShowCoupleHeart(AvatarController pAvatarController2)
+    public void ShowCoupleHeart(AvatarController pPartnerController)
     {
         // The flag also guards against starting a second follow loop. Hiding only clears the flag,
         // and the running loop deactivates the heart on its next frame.
         if (isCoupleHeartEnable)
             return;
         isCoupleHeartEnable = true;
-        coupleHeartPartner = pAvatarController2;
-        StartCoroutine(ShowCoupleHeartRun(pAvatarController2));
+        coupleHeartPartner = pPartnerController;
+        StartCoroutine(ShowCoupleHeartRun(pPartnerController));
     }
 
     public void HideCoupleHeart()
@@ -68,7 +68,7 @@ public class AvatarProps : MonoBehaviour
         isCoupleHeartEnable = false;
     }
 
-    private IEnumerator ShowCoupleHeartRun(AvatarController pAvatarController2)
+    private IEnumerator ShowCoupleHeartRun(AvatarController pPartnerController)
     {
         coupleHeartEffect.SetActive(true);
         while (true)
@@ -82,7 +82,7 @@ public class AvatarProps : MonoBehaviour
             // avatar's Y scale. For example, a scale of 2 raises it 3 units.
             coupleHeartEffect.transform.position =
                 (avatarController.avatarAnimator.transform.position +
-                 pAvatarController2.avatarAnimator.transform.position) / 2 + new Vector3(0,
+                 pPartnerController.avatarAnimator.transform.position) / 2 + new Vector3(0,
                     1.5f * avatarController.transform.lossyScale.y, 0);
             yield return WaitSecond.EndOfFrame;
         }

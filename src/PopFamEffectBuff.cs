@@ -94,7 +94,7 @@ public class PopFamEffectBuff : UIBasePopup
 	{
 		famLvl = pFamLvl;
 		famEffectInfo = pFamEffectInfo;
-		int[] array = new int[3]
+		int[] buffPercents = new int[3]
 		{
 			famEffectInfo.buff.exp_per,
 			famEffectInfo.buff.den_per,
@@ -102,7 +102,7 @@ public class PopFamEffectBuff : UIBasePopup
 		};
 		for (int i = 0; i < txtBuffs.Length; i++)
 		{
-			txtBuffs[i].text = string.Format(NetTable.GetUITxt("fam_Support_buff_list_number_01"), array[i]);
+			txtBuffs[i].text = string.Format(NetTable.GetUITxt("fam_Support_buff_list_number_01"), buffPercents[i]);
 		}
 		// Forced because nowBuffType starts as exp, which would otherwise return early and leave
 		// the panel empty.
@@ -116,32 +116,32 @@ public class PopFamEffectBuff : UIBasePopup
 			return;
 		}
 		nowBuffType = pBuff;
-		int num = (int)nowBuffType;
-		txtBuffName.text = NetTable.GetUITxt(string.Format(BUFF_NAME_KEY, num));
+		int buffIndex = (int)nowBuffType;
+		txtBuffName.text = NetTable.GetUITxt(string.Format(BUFF_NAME_KEY, buffIndex));
 		// Relies on Init having filled txtBuffs first.
-		txtNowBuff.text = txtBuffs[num].text;
+		txtNowBuff.text = txtBuffs[buffIndex].text;
 		for (int i = 0; i < imgUpgradeBuffs.Length; i++)
 		{
-			imgUpgradeBuffs[i].sprite = sprBuffs[num];
+			imgUpgradeBuffs[i].sprite = sprBuffs[buffIndex];
 		}
 		string buffType = nowBuffType.ToString();
-		int[] array = new int[3]
+		int[] buffLevels = new int[3]
 		{
 			famEffectInfo.buff.exp_lvl,
 			famEffectInfo.buff.den_lvl,
 			famEffectInfo.buff.npc_lvl
 		};
 		// Looks up the next level's row; null means the buff is already at max level.
-		FamEffectBuffParam famEffectBuffParam = NetTable.GetFamEffectBuffParam(buffType, array[num] + 1);
+		FamEffectBuffParam famEffectBuffParam = NetTable.GetFamEffectBuffParam(buffType, buffLevels[buffIndex] + 1);
 		bNextExist = (famEffectBuffParam != null);
-		bool result = false;
-		bool result2 = false;
-		bool result3 = false;
+		bool isFamLvlMet = false;
+		bool isFCoinMet = false;
+		bool isMPointMet = false;
 		if (bNextExist)
 		{
-			result = (famEffectBuffParam.fam_lv <= famLvl);
-			result2 = (famEffectBuffParam.fam_fcoin <= famEffectInfo.fc);
-			result3 = (famEffectBuffParam.fam_mpoint <= famEffectInfo.pt);
+			isFamLvlMet = (famEffectBuffParam.fam_lv <= famLvl);
+			isFCoinMet = (famEffectBuffParam.fam_fcoin <= famEffectInfo.fc);
+			isMPointMet = (famEffectBuffParam.fam_mpoint <= famEffectInfo.pt);
 		}
 		// At max level the next value repeats the current one and each requirement shows the
 		// max-level text.
@@ -150,12 +150,12 @@ public class PopFamEffectBuff : UIBasePopup
 		txtFamFCoin.text = ((!bNextExist) ? NetTable.GetUITxt("fam_Support_MaxLv") : string.Format(NetTable.GetUITxt("fam_benefit_buff_upgrade_terms"), famEffectInfo.fc, famEffectBuffParam.fam_fcoin));
 		txtFamMPoint.text = ((!bNextExist) ? NetTable.GetUITxt("fam_Support_MaxLv") : string.Format(NetTable.GetUITxt("fam_benefit_buff_upgrade_terms"), famEffectInfo.pt, famEffectBuffParam.fam_mpoint));
 		// With no next level all three flags stay false, so every requirement turns red.
-		txtFamLvl.color = ((!result) ? Color.red : Color.black);
-		txtFamFCoin.color = ((!result2) ? Color.red : Color.black);
-		txtFamMPoint.color = ((!result3) ? Color.red : Color.black);
+		txtFamLvl.color = ((!isFamLvlMet) ? Color.red : Color.black);
+		txtFamFCoin.color = ((!isFCoinMet) ? Color.red : Color.black);
+		txtFamMPoint.color = ((!isMPointMet) ? Color.red : Color.black);
 		// Upgrade needs clan level, coins and points all met; each is met when equal to the
 		// requirement.
-		bUpgradeAble = (result && result2 && result3);
+		bUpgradeAble = (isFamLvlMet && isFCoinMet && isMPointMet);
 	}
 
 	private void OnUpgradeFamBuff()

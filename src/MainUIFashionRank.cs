@@ -166,8 +166,8 @@ public class MainUIFashionRank : UIBaseState
 					this.bRewardInfoInit = true;
 					// An absent topic or last-week theme yields an empty title rather than a table
 					// lookup.
-					string text = (pLastThemeList == null || pLastThemeList.weeks_ago_1 == null) ? string.Empty : pLastThemeList.weeks_ago_1;
-					MissionTxtParam missionTxtParam = (!string.IsNullOrEmpty(text)) ? NetTable.GetMissionTxtParam(text) : null;
+					string lastThemeId = (pLastThemeList == null || pLastThemeList.weeks_ago_1 == null) ? string.Empty : pLastThemeList.weeks_ago_1;
+					MissionTxtParam missionTxtParam = (!string.IsNullOrEmpty(lastThemeId)) ? NetTable.GetMissionTxtParam(lastThemeId) : null;
 					PopFashionRewardInfo popFashionRewardInfo = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopFashionRewardInfo>();
 					popFashionRewardInfo.InitData((missionTxtParam != null) ? missionTxtParam.title : string.Empty);
 				}
@@ -189,9 +189,9 @@ public class MainUIFashionRank : UIBaseState
 		}
 		if (pTab > MainUIFashionRank.Tab.None)
 		{
-			int num = (int)pTab;
-			this.elements[num].OnEnter();
-			this.UpdateTabBtnSprite(num);
+			int tabIndex = (int)pTab;
+			this.elements[tabIndex].OnEnter();
+			this.UpdateTabBtnSprite(tabIndex);
 		}
 		// nowTab is updated only here, after a successful load, so a failed request leaves the
 		// previous tab marked as current and clicking the same tab again retries.
@@ -201,8 +201,8 @@ public class MainUIFashionRank : UIBaseState
 	{
 		for (int i = 0; i < this.btnTabs.Length; i++)
 		{
-			bool flag = i == pTabIdx;
-			this.btnTabs[i].GetComponent<Image>().sprite = ((!flag) ? this.sprDisbale : this.sprEnable);
+			bool isSelected = i == pTabIdx;
+			this.btnTabs[i].GetComponent<Image>().sprite = ((!isSelected) ? this.sprDisbale : this.sprEnable);
 		}
 	}
 	private void OnDetail(User pUserInfo)

@@ -125,20 +125,20 @@ public class BaseFamInfo : UIBehaviour
             return;
         }
 
-        int notEmpty = 0;
+        int emptyCount = 0;
         // The slot index doubles as the MarkType, so imgMarks must hold at least three images in
         // the same order.
         for (int i = 0; i < new_fam_mark.Length; i++)
         {
-            int num = 0;
-            if (int.TryParse(new_fam_mark[i], out num))
+            int markId = 0;
+            if (int.TryParse(new_fam_mark[i], out markId))
             {
                 // A zero or negative number hides that layer and counts as an empty slot.
-                imgMarks[i].gameObject.SetActive(num > 0);
+                imgMarks[i].gameObject.SetActive(markId > 0);
 
-                if (num <= 0)
+                if (markId <= 0)
                 {
-                    notEmpty++;
+                    emptyCount++;
                     continue;
                 }
                 string item_name;
@@ -146,7 +146,7 @@ public class BaseFamInfo : UIBehaviour
                 string imgPath;
 
                 markType = (FamHelper.MarkType)i;
-                item_name = FamHelper.GetFamMarkName(markType, num);
+                item_name = FamHelper.GetFamMarkName(markType, markId);
                 imgPath = UIHelper.GetIconPath(UIHelper.ICO.famMark, item_name);
                 imgMarks[i].sprite = GameLib.ResourceManager.LoadSpriteICO(imgPath);
             }
@@ -155,7 +155,7 @@ public class BaseFamInfo : UIBehaviour
         // The placeholder appears only when all three layers are empty. For example, "0,0,0" gives
         // 3 empty slots and shows the placeholder, while "2,0,5" shows two layers over the real
         // mark.
-        bool fullEmpty = (notEmpty == 3);
+        bool fullEmpty = (emptyCount == 3);
         objDummyMark.SetActive(fullEmpty);
         objMark.SetActive(!fullEmpty);
     }

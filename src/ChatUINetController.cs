@@ -1199,7 +1199,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
     private void BroadCastByEmoticon(string pNick, string pEmoticon)
 	{
-		object[] obj = new object[] { pNick, pEmoticon };
+		object[] emoticonArgs = new object[] { pNick, pEmoticon };
 
 		// Emoticon bubbles are suppressed on the lobby page. Text bubbles are not suppressed.
 		if( UISceneController.Instance.current != null )
@@ -1209,7 +1209,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		PropsManager propsMgr = FindObjectOfType<PropsManager>();
 		if (propsMgr != null)
 		{
-			propsMgr.SendMessage("OnReciveEmoticonBubble", obj, SendMessageOptions.DontRequireReceiver);
+			propsMgr.SendMessage("OnReciveEmoticonBubble", emoticonArgs, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

@@ -17,9 +17,9 @@ public class ExtendScrollRankingReward : ScrollLimitedController
 		string rankType = string.Format("{0}_{1}", rankSeason.ToString(), pNowType);
 		// Cleared first so switching season or type does not keep earlier rows.
 		nowShowList.Clear();
-		for (int num = 0; num < NetTable.rankRewardParamList.Count; num++)
+		for (int i = 0; i < NetTable.rankRewardParamList.Count; i++)
 		{
-			RankRewwardParam rankRewwardParam = NetTable.rankRewardParamList[num];
+			RankRewwardParam rankRewwardParam = NetTable.rankRewardParamList[i];
 			if (rankRewwardParam.rank_type.Equals(rankType))
 			{
 				nowShowList.Add(rankRewwardParam);
@@ -30,13 +30,13 @@ public class ExtendScrollRankingReward : ScrollLimitedController
 
 	protected override void OnUpdateItemControll(int itemIdx, GameObject obj)
 	{
-		ItemRankingRewardSlot component = obj.GetComponent<ItemRankingRewardSlot>();
+		ItemRankingRewardSlot slot = obj.GetComponent<ItemRankingRewardSlot>();
 		Sprite rankSpr = null;
 		// Rows ending at rank 1 to 3 use sprRank at rank_to - 1; wider bands show no sprite.
 		if (nowShowList[itemIdx].rank_to < 4)
 		{
 			rankSpr = sprRank[nowShowList[itemIdx].rank_to - 1];
 		}
-		component.UpdateRewardSlot(nowShowList[itemIdx], rankSpr);
+		slot.UpdateRewardSlot(nowShowList[itemIdx], rankSpr);
 	}
 }

@@ -31,14 +31,14 @@ public class ExtendScrollCoupleRanking : ScrollLimitedController
 
 	protected override void OnUpdateItemControll(int itemIdx, GameObject obj)
 	{
-		ItemRankingCoupleSlot component = obj.GetComponent<ItemRankingCoupleSlot>();
+		ItemRankingCoupleSlot slot = obj.GetComponent<ItemRankingCoupleSlot>();
 		Sprite rankSpr = null;
 		// Ranks 1 to 3 get a medal sprite at index rank - 1; lower ranks get none.
 		if (rankList[itemIdx].rank <= 3)
 		{
 			rankSpr = SprRefer.Instance.GetRankSprite(rankList[itemIdx].rank - 1);
 		}
-		component.OnUpdate(strPtPrefixKey, rankList[itemIdx], rankSpr, pointColor, delegate(long userSeq, long coupleSeq)
+		slot.OnUpdate(strPtPrefixKey, rankList[itemIdx], rankSpr, pointColor, delegate(long userSeq, long coupleSeq)
 		{
 			if (onDetailCallBack != null)
 			{
@@ -47,7 +47,7 @@ public class ExtendScrollCoupleRanking : ScrollLimitedController
 		});
 		// Every nickname gradation on the row gets the same view position as the single-player
 		// list.
-		Extension.ArrayEvent(component.gradationNickName, delegate(Gradation gr)
+		Extension.ArrayEvent(slot.gradationNickName, delegate(Gradation gr)
 		{
 			gr.SetViewPos(2.35f, -4.45f);
 		});

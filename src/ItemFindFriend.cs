@@ -79,25 +79,25 @@ public class ItemFindFriend : ScrollItem
     // lastTime is in minutes. For example, 1530 gives 1 day, 1 hour and 30 minutes, and only the
     // largest nonzero unit is shown: here 1 day.
     int days = lastTime / 1440;
-    int totalMinutes = lastTime - days * 1440;
-    int hours = totalMinutes / 60;
-    int minutes = totalMinutes - hours * 60;
-    string str = string.Empty;
+    int dayRemainderMinutes = lastTime - days * 1440;
+    int hours = dayRemainderMinutes / 60;
+    int minutes = dayRemainderMinutes - hours * 60;
+    string lastConnectText = string.Empty;
     if (days > 0)
-      str = string.Format(NetTable.GetUITxt("friend_list_lastconnect1"), days);
+      lastConnectText = string.Format(NetTable.GetUITxt("friend_list_lastconnect1"), days);
     else if (hours > 0)
-      str = string.Format(NetTable.GetUITxt("friend_list_lastconnect2"), hours);
+      lastConnectText = string.Format(NetTable.GetUITxt("friend_list_lastconnect2"), hours);
     else
-      str = string.Format(NetTable.GetUITxt("friend_list_lastconnect3"), minutes);
-    this.txtLastCon.text = str;
+      lastConnectText = string.Format(NetTable.GetUITxt("friend_list_lastconnect3"), minutes);
+    this.txtLastCon.text = lastConnectText;
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void UpdateBtns(Friend pFriend)
   {
     // The add button is hidden on the player's own row.
-    bool flag = NetManager.user.user_seq == pFriend.user_seq;
-    this.btnAdd.gameObject.SetActive(!flag);
+    bool isMe = NetManager.user.user_seq == pFriend.user_seq;
+    this.btnAdd.gameObject.SetActive(!isMe);
     // Listeners are cleared before adding, or a reused row would fire the handlers of earlier
     // friends too.
     this.btnAdd.onClick.RemoveAllListeners();

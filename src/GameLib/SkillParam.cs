@@ -154,10 +154,10 @@ namespace GameLib
             if (pResult != -1)
                 return true;
 
-            float num = float.Parse(pParam[0].ToString());
+            float count = float.Parse(pParam[0].ToString());
             // Adds efficacy_2 to the count in pParam[0] in place; the caller reads it back through
             // the ref array.
-            pParam[0] = num + efficacy_2;
+            pParam[0] = count + efficacy_2;
             return false;
         }
 

@@ -49,8 +49,8 @@ public class PopDateSpwan : UIBasePopup
 	private void InitDateCategory()
 	{
 		this.dateCategories = new List<DateCategory>();
-		DateHelper.DateRoomCategory[] array = (DateHelper.DateRoomCategory[])Enum.GetValues(typeof(DateHelper.DateRoomCategory));
-		this.dateCategoriesCount = array.Length;
+		DateHelper.DateRoomCategory[] categories = (DateHelper.DateRoomCategory[])Enum.GetValues(typeof(DateHelper.DateRoomCategory));
+		this.dateCategoriesCount = categories.Length;
 		// A saved array shorter than the category count is padded with zero choices so every
 		// category below has a slot.
 		this.dateCategoryData = (NJson.Decode<int[]>(PlayerPrefs.GetString("DateCategorySaveKey")) ?? new int[this.dateCategoriesCount]);
@@ -67,7 +67,7 @@ public class PopDateSpwan : UIBasePopup
 			// spare template is left in the list.
 			DateCategory dateCategory = (i != 0) ? ResourceManager.Instantiate<DateCategory>(this.dateCategory.gameObject, this.dateCategoryParent) : this.dateCategory;
 			this.dateCategories.Add(dateCategory);
-			dateCategory.initDateCateogry(array[i], (this.dateCategoryData == null) ? 0 : this.dateCategoryData[i], delegate(int pidx)
+			dateCategory.initDateCateogry(categories[i], (this.dateCategoryData == null) ? 0 : this.dateCategoryData[i], delegate(int pidx)
 			{
 				this.dateCategoryData[idx] = pidx;
 			});

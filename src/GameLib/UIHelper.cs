@@ -434,8 +434,8 @@ namespace GameLib
 		[System.Runtime.CompilerServices.MethodImplAttribute (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static PartsCostume GetCostumeType (string pCostume_id)
 		{
-			bool b;
-			return GetCostumeType (pCostume_id, out b);
+			bool containGender;
+			return GetCostumeType (pCostume_id, out containGender);
 		}
 
 		[System.Runtime.CompilerServices.MethodImplAttribute (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -465,12 +465,12 @@ namespace GameLib
 		[System.Runtime.CompilerServices.MethodImplAttribute (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static bool IsCostumeWearable (string pCostumeId)
 		{
-			bool result;
-			UIHelper.GetCostumeType (pCostumeId, out result);
+			bool containGender;
+			UIHelper.GetCostumeType (pCostumeId, out containGender);
 
 			// Gender-prefixed ids are wearable only when their first letter matches the user's
 			// gender letter. Unprefixed ids are always wearable.
-			return result
+			return containGender
 				? NetManager.user.GetGender ()[0].Equals (pCostumeId[0])
 				: true;
 		}
@@ -633,11 +633,11 @@ namespace GameLib
 			// The mode name is matched by name against ScoreBattleMarkDefaultCP (EASY 0, NORMAL 4,
 			// HARD 10). Any other name, including NONE, falls back to the EASY base of 0.
 			int defaultCP = (int)GameUtil.ConvertEnum<ScoreBattleMarkDefaultCP>(pMarkMode.ToString(), ScoreBattleMarkDefaultCP.EASY);
-			int rank1 = ((int)ScoreBattleRankType.GOLD - (int)pHighRankType);
+			int highRankOffset = ((int)ScoreBattleRankType.GOLD - (int)pHighRankType);
 			// Worked example: GOLD is 2, so a TOP high mark adds (2-1)*3 = 3 and a GOLD high mark
 			// adds 0. The low mark adds 5 minus its rank type, so TOP adds 4 and BRONZE adds 1. A
 			// NORMAL pair of TOP and SILVER gives 3 + 2 + 4 = 9.
-			return (rank1 * 3) + (5 - (int)pLowRankType) + defaultCP;
+			return (highRankOffset * 3) + (5 - (int)pLowRankType) + defaultCP;
 		}
 
         [System.Runtime.CompilerServices.MethodImplAttribute (System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

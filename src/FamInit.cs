@@ -512,14 +512,14 @@ public class FamInit : ControllerBase<FAM_INIT>
         }
 
         // positon change
-        GameObject pos2 = GameObject.Find(POSITION_VS[0]);
-        fam.ownAvatar.transform.position = pos2.transform.position;
-        fam.ownAvatar.transform.rotation = pos2.transform.rotation;
+        GameObject ownPos = GameObject.Find(POSITION_VS[0]);
+        fam.ownAvatar.transform.position = ownPos.transform.position;
+        fam.ownAvatar.transform.rotation = ownPos.transform.rotation;
         yield return null;
 
-        GameObject pos1 = GameObject.Find(POSITION_VS[1]);
-        fam.enemyAvatars[0].transform.position = pos1.transform.position;
-        fam.enemyAvatars[0].transform.rotation = pos1.transform.rotation;
+        GameObject enemyPos = GameObject.Find(POSITION_VS[1]);
+        fam.enemyAvatars[0].transform.position = enemyPos.transform.position;
+        fam.enemyAvatars[0].transform.rotation = enemyPos.transform.rotation;
         yield return null;
 
         // Finished.

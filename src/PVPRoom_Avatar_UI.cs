@@ -117,11 +117,11 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 		SetBtnActionClear();
 		SetBtnAction();
 		base.Init();
-		Vector3[] array = new Vector3[4];
-		objEffectPivot[0].GetComponent<RectTransform>().GetWorldCorners(array);
+		Vector3[] corners = new Vector3[4];
+		objEffectPivot[0].GetComponent<RectTransform>().GetWorldCorners(corners);
 		// Half the height of the first pivot's rect in world units; pivot positions are raised by
 		// this so effects sit at the vertical middle of the seat.
-		valueAnchorChange = (array[1].y - array[0].y) / 2f;
+		valueAnchorChange = (corners[1].y - corners[0].y) / 2f;
 	}
 
 	private void SetBtnActionClear()
@@ -277,16 +277,16 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 
 	public void UpdateUI_UserElement(int pSlot, bool pIsSelf, bool pIsMaster, bool pIsCouple, bool pAddable, int pCoupleLvl, bool pIsQuite)
 	{
-		for (int num2 = 0; num2 < elements.Length; num2++)
+		for (int i = 0; i < elements.Length; i++)
 		{
 			// Clicking the seat whose menu is already open closes it; all other menus always
 			// close.
-			bool active = pSlot == num2;
-			if (active && elements[num2].activeSelf)
+			bool active = pSlot == i;
+			if (active && elements[i].activeSelf)
 			{
 				active = false;
 			}
-			elements[num2].SetActive(active);
+			elements[i].SetActive(active);
 		}
 		btnUserAdd[pSlot].gameObject.SetActive(!pIsQuite && !pIsSelf && pAddable);
 		btnUserKick[pSlot].gameObject.SetActive(pIsMaster && !pIsSelf);
@@ -301,11 +301,11 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 	{
 		if (pSlot == -1)
 		{
-			for (int num2 = 0; num2 < elements.Length; num2++)
+			for (int i = 0; i < elements.Length; i++)
 			{
-				if (elements[num2] != null)
+				if (elements[i] != null)
 				{
-					elements[num2].SetActive(false);
+					elements[i].SetActive(false);
 				}
 			}
 		}
@@ -328,38 +328,37 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 			return;
 		}
 		CalcWeddingEffect(pCoupleLvl, out var pGiveIdx, out var pRcvIdx, out var pType);
-		GameObject gameObject = null;
-		GameObject gameObject2 = null;
+		GameObject sendPrefab = null;
+		GameObject rcvPrefab = null;
 		if (pGiveIdx >= 0 && pGiveIdx < weddingEffectSends.Length)
 		{
-			gameObject = weddingEffectSends[pGiveIdx];
+			sendPrefab = weddingEffectSends[pGiveIdx];
 		}
 		if (pRcvIdx >= 0 && pRcvIdx < weddingEffectRcvs.Length)
 		{
-			gameObject2 = weddingEffectRcvs[pRcvIdx];
+			rcvPrefab = weddingEffectRcvs[pRcvIdx];
 		}
-		if (gameObject != null)
+		if (sendPrefab != null)
 		{
-			sendEffectObj = UnityEngine.Object.Instantiate(gameObject, effectParent);
+			sendEffectObj = UnityEngine.Object.Instantiate(sendPrefab, effectParent);
 		}
-		if (gameObject2 != null)
+		if (rcvPrefab != null)
 		{
-			rcvEffectObj = UnityEngine.Object.Instantiate(gameObject2, effectParent);
+			rcvEffectObj = UnityEngine.Object.Instantiate(rcvPrefab, effectParent);
 		}
-		float num2;
+		float defaultTime;
 		if (pType == EFFECT_TYPE.NONE)
 		{
-			num2 = 0f;
+			defaultTime = 0f;
 		}
 		else if (pType == EFFECT_TYPE.CURVE)
 		{
-			num2 = 1f;
+			defaultTime = 1f;
 		}
 		else
 		{
-			num2 = 0.5f;
+			defaultTime = 0.5f;
 		}
-		float defaultTime = num2;
 		float animationTime = GetAnimationTime(defaultTime, pSendSlot, pRcvSlot);
 		// Levels outside 4..14 give NONE, so the routine exits at once without setting bShowEft.
 		effectRoutine = StartCoroutine(ShowWeddingEffect(pType, animationTime, pivotVector));
@@ -378,20 +377,20 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 		{
 			return null;
 		}
-		Vector3 vector = objEffectPivot[sendIdx].transform.position;
-		Vector3 vector2 = new Vector3(vector.x, vector.y + valueAnchorChange, 0f);
-		vector = objEffectPivot[rcvIdx].transform.position;
-		Vector3 vector3 = new Vector3(vector.x, vector.y + valueAnchorChange, 0f);
+		Vector3 pivotPosition = objEffectPivot[sendIdx].transform.position;
+		Vector3 startPoint = new Vector3(pivotPosition.x, pivotPosition.y + valueAnchorChange, 0f);
+		pivotPosition = objEffectPivot[rcvIdx].transform.position;
+		Vector3 endPoint = new Vector3(pivotPosition.x, pivotPosition.y + valueAnchorChange, 0f);
 		// The two inner control points sit at one and two thirds of the way, pushed 0.7 down and
 		// 0.7 up to form an S-shaped Bezier. Example: from (0,0) to (3,3) gives (1,0.3) and
 		// (2,2.7).
-		float num2 = vector3.x - vector2.x;
-		float num3 = vector3.y - vector2.y;
-		num2 /= 3f;
-		num3 /= 3f;
-		Vector3 vector4 = new Vector3(vector2.x + num2, vector2.y + num3 - 0.7f, 0f);
-		Vector3 vector5 = new Vector3(vector2.x + num2 * 2f, vector2.y + num3 * 2f + 0.7f, 0f);
-		return new Vector3[4] { vector2, vector4, vector5, vector3 };
+		float stepX = endPoint.x - startPoint.x;
+		float stepY = endPoint.y - startPoint.y;
+		stepX /= 3f;
+		stepY /= 3f;
+		Vector3 firstControl = new Vector3(startPoint.x + stepX, startPoint.y + stepY - 0.7f, 0f);
+		Vector3 secondControl = new Vector3(startPoint.x + stepX * 2f, startPoint.y + stepY * 2f + 0.7f, 0f);
+		return new Vector3[4] { startPoint, firstControl, secondControl, endPoint };
 	}
 
 	/// <summary>
@@ -400,38 +399,38 @@ public class PVPRoom_Avatar_UI : BaseRoomAvatar_UI<PVPRoom.PVP_PlayerInfo>
 	/// </summary>
 	private float GetAnimationTime(float pDefaultTime, int pSendSlot, int pRcvSlot)
 	{
-		float num2 = pDefaultTime;
+		float animationTime = pDefaultTime;
 		if (pSendSlot == 1 && pRcvSlot == 4)
 		{
-			num2 *= 1.5f;
+			animationTime *= 1.5f;
 		}
 		else if (pSendSlot == 2 && pRcvSlot == 3)
 		{
-			num2 *= 1.5f;
+			animationTime *= 1.5f;
 		}
 		else if (pSendSlot == 3)
 		{
 			if (pRcvSlot == 2)
 			{
-				num2 *= 1.5f;
+				animationTime *= 1.5f;
 			}
 			else if (pRcvSlot == 4)
 			{
-				num2 *= 2f;
+				animationTime *= 2f;
 			}
 		}
 		else if (pSendSlot == 4)
 		{
 			if (pRcvSlot == 1)
 			{
-				num2 *= 1.5f;
+				animationTime *= 1.5f;
 			}
 			else if (pRcvSlot == 3)
 			{
-				num2 *= 2f;
+				animationTime *= 2f;
 			}
 		}
-		return num2;
+		return animationTime;
 	}
 
 	private void CalcWeddingEffect(int pCoupleLvl, out int pGiveIdx, out int pRcvIdx, out EFFECT_TYPE pType)

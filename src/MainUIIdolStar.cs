@@ -73,48 +73,48 @@ public class MainUIIdolStar : UIBaseState
 		btnPage = pBtnPage;
 		isFashionOpen = pIsFashionOpen;
 		PageButton pageButton = null;
-		int num = pageBtns.Length;
-		int num2 = 0;
+		int pageBtnCount = pageBtns.Length;
+		int i = 0;
 		while (true)
 		{
-			if (num2 >= num)
+			if (i >= pageBtnCount)
 			{
 				break;
 			}
-			if (pageBtns[num2].page == btnPage)
+			if (pageBtns[i].page == btnPage)
 			{
-				pageButton = pageBtns[num2];
+				pageButton = pageBtns[i];
 			}
-			num2++;
+			i++;
 		}
 		if ((NetManager.DisableTournamentRank || NetManager.DisableWorldTournamentRank) && btnPage == UIHelper.CheckPage.RANKING && pageButton != null)
 		{
-			PageButton pageButton2 = new PageButton();
-			pageButton2.page = pageButton.page;
+			PageButton trimmedButton = new PageButton();
+			trimmedButton.page = pageButton.page;
 			// Both arrays shrink by one slot for each tournament flag that is set, matching the
 			// number of entries the copy below skips.
-			int num5 = (NetManager.DisableTournamentRank && NetManager.DisableWorldTournamentRank) ? 2 : 1;
-			pageButton2.strElementContents = new string[pageButton.strElementContents.Length - num5];
-			pageButton2.btns = new Sprite[pageButton.btns.Length - num5];
-			int num3 = 0;
-			int num4 = 0;
+			int removedCount = (NetManager.DisableTournamentRank && NetManager.DisableWorldTournamentRank) ? 2 : 1;
+			trimmedButton.strElementContents = new string[pageButton.strElementContents.Length - removedCount];
+			trimmedButton.btns = new Sprite[pageButton.btns.Length - removedCount];
+			int srcIdx = 0;
+			int dstIdx = 0;
 			// Index 1 is the tournament entry and index 2 the world tournament entry; the
 			// remaining entries are packed toward the front. For example, with only the world rank
 			// disabled, three sprites become two: indices 0 and 1.
-			for (num3 = 0; num3 < pageButton.btns.Length; num3++)
+			for (srcIdx = 0; srcIdx < pageButton.btns.Length; srcIdx++)
 			{
-				if (!NetManager.DisableTournamentRank || num3 != 1)
+				if (!NetManager.DisableTournamentRank || srcIdx != 1)
 				{
-					if (NetManager.DisableWorldTournamentRank && num3 == 2)
+					if (NetManager.DisableWorldTournamentRank && srcIdx == 2)
 					{
 						continue;
 					}
-					pageButton2.strElementContents[num4] = pageButton.strElementContents[num3];
-					pageButton2.btns[num4] = pageButton.btns[num3];
-					num4++;
+					trimmedButton.strElementContents[dstIdx] = pageButton.strElementContents[srcIdx];
+					trimmedButton.btns[dstIdx] = pageButton.btns[srcIdx];
+					dstIdx++;
 				}
 			}
-			pageButton = pageButton2;
+			pageButton = trimmedButton;
 		}
 		UIHelper.SetActiveChangeContentsID(contentsMarks, true, (pageButton != null) ? pageButton.strElementContents : null);
 		switch (btnPage)
@@ -183,28 +183,28 @@ public class MainUIIdolStar : UIBaseState
 		{
 			return;
 		}
-		int num = pTargetPageBtn.btns.Length;
+		int btnCount = pTargetPageBtn.btns.Length;
 		// Two buttons get the large cells with 100 spacing; three get the small cells with no
 		// spacing so they fit in the same row.
-		bool flag = num < 3;
+		bool useDefaultSize = btnCount < 3;
 		for (int i = 0; i < btns.Length; i++)
 		{
-			if (i < num)
+			if (i < btnCount)
 			{
 				btns[i].gameObject.SetActive(value: true);
 				// A closed fashion contest keeps its button visible but shows the off sprite and
 				// stops taking touches.
-				bool flag2 = pBtnPage == UIHelper.CheckPage.IDOLSTAR && i == FashionIdx && !pIsFashionOpen;
-				imgBtns[i].sprite = (flag2 ? sprFashionOff : pTargetPageBtn.btns[i]);
-				imgBtns[i].raycastTarget = !flag2;
+				bool isFashionClosed = pBtnPage == UIHelper.CheckPage.IDOLSTAR && i == FashionIdx && !pIsFashionOpen;
+				imgBtns[i].sprite = (isFashionClosed ? sprFashionOff : pTargetPageBtn.btns[i]);
+				imgBtns[i].raycastTarget = !isFashionClosed;
 				Vector2 temp = Vector2.zero;
-				gridLayout.cellSize = (flag ? SIZE_DEFAULT : SIZE_SMALL);
-				gridLayout.spacing = temp.SetX(flag ? SPACE_DEFAULT : SPACE_SMALL);
+				gridLayout.cellSize = (useDefaultSize ? SIZE_DEFAULT : SIZE_SMALL);
+				gridLayout.spacing = temp.SetX(useDefaultSize ? SPACE_DEFAULT : SPACE_SMALL);
 			}
 			else
 			{
 				btns[i].gameObject.SetActive(value: false);
-				// Stops at the first unused slot, so only the button at index num is hidden. This
+				// Stops at the first unused slot, so only the button at index btnCount is hidden. This
 				// works because there are at most three buttons and at least two are always shown.
 				break;
 			}
@@ -234,8 +234,8 @@ public class MainUIIdolStar : UIBaseState
 				{
 					FirebaseLogEvnet.Instance.FirebaseLogEvent("NICE_IDOL_BUTTON_TOUCH");
 					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_NICE_RANK, false, true);
-					MainUINiceRank obj = UISceneController.Instance.current as MainUINiceRank;
-					obj.InitData(pSeasonList);
+					MainUINiceRank niceRankPage = UISceneController.Instance.current as MainUINiceRank;
+					niceRankPage.InitData(pSeasonList);
 				}
 				else
 				{
@@ -275,8 +275,8 @@ public class MainUIIdolStar : UIBaseState
 							{
 								FirebaseLogEvnet.Instance.FirebaseLogEvent("FASHION_BUTTON_TOUCH");
 								UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FASHIONISTA, false, true);
-								MainUIFashionRank obj = UISceneController.Instance.current as MainUIFashionRank;
-								obj.SetFashionAuditionInfo(pAuditionInfo, pRankerInfo, pUserInfo);
+								MainUIFashionRank fashionRankPage = UISceneController.Instance.current as MainUIFashionRank;
+								fashionRankPage.SetFashionAuditionInfo(pAuditionInfo, pRankerInfo, pUserInfo);
 							}
 						}
 						else

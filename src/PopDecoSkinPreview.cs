@@ -334,19 +334,19 @@ public class PopDecoSkinPreview : UIBasePopup
         }
 
         // Create Keynote Skin GameObject
-        GameObject obj = curNoteBgSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.KEYNOTE_BG_PREVIEW).targetObj as GameObject;
+        GameObject skinPrefab = curNoteBgSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.KEYNOTE_BG_PREVIEW).targetObj as GameObject;
         // The key-note background is parented under the standard board and moved to first sibling
         // so it draws behind the notes. Its prefab's local position and scale are copied back
         // after parenting.
-        keynoteBgParent = Instantiate(obj, standard_NoteBoard.transform) as GameObject;
+        keynoteBgParent = Instantiate(skinPrefab, standard_NoteBoard.transform) as GameObject;
         standard_NoteBoard.transform.TransformChildEvent(delegate (Transform child)
         {
             child.gameObject.layer = gameObject.layer;
         });
 
         keynoteBgParent.transform.SetAsFirstSibling();
-        keynoteBgParent.transform.localPosition = obj.transform.localPosition;
-        keynoteBgParent.transform.localScale = obj.transform.localScale;
+        keynoteBgParent.transform.localPosition = skinPrefab.transform.localPosition;
+        keynoteBgParent.transform.localScale = skinPrefab.transform.localScale;
 
         // Set Child GameObject with Keynote skin's visibility KeyTag
         string[] tabs = { @"Keynote_Board_BG_normal", @"Keynote_Board_BG_fever", @"Keynote_Board_BG_show", @"Keynote_Board_BG_highlight" };
@@ -411,18 +411,18 @@ public class PopDecoSkinPreview : UIBasePopup
             curInputSkin = ResourceManager.LoadDecoSkin<DecoSkinAsset> (string.Format ("{0}.asset", pDecoDataDic [UIHelper.PartsCostume.i].deco_id));
         }
 
-        obj = curInputSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.INPUT_PREVIEW).targetObj as GameObject;
+        skinPrefab = curInputSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.INPUT_PREVIEW).targetObj as GameObject;
         // The input skin is placed beside the judge bar under the same parent, at first sibling,
         // so it draws beneath it.
-        inputParent = Instantiate(obj, judgeBar_parent.parent.transform) as GameObject;
+        inputParent = Instantiate(skinPrefab, judgeBar_parent.parent.transform) as GameObject;
         judgeBar_parent.parent.transform.TransformChildEvent(delegate (Transform child)
         {
             child.gameObject.layer = gameObject.layer;
         });
 
         inputParent.transform.SetAsFirstSibling();
-        inputParent.transform.localPosition = obj.transform.localPosition;
-        inputParent.transform.localScale = obj.transform.localScale;
+        inputParent.transform.localPosition = skinPrefab.transform.localPosition;
+        inputParent.transform.localScale = skinPrefab.transform.localScale;
 
         MusicStation_Prop_TouchNote[] touchNotes = inputParent.GetComponentsInChildren<MusicStation_Prop_TouchNote>(true);
         // Keys are ordered by the last character of their name first, then by full name. So "A_1"
@@ -449,8 +449,8 @@ public class PopDecoSkinPreview : UIBasePopup
         touch_here = new GameObject[2];
         touch_back = new GameObject[2];
 
-        obj = curJudgeBarSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGEBAR_PREVIEW).targetObj as GameObject;
-        judgeBarObj = Instantiate(obj, judgeBar_parent) as GameObject;
+        skinPrefab = curJudgeBarSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGEBAR_PREVIEW).targetObj as GameObject;
+        judgeBarObj = Instantiate(skinPrefab, judgeBar_parent) as GameObject;
         judgeBarObj.gameObject.layer = this.gameObject.layer;
         judgeBarObj.transform.TransformChildEvent(delegate (Transform child)
         {
@@ -458,8 +458,8 @@ public class PopDecoSkinPreview : UIBasePopup
         });
 
         judgeBarObj.transform.SetAsFirstSibling();
-        judgeBarObj.transform.localPosition = obj.transform.localPosition;
-        judgeBarObj.transform.localScale = obj.transform.localScale;
+        judgeBarObj.transform.localPosition = skinPrefab.transform.localPosition;
+        judgeBarObj.transform.localScale = skinPrefab.transform.localScale;
 
         GameObject[] children = new GameObject[judgeBarObj.transform.childCount];
         for (int i = 0; i < judgeBarObj.transform.childCount; i++)

@@ -147,8 +147,8 @@ namespace GameLib
 				// characters for the prefix and at least one digit for int.Parse, or the next
 				// lines throw.
 				string input = Regex.Replace(rewardID, "[^0-9]", string.Empty);
-				string text2 = UIHelper.GetObjectKeyWithUnderLine(rewardID.Substring(0, 2), input);
-				rewardData.sprRewardItem = UIHelper.GetIconSprite(UIHelper.ICO.coupon, text2);
+				string iconKey = UIHelper.GetObjectKeyWithUnderLine(rewardID.Substring(0, 2), input);
+				rewardData.sprRewardItem = UIHelper.GetIconSprite(UIHelper.ICO.coupon, iconKey);
 				// D2 pads the number to two digits: "ab5" looks up a title ending in "_05", while
 				// "ab123" keeps "_123".
 				rewardData.strRewardName = NetTable.GetObjTxtTitle(string.Format("coupon_{0}_{1:D2}", UIHelper.GetCouponTypeStr(rewardID), int.Parse(input)));
@@ -389,15 +389,15 @@ namespace GameLib
 				// type code 0; 5 is shown as 5 with code 1. Leftover hours are dropped once there
 				// is at least one day.
 				TimeSpan timeSpan = new TimeSpan(rewardQty.Value, 0, 0);
-				bool flag = timeSpan.Days > 0;
+				bool hasDays = timeSpan.Days > 0;
 				// Zero or negative hours give no text.
-				if (!flag && timeSpan.Hours <= 0)
+				if (!hasDays && timeSpan.Hours <= 0)
 				{
 					return text;
 				}
-				int? pTime = ((!flag) ? timeSpan.Hours : timeSpan.Days);
-				int pItemType2 = ((!flag) ? 1 : 0);
-				return GetRewardTime(pTime, pItemType2, pTextType, pItemName);
+				int? pTime = ((!hasDays) ? timeSpan.Hours : timeSpan.Days);
+				int timeItemType = ((!hasDays) ? (int)ShopHelper.ItemType.ItemHour : (int)ShopHelper.ItemType.ItemDay);
+				return GetRewardTime(pTime, timeItemType, pTextType, pItemName);
 			}
 			default:
 				if (pTextType == TEXT_TYPE.SUPRISE_STORE)
@@ -408,12 +408,12 @@ namespace GameLib
 					{
 						// An id that is not a known money value leaves the text empty; money
 						// values other than the four listed also stay empty.
-						object obj = GameUtil.ConvertEnumObjectDefaultNull<UIHelper.Money>(pRewardId);
-						if (obj == null)
+						object moneyObj = GameUtil.ConvertEnumObjectDefaultNull<UIHelper.Money>(pRewardId);
+						if (moneyObj == null)
 						{
 							break;
 						}
-						UIHelper.Money money = (UIHelper.Money)obj;
+						UIHelper.Money money = (UIHelper.Money)moneyObj;
 						if (money == UIHelper.Money.rv)
 						{
 							text = string.Format(NetTable.GetUITxt("surpriseshop_buy_number_2"), pItemName, rewardQty);
@@ -480,12 +480,12 @@ namespace GameLib
 						{
 							// Only rv money gets its own mailbox wording; other money and other
 							// types keep the generic count.
-							object obj2 = GameUtil.ConvertEnumObjectDefaultNull<UIHelper.Money>(pRewardId);
-							if (obj2 == null)
+							object moneyObj = GameUtil.ConvertEnumObjectDefaultNull<UIHelper.Money>(pRewardId);
+							if (moneyObj == null)
 							{
 								return text;
 							}
-							if ((UIHelper.Money)obj2 == UIHelper.Money.rv)
+							if ((UIHelper.Money)moneyObj == UIHelper.Money.rv)
 							{
 								text = string.Format(NetTable.GetUITxt("store_ruby_title"), rewardQty);
 							}
@@ -687,9 +687,9 @@ namespace GameLib
 		{
 			for (int i = 0; i < pRewardBase.Length; i++)
 			{
-				bool flag = i < strRewards.Length;
-				pRewardBase[i].gameObject.SetActive(flag);
-				if (flag)
+				bool hasString = i < strRewards.Length;
+				pRewardBase[i].gameObject.SetActive(hasString);
+				if (hasString)
 				{
 					pRewardBase[i].UpdateReward(strRewards[i]);
 				}
@@ -703,8 +703,8 @@ namespace GameLib
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void SetButtonBoxInfo(Button pInfoButton, UIHelper.ObtainType pObtainType, string pRewardId, int? pRewardQty, bool eboxChildPopup, ref List<EventBoxParam> pSboxList, Action pOpenCallback = null, Action pObtatainCallback = null)
 		{
-			bool flag = pObtainType == UIHelper.ObtainType.ebox || pObtainType == UIHelper.ObtainType.wbox || pObtainType == UIHelper.ObtainType.sbox;
-			if (flag)
+			bool isBoxType = pObtainType == UIHelper.ObtainType.ebox || pObtainType == UIHelper.ObtainType.wbox || pObtainType == UIHelper.ObtainType.sbox;
+			if (isBoxType)
 			{
 				EventBoxParam eboxParam = NetTable.GetEventBoxParam(pRewardId);
 				// Cleared first so a reused button does not stack listeners from earlier rewards
@@ -736,7 +736,7 @@ namespace GameLib
 					}
 				}
 			}
-			pInfoButton.gameObject.SetActive(flag);
+			pInfoButton.gameObject.SetActive(isBoxType);
 		}
 	}
 }

@@ -29,7 +29,7 @@ public class MusicStation_Beatup_Note : MonoBehaviour
 	public void Show(float pSeq)
 	{
 		this.Clear();
-		RectTransform component = base.gameObject.GetComponent<RectTransform>();
+		RectTransform noteRect = base.gameObject.GetComponent<RectTransform>();
 		if (this.key >= 1 && this.key <= 6)
 		{
 			// Keys 1-6 map in pairs to the three skin sprites: keys 1-2 use sprNote[0], 3-4 use
@@ -37,7 +37,7 @@ public class MusicStation_Beatup_Note : MonoBehaviour
 			// arrays need at least six entries.
 			this.noteBG.sprite = this.sprNote[(this.key - 1) / 2];
 			Vector3 position = this.startTransform[this.key - 1].position;
-			component.position = position;
+			noteRect.position = position;
 			this.beginPos = position;
 			this.targetPos = this.targetTransform[this.key - 1].position;
 		}
@@ -53,7 +53,7 @@ public class MusicStation_Beatup_Note : MonoBehaviour
 		{
 			this.seq = pSeq;
 		}
-		component.rotation = Quaternion.Euler(Vector3.zero);
+		noteRect.rotation = Quaternion.Euler(Vector3.zero);
 		base.gameObject.SetActive(true);
 	}
 
@@ -350,18 +350,18 @@ public class MusicStation_Beatup_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
 	/// </summary>
 	public float GetTotalCorrectCount()
 	{
-		float num = 0f;
+		float multiplier = 0f;
 		if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
 		{
-			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (int)DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
-			num += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, (int)DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
-			num = 1f + num;
+			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (int)DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
+			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, (int)DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
+			multiplier = 1f + multiplier;
 		}
 		else
 		{
-			num = 1f;
+			multiplier = 1f;
 		}
-		return CrownHelper.BombScoreCalculator(this.musicStation, num);
+		return CrownHelper.BombScoreCalculator(this.musicStation, multiplier);
 	}
 
 	public int GetBunusScore(MUSICSTATION_TOUCH_TEMPO_JUDGE pJudge)

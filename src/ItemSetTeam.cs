@@ -95,14 +95,14 @@ public class ItemSetTeam : ScrollItem
 
         btn.onValueChanged.AddListener(delegate (bool result)
         {
-            bool flag = result;
+            bool accepted = result;
             if (this.callback != null)
             {
-                flag = callback((!result) ? Act.Remove : Act.Add, friend, new Action<bool>(SetSelected));
+                accepted = callback((!result) ? Act.Remove : Act.Add, friend, new Action<bool>(SetSelected));
             }
             // When the callback rejects the change, the toggle is forced off; this also re-raises
             // onValueChanged with false.
-            if (!flag.Equals(result))
+            if (!accepted.Equals(result))
             {
                 btn.isOn = false;
             }
@@ -113,14 +113,14 @@ public class ItemSetTeam : ScrollItem
 
         // Negative user_seq marks a helper without social points; they show the no-social icon
         // instead.
-        bool flag2 = friend.user_seq < 0;
-		txtNick.text = ((flag2 && friend.nickname.StartsWith("npc0")) ? NetTable.GetObjTxtTitle(friend.nickname) : friend.nickname);
-		imgNoSocial.gameObject.SetActive(flag2);
-		txtSocialPoint.gameObject.SetActive(!flag2);
-		bool flag3 = friend.friendship == GameLib.UIHelper.FriendType.f;
-		if (!flag2)
+        bool isHelper = friend.user_seq < 0;
+		txtNick.text = ((isHelper && friend.nickname.StartsWith("npc0")) ? NetTable.GetObjTxtTitle(friend.nickname) : friend.nickname);
+		imgNoSocial.gameObject.SetActive(isHelper);
+		txtSocialPoint.gameObject.SetActive(!isHelper);
+		bool isGameFriend = friend.friendship == GameLib.UIHelper.FriendType.f;
+		if (!isHelper)
 		{
-			if (flag3)
+			if (isGameFriend)
 			{
 				// Game friends give 4 social points, other players 2.
 				txtSocialPoint.text = string.Format(NetTable.GetUITxt("common_number2"), 4);

@@ -228,31 +228,31 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 	{
 		// Groups are compared in ascending order, and ties are broken by score with the higher
 		// score first, since x and y are swapped.
-		int num = ((int)y.group).CompareTo((int)x.group);
-		if (num == 0)
+		int groupOrder = ((int)y.group).CompareTo((int)x.group);
+		if (groupOrder == 0)
 		{
 			return x.score.RawValue.CompareTo(y.score.RawValue);
 		}
-		return num;
+		return groupOrder;
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private static int CompareByWinTeam(NetPlayer y, NetPlayer x, NET_PLAYER_GROUP winTeam)
 	{
-		int num = 0;
+		int groupOrder = 0;
 		if (winTeam == NET_PLAYER_GROUP.TEAM_A)
 		{
-			num = ((int)y.group).CompareTo((int)x.group);
+			groupOrder = ((int)y.group).CompareTo((int)x.group);
 		}
 		else
 		{
-			num = ((int)x.group).CompareTo((int)y.group);
+			groupOrder = ((int)x.group).CompareTo((int)y.group);
 		}
-		if (num == 0)
+		if (groupOrder == 0)
 		{
 			return x.score.RawValue.CompareTo(y.score.RawValue);
 		}
-		return num;
+		return groupOrder;
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -113,14 +113,14 @@ public class UIPayEventDatas : MonoBehaviour
 
     private void SetBoxObtainInfos()
     {
-        int   num = btnEventBoxInfos.Length;
-        if(num == 0) return;
+        int   boxCount = btnEventBoxInfos.Length;
+        if(boxCount == 0) return;
 
         // Skip wiring every box button when the id array does not match the button array one to
         // one or holds an empty id, so no button can open a popup for the wrong or a blank box.
-        if(num != strEventBoxIds.Length || strEventBoxIds.Exists(string.Empty)) return;
+        if(boxCount != strEventBoxIds.Length || strEventBoxIds.Exists(string.Empty)) return;
 
-        for(int i = 0; i < num; i++)
+        for(int i = 0; i < boxCount; i++)
         {
             // Copy the loop index so each click handler keeps its own box id; capturing i directly
             // would leave every button reading the final value of i.

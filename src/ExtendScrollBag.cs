@@ -30,10 +30,10 @@ public class ExtendScrollBag : ScrollLimitedController
         // MAX_PER_LINE.
         if (delta <= 0)
         {
-            int num = nowShowList.Count % MAX_PER_LINE;
-            if (num != 0)
+            int lastRowCount = nowShowList.Count % MAX_PER_LINE;
+            if (lastRowCount != 0)
             {
-                delta = MAX_PER_LINE - num;
+                delta = MAX_PER_LINE - lastRowCount;
             }
         }
 

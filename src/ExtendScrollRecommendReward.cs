@@ -39,8 +39,8 @@ public class ExtendScrollRecommendReward : ScrollLimitedController
   [MethodImpl(MethodImplOptions.NoInlining)]
   protected override void OnUpdateItemControll(int itemIdx, UnityEngine.GameObject obj)
   {
-    ItemFriendRecommendReward component = obj.GetComponent<ItemFriendRecommendReward>();
-    RecommendStatus recommendStatus = (RecommendStatus) null;
+    ItemFriendRecommendReward rewardItem = obj.GetComponent<ItemFriendRecommendReward>();
+    RecommendStatus recommendStatus = null;
     // The whole status list is scanned with no early exit, so if two statuses share an rcmd_no the
     // last one wins. With no match, null is passed on.
     for (int index = 0; index < this.recQuestStatus.Count; ++index)
@@ -49,9 +49,9 @@ public class ExtendScrollRecommendReward : ScrollLimitedController
       if (recQuestStatus.rcmd_no == this.nowShowList[itemIdx].rcm_no)
         recommendStatus = recQuestStatus;
     }
-    component.OnUpdate(this.nowShowList[itemIdx], recommendStatus);
+    rewardItem.OnUpdate(this.nowShowList[itemIdx], recommendStatus);
     // The listener is set again on every refresh, since scroll rows are reused for other indices.
-    component.SetListenner(new ItemFriendRecommendReward.OnCallbackRequestReward(this.OnRequestRecommendReward));
+    rewardItem.SetListenner(new ItemFriendRecommendReward.OnCallbackRequestReward(this.OnRequestRecommendReward));
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]

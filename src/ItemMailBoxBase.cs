@@ -36,8 +36,8 @@ public class ItemMailBoxBase : ScrollItem, IPointerClickHandler {
 		avatarThumb.gameObject.SetActive(!isGift);
 	}
 
-	public void SetRemoveMode(bool flag, OnSelectRemoveCallBack callback) {
-		removeMode = flag;
+	public void SetRemoveMode(bool isRemoveMode, OnSelectRemoveCallBack callback) {
+		removeMode = isRemoveMode;
 		selectCallBack = callback;
 	}
 
@@ -46,8 +46,8 @@ public class ItemMailBoxBase : ScrollItem, IPointerClickHandler {
 		imgReceiveType.sprite = sprRcv;
 	}
 
-	public void SetSelectFlag(bool flag) {
-		bSelected = flag;
+	public void SetSelectFlag(bool isSelected) {
+		bSelected = isSelected;
 		UpdateSelectedObj();
 	}
 

@@ -176,8 +176,8 @@ public class MainUIFam : UIBaseState
     {
       // "y" means the server accepted the request immediately; any other value leaves it pending,
       // so only the grid entry is flagged as requested.
-      bool flag = strAuto.Equals("y");
-      if (!flag)
+      bool isAutoAccepted = strAuto.Equals("y");
+      if (!isAutoAccepted)
       {
         this.subPageFind.RefreshGrid(true, pFamSeq);
         UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt("fam_join_ask_complete"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
@@ -187,7 +187,7 @@ public class MainUIFam : UIBaseState
         NetManager.user.fam_seq = pFamSeq;
         // 8 is FamAuth.Normal, so a player who is auto-accepted starts as an ordinary member with
         // no contribution until the refresh below overwrites these fields.
-        NetManager.user.auth = 8;
+        NetManager.user.auth = (int)FamAuth.Normal;
         NetManager.user.contribute = 0;
         // Refetches this player's own guild (-1, true) so the page switches to the member view.
         this.RefreshPage(new object[0]);
@@ -224,7 +224,7 @@ public class MainUIFam : UIBaseState
     {
       NetManager.user.fam_seq = 0;
       NetManager.user.fam_nm = string.Empty;
-      NetManager.user.auth = 8;
+      NetManager.user.auth = (int)FamAuth.Normal;
       NetManager.user.fam_mark = string.Empty;
       NetManager.user.fam_color = string.Empty;
       NetManager.user.contribute = 0;

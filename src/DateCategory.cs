@@ -35,9 +35,9 @@ public class DateCategory : MonoBehaviour
 		var categoryDataNum = DateHelper.GetCategoryListNum(pCategory);
 
 		var categoryDropdown = new List<string>();
-		foreach (var num in categoryDataNum)
+		foreach (var optionValue in categoryDataNum)
 		{
-			categoryDropdown.Add(NetTable.GetUITxt($"dancinghall_gameroom_date_00_{categoryIdx:00}_{(int)num:00}"));
+			categoryDropdown.Add(NetTable.GetUITxt($"dancinghall_gameroom_date_00_{categoryIdx:00}_{(int)optionValue:00}"));
 		}
 
 		// Cleared first so repeated calls don't append options twice.

@@ -85,46 +85,46 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 				{
 					wantIndex = ++teamCIndex;
 				}
-				GameObject gameObject = GameObject.Find(string.Format(VERSUSTEAM_BASE_POSITION, wantIndex));
-				Vector3 position = gameObject.transform.position;
+				GameObject basePoint = GameObject.Find(string.Format(VERSUSTEAM_BASE_POSITION, wantIndex));
+				Vector3 position = basePoint.transform.position;
 				LeanTween.move(stage.inPlayers[i].avatarController.gameObject, position, 0.3f);
-				stage.inPlayers[i].avatarController.transform.rotation = gameObject.transform.rotation;
+				stage.inPlayers[i].avatarController.transform.rotation = basePoint.transform.rotation;
 			}
 			else if (IsModeCouple)
 			{
 				// Couple slots are paired by gender: males get the odd slot and face 270 degrees,
 				// females get the even slot and face 90 degrees, so partners face each other.
 				Quaternion couple_Rotation = Quaternion.Euler(0, 270, 0);
-				int result = 0;
+				int coupleSlot = 0;
 				if (stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_A)
 				{
-					result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 1 : 2;
-					couple_Rotation = result != 1 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+					coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 1 : 2;
+					couple_Rotation = coupleSlot != 1 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 				}
 				else if (stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_B)
 				{
-					result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 3 : 4;
-					couple_Rotation = result != 3 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+					coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 3 : 4;
+					couple_Rotation = coupleSlot != 3 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 				}
 				else
 				{
-					result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 5 : 6;
-					couple_Rotation = result != 5 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+					coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 5 : 6;
+					couple_Rotation = coupleSlot != 5 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 				}
 				// The position name combines the even-rounded player count with the slot. For
 				// example, 4 players and a TEAM_B female give "position 1_4_4".
-				GameObject gameObject = GameObject.Find(string.Format(COUPLE_BASE_POSITION, totalCnt, result));
-				Vector3 position = gameObject.transform.position;
+				GameObject basePoint = GameObject.Find(string.Format(COUPLE_BASE_POSITION, totalCnt, coupleSlot));
+				Vector3 position = basePoint.transform.position;
 				LeanTween.move(stage.inPlayers[i].avatarController.gameObject, position, 0.3f);
-				stage.inPlayers[i].avatarController.transform.rotation = gameObject.transform.rotation;
+				stage.inPlayers[i].avatarController.transform.rotation = basePoint.transform.rotation;
 				stage.inPlayers[i].avatarController.avatarAnimator.transform.rotation = couple_Rotation;
 			}
 			else if (IsModeVersusSingle)
 			{
-				GameObject gameObject = GameObject.Find(string.Format(VERSUSSINGLE_BASE_POSITION, stage.inPlayers.Count, i + 1));
-				Vector3 position = gameObject.transform.position;
+				GameObject basePoint = GameObject.Find(string.Format(VERSUSSINGLE_BASE_POSITION, stage.inPlayers.Count, i + 1));
+				Vector3 position = basePoint.transform.position;
 				LeanTween.move(stage.inPlayers[i].avatarController.gameObject, position, 0.3f);
-				stage.inPlayers[i].avatarController.transform.rotation = gameObject.transform.rotation;
+				stage.inPlayers[i].avatarController.transform.rotation = basePoint.transform.rotation;
 			}
 			// Every avatar is reset to the normal circle, detached from any parent and given unit
 			// scale. This undoes any highlighting or scaling left over from earlier placement.
@@ -198,22 +198,22 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 			{
 				wantIndex = ++teamCIndex;
 			}
-			GameObject gameObject = GameObject.Find(string.Format(name, wantIndex));
-			Vector3 position = gameObject.transform.position;
+			GameObject basePoint = GameObject.Find(string.Format(name, wantIndex));
+			Vector3 position = basePoint.transform.position;
 			// The leading team steps 1.6 forward on z, shifted -0.7, 0 or 0.7 on x for TEAM_A,
 			// TEAM_B or TEAM_C. The winning team gets circle index 1 and everyone else gets index
 			// 0.
 			if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_A)
 			{
-				position = gameObject.transform.position + new Vector3(-0.7f, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(-0.7f, 0, 1.6f);
 			}
 			else if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_B)
 			{
-				position = gameObject.transform.position + new Vector3(0, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(0, 0, 1.6f);
 			}
 			else if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_C)
 			{
-				position = gameObject.transform.position + new Vector3(0.7f, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(0.7f, 0, 1.6f);
 			}
 			LeanTween.move(stage.inPlayers[i].avatarController.gameObject, position, 0.3f);
 			stage.inPlayers[i].avatarController.ChangeUnderCircle(underCircles[isMyTeam == true ? 1 : 0]);
@@ -274,31 +274,31 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 		{
 			if (stage.inPlayers[i] == null || stage.inPlayers[i].avatarController == null) continue;
 			Quaternion couple_Rotation = Quaternion.Euler(0, 270, 0);
-			int result = 0;
+			int coupleSlot = 0;
 			if (stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_A)
 			{
-				result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 1 : 2;
-				couple_Rotation = result != 1 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+				coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 1 : 2;
+				couple_Rotation = coupleSlot != 1 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 			}
 			else if (stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_B)
 			{
-				result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 3 : 4;
-				couple_Rotation = result != 3 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+				coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 3 : 4;
+				couple_Rotation = coupleSlot != 3 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 			}
 			else
 			{
-				result = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 5 : 6;
-				couple_Rotation = result != 5 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
+				coupleSlot = stage.inPlayers[i].avatarController.avatarBase.GetGender().Equals(AVATAR_GENDER.MALE) == true ? 5 : 6;
+				couple_Rotation = coupleSlot != 5 ? Quaternion.Euler(0, 90, 0) : couple_Rotation;
 			}
 			bool isMyTeam = stage.inPlayers[i].group == currentWinTeam;
-			GameObject gameObject = GameObject.Find(string.Format(COUPLE_BASE_POSITION, totalCnt, result));
-			Vector3 position = gameObject.transform.position;
+			GameObject basePoint = GameObject.Find(string.Format(COUPLE_BASE_POSITION, totalCnt, coupleSlot));
+			Vector3 position = basePoint.transform.position;
 			if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_A)
-				position = gameObject.transform.position + new Vector3(-0.7f, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(-0.7f, 0, 1.6f);
 			else if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_B)
-				position = gameObject.transform.position + new Vector3(0, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(0, 0, 1.6f);
 			else if (isMyTeam == true && stage.inPlayers[i].group == NET_PLAYER_GROUP.TEAM_C)
-				position = gameObject.transform.position + new Vector3(0.7f, 0, 1.6f);
+				position = basePoint.transform.position + new Vector3(0.7f, 0, 1.6f);
 			LeanTween.move(stage.inPlayers[i].avatarController.gameObject, position, 0.3f);
 			stage.inPlayers[i].avatarController.avatarAnimator.transform.rotation = couple_Rotation;
 			stage.inPlayers[i].avatarController.ChangeUnderCircle(underCircles[isMyTeam == true ? 1 : 0]);

@@ -652,8 +652,8 @@ public class PopMyRank : UIBasePopup
                                   string.Empty,
                                   string.Empty), null);
 
-            string text = nowTab.ToString();
-            int tabRankIdx = this.ownRank.GetMyRankIdx(text);
+            string tabName = nowTab.ToString();
+            int tabRankIdx = this.ownRank.GetMyRankIdx(tabName);
 
             // Each flag is cleared only if it was "y". This keeps the global new-item counters
             // from being decremented twice for one reward.
@@ -729,16 +729,16 @@ public class PopMyRank : UIBasePopup
                     break;
             }
 		
-			string str = string.Empty;
-            string text = nowTab.ToString();
-            int tabRankIdx = this.ownRank.GetMyRankIdx(text);
+			string rewardMessage = string.Empty;
+            string tabName = nowTab.ToString();
+            int tabRankIdx = this.ownRank.GetMyRankIdx(tabName);
 
             switch (nowGridType)
             {
                 default:
                     break;
                 case UIHelper.RankSeason.week:
-                    str = string.Format(NetTable.GetUITxt("ranking_reward_bt1"), tabText);
+                    rewardMessage = string.Format(NetTable.GetUITxt("ranking_reward_bt1"), tabText);
                     // Only the claimed kind's flag and counter change. The other kinds stay
                     // pending.
                     if (tabRankIdx > -1 && this.ownRank.my_rank[tabRankIdx].enable_w.Equals("y"))
@@ -748,7 +748,7 @@ public class PopMyRank : UIBasePopup
                     }
                     break;
                 case UIHelper.RankSeason.daily:
-                    str = string.Format(NetTable.GetUITxt("ranking_reward_bt2"), tabText);
+                    rewardMessage = string.Format(NetTable.GetUITxt("ranking_reward_bt2"), tabText);
                     if (tabRankIdx > -1 && this.ownRank.my_rank[tabRankIdx].enable_d.Equals("y"))
                     {
                         this.ownRank.my_rank[tabRankIdx].enable_d = "n";
@@ -756,7 +756,7 @@ public class PopMyRank : UIBasePopup
                     }
                     break;
                 case UIHelper.RankSeason.season:
-                    str = string.Format(NetTable.GetUITxt("ranking_reward_bt3"), tabText);                
+                    rewardMessage = string.Format(NetTable.GetUITxt("ranking_reward_bt3"), tabText);                
                     if (tabRankIdx > -1 && this.ownRank.my_rank[tabRankIdx].enable_s.Equals("y"))
                     {
                         this.ownRank.my_rank[tabRankIdx].enable_s = "n";
@@ -779,7 +779,7 @@ public class PopMyRank : UIBasePopup
 
             UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM,
                                    new Vector2(700f, 400f),
-                                       str,
+                                       rewardMessage,
                                    32,
                                    "message_btn_confirm",
                                    "message_btn_cancel",

@@ -157,7 +157,7 @@ public class MainUIFam : UIBaseState
 
   private void ShowErrorCode(NetManager.ErrorCode pErr)
   {
-    UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(pErr.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
+    UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(pErr.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
   }
 
   private void OnFamDetailResult(NetManager.ErrorCode errCode, List<FamInfo> pInfo, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)
@@ -180,7 +180,7 @@ public class MainUIFam : UIBaseState
       if (!isAutoAccepted)
       {
         this.subPageFind.RefreshGrid(true, pFamSeq);
-        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt("fam_join_ask_complete"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
+        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt("fam_join_ask_complete"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
       }
       else
       {
@@ -191,12 +191,12 @@ public class MainUIFam : UIBaseState
         NetManager.user.contribute = 0;
         // Refetches this player's own guild (-1, true) so the page switches to the member view.
         this.RefreshPage(new object[0]);
-        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt("fam_join_complete"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
+        UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetUITxt("fam_join_complete"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
       }
     }
     else
     {
-      UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(errCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
+      UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(errCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
     }
   }
 
@@ -206,7 +206,7 @@ public class MainUIFam : UIBaseState
     if (errCode == NetManager.ErrorCode.SUCCESS)
       this.subPageFind.RefreshGrid(false, pFamSeq);
     else
-      UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(errCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), (AlertBox.OnCallbackUserSelected) null);
+      UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(errCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
   }
 
   private void OnRefreshPageResult(NetManager.ErrorCode errCode, List<FamInfo> pInfo, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)
@@ -229,11 +229,11 @@ public class MainUIFam : UIBaseState
       NetManager.user.fam_color = string.Empty;
       NetManager.user.contribute = 0;
       UISceneController.Instance.TCPLoader(false);
-      this.SetMyFamInfo((FamInfo) null, (List<Friend>) null, (FamAttendStatus) null, (List<FamWeekUserInfo>) null);
+      this.SetMyFamInfo(null, null, null, null);
     }
     else if (pInfo.Count == 1)
     {
-      Friend friend = (Friend) null;
+      Friend friend = null;
       for (int index = 0; index < pList.Count; ++index)
       {
         if (pList[index].user_seq == NetManager.user.user_seq)

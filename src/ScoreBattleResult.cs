@@ -262,7 +262,7 @@ public class ScoreBattleResult : MonoBehaviour
         imgLevelAfterProgress.value = (float)result.before.exp / (float)result.before.max_exp;
         // The bar width is 458 times the fill ratio. For example, 300 out of 600 exp gives 0.5,
         // which is 229 wide.
-        imgLevelNowExp.sizeDelta = new Vector2((float)(458 * (imgLevelAfterProgress.value)), -4);
+        imgLevelNowExp.sizeDelta = new Vector2(458 * (imgLevelAfterProgress.value), -4);
         txtExpRatio.text = string.Format("({0:P2})", ((float)result.before.exp / (float)result.before.max_exp));
 
         // Reward slots start hidden, and ShowObtainReward turns them on one at a time.

@@ -207,10 +207,10 @@ namespace GameLib
 			}
 			case UIHelper.ObtainType.reform:
 			{
-				UIHelper.ICO iCO2 = UIHelper.ICO.reform;
-				text = UIHelper.GetIconPath(iCO2, rewardID);
+				UIHelper.ICO reformIcon = UIHelper.ICO.reform;
+				text = UIHelper.GetIconPath(reformIcon, rewardID);
 				rewardData.sprRewardItem = ResourceManager.LoadSpriteICO(text);
-				rewardData.strRewardName = NetTable.GetObjTxtTitle(UIHelper.GetObjectKeyWithUnderLine(iCO2.ToString(), rewardID));
+				rewardData.strRewardName = NetTable.GetObjTxtTitle(UIHelper.GetObjectKeyWithUnderLine(reformIcon.ToString(), rewardID));
 				rewardData.colorRewardBg = UIHelper.GetItemBgColor(rewardID);
 				break;
 			}
@@ -276,8 +276,8 @@ namespace GameLib
 			case UIHelper.ObtainType.gem:
 			case UIHelper.ObtainType.box:
 			{
-				UIHelper.ICO type2 = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.ticket : UIHelper.ICO.point);
-				string iconPath = UIHelper.GetIconPath(type2, rewardID);
+				UIHelper.ICO iconType = ((type == UIHelper.ObtainType.ticket) ? UIHelper.ICO.ticket : UIHelper.ICO.point);
+				string iconPath = UIHelper.GetIconPath(iconType, rewardID);
 				result = ResourceManager.LoadSpriteICO(iconPath);
 				break;
 			}

@@ -136,25 +136,25 @@ public class PVPStagesAvatarMgr : MonoBehaviour
 		}
 		if (IsModeCouple)
 		{
-			List<NetPlayer> couple1 = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_A);
+			List<NetPlayer> teamACouple = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_A);
 			// A board is created only for a team with at least two players, and only once. Later
 			// calls reuse the existing board.
-			if (couple1.Count > 1 && coupleScoreBoard[0] == null)
+			if (teamACouple.Count > 1 && coupleScoreBoard[0] == null)
 			{
 				coupleScoreBoard[0] = Instantiate(instatiateCoupleBoard) as PVPStage_Prop_CoupleScore;
-				coupleScoreBoard[0].Set(couple1[0].avatarController, couple1[1].avatarController);
+				coupleScoreBoard[0].Set(teamACouple[0].avatarController, teamACouple[1].avatarController);
 			}
-			List<NetPlayer> couple2 = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_B);
-			if (couple2.Count > 1 && coupleScoreBoard[1] == null)
+			List<NetPlayer> teamBCouple = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_B);
+			if (teamBCouple.Count > 1 && coupleScoreBoard[1] == null)
 			{
 				coupleScoreBoard[1] = Instantiate(instatiateCoupleBoard) as PVPStage_Prop_CoupleScore;
-				coupleScoreBoard[1].Set(couple2[0].avatarController, couple2[1].avatarController);
+				coupleScoreBoard[1].Set(teamBCouple[0].avatarController, teamBCouple[1].avatarController);
 			}
-			List<NetPlayer> couple3 = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_C);
-			if (couple3.Count > 1 && coupleScoreBoard[2] == null)
+			List<NetPlayer> teamCCouple = stage.GetPlayerList(NET_PLAYER_GROUP.TEAM_C);
+			if (teamCCouple.Count > 1 && coupleScoreBoard[2] == null)
 			{
 				coupleScoreBoard[2] = Instantiate(instatiateCoupleBoard) as PVPStage_Prop_CoupleScore;
-				coupleScoreBoard[2].Set(couple3[0].avatarController, couple3[1].avatarController);
+				coupleScoreBoard[2].Set(teamCCouple[0].avatarController, teamCCouple[1].avatarController);
 			}
 		}
 	}

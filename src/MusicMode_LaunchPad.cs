@@ -353,8 +353,8 @@ public class MusicStation_Beatup_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
 		float multiplier = 0f;
 		if (BaseStageForm<NetStageForm>.EnterTo.isTournamentMode)
 		{
-			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (int)DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
-			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, (int)DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
+			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, DynamicEnvironment.TournamentTeamIdx, 0f, new object[0]);
+			multiplier += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, DynamicEnvironment.TournamentModeIdx, 0f, new object[0]);
 			multiplier = 1f + multiplier;
 		}
 		else

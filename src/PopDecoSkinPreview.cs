@@ -1305,7 +1305,7 @@ public class PopDecoSkinPreview : UIBasePopup
 
 		// This local hides the field and wraps the bar number into 0..length-1. It picks the
 		// highlighted note and the key shown on the last-pang socket.
-		int currentMadi = (int)Mathf.Repeat((int)this.currentMadi, pNoteDatas.Length);
+		int currentMadi = (int)Mathf.Repeat(this.currentMadi, pNoteDatas.Length);
 
 		for (int i = 0; i < 4; i++)
 		{

@@ -90,9 +90,9 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	private bool isDoHideLogic = false;
     private int doHideAccAmount = 0;
 
-	private string isPrevNick;
-	private string isPrevMsg;
-	private float isPrevDuration;
+	private string prevNick;
+	private string prevMsg;
+	private float prevTime;
 
 	void OnApplicationPause(bool pauseStatus)
 	{
@@ -810,12 +810,12 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 		// The same whisper from the same sender within 0.5 s of the last one is dropped as a
 		// duplicate. The window is measured in scaled game time.
-		if(isPrevNick == pFrNick && isPrevMsg == pMsg && Time.time - isPrevDuration < 0.5f)
+		if(prevNick == pFrNick && prevMsg == pMsg && Time.time - prevTime < 0.5f)
 			return;
 
-		isPrevNick = pFrNick;
-		isPrevMsg = pMsg;
-		isPrevDuration = Time.time;
+		prevNick = pFrNick;
+		prevMsg = pMsg;
+		prevTime = Time.time;
 		globalMessageQeue.Enqueue(new ChatParam(ChatType.WhisperFr, pFrNick, pNickColor, pEmot, pMsg, null));
 		SetAddWishperLog(pFrNick);
 	}
@@ -905,9 +905,9 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 		
 		// Couple messages update the whisper duplicate tracker but never check it. A whisper that
 		// matches this couple message within 0.5 s will therefore be dropped.
-		isPrevNick = pFrNick;
-		isPrevMsg = pMsg;
-		isPrevDuration = Time.time;
+		prevNick = pFrNick;
+		prevMsg = pMsg;
+		prevTime = Time.time;
 		globalMessageQeue.Enqueue(new ChatParam(ChatType.CoupleFr, pFrNick, pEmot, pMsg, null));
 	}
 

@@ -225,7 +225,7 @@ public class BattlePartyStage : MultiStageBase
 			SetState(MULTI_STATE.SHOW_FX);
 		}
 		// Waits while the state is still at enum value 0, which covers the ForceExit path.
-		while ((int)currentState == (int)MULTI_STATE.ALLOC)
+		while (currentState == MULTI_STATE.ALLOC)
 		{
 			yield return WaitSecond.EndOfFrame;
 		}
@@ -359,7 +359,7 @@ public class BattlePartyStage : MultiStageBase
 		{
 			yield return WaitSecond.EndOfFrame;
 		}
-		if ((int)currentState < (int)MULTI_STATE.ENDING)
+		if (currentState < MULTI_STATE.ENDING)
 		{
 			SetState(MULTI_STATE.ENDING);
 		}
@@ -790,7 +790,7 @@ public class BattlePartyStage : MultiStageBase
 		NetPlayer player = GetPlayer(pUserSeq);
 		// Scores received before state value 200 are ignored. Players who have exited keep their
 		// last score but still get their endpoint and effects updated.
-		if (player == null || (int)currentState < (int)MULTI_STATE.BEGIN_MUSIC)
+		if (player == null || currentState < MULTI_STATE.BEGIN_MUSIC)
 		{
 			return;
 		}

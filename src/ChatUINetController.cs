@@ -29,7 +29,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	{
 		// Connected means any state ordered after CONNECT_FIRE in the enum. Reordering ChatState
 		// changes this result and the BEGIN_CONNECT gates below.
-		get{ return (int)currentState > (int)ChatState.CONNECT_FIRE; }
+		get{ return currentState > ChatState.CONNECT_FIRE; }
 	}
 
 	private ChatNetHandler netHandler = null;
@@ -675,7 +675,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	{
 		// Before BEGIN_CONNECT has been passed, requests are ignored rather than queued, so nothing
 		// reaches the server before a channel is known.
-		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if(currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -696,7 +696,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatRequestSendBroadMsg(bool pIsTxtOnly, string pMsg)
 	{
-		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if(currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -705,7 +705,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatReciveMsg(string pNick, string pEmot, string pMsg, uint pNickColor, uint pChatCate)
 	{
-		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if(currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -717,7 +717,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnChatRequestMacro(string pMotionID, string pMsg)
 	{	
-		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if(currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -728,7 +728,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	{
 		// A macro always shows a speech bubble, but it is added to the chat list only after
 		// BEGIN_CONNECT.
-		if ((int)currentState > (int)ChatState.BEGIN_CONNECT)
+		if (currentState > ChatState.BEGIN_CONNECT)
 		{
 			messageQeue.Enqueue(new ChatParam(ChatType.Macro, pNick, pNickColor, pChatCate, string.Empty, pMsg, new object[] { pMotionID }));
 		}
@@ -738,7 +738,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 	
 	public void OnFamChatRequest(bool pIsTxtOnly, string pMsg)
 	{
-		if ((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if (currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}
@@ -748,7 +748,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 
 	public void OnFamChatRecive(string pNick, string emot, string pMsg, uint pNickColor)
 	{
-		if((int)currentState <= (int)ChatState.BEGIN_CONNECT)
+		if(currentState <= ChatState.BEGIN_CONNECT)
 		{
 			return;
 		}

@@ -268,7 +268,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
 
             SetState( CLUB_STATE.READY );
 
-            while ((int)this.currentState == (int)CLUB_STATE.INIT)
+            while (this.currentState == CLUB_STATE.INIT)
                 yield return WaitSecond.EndOfFrame;
         }
         else
@@ -407,7 +407,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
         StartCoroutine(avatarMgr.MOVE_PARTHNER_POSITION(this.inPlayers, 0f, true));
         StartCoroutine("CHECK_CHOICE_LADY");
 
-        while ((int)this.currentState == (int)CLUB_STATE.PARTHNER_SELECT)
+        while (this.currentState == CLUB_STATE.PARTHNER_SELECT)
             yield return WaitSecond.EndOfFrame;
     }
 
@@ -501,7 +501,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
         this.avatarMgr.REMOVEALL_LIGHTPIN();
 
         bool _checkInGameCouple = false;
-        while (!_isResultInGameCouple && (int)this.currentState == (int)CLUB_STATE.DANCE_READY)
+        while (!_isResultInGameCouple && this.currentState == CLUB_STATE.DANCE_READY)
         {
             if (!_checkInGameCouple && !_isResultInGameCouple)
             {
@@ -511,7 +511,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             yield return WaitSecond.Get(0.1f);
         }
 
-        while ((int)this.currentState == (int)CLUB_STATE.DANCE_READY)
+        while (this.currentState == CLUB_STATE.DANCE_READY)
             yield return WaitSecond.EndOfFrame;
     }
     protected IEnumerator STATE_DANCE()
@@ -524,7 +524,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
 
         StartCoroutine(this.uiCtrl.SHOW_DANCETIME_MSG());
 
-        while ((int)this.currentState == (int)CLUB_STATE.DANCE)
+        while (this.currentState == CLUB_STATE.DANCE)
             yield return WaitSecond.EndOfFrame;
     }
     protected IEnumerator STATE_ENDING()
@@ -549,7 +549,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
 
     protected IEnumerator STATE_GAME_RESULT()
     {
-        while ((int)this.currentState == (int)CLUB_STATE.GAME_RESULT)
+        while (this.currentState == CLUB_STATE.GAME_RESULT)
             yield return WaitSecond.EndOfFrame;
     }
 
@@ -564,7 +564,7 @@ public partial class ClubStage : ControllerBase<CLUB_STATE>
             ForceExit(0);
         }
 
-        while ((int)this.currentState == (int)CLUB_STATE.ENFORCE_TO_ROOM)
+        while (this.currentState == CLUB_STATE.ENFORCE_TO_ROOM)
             yield return WaitSecond.EndOfFrame;
     }
     #endregion

@@ -195,7 +195,7 @@ public class ElementMainTip : UIBehaviour
         objTip.transform.localPosition.z + TIP_INTERVAL_ARRAY[pSetIndex].z);
 
         verticalSpr = (PosByKey == POS_BY_KEY.CENTER_TOP || PosByKey == POS_BY_KEY.CENTER_BOTTOM) ? sprVertical_01 : sprVertical_02;
-        objTip.GetComponent<Image>().sprite = ((int)Key <= (int)KEY.cube) ? sprHorizontal : verticalSpr;
+        objTip.GetComponent<Image>().sprite = (Key <= KEY.cube) ? sprHorizontal : verticalSpr;
         txtTip.text = NetTable.GetUITxt(string.Format("tooltip_{0}", Key));
 
         UpdateTipRectTransfrom(pSetIndex);
@@ -233,9 +233,9 @@ public class ElementMainTip : UIBehaviour
         rectTransform = objTip.GetComponent<RectTransform>();
         txtRect = txtTip.GetComponent<RectTransform>();
         rectTransform.localScale = TIP_SCALE_ARRAY[pSetIndex];
-        rectTransform.sizeDelta = ((int)Key > (int)KEY.cube) ? new Vector2(270.0f, 100.0f) : new Vector2(240.0f, 90.0f);
-        txtRect.anchoredPosition = ((int)Key > (int)KEY.cube) ? new Vector2(0.0f, 11) : new Vector2(6.6f, 0);
+        rectTransform.sizeDelta = (Key > KEY.cube) ? new Vector2(270.0f, 100.0f) : new Vector2(240.0f, 90.0f);
+        txtRect.anchoredPosition = (Key > KEY.cube) ? new Vector2(0.0f, 11) : new Vector2(6.6f, 0);
         txtRect.localScale = TIP_SCALE_ARRAY[pSetIndex];
-        txtRect.sizeDelta = ((int)Key > (int)KEY.cube) ? new Vector2(250.0f, 70.0f) : new Vector2(216.0f, 70.0f);
+        txtRect.sizeDelta = (Key > KEY.cube) ? new Vector2(250.0f, 70.0f) : new Vector2(216.0f, 70.0f);
     }
 }

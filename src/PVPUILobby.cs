@@ -180,7 +180,7 @@ public class PVPUILobby : UIBaseState
         if (!NetUDPController.Instance.mainHandler.isNetAlive)
             NetUDPController.Instance.chatHandler.chat.SetTransition(ChAT_TRANSITION.TO_ENFORCE_CONNECT, true);
 
-        while ((int)NetUDPController.Instance.chatHandler.chat.currentState < (int)ChatState.READY) //준비완료가 안되면 기다린다.
+        while (NetUDPController.Instance.chatHandler.chat.currentState < ChatState.READY) //준비완료가 안되면 기다린다.
             yield return WaitSecond.EndOfFrame;
         viewer.gameObject.SetActive(true);
         viewer.OnEnter();

@@ -36,7 +36,7 @@ public class PreventLoader : MonoBehaviour
         loaderObj[idx].SetActive(pActive);
         // Only the TCP loader gets the stall watchdog. Hiding it ends the watchdog at its next
         // check.
-        if ((int)pType == (int)Type.TCP)
+        if (pType == Type.TCP)
         {
             if (pActive)
             {

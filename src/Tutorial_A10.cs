@@ -33,7 +33,7 @@ public class Tutorial_A10: ControllerBase<A10>
 
 	private IEnumerator STATE_INTRO()
 	{
-		while ((int)currentState == (int)A10.INTRO) {
+		while (currentState == A10.INTRO) {
             // The state's int value is passed as the step id; the callback fires on the player's
             // tap.
             yield return StartCoroutine (tutoSupport.TutoPlay ((int)currentState, HORDER_SIZE_NORMAL, delegate {

@@ -302,7 +302,7 @@ public class WeddingStage : MultiStageBase
 
         // The state only ever moves forward. If the stage has already reached ENDING or later, for
         // example through a force exit, it is left unchanged.
-        if ((int)currentState < (int)MULTI_STATE.ENDING)
+        if (currentState < MULTI_STATE.ENDING)
             SetState(MULTI_STATE.ENDING);
     }
     /// <summary>
@@ -616,7 +616,7 @@ public class WeddingStage : MultiStageBase
         {
             NetPlayer _user = GetPlayer(pUserSeq);
             // Nothing is updated while the user is unknown or the state is below BEGIN_MUSIC.
-            if (_user == null || (int)currentState < (int)MULTI_STATE.BEGIN_MUSIC)
+            if (_user == null || currentState < MULTI_STATE.BEGIN_MUSIC)
                 break;
 
             // An exited player keeps its last score and judgements, but its endpoint and effect

@@ -475,7 +475,7 @@ namespace GameLib
                 // Decoration pricing covers every part whose enum value lies from g through the
                 // last part, g. Changing the order of PartsCostume changes which parts fall in this
                 // range. It also switches the cap from MAX_SALE_RATE to MAX_DECO_RATE.
-                isDfPrice = ((int)pParts >= (int)UIHelper.PartsCostume.g && (int)pParts <= (int)UIHelper.PartsCostume.g);
+                isDfPrice = (pParts >= UIHelper.PartsCostume.g && pParts <= UIHelper.PartsCostume.g);
 
                 int revalueAtRate = result;
                 int saleRate = 0;
@@ -702,7 +702,7 @@ namespace GameLib
             for(int i = 0; i < avatarlist.Count; i++)
             {
                 parts = avatarlist[i].parts;
-                if((int)topParts <= (int)parts) continue;
+                if(topParts <= parts) continue;
 
                 topParts = parts;
             }

@@ -122,17 +122,17 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 			if (RectTransformUtility.ScreenPointToLocalPointInRectangle(base.viewRect, eventData.position, eventData.pressEventCamera, out localPoint))
 			{
 				base.UpdateBounds();
-				Vector2 a = localPoint - m_PointerStartLocalCursor;
-				Vector2 vector = m_ContentStartPosition + a;
-				Vector2 vector2 = CalculateOffset(vector - content.anchoredPosition);
-				vector += vector2;
+				Vector2 pointerDelta = localPoint - m_PointerStartLocalCursor;
+				Vector2 position = m_ContentStartPosition + pointerDelta;
+				Vector2 offset = CalculateOffset(position - content.anchoredPosition);
+				position += offset;
 				// Past the bounds, elastic mode resists the drag through CalculateFlipSize instead
 				// of the base behaviour.
-				if (movementType == MovementType.Elastic && (vector2.x != 0f || vector2.y != 0f))
+				if (movementType == MovementType.Elastic && (offset.x != 0f || offset.y != 0f))
 				{
-					CalculateFlipSize(ref vector, vector2);
+					CalculateFlipSize(ref position, offset);
 				}
-				SetContentAnchoredPosition(vector);
+				SetContentAnchoredPosition(position);
 			}
 		}
 		else
@@ -158,59 +158,59 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 		}
 		// Snapping runs only inside bounds; a nonzero offset means the base elastic return is
 		// still pulling the content back.
-		Vector2 vector = CalculateOffset(Vector2.zero);
-		if (vector != Vector2.zero)
+		Vector2 boundsOffset = CalculateOffset(Vector2.zero);
+		if (boundsOffset != Vector2.zero)
 		{
 			return;
 		}
-		Vector2 vector2 = content.anchoredPosition;
+		Vector2 contentPosition = content.anchoredPosition;
 		// Near-zero coordinates count as zero so a resting first slot does not keep snapping.
-		vector2.x = ((!(Mathf.Abs(vector2.x) <= 0.001f)) ? vector2.x : 0f);
-		vector2.y = ((!(Mathf.Abs(vector2.y) <= 0.001f)) ? vector2.y : 0f);
-		if (vector2 == Vector2.zero)
+		contentPosition.x = ((!(Mathf.Abs(contentPosition.x) <= 0.001f)) ? contentPosition.x : 0f);
+		contentPosition.y = ((!(Mathf.Abs(contentPosition.y) <= 0.001f)) ? contentPosition.y : 0f);
+		if (contentPosition == Vector2.zero)
 		{
 			return;
 		}
 		float deltaTime = Time.unscaledDeltaTime;
-		float num = ((!horizontal) ? vector2.y : vector2.x);
-		int num2 = Mathf.RoundToInt(num / (float)slotSize);
-		float num3 = ((!horizontal) ? velocity.y : velocity.x);
-		// Eases the content toward the nearest whole slot; num2 is the slot index, negative when
+		float axisPosition = ((!horizontal) ? contentPosition.y : contentPosition.x);
+		int slotIndex = Mathf.RoundToInt(axisPosition / (float)slotSize);
+		float axisVelocity = ((!horizontal) ? velocity.y : velocity.x);
+		// Eases the content toward the nearest whole slot; slotIndex is negative when the
 		// content sits below zero, so -2.4 slots rounds to -2.
-		float num4 = Mathf.SmoothDamp(num, num2 * slotSize, ref num3, elasticity, float.PositiveInfinity, deltaTime);
+		float newAxisPosition = Mathf.SmoothDamp(axisPosition, slotIndex * slotSize, ref axisVelocity, elasticity, float.PositiveInfinity, deltaTime);
 		// Zero velocity means the content is already resting on a slot, so the index and callback
 		// are left alone.
-		if (num3 == 0f)
+		if (axisVelocity == 0f)
 		{
 			return;
 		}
-		if (nowViewIdx != num2)
+		if (nowViewIdx != slotIndex)
 		{
-			nowViewIdx = num2;
+			nowViewIdx = slotIndex;
 			if (flipBeginCallBack != null)
 			{
 				// The callback gets the absolute slot index, so positions either side of zero
 				// report the same number.
-				flipBeginCallBack(Mathf.Abs(num2));
+				flipBeginCallBack(Mathf.Abs(slotIndex));
 			}
 		}
 		// Below 0.1 the residual motion is dropped and the position rounded, so paging stops
 		// instead of creeping toward the slot.
-		if (Mathf.Abs(num3) <= 0.1f)
+		if (Mathf.Abs(axisVelocity) <= 0.1f)
 		{
-			num3 = 0f;
-			num4 = Mathf.RoundToInt(num4);
+			axisVelocity = 0f;
+			newAxisPosition = Mathf.RoundToInt(newAxisPosition);
 		}
-		velocity = new Vector2((!horizontal) ? velocity.x : num3, (!horizontal) ? num3 : velocity.y);
+		velocity = new Vector2((!horizontal) ? velocity.x : axisVelocity, (!horizontal) ? axisVelocity : velocity.y);
 		if (horizontal)
 		{
-			vector2.x = num4;
+			contentPosition.x = newAxisPosition;
 		}
 		else
 		{
-			vector2.y = num4;
+			contentPosition.y = newAxisPosition;
 		}
-		SetContentAnchoredPosition(vector2);
+		SetContentAnchoredPosition(contentPosition);
 	}
 
 	private void CalculateFlipSize(ref Vector2 position, Vector2 offset)
@@ -271,9 +271,9 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 
 	private int GetFlipSize(Flip type)
 	{
-		int num = 100;
-		int num2 = num;
-		int num3 = num;
+		int size = 100;
+		int ltSize = size;
+		int rbSize = size;
 		switch (type)
 		{
 		case Flip.Left:
@@ -281,41 +281,41 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 			if (ltEndTrs != null)
 			{
 				// Uses the edge height in a vertical list and its width otherwise.
-				num = ((!vertical) ? ((int)ltEndTrs.sizeDelta.x) : ((int)ltEndTrs.sizeDelta.y));
+				size = ((!vertical) ? ((int)ltEndTrs.sizeDelta.x) : ((int)ltEndTrs.sizeDelta.y));
 			}
 			break;
 		case Flip.Right:
 		case Flip.Bottom:
 			if (rbEndTrs != null)
 			{
-				num = ((!vertical) ? ((int)rbEndTrs.sizeDelta.x) : ((int)rbEndTrs.sizeDelta.y));
+				size = ((!vertical) ? ((int)rbEndTrs.sizeDelta.x) : ((int)rbEndTrs.sizeDelta.y));
 			}
 			break;
 		case Flip.Vertical:
 			if (ltEndTrs != null)
 			{
-				num2 = (int)ltEndTrs.sizeDelta.y;
+				ltSize = (int)ltEndTrs.sizeDelta.y;
 			}
 			if (rbEndTrs != null)
 			{
-				num3 = (int)rbEndTrs.sizeDelta.y;
+				rbSize = (int)rbEndTrs.sizeDelta.y;
 			}
 			// Two-way flips use the larger of the two edge sizes so both ends share one limit.
-			num = Mathf.Max(num3, num2);
+			size = Mathf.Max(rbSize, ltSize);
 			break;
 		case Flip.Horizontal:
 			if (ltEndTrs != null)
 			{
-				num2 = (int)ltEndTrs.sizeDelta.x;
+				ltSize = (int)ltEndTrs.sizeDelta.x;
 			}
 			if (rbEndTrs != null)
 			{
-				num3 = (int)rbEndTrs.sizeDelta.x;
+				rbSize = (int)rbEndTrs.sizeDelta.x;
 			}
-			num = Mathf.Max(num2, num3);
+			size = Mathf.Max(ltSize, rbSize);
 			break;
 		}
-		return num;
+		return size;
 	}
 
 	private void SetLTEndTrs()
@@ -396,33 +396,33 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 		}
 		EnsureLayoutHasRebuilt();
 		UpdateBounds();
-		Vector2 vector2 = data.scrollDelta;
+		Vector2 scrollDelta = data.scrollDelta;
 		// Wheel y is inverted to match content movement; single-axis lists fold the stronger wheel
 		// axis onto their own.
-		vector2.y *= -1f;
+		scrollDelta.y *= -1f;
 		if (vertical && !horizontal)
 		{
-			if (Mathf.Abs(vector2.x) > Mathf.Abs(vector2.y))
+			if (Mathf.Abs(scrollDelta.x) > Mathf.Abs(scrollDelta.y))
 			{
-				vector2.y = vector2.x;
+				scrollDelta.y = scrollDelta.x;
 			}
-			vector2.x = 0f;
+			scrollDelta.x = 0f;
 		}
 		if (horizontal && !vertical)
 		{
-			if (Mathf.Abs(vector2.y) > Mathf.Abs(vector2.x))
+			if (Mathf.Abs(scrollDelta.y) > Mathf.Abs(scrollDelta.x))
 			{
-				vector2.x = vector2.y;
+				scrollDelta.x = scrollDelta.y;
 			}
-			vector2.y = 0f;
+			scrollDelta.y = 0f;
 		}
-		Vector2 vector = content.anchoredPosition;
-		vector += vector2 * scrollSensitivity;
+		Vector2 position = content.anchoredPosition;
+		position += scrollDelta * scrollSensitivity;
 		if (movementType == MovementType.Clamped)
 		{
-			vector += CalculateOffset(vector - content.anchoredPosition);
+			position += CalculateOffset(position - content.anchoredPosition);
 		}
-		SetContentAnchoredPosition(vector);
+		SetContentAnchoredPosition(position);
 		UpdateBounds();
 	}
 

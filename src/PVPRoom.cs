@@ -240,19 +240,19 @@ public partial class PVPRoom : BaseRoom
 
         // The quiet auto-ready config is refreshed only when the incoming room or battle-party
         // data differs from what is held. Room data takes precedence when both are given.
-        bool flag = false;
+        bool dataChanged = false;
         if (pData != null)
         {
             // This compares references, so any newly received room object counts as a change even
             // if its contents match.
-            flag = (this.info != pData);
+            dataChanged = (this.info != pData);
         }
         else if (pBattleData != null)
         {
-            flag = this.battlePartyInfo == null || !this.battlePartyInfo.Equals(pBattleData);
+            dataChanged = this.battlePartyInfo == null || !this.battlePartyInfo.Equals(pBattleData);
         }
 
-        if (!flag)
+        if (!dataChanged)
         {
             return;
         }
@@ -328,31 +328,31 @@ public partial class PVPRoom : BaseRoom
         }
 
         // Every other player in the list must have left IDLE, so one other idle player blocks the quiet start.
-        bool flag = true;
+        bool canQuietFire = true;
         for (int i = 0; i < this.playerList.Count; i++)
         {
             if (this.playerList[i] != myPlayerInfo && this.playerList[i].state == BaseRoom.UserState.IDLE)
             {
-                flag = false;
+                canQuietFire = false;
                 break;
             }
         }
 
         // Once everyone else is past IDLE, only a local player who is still IDLE may trigger the
         // quiet start, and then only if IsFireConditionQuietPlayer also agrees.
-        if (flag && myPlayerInfo.state != BaseRoom.UserState.IDLE)
+        if (canQuietFire && myPlayerInfo.state != BaseRoom.UserState.IDLE)
         {
-            flag = false;
+            canQuietFire = false;
         }
-        else if (flag && myPlayerInfo.state == BaseRoom.UserState.IDLE)
+        else if (canQuietFire && myPlayerInfo.state == BaseRoom.UserState.IDLE)
         {
-            flag = PVPRoomHelper.IsFireConditionQuietPlayer<PVPRoom.PVP_PlayerInfo>(this.info, this.playerList);
+            canQuietFire = PVPRoomHelper.IsFireConditionQuietPlayer<PVPRoom.PVP_PlayerInfo>(this.info, this.playerList);
         }
 
         // The timer coroutine starts only on the false-to-true edge. Repeated checks while the
         // flag stays true do not stack further timers.
         bool quietPlayerFire = this._quietPlayerFire;
-        this._quietPlayerFire = (flag && !this._systemLock);
+        this._quietPlayerFire = (canQuietFire && !this._systemLock);
         if (this._quietPlayerFire && this._quietPlayerFire != quietPlayerFire)
         {
             base.StartCoroutine("CoroutineHU");
@@ -391,22 +391,22 @@ public partial class PVPRoom : BaseRoom
             return;
         }
 
-        bool flag = true;
-        bool flag2 = true;
+        bool noIdlePlayer = true;
+        bool isLonely = true;
         for (int i = 0; i < this.playerList.Count; i++)
         {
             if (this.playerList[i].state == BaseRoom.UserState.IDLE)
             {
-                flag = false;
+                noIdlePlayer = false;
                 break;
             }
         }
 
-        // flag2 is an out value from GetBeginErrorMsg. A true flag2 or any non-empty message
+        // isLonely is an out value from GetBeginErrorMsg. A true isLonely or any non-empty message
         // blocks the start, as does any IDLE player or a system lock.
-        string beginErrorMsg = PVPRoomHelper.GetBeginErrorMsg<PVPRoom.PVP_PlayerInfo>(this.info, this.playerList, out flag2);
+        string beginErrorMsg = PVPRoomHelper.GetBeginErrorMsg<PVPRoom.PVP_PlayerInfo>(this.info, this.playerList, out isLonely);
         bool masterFire = this._masterFire;
-        this._masterFire = (flag && !flag2 && string.IsNullOrEmpty(beginErrorMsg) && !this._systemLock);
+        this._masterFire = (noIdlePlayer && !isLonely && string.IsNullOrEmpty(beginErrorMsg) && !this._systemLock);
         // The timer starts only when _masterFire turns from false to true, so repeated checks
         // while it stays true do not start it again.
         if (this._masterFire && this._masterFire != masterFire)
@@ -429,7 +429,7 @@ public partial class PVPRoom : BaseRoom
         // A player in a slot cannot leave during a system lock, or while READY on a playing team.
         // In those cases the back-move is re-enabled after the alert so the player can try again.
         BaseRoom.PlayerInfo myPlayerInfo = PVPRoomHelper.GetMyPlayerInfo<PVPRoom.PVP_PlayerInfo>(this.playerList);
-        bool flag = PVPRoomHelper.isMyObserverInfo(this.observerUserList);
+        bool isObserver = PVPRoomHelper.isMyObserverInfo(this.observerUserList);
         if (myPlayerInfo != null)
         {
             string text = string.Empty;
@@ -452,14 +452,14 @@ public partial class PVPRoom : BaseRoom
                 base.StartCoroutine("DoReqExitProcess");
             }
         }
-        else if (!flag)
+        else if (!isObserver)
         {
             this.DoBack();
             UISceneController.Instance.ChangeScene(UISceneController.Scene.Main, true, null, false);
         }
         else
         {
-            if (flag)
+            if (isObserver)
             {
                 base.StartCoroutine("DoReqExitProcess");
             }

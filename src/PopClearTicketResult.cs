@@ -97,7 +97,7 @@ public class PopClearTicketResult : GameLib.UIBasePopup
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private int SetOrderIdx(string pTargetType, string pTargetId)
 	{
-		int num = -1;
+		int matchIdx = -1;
 		GameLib.UIHelper.ObtainType obtainType = GameLib.UIHelper.ToEnumObtain(pTargetType);
 		switch (obtainType)
 		{
@@ -105,24 +105,24 @@ public class PopClearTicketResult : GameLib.UIBasePopup
 			return 0;
 		case GameLib.UIHelper.ObtainType.gem:
 		{
-			int num2 = 0;
-			// The last id character is the gem grade; a non-digit leaves num2 at 0, which fails
+			int gemGrade = 0;
+			// The last id character is the gem grade; a non-digit leaves gemGrade at 0, which fails
 			// the range check and sends the gem to the end.
-			int.TryParse(pTargetId.Substring(pTargetId.Length - 1, 1), out num2);
-			string pTargetType2 = pTargetId.Substring(0, 1);
+			int.TryParse(pTargetId.Substring(pTargetId.Length - 1, 1), out gemGrade);
+			string gemPrefix = pTargetId.Substring(0, 1);
 			for (int i = 0; i < checkStrs.Count; i++)
 			{
-				if (checkStrs[i].Equals(pTargetType2))
+				if (checkStrs[i].Equals(gemPrefix))
 				{
-					num = i;
+					matchIdx = i;
 					break;
 				}
 			}
-			if (num > -1 && num2 > 0 && num2 <= MAX_GEMCOUNT)
+			if (matchIdx > -1 && gemGrade > 0 && gemGrade <= MAX_GEMCOUNT)
 			{
 				// With MAX_GEMCOUNT 5, the second prefix at grade 3 gives 1*5+3 = 8, so gem keys
 				// run from 1 to checkStrs.Count*MAX_GEMCOUNT.
-				return num * MAX_GEMCOUNT + num2;
+				return matchIdx * MAX_GEMCOUNT + gemGrade;
 			}
 			break;
 		}
@@ -131,14 +131,14 @@ public class PopClearTicketResult : GameLib.UIBasePopup
 			{
 				if (checkTickets[k].ToString().Equals(pTargetId))
 				{
-					num = k;
+					matchIdx = k;
 					break;
 				}
 			}
-			if (num > -1)
+			if (matchIdx > -1)
 			{
 				// Tickets start one past the highest gem key, so they never collide with gems.
-				return checkStrs.Count * MAX_GEMCOUNT + 1 + num;
+				return checkStrs.Count * MAX_GEMCOUNT + 1 + matchIdx;
 			}
 			break;
 		case GameLib.UIHelper.ObtainType.costume:
@@ -146,13 +146,13 @@ public class PopClearTicketResult : GameLib.UIBasePopup
 			{
 				if (itemIdList[j].Equals(pTargetId))
 				{
-					num = j;
+					matchIdx = j;
 					break;
 				}
 			}
-			if (num > -1)
+			if (matchIdx > -1)
 			{
-				return checkStrs.Count * MAX_GEMCOUNT + 1 + checkTickets.Count + num;
+				return checkStrs.Count * MAX_GEMCOUNT + 1 + checkTickets.Count + matchIdx;
 			}
 			break;
 		}

@@ -187,8 +187,8 @@ public class SyncScene : UIBehaviour
 		SingletonWithMono<SoundManager>.Instance.PauseBgm(true, false);
 
 		LoadingSceneParam param = null;
-		int num1 = 0;
-		int num2 = 0;
+		int wantedFlag = 0;
+		int otherWantedFlag = 0;
 		int index = 0;
 		SyncType syncType = SyncType.Avatar;
 		List<LoadingSceneParam> paramList = new List<LoadingSceneParam>();
@@ -196,11 +196,11 @@ public class SyncScene : UIBehaviour
 
 		if (DynamicEnvironment.SyncType == SyncType.STAR_2)
 		{
-			num1 = 3;
+			wantedFlag = 3;
 			for (int i = 0; i < NetTable.loadinSceneList.Count; i++)
 			{
 				LoadingSceneParam loadingSceneParam = NetTable.loadinSceneList[i];
-				if (loadingSceneParam.flag == num1)
+				if (loadingSceneParam.flag == wantedFlag)
 				{
 					paramList.Add(loadingSceneParam);
 				}
@@ -247,14 +247,14 @@ public class SyncScene : UIBehaviour
 			// type was given, no entry matched, or the server returned no winners.
 			if (winnerList.Count == 0)
 			{
-				num1 = 1;
-				num2 = 2;
+				wantedFlag = 1;
+				otherWantedFlag = 2;
 
 				paramList.Clear();
 				for (int i = 0; i < NetTable.loadinSceneList.Count; i++)
 				{
 					LoadingSceneParam loadingSceneParam = NetTable.loadinSceneList[i];
-					if (loadingSceneParam.flag == num1 || loadingSceneParam.flag == num2)
+					if (loadingSceneParam.flag == wantedFlag || loadingSceneParam.flag == otherWantedFlag)
 					{
 						paramList.Add(loadingSceneParam);
 					}

@@ -59,9 +59,8 @@ public class ItemStageSlot : UIBehaviour
 
 	public void UpdateTransform(int episode, int stage, bool isBoss)
 	{
-		Transform component = base.transform;
 		// Non-boss nodes are drawn at 80% scale.
-		component.localScale = ((!isBoss) ? new Vector3(0.8f, 0.8f, 0.8f) : Vector3.one);
+		base.transform.localScale = ((!isBoss) ? new Vector3(0.8f, 0.8f, 0.8f) : Vector3.one);
 		imgBg.sprite = ((!isBoss) ? sprNormal : sprNormalBoss);
 		objBoss.gameObject.SetActive(isBoss);
 		txtStageNum.gameObject.SetActive(!isBoss);
@@ -70,19 +69,19 @@ public class ItemStageSlot : UIBehaviour
 
 	public void UpdateRecordData(UIHelper.StageState state, GameLib.StoryParam param, GameLib.NetData.SenarioRecord record)
 	{
-		bool flag = UIHelper.ISScenarioMax(param.storytype);
+		bool isMaxMode = UIHelper.ISScenarioMax(param.storytype);
 		// The limit counter is shown only for cleared stages in max-clear modes.
-		UpdateStageLimit(flag && (state == UIHelper.StageState.ClearBoss || state == UIHelper.StageState.ClearNomarl), record);
-		UpdateStageState(flag, state);
+		UpdateStageLimit(isMaxMode && (state == UIHelper.StageState.ClearBoss || state == UIHelper.StageState.ClearNomarl), record);
+		UpdateStageState(isMaxMode, state);
 		UpdateStarInfo((record == null) ? 0 : record.rating);
 		UpdateNpcInfo(param);
 	}
 
 	private void UpdateStageLimit(bool bActive, GameLib.NetData.SenarioRecord record)
 	{
-		bool flag = bActive && record != null;
-		objLimit.SetActive(flag);
-		if (flag)
+		bool showLimit = bActive && record != null;
+		objLimit.SetActive(showLimit);
+		if (showLimit)
 		{
 			txtLimit.text = $"{record.today_clear}/{UIHelper.ScenarioMaxClearCount(record.mode)}";
 		}
@@ -123,32 +122,32 @@ public class ItemStageSlot : UIBehaviour
 	private void UpdateStarInfo(int rate)
 	{
 		// The stars' shared parent is hidden when the rating is 0; imgStars must not be empty.
-		GameObject gameObject = imgStars[0].transform.parent.gameObject;
-		gameObject.SetActive(rate != 0);
+		GameObject starGroup = imgStars[0].transform.parent.gameObject;
+		starGroup.SetActive(rate != 0);
 		for (int i = 0; i < imgStars.Length; i++)
 		{
-			bool flag = i < rate;
-			imgStars[i].sprite = ((!flag) ? sprStarDisable : sprStarEnable);
+			bool isLit = i < rate;
+			imgStars[i].sprite = ((!isLit) ? sprStarDisable : sprStarEnable);
 		}
 	}
 
 	private void UpdateNpcInfo(GameLib.StoryParam param)
 	{
-		GameLib.NPCParam nPCParam = GameLib.NetTable.GetNPCParam(param.npc1sn);
-		imgNpc.sprite = GameLib.ResourceManager.LoadSpriteICO($"npc/{nPCParam.key}");
+		GameLib.NPCParam npcParam = GameLib.NetTable.GetNPCParam(param.npc1sn);
+		imgNpc.sprite = GameLib.ResourceManager.LoadSpriteICO($"npc/{npcParam.key}");
 	}
 
 	private IEnumerator StartOnAirAnimation()
 	{
 		bool bImage = true;
 		Transform onAir = imgOnAir.transform.parent.Find("imgOnAir");
-		int val = 0;
+		int tick = 0;
 		while (base.gameObject.activeInHierarchy && onAir != null)
 		{
-			// val cycles 1..29,0, so the sprite swaps every 30 steps, about every 0.3 s at the
+			// tick cycles 1..29,0, so the sprite swaps every 30 steps, about every 0.3 s at the
 			// 0.01 s wait, frame rate permitting.
-			val = (int)Mathf.Repeat(val + 1, 30f);
-			if (val == 0)
+			tick = (int)Mathf.Repeat(tick + 1, 30f);
+			if (tick == 0)
 			{
 				bImage = !bImage;
 				imgOnAir.sprite = ((!bImage) ? sprOnAir_2 : sprOnAir_1);

@@ -141,10 +141,10 @@ public class UIStore : MonoBehaviour {
         _prevTab = pTab;
 
         for (int i = 0; i < tabBtns.Length; ++i) {
-            bool flag = i == (int)pTab;
+            bool isSelected = i == (int)pTab;
             // The package tab uses its own active sprite; every other selected tab shares the
             // normal one. tabImgs must have at least as many entries as tabBtns.
-            tabImgs[i].sprite = !flag ? disableTab : (pTab != IAP.PACKAGE ? activateNomarlTab : activatePackTab);
+            tabImgs[i].sprite = !isSelected ? disableTab : (pTab != IAP.PACKAGE ? activateNomarlTab : activatePackTab);
         }
 
         switch (pTab) {
@@ -452,8 +452,8 @@ public class UIStore : MonoBehaviour {
     private void ActivateTab(IAP pTab) {
         // contents is indexed by IAP value, so its order must follow the enum.
         for (int i = 0; i < contents.Length; ++i) {
-            bool flag = i == (int)pTab;
-            contents[i].SetActive(flag);
+            bool isSelected = i == (int)pTab;
+            contents[i].SetActive(isSelected);
         }
 
         if (pTab == IAP.RUBY) {

@@ -48,9 +48,9 @@ public struct TextGradationMove
         if (Mathf.Abs(this.m_Add_pos - this.m_PBasePos) >= 1f)
         {
             this.m_BreakTime = 0f;
-            float num2 = (this.m_MoveSpeed > 0f) ? Mathf.Floor(this.m_Add_pos) : Mathf.Ceil(this.m_Add_pos);
-            this.m_PBasePos = num2;
-            this.m_Add_pos = num2;
+            float snappedPos = (this.m_MoveSpeed > 0f) ? Mathf.Floor(this.m_Add_pos) : Mathf.Ceil(this.m_Add_pos);
+            this.m_PBasePos = snappedPos;
+            this.m_Add_pos = snappedPos;
         }
         return true;
     }
@@ -62,9 +62,8 @@ public struct TextGradationMove
         {
             return false;
         }
-        float num = this.m_MoveSpeed * Time.deltaTime;
-        float arg_D9_0 = this.m_Add_pos;
-        this.m_Add_pos = arg_D9_0 + ((!this.isUP) ? (-num) : num);
+        float step = this.m_MoveSpeed * Time.deltaTime;
+        this.m_Add_pos = this.m_Add_pos + ((!this.isUP) ? (-step) : step);
         // Reverses direction at either end, so the position bounces between base and base plus
         // one.
         if (this.m_Add_pos <= this.m_PBasePos || this.m_Add_pos >= this.m_PBasePos + 1f)

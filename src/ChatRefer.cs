@@ -415,8 +415,8 @@ public partial class ChatRefer : UIBehaviour {
 
 		// The size of the opened window depends on the remembered expanded mode: 1100x650 unless
 		// it is MAIN_EXPEND, which uses 771x720.
-		Vector2 ve2 = ExpandWindowType != WINDOW_TYPE.MAIN_EXPEND ? new Vector2(1100f, 650f) : new Vector2(771f, 720f);
-        ShowChatWindow( expandWindowType, ChatWindowBase.AnchorAndPivot.LeftBottom, Vector2.zero, ve2 ); 
+		Vector2 windowSize = ExpandWindowType != WINDOW_TYPE.MAIN_EXPEND ? new Vector2(1100f, 650f) : new Vector2(771f, 720f);
+        ShowChatWindow( expandWindowType, ChatWindowBase.AnchorAndPivot.LeftBottom, Vector2.zero, windowSize ); 
 
 		chatOrigin.OnChangeTabEnforce(pType, pTargetNick);
 	}
@@ -567,12 +567,12 @@ public partial class ChatRefer : UIBehaviour {
 	}
 
 	public void RequestChangeChannel(string channelNum) {
-        short num;
+        short channelNo;
 
-        if(Int16.TryParse(channelNum, out num)) {
-			if(num > 0) {
-				netController.OnChatRequestChangeChanel(num);
-			} else if(num == -99) {
+        if(Int16.TryParse(channelNum, out channelNo)) {
+			if(channelNo > 0) {
+				netController.OnChatRequestChangeChanel(channelNo);
+			} else if(channelNo == -99) {
 				netController.OnChatRequestChangeChanel(nowChannelNum);
 			} else {
 				FailToChangeChannel(ChatNetHandler.EnterResult.NO_EXIST_CHANEL);
@@ -1116,8 +1116,8 @@ public partial class ChatRefer : UIBehaviour {
 			}
 
             CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
-            string txt2 = string.Format(NetTable.GetUITxt("chatting_billboard_notice1"), qOrder);
-            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(800f, 400f), txt2, 32, "message_btn_confirm", "message_btn_cancel"));
+            string noticeTxt = string.Format(NetTable.GetUITxt("chatting_billboard_notice1"), qOrder);
+            UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(800f, 400f), noticeTxt, 32, "message_btn_confirm", "message_btn_cancel"));
             UISceneController.Instance.TCPLoader(false);
         });
     }
@@ -1167,9 +1167,9 @@ public partial class ChatRefer : UIBehaviour {
                 return;
             }
 
-            var txt2 = $"{string.Format(NetTable.GetUITxt("chatting_billboard_report_confirm2"), pNickname)}";
+            var confirmTxt = $"{string.Format(NetTable.GetUITxt("chatting_billboard_report_confirm2"), pNickname)}";
 			UISceneController.Instance.AlertBox( new AlertBox.AlertParam( AlertBox.AlertType.CONFIRM, new Vector2(800f, 400f), 
-					txt2, 32, "message_btn_confirm", "message_btn_cancel"));
+					confirmTxt, 32, "message_btn_confirm", "message_btn_cancel"));
             UISceneController.Instance.TCPLoader(false);
 		});
 	}

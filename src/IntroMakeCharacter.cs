@@ -342,8 +342,8 @@ public class IntroMakeCharacter : UIBaseState
 		{
 			// With no gender selected every choice is dimmed; otherwise only the unselected ones
 			// are.
-			bool flag = this.selectSex == 0;
-			if (flag)
+			bool noneSelected = this.selectSex == 0;
+			if (noneSelected)
 			{
 				this.dimSexs[i].SetActive(true);
 			}

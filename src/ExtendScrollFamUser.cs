@@ -137,30 +137,30 @@ public class ExtendScrollFamUser : ScrollLimitedController
 		// Row prefabs take the scroller's layer, children included, so they draw with the same
 		// cameras as the list.
 		int layer = base.gameObject.layer;
-		ItemFamUser component = obj.GetComponent<ItemFamUser>();
-		component.gameObject.layer = layer;
-		Extension.TransformChildEvent(component.transform, delegate(Transform child)
+		ItemFamUser item = obj.GetComponent<ItemFamUser>();
+		item.gameObject.layer = layer;
+		Extension.TransformChildEvent(item.transform, delegate(Transform child)
 		{
 			child.gameObject.layer = layer;
 		});
-		component.OnUpdate(nowGridType, nowShowList[itemIdx]);
+		item.OnUpdate(nowGridType, nowShowList[itemIdx]);
 		// Listeners are forwarded through fields, so callbacks set after a row is built still
 		// reach it.
-		component.SetSelectUserListener(delegate(bool pOn, GameLib.NetData.Friend pUser, int pAuth)
+		item.SetSelectUserListener(delegate(bool pOn, GameLib.NetData.Friend pUser, int pAuth)
 		{
 			if (onSelectUserCallback != null)
 			{
 				onSelectUserCallback(pOn, pUser, pAuth);
 			}
 		});
-		component.SetUserDetailListener(delegate(GameLib.NetData.Friend pUser)
+		item.SetUserDetailListener(delegate(GameLib.NetData.Friend pUser)
 		{
 			if (onUserDetailCallback != null)
 			{
 				onUserDetailCallback(pUser);
 			}
 		});
-		component.gradationNickName.SetViewPos(ViewMaxPosY, ViewMinPosY);
+		item.gradationNickName.SetViewPos(ViewMaxPosY, ViewMinPosY);
 	}
 
 	public void Sort(ElementFamInfo.SortType pSortType, bool pEnforce = false)

@@ -30,14 +30,14 @@ public class ExtendScrollRanking : ScrollLimitedController
 
 	protected override void OnUpdateItemControll(int itemIdx, GameObject obj)
 	{
-		ItemRankingSlot component = obj.GetComponent<ItemRankingSlot>();
+		ItemRankingSlot slot = obj.GetComponent<ItemRankingSlot>();
 		Sprite rankSpr = null;
 		// Only the top three ranks get a medal; rank 2 uses sprite index 1.
 		if (rankList[itemIdx].rank <= 3)
 		{
 			rankSpr = SprRefer.Instance.GetRankSprite(rankList[itemIdx].rank - 1);
 		}
-		component.OnUpdate(strPtPrefixKey, rankList[itemIdx], rankSpr, pointColor, delegate(long userSeq)
+		slot.OnUpdate(strPtPrefixKey, rankList[itemIdx], rankSpr, pointColor, delegate(long userSeq)
 		{
 			if (onDetailCallBack != null)
 			{
@@ -45,6 +45,6 @@ public class ExtendScrollRanking : ScrollLimitedController
 			}
 		});
 		// Same nickname gradation offset as the couple list, so both lists look alike.
-		component.gradationNickName.SetViewPos(2.35f, -4.45f);
+		slot.gradationNickName.SetViewPos(2.35f, -4.45f);
 	}
 }

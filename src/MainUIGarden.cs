@@ -845,8 +845,8 @@ public class MainUIGarden : GameLib.UIBaseState
 
     private void OnMoveTile(GameLib.GardenItemParam pItem, int pPosX, int pPosY)
     {
-        bool b = GameLib.GardenHelper.IsMoveableTile(pItem, pPosX, pPosY, this.mapData);
-        this.gardenGesture.UpdateTargetLocation(b, pPosX, pPosY);
+        bool isMoveable = GameLib.GardenHelper.IsMoveableTile(pItem, pPosX, pPosY, this.mapData);
+        this.gardenGesture.UpdateTargetLocation(isMoveable, pPosX, pPosY);
     }
 
     private void OnGestureAction(GardenGesture.ButtonAction pAction)

@@ -921,9 +921,9 @@ public class MainUIGarden : GameLib.UIBaseState
         this.controllItem.UpdateTile(bMyGarden, bCoupleGarden, false, pNextItem, OnExpireTile);
 
         // The rotated footprint can differ, so placement is checked again at the same cell.
-        bool b = GameLib.GardenHelper.IsMoveableTile(pNextItem, this.controllItem.Location.x, this.controllItem.Location.y, this.mapData);
+        bool isMoveable = GameLib.GardenHelper.IsMoveableTile(pNextItem, this.controllItem.Location.x, this.controllItem.Location.y, this.mapData);
         this.gardenGesture.UpdateTargetObject(this.controllItem);
-        this.gardenGesture.UpdateTargetLocation(b, this.controllItem.Location.x, this.controllItem.Location.y);
+        this.gardenGesture.UpdateTargetLocation(isMoveable, this.controllItem.Location.x, this.controllItem.Location.y);
     }
 
     private void OnDeleteObject()

@@ -119,9 +119,9 @@ public class ExtendScrollAutoClear : ScrollLimitedController
         var rect = gameObject.GetComponent<RectTransform>();
         var pos = rect.anchoredPosition;
 
-        // t is the visible height of the parent viewport. Content only scrolls once the revealed
+        // viewHeight is the visible height of the parent viewport. Content only scrolls once the revealed
         // rows are taller than it.
-        float t = transform.parent.GetComponent<RectTransform>().sizeDelta.y;
+        float viewHeight = transform.parent.GetComponent<RectTransform>().sizeDelta.y;
         float posY = 0;
 
         UpdateScrollValue(1f);
@@ -139,11 +139,11 @@ public class ExtendScrollAutoClear : ScrollLimitedController
             UpdateItems();
 
             posY = gridItemScale.y * showIdx;
-            if (posY > t)
+            if (posY > viewHeight)
             {
-                // For rows 40 high, 6 shown and t of 200, posY is 240 and the content moves to y =
+                // For rows 40 high, 6 shown and viewHeight of 200, posY is 240 and the content moves to y =
                 // 37. This keeps the newest row just inside the bottom edge.
-                pos.y = posY - t - 3;
+                pos.y = posY - viewHeight - 3;
                 LeanTween.move(rect, pos, 0.15f);
             }
             else

@@ -87,16 +87,16 @@ public partial class PVPRoom : BaseRoom
             {
                 if (value == GameLib.UIHelper.PvpMode.FAM_BATTLE_PARTY || value == GameLib.UIHelper.PvpMode.COUPLE_BATTLE_PARTY)
                 {
-                    return (int)GameLib.GameConfiguration.Instance.deductFPminimumENHaving;
+                    return GameLib.GameConfiguration.Instance.deductFPminimumENHaving;
                 }
             }
             else
             {
-                return (int)GameLib.GameConfiguration.Instance.deductBPminimumENHaving;
+                return GameLib.GameConfiguration.Instance.deductBPminimumENHaving;
             }
         }
 
-        return (int)GameLib.GameConfiguration.Instance.deductminimumENHaving;
+        return GameLib.GameConfiguration.Instance.deductminimumENHaving;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

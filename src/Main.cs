@@ -152,7 +152,7 @@ public class Main : BaseMain<Main>
                 yield break;
             }
 
-            GameConfiguration.Instance.SetTutoProgress(2, true);
+            GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A2, true);
         }
 
         if(false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A9) &&

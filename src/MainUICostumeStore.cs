@@ -87,7 +87,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
 
         UISceneController.Instance.CompueteLoader(true);
 
-        if (GameConfiguration.Instance.IsTutoComplete(4) == false)
+        if (GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A4) == false)
         {
             hasCostume = NetManager.invenCostume.CostumesList.Count != 0;
             if (hasCostume == false)
@@ -96,7 +96,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
             }
             else
             {
-                GameConfiguration.Instance.SetTutoProgress(4, true);
+                GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A4, true);
             }
         }
 

@@ -310,11 +310,11 @@ public class MainUIGarden : GameLib.UIBaseState
 
         UISceneController.Instance.chatRefer.ShowPreviousWindow(ChatRefer.WINDOW_TYPE.MAIN_SMALL);
 
-        if (GameConfiguration.Instance.IsTutoComplete(8) == false)
+        if (GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A8) == false)
         {
             UISceneController.Instance.Tutorial.Show(this.DEFINE_PAGE, false);
         }
-        GameConfiguration.Instance.SetTutoProgress(8, true);
+        GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A8, true);
 
         defaultinfoSubPage.Show(this.bMyGarden);
     }

@@ -114,11 +114,11 @@ public class AvatarCanvas : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void SetCrownPos(bool pIsFamMark)
     {
-        Transform imgCrow_1_trf = imgCrown[0].transform.parent;
+        Transform crown_parent_trf = imgCrown[0].transform.parent;
         // The crown sits 14 units above the attribute row, e.g. 25 + 14 = 39 when only the family
         // mark or only the rating is shown.
-        float others_pos_y_1 = others_pos_y(pIsFamMark) + 14;
-        imgCrow_1_trf.localPosition = imgCrow_1_trf.localPosition.SetY(others_pos_y_1);
+        float crown_pos_y = others_pos_y(pIsFamMark) + 14;
+        crown_parent_trf.localPosition = crown_parent_trf.localPosition.SetY(crown_pos_y);
     }
 
     /// <summary>

@@ -82,19 +82,19 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
         var logRenderer = logTextMesh.GetComponent<MeshRenderer>();
 
-        var matArr = logRenderer.materials;
-        matArr[0] = font.material;
-        matArr[1].mainTexture = ResourceManager.LoadEmotMaterialTexture("transparent");
-        logRenderer.materials = matArr;
+        var logMaterials = logRenderer.materials;
+        logMaterials[0] = font.material;
+        logMaterials[1].mainTexture = ResourceManager.LoadEmotMaterialTexture("transparent");
+        logRenderer.materials = logMaterials;
 
         yield return WaitSecond.EndOfFrame;
 
         var emotRenderer = emotTextMesh.GetComponent<MeshRenderer>();
 
-        var matArr2 = emotRenderer.materials;
-        matArr2[0] = font.material;
-        matArr2[1].mainTexture = ResourceManager.LoadEmotMaterialTexture("material_Emot");
-        emotRenderer.materials = matArr2;
+        var emotMaterials = emotRenderer.materials;
+        emotMaterials[0] = font.material;
+        emotMaterials[1].mainTexture = ResourceManager.LoadEmotMaterialTexture("material_Emot");
+        emotRenderer.materials = emotMaterials;
     }
 
     //-----------------------------------------------------------------------
@@ -471,7 +471,7 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         logTextMesh.text = string.Empty;
 
         var tempStr = new StringBuilder();
-        var tempStr2 = new StringBuilder();
+        var plainStr = new StringBuilder();
         var meshRenderer = logTextMesh.GetComponent<MeshRenderer>();
 
         var textHeight = chatLogParents.rect.height;
@@ -495,9 +495,9 @@ public class ChatLogBase : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
             }
 
             tempStr.Insert(0, fittedLogList[arrayIdx]);
-            tempStr2.Insert(0, RemoveQuadPattern(fittedLogList[arrayIdx].ToString()));
+            plainStr.Insert(0, RemoveQuadPattern(fittedLogList[arrayIdx].ToString()));
 
-            logTextMesh.text = tempStr2.ToString();
+            logTextMesh.text = plainStr.ToString();
             currentSize = logTextMesh.transform.InverseTransformVector(meshRenderer.bounds.size);
 
             arrayIdx--;

@@ -215,8 +215,7 @@ public class ScrollRectFlip : ScrollRectBase, IPointerExitHandler, IEventSystemH
 
 	private void CalculateFlipSize(ref Vector2 position, Vector2 offset)
 	{
-		Flip flip = flipType;
-		switch (flip)
+		switch (flipType)
 		{
 		// Each one-sided flip keeps only the overshoot toward its own edge and clamps it to
 		// flipSize; overshoot the other way becomes zero and gets no rubber resistance.

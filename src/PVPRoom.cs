@@ -80,12 +80,12 @@ public partial class PVPRoom : BaseRoom
 
         if (pMode.HasValue)
         {
-            GameLib.UIHelper.PvpMode value = pMode.Value;
+            GameLib.UIHelper.PvpMode mode = pMode.Value;
             // Battle party, family battle party and couple battle party each have their own
             // minimum. Every other mode falls back to the general minimum.
-            if (value != GameLib.UIHelper.PvpMode.BATTLE_PARTY)
+            if (mode != GameLib.UIHelper.PvpMode.BATTLE_PARTY)
             {
-                if (value == GameLib.UIHelper.PvpMode.FAM_BATTLE_PARTY || value == GameLib.UIHelper.PvpMode.COUPLE_BATTLE_PARTY)
+                if (mode == GameLib.UIHelper.PvpMode.FAM_BATTLE_PARTY || mode == GameLib.UIHelper.PvpMode.COUPLE_BATTLE_PARTY)
                 {
                     return GameLib.GameConfiguration.Instance.deductFPminimumENHaving;
                 }

@@ -768,7 +768,7 @@ public partial class ChatRefer : UIBehaviour {
 		}
 	}
 
-	// #NM29750 - 데이트 입장후 커플바 오류 수정
+	// 데이트 입장후 커플바 오류 수정
 	public void UpdateMainCoupleState()
 	{
 		if(mainObj_coupleState != null) 
@@ -1153,10 +1153,10 @@ public partial class ChatRefer : UIBehaviour {
 		baseSignBoard.ShowBillBoardMessage( boardColorTagList[colorIdx], userNick + " : " + msg, pImgIdx);
 	}
 
-	public void SendBoardReportToServer(long pSeq, int pReason, string pNickname)  { // NM-2343 게시판 신고 사유 추가
+	public void SendBoardReportToServer(long pSeq, int pReason, string pNickname)  { // 게시판 신고 사유 추가
 		UISceneController.Instance.TCPLoader(true);
 		
-		// NM-2343 게시판 신고 사유 추가
+		// 게시판 신고 사유 추가
 		NetManager.BoardReport(pSeq, pReason, (errCode) => {
             if (errCode != NetManager.ErrorCode.NONE)
             {

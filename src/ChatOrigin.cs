@@ -620,13 +620,13 @@ public class ChatOrigin : ChatWindowBase
 	{
 		// Index 0 is the normal sprite and index 1 the quiet-mode sprite, for each of the three
 		// sprite pairs.
-		btnEmot.image.sprite = sprEmotAndNot[!bQuietPlayerTab ? (int)0 : (int)1];
+		btnEmot.image.sprite = sprEmotAndNot[!bQuietPlayerTab ? 0 : 1];
 		btnEmot.enabled = !bQuietPlayerTab;
 
-		btnMacro.image.sprite = sprMacroAndNot[!bQuietPlayerTab ? (int)0 : (int)1];
+		btnMacro.image.sprite = sprMacroAndNot[!bQuietPlayerTab ? 0 : 1];
 		btnMacro.enabled = !bQuietPlayerTab;
 
-		btnInput.image.sprite = sprChatInputAndNot[!bQuietPlayerTab ? (int)0 : (int)1];
+		btnInput.image.sprite = sprChatInputAndNot[!bQuietPlayerTab ? 0 : 1];
 		chatInput.interactable = !bQuietPlayerTab;
 		chatInput.inputText.interactable = !bQuietPlayerTab;
 

@@ -134,7 +134,7 @@ public class ClubBotAvatar : ControllerBase<AVATAR_BOT_STATE>
 		msg.SetParam( botIds );
 		msg.SetParam( "qReady" );
 		// Ready is sent as 2 and not ready as 1.
-		msg.SetParam( pIsReady ? (int)2 : (int)1 );
+		msg.SetParam( pIsReady ? 2 : 1 );
 		byte[] buff = msg.MSG;
 		udpSocket.SendTo(buff, buff.Length , SocketFlags.None, serverEP );	
 		if( pIsReady )

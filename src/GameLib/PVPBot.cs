@@ -122,7 +122,7 @@ namespace GameLib{
             NM = new NetMessage();
             NM.SetParam(pIdx);
             NM.SetParam("qReady");
-            NM.SetParam((int)2);
+            NM.SetParam(2);
             sendb = NM.MSG;
             sendSok.SendTo(sendb, sendb.Length, SocketFlags.None, ep);
 

@@ -374,7 +374,7 @@ public class ChatNetHandler : NetUDPHandler
     {
         uint chatType = pNetMsg.UInt8;
         string nick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string emot = pNetMsg.String;
 
         string msg = pNetMsg.String;
         uint encryptionType = pNetMsg.UInt8;
@@ -394,7 +394,7 @@ public class ChatNetHandler : NetUDPHandler
             }
         }
 
-        this.chat.OnChatReciveMsg(nick, num1, msg, encryptionType, profileType);
+        this.chat.OnChatReciveMsg(nick, emot, msg, encryptionType, profileType);
     }
 
     //  Whisper Result..
@@ -403,10 +403,10 @@ public class ChatNetHandler : NetUDPHandler
         ChatNetHandler.WhisperResult result = (ChatNetHandler.WhisperResult)pNetMsg.UInt8;
         string toNick = pNetMsg.String;
         string frNick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string msg = pNetMsg.String;
         uint encryptionPersent = pNetMsg.UInt8;
 
-        this.chat.OnChatReciveResultWhisper(result, toNick, frNick, num1, encryptionPersent);
+        this.chat.OnChatReciveResultWhisper(result, toNick, frNick, msg, encryptionPersent);
     }
 
     //  Whisper From Other User..
@@ -426,7 +426,7 @@ public class ChatNetHandler : NetUDPHandler
         uint chatType = pNetMsg.UInt8;
 
         string nick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string motionId = pNetMsg.String;
         string macroCode = pNetMsg.String;
         uint encryptionType = pNetMsg.UInt8;
         uint profileType = pNetMsg.UInt8;
@@ -443,28 +443,28 @@ public class ChatNetHandler : NetUDPHandler
             }
         }
 
-        this.chat.OnChatReciveMacro(nick, num1, macroCode, encryptionType, profileType);
+        this.chat.OnChatReciveMacro(nick, motionId, macroCode, encryptionType, profileType);
     }
 
     // Fam Chat
     void bFamChat(NetMessage pNetMsg)
     {
         string famNo = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string emot = pNetMsg.String;
         string nick = pNetMsg.String;
         uint encryptionType = pNetMsg.UInt8;
 
-        this.chat.OnFamChatRecive(famNo, num1, nick, encryptionType);
+        this.chat.OnFamChatRecive(famNo, emot, nick, encryptionType);
     }
 
     void bSignboard(NetMessage pNetMsg)
     {
         string nick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string msg = pNetMsg.String;
         byte encryptionType = pNetMsg.UInt8;
         byte profileType = pNetMsg.UInt8;
 
-        this.chat.OnChatReciveSignBoard(nick, num1, encryptionType, profileType);
+        this.chat.OnChatReciveSignBoard(nick, msg, encryptionType, profileType);
     }
 
     // Notice Msg Recive..
@@ -616,18 +616,18 @@ public class ChatNetHandler : NetUDPHandler
         CoupleSendResult result = (CoupleSendResult)pNetMsg.UInt8;
 
         string frNick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string emot = pNetMsg.String;
         string txt = pNetMsg.String;
-        this.chat.OnChatReciveResultCouple(result, frNick, num1, txt);
+        this.chat.OnChatReciveResultCouple(result, frNick, emot, txt);
     }
 
     //  Couple Receive Message..
     void sCoupleChatFr(NetMessage pNetMsg)
     {
         string nick = pNetMsg.String;
-        string num1 = pNetMsg.String;
+        string emot = pNetMsg.String;
         string msg = pNetMsg.String;
-        this.chat.OnChatReciveCouple(nick, num1, msg);
+        this.chat.OnChatReciveCouple(nick, emot, msg);
     }
 
     void bLobbyCoupleBreak(NetMessage pNetMsg)

@@ -320,10 +320,10 @@ public class ItemMailBoxGift : UIBehaviour
 		string packageFormat = "package_{0}";
 
 		String[] sourceSplit, scoreSplit;
-		String tmpString1 = string.Empty;
-		String tmpString2 = string.Empty;
+		String rankingName = string.Empty;
+		String placingText = string.Empty;
 
-		int val1, val2, val3, val4;
+		int placing, lastPart, rangeStart, rangeEnd;
 
 		// A null source1 gives an empty string, so the row shows no source text.
 		if (source1 == null)
@@ -525,28 +525,28 @@ public class ItemMailBoxGift : UIBehaviour
 					// An unrecognised prefix leaves the ranking name empty, but the text is still
 					// appended.
 					if (sourceSplit[0].Equals("sp"))
-						tmpString1 = NetTable.GetUITxt("ranking_story");
+						rankingName = NetTable.GetUITxt("ranking_story");
 					else if (sourceSplit[0].Equals("bp"))
-						tmpString1 = NetTable.GetUITxt("ranking_dancinghall");
+						rankingName = NetTable.GetUITxt("ranking_dancinghall");
 					else if (sourceSplit[0].Equals("exp"))
-						tmpString1 = NetTable.GetUITxt("ranking_level");
+						rankingName = NetTable.GetUITxt("ranking_level");
 					else if (sourceSplit[0].Equals("cp"))
-						tmpString1 = NetTable.GetUITxt("ranking_couple");
+						rankingName = NetTable.GetUITxt("ranking_couple");
 					else if (sourceSplit[0].Equals("fp"))
-						tmpString1 = NetTable.GetUITxt("ranking_fam");
+						rankingName = NetTable.GetUITxt("ranking_fam");
 
 					// If both parts are integers, this is a single placing, and part 1 is shown.
 					// For example, "sp:4:1" shows placing 4.
-					if (int.TryParse(sourceSplit[2], out val2) && int.TryParse(sourceSplit[1], out val1)) // 단일
-						tmpString2 = string.Format(NetTable.GetUITxt("ranking_placing1"), val1);
+					if (int.TryParse(sourceSplit[2], out lastPart) && int.TryParse(sourceSplit[1], out placing)) // 단일
+						placingText = string.Format(NetTable.GetUITxt("ranking_placing1"), placing);
 					else
 					{
 						// Otherwise part 2 is read as a range. For example, "sp:1:2~9" shows 2 to
 						// 9. If the range does not parse, the placing stays empty.
 						scoreSplit = sourceSplit[2].Split('~');
 
-						if (scoreSplit.Length == 2 && int.TryParse(scoreSplit[0], out val3) && int.TryParse(scoreSplit[1], out val4))  // 랭킹
-							tmpString2 = string.Format(NetTable.GetUITxt("ranking_placing6"), val3, val4);
+						if (scoreSplit.Length == 2 && int.TryParse(scoreSplit[0], out rangeStart) && int.TryParse(scoreSplit[1], out rangeEnd))  // 랭킹
+							placingText = string.Format(NetTable.GetUITxt("ranking_placing6"), rangeStart, rangeEnd);
 					}
 
 					string rankKey;
@@ -558,7 +558,7 @@ public class ItemMailBoxGift : UIBehaviour
 					else
 						rankKey = "mailbox_rank_season2";
 
-					sb.AppendFormat(NetTable.GetUITxt(rankKey), tmpString1, tmpString2);
+					sb.AppendFormat(NetTable.GetUITxt(rankKey), rankingName, placingText);
 					break;
 				}
 

@@ -230,18 +230,17 @@ public class PopBonusQuest : UIBasePopup
 				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(pErrorCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
 				return;
 			}
-			// flag ends up true only when the server returns quests and none of them share the
+			// noneOfCurrentType ends up true only when the server returns quests and none of them share the
 			// type shown now. An empty reply leaves it false and rebuilds the grid with no rows.
-			bool flag = false;
+			bool noneOfCurrentType = false;
 			if (pQuestList.Count > 0)
 			{
-				flag = true;
-				int num = this.nowQuestType;
+				noneOfCurrentType = true;
 				for (int i = 0; i < pQuestList.Count; i++)
 				{
-					if (pQuestList[i].quest_type == num)
+					if (pQuestList[i].quest_type == this.nowQuestType)
 					{
-						flag = false;
+						noneOfCurrentType = false;
 						break;
 					}
 				}
@@ -249,7 +248,7 @@ public class PopBonusQuest : UIBasePopup
 			// A reply holding the current type rebuilds the list. Otherwise the popup keeps its
 			// rows and lets the grid update its last quest, so the view does not switch to another
 			// quest type.
-			if (!flag)
+			if (!noneOfCurrentType)
 			{
 				this.UpdateGrid(pQuestList);
 			}
@@ -320,19 +319,19 @@ public class PopBonusQuest : UIBasePopup
 				currentEpisode + 1
 			};
 		}
-		bool flag = true;
-		int num = 0;
-		// flag stays true only if every episode in the window already has a record. One missing
+		bool allRecorded = true;
+		int episodeIndex = 0;
+		// allRecorded stays true only if every episode in the window already has a record. One missing
 		// record triggers a fetch for the whole window before the page changes.
-		while (num < episode.Length)
+		while (episodeIndex < episode.Length)
 		{
-			if (flag && !MainUISenarioSelect.IsExistRecord(episode[num]))
+			if (allRecorded && !MainUISenarioSelect.IsExistRecord(episode[episodeIndex]))
 			{
-				flag = false;
+				allRecorded = false;
 			}
-			num++;
+			episodeIndex++;
 		}
-		if (!flag)
+		if (!allRecorded)
 		{
 			MainUISenarioSelect.RequestRecordWithRating(episode, delegate
 			{
@@ -411,9 +410,9 @@ public class PopBonusQuest : UIBasePopup
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_COUPLE, false, true, false);
 				// An empty or null result opens the no-couple category with no data. Otherwise it
 				// opens the info category with the first entry.
-				bool flag = pResult != null && pResult.Count > 0;
-				UISceneController.Instance.current.GetComponent<MainUICouple>().InitData((!flag) ? null : pResult[0]);
-				UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce((!flag) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO, true);
+				bool hasCouple = pResult != null && pResult.Count > 0;
+				UISceneController.Instance.current.GetComponent<MainUICouple>().InitData((!hasCouple) ? null : pResult[0]);
+				UISceneController.Instance.current.GetComponent<MainUICouple>().UpdateCategoryEnforce((!hasCouple) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO, true);
 			}
 			else
 			{
@@ -501,11 +500,11 @@ public class PopBonusQuest : UIBasePopup
 	private void OnOpenScoreBattle()
 	{
 		// The level check takes priority over the disabled flag when choosing the alert text.
-		bool flag = NetManager.user.lvl < 3;
-		if (flag || NetManager.DisableScoreBattle)
+		bool levelTooLow = NetManager.user.lvl < 3;
+		if (levelTooLow || NetManager.DisableScoreBattle)
 		{
 			string systemTxt;
-			if (!flag)
+			if (!levelTooLow)
 			{
 				systemTxt = NetTable.GetUITxt("scorebattle_off");
 			}
@@ -523,8 +522,8 @@ public class PopBonusQuest : UIBasePopup
 	{
 		// The level gate is checked before the feature switch, so low-level players never see the
 		// coming-soon alert.
-		bool flag = (NetManager.user.lvl < 10);
-		if (flag)
+		bool levelTooLow = (NetManager.user.lvl < 10);
+		if (levelTooLow)
 		{
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt("ERROR_GARDEN_LEVEL_LACK"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
 			return;

@@ -500,7 +500,7 @@ public class PopBonusQuest : UIBasePopup
 	private void OnOpenScoreBattle()
 	{
 		// The level check takes priority over the disabled flag when choosing the alert text.
-		bool levelTooLow = NetManager.user.lvl < 3;
+		bool levelTooLow = NetManager.user.lvl < UIHelper.SCOREBATTLE_OPEN_LV;
 		if (levelTooLow || NetManager.DisableScoreBattle)
 		{
 			string systemTxt;
@@ -522,7 +522,7 @@ public class PopBonusQuest : UIBasePopup
 	{
 		// The level gate is checked before the feature switch, so low-level players never see the
 		// coming-soon alert.
-		bool levelTooLow = (NetManager.user.lvl < 10);
+		bool levelTooLow = (NetManager.user.lvl < UIHelper.GARDEN_OPEN_LV);
 		if (levelTooLow)
 		{
 			UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt("ERROR_GARDEN_LEVEL_LACK"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);

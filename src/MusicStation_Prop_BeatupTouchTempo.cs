@@ -241,7 +241,7 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
                         continue;
                     }
                     reverseList[noteIndex].objNote = musicStation.beatup_NoteBoard.GenerateKeyNote(reverseList[noteIndex], Array.IndexOf(BaseStageForm<NetStageForm>.EnterTo.beatupKey, (byte)reverseList[noteIndex].Key));
-                    MusicStation_Beatup_Note component = reverseList[noteIndex].objNote.GetComponent<MusicStation_Beatup_Note>();
+                    MusicStation_Beatup_Note noteView = reverseList[noteIndex].objNote.GetComponent<MusicStation_Beatup_Note>();
                     if (!reverseList[noteIndex].objNote.activeSelf)
                     {
                         if (!reverseList[noteIndex].isDisposed)
@@ -260,25 +260,25 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
                         reverseList[noteIndex] = pNote;
                         continue;
                     }
-                    float noteStart = component.seq - leadBeats;
+                    float noteStart = noteView.seq - leadBeats;
                     // progress is beats elapsed since the note's start beat. Dividing by the lead
                     // gives 0 at spawn and 1 at the target. With lead 4 and 2 beats elapsed, the
                     // note is halfway from beginPos to targetPos.
                     float progress = songTime / TEMPO_SPEED - leadBeats - noteStart;
                     float t = Mathf.Clamp01(progress / leadBeats);
-                    reverseList[noteIndex].objNote.transform.position = Vector3.Lerp(component.beginPos, component.targetPos, t);
+                    reverseList[noteIndex].objNote.transform.position = Vector3.Lerp(noteView.beginPos, noteView.targetPos, t);
                     Vector3 judgePosition = judge_area[Array.IndexOf(BaseStageForm<NetStageForm>.EnterTo.beatupKey, (byte)reverseList[noteIndex].Key)].rectTransform.position;
-                    float judgeDistance = judgePosition.x - component.targetPos.x;
-                    float x = component.targetPos.x;
+                    float judgeDistance = judgePosition.x - noteView.targetPos.x;
+                    float targetX = noteView.targetPos.x;
                     float noteX = Mathf.Abs(reverseList[noteIndex].objNote.transform.position.x);
                     // Once the note reaches its target x it is hidden. Within half the gap between
                     // judge area and target, it only fades. FadeoutNote reports a MISS once, for a
                     // note that was never judged.
-                    if (noteX <= Mathf.Abs(x))
+                    if (noteX <= Mathf.Abs(targetX))
                     {
                         HideNote(reverseList[noteIndex]);
                     }
-                    else if (noteX <= Mathf.Abs(x + Mathf.Abs(judgeDistance * 0.5f)))
+                    else if (noteX <= Mathf.Abs(targetX + Mathf.Abs(judgeDistance * 0.5f)))
                     {
                         FadeoutNote(reverseList[noteIndex]);
                     }
@@ -316,9 +316,9 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
         {
             return;
         }
-        MusicStation_Beatup_Note component = pNote.objNote.GetComponent<MusicStation_Beatup_Note>();
-        objNote.transform.position = component.targetPos;
-        component.Hide();
+        MusicStation_Beatup_Note noteView = pNote.objNote.GetComponent<MusicStation_Beatup_Note>();
+        objNote.transform.position = noteView.targetPos;
+        noteView.Hide();
         // The board is told about the position before objNote is cleared. After this the note is
         // disposed and skipped by every loop.
         musicStation.beatup_NoteBoard.SetDispose(pNote.position);

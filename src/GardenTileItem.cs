@@ -519,7 +519,7 @@ public class GardenTileItem : UIBehaviour
 			}
 			// Only positive entries count as pending deadlines. The -1 default for the fertiliser
 			// time keeps that timer out of the minimum while the flower is harvestable.
-			double[] array = new double[]
+			double[] deadlines = new double[]
 			{
 				t_water,
 				t2,
@@ -527,11 +527,11 @@ public class GardenTileItem : UIBehaviour
 				t_fert
 			};
 			float result = 3.40282347E+38f;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < deadlines.Length; i++)
 			{
-				if (array[i] > 0.0 && array[i] < (double)result)
+				if (deadlines[i] > 0.0 && deadlines[i] < (double)result)
 				{
-					result = (float)array[i];
+					result = (float)deadlines[i];
 				}
 			}
 			// Sleeps until the nearest future deadline among the four timers, not a fixed tick.
@@ -546,7 +546,7 @@ public class GardenTileItem : UIBehaviour
 	private string GetFlowerSpriteName(int pLvl, int pStatus, int pFlower)
 	{
 		string result = string.Empty;
-		bool flag = pFlower >= 100;
+		bool keepFlowerId = pFlower >= 100;
 		GardenHelper.FlowerStatus flowerStatus = GardenHelper.GetFlowerStatus(pStatus);
 		switch (flowerStatus)
 		{
@@ -565,7 +565,7 @@ public class GardenTileItem : UIBehaviour
 			// For SERIOUS and DEAD states, flower ids below 100 drop their last digit so that
 			// variants share one sprite. Example: flower 37 uses 30. Ids of 100 and above are kept
 			// as they are.
-			result = string.Format(GardenHelper.PREFIX_FLOWER_NAME, pLvl, (!flag) ? (pFlower - pFlower % 10) : pFlower, (int)flowerStatus);
+			result = string.Format(GardenHelper.PREFIX_FLOWER_NAME, pLvl, (!keepFlowerId) ? (pFlower - pFlower % 10) : pFlower, (int)flowerStatus);
 			break;
 		}
 		return result;
@@ -588,8 +588,8 @@ public class GardenTileItem : UIBehaviour
 			// The sprite index is the enum value minus one, so sprBubbles[0] is SEED. The array
 			// must follow the BubbleMode order from SEED onward. Adding enum members before HELPED
 			// shifts every index.
-			int num = (int)this.nowBubble;
-			this.imgBubble.sprite = this.sprBubbles[num - 1];
+			int bubbleValue = (int)this.nowBubble;
+			this.imgBubble.sprite = this.sprBubbles[bubbleValue - 1];
 		}
 	}
 
@@ -705,11 +705,11 @@ public class GardenTileItem : UIBehaviour
 	private void UpdateSeedMode()
 	{
 		GardenHelper.SkillType skillType = GardenHelper.ConvertToSkillType(this.gardenItem.skill);
-		bool flag = false;
+		bool canSeed = false;
 		if (skillType == GardenHelper.SkillType.OPEN_GARDEN)
 		{
-			flag = this.product == null;
-			this.imgAble.gameObject.SetActive(flag);
+			canSeed = this.product == null;
+			this.imgAble.gameObject.SetActive(canSeed);
 			this.imgSelected.gameObject.SetActive(false);
 		}
 		else if (skillType == GardenHelper.SkillType.NONE)
@@ -717,7 +717,7 @@ public class GardenTileItem : UIBehaviour
 			this.imgAble.gameObject.SetActive(false);
 			this.imgSelected.gameObject.SetActive(false);
 		}
-		this.UpdateBubbleMode((!flag) ? GardenTileItem.BubbleMode.NONE : GardenTileItem.BubbleMode.SEED, string.Empty, string.Empty, string.Empty);
+		this.UpdateBubbleMode((!canSeed) ? GardenTileItem.BubbleMode.NONE : GardenTileItem.BubbleMode.SEED, string.Empty, string.Empty, string.Empty);
 	}
 
 	private void UpdateWaterMode()

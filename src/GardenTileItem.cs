@@ -526,7 +526,7 @@ public class GardenTileItem : UIBehaviour
 				t_water2,
 				t_fert
 			};
-			float result = 3.40282347E+38f;
+			float result = float.MaxValue;
 			for (int i = 0; i < deadlines.Length; i++)
 			{
 				if (deadlines[i] > 0.0 && deadlines[i] < (double)result)
@@ -538,7 +538,7 @@ public class GardenTileItem : UIBehaviour
 			// Example: water due in 40 s and a status drop in 300 s gives a 40 s wait. If every
 			// timer is already overdue or unused, the result stays at float.MaxValue and the loop
 			// falls back to polling every 1 s.
-			yield return WaitSecond.Get((result != 3.40282347E+38f) ? result : 1f);
+			yield return WaitSecond.Get((result != float.MaxValue) ? result : 1f);
 		}
 		yield break;
 	}

@@ -77,13 +77,13 @@ public class ScrollGrid : UIBehaviour
 		// division drops nothing.
 		int itemRows = showingAmount / loopCnt;
 		Vector2 anchoredPos = Vector2.zero;
-		float val = (direction == Direction.Vertical) ? ItemScale.y : ItemScale.x;
+		float lineLength = (direction == Direction.Vertical) ? ItemScale.y : ItemScale.x;
 
 		// Recycles one line of views each time content scrolls two item lengths past the last
 		// check, moving the first views to the end and reporting the item each now shows.
-		while (AnchoredPosition - prevFrameMoved < -val * 2)
+		while (AnchoredPosition - prevFrameMoved < -lineLength * 2)
 		{
-			prevFrameMoved -= val;
+			prevFrameMoved -= lineLength;
 			for (int thisLoopIdx = 0; thisLoopIdx < loopCnt; ++thisLoopIdx)
 			{
 				item = itemList[0];
@@ -117,7 +117,7 @@ public class ScrollGrid : UIBehaviour
 		// at a time, so the list order always follows screen order.
 		while (AnchoredPosition - prevFrameMoved > 0f)
 		{
-			prevFrameMoved += val;
+			prevFrameMoved += lineLength;
 
 			currentItemNo -= loopCnt;
 			for (int thisLoopIdx = 0; thisLoopIdx < loopCnt; ++thisLoopIdx)
@@ -215,7 +215,7 @@ public class ScrollGrid : UIBehaviour
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected void ReNewal()
 	{
-		var component = base.GetComponent<IScrollSetup>();
+		var scrollSetup = base.GetComponent<IScrollSetup>();
 		var size = 0;
 		var rows = 0;
 
@@ -256,7 +256,7 @@ public class ScrollGrid : UIBehaviour
 					++rows;
 				}
 			}
-			component.OnUpdateItem(cnt, item.gameObject);
+			scrollSetup.OnUpdateItem(cnt, item.gameObject);
 		}
 
 		scRect.bInitItems = false;

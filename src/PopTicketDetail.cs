@@ -218,8 +218,8 @@ public class PopTicketDetail : UIBasePopup
                 UISceneController.Instance.TCPLoader(false);
                 // Any non-empty result opens the couple info category, and only the first
                 // entry is used.
-                bool flag = pResult != null && pResult.Count > 0;
-                OpenCouplePage((!flag) ? null : pResult[0], (!flag) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO);
+                bool hasCouple = pResult != null && pResult.Count > 0;
+                OpenCouplePage((!hasCouple) ? null : pResult[0], (!hasCouple) ? MainUICouple.Category.NOT : MainUICouple.Category.INFO);
             }
             else
             {
@@ -280,14 +280,14 @@ public class PopTicketDetail : UIBasePopup
         // A positive user_tournament_no from hot time means the player enters that tournament
         // directly. When it is 0, or there is no hot-time status, the tournament list is shown
         // instead.
-        int num = (NetManager.hotTimeStatus != null) ? NetManager.hotTimeStatus.user_tournament_no : 0;
-        if (num <= 0)
+        int userTournamentNo = (NetManager.hotTimeStatus != null) ? NetManager.hotTimeStatus.user_tournament_no : 0;
+        if (userTournamentNo <= 0)
         {
             OnUserTournamentList();
             return;
         }
         DynamicEnvironment.ToGamePageRegistType = UIHelper.RegistType.USER;
-        DynamicEnvironment.UserTournamentId = num;
+        DynamicEnvironment.UserTournamentId = userTournamentNo;
         DynamicEnvironment.UserTournamentPassword = string.Empty;
         UISceneController.Instance.TCPLoader(true);
         NetManager.ReqTournamentEnter(1, delegate (NetManager.ErrorCode pErrorCode)

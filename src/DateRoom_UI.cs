@@ -293,20 +293,19 @@ public class DateRoom_UI : UIBehaviour {
 			pRevUserSeq = room.somethingUserSeq;
 		}
 
-		GlobalBoardObj temp = new GlobalBoardObj();
-		temp.sb_seq = 0;
-		temp.user_seq = pRevUserSeq;
-		temp.color = pColorIdx;
-		temp.message = pMessage;
-		temp.url = pUrl;
-		temp.imgidx = 1;
-		temp.rprt = "n";
-		temp.send_dt = System.DateTime.Now;
+		GlobalBoardObj photoMessage = new GlobalBoardObj();
+		photoMessage.sb_seq = 0;
+		photoMessage.user_seq = pRevUserSeq;
+		photoMessage.color = pColorIdx;
+		photoMessage.message = pMessage;
+		photoMessage.url = pUrl;
+		photoMessage.imgidx = 1;
+		photoMessage.rprt = "n";
+		photoMessage.send_dt = System.DateTime.Now;
 
-		GlobalBoardObj item = temp;
 		// The newest photo goes to index 0, so the viewer opened at index 0 starts on the latest
 		// one.
-		photoMessageList.Insert(0, item);
+		photoMessageList.Insert(0, photoMessage);
 
 		ChatViewDatePicture popup = UISceneController.Instance.chatRefer.GetCurrentPopup<ChatViewDatePicture>();
 		if(popup != null) {

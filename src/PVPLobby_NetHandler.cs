@@ -740,9 +740,9 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         uint gradeOffMode = pNetMsg.UInt8;
         // The wire order is not the constructor order. PlayingState is read second but passed
         // after maxCnt.
-        RListObj temp = new RListObj(roomSeq, mode, cate, mCnt, fCnt, maxCnt, PlayingState, title, opened, vip,
+        RListObj roomSlot = new RListObj(roomSeq, mode, cate, mCnt, fCnt, maxCnt, PlayingState, title, opened, vip,
                                         bgColor, txtColor, observerMode, quiteMode, gradeOffMode);
-        pvpNetController.OnReciveHideRoomSlot(temp);
+        pvpNetController.OnReciveHideRoomSlot(roomSlot);
     }
 
     public partial class PVPRoomDetail
@@ -816,8 +816,8 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
         uint QuiteMode = pNetMsg.UInt8;
         uint ToggleGrade = pNetMsg.UInt8;
 
-        PVPRoomDetail temp = new PVPRoomDetail(roomSeq, musicID, diff, obCnt, playerList, QuiteMode, ToggleGrade);
-        pvpNetController.OnReceiveRoomDetail(temp);
+        PVPRoomDetail roomDetail = new PVPRoomDetail(roomSeq, musicID, diff, obCnt, playerList, QuiteMode, ToggleGrade);
+        pvpNetController.OnReceiveRoomDetail(roomDetail);
     }
 
     private void sJoinRoom(GameLib.NetMessage pNetMsg)
@@ -1311,8 +1311,8 @@ public partial class PVPLobby_NetHandler : GameLib.NetUDPHandler
             }
         }
 
-        BattlePartyGroupInfo temp = new BattlePartyGroupInfo(groupNum, ClearInfoList);
-        pvpNetController.OnReceiveBattlePartyGroup(temp);
+        BattlePartyGroupInfo groupInfo = new BattlePartyGroupInfo(groupNum, ClearInfoList);
+        pvpNetController.OnReceiveBattlePartyGroup(groupInfo);
     }
 
     // sCodyMount

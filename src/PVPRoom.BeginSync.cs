@@ -40,14 +40,14 @@ public partial class PVPRoom : BaseRoom
 	private IEnumerator WaitBeginFailur()
 	{
 		this.OnBeginFailur();
-		float num = 0f;
+		float waitedSeconds = 0f;
 		this.pvpNet.RequestHidePreventEnterRoom(true);
 		UISceneController.Instance.UDPLoader(true);
 		while (this.info.Status != PVPLobby_NetHandler.PVPResult.CLEAR)
 		{
 			// After about 9 seconds without CLEAR, an alert is shown; either button leads to the
 			// exit process.
-			if (num > 9f)
+			if (waitedSeconds > 9f)
 			{
 				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(800f, 400f), GameLib.NetTable.GetSystemTxt("ERROR_PVP_LOADING_NET_DISCONNECT"), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), delegate(AlertBox.UserSelect pResult)
 				{
@@ -57,7 +57,7 @@ public partial class PVPRoom : BaseRoom
 				});
 				yield break;
 			}
-			num += 0.1f;
+			waitedSeconds += 0.1f;
 			yield return WaitSecond.Get(0.1f);
 			this.pvpNet.RequestHidePreventEnterRoom(true);
 		}

@@ -547,9 +547,9 @@ public class BattleParyAvatarMgr : MonoBehaviour
 
         for(int i=0; i< markers.Count; i++)
         {
-            GameObject obj2 = markers[i];
-            obj2.SetActive(false);
-            obj2.transform.SetParent(null);
+            GameObject marker = markers[i];
+            marker.SetActive(false);
+            marker.transform.SetParent(null);
         }
 	}
 

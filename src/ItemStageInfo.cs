@@ -28,8 +28,8 @@ public class ItemStageInfo : ScrollItem
 	{
 		// In max-clear scenario modes a stage with no remaining maxCount cannot be picked and is
 		// drawn unselected.
-		bool flag = UIHelper.ISScenarioMax(pMode) && pSenarioData.maxCount <= 0;
-		btnStageSlot.enabled = !flag;
+		bool isExhausted = UIHelper.ISScenarioMax(pMode) && pSenarioData.maxCount <= 0;
+		btnStageSlot.enabled = !isExhausted;
 		mode = pMode;
 		selectCallback = pCallback;
 		senarioData = pSenarioData;
@@ -40,7 +40,7 @@ public class ItemStageInfo : ScrollItem
 		});
 		txtStage.text = string.Format("{0}-{1}", pSenarioData.param.episode, pSenarioData.param.stage);
 		RewardHelper.UpdateRewardAllStrArray(rewardBases, senarioData.stageParam.dropDetailList);
-		UpdateSlotState(!flag && senarioData.isSelect);
+		UpdateSlotState(!isExhausted && senarioData.isSelect);
         UpdateCount();
     }
 

@@ -31,7 +31,7 @@ public class ExtendScrollFamRanking : ScrollLimitedController
 
 	protected override void OnUpdateItemControll(int itemIdx, GameObject obj)
 	{
-		ItemRankingFamSlot component = obj.GetComponent<ItemRankingFamSlot>();
+		ItemRankingFamSlot slot = obj.GetComponent<ItemRankingFamSlot>();
 		Sprite sprite = null;
 		int rank = showList[itemIdx].rank;
 		// Ranks 1, 2 and 3 map to medal indexes 0, 1 and 2.
@@ -39,9 +39,9 @@ public class ExtendScrollFamRanking : ScrollLimitedController
 		{
 			sprite = SprRefer.Instance.GetRankSprite(rank - 1);
 		}
-		component.OnUpdate(strPtPrefixKey, showList[itemIdx], sprite, pointColor);
+		slot.OnUpdate(strPtPrefixKey, showList[itemIdx], sprite, pointColor);
 		// The detail listener is set again on each redraw because slots are reused for other rows.
-		component.SetDetailListener(delegate(long pSeq)
+		slot.SetDetailListener(delegate(long pSeq)
 		{
 			if (onFamDetailCallback != null)
 			{

@@ -68,15 +68,15 @@ public class ItemShopSlot : ScrollItem
         imgItem.sprite = pSprItem != null ? pSprItem : RewardHelper.GetRewardItemSprite(pParam.itemID);
         imgRibbon.sprite = pSprRibbon;
 
-        ObjectTextParam temp = NetTable.GetObjectTextParam(pParam.itemID);
-        if (temp != null)
+        ObjectTextParam objectText = NetTable.GetObjectTextParam(pParam.itemID);
+        if (objectText != null)
         {
-            txtName.text = temp.title;
+            txtName.text = objectText.title;
 
-            string[] str = temp.des.Split('|');
+            string[] desParts = objectText.des.Split('|');
             // The description may hold several parts separated by '|'. When there is more than
             // one, the second part is shown: "a|b" shows "b".
-            txtDesc.text = str.Length <= 1 ? temp.des : str[1];
+            txtDesc.text = desParts.Length <= 1 ? objectText.des : desParts[1];
         }
         UpdateLock(pParam.grade, pParam.lvl);
 
@@ -156,12 +156,12 @@ public class ItemShopSlot : ScrollItem
         // the list as it stands at click time.
         RewardHelper.SetButtonBoxInfo(btnInfo, _obtainType, pParam.item_id, pParam.item_revalue, false, ref sboxParamList);
 
-        ObjectTextParam temp = NetTable.GetObjectTextParam(pParam.item_id);
+        ObjectTextParam objectText = NetTable.GetObjectTextParam(pParam.item_id);
 
-        if (temp != null && _obtainType == UIHelper.ObtainType.item)
+        if (objectText != null && _obtainType == UIHelper.ObtainType.item)
         {
-            string[] _split = temp.des.Split('|');
-            txtDesc.text = _split.Length <= 1 ? temp.des : _split[1];
+            string[] _split = objectText.des.Split('|');
+            txtDesc.text = _split.Length <= 1 ? objectText.des : _split[1];
         }
         else
             txtDesc.text = string.Empty;

@@ -131,14 +131,14 @@ public abstract class ChatWindowBase : UIBehaviour
         }
     }
 
-    public virtual void SetNewWhisper(bool flag)
+    public virtual void SetNewWhisper(bool isNew)
     {
-        alertNewWhisper.SetActive(flag);
+        alertNewWhisper.SetActive(isNew);
     }
 
-    public virtual void SetNewCoupleChat(bool flag)
+    public virtual void SetNewCoupleChat(bool isNew)
     {
-        alertNewCouple.SetActive(flag);
+        alertNewCouple.SetActive(isNew);
     }
     #endregion
 

@@ -551,7 +551,7 @@ public class FamStage : GameLib.ControllerBase<FAM_STATE>
         // Score for one judged note: LEVEL_SCORES[level] × noteCoe × total correct count × (1 +
         // typeInc/100), times (1 + FINISH_INC/100) on the finish section, plus the board's bonus,
         // truncated to int. For example, 100 × 1.5 × 10 × 1.2 = 1800 before the bonus.
-        int total = (int)(((float)AvatarTeamBase.LEVEL_SCORES[level]) * noteCoe * countCorrect * (1 + typeInc * 0.01f) *
+        int total = (int)(AvatarTeamBase.LEVEL_SCORES[level] * noteCoe * countCorrect * (1 + typeInc * 0.01f) *
             (!isFinish ? 1 : (1 + ownAvatar.avatarBase.FINISH_INC * 0.01f))
             + musicStation.prop_NoteBoard.GetBunusScore(pResultJudge));
 

@@ -67,15 +67,15 @@ public partial class Wedding_NetHandler : MultiStage_NetHandler
         for (int i = 0; i < BYTE_MSG.Length; ++i)
             packetData.Add(BYTE_MSG[i]);
 
-        int k = 0;
+        int playerIndex = 0;
         // One seq and one score go in per player, paired by index, so pScores must be at least as
         // long as pSeqs. If pSeqs is empty, only the eight header bytes are sent.
-        while (k < pSeqs.Length)
+        while (playerIndex < pSeqs.Length)
         {
-            packetData.Add(pSeqs[k]);
-            packetData.Add(pScores[k]);
+            packetData.Add(pSeqs[playerIndex]);
+            packetData.Add(pScores[playerIndex]);
 
-            k++;
+            playerIndex++;
         }
         Call("qResultWpLp", packetData.ToArray(), server);
     }

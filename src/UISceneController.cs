@@ -1820,10 +1820,10 @@ public class UISceneController : UIBaseState
     public T GetUIPageBase<T>(Page pGetPage) where T : UIBaseState
     {
         var havigScene = GetHavingScene(pGetPage);
-        var gameObject = GetUIPageBase(havigScene, pGetPage);
+        var page = GetUIPageBase(havigScene, pGetPage);
 
         // Returns null both when the page is not registered and when it is of a different type.
-        return gameObject != null && gameObject is T ? gameObject as T : null;
+        return page != null && page is T ? page as T : null;
     }
 
     private UIBaseState GetUIPageBase(Scene pHavigScene, Page pToPage)

@@ -393,20 +393,20 @@ public class ScrollGrid : UIBehaviour
 		FindComponent();
 		if (scRect != null)
 		{
-			var h = 0;
+			var slotSize = 0;
 			switch (direction)
 			{
 				case Direction.Vertical:
-					h = (int)ItemScale.y;
+					slotSize = (int)ItemScale.y;
 					break;
 				default:
-					h = (int)ItemScale.x;
+					slotSize = (int)ItemScale.x;
 					break;
 			}
-			var h1 = (direction != Direction.Vertical) ? Mathf.CeilToInt((float)maxAllowItems / (float)columColAmount) : Mathf.CeilToInt((float)maxAllowItems / (float)columRowAmount);
-			// Stops h1 from going below one line when maxAllowItems is small.
-			h1 = Mathf.Clamp(h1, 1, h1);
-			scRect.SetBase(type, true, h, h1);
+			var lineCount = (direction != Direction.Vertical) ? Mathf.CeilToInt((float)maxAllowItems / (float)columColAmount) : Mathf.CeilToInt((float)maxAllowItems / (float)columRowAmount);
+			// Stops lineCount from going below one line when maxAllowItems is small.
+			lineCount = Mathf.Clamp(lineCount, 1, lineCount);
+			scRect.SetBase(type, true, slotSize, lineCount);
 		}
 	}
 	#endregion	// PUBLIC FUNC

@@ -329,11 +329,11 @@ public class MainUICostumeAudition : UIBaseState
     {
         // Enum values below 9 use costume mode, d uses the DJ box mode and values above 9 use the
         // etc mode; a tab not matching any of these leaves the mode unchanged.
-        if ((int)nowTab < 9)
+        if (nowTab < UIHelper.PartsCostume.d)
             avatarViewer.SetMode(BaseAvatarWindow.Mode.Costume, nowTab);
         else if (nowTab == UIHelper.PartsCostume.d)
             avatarViewer.SetMode(BaseAvatarWindow.Mode.DJBox, nowTab);
-        else if ((int)nowTab > 9)
+        else if (nowTab > UIHelper.PartsCostume.d)
             avatarViewer.SetMode(BaseAvatarWindow.Mode.Etc, nowTab);
     }
 

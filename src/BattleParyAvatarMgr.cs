@@ -195,10 +195,10 @@ public class BattleParyAvatarMgr : MonoBehaviour
 	public IEnumerator COUPLE_REVERT_ACE_POSITION(List<GameLib.NetPlayer> pInPlayer)
 	{
 		GameLib.NetPlayer targetPlayer = stage.multiStageForm.players[1];
-        GameObject obj = GameObject.Find(string.Format(BattleParyAvatarMgr.BASE_POSITION, (int)BattleParyAvatarMgr.POSITION.INIT, 1, 2));
+        GameObject initPosition = GameObject.Find(string.Format(BattleParyAvatarMgr.BASE_POSITION, (int)BattleParyAvatarMgr.POSITION.INIT, 1, 2));
 
         // 칼세이브의 원래 위치와 반짝이한테 갱신된 위치.
-        Transform newtransform = obj.transform;
+        Transform newtransform = initPosition.transform;
 
         LeanTween.move(targetPlayer.avatarController.transform.gameObject, newtransform.position, 0.25f);
         LeanTween.rotate(targetPlayer.avatarController.transform.gameObject, newtransform.rotation.eulerAngles, 0.25f);
@@ -215,10 +215,10 @@ public class BattleParyAvatarMgr : MonoBehaviour
 		GameLib.NetPlayer FirstPlayer = stage.multiStageForm.players[0];
 		GameLib.NetPlayer BackPlayer = stage.multiStageForm.players[1];
 
-		Transform obj = FirstPlayer.avatarController.transform;
+		Transform firstTransform = FirstPlayer.avatarController.transform;
 
-		LeanTween.move(BackPlayer.avatarController.transform.gameObject, Extension.SetX(obj.position, -2.375f), 0.25f);
-		LeanTween.rotate(BackPlayer.avatarController.transform.gameObject, obj.rotation.eulerAngles, 0.25f);
+		LeanTween.move(BackPlayer.avatarController.transform.gameObject, Extension.SetX(firstTransform.position, -2.375f), 0.25f);
+		LeanTween.rotate(BackPlayer.avatarController.transform.gameObject, firstTransform.rotation.eulerAngles, 0.25f);
 
 		yield return WaitSecond.EndOfFrame;
 	}
@@ -520,10 +520,10 @@ public class BattleParyAvatarMgr : MonoBehaviour
 				continue;
             }
 
-            GameObject obj = markPool[pMarkingPlayer[j].slot-1, pIndex] ;
-            obj.transform.SetParent(pMarkingPlayer[j].avatarController.transform);
-            obj.SetActive(false);
-            markers.Add(obj);
+            GameObject marker = markPool[pMarkingPlayer[j].slot-1, pIndex] ;
+            marker.transform.SetParent(pMarkingPlayer[j].avatarController.transform);
+            marker.SetActive(false);
+            markers.Add(marker);
             targets.Add(pMarkingPlayer[j].avatarController);
         }
 

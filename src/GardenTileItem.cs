@@ -313,9 +313,9 @@ public class GardenTileItem : UIBehaviour
 		RectTransform rectTransform = this.imgObject.rectTransform;
 		// The image is centred using its own size, so this depends on SetNativeSize having run in
 		// UpdateImage first. The effect anchor shares that centre.
-		Vector2 a = this.imgObject.rectTransform.sizeDelta / 2f;
-		this.effectTrans.anchoredPosition = a;
-		rectTransform.anchoredPosition = a;
+		Vector2 halfSize = this.imgObject.rectTransform.sizeDelta / 2f;
+		this.effectTrans.anchoredPosition = halfSize;
+		rectTransform.anchoredPosition = halfSize;
 	}
 
 	private void UpdateImage()

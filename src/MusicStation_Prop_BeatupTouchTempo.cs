@@ -435,30 +435,30 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
             else
             {
                 Vector2 anchoredPosition = judge_area[pIndex].GetComponent<RectTransform>().anchoredPosition;
-                float a = Mathf.Abs(anchoredPosition.x - rectTransform.anchoredPosition.x);
+                float distance = Mathf.Abs(anchoredPosition.x - rectTransform.anchoredPosition.x);
                 // Distance is measured on x only, between anchored positions.
-                if (a < TEMPO_JUDGE_PERFECT)
+                if (distance < TEMPO_JUDGE_PERFECT)
                 {
                     judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.PERFECT;
                     // The gauge is capped at 250. It starts each song at 120.
                     musicStation.beatupDanceGauge = Mathf.Min(250f, musicStation.beatupDanceGauge + dgDecreasePoint * dgFillRate[0]);
                 }
-                else if (a < TEMPO_JUDGE_GREAT)
+                else if (distance < TEMPO_JUDGE_GREAT)
                 {
                     judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.GREAT;
                     musicStation.beatupDanceGauge = Mathf.Min(250f, musicStation.beatupDanceGauge + dgDecreasePoint * dgFillRate[1]);
                 }
-                else if (a < TEMPO_JUDGE_COOL)
+                else if (distance < TEMPO_JUDGE_COOL)
                 {
                     judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.COOL;
                     musicStation.beatupDanceGauge = Mathf.Min(250f, musicStation.beatupDanceGauge + dgDecreasePoint * dgFillRate[2]);
                 }
-                else if (a < TEMPO_JUDGE_BAD)
+                else if (distance < TEMPO_JUDGE_BAD)
                 {
                     judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.BAD;
                     musicStation.beatupDanceGauge = Mathf.Min(250f, musicStation.beatupDanceGauge + dgDecreasePoint * dgFillRate[3]);
                 }
-                else if (a < TEMPO_JUDGE_MISS)
+                else if (distance < TEMPO_JUDGE_MISS)
                 {
                     judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS;
                 }

@@ -431,14 +431,11 @@ public class PopBonusQuest : UIBasePopup
 		UISceneController.Instance.TCPLoader(true);
 		NetManager.ReqFAM_MemberWithInfo(-1, true, delegate(NetManager.ErrorCode errCode, List<FamInfo> pInfo, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)
 		{
-			List<FamInfo> pInfo2 = pInfo;
-			List<Friend> pList2 = pList;
-			List<FamWeekUserInfo> pTodayInfo2 = pTodayInfo;
 			if ((int)errCode == 0)
 			{
 				// With no fam returned, the local fam fields are reset to the no-fam state,
 				// including auth 8, before the page opens.
-				if (pInfo2 == null || pInfo2.Count == 0)
+				if (pInfo == null || pInfo.Count == 0)
 				{
 					UISceneController.Instance.TCPLoader(false);
 					NetManager.user.fam_seq = 0;
@@ -450,16 +447,16 @@ public class PopBonusQuest : UIBasePopup
 					UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM, false, true, false);
 					UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(null, null, null, null);
 				}
-				else if (pInfo2.Count == 1)
+				else if (pInfo.Count == 1)
 				{
 					Friend friend = null;
 					// The player's own row in the member list supplies the cached fam fields. If
 					// the row is absent, the old values stay.
-					for (int i = 0; i < pList2.Count; i++)
+					for (int i = 0; i < pList.Count; i++)
 					{
-						if (pList2[i].user_seq == NetManager.user.user_seq)
+						if (pList[i].user_seq == NetManager.user.user_seq)
 						{
-							friend = pList2[i];
+							friend = pList[i];
 							break;
 						}
 					}
@@ -481,7 +478,7 @@ public class PopBonusQuest : UIBasePopup
 							return;
 						}
 						UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_FAM, false, true, false);
-						UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(pInfo2[0], pList2, pAttend, pTodayInfo2);
+						UISceneController.Instance.current.GetComponent<MainUIFam>().SetMyFamInfo(pInfo[0], pList, pAttend, pTodayInfo);
 					});
 				}
 				else

@@ -338,11 +338,9 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
             pNote.objNote.GetComponent<MusicStation_Beatup_Note>().Fadeout();
             if (pNote.judge == MUSICSTATION_TOUCH_TEMPO_JUDGE.NONE)
             {
-                BeatupNoteParam.BeatupNote pNote2 = pNote;
-                pNote2.judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS;
-                pNote = pNote2;
+                pNote.judge = MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS;
                 MusicStation.ResultTempoCallback resultTempoCallback = musicStation.resultTempoCallback;
-                MUSICSTATION_TOUCH_TEMPO_JUDGE value = latestJudge = pNote2.judge;
+                MUSICSTATION_TOUCH_TEMPO_JUDGE value = latestJudge = pNote.judge;
                 resultTempoCallback(value, false, false);
                 musicStation.comboPerfect = 0;
                 musicStation.beatup_NoteBoard.SetGauge(musicStation.comboPerfect);
@@ -479,9 +477,7 @@ public class MusicStation_Prop_BeatupTouchTempo : MonoBehaviour
         }
         if (beatupNote != null)
         {
-            BeatupNoteParam.BeatupNote beatupNote2 = beatupNote;
-            beatupNote2.judge = judge;
-            beatupNote = beatupNote2;
+            beatupNote.judge = judge;
         }
         // The note's judge is stored before it is hidden, so the fadeout pass never reports this
         // note again as a MISS.

@@ -1041,9 +1041,7 @@ public class UISceneController : UIBaseState
             // recorded by the last transition.
             case Scene.Main:
                 {
-                    var lNextScne = prevScene;
-
-                    switch (lNextScne)
+                    switch (prevScene)
                     {
                         case Scene.EventStoryStage:
                             DynamicEnvironment.SyncViewerType = SyncScene.ViewerType.EVENT_STORY;

@@ -120,8 +120,7 @@ public class PopTicketDetail : UIBasePopup
         // This popup closes first so the target page or alert is not covered by it. Keys with no
         // case, including "to", only close the popup.
         PopupManager.Instance.ClosePopup();
-        string key = itemKey;
-        switch (key)
+        switch (itemKey)
         {
             case "tj":
             case "tg":

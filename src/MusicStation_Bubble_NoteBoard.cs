@@ -506,16 +506,15 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
     /// <param name="pRandomGenrator"></param>
     public void SetRandomSuffle(RandomIndexGenerator pRandomGenrator)
     {
-        var randomOffset = pRandomGenrator;
         // Resets the generator's offset so the same seed reproduces the same 150 pattern indices.
-        randomOffset.latestOffset = 0;
+        pRandomGenrator.latestOffset = 0;
         notePatternIndexs = new int[150];
 
         for (int i = 0; i < 150; i++)
         {
             // Each entry is drawn below notePosList.Length, so it always indexes a valid layout
             // row.
-            notePatternIndexs[i] = pRandomGenrator.GetValue(randomOffset.latestOffset, notePosList.Length);
+            notePatternIndexs[i] = pRandomGenrator.GetValue(pRandomGenrator.latestOffset, notePosList.Length);
         }
     }
 }

@@ -706,7 +706,7 @@ public class PVPStages : MultiStageBase
 	void OnUpdateUserScore(long pUserSeq, int pScore, bool pIsSuccess, int pLatestJudge, int pCombo, int pPetState, int pCurrentChabo, bool pisBomb, float pBeatupDanceGauge, System.Net.IPEndPoint pIPEndPoint)
 	{
 		// Updates that come before BEGIN_MUSIC are dropped; this relies on MULTI_STATE being ordered.
-		if((int)currentState < (int)MULTI_STATE.BEGIN_MUSIC)
+		if(currentState < MULTI_STATE.BEGIN_MUSIC)
 		{
 			return;
 		}

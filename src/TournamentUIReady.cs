@@ -474,7 +474,7 @@ public class TournamentUIReady : UIBaseState
         // Clickability depends on enum order: every EnterState from NONE_ON (6) upward enables the
         // button and shows white text, and everything below shows gray and blocks clicks.
         // Reordering or inserting EnterState values changes which states can be pressed.
-        bool bIsEnterOn = (int)nowEnterState >= (int)EnterState.NONE_ON;
+        bool bIsEnterOn = nowEnterState >= EnterState.NONE_ON;
 
         txtEnter.color = (bIsEnterOn ? Color.white : Color.gray);
         btnEnter.interactable = bIsEnterOn;

@@ -33,7 +33,7 @@ public class Tutorial_A11:ControllerBase<A11>
 	private IEnumerator STATE_INTRO()
 	{
 		// The state's int value is passed as the step id; the callback fires on the player's tap.
-		while ((int)currentState == (int)A11.INTRO) {
+		while (currentState == A11.INTRO) {
 			// ウインドウ位置調整
             yield return StartCoroutine (tutoSupport.TutoPlay ((int)currentState, HORDER_SIZE_NORMAL, delegate {
 				SetState(A11.TUTOA11_END);

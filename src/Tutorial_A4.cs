@@ -44,7 +44,7 @@ public class Tutorial_A4 : GameLib.ControllerBase<A4>
 			SetState(A4.COSTUME_SELECT);
 		}));
 
-		while ((int)currentState == (int)A4.INTRO) yield return WaitSecond.EndOfFrame;
+		while (currentState == A4.INTRO) yield return WaitSecond.EndOfFrame;
 	}
 
 	IEnumerator STATE_COSTUME_SELECT()

@@ -107,7 +107,7 @@ namespace GameLib
 			isChangeComplete = true;
 
 			// ChatNetHandler
-			ChatNetHandler tHandler = ((Component)this).gameObject.GetComponent<ChatNetHandler>();
+			ChatNetHandler tHandler = gameObject.GetComponent<ChatNetHandler>();
 			// STATE_WAIT removes only chat, PVP lobby and PVP stages handlers found on this
 			// object; club, battle party and wedding handlers are not looked up here.
 			if(tHandler != null)
@@ -119,14 +119,14 @@ namespace GameLib
 			}
 
 			// PVPLobby_NetHandler
-			PVPLobby_NetHandler tLobbyHandler = ((Component)this).gameObject.GetComponent<PVPLobby_NetHandler>();
+			PVPLobby_NetHandler tLobbyHandler = gameObject.GetComponent<PVPLobby_NetHandler>();
 			if(tLobbyHandler != null)
 			{
 				DestroyImmediate(tLobbyHandler);
 			}
 
 			// PVPStages_NetHandler
-			PVPStages_NetHandler tStagesHandler = ((Component)this).gameObject.GetComponent<PVPStages_NetHandler>();
+			PVPStages_NetHandler tStagesHandler = gameObject.GetComponent<PVPStages_NetHandler>();
 			if(tStagesHandler != null)
 			{
 				DestroyImmediate(tStagesHandler);
@@ -144,7 +144,7 @@ namespace GameLib
 			if(isMainEnabled == false)
 			{
 				// 통신 간접 핸들러를 추가한다
-				chatHandler = ((Component)this).gameObject.AddComponent<ChatNetHandler>();
+				chatHandler = gameObject.AddComponent<ChatNetHandler>();
 
 				// 모든 핸들러에게 초기화
 				chatHandler.Initialize();
@@ -167,7 +167,7 @@ namespace GameLib
 		protected IEnumerator STATE_PVP_LOBBY()
 		{
 			// 핸들러
-                            subHandler = ((Component)this).gameObject.AddComponent<PVPLobby_NetHandler>().Init();
+                            subHandler = gameObject.AddComponent<PVPLobby_NetHandler>().Init();
 
 			// PVP 로비 상태까지만 대기
 			while(currentState == NET_UDP_CONTROLLER_STATE.PVP_LOBBY)
@@ -186,7 +186,7 @@ namespace GameLib
 		protected IEnumerator STATE_PVPSTAGES_INGAME()
 		{
 			// 핸들러
-                subHandler = ((Component)this).gameObject.AddComponent<PVPStages_NetHandler>().Init<PVPStages>();
+                subHandler = gameObject.AddComponent<PVPStages_NetHandler>().Init<PVPStages>();
 
 			// 상태까지만 대기
 			while(currentState == NET_UDP_CONTROLLER_STATE.PVPSTAGES_INGAME)
@@ -205,7 +205,7 @@ namespace GameLib
 		protected IEnumerator STATE_CLUB_INGAME()
 		{
 			// 핸들러
-                subHandler = ((Component)this).gameObject.AddComponent<ClubStage_NetHandler>().Init();
+                subHandler = gameObject.AddComponent<ClubStage_NetHandler>().Init();
 
 			// 상태까지만 대기
 			while(currentState == NET_UDP_CONTROLLER_STATE.CLUB_INGAME)
@@ -224,7 +224,7 @@ namespace GameLib
 		protected IEnumerator STATE_BATTLEPARTY_INGAME()
 		{
 			// 핸들러
-                subHandler = ((Component)this).gameObject.AddComponent<BattlePary_NetHandler>().Init<BattlePartyStage>();
+                subHandler = gameObject.AddComponent<BattlePary_NetHandler>().Init<BattlePartyStage>();
 
 			// 상태까지만 대기
 			while(currentState == NET_UDP_CONTROLLER_STATE.BATTLEPARTY_INGAME)
@@ -243,7 +243,7 @@ namespace GameLib
 		protected IEnumerator STATE_WEDDING_INGAME()
 		{
 			// 핸들러
-                subHandler = ((Component)this).gameObject.AddComponent<Wedding_NetHandler>().Init<WeddingStage>();
+                subHandler = gameObject.AddComponent<Wedding_NetHandler>().Init<WeddingStage>();
 
 			// 상태까지만 대기
 			while(currentState == NET_UDP_CONTROLLER_STATE.WEDDING_INGAME)

@@ -206,7 +206,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         this.musicStation.ChangeCurrentMode(this.curPlayMode);
         this.musicStation.InitData();
 
-        this.musicStation.SetTouchKey((int)PVEHelper.Get_Keytype((int)this.curPlayMode));
+        this.musicStation.SetTouchKey(PVEHelper.Get_Keytype((int)this.curPlayMode));
         this.propManager.Clear();
 
         this.SetState(EVENT_STORY_STATE.WAIT_INITCOMPLTE);
@@ -277,7 +277,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         musicStation.isAutoKeyNote = EventStoryForm.EnterTo.isCrownAuto || EventStoryForm.EnterTo.isAutoKeyNote;
         musicStation.SetControlMode(MUSICSTATION_CONTROLL_MODE.STANDARD, MUSICSTATION_NOTE_SKIN.NORMAL);
         musicStation.isClassicRule = false;
-        musicStation.InsertDisc(new MusicStation.MusicStationDisc((int)PVEHelper.Get_Keytype((int)this.curPlayMode), EventStoryForm.EnterTo.musicID, EventStoryForm.EnterTo.GetParam().mode_level, 1), randomIndexer, playModeSettingList);
+        musicStation.InsertDisc(new MusicStation.MusicStationDisc(PVEHelper.Get_Keytype((int)this.curPlayMode), EventStoryForm.EnterTo.musicID, EventStoryForm.EnterTo.GetParam().mode_level, 1), randomIndexer, playModeSettingList);
 
         musicStation.ChangeCurrentMode(this.curPlayMode);
         musicStation.stateCallback += MusicStation_State;
@@ -412,7 +412,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         // event params of the member now playing.
         yield return StartCoroutine(calculator.CalculateEnemyJudgement(musicStation.musicInfo.totalChabo, EventStoryForm.EnterTo.eventParams[uiMgr.myTeamIdx[uiMgr.playIdx]], randomIndexer));
 
-        ((Selectable)uiMgr.pauseButton).interactable = true;
+        uiMgr.pauseButton.interactable = true;
 
         StartCoroutine(MUSIC_PLAY());
 
@@ -591,7 +591,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
             case CHECK_STATE.ACE_SELECT:
                 {
                     isShowCutScene = true;
-                    ((Selectable)uiMgr.pauseButton).interactable = !isShowCutScene;
+                    uiMgr.pauseButton.interactable = !isShowCutScene;
 
                     musicStation.sfxPlayer.loop = true;
                     musicStation.sfxPlayer.clip = sfxClips[1];
@@ -637,7 +637,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
                     if (pState == CHECK_STATE.ACE_BATTLE)
                         uiMgr.UpdateSignBoard(SIGN_STATE.ACE_BATTLE, true);
 
-                    ((Selectable)uiMgr.pauseButton).interactable = !isShowCutScene;
+                    uiMgr.pauseButton.interactable = !isShowCutScene;
 
                     break;
                 }
@@ -652,7 +652,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
             case CHECK_STATE.PLAYER_CHANGE:
                 {
                     isShowCutScene = true;
-                    ((Selectable)uiMgr.pauseButton).interactable = !isShowCutScene;
+                    uiMgr.pauseButton.interactable = !isShowCutScene;
 
                     uiMgr.finishShow.SetActive(false);
                     uiMgr.feverShow.SetActive(false);
@@ -686,7 +686,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
                     Remove_ChoicePlayMode();
 
                     musicStation.ChangeCurrentMode(this.curPlayMode);
-                    musicStation.SetTouchKey((int)PVEHelper.Get_Keytype((int)this.curPlayMode));
+                    musicStation.SetTouchKey(PVEHelper.Get_Keytype((int)this.curPlayMode));
 
                     StopCoroutine("PlayerChangeTimer");
 
@@ -737,7 +737,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
         {
             case MusicStation.MUSICSTATION_STATE.COUNTDOWN_END:
                 {
-                    ((Selectable)uiMgr.pauseButton).interactable = true;
+                    uiMgr.pauseButton.interactable = true;
 
                     if (this.curPlayMode == PLAY_MODE.KEY2_FEVER || this.curPlayMode == PLAY_MODE.KEY4_FEVER)
                     {
@@ -1061,7 +1061,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
             ingameHelper.GetStageCam.StoryWin();
             EventStoryForm.EnterTo.myTeam.Win();
 
-            ((Component)resultSuccessUI).gameObject.SetActive(true);
+            resultSuccessUI.gameObject.SetActive(true);
             yield return WaitSecond.Get(0.5f);
             yield return StartCoroutine(resultSuccessUI.Show(autoPanel));
 
@@ -1079,7 +1079,7 @@ public class EventStoryStage : ControllerBase<EVENT_STORY_STATE>
             EventStoryForm.EnterTo.myTeam.Lose();
             EventStoryForm.EnterTo.enemyTeam.Win();
 
-            ((Component)resultFailUI).gameObject.SetActive(true);
+            resultFailUI.gameObject.SetActive(true);
             // This is not awaited, unlike the success panel, so the enemy's lose message bubble
             // shows while the fail panel animates.
             StartCoroutine(resultFailUI.Show(autoPanel));

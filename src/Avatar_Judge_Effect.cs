@@ -71,11 +71,11 @@ public class Avatar_Judge_Effect : MonoBehaviour
         // Falls back to the inspector skin when loading the asset returns nothing.
         if (decoSkin == null)
             decoSkin = this.judgeEffSkin;
-        ((MeshRenderer)judgeTitles[1].GetComponent<MeshRenderer>()).material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_PERFECT).targetObj as Texture;
-        ((MeshRenderer)judgeTitles[2].GetComponent<MeshRenderer>()).material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_GREATE).targetObj as Texture;
-        ((MeshRenderer)judgeTitles[3].GetComponent<MeshRenderer>()).material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_COOL).targetObj as Texture;
-        ((MeshRenderer)judgeTitles[4].GetComponent<MeshRenderer>()).material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_BAD).targetObj as Texture;
-        ((MeshRenderer)judgeTitles[5].GetComponent<MeshRenderer>()).material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_MISS).targetObj as Texture;
+        judgeTitles[1].GetComponent<MeshRenderer>().material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_PERFECT).targetObj as Texture;
+        judgeTitles[2].GetComponent<MeshRenderer>().material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_GREATE).targetObj as Texture;
+        judgeTitles[3].GetComponent<MeshRenderer>().material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_COOL).targetObj as Texture;
+        judgeTitles[4].GetComponent<MeshRenderer>().material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_BAD).targetObj as Texture;
+        judgeTitles[5].GetComponent<MeshRenderer>().material.mainTexture = decoSkin.decoSkin.GetSkinPrefab(UIHelper.SkinDetailType.JUDGE_MISS).targetObj as Texture;
     }
 
     public void Show(JUDGE_INDEX pJudgeIndex, bool pisBomb)

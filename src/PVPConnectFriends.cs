@@ -46,7 +46,7 @@ public class PVPConnectFriends : UIBehaviour {
     public void OnEnter() {
         // Resets the refresh button here in case a cooldown was cut off by disabling the panel.
         btnRefresh.enabled = true;
-        ((Image)btnRefresh.GetComponent<Image>()).sprite = sprEnable;
+        btnRefresh.GetComponent<Image>().sprite = sprEnable;
 
         SetInteraction();
 
@@ -150,12 +150,12 @@ public class PVPConnectFriends : UIBehaviour {
 
     private IEnumerator PreventTimer() {
         btnRefresh.enabled = false;
-        ((Image)btnRefresh.GetComponent<Image>()).sprite = sprDisable;
+        btnRefresh.GetComponent<Image>().sprite = sprDisable;
 
         yield return WaitSecond.Get(3f);
 
         btnRefresh.enabled = true;
-        ((Image)btnRefresh.GetComponent<Image>()).sprite = sprEnable;
+        btnRefresh.GetComponent<Image>().sprite = sprEnable;
     }
 
     /// <summary>

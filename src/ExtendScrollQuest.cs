@@ -209,7 +209,7 @@ public class ExtendScrollQuest : ScrollLimitedController
 		if(pResult == NetManager.ErrorCode.STATUS_OK)
 		{
 			CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
-			PopGetItem _util		= SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGetItem>() as PopGetItem;
+			PopGetItem _util		= SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGetItem>();
 			
 			_util.SetItem(pReward);
 			_util.SetCompleteListener(delegate()

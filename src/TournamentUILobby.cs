@@ -96,7 +96,7 @@ public class TournamentUILobby : UIBaseState
         btnGuide.onClick.RemoveAllListeners();
         btnGuide.onClick.AddListener(() =>
         {
-            PopMainGuide pop = (PopMainGuide)SingletonWithMono<PopupManager>.Instance.OpenPopup<PopMainGuide>();
+            PopMainGuide pop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopMainGuide>();
             pop.ChangeGuideType(TheGuide.GUIDETYPE.TOURNAMENT);
         });
 
@@ -109,7 +109,7 @@ public class TournamentUILobby : UIBaseState
         btnFound.onClick.RemoveAllListeners();
         btnFound.onClick.AddListener(() =>
         {
-            PopPvpJoinByRoomNumber pop = (PopPvpJoinByRoomNumber)SingletonWithMono<PopupManager>.Instance.OpenPopup<PopPvpJoinByRoomNumber>();
+            PopPvpJoinByRoomNumber pop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopPvpJoinByRoomNumber>();
             pop.Init(PopPvpJoinByRoomNumber.CallType.TOURNAMENT, (pRoomNum, pPass, pIsPlayer) =>
             {
                 OnTournamentEnter(false, pRoomNum, pPass);
@@ -119,7 +119,7 @@ public class TournamentUILobby : UIBaseState
         btnSpwan.onClick.RemoveAllListeners();
         btnSpwan.onClick.AddListener(() =>
         {
-            PopTournamentSpwanOption pop = (PopTournamentSpwanOption)SingletonWithMono<PopupManager>.Instance.OpenPopup<PopTournamentSpwanOption>();
+            PopTournamentSpwanOption pop = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopTournamentSpwanOption>();
             pop.Init((pRoomName, pMode, pTeamType, pGradeOnOff, pPassword, pRewardId, pMonetary, pPrice) =>
             {
                 OnCreateUserTournament(pRoomName, pMode, pTeamType, pGradeOnOff, pPassword, pRewardId, pMonetary, pPrice);

@@ -58,7 +58,7 @@ public class MusicStationEventStory : MusicStation {
         SetActive_TouchKey(musicstationDisc.keyType);
         var auds = musicPlayer = GetComponent<AudioSource>();
         if (auds == null) {
-            musicPlayer = gameObject.AddComponent<AudioSource>() as AudioSource;
+            musicPlayer = gameObject.AddComponent<AudioSource>();
             musicPlayer.playOnAwake = false;
         }
         if (GetComponent<AudioListener>() == null)
@@ -202,10 +202,10 @@ public class MusicStationEventStory : MusicStation {
     }
 
     public void BuildChaboEventStory(EventStoryStage.PLAY_MODE pPlayMode, EventStoryStage.CHECK_STATE pState) {
-        int tempoLevel = (int)PVEHelper.Get_Keytype((int)pPlayMode);
+        int tempoLevel = PVEHelper.Get_Keytype((int)pPlayMode);
         // This value fills the last column of each keyCount row. The row is picked by modeLevel,
         // so modeLevel must be 1 to 3.
-        int difficulty = (int)tempoLevel * 10 + musicstationDisc.modeLevel;
+        int difficulty = tempoLevel * 10 + musicstationDisc.modeLevel;
          int[,] keyCount = {{3, 4, 5, 5, difficulty}, {4, 5, 6, 7, difficulty}, {6, 7, 8, 9, difficulty}};
         int chaboCnt = 0;
         int madiCnt = 0;

@@ -190,7 +190,7 @@ public partial class ChatUINetController : GameLib.ControllerBase<ChatState>
 			}
 
 			if(netHandler == null)
-				netHandler = GameLib.NetUDPController.Instance.chatHandler as ChatNetHandler;
+				netHandler = GameLib.NetUDPController.Instance.chatHandler;
 
 			//UI 컨트롤러 선할당
 			if(chatUI == null)

@@ -362,7 +362,7 @@ public class ScoreBattleAvatarMgr : MonoBehaviour
         stage.PlaySFX(ScoreBattleStage.STAGE_SFX.ingame_boss_bgm_01);
 
         while (enm.avatarAnimator.ani.isPlaying) yield return WaitSecond.Get(0.01f);
-        while (((Component)stage.uiMgr.GetStageCam).GetComponent<UnityEngine.Animation>().isPlaying) yield return WaitSecond.Get(0.01f);
+        while (stage.uiMgr.GetStageCam.GetComponent<UnityEngine.Animation>().isPlaying) yield return WaitSecond.Get(0.01f);
 
         // Time is frozen while the boss name banner plays, so that wait must not depend on scaled
         // time or it never finishes. The scale is set back to 1 only after the avatars are

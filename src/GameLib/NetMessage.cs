@@ -106,23 +106,23 @@ namespace GameLib
 
       public T GetParam<T>()
       {
-         object obj = (object) null;
+         object obj = null;
          if (typeof (T) == typeof (byte))
-            obj = (object) UInt8;
+            obj = UInt8;
          else if (typeof (T) == typeof (short))
-            obj = (object) Int16;
+            obj = Int16;
          else if (typeof (T) == typeof (int))
-            obj = (object) Int32;
+            obj = Int32;
          else if (typeof (T) == typeof (long))
-            obj = (object) Int64;
+            obj = Int64;
          else if (typeof (T) == typeof (float))
-            obj = (object) Float;
+            obj = Float;
          else if (typeof (T) == typeof (double))
-            obj = (object) Double;
+            obj = Double;
          else if (typeof (T) == typeof (string))
-            obj = (object) String;
+            obj = String;
          else if (typeof (T) == typeof (bool))
-            obj = (object) Boolean;
+            obj = Boolean;
          return (T) obj;
       }
 

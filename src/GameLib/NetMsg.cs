@@ -83,7 +83,7 @@ namespace GameLib
                 {
                     // Re-encodes the whole block to JSON and decodes it as T, so T's field names
                     // must match the response keys.
-                    return NJson.Decode<T>(NJson.Encode((object)this));
+                    return NJson.Decode<T>(NJson.Encode(this));
                 }
 
                 public T ConvertToInData<T>(string key)

@@ -264,7 +264,7 @@ public class CoupleSubPageRing : UIBaseState
                 {
                     // An empty couple list from the server is treated as the couple no longer
                     // existing, and the couple screen is switched to the NOT category.
-                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_COUPLE_INFO, (object)MainUICouple.Category.NOT);
+                    CustomEventManager.DispatchEvent(CustomEvt.REFRESH_COUPLE_INFO, MainUICouple.Category.NOT);
                 }
             }
             else
@@ -277,7 +277,7 @@ public class CoupleSubPageRing : UIBaseState
                         if(pErrCode == NetManager.ErrorCode.ERROR_COUPLERING_NOT_ALEADY_02)
                         {
                             if(pSelect == AlertBox.UserSelect.CONFIRM)
-                                CustomEventManager.DispatchEvent(CustomEvt.REFRESH_COUPLE_INFO, (object)MainUICouple.Category.NOT);
+                                CustomEventManager.DispatchEvent(CustomEvt.REFRESH_COUPLE_INFO, MainUICouple.Category.NOT);
                             return;
                         }
                     });

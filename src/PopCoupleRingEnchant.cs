@@ -106,7 +106,7 @@ public class PopCoupleRingEnchant : UIBasePopup
         ringScripts[1].InitData(true, pCoupleRing.ring_id, pCoupleRing.enchant + 1);
 
         bonus = ringParam.base_bonus + ringParam.enchant_bonus * pCoupleRing.enchant;
-        txtCpBonuses[0].text = string.Format(NetTable.GetUITxt("couple_ring_bonus"), (object)bonus);
+        txtCpBonuses[0].text = string.Format(NetTable.GetUITxt("couple_ring_bonus"), bonus);
 
         bonus = ringParam.base_bonus + ringParam.enchant_bonus * (pCoupleRing.enchant + 1);
         txtCpBonuses[1].text = string.Format(NetTable.GetUITxt("couple_ring_bonus"), bonus);

@@ -30,7 +30,7 @@ public class ExtendScrollRecommendReward : ScrollLimitedController
     var pIndexCopy = pIndex;
     // Removes every entry with this rcm_no. When nothing matched, the grid is left as it is and
     // not rebuilt.
-    if (this.nowShowList.RemoveAll((Predicate<RecommendRewardItemParam>) (x => x.rcm_no == pIndexCopy)) <= 0)
+    if (this.nowShowList.RemoveAll(x => x.rcm_no == pIndexCopy) <= 0)
       return;
     this.SetCondition(this.nowCategory, this.nowShowList, this.recQuestStatus);
     this.Init(true);
@@ -60,11 +60,11 @@ public class ExtendScrollRecommendReward : ScrollLimitedController
     // The loader is shown before the request and hidden first thing in the callback, whatever the
     // result.
     UISceneController.Instance.TCPLoader(true);
-    NetManager.RequestGetRecommendReward(pItemIdx, pSboxList, (NetManager.OnResultGetRecommendReward) ((err, recList) =>
+    NetManager.RequestGetRecommendReward(pItemIdx, pSboxList, (err, recList) =>
     {
       UISceneController.Instance.TCPLoader(false);
-      this.OnResult(err, recList, (Action) (() => {}));
-    }));
+      this.OnResult(err, recList, () => {});
+    });
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
@@ -75,7 +75,7 @@ public class ExtendScrollRecommendReward : ScrollLimitedController
       CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE);
       PopGetItem popup = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopGetItem>();
       popup.SetItem(pReward);
-      popup.SetCompleteListener((PopGetItem.OnCompleteCallBack) (() => pClosePopCallback()));
+      popup.SetCompleteListener(() => pClosePopCallback());
       // The parent grid is refreshed only on success. A failed claim leaves the list unchanged.
       this.parentCategory.UpdateRewardGrid();
     }

@@ -101,27 +101,27 @@ public class ItemFindFriend : ScrollItem
     // Listeners are cleared before adding, or a reused row would fire the handlers of earlier
     // friends too.
     this.btnAdd.onClick.RemoveAllListeners();
-    this.btnAdd.onClick.AddListener((UnityEngine.Events.UnityAction) (() =>
+    this.btnAdd.onClick.AddListener(() =>
     {
       // Callbacks are read at click time, not bind time, so listeners set after OnUpdate still
       // take effect. An unset listener makes the click do nothing.
       if (this.onRequestCallback == null)
         return;
       this.onRequestCallback(true, pFriend.user_seq, pFriend.nickname);
-    }));
+    });
     this.btnRemove.onClick.RemoveAllListeners();
-    this.btnRemove.onClick.AddListener((UnityEngine.Events.UnityAction) (() =>
+    this.btnRemove.onClick.AddListener(() =>
     {
       if (this.onRemoveCallback == null)
         return;
       this.onRemoveCallback(pFriend.user_seq);
-    }));
+    });
     this.btnDetail.onClick.RemoveAllListeners();
-    this.btnDetail.onClick.AddListener((UnityEngine.Events.UnityAction) (() =>
+    this.btnDetail.onClick.AddListener(() =>
     {
       if (this.onDetailCallback == null)
         return;
       this.onDetailCallback(pFriend);
-    }));
+    });
   }
 }

@@ -372,13 +372,13 @@ public class MusicStation_Bubble_NoteBoard : MonoBehaviour, IMusiStationNoteBoar
             // Places the effect just above the last shown socket. This needs totalNoteCount to be
             // at least 1.
             _effectKiller.transform.position = bubbleNoteSockets[totalNoteCount - 1].transform.position + Vector3.up;
-            LeanTween.delayedCall(1f, (Action)(() =>
+            LeanTween.delayedCall(1f, () =>
             {
                 for (int i = 0; i < effLastPangs.Length; i++)
                 {
                     effLastPangs[i].SetActive(false);
                 }
-            }));
+            });
         }
     }
 

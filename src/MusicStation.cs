@@ -1317,7 +1317,7 @@ public partial class MusicStation : MonoBehaviour
 
         // pNote.seq must be 0 to 8 to land on Keynote_01 to Keynote_09 (enum values 9 to 17); a
         // seq of 9 would play ingame_Keynote_fail.
-        PlaySFX((STAGE_SFX)(STAGE_SFX.ingame_Keynote_01 + pNote.seq));
+        PlaySFX(STAGE_SFX.ingame_Keynote_01 + pNote.seq);
 
 		if (pIsChance == true) 
 		{

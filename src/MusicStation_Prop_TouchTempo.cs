@@ -430,7 +430,7 @@ public class MusicStation_Prop_TouchTempo : MonoBehaviour
                     tJudge = MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS;
             }
 
-            checkTempo = (MUSICSTATION_TOUCH_TEMPO_JUDGE) (tJudge + 7);
+            checkTempo = tJudge + 7;
 
             // A bomb check runs only for hits that are neither MISS nor the default value.
             if (!tJudge.ContainEqualss(MUSICSTATION_TOUCH_TEMPO_JUDGE.MISS, default(MUSICSTATION_TOUCH_TEMPO_JUDGE)))

@@ -106,7 +106,7 @@ public class PVPStagesInit : MultiStageInit
 
             // In editor mode the player with the editor seq counts as the local player; otherwise
             // the avatar's own flag decides.
-            bool isCheckMyAvatar = pStage.isEditorMode && avatarCtrler.avatarBase.user_seq == (long)PVPStages.EDITOR_OWN_SEQ ? true : avatarCtrler.isMyAvatar;
+            bool isCheckMyAvatar = pStage.isEditorMode && avatarCtrler.avatarBase.user_seq == PVPStages.EDITOR_OWN_SEQ ? true : avatarCtrler.isMyAvatar;
             if (isCheckMyAvatar)
             {
                 pArrow = GameObject.Instantiate(pAvatarMgr.arrowMe);

@@ -639,7 +639,7 @@ public class UISceneController : UIBaseState
     protected override void Start()
     {
         Application.targetFrameRate = 60;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         // LeanTween can run at most 500 tweens at once, and init must come before any tween is
         // created.

@@ -366,7 +366,7 @@ public class ElementFamInfo : BaseFamInfo {
 			// When a row is switched off, the member's current auth is sent with a demote flag, so
 			// the server knows which rank to remove. When it is switched on, the rank picked in
 			// the row is sent as the promotion.
-			OnChangeManager(!pOn, pFriend, pOn ? pAuth : (int)pFriend.auth);
+			OnChangeManager(!pOn, pFriend, pOn ? pAuth : pFriend.auth);
 			break;
 		case ExtendScrollFamUser.GridType.ChangeMaster:
 			OnChangeMaster(pFriend.user_seq);
@@ -590,7 +590,7 @@ public class ElementFamInfo : BaseFamInfo {
 	/// 유저 관리자 임명
 	private void OnChangeManager(bool pDemote, Friend pFriend, int pAuth) {
 		string tmpMsg = "";
-		if(pAuth == (int)Authority.SUB_MASTER) {
+		if(pAuth == Authority.SUB_MASTER) {
 			tmpMsg = pDemote == false ? NetTable.GetUITxt("fam_info_set_smaster_entrust_pop_01") : NetTable.GetUITxt("fam_info_set_smaster_clear_pop_01");
 		} else {
 			tmpMsg = pDemote == false ? NetTable.GetUITxt("fam_appointmanager") : NetTable.GetUITxt("fam_managerfire");
@@ -604,7 +604,7 @@ public class ElementFamInfo : BaseFamInfo {
 				NetManager.ReqSetFamManager(pFriend.user_seq, pDemote, pAuth, (errCode) => {
 					UISceneController.Instance.TCPLoader(false);
 					if(errCode == ErrorCode.SUCCESS) {
-						if(pAuth == (int)Authority.SUB_MASTER) {
+						if(pAuth == Authority.SUB_MASTER) {
 							ShowAlertBox(pDemote == false ? NetTable.GetUITxt("fam_info_set_smaster_entrust_pop") : NetTable.GetUITxt("fam_info_set_smaster_clear_pop"));
 						} else {
 							ShowAlertBox(string.Format(pDemote == false ? NetTable.GetUITxt("fam_mtext") : NetTable.GetUITxt("fam_mtext_erasure"), pFriend.nickname));

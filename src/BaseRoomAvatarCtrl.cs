@@ -166,7 +166,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
     {
         if (GetPlayers != null && GetPlayers() != null)
         {
-            PlayerInfo info = (PlayerInfo)PVPRoomHelper.GetPlayerInfo<T>(GetPlayers(), pNick);
+            PlayerInfo info = PVPRoomHelper.GetPlayerInfo<T>(GetPlayers(), pNick);
             if (info == null || info.GetAvatar() == null) { return; }
             info.GetAvatar().MyMotion(pMotionID, false, false);
         }
@@ -240,7 +240,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
                 {
                     // The list is fetched again here. If it got shorter after the scan above, this
                     // index can point at a different player than the one matched.
-                    PlayerInfo info = (PlayerInfo)GetPlayers()[slot];
+                    PlayerInfo info = GetPlayers()[slot];
                     AvatarController ctrl = AvatarFactory.CreateAvatar(new AvatarBase(pAvatars[index]), true);
                     info.RegAvatar(ctrl);
                     // PlayerInfo.Slot counts from 1, but the position arrays count from 0. The
@@ -528,7 +528,7 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
         Update3D_SetPet(pAvatar, pIsShow);
         Update3D_SetDjBox(pAvatar, pIsShow);
 
-        Update3D_AvatarProfileNAction(pAvatar, (int)pSlot, pIsShow);
+        Update3D_AvatarProfileNAction(pAvatar, pSlot, pIsShow);
         Update3D_LightSpot(pSlot, pInfo.team, pInfo, pIsShow);
     }
     #endregion

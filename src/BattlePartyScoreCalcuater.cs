@@ -146,7 +146,7 @@ public class BattlePartyScoreCalcuater : MonoBehaviour
     {
         // On the finishing beat the seed is always LEVEL_SCORES[0]; otherwise the level of the
         // current beat's keynote (currentCHABO is 1-based).
-        return AvatarTeamBase.LEVEL_SCORES[(int)(pIsFinish ? 0 : ((int)stage.musicStation.keynoteParams[stage.musicStation.currentCHABO - 1].level))];
+        return AvatarTeamBase.LEVEL_SCORES[pIsFinish ? 0 : stage.musicStation.keynoteParams[stage.musicStation.currentCHABO - 1].level];
     }
     private float GetJudgeUserRatio(MUSICSTATION_TOUCH_TEMPO_JUDGE pJudge)
     {

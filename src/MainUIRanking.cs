@@ -383,7 +383,7 @@ public class MainUIRanking : UIBaseState
                 AvatarController tAvatar = null;
                 if (pTabData[i].posDatas[j] != null)
                 {
-                    AvatarBase avatarData = new AvatarBase((GameLib.NetData.User)pTabData[i].posDatas[j]);
+                    AvatarBase avatarData = new AvatarBase(pTabData[i].posDatas[j]);
                     // Costume rewards match by display rank, so the slot index is converted before
                     // adding 1.
                     ChangeCostumeData(ConvertPosition(i), ref avatarData, rankAllData[pTabIdx].tabRewards); //날개 정보 연동하여 바꿔주는 부분.

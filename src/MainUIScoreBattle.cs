@@ -578,7 +578,7 @@ public class MainUIScoreBattle : UIBaseState
     {
         // With no rankers the fixed NPC stands in. ReadyCommonMode receives whether this fallback
         // is used.
-        avatarBaseTop1 = scoreBattleData.ranker.Count != 0 ? new AvatarBase((User)scoreBattleData.ranker[0]) : new AvatarBase(NetTable.GetNPCParam("npc340"));
+        avatarBaseTop1 = scoreBattleData.ranker.Count != 0 ? new AvatarBase(scoreBattleData.ranker[0]) : new AvatarBase(NetTable.GetNPCParam("npc340"));
 
         if (avatarBaseTop1 == null)
         {

@@ -148,13 +148,13 @@ public class MainUIFamBattleReady : UIBaseState
         int _tempHours = 0;
         int _tempMinutes = 0;
         int _tempSeconds = 0;
-        int _tempInitSec = (int)NetManager.UseableAutoTime;
+        int _tempInitSec = NetManager.UseableAutoTime;
         // The loop ends once the screen goes inactive or auto time runs out. It re-reads
         // UseableAutoTime every pass, so a change made elsewhere shows up on the next tick.
         while (gameObject.activeInHierarchy && NetManager.UseableAutoTime > 0)
         {
             _tempSec = 1;
-            _tempInitSec = (int)NetManager.UseableAutoTime;
+            _tempInitSec = NetManager.UseableAutoTime;
             _tempHours = Mathf.FloorToInt(_tempInitSec / 3600f);
             _tempInitSec -= _tempHours * 3600;
             _tempMinutes = Mathf.FloorToInt(_tempInitSec / 60f);

@@ -118,7 +118,7 @@ public class MainUIMagicCard : UIBaseState
             imgTabs[i].sprite = ResourceManager.LoadSpriteICO(UIHelper.GetIconPath(UIHelper.ICO.magicgacha, "Gacha_product" + (i + 1).ToString("D2")));
 
         // Converts the prize type back to a tab index; "none" clamps to tab 0.
-        SetSelectTab((int)Mathf.Max(0, (int)nowType - 1));
+        SetSelectTab(Mathf.Max(0, (int)nowType - 1));
 
         StopCoroutine("UpdateRemainTime");
         StartCoroutine("UpdateRemainTime");

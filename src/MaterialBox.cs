@@ -107,7 +107,7 @@ public class MaterialBox : UnityEngine.EventSystems.UIBehaviour
 
         //請求到CrownTable後畫面顯示
         imgeMaterial.gameObject.SetActive(true);
-        rewardBase.UpdateReward(pParam, (int)NetManager.monetary[cost_id]);
+        rewardBase.UpdateReward(pParam, NetManager.monetary[cost_id]);
 
         var vInteractable = true;
         if (vCostNum.HasValue)

@@ -420,7 +420,7 @@ public class MusicStation_Prop_NoteBoard : MonoBehaviour, IMusiStationNoteBoard
             }
 
             //대회 팀보너스
-            skillProb += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, (int)DynamicEnvironment.TournamentTeamIdx, 0f);
+            skillProb += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentTeamScore, DynamicEnvironment.TournamentTeamIdx, 0f);
             //대회 모드 보너스
             skillProb += this.musicStation.ActiveSkill(CrownHelper.CrownEffect.TournamentModeScore, DynamicEnvironment.TournamentModeIdx, 0f);
             skillProb = 1 + skillProb;

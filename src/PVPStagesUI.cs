@@ -253,7 +253,7 @@ public class PVPStagesUI : MonoBehaviour
                     _myTeamYn = (_netPlayer.group == _winTeam ? 0 : (_netPlayer.group == _loseTeam ? (_loseTeam == NET_PLAYER_GROUP.NONE ? 1 : 2) : 1));
                 // Combo is shown only in BEATUP mode and is 0 in every other mode.
                 var _combo = stage.musicStation.musicstationControlMode != MUSICSTATION_CONTROLL_MODE.BEATUP ? 0 : _netPlayer.combo;
-                panel_PlayerRanks[i].Set((int)(pVersusSingle ? 1 : (int)_netPlayer.group),
+                panel_PlayerRanks[i].Set(pVersusSingle ? 1 : (int)_netPlayer.group,
                     _netPlayer.avatarController.avatarBase.GetNickname(),
                     _myTeamYn,
                     _netPlayer.score.RawValue,

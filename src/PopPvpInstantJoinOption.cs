@@ -119,7 +119,7 @@ public class PopPvpInstantJoinOption : UIBasePopup
         btnConfirm.onClick.AddListener(() =>
         {
             if (callback != null)
-                callback((PvpMode)modeList[dropMode.value], pvpQuietMode, (byte)dropBPM.value);
+                callback(modeList[dropMode.value], pvpQuietMode, (byte)dropBPM.value);
 
             SingletonWithMono<PopupManager>.Instance.ClosePopup();
         });

@@ -287,7 +287,7 @@ public class TournamentRoom : BaseRoom {
     public override void OnEnterUser(long pEnterSeq, uint pEnterSlot, UserState pEnterState, Team pTeam, bool pAutoSpwanAvatar = true, string pVehicleId = "") {
         if (!gameObject.activeSelf) return;
 
-        PlayerInfo target = new PlayerInfo(pEnterSeq, (uint)pEnterSlot, pEnterState, pTeam, Chance.NONE, pVehicleId);
+        PlayerInfo target = new PlayerInfo(pEnterSeq, pEnterSlot, pEnterState, pTeam, Chance.NONE, pVehicleId);
 
         if (pEnterSeq == NetManager.user.GetSeq()) {
             _reserveOrder = 0;
@@ -381,7 +381,7 @@ public class TournamentRoom : BaseRoom {
         targetUser.DelAvatar();
         // The leaving user's slot is refilled with an EMPTY entry with Seq 0, so the list keeps
         // one entry per slot.
-        PlayerInfo replaceUser = new PlayerInfo(0, (uint)pExitUser, UserState.EMPTY, Team.NONE, Chance.NONE);
+        PlayerInfo replaceUser = new PlayerInfo(0, pExitUser, UserState.EMPTY, Team.NONE, Chance.NONE);
 
         playerList.Remove(targetUser);
         playerList.Add(replaceUser);

@@ -89,7 +89,7 @@ public class ExtendAvatarStore : BaseAvatarWindow
             bCouple = !ret;
 
             otherGenderAvatar = !ret ?
-                                new AvatarBase((NetData.User)NetManager.coupleUser) :
+                                new AvatarBase(NetManager.coupleUser) :
                                 new AvatarBase(npcParma);
         }
         else

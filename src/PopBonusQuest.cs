@@ -225,7 +225,7 @@ public class PopBonusQuest : UIBasePopup
 			UISceneController.Instance.TCPLoader(false);
 			// Any nonzero code shows the system text keyed by the code's name and leaves the grid
 			// unchanged.
-			if ((int)pErrorCode != 0)
+			if (pErrorCode != NetManager.ErrorCode.SUCCESS)
 			{
 				UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700f, 400f), NetTable.GetSystemTxt(pErrorCode.ToString()), 32, "message_btn_confirm", "message_btn_cancel", string.Empty, string.Empty), null);
 				return;
@@ -274,7 +274,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.CodyRefresh(delegate(NetManager.ErrorCode err, List<Codi> coordiList)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)err == 0)
+			if (err == NetManager.ErrorCode.SUCCESS)
 			{
 				// The refreshed coordination list is stored before the lobby page opens.
 				NetManager.invenCodies = coordiList;
@@ -350,7 +350,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.CostumeEnterRequest(delegate(NetManager.ErrorCode errCode, BadgeSaleInfo pBadgeSaleInfo, List<Codi> coordis)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)errCode == 0)
+			if (errCode == NetManager.ErrorCode.SUCCESS)
 			{
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_COSTUME_STORE, false, true, false);
 				ShopHelper.SetProductList(pBadgeSaleInfo);
@@ -372,7 +372,7 @@ public class PopBonusQuest : UIBasePopup
 		{
 			// The loader is hidden on each failure path separately, because the success path
 			// chains a second request that hides it itself.
-			if ((int)errCode != 0)
+			if (errCode != NetManager.ErrorCode.SUCCESS)
 			{
 				this.ShowErrorCode(errCode);
 				UISceneController.Instance.TCPLoader(false);
@@ -382,7 +382,7 @@ public class PopBonusQuest : UIBasePopup
 				NetManager.CostumeItemRequest(0, new List<string>(), delegate(NetManager.ErrorCode pError, List<CostumeItemProduct> pItemList)
 				{
 					UISceneController.Instance.TCPLoader(false);
-					if ((int)pError == 0)
+					if (pError == NetManager.ErrorCode.SUCCESS)
 					{
 						ShopHelper.SetProductList(pItemList);
 						UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_ITEMSHOP, false, true, false);
@@ -403,7 +403,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.CoupleOnEnterRequest(NetManager.user.user_seq, true, delegate(NetManager.ErrorCode errCode, List<CoupleInQuery> pResult)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)errCode == 0)
+			if (errCode == NetManager.ErrorCode.SUCCESS)
 			{
 				ChatUINetController.bWeddingOrCouple = false;
 				MainUIDefault.IsRefreshAvatar = true;
@@ -431,7 +431,7 @@ public class PopBonusQuest : UIBasePopup
 		UISceneController.Instance.TCPLoader(true);
 		NetManager.ReqFAM_MemberWithInfo(-1, true, delegate(NetManager.ErrorCode errCode, List<FamInfo> pInfo, List<Friend> pList, List<FamWeekUserInfo> pTodayInfo)
 		{
-			if ((int)errCode == 0)
+			if (errCode == NetManager.ErrorCode.SUCCESS)
 			{
 				// With no fam returned, the local fam fields are reset to the no-fam state,
 				// including auth 8, before the page opens.
@@ -472,7 +472,7 @@ public class PopBonusQuest : UIBasePopup
 					NetManager.ReqInqueryAttendFam(delegate(NetManager.ErrorCode err, FamAttendStatus pAttend)
 					{
 						UISceneController.Instance.TCPLoader(false);
-						if ((int)err != 0)
+						if (err != NetManager.ErrorCode.SUCCESS)
 						{
 							this.ShowErrorCode(err);
 							return;
@@ -548,7 +548,7 @@ public class PopBonusQuest : UIBasePopup
 		UISceneController.Instance.TCPLoader(true);
 		NetManager.SpecialAchieveInQuery(delegate(NetManager.ErrorCode errCode, List<SpecialInQuery> bmQuestList)
 		{
-			if ((int)errCode == 0)
+			if (errCode == NetManager.ErrorCode.SUCCESS)
 			{
 				// An empty special-quest list is shown as coming soon instead of opening an empty
 				// page.
@@ -581,7 +581,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.CostumeItemRefresh(delegate(NetManager.ErrorCode pError)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)pError != 0)
+			if (pError != NetManager.ErrorCode.SUCCESS)
 			{
 				this.ShowErrorCode(pError);
 			}
@@ -598,7 +598,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.CodyRefresh(delegate(NetManager.ErrorCode err, List<Codi> coordiList)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)err == 0)
+			if (err == NetManager.ErrorCode.SUCCESS)
 			{
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_COSTUME, false, true, false);
 			}
@@ -615,7 +615,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.AchievePermenetRefresh(string.Empty, UIHelper.PermanentQuestCondition.all, delegate(NetManager.ErrorCode pResultCode, List<AchievePermanent> pData)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)pResultCode == 0)
+			if (pResultCode == NetManager.ErrorCode.SUCCESS)
 			{
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_PERMANENT_QUEST, false, true, false);
 				MainUIQuest mainUIQuest = UISceneController.Instance.current as MainUIQuest;
@@ -634,7 +634,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.AchievePeriodRefresh(string.Empty, UIHelper.PeriodQuestCondition.all, delegate(NetManager.ErrorCode pResultCode, List<AchievePeriod> pData)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)pResultCode == 0)
+			if (pResultCode == NetManager.ErrorCode.SUCCESS)
 			{
 				UISceneController.Instance.ChangePage(UISceneController.Page.MAIN_PAGE_PERIOD_QUEST, false, true, false);
 				MainUIQuest mainUIQuest = UISceneController.Instance.current as MainUIQuest;
@@ -653,7 +653,7 @@ public class PopBonusQuest : UIBasePopup
 		NetManager.ReqMailProductsRefresh(0, new List<string>(), delegate(NetManager.ErrorCode pErrCode, BadgeSaleInfo pBadgeSaleInfo, List<CostumeItemProduct> pItemList)
 		{
 			UISceneController.Instance.TCPLoader(false);
-			if ((int)pErrCode == 0)
+			if (pErrCode == NetManager.ErrorCode.SUCCESS)
 			{
 				ShopHelper.SetProductList(pBadgeSaleInfo);
 				ShopHelper.SetProductList(pItemList);
@@ -676,7 +676,7 @@ public class PopBonusQuest : UIBasePopup
 			NetManager.ReqInqueryFashionValid(delegate(NetManager.ErrorCode pErrCode, bool pIsOpen, int pRemainSec)
 			{
 				UISceneController.Instance.TCPLoader(false);
-				if ((int)pErrCode != 0)
+				if (pErrCode != NetManager.ErrorCode.SUCCESS)
 				{
 					this.ShowErrorCode(pErrCode);
 					return;
@@ -696,7 +696,7 @@ public class PopBonusQuest : UIBasePopup
 				NetManager.InQueryTopRanker(delegate(NetManager.ErrorCode errCode, InQueryRankingInfo season, InQueryRankingInfo week, InQueryRankingInfo honor)
 				{
 					UISceneController.Instance.TCPLoader(false);
-					if ((int)errCode == 0)
+					if (errCode == NetManager.ErrorCode.SUCCESS)
 					{
 						if (season.top_rankers != null && week.top_rankers != null && honor.top_rankers != null)
 						{

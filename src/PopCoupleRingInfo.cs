@@ -145,7 +145,7 @@ public class PopCoupleRingInfo : UIBasePopup
 			// rings open it directly with a null list.
 			NetManager.ReqCoupleStorageList( "a", 0, ( NetManager.ErrorCode errCode, List<CoupleStorageData> pList ) => {
 				UISceneController.Instance.TCPLoader( false );
-				if ( (int)errCode == 0 ) {
+				if ( errCode == NetManager.ErrorCode.SUCCESS ) {
 					PopCoupleRingEnchant popCoupleRingEnchant = SingletonWithMono<PopupManager>.Instance.OpenPopup<PopCoupleRingEnchant>();
 					popCoupleRingEnchant.InitData( ringInfo, pList );
 				}
@@ -179,7 +179,7 @@ public class PopCoupleRingInfo : UIBasePopup
 		UISceneController.Instance.TCPLoader( true );
 		NetManager.ReqEquipCoupleRing( ringParam.id, ringParam.ring_type, ( NetManager.ErrorCode pError ) => {
 			UISceneController.Instance.TCPLoader( false );
-			if ( (int)pError == 0 ) {
+			if ( pError == NetManager.ErrorCode.SUCCESS ) {
 				// After success the local user and the partner copy are both updated, so the two
 				// records stay the same without another request.
 				NetManager.user.ring_id = NetManager.coupleUser.ring_id = ringParam.id;
@@ -225,7 +225,7 @@ public class PopCoupleRingInfo : UIBasePopup
 		UISceneController.Instance.TCPLoader( true );
 		NetManager.ReqUnequipCoupleRing( ( NetManager.ErrorCode pError ) => {
 			UISceneController.Instance.TCPLoader( false );
-			if ( (int)pError == 0 ) {
+			if ( pError == NetManager.ErrorCode.SUCCESS ) {
 				// Unequipping resets the ring fields to empty or 0, the same values used for
 				// having no ring.
 				NetManager.user.ring_id = NetManager.coupleUser.ring_id = string.Empty;
@@ -275,7 +275,7 @@ public class PopCoupleRingInfo : UIBasePopup
 		targetSeqList.Add( NetManager.user.couple_seq );
 
 		NetManager.FriendsInqueryInformation( targetSeqList, ( NetManager.ErrorCode pErorCode, List<Friend> pResultAvatarCouple ) => {
-			if ( (int)pErorCode != 0 ) {
+			if ( pErorCode != NetManager.ErrorCode.SUCCESS ) {
 				UISceneController.Instance.ErrorAlertBox( pErorCode, PreventLoader.Type.UDP );
 				return;
 			}
@@ -293,7 +293,7 @@ public class PopCoupleRingInfo : UIBasePopup
 			NetManager.CoupleInformation( NetManager.user.couple_seq,
 				( NetManager.ErrorCode pErorCodeInfo, List<CoupleInQuery> pResultCoupleInfo ) => {
 				UISceneController.Instance.UDPLoader( false );
-				if ( (int)pErorCodeInfo == 0 ) {
+				if ( pErorCodeInfo == NetManager.ErrorCode.SUCCESS ) {
 					if ( pResultCoupleInfo == null || pResultCoupleInfo.Count <= 0 ) {
 						return;
 					}

@@ -762,90 +762,90 @@ public class GardenTileItem : UIBehaviour
 
 	private void SpawnBloomEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_FULLBLOOM_EFFECT);
-		if (gameObject == null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_FULLBLOOM_EFFECT);
+		if (effect == null)
 		{
-			gameObject = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_FULLBLOOM_EFFECT)) as GameObject);
+			effect = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_FULLBLOOM_EFFECT)) as GameObject);
 		}
 		// A missing effect resource ends the call quietly.
-		if (gameObject == null)
+		if (effect == null)
 		{
 			return;
 		}
-		this.AddEffectList(gameObject, new Vector3(0f, 15f, 0f), new Vector3(150f, 150f, 150f));
+		this.AddEffectList(effect, new Vector3(0f, 15f, 0f), new Vector3(150f, 150f, 150f));
 	}
 
 	private void SpawnWiltEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_WILT_EFFECT);
-		if (gameObject == null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_WILT_EFFECT);
+		if (effect == null)
 		{
-			gameObject = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_WILT_EFFECT)) as GameObject);
+			effect = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_WILT_EFFECT)) as GameObject);
 		}
-		if (gameObject == null)
+		if (effect == null)
 		{
 			return;
 		}
-		this.AddEffectList(gameObject, new Vector3(0f, -35f, 0f), new Vector3(140f, 140f, 140f));
+		this.AddEffectList(effect, new Vector3(0f, -35f, 0f), new Vector3(140f, 140f, 140f));
 	}
 
 	private void SpawnTouchEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_TOUCH_EFFECT);
-		if (gameObject == null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_TOUCH_EFFECT);
+		if (effect == null)
 		{
-			gameObject = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_TOUCH_EFFECT)) as GameObject);
+			effect = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_TOUCH_EFFECT)) as GameObject);
 		}
-		if (gameObject == null)
+		if (effect == null)
 		{
 			return;
 		}
-		this.AddEffectList(gameObject, Vector3.zero, new Vector3(72f, 72f, 72f));
+		this.AddEffectList(effect, Vector3.zero, new Vector3(72f, 72f, 72f));
 	}
 
 	private void SpawnRbTreeEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_RB_TREE_EFFECT);
-		if (gameObject == null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_RB_TREE_EFFECT);
+		if (effect == null)
 		{
-			gameObject = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_RB_TREE_EFFECT)) as GameObject);
+			effect = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_RB_TREE_EFFECT)) as GameObject);
 		}
-		if (gameObject == null)
+		if (effect == null)
 		{
 			return;
 		}
-		this.AddEffectList(gameObject, new Vector3(0f, 25f, 0f), new Vector3(60f, 60f, 60f));
+		this.AddEffectList(effect, new Vector3(0f, 25f, 0f), new Vector3(60f, 60f, 60f));
 	}
 
 	private void HideRbTreeEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_RB_TREE_EFFECT);
-		if (gameObject != null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_RB_TREE_EFFECT);
+		if (effect != null)
 		{
-			gameObject.SetActive(false);
+			effect.SetActive(false);
 		}
 	}
 
 	private void SpawnDnTreeEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_DN_TREE_EFFECT);
-		if (gameObject == null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_DN_TREE_EFFECT);
+		if (effect == null)
 		{
-			gameObject = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_DN_TREE_EFFECT)) as GameObject);
+			effect = (global::UnityEngine.Object.Instantiate(ResourceManager.LoadGardenEffect(GardenHelper.GARDEN_DN_TREE_EFFECT)) as GameObject);
 		}
-		if (gameObject == null)
+		if (effect == null)
 		{
 			return;
 		}
-		this.AddEffectList(gameObject, new Vector3(0f, 25f, 0f), new Vector3(60f, 60f, 60f));
+		this.AddEffectList(effect, new Vector3(0f, 25f, 0f), new Vector3(60f, 60f, 60f));
 	}
 
 	private void HideDnTreeEffect()
 	{
-		GameObject gameObject = this.FindEffectObject(GardenHelper.GARDEN_DN_TREE_EFFECT);
-		if (gameObject != null)
+		GameObject effect = this.FindEffectObject(GardenHelper.GARDEN_DN_TREE_EFFECT);
+		if (effect != null)
 		{
-			gameObject.SetActive(false);
+			effect.SetActive(false);
 		}
 	}
 

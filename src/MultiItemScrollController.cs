@@ -233,12 +233,12 @@ public abstract class MultiItemScrollController : UIBehaviour, IScrollSetup
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void UpdateContentsSize()
     {
-        Vector2 vector = Vector2.zero;
+        Vector2 contentSize = Vector2.zero;
         // The content spans every possible page, e.g. 5 pages of width 720 give 3600 along the
         // scroll axis.
-        vector.x = direction == ScrollGrid.Direction.Horizontal ? InstantiateTrs.Count * sizeDelta.x : sizeDelta.x;
-        vector.y = direction == ScrollGrid.Direction.Vertical ? InstantiateTrs.Count * sizeDelta.y : sizeDelta.y;
-        _RectTransform.sizeDelta = vector;
+        contentSize.x = direction == ScrollGrid.Direction.Horizontal ? InstantiateTrs.Count * sizeDelta.x : sizeDelta.x;
+        contentSize.y = direction == ScrollGrid.Direction.Vertical ? InstantiateTrs.Count * sizeDelta.y : sizeDelta.y;
+        _RectTransform.sizeDelta = contentSize;
 
         UpdateScrollRect();
     }

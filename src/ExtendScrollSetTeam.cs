@@ -53,7 +53,7 @@ public class ExtendScrollSetTeam : ScrollLimitedController
 		friendList.Clear ();
 		// Until tutorial 2 is complete, the npc001 and npc002 helpers are moved to the front so
 		// the auto-select picks them.
-		if(!GameConfiguration.Instance.IsTutoComplete(2))
+		if(!GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2))
 		{
 			for(int i =0;i<2;i++){
 				string keyNPC = string.Format(KEY_NPC, i+1);

@@ -202,7 +202,7 @@ public class IntroLogin : UIBaseState
 		{
 			// The tutorial runs only when tutorial 1 is unfinished and progress is still at
 			// episode 1, stage 0.
-			if ((false == GameConfiguration.Instance.IsTutoComplete(1)) &&
+			if ((false == GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A1)) &&
 				(GameConfiguration.Instance.LastEpi == 1 && GameConfiguration.Instance.LastStage == 0))
 			{
 				UISceneController.Instance.ChangeScene(UISceneController.Scene.Tutorial_1th, false);

@@ -625,7 +625,7 @@ public class IntroMakeCharacter : UIBaseState
 				UISceneController.Instance.TCPLoader(false);
 				// Only an account with tutorial 1 incomplete and still at episode 1, stage 0
 				// starts the tutorial; every other account goes to the main page.
-				if (!GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A1) && GameConfiguration.Instance.LastEpi == 1 && GameConfiguration.Instance.LastStage == 0)
+				if (!GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A1) && GameConfiguration.Instance.LastEpi == 1 && GameConfiguration.Instance.LastStage == 0)
 				{
 					UISceneController.Instance.ChangeScene(UISceneController.Scene.Tutorial_1th, false, null, false);
 				}

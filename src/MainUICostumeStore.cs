@@ -87,7 +87,7 @@ public class MainUICostumeStore : GameLib.UIBaseState
 
         UISceneController.Instance.CompueteLoader(true);
 
-        if (GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A4) == false)
+        if (GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A4) == false)
         {
             hasCostume = NetManager.invenCostume.CostumesList.Count != 0;
             if (hasCostume == false)

@@ -97,12 +97,12 @@ public class MainUICrown : UIBaseState
 
         Init(CrownHelper.CrownType.s);
 
-        if (!GameLib.GameConfiguration.Instance.IsTutoComplete(10))
+        if (!GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A10))
         {
             UISceneController.Instance.Tutorial.Show(DEFINE_PAGE, false);
         }
         // The tutorial is marked done on the first visit whether or not it was finished.
-        GameLib.GameConfiguration.Instance.SetTutoProgress(10, true);
+        GameLib.GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A10, true);
     }
 
 

@@ -350,11 +350,11 @@ public class MainUIEventStory : UIBaseState
         SetInteraction();
         // The guide for tutorial 11 appears only until it is marked complete, and it is marked on
         // the first visit.
-        if (!GameConfiguration.Instance.IsTutoComplete(11))
+        if (!GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A11))
         {
             UISceneController.Instance.Tutorial.Show(DEFINE_PAGE, false);
         }
-        GameConfiguration.Instance.SetTutoProgress(11, true);
+        GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A11, true);
     }
 
     protected override void OnDisable()

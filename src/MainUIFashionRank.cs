@@ -40,11 +40,11 @@ public class MainUIFashionRank : UIBaseState
 		this.SetInteraction();
 		// Tutorial 7 is shown only on the first visit; it is marked complete right away, so it
 		// will not appear again even if it is closed early.
-		if (!GameConfiguration.Instance.IsTutoComplete(7))
+		if (!GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A7))
 		{
 			UISceneController.Instance.Tutorial.Show(UISceneController.Page.MAIN_PAGE_FASHIONISTA, false);
 		}
-		GameConfiguration.Instance.SetTutoProgress(7, true);
+		GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A7, true);
 	}
 	public override void OnLeave()
 	{

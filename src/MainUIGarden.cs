@@ -310,7 +310,7 @@ public class MainUIGarden : GameLib.UIBaseState
 
         UISceneController.Instance.chatRefer.ShowPreviousWindow(ChatRefer.WINDOW_TYPE.MAIN_SMALL);
 
-        if (GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A8) == false)
+        if (GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A8) == false)
         {
             UISceneController.Instance.Tutorial.Show(this.DEFINE_PAGE, false);
         }

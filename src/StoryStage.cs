@@ -1591,7 +1591,7 @@ public class StoryStage : StageBase
         // avatars, dances and music disc.
         if (this.isRetry == false)
         {
-            bool hasPlayTouchTuto = GameConfiguration.IsInit() && GameConfiguration.Instance.IsTutoComplete(2);
+            bool hasPlayTouchTuto = GameConfiguration.IsInit() && GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2);
             if (hasPlayTouchTuto == false)
             {
                 FirebaseLogEvnet.Instance.FirebaseLogEvent("TUTORIAL_STORY_1_1_PLAY");

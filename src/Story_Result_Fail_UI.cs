@@ -47,7 +47,7 @@ public class Story_Result_Fail_UI : MonoBehaviour
         bool isTutorial = false;
         // Only episode 1 stage 1, while tutorial step 2 is incomplete. The panel is hidden and the
         // step is marked done, so this branch runs only until that flag is saved.
-        if (BaseStageForm<StageForm>.EnterTo.episodeIndex == 1 && BaseStageForm<StageForm>.EnterTo.stageIndex == 1 && !GameConfiguration.Instance.IsTutoComplete((int)TutorialMgr.Phase.A2))
+        if (BaseStageForm<StageForm>.EnterTo.episodeIndex == 1 && BaseStageForm<StageForm>.EnterTo.stageIndex == 1 && !GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2))
         {
             panel.SetActive(false);
             GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A2, true);

@@ -89,13 +89,13 @@ public class Story_Result_Success_UI : MonoBehaviour
         bool isTutorialOnlineComplete = false;
         // The first stage clear completes tutorial step 2 only outside scenes whose name ends in
         // "Editor". This keeps test runs from marking the tutorial done.
-        if (episode == 1 && stage == 1 && !GameLib.GameConfiguration.Instance.IsTutoComplete(2))
+        if (episode == 1 && stage == 1 && !GameLib.GameConfiguration.Instance.IsTutoComplete(TutorialMgr.Phase.A2))
         {
             var activeScene = SceneManager.GetActiveScene();
             if (false == activeScene.name.EndsWith("Editor"))
             {
                 isTutorialOnlineComplete = true;
-                GameLib.GameConfiguration.Instance.SetTutoProgress(2, true);
+                GameLib.GameConfiguration.Instance.SetTutoProgress((int)TutorialMgr.Phase.A2, true);
             }
         }
 

@@ -214,7 +214,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA3 = GetComponent<Tutorial_A3>();
                     if (tutoA3 == null) gameObject.AddComponent<Tutorial_A3>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(3, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A3, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_COSTUME_STORE:
@@ -224,7 +224,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA4 = GetComponent<Tutorial_A4>();
                     if (tutoA4 == null) gameObject.AddComponent<Tutorial_A4>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(4, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A4, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_LOBBY:
@@ -236,7 +236,7 @@ public class TutorialMgr : MonoBehaviour
 
                     if (pSave)
                     {
-                        GameConfiguration.Instance.SetTutoProgress(5, true);
+                        GameConfiguration.Instance.SetTutoProgress((int)Phase.A5, true);
                     }
                 }
                 break;
@@ -247,7 +247,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA6 = GetComponent<Tutorial_A6>();
                     if (tutoA6 == null) gameObject.AddComponent<Tutorial_A6>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(6, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A6, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_FASHIONISTA:
@@ -257,7 +257,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA7 = GetComponent<Tutorial_A7>();
                     if (tutoA7 == null) gameObject.AddComponent<Tutorial_A7>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(7, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A7, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_GARDEN:
@@ -267,7 +267,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA8 = GetComponent<Tutorial_A8>();
                     if (tutoA8 == null) gameObject.AddComponent<Tutorial_A8>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(8, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A8, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_CROWN:
@@ -277,7 +277,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA10 = GetComponent<Tutorial_A10>();
                     if (tutoA10 == null) gameObject.AddComponent<Tutorial_A10>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(10, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A10, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_EVENTSTORY:
@@ -288,7 +288,7 @@ public class TutorialMgr : MonoBehaviour
                     if (tutoA11 == null) gameObject.AddComponent<Tutorial_A11>();
 
                     if (pSave)
-                        GameConfiguration.Instance.SetTutoProgress(11, true);
+                        GameConfiguration.Instance.SetTutoProgress((int)Phase.A11, true);
                 }
                 break;
             case UISceneController.Page.MAIN_PAGE_USER_TOURNAMENT:
@@ -298,7 +298,7 @@ public class TutorialMgr : MonoBehaviour
                     tutoA12 = GetComponent<Tutorial_A12>();
                     if (tutoA12 == null) gameObject.AddComponent<Tutorial_A12>();
 
-                    if (pSave) GameConfiguration.Instance.SetTutoProgress(12, true);
+                    if (pSave) GameConfiguration.Instance.SetTutoProgress((int)Phase.A12, true);
                 }
                 break;
         }

@@ -213,8 +213,8 @@ public class PVPRoom_Status_UI : BaseRoomStatus
 		
 		cur_mode = pInfo.GetMode;
 
-		// Modes 6 and 7 keep the default background. Every other mode uses the wedding background
-		// and picket.
+		// Modes 6 and 7 (wedding, love party) use the wedding background and picket. Every other
+		// mode keeps the default background.
 		UpdateUI_BG( pInfo.Mode != 6 && pInfo.Mode != 7 );
 		UpdateUi_RoomLockDown( pInfo.lockDownDisplay );
 		UpdateUI_SummaryInfo( pInfo.topic, pInfo.Seq, pInfo.Cate, pInfo.isVip, pInfo.bgColor, pInfo.txtColor );

@@ -174,19 +174,6 @@ public class ItemShopCoordi : ScrollItem, IPointerClickHandler
         {
             imgRevalue.sprite = SprRefer.Instance.GetMoneySprite(costumeParam.revalue_type, false);
 
-            // Computed with saleRate still 0, so the displayed price is the undiscounted price
-            // even when a discount badge is shown.
-            int nPrice = ShopHelper.GetItemPrice(
-                ShopHelper.GetPriceType(costumeParam.view, true),
-                UIHelper.Period.w,
-                costumeParam.parts,
-                costumeParam.revalue,
-                saleRate,
-                false,
-                false,
-                0);
-
-            txtPrice.text = string.Format(NetTable.GetUITxt("common_number3"), nPrice);
             // The lambda reads the field when clicked, so it buys whatever costume the entry holds
             // at that moment.
             btnBuy.onClick.AddListener(() =>
@@ -217,6 +204,19 @@ public class ItemShopCoordi : ScrollItem, IPointerClickHandler
 
             // Capped, e.g. 30 + 20 + 15 with a cap of 50 gives 50.
             saleRate = Mathf.Min(totalSale + AdageSale, ShopHelper.MAX_SALE_RATE);
+
+            // GetItemPrice adds the fashion discount itself, so only the event and launch rates go in.
+            int nPrice = ShopHelper.GetItemPrice(
+                ShopHelper.GetPriceType(costumeParam.view, true),
+                UIHelper.Period.w,
+                costumeParam.parts,
+                costumeParam.revalue,
+                totalSale,
+                false,
+                false,
+                0);
+
+            txtPrice.text = string.Format(NetTable.GetUITxt("common_number3"), nPrice);
         }
 
         bool bIsSale = saleRate > 0;

@@ -213,6 +213,11 @@ public class ShopTests
             var piece = new ShopHelper.CostumeShopParam(NetTable.GetAvatarCostumeList().Find(r => r.ID == ShopHelper.SurpriseProductList[0].costumeId), true);
             Assert.True(piece.IsSurpriseSaleItem);
             int cost = ShopHelper.GetItemPrice(ShopHelper.PriceType.Normal, UIHelper.Period.w, piece.parts, piece.revalue, piece.sale_w);
+            // The outfits pop-up's row of the piece (ItemShopCoordi, not owned yet) shows that discounted price.
+            typeof(SprRefer).GetField("goods", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SprRefer.Instance, new UnityEngine.Sprite[8]);   // the money icons, as the host's prefab has them
+            var row = new UnityEngine.GameObject("row").AddComponent<ItemShopCoordi>();
+            row.OnUpdate(NetTable.GetAvatarCostumeList().Find(r => r.ID == piece.itemID), false);
+            Assert.Equal(string.Format(NetTable.GetUITxt("common_number3"), cost), row.txtPrice.text);
             var basket = new List<NetData.CostumeBasket> { new NetData.CostumeBasket { costume_id = piece.itemID } };
             bool rb = piece.revalue_type == "rb";
             Assert.Equal(0, Session.Call(cb => NetManager.BuyCostume(new List<string>(), UIHelper.Period.w, 0, 0, 0, 0, false, -1, new List<int>(),

@@ -81,7 +81,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
     private float[] moveOffset;
     //levelUp Effect
     [SerializeField] RewardBase[] rawardBase;
-    private List<GameObject> objUpgradeEffectList;
+    private List<GameObject> objUpgradeEffectList = new List<GameObject>();
 
     ///<summary>Awake</summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -94,6 +94,8 @@ public class MainUIBagCostume : GameLib.UIBaseState {
         GameObject gimmicEff = Instantiate(GameLib.ResourceManager.LoadTrainerEffect("eff_crown_get"),imgReinforceBase.transform.parent);
         gimmicEff.SetActive(false);
 
+        // One offset per reward slot, all 0: the effects start moving together.
+        moveOffset = new float[rawardBase.Length];
         // One flying material effect is made per reward slot, so objUpgradeEffectList[idx] lines
         // up with rawardBase[idx]; the coroutine relies on that index match.
         rawardBase.ArrayEvent((idx,box) =>

@@ -126,6 +126,19 @@ public class StoreTests
         }
     }
 
+    // The round roulette's layout switches its objects on as it is shown (its OnEnable).
+    [Fact]
+    public void TheRoundRouletteShowsItsObjectsWhenEnabled()
+    {
+        var go = new GameObject("round");
+        go.SetActive(false);
+        var round = go.AddComponent<UIRouletteRound>();
+        round.activeObject = new[] { new GameObject("mark") };
+        round.activeObject[0].SetActive(false);
+        go.SetActive(true);
+        Assert.True(round.activeObject[0].activeSelf);
+    }
+
     static int BuyPlus(NetData.PlusStoreInfo i, NetData.ObtainObj bp, int payQty)
     {
         return Session.Call(cb => NetManager.ReqPurchaseStoreProduct(i.plus_id, bp.type, bp.id, bp.qty_days, i.pay_type, i.pay_id, payQty, e => cb((int)e)));

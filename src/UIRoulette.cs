@@ -32,11 +32,7 @@ public class UIRoulette : MonoBehaviour
 		set { canStart = value; }
 	}
 	
-	/// <summary>
-	/// Unity calls OnEnable, not OnEnabled, so this method is not invoked by the engine through
-	/// that name.
-	/// </summary>
-	void OnEnabled()
+	void OnEnable()
 	{
 		for (int i = 0; i < activeObject.Length; i++)
 		{

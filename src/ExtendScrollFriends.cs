@@ -172,14 +172,14 @@ public class ExtendScrollFriends : ScrollLimitedController
     }
 
     /// <summary>
-    /// The operands are swapped, so ascending gives reverse nickname order.
+    /// Ascending gives nickname order, descending the reverse.
     /// </summary>
     void SortByName(bool bAscending)
     {
         friendList.Sort((x, y) =>
         {
-            string friendOne = bAscending ? y.nickname : x.nickname;
-            string friendTwo = bAscending ? x.nickname : y.nickname;
+            string friendOne = bAscending ? x.nickname : y.nickname;
+            string friendTwo = bAscending ? y.nickname : x.nickname;
 
             return friendOne.CompareTo(friendTwo);
         });

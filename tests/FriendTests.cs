@@ -53,6 +53,30 @@ public class FriendTests
         }
     }
 
+    // The friend page's name sort: ascending lists A to Z, the arrow pressed again Z to A.
+    [Fact]
+    public void FriendListSortsByName()
+    {
+        using (var s = new Session("Mina"))
+        {
+            foreach (string nick in new[] { "Bo", "Al" })
+            {
+                Account a = s.SignUp(nick);
+                Session.Ok(cb => NetManager.RequestFriendShip(false, s.Me.seq, e => cb((int)e)));
+                As(s.Me);
+                Session.Ok(cb => NetManager.RequestFriendShip(true, a.seq, e => cb((int)e)));
+            }
+            if (GameConfiguration.Instance == null) GameConfiguration.Create("settings");   // the rows' memos, as after sign-in
+            var grid = new UnityEngine.GameObject("friends").AddComponent<ExtendScrollFriends>();
+            var lines = grid.GetComponent<ScrollGrid>();
+            lines.columRowAmount = lines.columColAmount = 1;   // one friend a line, as the page's prefab lays it out
+            grid.SetCondition(ElementGameFriends.SortType.Name, true, 0);
+            Assert.Equal(new[] { "Al", "Bo" }, NetManager.invenFriends.Select(f => f.nickname));
+            grid.Sort(ElementGameFriends.SortType.Name, false);
+            Assert.Equal(new[] { "Bo", "Al" }, NetManager.invenFriends.Select(f => f.nickname));
+        }
+    }
+
     [Fact]
     public void RecommendAndRemove()
     {

@@ -20,11 +20,11 @@ public class ExtendScrollGiftFriend : ScrollLimitedController
         onSelectCallback = pCallback;
 
         coupleSeq = NetManager.user.couple_seq;
-        // Empty or "a" shows every friend and reuses NetManager.invenFriends itself, so a later
-        // Insert in SortList adds to that shared list.
+        // Empty or "a" shows every friend, in a copy of NetManager.invenFriends, so SortList's
+        // Insert and Sort leave that shared list as it is.
         if (true == string.IsNullOrEmpty(pGender) || true == pGender.Equals("a"))
         {
-            friendList = NetManager.invenFriends;
+            friendList = new List<NetData.Friend>(NetManager.invenFriends);
         }
         else
         {

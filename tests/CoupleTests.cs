@@ -37,6 +37,12 @@ public class CoupleTests
             Session.Ok(cb => NetManager.CoupleOnEnterRequest(other.seq, false, (e, i) => { info = i; cb((int)e); }));
             Assert.True(info.Single().IsCouple);
             Assert.Equal("Other", NetManager.coupleUser.nickname);
+            // The gift list shows the partner (no friend) first, and leaves the friend list as it is.
+            var gift = new UnityEngine.GameObject("gift").AddComponent<ExtendScrollGiftFriend>();
+            gift.GetComponent<ScrollGrid>().columRowAmount = gift.GetComponent<ScrollGrid>().columColAmount = 1;
+            gift.SetCondition(string.Empty, null);
+            Assert.Equal(1, gift.gridMaxAmount);
+            Assert.Empty(NetManager.invenFriends);
 
             Session.Ok(cb => NetManager.CoupleBreak(e => cb((int)e)));
             Assert.Equal(0, NetManager.user.couple_seq);

@@ -27,7 +27,7 @@ public class PVPCrewInfo : UIBehaviour
 
     public ExtendScrollCrewGroup grid = null;
 
-    private int maxCrewGroup;
+    private int maxCrewGroup = -1;   // nothing cached yet, as after ClearData
     private int nowViewGroup = 0;
 
     private uint reqGroupInfo = 0;
@@ -49,8 +49,8 @@ public class PVPCrewInfo : UIBehaviour
         OnReqGroupInfoCallback pCallback, OnSelectCrewCallback pSelectCallback = null)
     {
         // A rebuild is needed only when switching from one mode to another; the first Init
-        // (cur_mode still 0) and repeat opens in the same mode keep the cached groups and clear
-        // data.
+        // (cur_mode still 0) builds the groups as nothing is cached, and repeat opens in the same
+        // mode keep the cached groups and clear data.
         bool IsReNew = (cur_mode != 0 && cur_mode != pMode);
 
         cur_mode = pMode;

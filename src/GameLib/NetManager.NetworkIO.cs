@@ -1179,18 +1179,15 @@ namespace GameLib
 
         //
         //-----------------------------------------------------------------------------------
-        public static ErrorCode LoginFireBase()
+        public static void LoginFireBase(OnCompleteResult pCallback)
         {
             //
-            var result = ErrorCode.CLEAR;
             var msgSet = new NetMsg.NetMsgReq();
             msgSet.cmdBlocks.Add("firebase_login".InDataStrings().GetMsgReqBlock());
 
-            //
+            // The reply comes after this method returns, so its code goes to pCallback.
             NetManager.DoRequestBegin(msgSet, (ErrorCode rErrorCode, List<NetMsg.NetMsgRes.NetMsgResBlock> rCmdList) =>
             {
-                result = rErrorCode;
-
                 // Log out
                 if ((UISceneController.Instance.GetLastError().status != GameLib.PreventLoader.Error.Status.CLEAR) ||
                    (UISceneController.Instance.GetLastError().status != GameLib.PreventLoader.Error.Status.CLEAR))
@@ -1201,13 +1198,10 @@ namespace GameLib
                     FB.LogOut();
                 }
 
-
+                pCallback(rErrorCode);
                 return;
             }
             );
-
-            //
-            return result;
         }
     }
     #endregion

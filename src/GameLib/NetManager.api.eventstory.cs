@@ -76,9 +76,21 @@ namespace GameLib
             }
             pReq.Add(pReq_event_story_record_list);
 
-            // The response goes to OnResultLogin, so pCallback is only invoked on the early
-            // failure path.
-            Send(pReq, OnResultLogin);
+            Send(pReq, delegate (ErrorCode pErrCode, List<NetMsgRes.NetMsgResBlock> pCmdList) {
+
+                // Stays null when the request fails, as on the early failure path.
+                List<EstoryFriend> pList = null;
+
+                if (pErrCode == ErrorCode.Success)
+                {
+                    pList = pCmdList[0].ConvertToInData<List<EstoryFriend>>("friend_list");
+                }
+
+                if (pCallback != null)
+                {
+                    pCallback(pErrCode, pList);
+                }
+            });
         }
     }
 }

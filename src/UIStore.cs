@@ -131,7 +131,7 @@ public class UIStore : MonoBehaviour {
         _isInit = true;
 
         // Blocks a second tab switch while a load is in flight. ActivateTab clears the flag, so a
-        // request that never reports success leaves every tab locked.
+        // request that never answers leaves every tab locked.
         if (_isChaningTab) {
             return;
         }
@@ -196,15 +196,14 @@ public class UIStore : MonoBehaviour {
 
         {
             // pLock is captured by the callback. The coroutine polls it each frame, and it clears
-            // only on ErrorCode.NONE, so a failed load keeps the loader hidden but the coroutine
-            // waits forever.
+            // on any reply; a failed load keeps the starting empty list.
             bool pLock = pServer;
             if (pLock) {
                 loader.SetActive(true);
                 netStore.LOAD_MONTHLY_PRODUCT_PKG(BuildConfiguration.BUILD_TARGET_STORE, new NetStoreManager.OnLoadCompleteProductWithCash((pErrorCode, pProduct, pReal, pBonuse) => {
                     loader.SetActive(false);
+                    pLock = false;
                     if (pErrorCode == GameLib.NetManager.ErrorCode.NONE) {
-                        pLock = false;
                         reciveProducts = pProduct;
                         assetsInfo.UpdateHolder(pReal, pBonuse);
                     }
@@ -251,8 +250,8 @@ public class UIStore : MonoBehaviour {
                 loader.SetActive(true);
                 netStore.LOAD_CASH_PRODUCT(BuildConfiguration.BUILD_TARGET_STORE, new NetStoreManager.OnLoadCompleteProductWithCash((pErrorCode, pProduct, pReal, pBonuse) => {
                     loader.SetActive(false);
+                    pLock = false;
                     if (pErrorCode == GameLib.NetManager.ErrorCode.NONE) {
-                        pLock = false;
                         reciveProducts = pProduct;
                         assetsInfo.UpdateHolder(pReal, pBonuse);
                     }
@@ -280,8 +279,8 @@ public class UIStore : MonoBehaviour {
                 loader.SetActive(true);
                 netStore.LOAD_CASH_PRODUCT_PKG(BuildConfiguration.BUILD_TARGET_STORE, new NetStoreManager.OnLoadCompleteProductWithCash((pErrorCode, pProduct, pReal, pBonuse) => {
                     loader.SetActive(false);
+                    pLock = false;
                     if (pErrorCode == GameLib.NetManager.ErrorCode.NONE) {
-                        pLock = false;
                         reciveProducts = pProduct;
                         assetsInfo.UpdateHolder(pReal, pBonuse);
                     }
@@ -332,8 +331,8 @@ public class UIStore : MonoBehaviour {
                 loader.SetActive(true);
                 netStore.LOAD_GROWTH_PRODUCT_PKG(BuildConfiguration.BUILD_TARGET_STORE, new NetStoreManager.OnLoadCompleteProductWithCash((pErrorCode, pProduct, pReal, pBonuse) => {
                     loader.SetActive(false);
+                    pLock = false;
                     if (pErrorCode == GameLib.NetManager.ErrorCode.NONE) {
-                        pLock = false;
                         reciveProducts = pProduct;
                         assetsInfo.UpdateHolder(pReal, pBonuse);
                     }

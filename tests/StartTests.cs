@@ -548,6 +548,13 @@ public class StartTests
                 TapWhen(() => true, "IAP_STORE/tabDEN");
                 TapWhen(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase") && !Active("IAP_STORE/contentRUBY"), "IAP_STORE/tabRUBY");
             }
+            // A server error on the monthly list still shows its page, and the tabs stay free.
+            Func<Call, Obj> iapList = server.TcpCommands["get_iap_list"];
+            server.TcpCommands["get_iap_list"] = c => c.Str("prod_type") == "m" ? throw new Fail(StoreErr.INAPP_NOT_FIND) : iapList(c);
+            TapWhen(() => Active("IAP_STORE/contentRUBY/grid_rb/0/btnPurchase"), "IAP_STORE/tabMONTHLY");
+            TapWhen(() => Active("IAP_STORE/contentMONTHLY"), "IAP_STORE/tabDEN");
+            Run(() => Active("IAP_STORE/contentDEN/grid_dn/0/btnPurchase"));
+            server.TcpCommands["get_iap_list"] = iapList;
             TapWhen(() => true, "IAP_STORE/btnClose");
             // A couple mission both partners cleared shows its clear without the open state's progress, rewards and claim.
             lock (server.Sync)

@@ -525,7 +525,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
     if (string.IsNullOrEmpty(_webNet.error) == false)
     {
       Debug.LogErrorFormat("###### DownLoadBundle Error@@@!!! : {0} Path : {1}", _webNet.error, _webNet.url);
-      this.ShowError(pBundleName, pFileSize, bundleHash, pOnProgressByNum);
+      this.ShowError(pBundleName, pFileSize, bundleHash, pEndAction, pOnProgressByNum);
       yield break;
     }
 
@@ -541,7 +541,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
          Application.Quit();
         }, null);
      }, 
-     pOnProgressByNum, () =>
+     pOnProgressByNum, pEndAction, () =>
      {
         isEnd = true;
      });
@@ -555,7 +555,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
 
     if (isOccurError || isWritable == false)
     {
-      this.ShowError(pBundleName, pFileSize, bundleHash, pOnProgressByNum);
+      this.ShowError(pBundleName, pFileSize, bundleHash, pEndAction, pOnProgressByNum);
       yield break;
     }
 
@@ -571,13 +571,13 @@ public class BundleManager : SingletonWithMono<BundleManager>
     if (pEndAction != null) pEndAction();
   }
 
-  void ShowError(string pBundleName, float pFileSize, string bundleHash, System.Action pOnProgressByNum = null)
+  void ShowError(string pBundleName, float pFileSize, string bundleHash, System.Action pEndAction, System.Action pOnProgressByNum = null)
   {
     downloading_processing -= pFileSize;
 
     ShowErrorMsg("ERROR_NET_INSTABILITY", () =>
      {
-       this.StartCoroutine(this.DownLoadBundle(pBundleName, pFileSize, bundleHash, pOnProgressByNum));
+       this.StartCoroutine(this.DownLoadBundle(pBundleName, pFileSize, bundleHash, pEndAction, pOnProgressByNum));
      }, Application.Quit);
   }
 
@@ -588,6 +588,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
     string bundleHash,
     System.Action<FILEERROR> pOnError,
     System.Action pOnProgressByNum,
+    System.Action pEndAction,
     System.Action pEndCallback
     ) 
   {
@@ -608,7 +609,7 @@ public class BundleManager : SingletonWithMono<BundleManager>
             if (!result.IsCompleted)
             {
               //Async 중 오류
-              ShowError(pBundleName, pFileSize, bundleHash, pOnProgressByNum);
+              ShowError(pBundleName, pFileSize, bundleHash, pEndAction, pOnProgressByNum);
             }
             else
             {

@@ -36,7 +36,14 @@ public class StartTests
             Run(() => Active("UISceneController"));
             Assert.False(UISceneController.Instance.IsShowAlert());
 
-            TapWhen(() => AlertSays("download"), "UISceneController/compAlert/btnSelectOK");
+            // A bundle download that fails (the server's files moved) asks to try again; the retry, with
+            // the files back, finishes the download.
+            Run(() => AlertSays("download"));
+            server.Options.BundleVersion++;
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
+            Run(() => AlertSays("unstable"));
+            server.Options.BundleVersion--;
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
             TapWhen(() => AlertSays("guest"), "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("IntroMain/IntroLogin/touchArea"), "IntroMain/IntroLogin/touchArea");

@@ -234,10 +234,10 @@ public class TutorialSupport : MonoBehaviour
                 uiCtrl.StopPositionHole1();
                 uiCtrl.HideBorder();
                 break;
-            case GameLib.TutorialParam.DialogueType.TEXTNFOCUS1:
-            // These step types create no hole or arrow here, so there is nothing to stop.
+            // A stand-by step creates no hole or arrow here, so there is nothing to stop.
             case GameLib.TutorialParam.DialogueType.TUTO_STAND_BY:
                 break;
+            case GameLib.TutorialParam.DialogueType.TEXTNFOCUS1:
             default:
                 uiCtrl.StopPositionHole1WithArrow();
                 uiCtrl.SetHideArrow();

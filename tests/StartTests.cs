@@ -77,7 +77,13 @@ public class StartTests
                     // The mail box tutorial (A9, not done on this server) through TutorialMgr: its focus opens the mail box,
                     // its text tells of the gifts, its focus on the back button returns; the step is saved on the server.
                     TapWhen(() => true, touch);
-                    TapWhen(() => Text("TutorialMgr/dicCanvas/holder/txt") == GameLib.NetTable.tutorialParam.Single(p => p.phase == 9 && p.order == 1).description, touch);
+                    Run(() => Text("TutorialMgr/dicCanvas/holder/txt") == GameLib.NetTable.tutorialParam.Single(p => p.phase == 9 && p.order == 1).description);
+                    Run(Wait(40));
+                    Assert.True(Active("TutorialMgr/arrow") && Active("TutorialMgr/maskCanvas/border0"));
+                    Commands.Tap(touch);
+                    // The text step's focus, arrow and border, ends with it.
+                    Assert.False(Active("TutorialMgr/arrow") || Active("TutorialMgr/maskCanvas/border0"));
+                    Run(Wait(40));
                     TapWhen(() => Active("Canvas/Main/LTBack") && !Active("TutorialMgr/dicCanvas/holder"), touch);
                     Run(() => !Active("TutorialMgr") && UISceneController.Instance.CurPage == UISceneController.Page.MAIN_DEFAULT);
                     lock (server.Sync) Assert.Equal("yyyyyyyyyyyy", server.Accounts.Single(a => a.nick == "Mina").tutorial);

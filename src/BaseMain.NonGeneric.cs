@@ -59,13 +59,11 @@ public class BaseMain : MonoBehaviour
 		// up defaultPage among the pages added for sceneType.
 		UISceneController.Instance.AddSceneToPages(this.sceneType, this.stateGroup);
 
-		StartCoroutine(this.CheckState());
-
 		//Transition控制
 		StartCoroutine(UISceneController.Instance.RunUDPNet(this.netType));
 
-		// The sound manager is initialized before IsMainInit is checked, and before CheckState can
-		// reach PlayBgmByRandom after its first frame wait.
+		// The sound manager is initialized before IsMainInit is checked, and before CheckState
+		// starts, as CheckState reaches PlayBgmByRandom at once when no page change is in progress.
 		SingletonWithMono<SoundManager>.Instance.Initialize();
 
 		// The music list is switched only when a BGM component exists and the main music has not
@@ -75,6 +73,8 @@ public class BaseMain : MonoBehaviour
 		{
 			SingletonWithMono<SoundManager>.Instance.ChangeMusicList(true);
 		}
+
+		StartCoroutine(this.CheckState());
 
 		SingletonWithMono<PopupManager>.Instance.InitSceneOpen();
 	}

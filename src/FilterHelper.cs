@@ -134,16 +134,14 @@ public class FilterHelper
         input = RemoveBlank(input);
 
         Regex regex = new Regex(richtextPattern, RegexOptions.IgnoreCase);
-        Match match = regex.Match(input);
 
-        // Every match is replaced by hearts as long as the first match, so tags of other lengths
-        // change the string length.
-        StringBuilder stringBuilder = new StringBuilder(regex.Replace(input, new string('♥', match.Length)));
+        // Every match is replaced by as many hearts as it has characters, so the length stays the
+        // same for AddBlank.
+        StringBuilder stringBuilder = new StringBuilder(regex.Replace(input, m => new string('♥', m.Length)));
 
         regex = new Regex(emojiPattern, RegexOptions.IgnoreCase);
-        match = regex.Match(stringBuilder.ToString());
 
-        stringBuilder = new StringBuilder(regex.Replace(stringBuilder.ToString(), new string('♥', match.Length)));
+        stringBuilder = new StringBuilder(regex.Replace(stringBuilder.ToString(), m => new string('♥', m.Length)));
 
         string subString = string.Empty;
         string lowerString = string.Empty;

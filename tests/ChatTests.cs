@@ -135,6 +135,15 @@ public class ChatTests
         }
     }
 
+    // A line typed in the chat window (ChatOrigin) goes out through FilterHelper.ReplaceBanword: each emoji, of one
+    // character or of two, becomes a heart per character, and the blanks go back where they were.
+    [Fact]
+    public void TypedLineMasksEachEmojiAndKeepsItsBlanks()
+    {
+        Assert.Equal("Hi ♥♥♥.", FilterHelper.ReplaceBanword("Hi ❤😀."));
+        Assert.Equal("♥♥♥ all.", FilterHelper.ReplaceBanword("😀❤ all."));
+    }
+
     static int Global(Client c)
     {
         return ((Queue<ChatUINetController.ChatParam>)typeof(ChatUINetController)

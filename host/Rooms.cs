@@ -158,6 +158,20 @@ public static partial class Scenes
             pop.configMusic = Child<PVPConfigMusic>(root.transform, "configMusic");
             pop.configPhase = Child<PVPConfigPhase>(root.transform, "configPhase");
             pop.configStage = Child<PVPConfigStage>(root.transform, "configStage");
+            // The crew panel's group row: five crew slots (ItemCrewGroup's MAX_NPC), each a picture button with its
+            // grade, clear and select marks.
+            pop.configCrew.grid = Child<RectTransform>(pop.configCrew.transform, "grid").gameObject.AddComponent<ExtendScrollCrewGroup>();
+            ScrollGrid crewGrid = pop.configCrew.grid.GetComponent<ScrollGrid>();
+            crewGrid.columRowAmount = crewGrid.columColAmount = 1;
+            crewGrid.instatiateTrs = Child<RectTransform>(pop.configCrew.grid.transform, "row");
+            crewGrid.instatiateTrs.sizeDelta = new Vector2(100f, 100f);
+            var crewRow = crewGrid.instatiateTrs.gameObject.AddComponent<ItemCrewGroup>();
+            crewRow.btnNpcs = Buttons(crewRow, Numbered("npc", 5));
+            crewRow.objCrewInfos = Array.ConvertAll(crewRow.btnNpcs, b => b.gameObject);
+            crewRow.imgNpcs = Each<Image>(crewRow.btnNpcs);
+            crewRow.imgGrades = Row<Image>(crewRow, Numbered("grade", 5));
+            crewRow.objClears = Objects(crewRow.transform, false, Numbered("clear", 5));
+            crewRow.objSelects = Objects(crewRow.transform, false, Numbered("select", 5));
             Component[] panels = { pop.configRoom, pop.configCrew, pop.configMusic, pop.configPhase, pop.configStage };
             ButtonFx[] tabs = Row<ButtonFx>(pop, Names<PopPvpRoomConfig.Tab>("tab"));
             for (int i = 0; i < tabs.Length; i++)

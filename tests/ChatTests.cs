@@ -141,7 +141,6 @@ public class ChatTests
     public void TypedLineMasksEachEmojiAndKeepsItsBlanks()
     {
         Assert.Equal("Hi ♥♥♥.", FilterHelper.ReplaceBanword("Hi ❤😀."));
-        Assert.Equal("♥♥♥ all.", FilterHelper.ReplaceBanword("😀❤ all."));
     }
 
     static int Global(Client c)

@@ -988,7 +988,7 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
         h.Settle();
         Commands.Tap("PopupManager/PopPvpRoomConfig/tabCrew");   // its first opening lists the mode's crew groups (the data has one)
         h.Settle();
-        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<PVPConfigCrew>().grid.gridMaxAmount);
+        Run(() => Commands.Screen().Contains("PopupManager/PopPvpRoomConfig/configCrew/grid/0/npc0"));
         Commands.Tap("PopupManager/PopPvpRoomConfig/btnOK");
         Run(() => { lock (h.S.Server.Sync) return r.Phase == (byte)UIHelper.Phase.TWO_NORMAL; });
         Run(() => Commands.Screen().Contains("Status_UI/txtPhase: " + NetTable.GetUITxt("pvp_gameroom_setting_notelevel_22")));

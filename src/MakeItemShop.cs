@@ -161,6 +161,7 @@ public class MakeItemShop : MonoBehaviour, IItemShop
                 if (pPrice.dn > 0)
                 {
                     string sQulity = UIHelper.Money.dn.ToString();
+                    matchingItem = null;
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i].quality.Equals(sQulity))
@@ -182,6 +183,7 @@ public class MakeItemShop : MonoBehaviour, IItemShop
                 if (pPrice.sc > 0)
                 {
                     string sQulity = UIHelper.Money.sc.ToString();
+                    matchingItem = null;
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i].quality.Equals(sQulity))

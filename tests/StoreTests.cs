@@ -290,6 +290,7 @@ public class StoreTests
     public void TheLuckyBoxDrawsFreeOncePerCooltimeThenForItsPrice()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Load())
         using (Tables.Loader())
         {
             NetData.CoolTimeGacha cool = null;
@@ -299,6 +300,12 @@ public class StoreTests
 
             lock (s.Server.Sync) { s.Me.money["dn"] = 1000; s.Me.money["rb"] = 0; s.Me.money["tg"] = 1; }
             Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // free
+            // The shop's list (MakeItemShop.InitItemList) times only the rb single by an rb cool time.
+            var shop = new GameObject("shop").AddComponent<MakeItemShop>();
+            shop.InitItemList(new System.Collections.Generic.List<NetData.CoolTimeGacha.Cool> { new NetData.CoolTimeGacha.Cool { quality = "rb", cooltime = 60, remain_sec = 60 } },
+                new NetData.CoolTimeGacha.Price { rb = 30, dn = 1000, sc = 10 });
+            var draws = (System.Collections.Generic.List<ShopHelper.ItemShopParam>)typeof(MakeItemShop).GetField("itemList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shop);
+            Assert.Equal(new[] { "rb" }, draws.Where(d => d.coolTimeData != null).Select(d => d.gachaType.ToString()));
             lock (s.Server.Sync) s.Me.money["dn"] = 1000;
             Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // 1000 den
             lock (s.Server.Sync) s.Me.money["dn"] = 999;

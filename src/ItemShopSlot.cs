@@ -100,11 +100,12 @@ public class ItemShopSlot : ScrollItem
             }
             else
             {
-                // When a ticket count covers the draw, the price shows the owned ticket count with
-                // the ticket icon. Otherwise it falls back to the revalue price.
-                if ((pParam.gachaType == ShopHelper.GachaType.rb || pParam.gachaType == ShopHelper.GachaType.dn) && pParam.count <= NetManager.monetary.tg)
-                    UpdateUIData(pParam.revalueType, "common_number3", pParam.revalue);
-                else if (pParam.count <= NetManager.monetary.tj)
+                // When the draw's own ticket (tg for rb, tj for rb1) covers it, the price shows the
+                // owned ticket count with the ticket icon. Otherwise it falls back to the revalue
+                // price.
+                if (pParam.gachaType == ShopHelper.GachaType.rb && pParam.count <= NetManager.monetary.tg)
+                    UpdateUIData(pParam.GetTicketType(), "common_number1", NetManager.monetary[pParam.GetTicketType().ToString()]);
+                else if (pParam.gachaType == ShopHelper.GachaType.rb1 && pParam.count <= NetManager.monetary.tj)
                     UpdateUIData(pParam.GetTicketType(), "common_number1", NetManager.monetary[pParam.GetTicketType().ToString()]);
                 else
                     UpdateUIData(pParam.revalueType, "common_number3", pParam.revalue);

@@ -300,12 +300,17 @@ public class StoreTests
 
             lock (s.Server.Sync) { s.Me.money["dn"] = 1000; s.Me.money["rb"] = 0; s.Me.money["tg"] = 1; }
             Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // free
-            // The shop's list (MakeItemShop.InitItemList) times only the rb single by an rb cool time.
+            // The shop's list (MakeItemShop.InitItemList) times only the rb single by an rb cool time, and the rb row
+            // (ItemShopSlot) shows the tg ticket that pays it, not its rubies.
             var shop = new GameObject("shop").AddComponent<MakeItemShop>();
             shop.InitItemList(new System.Collections.Generic.List<NetData.CoolTimeGacha.Cool> { new NetData.CoolTimeGacha.Cool { quality = "rb", cooltime = 60, remain_sec = 60 } },
                 new NetData.CoolTimeGacha.Price { rb = 30, dn = 1000, sc = 10 });
             var draws = (System.Collections.Generic.List<ShopHelper.ItemShopParam>)typeof(MakeItemShop).GetField("itemList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shop);
             Assert.Equal(new[] { "rb" }, draws.Where(d => d.coolTimeData != null).Select(d => d.gachaType.ToString()));
+            typeof(SprRefer).GetField("goods", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(SprRefer.Instance, new Sprite[8]);   // the money icons, as the host's prefab has them
+            ItemShopSlot row = UnityEngine.Object.Instantiate(Resources.Load<ItemShopSlot>("ItemShopSlot"));
+            row.OnUpdate(new ShopHelper.ItemShopParam(UIHelper.Money.rb, ShopHelper.GachaType.rb, 1, 30, null, NetManager.ServerTime), null, Resources.Load<Sprite>("treasure"));
+            Assert.Equal(string.Format(NetTable.GetUITxt("common_number1"), 1), row.txtPrice.text);
             lock (s.Server.Sync) s.Me.money["dn"] = 1000;
             Assert.Equal(0, Draw(ShopHelper.GachaType.dn, 1));     // 1000 den
             lock (s.Server.Sync) s.Me.money["dn"] = 999;

@@ -159,8 +159,8 @@ public class UIEventRoulette : MonoBehaviour
 
         for (int i = 0; i < rouletteInfo.reward_status.Count; i++)
         {
-            // Marks every tier whose reward_num is at least the new curr_num as reached.
-            if (rouletteInfo.reward_status[i].reward_num >= rouletteInfo.curr_num)
+            // Marks every tier whose reward_num is at most the new curr_num as reached.
+            if (rouletteInfo.reward_status[i].reward_num <= rouletteInfo.curr_num)
                 rouletteInfo.reward_status[i].success = "y";
         }
         script[index].SetReward(rouletteInfo.reward_status, rouletteInfo.curr_num);

@@ -100,6 +100,7 @@ public class StoreTests
     public void TheRouletteSpinsForTicketsAndEachReachedTierIsTakenOnce()
     {
         using (var s = new Session("Mina"))
+        using (Tables.Loader())
         {
             var net = new GameObject("store").AddComponent<NetStoreManager>();
             Session.Ok(cb => NetManager.NewBadgeRefresh(e => cb((int)e)));
@@ -123,6 +124,20 @@ public class StoreTests
             Assert.Equal(2, list[0].prod_list.Sum(p => p.curr_num));
             Assert.Equal(new[] { "y", "n" }, list[0].reward_status.Select(r => r.complete));
             lock (s.Server.Sync) Assert.Equal(2, s.Me.roulette_spins["rl1"]);
+
+            // Spun to 5 elsewhere since the list came, a spin on the roulette page (UIEventRoulette, on a wheel layout)
+            // passes tier 2's 5 and marks it reached, so its reward is offered.
+            lock (s.Server.Sync) { s.Me.roulette_spins["rl1"] = 5; s.Me.money["to"] = 1; }
+            var page = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("EventRoulette_0001")).GetComponent<UIEventRoulette>();
+            page.type = new[] { UnityEngine.Object.Instantiate(Resources.Load<GameObject>("wheel")) };
+            page.script = new[] { page.type[0].GetComponent<UIRoulette>() };
+            page.btnStart = new[] { page.type[0].GetComponent<UnityEngine.UI.Button>() };
+            page.SetListenerPolicy(UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/STORE_PACKAGE")).GetComponent<UIPackage>(),
+                UIEventRoulette.ROULETTE_TYPES.ACTION.ROTATE, list[0], null);
+            page.btnStart[0].onClick.Invoke();
+            Run(() => list[0].curr_num == 6);
+            EngineHost.Step(1 / 60f);   // the page's wait on the reply ends at the frame's end
+            Assert.Equal(new[] { "y", "y" }, list[0].reward_status.Select(r => r.success));
         }
     }
 

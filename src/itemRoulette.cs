@@ -25,7 +25,9 @@ public class itemRoulette : MonoBehaviour {
 	public int id;
 	public string prod_id;
 
-	private Color onColor;
+	// A flash lights the slot white, as a prize slot's fade ends; offColor stays transparent black,
+	// so imgBg is hidden at rest and dims the slot between flashes.
+	private Color onColor = Color.white;
 	private Color offColor;
 	private float slowTime;
 

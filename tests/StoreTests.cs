@@ -141,7 +141,8 @@ public class StoreTests
         }
     }
 
-    // The round roulette's layout switches its objects on as it is shown (its OnEnable).
+    // The round roulette's layout switches its objects on as it is shown (its OnEnable). A board slot's background
+    // (itemRoulette) is hidden at rest and flashes while the board spins.
     [Fact]
     public void TheRoundRouletteShowsItsObjectsWhenEnabled()
     {
@@ -152,6 +153,16 @@ public class StoreTests
         round.activeObject[0].SetActive(false);
         go.SetActive(true);
         Assert.True(round.activeObject[0].activeSelf);
+
+        var slot = new GameObject("slot").AddComponent<itemRoulette>();
+        slot.imgBg = new GameObject("bg").AddComponent<UnityEngine.UI.Image>();
+        slot.sprBg = new Sprite[2];
+        slot.InitBlank(0, 0.3f);
+        Assert.Equal(0, slot.imgBg.color.a);
+        slot.StartBlank();
+        float brightest = 0;
+        for (int i = 0; i < 60; i++) { EngineHost.Step(1 / 60f); brightest = Math.Max(brightest, slot.imgBg.color.r); }
+        Assert.InRange(brightest, 0.9f, 1);
     }
 
     static int BuyPlus(NetData.PlusStoreInfo i, NetData.ObtainObj bp, int payQty)

@@ -1158,9 +1158,10 @@ public partial class MainUIDecoShop : UIBaseState
         }
         int idx = decoSkinParts.FindIndex(pPart);
         DecoShopParam shopParams = GetDecoItem(NetManager.user.GetDecoSkinId(pPart));
-        // This resets the part to the user's currently worn skin. If no shop row matches,
-        // GetDecoItem returns null.
-        selectShopPram = new DecoSkinData(shopParams);
+        // This resets the part to the user's currently worn skin. A worn skin with no shop row is
+        // shown as it is, owned and at no price.
+        selectShopPram = shopParams != null ? new DecoSkinData(shopParams)
+            : new DecoSkinData(pPart, NetManager.user.GetDecoSkinId(pPart), UIHelper.Money.rb.ToString(), 0, 0, null);
         UpdateDecoSetSlot(idx, null);
     }
     #endregion

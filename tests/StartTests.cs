@@ -463,6 +463,14 @@ public class StartTests
             TapWhen(() => true, "Canvas/Main/MainUIDefault/Center/objPopup/grid/3/btnSlot");
             TapWhen(() => Text("Canvas/Main/MainUIDecoShop/textPrice") == "0", "Canvas/Main/MainUIDecoShop/scrollNick/0/button");
             Assert.Equal("300", Text("Canvas/Main/MainUIDecoShop/textPrice"));
+            // A worn keynote skin with no shop row: the skin tab's keynote slot shows it as worn, at no price.
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").deco["k"] = "kn0009";
+            bool reread = false;
+            GameLib.NetManager.AccountRefresh(e => reread = true);
+            Run(() => reread);
+            TapWhen(() => true, "Canvas/Main/MainUIDecoShop/togDecoSkin");
+            Run(() => Text("Canvas/Main/MainUIDecoShop/skinSlot4/txtPrice") == "0");
+            lock (server.Sync) server.Accounts.Single(a => a.nick == "Mina").deco.Remove("k");
             BackToLobby();
             // The crown at level 25 (an operator's edit, read as a sign-in does): no crown yet is one whole step;
             // a refused step is told and a taken one shows the next level; either answer lowers the loader.

@@ -102,6 +102,12 @@ public class NetManagerTests
         var empty = new NetManager.NetResult { resultCode = 0, data = "{\"payload\":7,\"err_cd\":0}" };
         Assert.Equal(-99999, NetManager.CheckValidMsgBlock(out blocks, empty));
         Assert.Empty(blocks);
+
+        // Passing blocks without their record lists are applied as nothing (no friends), not thrown on.
+        var bare = new NetManager.NetResult { resultCode = 0, data = "{\"payload\":7,\"err_cd\":0,\"res_list\":[{\"cmd\":\"get_story_record_list\",\"err_cd\":0}," +
+            "{\"cmd\":\"set_costume_purchase\",\"err_cd\":0},{\"cmd\":\"set_garden_put_acc\",\"err_cd\":0},{\"cmd\":\"get_friend_list\",\"err_cd\":0}]}" };
+        typeof(NetManager).GetMethod("ApplyReciveState", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { bare, null });
+        Assert.Empty(NetManager.invenFriends);
     }
 
     // The alerts show NetTable.GetSystemTxt(code.ToString()): each code the server stand-in answers has its row,

@@ -31,13 +31,13 @@ namespace GameLib
                     break;
 
                 case CMD.get_friend_list:
-                    invenFriends = new List<NetData.Friend>(block.ConvertToInData<NetData.Friend[]>("friend_list"));
+                    invenFriends = block.ConvertToInData<NetData.Friend[]>("friend_list")?.ToList();
                     invenFriends = invenFriends ?? new List<NetData.Friend>();
                     break;
 
                 case CMD.get_story_record_list:
                     {
-                        List<NetData.SenarioRecord> invenSotryTemp = new List<NetData.SenarioRecord>(block.ConvertToInData<NetData.SenarioRecord[]>("record_list"));
+                        List<NetData.SenarioRecord> invenSotryTemp = block.ConvertToInData<NetData.SenarioRecord[]>("record_list")?.ToList();
                         if (invenSotryTemp == null)
                             return;
                         // Merges rather than replaces. A record keyed by episode, stage and mode
@@ -55,7 +55,7 @@ namespace GameLib
                     }
 
                 case CMD.get_story_rating_status:
-                    invenStarClear = new List<NetData.AchieveSenarioClear>(block.ConvertToInData<NetData.AchieveSenarioClear[]>("rating_status"));
+                    invenStarClear = block.ConvertToInData<NetData.AchieveSenarioClear[]>("rating_status")?.ToList();
                     invenStarClear = invenStarClear ?? new List<NetData.AchieveSenarioClear>();
                     break;
 
@@ -93,7 +93,7 @@ namespace GameLib
                         // This is a full rebuild. Every sub-list is cleared first, so the reply
                         // must hold the complete costume list.
                         invenCostume.Clear();
-                        List<NetData.Costume> costumesAll = new List<NetData.Costume>(block.ConvertToInData<NetData.Costume[]>("costume_list"));
+                        List<NetData.Costume> costumesAll = block.ConvertToInData<NetData.Costume[]>("costume_list")?.ToList();
                         if (costumesAll == null)
                             return;
                         for (int i = 0; costumesAll.Count > i; ++i)
@@ -128,14 +128,14 @@ namespace GameLib
 
                 case CMD.get_cody_list:
                     {
-                        invenCodies = new List<NetData.Codi>(block.ConvertToInData<NetData.Codi[]>("cody_list"));
+                        invenCodies = block.ConvertToInData<NetData.Codi[]>("cody_list")?.ToList();
                         invenCodies = invenCodies ?? new List<NetData.Codi>();
                         break;
                     }
 
                 case CMD.set_costume_purchase:
                     {
-                        List<NetData.Costume> costumes = new List<NetData.Costume>(block.ConvertToInData<NetData.Costume[]>("costume_list"));
+                        List<NetData.Costume> costumes = block.ConvertToInData<NetData.Costume[]>("costume_list")?.ToList();
                         // Read before the null check, so the surprise buy count is parsed even for
                         // a reply with no costumes.
                         int addAmount = block.ConvertToInData<int>("sur_dc_buy_cnt");
@@ -227,7 +227,7 @@ namespace GameLib
                 case CMD.set_garden_acc_ex_reward:
                 case CMD.set_garden_put_fertilizer:
                     {
-                        List<NetData.GardenProduct> tempProdList = new List<NetData.GardenProduct>(block.ConvertToInData<NetData.GardenProduct[]>("product_list"));
+                        List<NetData.GardenProduct> tempProdList = block.ConvertToInData<NetData.GardenProduct[]>("product_list")?.ToList();
                         if (tempProdList == null)
                             return;
                         // A garden command may arrive before any product list has been stored, so
@@ -277,7 +277,7 @@ namespace GameLib
                     break;
 
                 case CMD.get_user_coupons:
-                    invenCoupon = new List<NetData.Coupon>(block.ConvertToInData<NetData.Coupon[]>("coupon_list"));
+                    invenCoupon = block.ConvertToInData<NetData.Coupon[]>("coupon_list")?.ToList();
                     invenCoupon = invenCoupon ?? new List<NetData.Coupon>();
                     break;
 

@@ -78,6 +78,7 @@ public class ChatTests
     public void ChannelChatReachesEveryoneInTheChannel()
     {
         Client mina, bob;
+        System.Net.Sockets.Socket socket;
         using (var s = Start(out mina, out bob))
         using (mina)
         using (bob)
@@ -87,6 +88,9 @@ public class ChatTests
             mina.Net.Request_SendMsg(true, "hi all");
             mina.Net.Request_SendPvpMsg("", "wave");
             Until(() => bob.Queued == 2 && mina.Queued == 2);
+            using (Client idle = Connect())   // released before it sent anything
+                socket = (System.Net.Sockets.Socket)typeof(NetUDPClient).GetField("udpSocket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(idle.Net.netUdpClient);
+            Assert.Throws<ObjectDisposedException>(() => socket.Available);   // Release closed its socket
         }
     }
 

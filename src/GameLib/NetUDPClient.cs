@@ -140,7 +140,7 @@ namespace GameLib
         {
             try
             {
-                udpSocket.Shutdown(SocketShutdown.Both);
+                if (udpSocket.Connected) udpSocket.Shutdown(SocketShutdown.Both);
                 udpSocket.Close();
                 udpSocket = null;
             }
@@ -199,6 +199,10 @@ namespace GameLib
             catch (SocketException se)
             {
                 handler.NetUDP_Error(UDP_ERROR_CODE.UNKNOWN, se.ToString());
+            }
+            catch (Exception e) when (e is ObjectDisposedException || udpSocket == null)
+            {
+                // Release or ReleaseRetry closed the socket: the receive it had pending ends here.
             }
         }
 

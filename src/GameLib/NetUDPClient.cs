@@ -101,7 +101,8 @@ namespace GameLib
                 var remoteEndPoint = (EndPoint)ipEndPoint;
                 udpSocket.BeginReceiveFrom(vBufObj.recvBuffer, 0, vBufObj.recvBuffer.Length, SocketFlags.None, ref remoteEndPoint, new AsyncCallback(RecieveCallback), vBufObj);
             }
-            catch (Exception) {
+            catch (Exception e) {
+                handler.NetUDP_Error(UDP_ERROR_CODE.UNKNOWN, e.ToString());
             }
             return this;
         }

@@ -21,6 +21,7 @@ namespace GameLib
         Socket udpSocket;
         NetUDPHandler handler;
         Queue<NetMessage> messages;
+        readonly object messagesLock = new object();
         Coroutine handlerCoroutine;
         public class NetUDPAsyncObject
         {
@@ -121,15 +122,18 @@ namespace GameLib
             while (true)
             {
                 NetMessage vMessage = null;
-                while (messages.Count > 0)
+                lock (messagesLock)
                 {
-                    vMessage = messages.Dequeue();
-                    if (vMessage != null)
+                    while (messages.Count > 0)
                     {
-                        vMessage.sender = vMessage.Int64;
-                        if (handler != null)
+                        vMessage = messages.Dequeue();
+                        if (vMessage != null)
                         {
-                            handler.SendMessage(vMessage.String, vMessage, SendMessageOptions.DontRequireReceiver);
+                            vMessage.sender = vMessage.Int64;
+                            if (handler != null)
+                            {
+                                handler.SendMessage(vMessage.String, vMessage, SendMessageOptions.DontRequireReceiver);
+                            }
                         }
                     }
                 }
@@ -188,7 +192,7 @@ namespace GameLib
                         var vNetMessage = new NetMessage().Parse(vBufObj.GetData());
                         vNetMessage.endPoint = (IPEndPoint)recievedEndPoint;
                         if (vNetMessage.isAvaliable)
-                            messages.Enqueue(vNetMessage);
+                            lock (messagesLock) messages.Enqueue(vNetMessage);
                         else
                             handler.NetUDP_Error(UDP_ERROR_CODE.INCORRECT_MSG_RECIVED, "Incorrect Message");
                     }

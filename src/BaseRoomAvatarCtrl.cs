@@ -189,10 +189,11 @@ public class BaseRoomAvatarCtrl<T> : UIBehaviour where T : PlayerInfo
                 _IsAvatarSpwaning = pAvatarSeqs.Count > 0;
                 if (_IsAvatarSpwaning)
                 {
-                    // When the object is inactive or the request fails, OnResultActivateAvatar
-                    // never starts, so _IsAvatarSpwaning stays true and the loop keeps waiting.
+                    // When the object is inactive or the request fails, no avatar is made and the
+                    // spawn ends at once, as OnResultActivateAvatar's own end does with no avatars.
                     NetManager.FriendsInqueryInformation(pAvatarSeqs, (e, o) => { 
-                        if (gameObject.activeSelf && e == NetManager.ErrorCode.RETURN_OK) { StartCoroutine(OnResultActivateAvatar(o)); } }
+                        if (gameObject.activeSelf && e == NetManager.ErrorCode.RETURN_OK) { StartCoroutine(OnResultActivateAvatar(o)); }
+                        else { OnCompleteSpwan(); } }
                         );
                     while (_IsAvatarSpwaning) { yield return WaitSecond.EndOfFrame; }
                 }

@@ -280,9 +280,22 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             byte[] list = other.Recv("sRoomIdList");
             Assert.Equal(1, list[0]);
             Assert.Equal(r.Seq, BitConverter.ToInt32(list, 1));
+            // The look-up of the newcomer's avatar fails (a server error): the seat waits without one, and the
+            // next arrival's look-up brings both avatars.
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == h.S.Me.seq && p.GetAvatar() != null));
+            Func<Call, Obj> others = h.S.Server.TcpCommands["get_others_info"];
+            int failed = 0;
+            h.S.Server.TcpCommands["get_others_info"] = c => { failed++; throw new Fail(Err.SERVER); };
             other.Send("qJoinRoom", r.Seq, "");
             Assert.Equal(0, other.Recv("sJoinRoom")[4]);
-            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.Slot == 2));
+            Run(() => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.Slot == 2) && failed > 0);
+            h.S.Server.TcpCommands["get_others_info"] = others;
+            using (UdpPeer third = h.Other())
+            {
+                third.Send("qJoinRoom", r.Seq, "");
+                Assert.Equal(0, third.Recv("sJoinRoom")[4]);
+                Run(() => new[] { other.Acc.seq, third.Acc.seq }.All(s => h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == s && p.GetAvatar() != null)));
+            }
             h.BackToLobby();
             Assert.True(h.InRoom(other.Acc.seq));
         }

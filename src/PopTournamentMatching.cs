@@ -74,10 +74,14 @@ public class PopTournamentMatching : UIBasePopup
         this.avatarList.Clear();
 
         // Stops the loading loop so it cannot call ClosePopup on whatever popup is current after
-        // this one leaves.
+        // this one leaves, and gives back the back key it holds during the match message.
         if (this.coroutinLodingAnim != null)
         {
             StopCoroutine(this.coroutinLodingAnim);
+        }
+        if (this.bMatchSuccess)
+        {
+            UISceneController.Instance.IsAllowMoveBack = true;
         }
 
         if (this.onCompleteCallback != null)

@@ -1338,6 +1338,12 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Commands.Tap(grid + "0/objNormalRect/btnDetail");   // the family's pop-up shows the mark too
             Run(() => UnityEngine.Object.FindObjectOfType<PopFamInfo>()?.baseFam.imgMarks[(int)FamHelper.MarkType.ac].gameObject.activeSelf == true);
             PopupManager.Instance.ClosePopup();
+            // A partner found: the match message holds the back key, and closing the pop-up during it gives the key back.
+            UnityEngine.Object.FindObjectOfType<TournamentUIReady>().OnReciveMatchingResult((byte)TournamentUIReady.MatchingResult.CLEAR, other.Acc.seq);
+            Run(() => !UISceneController.Instance.IsAllowMoveBack);
+            Commands.Tap("PopupManager/PopTournamentMatching/btnClose");
+            Run(() => Commands.Find("PopupManager/PopTournamentMatching") == null);
+            Assert.True(UISceneController.Instance.IsAllowMoveBack);
             ViaMain(Page.MAIN_PAGE_LOBBY);
             h.BackToLobby();
         }

@@ -588,12 +588,16 @@ public class ObserverMode : MonoBehaviour
             if (pErrorCode == GameLib.NetManager.ErrorCode.SUCCESS)
             {
                 reciveAvatars = pResultAvatars;
-                _loadingComplete = true;
             }
+            else
+            {
+                stage.ForceExit(0L);
+            }
+            _loadingComplete = true;
         });
 
-        // The wait continues until a successful reply arrives. An error reply leaves the flag
-        // false.
+        // The wait continues until a reply arrives. An error reply leaves observer mode with the
+        // disconnect alert, and no avatar is made.
         while(_loadingComplete == false)
         {
             yield return WaitSecond.EndOfFrame;

@@ -1482,6 +1482,20 @@ public class RoomTests : IClassFixture<RoomTests.Hall>
             Assert.InRange(int.Parse(left.text.Substring(3)), 10, 12);
             stage.observer.btnObserverExit.onClick.Invoke();
             h.BackToLobby();
+
+            // Coming in again, the players' avatars can't be fetched (a server error): the observer is told and leaves.
+            h.Lobby.SetUDPCommand(PVPUILobby.DO_COMMAND.JOIN_OBSERVER, seq, "");
+            Run(() => UISceneController.Instance.CurPage == Page.MAIN_PAGE_GAMEROOM && Commands.Screen().Contains("btnObserverAction: " + NetTable.GetUITxt("watch_participation"))
+                && h.Room.Avatar_UI.GetPlayers().Any(p => p.Seq == other.Acc.seq && p.GetAvatar() != null));
+            Func<Call, Obj> others = h.S.Server.TcpCommands["get_others_info"];
+            h.S.Server.TcpCommands["get_others_info"] = c => throw new Fail(Err.SERVER);
+            float tapped = Time.realtimeSinceStartup;
+            Commands.Tap(ObserverAction);
+            Run(() => Alert() == NetTable.GetSystemTxt("ERROR_PVP_INGAME_NET_DISCONNECT"));
+            Assert.True(Time.realtimeSinceStartup - tapped < BuildConfiguration.PVP_WAIT_TIME);   // at the reply, not when the stage gives up waiting
+            h.S.Server.TcpCommands["get_others_info"] = others;
+            Dismiss();
+            h.BackToLobby();
         }
     }
 

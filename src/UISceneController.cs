@@ -942,11 +942,16 @@ public class UISceneController : UIBaseState
         UnityEngine.SceneManagement.Scene havingScene = SceneManager.GetActiveScene();
 
         // EndsWith is used rather than equality, so the check holds whatever path or prefix the
-        // active scene name carries. Without pIsForce, a request for the scene already active does
-        // nothing and the callback is never run.
+        // active scene name carries. Without pIsForce, a request for the scene already active
+        // loads nothing and only runs the callback.
         if (havingScene.name.EndsWith(GetSceneName(pToScene)))
         {
-            if (!pIsForce) return;
+            if (!pIsForce)
+            {
+                if (pCallback != null)
+                    pCallback();
+                return;
+            }
         }
 
         // Page lists of the scene being left are dropped before loading, so lookups fail until the

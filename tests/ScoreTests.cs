@@ -50,6 +50,9 @@ public class ScoreTests
                  + Chabo(team, P, 4, 5, 5, false)   // 250*2.5*5*1.3*1.07 = 4346.875
                  + Chabo(team, P, 5, 5, 6, true);   // 800*3.0*6*1.3*1.1*1.07 = 22033.44
         Assert.Equal(2608 + 3129 + 3477 + 4346 + 22033, good);   // 35593
+        // A stage keeps its total in a ShieldInt, which reads back whole at any size.
+        var total = new ShieldInt { RawValue = good * 1001 };
+        Assert.Equal(35628593, total.RawValue);
 
         // With misses: the misses add nothing, the other chabos have fewer correct notes.
         int missed = Chabo(team, P, 1, 5, 5, false)                                     // 2608.125

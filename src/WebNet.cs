@@ -112,10 +112,11 @@ public class WebNet : IEnumerable
         }
         catch (WebException e)
         {
-            // With no response (DNS or connection failure) the download ends silently with error
-            // left unset.
+            // With no response (DNS or connection failure) the download ends with the failure as
+            // its error.
             if (e.Response == null)
             {
+                error = e.Message;
                 yield break;
             }
 
@@ -124,24 +125,18 @@ public class WebNet : IEnumerable
 
         }
         var coerceSecurity = request.ServicePoint.Certificate;
-        // With no certificate pinned (SetCert() passes an empty array) there is nothing to compare,
-        // and the platform check in the validation callback stands alone.
-        if (cert != null)
-        {
-        // Sized to the pinned certificate, so a longer server certificate makes CopyTo throw and a
-        // shorter one leaves trailing zeros.
-        var rBytes = new byte[cert.RawData.Length];
-        coerceSecurity.GetRawCertData().CopyTo(rBytes, 0);
+        // The server's whole certificate is compared with the pinned one: none pinned, none
+        // presented, or one of another length is no match and reports the error below.
+        var rBytes = coerceSecurity == null ? null : coerceSecurity.GetRawCertData();
         /**
          * 서버의 X509를 수신하여
          * byte로 복사합니다.
          */
 
-        if (!WebSSLPinning.verifyCert(rBytes, cert.RawData))
+        if (!WebSSLPinning.verifyCert(rBytes, cert == null ? null : cert.RawData))
         {
             error = "security access error";
             yield break;
-        }
         }
 
         /**

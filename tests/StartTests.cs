@@ -28,6 +28,20 @@ public class StartTests
         {
             HostSettings.Parse(new[] { "--data", Path.Combine(dir, "client"), "--resources", Path.Combine(Repo, "Resources"),
                 "--server", server.BaseUrl, "--cert", server.CertPath, "--package-hash", PackageHash }).Apply();
+            // A request that can't connect ends with its failure as the error; with no certificate pinned,
+            // a server the platform trusts (here any) is no match.
+            var web = new WebNet("https://127.0.0.1:1/");
+            for (var e = web.GetEnumerator(); e.MoveNext();) { }
+            Assert.False(string.IsNullOrEmpty(web.error));
+            var pinned = WebNet.cert;
+            System.Net.Security.RemoteCertificateValidationCallback trusted = (sender, certificate, chain, errors) => true;
+            System.Net.ServicePointManager.ServerCertificateValidationCallback += trusted;
+            WebNet.cert = null;
+            web = new WebNet(server.BaseUrl);
+            for (var e = web.GetEnumerator(); e.MoveNext();) { }
+            Assert.Equal("security access error", web.error);
+            System.Net.ServicePointManager.ServerCertificateValidationCallback -= trusted;
+            WebNet.cert = pinned;
             // A reminder the last leave saved (UISceneController.CheckLocalPush) waits for this sign-in.
             PlayerPrefsSerializer.Serialize("LocalPushDataKey", new[] { new GameLib.NetData.LocalPush { key = "SavedPush", message = "Saved", AddHourTimeList = new List<int> { 20 } } });
             Scenes.RegisterAll();

@@ -85,6 +85,11 @@ public class NetManagerTests
             Assert.Equal("get_user_monetary", (string)sent["cmd_list"][0]["cmd"]);
             Assert.Equal(1234, NetManager.monetary.dn);
             Assert.Equal(56, NetManager.monetary.rb);
+
+            // A server that closes the connection without answering ends the request with no data.
+            var ended = new System.Threading.ManualResetEventSlim();
+            NetTCPClient.Send("{}", d => { if (d == null) ended.Set(); });
+            using (TcpClient client = listener.AcceptTcpClient()) { client.Client.Shutdown(SocketShutdown.Send); Assert.True(ended.Wait(5000)); }
         }
         finally { listener.Stop(); Directory.Delete(dataPath, true); }
     }

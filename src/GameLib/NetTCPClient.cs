@@ -234,6 +234,7 @@ namespace GameLib
 				
 				if(netstate != null && netstate.latestRecievedPacketLen <= 0)
 				{// データを１回も受信せずに切られてる可能性
+					if(netstate.callback != null) netstate.callback(null);
 					if(netstate != null){
 						netstate.Dispose();
 						netstate = null;

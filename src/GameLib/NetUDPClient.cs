@@ -247,13 +247,9 @@ namespace GameLib
                     SetAddress();
                 }
 
-                if (sendServerEndPoint != null)
+                if (sendServerEndPoint != null && pSendNetUsers.Length > 0)
                 {
-                    int i = 0;
-                    while(i<pSendNetUsers.Length) {
-                        udpSocket.SendTo(vSendByte, vSendByte.Length, SocketFlags.None, sendServerEndPoint);
-                        i++;
-                    }
+                    udpSocket.SendTo(vSendByte, vSendByte.Length, SocketFlags.None, sendServerEndPoint);
                 }
                 netCheckCount = 0;
             }

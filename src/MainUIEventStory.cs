@@ -124,7 +124,7 @@ public class MainUIEventStory : UIBaseState
             if(sec >= 0)
             {
                 time = TimeSpan.FromSeconds(sec);
-                txtRemain.text = string.Format(NetTable.GetUITxt("eventstory_period"), Mathf.Max(0, (float)time.TotalDays).ToString("N0"), time.Hours.ToString("D2"), time.Minutes.ToString("D2"));
+                txtRemain.text = string.Format(NetTable.GetUITxt("eventstory_period"), Mathf.Max(0, time.Days).ToString("N0"), time.Hours.ToString("D2"), time.Minutes.ToString("D2"));
             }
             else
             {

@@ -192,9 +192,10 @@ public class MainUIEventStory : UIBaseState
             });
         });
 
-        // All tabs are turned off first, so setting the chosen one on below raises onValueChanged
-        // even if it was left on from the last visit.
+        // All tabs are turned off first, and the mode cleared, so setting the chosen one on below raises
+        // onValueChanged, which lights it and runs SetMode, even if it was left on from the last visit.
         toggleCategory[0].isOn = toggleCategory[1].isOn = toggleCategory[2].isOn = false;
+        currentMode = "";
         if (DynamicEnvironment.EventStoryParam != null)
         {
             // Tab for the stage last picked: "m" gives 2, "n" gives 0, anything else gives 1. With

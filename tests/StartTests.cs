@@ -293,10 +293,11 @@ public class StartTests
             // The score battle's slot names the level its page asks for (ElementMainCenter.OnOpenScoreBattle).
             Run(() => Text("Canvas/Main/MainUIDefault/Center/objPopup/grid/1/txtLimit") == string.Format(GameLib.NetTable.GetUITxt("common_level_lack"), 3));
             TapWhen(() => Active("Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot"), "Canvas/Main/MainUIDefault/Center/objPopup/grid/2/btnSlot");
-            // Its time left counts whole days (1 day 15 hours shows 1, not 2).
+            // Its tab is lit on entry, and its time left counts whole days (1 day 15 hours shows 1, not 2).
             const string story = "Canvas/Main/MainUIEventStory/";
             Run(() => !string.IsNullOrEmpty(Text(story + "txtRemain")));
             var storyPage = UnityEngine.Object.FindObjectOfType<MainUIEventStory>();
+            Assert.Equal(storyPage.colTabBtn[0], storyPage.outTabBtn[0].effectColor);
             ((GameLib.NetData.EventStoryRecord)typeof(MainUIEventStory).GetField("stageRecord", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(storyPage)).remain_sec = 140400;
             Run(Wait(360));
             Assert.Equal(string.Format(GameLib.NetTable.GetUITxt("eventstory_period"), 1, 14, 59), Text(story + "txtRemain"));

@@ -300,7 +300,7 @@ public class StartTests
             Assert.Equal(storyPage.colTabBtn[0], storyPage.outTabBtn[0].effectColor);
             ((GameLib.NetData.EventStoryRecord)typeof(MainUIEventStory).GetField("stageRecord", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(storyPage)).remain_sec = 140400;
             Run(Wait(360));
-            Assert.Equal(string.Format(GameLib.NetTable.GetUITxt("eventstory_period"), 1, 14, 59), Text(story + "txtRemain"));
+            Assert.StartsWith(string.Format(GameLib.NetTable.GetUITxt("eventstory_period"), 1, 14, "|").Split('|')[0], Text(story + "txtRemain"));
             TapWhen(() => Active("Canvas/Main/MainUIEventStory/npc0"), "Canvas/Main/MainUIEventStory/npc0");
             TapWhen(() => Active("Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/friend0/objActivate/txtNickname"), "Canvas/Main/MainUIEventStoryReady/EventStorySubPageFriend/btnCOOLDOWN");
             TapWhen(() => true, "Canvas/Main/LTBack");

@@ -198,13 +198,12 @@ public class MainUIBagCostume : GameLib.UIBaseState {
         // are added to the list.
         isRinding = false;
         AvatarInit();
-        UpdateMyItemList();
-        // The tab is set after UpdateMyItemList, which already refreshed the grid using the
-        // previous tab value.
+        // The tab and search are reset before UpdateMyItemList, which rebuilds the grid for them.
         nowTab = PartsCostume.w;
         findInput.text = string.Empty;
         strFind = string.Empty;
         bFound = false;
+        UpdateMyItemList();
 
         btnCoordi.gameObject.SetActive(true);
         btnReset.gameObject.SetActive(true);

@@ -450,6 +450,11 @@ public class StartTests
             TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnReform"), "Canvas/Main/MainUIBagCostume/btnReform");
             TapWhen(() => Active(reform + "btnTakeApart") && !Active(reform + "btnTakeApartCancel"), reform + "btnTakeApart");
             Run(() => Active(reform + "btnTakeApartCancel"));
+            // Left for the bag, that lists the w tab it selects (not the reform room's rides, none here).
+            TapWhen(() => true, "Canvas/Main/LTBack");
+            TapWhen(() => Active("Canvas/Main/MainUIBagCostume/btnCostume"), "Canvas/Main/MainUIBagCostume/btnCostume");
+            Run(() => Active("Canvas/Main/MainUIBagCostume/objCostumeBag/btnCoordi"));
+            Assert.Equal("Star braid", Text("Canvas/Main/MainUIBagCostume/grid/0.Contents/objItem/txtItemName"));
             BackToLobby();
             // A magic card: no second draw while the cards are shown (its result buttons wait for the last), and
             // the skip shows the result at once, throwing nothing.

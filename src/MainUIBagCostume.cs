@@ -457,7 +457,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
         {
             UISceneController.Instance.TCPLoader(false);
             // Blocks input until the reinforce animation finishes; the coroutine hides it again,
-            // and the error branch hides it at once.
+            // and the error branches here and in RefreshMyCostume hide it at once.
             objPrevent.SetActive(true);
             if (errCode == GameLib.NetManager.ErrorCode.Success)
             {
@@ -480,6 +480,7 @@ public class MainUIBagCostume : GameLib.UIBaseState {
             UISceneController.Instance.TCPLoader(false);
             if(pErr != GameLib.NetManager.ErrorCode.Success){
                 UISceneController.Instance.AlertBox(new AlertBox.AlertParam(AlertBox.AlertType.CONFIRM, new Vector2(700, 400), GameLib.NetTable.GetSystemTxt(pErr.ToString()), 32, "message_btn_confirm", "message_btn_cancel"), null);
+                objPrevent.SetActive(false);
                 return;
             }
             if (pEffect){

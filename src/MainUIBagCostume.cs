@@ -496,12 +496,11 @@ public class MainUIBagCostume : GameLib.UIBaseState {
     void CostumePutonsRefresh(bool pEffect){
         UISceneController.Instance.TCPLoader(true);
         GameLib.NetManager.CostumePutonsRefresh(pErrCode=>{
-            // On failure the loader shown above stays up, since the early return skips turning it
-            // off.
+            UISceneController.Instance.TCPLoader(false);
             if(pErrCode != GameLib.NetManager.ErrorCode.Success){
+                ShowErrorCode(pErrCode);
                 return;
             }
-            UISceneController.Instance.TCPLoader(false);
             CustomEventManager.DispatchEvent(CustomEvt.REFRESH_PROFILE, new object[0]);
             avatarViewer.UpdateAvatar();
             AvatarInit(true);

@@ -146,7 +146,7 @@ public class WebNet : IEnumerable
         contentByteLength = response.ContentLength;
 
         // Only the text limit is enforced here; a ContentLength of -1 (unknown length) passes this
-        // check and skips the read loop below.
+        // check and is read below until the stream ends.
         if (PUBLIC_MAX_TEXT_LENGTH <= contentByteLength)
         {
             yield break;
@@ -165,7 +165,7 @@ public class WebNet : IEnumerable
 
             // Stops at the declared length or when the stream ends, yielding a frame between 1 MB
             // chunks.
-            while (contentByteLength > recivedBytes)
+            while (contentByteLength < 0 || contentByteLength > recivedBytes)
             {
                 int numBytesRead = stream.Read(packetSafety, 0, PUBLIC_BUFFER_LENGTH);
                 if (numBytesRead <= 0) break;

@@ -42,6 +42,18 @@ public class StartTests
             Assert.Equal("security access error", web.error);
             System.Net.ServicePointManager.ServerCertificateValidationCallback -= trusted;
             WebNet.cert = pinned;
+            // A reply of no stated length (chunked) is read whole, to its end.
+            var chunked = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            chunked.Start();
+            new Thread(() => { using (var ssl = new System.Net.Security.SslStream(chunked.AcceptTcpClient().GetStream())) {
+                ssl.AuthenticateAsServer((System.Security.Cryptography.X509Certificates.X509Certificate)typeof(Server).GetField("cert", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server), false, System.Security.Authentication.SslProtocols.Tls12, false);
+                for (var head = new StreamReader(ssl); head.ReadLine() != "";) { }
+                byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n5\r\nhello\r\n0\r\n\r\n");
+                ssl.Write(reply, 0, reply.Length); } }).Start();
+            web = new WebNet("https://127.0.0.1:" + ((System.Net.IPEndPoint)chunked.LocalEndpoint).Port + "/");
+            for (var e = web.GetEnumerator(); e.MoveNext();) { }
+            chunked.Stop();
+            Assert.Equal("hello", web.text);
             // A reminder the last leave saved (UISceneController.CheckLocalPush) waits for this sign-in.
             PlayerPrefsSerializer.Serialize("LocalPushDataKey", new[] { new GameLib.NetData.LocalPush { key = "SavedPush", message = "Saved", AddHourTimeList = new List<int> { 20 } } });
             Scenes.RegisterAll();

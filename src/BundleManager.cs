@@ -605,8 +605,18 @@ public class BundleManager : SingletonWithMono<BundleManager>
       fsSource.BeginWrite(pBytes, 0, pBytes.Length,
           (IAsyncResult result) =>
           {
-            fsSource.Close();
-            if (!result.IsCompleted)
+            bool isWritten = true;
+            try
+            {
+              fsSource.EndWrite(result);
+              fsSource.Close();
+            }
+            catch (Exception)
+            {
+              isWritten = false;
+              fsSource.Dispose();
+            }
+            if (!isWritten)
             {
               //Async 중 오류
               ShowError(pBundleName, pFileSize, bundleHash, pEndAction, pOnProgressByNum);

@@ -69,6 +69,12 @@ public class StartTests
             TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
             Run(() => AlertSays("unstable"));
             server.Options.BundleVersion--;
+            // A bundle whose write fails (a full disk) is not kept as done: the download asks to try again.
+            string table = Path.Combine(dir, "client", "persistent", "gametable.ad");
+            Process.Start("ln", "-s /dev/full " + table).WaitForExit();
+            TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
+            Run(() => AlertSays("unstable"));
+            File.Delete(table);
             TapWhen(() => true, "UISceneController/compAlert/btnSelectOK");
             TapWhen(() => Active("IntroMain/IntroExternCheck/btnGuest"), "IntroMain/IntroExternCheck/btnGuest");
             TapWhen(() => AlertSays("guest"), "UISceneController/compAlert/btnSelectOK");
